@@ -1,0 +1,8 @@
+namespace Alrora.License
+{
+	public enum ContentEncodingType
+	{
+		Text,
+		Binary
+	}
+}

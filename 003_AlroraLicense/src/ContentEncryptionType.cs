@@ -1,0 +1,9 @@
+namespace Alrora.License
+{
+	public enum ContentEncryptionType
+	{
+		None,
+		Credentials,
+		All
+	}
+}

@@ -1,0 +1,10 @@
+namespace Alrora.License
+{
+	public enum LicenseType : short
+	{
+		None,
+		Empty,
+		Hardware,
+		User
+	};
+}

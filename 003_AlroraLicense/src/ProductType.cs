@@ -1,0 +1,9 @@
+namespace Alrora.License
+{
+	public enum ProductType : short
+	{
+		None,
+		Alrora,
+		HL7Spy
+	};
+}

@@ -1,0 +1,10 @@
+namespace Alrora.RemoteAgent.Common
+{
+    /// <summary>
+    /// Carries no members; the request itself is the whole query.
+    /// </summary>
+    public class FindPendingRemoteAgentRequest
+    {
+        public FindPendingRemoteAgentRequest() { }
+    }
+}

@@ -1,0 +1,16 @@
+namespace Alrora.RemoteAgent.Common
+{
+    using JetBrains.Annotations;
+    using System.Runtime.Serialization;
+
+    /// <summary>
+    /// This carries no members, so a request cannot be narrowed.
+    /// </summary>
+    [DataContract]
+    public class GetChannelHistoryRequest
+    {
+        public GetChannelHistoryRequest()
+        {
+        }
+    }
+}

@@ -1,0 +1,680 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Alrora.Core;
+
+namespace Alrora.SystemDevice.QueueDevice
+{
+    public partial class QueueDeviceViewModel2 : Alrora.Core.ViewModelBase, Alrora.Core.IQueueDeviceUI
+    {
+        #region Private Methods =========================================================
+
+        private void km(object e)
+        {
+            System.Windows.Controls.DataGridCell cell = (e as System.Windows.Controls.ContextMenu)?.PlacementTarget as System.Windows.Controls.DataGridCell;
+            if (cell == null) return;
+            // The cast assumes the cell content is a TextBlock. Any other content throws here.
+            string cellText = ((System.Windows.Controls.TextBlock) cell.Content).Text;
+            if (!(cell.Column.Header is System.Windows.FrameworkElement header)) return;
+            System.Windows.Controls.TextBox headerTextBox = Alrora.Core.WPFHelpers.FindVisualChild<System.Windows.Controls.TextBox>(header);
+            if (headerTextBox == null) return;
+
+            // Every text filter is cleared and the queue type reset to All, so the new query uses
+            // only the clicked value. Keyword mode is forced on here.
+            QueryParameterCorrId = "";
+            QueryParameterDBKey = "";
+            QueryParameterExamId = "";
+            QueryParameterIsKeywordSearch = true;
+            QueryParameterKeywords = "";
+            QueryParameterMessageId = "";
+            QueryParameterMessageType = "";
+            QueryParameterPatientId = "";
+            QueryParameterAccountNumber = "";
+            QueryParameterQueueType = Alrora.Core.QueueType.All;
+
+            // The clicked cell's text is written into the TextBox inside the column header, whose
+            // binding supplies the filter for the query.
+            headerTextBox.Text = cellText;
+            QueryForMessagesAsync(true, false, null);
+        }
+
+        private bool baf(object e)
+        {
+            // The menu is enabled only when the click is on a cell with non-empty text and a
+            // header TextBox. Its caption is set to quote that text.
+            if (!bah(e)) return false;
+            System.Windows.Controls.ContextMenu menu = e as System.Windows.Controls.ContextMenu;
+            if (menu == null) return false;
+            System.Windows.Controls.DataGridCell cell = menu.PlacementTarget as System.Windows.Controls.DataGridCell;
+            if (cell == null) return false;
+            string cellText = ((System.Windows.Controls.TextBlock) cell.Content).Text;
+            if (string.IsNullOrEmpty(cellText)) return false;
+            if (!(cell.Column.Header is System.Windows.FrameworkElement header)) return false;
+            System.Windows.Controls.TextBox headerTextBox = Alrora.Core.WPFHelpers.FindVisualChild<System.Windows.Controls.TextBox>(header);
+            if (headerTextBox == null) return false;
+            NewQueryHeader = string.Format("New Filtered Query Using \"{0}\"", ((System.Windows.Controls.TextBlock) cell.Content).Text);
+            return true;
+        }
+
+        #endregion Private Methods
+
+        #region Public Commands =========================================================
+
+        public System.Windows.Input.ICommand NewDefaultQueryCommand
+        {
+            get => hi ?? (hi = new Alrora.Core.RelayCommand(
+                ExecuteNewDefaultQuery, (parameter) =>
+                {
+                    if (parameter == null) return false;
+                    if (!(parameter is System.Windows.Controls.ContextMenu)) return false;
+                    System.Windows.Controls.ContextMenu menu = parameter as System.Windows.Controls.ContextMenu;
+                    if (menu?.PlacementTarget == null) return false;
+                    System.Windows.Controls.DataGridCell cell = menu.PlacementTarget as System.Windows.Controls.DataGridCell;
+                    if (cell == null) return false;
+                    if (!(cell.Content is System.Windows.Controls.TextBlock)) return false;
+                    return true;
+                }));
+        }
+
+        /// <summary>
+        /// This runs the same reset as the filtered query but leaves every header box as it is.
+        /// </summary>
+        private void ExecuteNewDefaultQuery(object e)
+        {
+            System.Windows.Controls.DataGridCell cell = (e as System.Windows.Controls.ContextMenu)?.PlacementTarget as System.Windows.Controls.DataGridCell;
+            if (cell == null) return;
+
+            QueryParameterCorrId = "";
+            QueryParameterDBKey = "";
+            QueryParameterExamId = "";
+            QueryParameterIsKeywordSearch = true;
+            QueryParameterKeywords = "";
+            QueryParameterMessageId = "";
+            QueryParameterMessageType = "";
+            QueryParameterPatientId = "";
+            QueryParameterAccountNumber = "";
+            QueryParameterQueueType = Alrora.Core.QueueType.All;
+
+            QueryForMessagesAsync(true, false, null);
+        }
+
+        #endregion Public Commands
+
+        #region Public Properties
+
+        public string NewQueryHeader
+        {
+            // An empty or null header falls back to the caption without a quoted value.
+            get => !string.IsNullOrEmpty(hj) ? hj : "New Filtered Query Using";
+            set
+            {
+                if (hj != value)
+                {
+                    hj = value;
+                    base.RaisePropertyChanged(nameof(NewQueryHeader));
+                }
+            }
+        }
+
+        private bool bah(object e)
+        {
+            // This returns true only for a ContextMenu opened on a DataGridCell whose content is a
+            // TextBlock.
+            if (e == null) return false;
+            if (!(e is System.Windows.Controls.ContextMenu)) return false;
+            System.Windows.Controls.ContextMenu menu = e as System.Windows.Controls.ContextMenu;
+            if (menu?.PlacementTarget == null) return false;
+            System.Windows.Controls.DataGridCell cell = menu.PlacementTarget as System.Windows.Controls.DataGridCell;
+            if (cell == null) return false;
+            if (!(cell.Content is System.Windows.Controls.TextBlock)) return false;
+            return true;
+        }
+
+        #endregion Public Properties
+
+        #region Public Properties
+
+        public bool IsExportOrCopyInProgress
+        {
+            get => hk;
+            set
+            {
+                if (hk != value)
+                {
+                    hk = value;
+                    base.RaisePropertyChanged(nameof(IsExportOrCopyInProgress));
+                }
+            }
+        }
+
+        #endregion Public Properties
+
+        #region Public Commands
+
+        /// <summary>
+        /// The tree is rebuilt from the channel's group queues on every read, and each container
+        /// gets this view-model as DataContext. A null or empty queue list gives an empty list,
+        /// never null.
+        /// </summary>
+        public System.Collections.Generic.List<GroupContainer> Groups
+        {
+            get
+            {
+                System.Collections.Generic.List<GroupContainer> groups = new System.Collections.Generic.List<GroupContainer>();
+                System.Collections.Generic.List<Alrora.Core.IDeviceUIParams> queues = fl.OwnerChannel.GetGroupQueues();
+
+                if (queues == null) return groups;
+                if (!queues.Any()) return groups;
+
+                Alrora.Core.IClientChannel previousChannel = null;
+
+                int duplicateCount = 0;
+                // The filter keeps only enabled queues that have a non-empty device key, an owner
+                // channel and a queue type. Ordering by group name is what lets the loop count
+                // consecutive queues of the same channel. The delegates are built once and reused
+                // on later reads.
+                if (jb == null) jb = (queue) => queue.DeviceKey != System.Guid.Empty && queue.OwnerChannel != null && queue.IsEnabled && queue.QueueType.HasValue;
+                if (jc == null) jc = (queue) => queue.OwnerChannel.GroupName;
+                foreach (Alrora.Core.IDeviceUIParams queue in queues.Where(jb).OrderBy(jc))
+                {
+                    if (queue.OwnerChannel == null) continue;
+                    // duplicateCount counts how many queues in a row share the same owner channel
+                    // instance. It resets to zero when the channel changes, so the first queue of
+                    // a channel gets no suffix and the next ones get " [1]", " [2]" and so on.
+                    // This depends on queues of one channel being adjacent after the sort;
+                    // channels in the same group that interleave would restart the count.
+                    if (previousChannel == queue.OwnerChannel) duplicateCount++;
+                    else duplicateCount = 0;
+
+                    // This view-model's own queue is left out of the list, but it still updates
+                    // previousChannel below, so its siblings keep their numbering.
+                    if (queue.DeviceKey != fl.DeviceKey)
+                    {
+                        System.Func<GroupContainer, bool> groupMatch = null;
+                        // Groups are found by name, or created and appended on first sight. Group
+                        // order therefore follows the sorted queue order.
+                        GroupContainer group = groups.FirstOrDefault(groupMatch ?? (groupMatch = (candidate) => candidate.Name == queue.OwnerChannel.GroupName))
+                                               ?? groups.AddWithReturn(new GroupContainer
+                                                                       {
+                                                                           Name = queue.OwnerChannel.GroupName
+                                                                       });
+
+                        System.Func<TabContainer, bool> tabMatch = null;
+                        // Tabs are matched by name inside the current group only, so the same tab
+                        // name can appear under two groups.
+                        TabContainer tab = group.Children.FirstOrDefault(tabMatch ?? (tabMatch = (candidate) => candidate.Name == queue.OwnerChannel.TabName))
+                                           ?? group.Children.AddWithReturn(new TabContainer
+                                                                           {
+                                                                               Name = queue.OwnerChannel.TabName
+                                                                           });
+
+                        tab.Children.Add(new QueueInfoContainer
+                                         {
+                                             Name = queue.OwnerChannel.ChannelName + (duplicateCount > 0 ? string.Format(" [{0}]", duplicateCount) : ""),
+                                             Key = queue.DeviceKey,
+                                             DataContext = this
+                                         });
+                    }
+
+                    // This is set for every queue the filter keeps, including the skipped own
+                    // queue, so the count stays continuous.
+                    previousChannel = queue.OwnerChannel;
+                }
+
+                return groups;
+            }
+        }
+
+        public System.Windows.Input.ICommand CopySelectedToQueueCommand
+        {
+            get => hl ?? (hl = new Alrora.Core.RelayCommand(CopySelectedToQueue, parameter =>
+                                                                   {
+                                                                       if (parameter == null) return false;
+                                                                       System.Collections.IList items = parameter as System.Collections.IList;
+                                                                       if (items == null) return false;
+                                                                       // An empty selection disables the command. The other
+                                                                       // export and copy commands only need the parameter
+                                                                       // to be a list, so an empty list still runs.
+                                                                       if (items.Count <= 0) return false;
+                                                                       return true;
+                                                                   }));
+        }
+
+        /// <summary>
+        /// The parameter must be an IList of HL7MessageTracking. A row of any other type throws an
+        /// invalid cast inside the foreach.
+        /// </summary>
+        private async void CopySelectedToQueue(object e)
+        {
+            object parameter = e;
+
+            // IsExportOrCopyInProgress is raised before any work starts. It is cleared only after
+            // the await returns, so a thrown exception leaves it set.
+            IsExportOrCopyInProgress = true;
+            System.Collections.Generic.List<long> keys = new System.Collections.Generic.List<long>();
+
+            System.Collections.IList items = (System.Collections.IList) parameter;
+
+            foreach (Alrora.Share.HL7MessageTracking message in items) keys.Add(message.DBKey);
+            System.Collections.Generic.List<long> dbKeys = keys;
+
+            Alrora.Core.IQueueDeviceParams queueParams = (Alrora.Core.IQueueDeviceParams) fl;
+            // Outbound dates are reset unless the user-level environment variable equals "false",
+            // ignoring case. If it is missing or has any other value, the reset stays on.
+            bool resetOutboundDates = string.Compare((string) System.Environment.GetEnvironmentVariable("HL7_Manager_HBD_Reprocess", System.EnvironmentVariableTarget.User), "false", System.StringComparison.OrdinalIgnoreCase) != 0;
+            // The warning appears only when this device is an outbound queue and the reset is on.
+            // It is shown before the copy starts.
+            if (queueParams.QueueType == Alrora.Core.QueueType.Outbound && resetOutboundDates)
+            {
+                Alrora.Core.AmgDateTime.DisplayAlroraMessageBoxWarning("When attempting to reprocess an Outbound message to the HL7 Outbound Queue, HL7 Browser now resets the Outbound Created And Outbound Send dates.\nThis is done to avoid double-billing when resending outbound messages. It is a deviation from prior Alrora behavior which if it occurs at your site can be restored in the Site Customizations.", true);
+            }
+
+            // The keys here are the explicit selection, and the count argument is 0. ServerPort
+            // must parse as an int, or int.Parse throws before the copy is sent.
+            int copiedCount = await Alrora.Core.StaticHelpers.CopyToQueueAsync(queueParams.OwnerChannel.IPAddress, int.Parse(queueParams.OwnerChannel.ServerPort), dbKeys, fl.DeviceKey, 0, resetOutboundDates, false);
+            IsExportOrCopyInProgress = false;
+
+            // No confirmation is shown when nothing was copied.
+            if (copiedCount > 0)
+            {
+                base.MessageBox(copiedCount + (copiedCount != 1 ? " messages were" : " message was") + " successfully copied to the queue.\n\nReprocessing is asynchronous and may take a few seconds depending upon the current size of the queue.");
+            }
+        }
+
+        public System.Windows.Input.ICommand CopyAllInQueryToQueueCommand
+        {
+            get => hm ?? (hm = new Alrora.Core.RelayCommand(CopyAllInQueryToQueue, parameter =>
+                                                                   {
+                                                                       if (parameter == null) return false;
+                                                                       if (!(parameter is System.Collections.IList)) return false;
+                                                                       return true;
+                                                                   }));
+        }
+
+        private async void CopyAllInQueryToQueue(object e)
+        {
+            object parameter = e;
+            IsExportOrCopyInProgress = true;
+
+            System.Collections.Generic.List<long> keys = new System.Collections.Generic.List<long>();
+            System.Collections.IList items = (System.Collections.IList) parameter;
+            foreach (Alrora.Share.HL7MessageTracking message in items) keys.Add(message.DBKey);
+            System.Collections.Generic.List<long> dbKeys = keys;
+
+            Alrora.Core.IQueueDeviceParams queueParams = (Alrora.Core.IQueueDeviceParams) fl;
+            bool resetOutboundDates = string.Compare((string) System.Environment.GetEnvironmentVariable("HL7_Manager_HBD_Reprocess", System.EnvironmentVariableTarget.User), "false", System.StringComparison.OrdinalIgnoreCase) != 0;
+            if (queueParams.QueueType == Alrora.Core.QueueType.Outbound && resetOutboundDates)
+            {
+                Alrora.Core.AmgDateTime.DisplayAlroraMessageBoxWarning("When attempting to reprocess an Outbound message to the HL7 Outbound Queue, HL7 Browser now resets the Outbound Created And Outbound Send dates.\nThis is done to avoid double-billing when resending outbound messages. It is a deviation from prior Alrora behavior which if it occurs at your site can be restored in the Site Customizations.", true);
+            }
+
+            // Unlike the selected copy, the server re-runs the current query from
+            // GetQueryParameters. Only the count of the passed rows is sent, not their keys.
+            int copiedCount = await Alrora.Core.StaticHelpers.CopyToQueueAsync(queueParams.OwnerChannel.IPAddress, int.Parse(queueParams.OwnerChannel.ServerPort), GetQueryParameters(), fl.DeviceKey, dbKeys.Count, resetOutboundDates, false);
+            IsExportOrCopyInProgress = false;
+
+            if (copiedCount > 0)
+            {
+                base.MessageBox(copiedCount + (copiedCount != 1 ? " messages were" : " message was") + " successfully copied to the queue.\n\nReprocessing is asynchronous and may take a few seconds depending upon the current size of the queue.");
+            }
+        }
+
+        public System.Windows.Input.ICommand ExportSelectedToHl7SpyCommand
+        {
+            get => hn ?? (hn = new Alrora.Core.RelayCommand(ld, parameter =>
+                                                                   {
+                                                                       if (parameter == null) return false;
+                                                                       if (!(parameter is System.Collections.IList)) return false;
+                                                                       return true;
+                                                                   }));
+        }
+
+        private void ExportSelectedToFile(object e)
+        {
+
+            // The file name is the channel name plus a timestamp to the minute, passed through
+            // CleanFileName. Two exports of the same channel within one minute target the same
+            // path, e.g. Chan_202401011230.txt.
+            string filePath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.DesktopDirectory),
+                                                     Alrora.Core.FileUtility.CleanFileName(string.Format("{0}_{1}.txt", fl.OwnerChannel.ChannelName, System.DateTime.Now.ToString("yyyyMMddHHmm")), ""));
+            // Passing the string "1" as the command parameter turns on the option flag. Any other
+            // value, or null, turns it off.
+            ExportSelectedMessages(filePath, false, e != null && e.ToString() == "1");
+        }
+
+        public System.Windows.Input.ICommand ExportSelectedToFileCommand
+        {
+            get => ho ?? (ho = new Alrora.Core.RelayCommand(ExportSelectedToFile, parameter =>
+                                                                   {
+                                                                       if (parameter == null) return false;
+                                                                       if (!(parameter is System.Collections.IList)) return false;
+                                                                       return true;
+                                                                   }));
+        }
+
+        private async void ExportSelectedMessages(string fileName, bool openInViewer, bool option)
+        {
+            string filePath = fileName;
+
+            IsExportOrCopyInProgress = true;
+
+            // An empty path falls back to a new temp file. GetTempFileName creates that file on
+            // disk.
+            if (string.IsNullOrEmpty(filePath))
+            {
+                filePath = System.IO.Path.GetTempFileName();
+            }
+
+            System.Collections.Generic.List<long> keys = new System.Collections.Generic.List<long>();
+            // The rows come from ActiveControl, not from the command parameter, so ActiveControl
+            // must hold an IList of HL7MessageTracking.
+            System.Collections.IList items = (System.Collections.IList) this.ActiveControl;
+            foreach (Alrora.Share.HL7MessageTracking message in items) keys.Add(message.DBKey);
+            System.Collections.Generic.List<long> dbKeys = keys;
+
+            var channel = fl.OwnerChannel;
+            System.Guid deviceKey = fl.DeviceKey;
+            // A missing MessageKey is sent as 0.
+            long messageKey = fl.MessageKey.GetValueOrDefault(0);
+            await Alrora.Core.StaticHelpers.ExportMessagesAsync(filePath, openInViewer, channel.ChannelName, channel.IPAddress, Convert.ToInt32(channel.ServerPort), dbKeys, deviceKey, messageKey, option);
+            IsExportOrCopyInProgress = false;
+        }
+
+        public System.Windows.Input.ICommand ExportQueryToFileCommand
+        {
+            get => hp ?? (hp = new Alrora.Core.RelayCommand(ExportQueryToFile, parameter =>
+                                                                   {
+                                                                       if (parameter == null) return false;
+                                                                       if (!(parameter is System.Collections.IList)) return false;
+                                                                       return true;
+                                                                   }));
+        }
+
+        private void ExportQueryToFile(object e)
+        {
+
+            string filePath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.DesktopDirectory),
+                                                     Alrora.Core.FileUtility.CleanFileName(string.Format("{0}_{1}.txt", fl.OwnerChannel.ChannelName, System.DateTime.Now.ToString("yyyyMMddHHmm")), ""));
+            ExportQueryMessages(filePath, false, e != null && e.ToString() == "1");
+        }
+
+        public System.Windows.Input.ICommand ExportQueryToHl7SpyCommand
+        {
+            get => hq ?? (hq = new Alrora.Core.RelayCommand(le, parameter =>
+                                                                   {
+                                                                       if (parameter == null) return false;
+                                                                       if (!(parameter is System.Collections.IList)) return false;
+                                                                       return true;
+                                                                   }));
+        }
+
+        private void ExportQueryMessages(string fileName, bool openInViewer, bool option)
+        {
+            string filePath = fileName;
+
+            fq = false;
+            // Enum names use underscores for spaces, so Last_seven_days prints as "Last seven
+            // days". Custom ranges print both bounds to the minute instead.
+            string dateRange = QueryParameterDateRange.ToString().Replace("_", " ");
+            if (QueryParameterDateRange == Alrora.Share.DateRangesWithCustomAndAll.Custom)
+            {
+                dateRange = CustomStartDate.ToString("yyyy-MM-dd HH:mm") + " -> " + CustomEndDate.ToString("yyyy-MM-dd HH:mm");
+            }
+
+            // The description lists queue and dates always, and each other filter only when it is
+            // not blank. AccountNumber is not listed, although GetQueryParameters sends it.
+            string description = string.Format("Queue:\t{0}\nDates:\t{1}", QueryParameterQueueType, dateRange);
+            if (!string.IsNullOrWhiteSpace(QueryParameterCorrId))
+            {
+                description += string.Format("\nCorrelation Id:\t{0}", QueryParameterCorrId);
+            }
+
+            if (!string.IsNullOrWhiteSpace(QueryParameterDBKey))
+            {
+                description += string.Format("\nDBKey Id:\t{0}", QueryParameterDBKey);
+            }
+
+            if (!string.IsNullOrWhiteSpace(QueryParameterExamId))
+            {
+                description += string.Format("\nExam Id:\t{0}", QueryParameterExamId);
+            }
+
+            if (!string.IsNullOrWhiteSpace(QueryParameterKeywords))
+            {
+                description += string.Format("\nKeywords:\t{0}", QueryParameterKeywords);
+            }
+
+            if (!string.IsNullOrWhiteSpace(QueryParameterMessageId))
+            {
+                description += string.Format("\nMessage Id:\t{0}", QueryParameterMessageId);
+            }
+
+            if (!string.IsNullOrWhiteSpace(QueryParameterMessageType))
+            {
+                description += string.Format("\nMessage Type:\t{0}", QueryParameterMessageType);
+            }
+
+            if (!string.IsNullOrWhiteSpace(QueryParameterPatientId))
+            {
+                description += string.Format("\nPatient Id:\t{0}", QueryParameterPatientId);
+            }
+
+            if (string.IsNullOrEmpty(filePath))
+            {
+                filePath = System.IO.Path.GetTempFileName();
+            }
+
+            // The export runs on a thread-pool task, and bbj runs as its continuation whether the
+            // task succeeds or faults.
+            Task.Run(async () =>
+                     {
+                         IsExportOrCopyInProgress = true;
+                         await Alrora.Core.StaticHelpers.ExportQueryAsync(filePath, openInViewer, description, GetQueryParameters(), fl.OwnerChannel.ChannelName, fl.OwnerChannel.IPAddress, Convert.ToInt32(fl.OwnerChannel.ServerPort), fl.DeviceKey, fl.MessageKey.GetValueOrDefault(0), option);
+                         IsExportOrCopyInProgress = false;
+                     }).ContinueWith(bbj);
+        }
+
+        #endregion Public Commands
+
+        #region Public Methods
+
+        public Alrora.Share.MessageQueryRequest GetQueryParameters()
+        {
+            // A page size of zero or less falls back to 100 rows. Nulls that are not coded are
+            // always excluded.
+            Alrora.Share.MessageQueryRequest request = new Alrora.Share.MessageQueryRequest
+                                                          {
+                                                              DeviceKey = fl.DeviceKey,
+                                                              Count = Config.QueuePageSize <= 0 ? 100 : Config.QueuePageSize,
+                                                              SortOrder = IsSortedDescending ? Alrora.Share.SortOrder.DESC : Alrora.Share.SortOrder.ASC,
+                                                              QueryOptions = Alrora.Share.QueryOptions.ExcludeNullUncoded
+                                                          };
+
+            // The DBKey text goes into MessageId only if it parses as an int. Text that does not
+            // parse, or a value past the int range, is dropped with no message, so the query runs
+            // without it.
+            if (!string.IsNullOrWhiteSpace(QueryParameterDBKey) && int.TryParse(QueryParameterDBKey, out int dbKey)) request.MessageId = dbKey;
+            // A correlation id that is not a valid Guid is dropped in the same way.
+            if (!string.IsNullOrWhiteSpace(QueryParameterCorrId) && System.Guid.TryParse(QueryParameterCorrId, out System.Guid correlationKey)) request.CorrelationKey = correlationKey;
+            if (!string.IsNullOrWhiteSpace(QueryParameterMessageId)) request.MessageIdentifier = QueryParameterMessageId;
+            if (!string.IsNullOrWhiteSpace(QueryParameterMessageType)) request.MessageType = QueryParameterMessageType.Trim();
+            if (!string.IsNullOrWhiteSpace(QueryParameterPatientId)) request.PatientId = QueryParameterPatientId.Trim();
+            if (!string.IsNullOrWhiteSpace(QueryParameterAccountNumber)) request.AccountNumber = QueryParameterAccountNumber.Trim();
+            if (!string.IsNullOrWhiteSpace(QueryParameterExamId)) request.ExamId = QueryParameterExamId.Trim();
+            // One text box feeds either Keywords or FreeText, chosen by
+            // QueryParameterIsKeywordSearch. The two are never both set.
+            if (!string.IsNullOrWhiteSpace(QueryParameterKeywords))
+            {
+                if (QueryParameterIsKeywordSearch)
+                {
+                    request.Keywords = QueryParameterKeywords.Trim();
+                }
+                else
+                {
+                    request.FreeText = QueryParameterKeywords.Trim();
+                }
+            }
+
+            // A null QueueType means no queue filter on the request.
+            if (QueryParameterQueueType == Alrora.Core.QueueType.All)
+            {
+                request.QueueType = null;
+            }
+            else
+            {
+                request.QueueType = QueryParameterQueueType;
+            }
+
+            // Preset ranges set only the start, so the end is open. Starts are local midnight
+            // converted to UTC. "Last seven days" is today plus six earlier days: on the 10th it
+            // starts at the 4th at 00:00 local. Thirty days works the same way, with 29 earlier
+            // days. Only Custom sets EndRange.
+            switch (QueryParameterDateRange)
+            {
+                case Alrora.Share.DateRangesWithCustomAndAll.All:
+                    request.StartRange = null;
+                    break;
+                case Alrora.Share.DateRangesWithCustomAndAll.Today:
+                    request.StartRange = DateTime.Now.Date.ToUniversalTime();
+                    break;
+                case Alrora.Share.DateRangesWithCustomAndAll.Yesterday:
+                    request.StartRange = DateTime.Now.Date.AddDays(-1).ToUniversalTime();
+                    break;
+                case Alrora.Share.DateRangesWithCustomAndAll.Last_seven_days:
+                    request.StartRange = DateTime.Now.Date.AddDays(-6).ToUniversalTime();
+                    break;
+                case Alrora.Share.DateRangesWithCustomAndAll.Last_thirty_days:
+                    request.StartRange = DateTime.Now.Date.AddDays(-29).ToUniversalTime();
+                    break;
+                case Alrora.Share.DateRangesWithCustomAndAll.Custom:
+                    request.StartRange = CustomStartDate.ToUniversalTime();
+                    request.EndRange = CustomEndDate.ToUniversalTime();
+                    break;
+            }
+
+            return request;
+        }
+
+        #endregion Public Methods
+
+        #region Public Properties
+
+        public System.Windows.Visibility CustomDatePickerVisibility
+        {
+            get => hr;
+            set
+            {
+                if (hr != value)
+                {
+                    hr = value;
+                    base.RaisePropertyChanged(nameof(CustomDatePickerVisibility));
+                }
+            }
+        }
+
+        public System.DateTime CustomStartDate
+        {
+            get
+            {
+                // MinValue marks "not set yet". On first read the start becomes now minus one day,
+                // cut to the whole minute, e.g. 14:37:52 gives 14:37:00 on the day before.
+                // Assigning MinValue later brings back the default on the next read.
+                if (hs == System.DateTime.MinValue)
+                {
+                    System.DateTime start = DateTime.Now.AddDays(-1);
+                    hs = new System.DateTime(start.Year, start.Month, start.Day, start.Hour, start.Minute, 0, 0);
+                }
+
+                return hs;
+            }
+            set
+            {
+                if (hs != value)
+                {
+                    hs = value;
+                    base.RaisePropertyChanged(nameof(CustomStartDate));
+                }
+            }
+        }
+
+        public System.DateTime CustomEndDate
+        {
+            get
+            {
+                // The end defaults to now, cut to the whole minute, so the default custom range
+                // covers the last 24 hours.
+                if (ht == System.DateTime.MinValue)
+                {
+                    System.DateTime end = DateTime.Now;
+                    ht = new System.DateTime(end.Year, end.Month, end.Day, end.Hour, end.Minute, 0, 0);
+                }
+
+                return ht;
+            }
+            set
+            {
+                if (ht != value)
+                {
+                    ht = value;
+                    base.RaisePropertyChanged(nameof(CustomEndDate));
+                }
+            }
+        }
+
+        public Alrora.Share.DateRangesWithCustomAndAll QueryParameterDateRange
+        {
+            get => hu;
+            set
+            {
+                if (hu != value)
+                {
+                    hu = value;
+                    base.RaisePropertyChanged(nameof(QueryParameterDateRange));
+                    // The date pickers are visible only for a Custom range.
+                    CustomDatePickerVisibility = hu == Alrora.Share.DateRangesWithCustomAndAll.Custom
+                                                     ? System.Windows.Visibility.Visible
+                                                     : System.Windows.Visibility.Collapsed;
+
+                    // Any change of range starts a new query at once, including a change to Custom
+                    // before the dates are edited.
+                    QueryForMessagesAsync(true, false, null);
+                }
+            }
+        }
+
+        public Alrora.Core.QueueType QueryParameterQueueType
+        {
+            get => hv;
+            set
+            {
+                if (hv != value)
+                {
+                    hv = value;
+                    base.RaisePropertyChanged(nameof(QueryParameterQueueType));
+                    // ReprocessAllHeader is raised too, since it follows the queue type.
+                    base.RaisePropertyChanged(nameof(ReprocessAllHeader));
+                    QueryForMessagesAsync(true, false, null);
+                }
+            }
+        }
+
+        #endregion Public Properties
+
+        #region Public Properties
+
+        public bool QueryParameterIsKeywordSearch
+        {
+            get => hw;
+            set
+            {
+                if (hw != value)
+                {
+                    hw = value;
+                    base.RaisePropertyChanged(nameof(QueryParameterIsKeywordSearch));
+                }
+            }
+        }
+
+        #endregion Public Properties
+    }
+}

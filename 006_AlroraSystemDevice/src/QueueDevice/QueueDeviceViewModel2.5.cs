@@ -1,0 +1,720 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Data;
+using System.Windows.Input;
+
+using Alrora.Core;
+using Alrora.Queue.Entity;
+using Alrora.Device;
+using Alrora.MessageViewers;
+using Alrora.Share;
+using System.Text;
+using Alrora.Share.Entity;
+
+namespace Alrora.SystemDevice.QueueDevice
+{
+	public partial class QueueDeviceViewModel2 : ViewModelBase, IQueueDeviceUI
+	{
+		#region Properties
+
+		public bool IsAggregating
+		{
+			get
+			{
+				return this.it;
+			}
+			set
+			{
+				bool oldValue = this.it;
+				bool newValue = value;
+				if (oldValue != newValue)
+				{
+					this.it = value;
+					RaisePropertyChanged(nameof(this.IsAggregating));
+				}
+			}
+		}
+
+		#endregion Properties
+
+		private async Task CopyOriginalMessageToClipboardAsync(Message message)
+		{
+			await CopyStringToClipboardAsync(message, () =>
+			{
+				return message.OriginalSerializedMessage;
+			});
+		}
+
+		private async Task CopyProcessedMessageToClipboardAsync(Message message)
+		{
+			await CopyStringToClipboardAsync(message, () =>
+			{
+				if (message.ProcessingHistory.Any())
+				{
+					// History entries are not assumed to be stored in time order; sorting by
+					// EventTime makes the last entry the most recent processing result.
+					var lastHistory = message.ProcessingHistory.OrderBy(history => history.EventTime).LastOrDefault();
+					if (lastHistory != null)
+					{
+						return lastHistory.ReconstructMessageText();
+					}
+				}
+
+				// A message that has never been processed copies its original text.
+				return message.OriginalSerializedMessage;
+			});
+		}
+
+		private void ResetMessageCache(Message message)
+		{
+			if (message == null)
+			{
+				return;
+			}
+
+			// Every item in Messages that shares the MessageId is cleared, so a duplicate row
+			// cannot keep stale data on display.
+			var matchingMessages = from queued in Messages.Cast<Message>()
+					 where message.MessageId == queued.MessageId
+					 select queued;
+
+			foreach (var matching in matchingMessages)
+			{
+				matching.ClearMessageObject();
+				matching.ProcessingHistory.Clear();
+			}
+
+			// Refreshing the default view is dispatched because this can be reached off the UI
+			// thread, and the view must show the cleared rows.
+			Dispatch(() =>
+			{
+				CollectionViewSource.GetDefaultView(Messages)?.Refresh();
+			});
+		}
+
+		/// <summary>
+		/// Gives the object from the most recent processing, or the message's own object when it
+		/// has no history.
+		/// </summary>
+		private object GetOutboundObject(Message message)
+		{
+			if (!message.ProcessingHistory.Any())
+			{
+				return message.Object;
+			}
+
+			var lastHistory = message.ProcessingHistory.OrderBy(it => it.EventTime).LastOrDefault();
+
+			try
+			{
+				if (lastHistory != null)
+				{
+					return lastHistory.OutboundObject;
+				}
+
+				return message.Object;
+			}
+			catch (Exception ex)
+			{
+				return ex;
+			}
+		}
+
+		/// <summary>
+		/// This is the text form of the outbound result. A failure to rebuild the text becomes the
+		/// exception's message instead of propagating.
+		/// </summary>
+		private string GetOutboundMessageText(Message message)
+		{
+			if (!message.ProcessingHistory.Any())
+			{
+				return message.OriginalSerializedMessage;
+			}
+
+			var lastHistory = message.ProcessingHistory.OrderBy(it => it.EventTime).LastOrDefault();
+
+			try
+			{
+				if (lastHistory != null)
+				{
+					return lastHistory.ReconstructMessageText();
+				}
+
+				return message.OriginalSerializedMessage;
+			}
+			catch (Exception ex)
+			{
+				return ex.Message;
+			}
+		}
+
+		private void ShowSelectedProcessingHistory(Message message)
+		{
+			if (message == null)
+			{
+				return;
+			}
+
+			if (message.SelectedProcessingHistory == null)
+			{
+				return;
+			}
+
+			var selectedHistory = message.SelectedProcessingHistory;
+			// The event list is shown before the matching history is looked up, so it updates even
+			// when the cache is reset below.
+			ProcessingHistoryEvents = selectedHistory.Events;
+
+			// Host and message keys are compared without regard to case. Entries for the same host
+			// and message are grouped, and the earliest of them supplies the outbound view.
+			var matchingHistory = from it in message.ProcessingHistory
+					  where string.Equals(it.HostKey, selectedHistory.HostKey, StringComparison.InvariantCultureIgnoreCase)
+						&& string.Equals(it.MessageKey, selectedHistory.MessageKey, StringComparison.InvariantCultureIgnoreCase)
+					  select it;
+
+			var firstHistory = matchingHistory.OrderBy(it => it.EventTime).FirstOrDefault();
+			// If nothing matches, the cached message object and history are cleared, so they can
+			// be loaded again.
+			if (firstHistory == null)
+			{
+				ResetMessageCache(message);
+				return;
+			}
+
+			InOutViewers.InMessage = message.Object;
+			// When the history has no outbound object, the inbound object is shown on both sides.
+			InOutViewers.OutMessage = firstHistory.OutboundObject ?? message.Object;
+		}
+
+		/// <summary>
+		/// This is async void, so an exception in the reprocessing is not seen by the caller.
+		/// </summary>
+		public async void ReprocessMessages(List<Message> messages)
+		{
+			if (messages == null)
+			{
+				return;
+			}
+
+			await ReprocessMessageAsync(messages);
+		}
+
+		public async void ReprocessAllMessages(QueueType status)
+		{
+			// The filters and lists are cleared before the full reload, so every message, not a
+			// filtered subset, is reprocessed. The status argument is not used here.
+			QueryParameterKeywords = string.Empty;
+			SelectedMessages.Clear();
+			Messages.Clear();
+			// The arguments 0, 0 are passed to request the messages used for reprocess-all.
+			var messages = await GetMessagesAsync(0, 0);
+			if (messages != null)
+			{
+				SelectedMessages = messages.ToList();
+				// The same loaded set becomes both the selection and the visible list, and then
+				// the whole set is reprocessed.
+				Messages = messages.Cast<ISerializableMessage>().ToList();
+				await ReprocessMessageAsync(SelectedMessages);
+			}
+		}
+
+		public async Task PurgeMessagesAsync(List<Message> messages)
+		{
+			// A purge of specific messages passes 0 days and never asks for a queue restart.
+			await PurgeMessagesAsync(messages, 0, false).ConfigureAwait(false);
+		}
+
+		public async Task PurgeMessagesAsync(List<QueueType> statuses, int olderThanXDays,
+			Boolean shouldRestartQueue)
+		{
+			var purgeResult = await Task.Run(() =>
+			{
+				// Runs on a worker thread so the database purge does not block the UI; the same
+				// call returns the count that was removed.
+				return DataLayer.Get().QueueMessageQuery(DeviceUIParams.DeviceKey, statuses.ToArray(), olderThanXDays);
+			}).ConfigureAwait(false);
+
+			uint purgedCount = purgeResult.PurgedCount;
+
+			// With nothing purged there is no need to dispose the device queues or run database
+			// maintenance.
+			if (purgedCount != 0)
+			{
+				await Task.Run(async () =>
+				{
+					if (shouldRestartQueue)
+					{
+						// Disposing the device queues is sent through the caller's dispatcher,
+						// while the maintenance task stays on the worker thread.
+						Action<Action> dispatch = CallerDispatch;
+
+						dispatch(() => Alrora.Share.ServiceProvider.GetInstance<IProxyHost>()
+							.DisposeDeviceQueues(fl.DeviceKey));
+					}
+
+					await DataLayer.Get().RunMaintenanceTasksSQLCE();
+				}).ConfigureAwait(false);
+			}
+
+			OperationStatusText = string.Format("Successfully purged {0} message{1}", purgedCount, purgedCount == 1 ? string.Empty : "s");
+
+			// The query is started without being awaited, so this method returns once the status
+			// text is set, before the list reloads.
+			QueryForMessagesAsync(true, false).ConfigureAwait(false);
+		}
+
+		#region Get Messages
+
+        private void ClearQueryAndReloadMessages()
+        {
+            QueryParameterKeywords = string.Empty;
+            QueryParameterExamId = string.Empty;
+            QueryParameterPatientId = string.Empty;
+            QueryParameterAccountNumber = string.Empty;
+            QueryParameterMessageType = string.Empty;
+            SelectedMessages.Clear();
+            Messages.Clear();
+            // Loading is synchronous, with a null filter, after all query fields have been reset.
+            var loadedMessages = DataLayer.Get().QueueMessageQueryShort(DeviceUIParams.DeviceKey, null);
+            InOutViewers.Clear();
+            // Messages was just cleared, so the check only guards against a null list.
+            if (Messages != null)
+            {
+                loadedMessages.ForEach(loaded =>
+                {
+                    Messages.Add(loaded);
+                });
+            }
+        }
+
+		#endregion Get Messages
+
+        #region Commands
+
+        public ICommand HistoricalMessageCountCommand
+        {
+            get
+            {
+                return this.ir ?? (ir = new RelayCommand(lf, kb ?? (kb = bam)));
+            }
+        }
+
+        private void ShowHistoricalMessageCount()
+        {
+            var proxyHost = ServiceProvider.GetInstance<IProxyHost>();
+            if (proxyHost != null)
+            {
+                proxyHost.ShowHistoricalMessageCountDialog(fl.DeviceKey);
+            }
+        }
+
+        public ICommand ToggleAggregateModeCommand
+        {
+            get
+            {
+                return this.iu ?? (iu = new RelayCommand(lg, kc ?? (kc = bao)));
+            }
+        }
+
+        public ICommand GenerateSslCertificateCommand
+        {
+            get
+            {
+                return this.iv ?? (iv = new RelayCommand(lh, kd ?? (kd = baq)));
+            }
+        }
+
+        private void GenerateSslCertificate()
+        {
+            try
+            {
+                // A usable certificate can only be made from an elevated client on the service
+                // machine, so the attempt stops early without one.
+                if (!fl.IsRunningWithElevatedPriviliges)
+                {
+                    MessageDialog.Show("The client application must be running with elevated priviliges "
+                        + "on the same machine as the Alrora service to be able to generate valid certificates.", "Elevated Privileges Required");
+                    return;
+                }
+
+                Mouse.OverrideCursor = Cursors.Wait;
+
+                // A fresh random password protects each new PFX. The password and the certificate
+                // bytes are both stored in Config, and they must stay paired.
+                Config.X509Password = Guid.NewGuid().ToString();
+
+                // The validity starts 7 days back so small clock differences between machines do
+                // not make it "not yet valid". It lasts 20 years from now.
+                Config.SslCertificateBytes = Certificate.CreateSelfSignCertificatePfx(
+                    string.Format("CN=Alrora_Queue_{0}", DeviceUIParams.DeviceKey),
+                        DateTime.Now.AddDays(-7), DateTime.Now.AddYears(20), Config.X509Password);
+            }
+            catch (Exception ex)
+            {
+                DisplayErrorDialog(ex);
+            }
+            finally
+            {
+                // The wait cursor is cleared on every path, including the early return and any
+                // exception.
+                Mouse.OverrideCursor = null;
+            }
+        }
+
+        public ICommand ShowHexViewerCommand
+        {
+            get
+            {
+                return this.iw ?? (iw = new RelayCommand(li, bbu));
+            }
+        }
+
+        private void ShowHexViewer(object parameter)
+        {
+            try
+            {
+                var message = parameter as Message;
+                if (message != null)
+                {
+                    // The bytes come from the original serialized text encoded as UTF-8, not from
+                    // the processed output.
+                    var hexViewer = new HexViewer(Encoding.UTF8.GetBytes(message.OriginalSerializedMessage))
+
+                    {
+                        Owner = Application.Current.MainWindow,
+                        StatusLabel1 = message.MessageId.ToString(),
+                        StatusLabel2 = message.MessageData != null ? message.MessageData.PluginClassName : string.Empty
+                    };
+                    hexViewer.Show();
+                }
+            }
+            catch (Exception ex)
+            {
+                DisplayErrorDialog(ex);
+            }
+        }
+
+		#endregion Commands
+
+        private Task RequeryMessages(Task task)
+        {
+            return QueryForMessagesAsync(true, false);
+        }
+
+        private void RefreshServerChannels()
+        {
+            GetServerChannels();
+        }
+
+        private bool IsOwnerChannel(Channel channel)
+		{
+			// The owner channel of fl is read without a null check. HasOwnerChannel is the guard
+			// for this.
+			return channel.ChannelKey == fl.OwnerChannel.ChannelKey;
+		}
+
+		private bool IsCurrentDevice(Alrora.Share.Entity.Device device)
+		{
+			return device.DeviceKey == fl.DeviceKey;
+		}
+
+		private void ApplyProcessingHistorySortOrder(Message message)
+		{
+            message.ProcessingHistorySortAsc = fz;
+		}
+
+		private void SetPendingFlag(object parameter)
+		{
+			fq = true;
+		}
+
+        private static bool AlwaysCanExecute(object parameter)
+        {
+            return true;
+        }
+
+        private void QueryMessages(object parameter)
+		{
+            QueryForMessagesAsync();
+		}
+
+		private bool CanQueryMessages(object parameter)
+		{
+            return !IsQuerying && !IsPurging;
+		}
+
+        private void OnFirstAction(object parameter)
+		{
+			ke();
+		}
+
+		private bool CanRunFirstAction(object parameter)
+		{
+            return !IsQuerying && !IsPurging && baa();
+		}
+
+        private void OnSecondAction(object parameter)
+		{
+			kf();
+		}
+
+		private bool CanRunSecondAction(object parameter)
+		{
+			return !IsQuerying && !IsPurging && baa();
+		}
+
+        private void OnThirdAction(object parameter)
+		{
+			kg();
+		}
+
+        private static bool AlwaysCanExecuteSecond(object parameter)
+		{
+			return true;
+		}
+
+        private void ToggleSortOrder(object parameter)
+		{
+			IsSortedDescending = !IsSortedDescending;
+			QueryForMessagesAsync();
+		}
+
+		private bool CanToggleSortOrder(object parameter)
+		{
+			return QueueView == QueueView.Active && !IsQuerying && !IsPurging;
+		}
+
+        private void ToggleIncludeCount(object parameter)
+        {
+            QueryIncludeCount = !QueryIncludeCount;
+            QueryForMessagesAsync(false);
+        }
+
+		private bool CanToggleIncludeCount(object parameter)
+		{
+            return QueueView == QueueView.Active && !IsQuerying && !IsPurging;
+		}
+
+        private bool CanRunQueryAction(object parameter)
+        {
+            return !IsQuerying && !IsPurging;
+        }
+
+        private bool CanRunOnSingleSelection(object parameter)
+        {
+            // Actions that act on one message are enabled only when exactly one message is
+            // selected and no query or purge is running.
+            return SelectedMessages != null && SelectedMessages.Count == 1 && !IsQuerying && !IsPurging;
+        }
+
+		private bool CanRunOnSingleSelectionSecond(object parameter) 
+		{
+            return SelectedMessages != null && SelectedMessages.Count == 1 && !IsQuerying && !IsPurging;
+		}
+
+        private void ReprocessSelectedMessages(object parameter)
+        {
+            ReprocessMessages(SelectedMessages);
+        }
+
+		private bool CanReprocessSelectedMessages(object parameter)
+		{
+            return bah(parameter) && !IsQuerying && !IsPurging;
+		}
+
+		private bool CanPurgeSelectedMessages(object parameter)
+		{
+			return !IsQuerying && !IsPurging;
+		}
+
+		private void PurgeSelectedMessages(object parameter)
+		{
+			PurgeMessagesAsync(SelectedMessages);
+		}
+
+        private bool CanPurge(object parameter)
+        {
+            return !IsQuerying && !IsPurging;
+        }
+
+        private void Purge(object parameter)
+        {
+            bab();
+        }
+
+        private bool CanRunIdleAction(object parameter)
+        {
+            return !IsQuerying && !IsPurging;
+        }
+
+        private bool CanRunIdleActionSecond(object parameter)
+        {
+            return !IsQuerying && !IsPurging;
+        }
+
+        private static bool AlwaysCanExecuteThird(object parameter)
+		{
+			return true;
+		}
+
+        private static bool AlwaysCanExecuteFourth(object parameter)
+        {
+            return true;
+        }
+
+        private static bool HasOwnerChannel(IDeviceUIParams parameters)
+		{
+			return parameters.OwnerChannel != null;
+		}
+
+		private static string GetOwnerChannelName(IDeviceUIParams parameters)
+		{
+			return parameters.OwnerChannel.ChannelName;
+		}
+
+		private bool CanExportSelectedMessages(object parameter)
+		{
+            return !IsExportOrCopyInProgress && SelectedMessages != null && SelectedMessages.Any();
+		}
+
+		private static long GetMessageId(Message message)
+		{
+			return message.MessageId;
+		}
+
+		private bool CanExport(object parameter) 
+		{
+			return !IsExportOrCopyInProgress;
+		}
+
+		private void ExportMessageObjects(object parameter) 
+		{
+			ke(null, true, parameter != null && parameter.ToString() == "1");
+		}
+
+		private bool CanOpenInHL7Spy(object parameter) 
+		{
+            // Checks hk and whether HL7Spy is installed. The progress flag for export or copy is
+            // not checked here.
+            return !hk && HL7SpyHelper.IsHL7SpyInstalled;
+		}
+
+		private bool CanCopy(object parameter) 
+		{
+			return !IsExportOrCopyInProgress;
+		}
+
+		private static long GetMessageIdKey(Message message) 
+		{
+			return message.MessageId;
+		}
+
+		private bool CanExportStyled(object parameter) 
+		{
+			return !IsExportOrCopyInProgress;
+		}
+
+		private void ExportStyledMessageObjects(object parameter) 
+		{
+			kf(null, true, parameter != null && parameter.ToString() == "1");
+		}
+
+		private bool CanSendToHL7Spy(object parameter) 
+		{
+			return !IsExportOrCopyInProgress && HL7SpyHelper.IsHL7SpyInstalled;
+		}
+
+		private void OnExportOrCopyCompleted(Task task)
+		{
+			if (task.Exception != null)
+			{
+				DisplayErrorDialog(task.Exception.GetExceptionChain());
+			}
+
+			OperationStatusText = string.Empty;
+			// The progress flag is cleared even after a failure, so the export and copy commands
+			// become available again.
+			IsExportOrCopyInProgress = false;
+		}
+
+		private bool KeywordsMatch(Message message)
+		{
+			// The search is a case-insensitive substring match. A message with empty keywords
+			// never matches, even when the search text is empty.
+			return !string.IsNullOrEmpty(message.Keywords) && message.Keywords.IndexOf(QueryParameterKeywords, StringComparison.InvariantCultureIgnoreCase) >= 0;
+		}
+
+		private static string GetKeywords(Message message)
+		{
+			return message.Keywords;
+		}
+
+		private static string SelectKeywords(string value)
+		{
+			return value;
+		}
+
+		private bool ExamIdMatches(Message message)
+		{
+			return !string.IsNullOrEmpty(message.ExamId) && message.ExamId.IndexOf(QueryParameterExamId, StringComparison.InvariantCultureIgnoreCase) >= 0;
+		}
+
+		private static string GetExamId(Message message)
+		{
+			return message.ExamId;
+		}
+
+		private static string SelectExamId(string value)
+		{
+			return value;
+		}
+
+		private bool PatientIdMatches(Message message)
+		{
+			return !string.IsNullOrEmpty(message.PatientId) && message.PatientId.IndexOf(QueryParameterPatientId, StringComparison.InvariantCultureIgnoreCase) >= 0;
+		}
+
+		private static string GetPatientId(Message message)
+		{
+			return message.PatientId;
+		}
+
+		private static string SelectPatientId(string value)
+		{
+			return value;
+		}
+
+		private bool AccountNumberMatches(Message message)
+		{
+			return !string.IsNullOrEmpty(message.AccountNumber) && message.AccountNumber.IndexOf(QueryParameterAccountNumber, StringComparison.InvariantCultureIgnoreCase) >= 0;
+		}
+
+		private static string GetAccountNumber(Message message)
+		{
+			return message.AccountNumber;
+		}
+
+		private static string SelectAccountNumber(string value)
+		{
+			return value;
+		}
+
+		private bool MessageTypeMatches(Message message)
+		{
+			return !string.IsNullOrEmpty(message.MessageType) && message.MessageType.IndexOf(QueryParameterMessageType, StringComparison.InvariantCultureIgnoreCase) >= 0;
+		}
+
+		private static string GetMessageType(Message message)
+		{
+			return message.MessageType;
+		}
+
+		private static string SelectMessageType(string value)
+		{
+			return value;
+		}
+	}
+}

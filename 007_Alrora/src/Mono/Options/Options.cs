@@ -1,0 +1,14 @@
+using System.Security.Permissions;
+using System.Runtime.CompilerServices;
+
+namespace Mono.Options
+{
+	public delegate void OptionAction<TKey, TValue> (TKey key, TValue value);
+
+	public enum OptionValueType {
+		None,
+		Optional,
+		Required,
+	}
+
+	}

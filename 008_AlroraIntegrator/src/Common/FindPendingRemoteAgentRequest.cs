@@ -1,0 +1,16 @@
+namespace Alrora.Integrator.Common
+{
+	/// <summary>
+	/// Has no members and no DataContract attribute, so it serializes empty.
+	/// </summary>
+	public class FindPendingRemoteAgentRequest
+	{
+		/// <summary>
+		/// Explicit constructor.
+		/// </summary>
+		public FindPendingRemoteAgentRequest()
+		{
+
+		}
+	}
+}

@@ -1,0 +1,15 @@
+namespace Alrora.Integrator.Common
+{
+	/// <summary>
+	/// Has no members and no DataContract attribute, so it serializes empty.
+	/// </summary>
+	public class UnregisterChannelRunnerRequest
+	{
+		/// <summary>
+		/// Explicit constructor.
+		/// </summary>
+		public UnregisterChannelRunnerRequest()
+		{
+		}
+	}
+}

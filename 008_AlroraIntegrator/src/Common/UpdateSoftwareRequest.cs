@@ -1,0 +1,20 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Alrora.Integrator.Common
+{
+    [DataContract]
+    public class UpdateSoftwareRequest
+    {
+        public UpdateSoftwareRequest(Guid remoteAgentKey)
+        {
+            RemoteAgentKey = remoteAgentKey;
+        }
+
+        /// <summary>
+        /// Private setter, so only the constructor or the deserializer assigns it.
+        /// </summary>
+        [DataMember]
+        public Guid RemoteAgentKey { get; private set; }
+    }
+}

@@ -1,0 +1,34 @@
+namespace Alrora.Core.HL7
+{
+
+	/// <summary>
+	///  ECD message segment
+	/// </summary>
+	public class ECD : BaseSegment
+	{
+        /// <summary>
+        /// Single-valued fields use an object initializer. Position 5 uses a list type instead.
+        /// </summary>
+        private NM referenceCommandNumber;
+        public NM ReferenceCommandNumber_01 => referenceCommandNumber ?? (referenceCommandNumber = new NM { fyk = 1, fym = Segment });
+        private CWE remoteControlCommand;
+        public CWE RemoteControlCommand_02 => remoteControlCommand ?? (remoteControlCommand = new CWE { fyk = 2, fym = Segment });
+        private ID responseRequired;
+        public ID ResponseRequired_03 => responseRequired ?? (responseRequired = new ID { fyk = 3, fym = Segment });
+        private TQ requestedCompletionTime;
+        public TQ RequestedCompletionTime_04 => requestedCompletionTime ?? (requestedCompletionTime = new TQ { fyk = 4, fym = Segment });
+        /// <summary>
+        /// Repeating fields are wrapped in FieldNodeList, which takes the segment and the position
+        /// as constructor arguments. Here the position is 5.
+        /// </summary>
+        private FieldNodeList<TX> parameters;
+        public FieldNodeList<TX> Parameters_05 => parameters ?? (parameters = new FieldNodeList<TX>(Segment, 5));
+
+	    public ECD() : base("ECD")
+	    {
+	    }
+
+
+	}
+
+}

@@ -1,0 +1,33 @@
+namespace Alrora.Core.HL7
+{
+
+	/// <summary>
+	///  EQU message segment
+	/// </summary>
+	public class EQU : BaseSegment
+	{
+        /// <summary>
+        /// Positions 3 to 5 are all CWE. Only the numbers passed in decide which field is read.
+        /// </summary>
+        private EI equipmentInstanceIdentifier;
+        public EI EquipmentInstanceIdentifier_01 => equipmentInstanceIdentifier ?? (equipmentInstanceIdentifier = new EI { fyk = 1, fym = Segment });
+        private DTM eventDateTime;
+        public DTM EventDateTime_02 => eventDateTime ?? (eventDateTime = new DTM { fyk = 2, fym = Segment });
+        private CWE equipmentState;
+        public CWE EquipmentState_03 => equipmentState ?? (equipmentState = new CWE { fyk = 3, fym = Segment });
+        private CWE localRemoteControlState;
+        public CWE LocalRemoteControlState_04 => localRemoteControlState ?? (localRemoteControlState = new CWE { fyk = 4, fym = Segment });
+        private CWE alertLevel;
+        public CWE AlertLevel_05 => alertLevel ?? (alertLevel = new CWE { fyk = 5, fym = Segment });
+
+	    /// <summary>
+	    /// The "EQU" passed to the base constructor names this segment type.
+	    /// </summary>
+	    public EQU() : base("EQU")
+	    {
+	    }
+
+
+	}
+
+}

@@ -1,0 +1,34 @@
+namespace Alrora.Core.HL7
+{
+
+	/// <summary>
+	///  JALRENOR message segment
+	/// </summary>
+	public class JALRENOR : BaseSegment
+	{
+        /// <summary>
+        /// SetID and DisplayLevel are both SI at positions 1 and 2. The backing fields keep them
+        /// apart.
+        /// </summary>
+        private SI setId;
+        public SI SetID_JALRENOR_01 => setId ?? (setId = new SI { fyk = 1, fym = Segment });
+        private SI displayLevel;
+        public SI DisplayLevel_02 => displayLevel ?? (displayLevel = new SI { fyk = 2, fym = Segment });
+        private TX dataLine;
+        public TX DataLine_03 => dataLine ?? (dataLine = new TX { fyk = 3, fym = Segment });
+        private ST logicalBreakPoint;
+        public ST LogicalBreakPoint_04 => logicalBreakPoint ?? (logicalBreakPoint = new ST { fyk = 4, fym = Segment });
+        /// <summary>
+        /// ResultID is TX, not an identifier type. It shares the pattern of DataLine at position 3.
+        /// </summary>
+        private TX resultId;
+        public TX ResultID_05 => resultId ?? (resultId = new TX { fyk = 5, fym = Segment });
+
+	    public JALRENOR() : base("JALRENOR")
+	    {
+	    }
+
+
+	}
+
+}

@@ -1,0 +1,9 @@
+namespace Alrora.Core.HL7
+{
+    /// <summary>
+    /// Sequence ID
+    /// </summary>
+    public class SI : HL7ValueNode
+    {
+    }
+}

@@ -1,0 +1,14 @@
+namespace Alrora.Share
+{
+    /// <summary>
+    /// enum LockState, operationss that take place on conexxion channel
+    /// </summary>
+    public enum LockState
+    {
+        /// <summary>
+        /// Lock or unlock operation applied to a channel.
+        /// </summary>
+        Lock,
+        Unlock
+    }
+}
