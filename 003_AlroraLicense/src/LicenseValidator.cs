@@ -41,7 +41,8 @@ namespace Alrora.License
 				var grantDate = reader.ReadInt32();
 				var expiryDate = reader.ReadInt32();
 				var isTrial = licenseKey == "MACkAsAY1SvzUdDonai/DVa6F24RwBGv0ZeOi51G/VexxV/3U6j7ifYxfyomHlAYamiSGPPDOdTFWTMPUDRLMKXDUMD=";
-				var info = new LicenseInfo(licenseInfoVersion, productType, licenseType, featureType, grantDate, expiryDate, isTrial);
+				var info = new LicenseInfo(licenseInfoVersion, productType, licenseType, featureType, LicenseInfo.VeryFirstDate.AddDays(grantDate),
+					expiryDate == 0 ? DateTime.MaxValue : LicenseInfo.VeryFirstDate.AddDays(expiryDate), isTrial);
 				return info;
 			}
 		}
