@@ -695,14 +695,14 @@ namespace Alrora.Core.Interface
 	/// <summary>
 	/// Changes are held until Save is called; HasUpdates shows whether any changes are pending.
 	/// </summary>
-	public  interface IMessageAttachmentCollection : System.Collections.Generic.IEnumerable<Alrora.Core.Interface.IMessageAttachment>
+	public  interface IMessageAttachmentCollection : System.Collections.Generic.IEnumerable<Alrora.Core.IMessageAttachment>
 	{
-		Alrora.Core.Interface.IMessageAttachment Add(System.String path, System.IO.Stream stream, System.Boolean shouldCompress);
-		Alrora.Core.Interface.IMessageAttachment Add(System.String path, System.String data);
-		Alrora.Core.Interface.IMessageAttachment Add(System.String path, System.Byte[] data, System.Boolean shouldCompress);
-		Alrora.Core.Interface.IMessageAttachment AddFile(System.String pathInContainer, System.String pathOnDisk, System.Boolean shouldCompress);
-		Alrora.Core.Interface.IMessageAttachment Serialize(System.String path, System.Object objectToSerialize);
-		System.Collections.Generic.IEnumerable<Alrora.Core.Interface.IMessageAttachment> List();
+		Alrora.Core.IMessageAttachment Add(System.String path, System.IO.Stream stream, System.Boolean shouldCompress);
+		Alrora.Core.IMessageAttachment Add(System.String path, System.String data);
+		Alrora.Core.IMessageAttachment Add(System.String path, System.Byte[] data, System.Boolean shouldCompress);
+		Alrora.Core.IMessageAttachment AddFile(System.String pathInContainer, System.String pathOnDisk, System.Boolean shouldCompress);
+		Alrora.Core.IMessageAttachment Serialize(System.String path, System.Object objectToSerialize);
+		System.Collections.Generic.IEnumerable<Alrora.Core.IMessageAttachment> List();
 		System.Boolean Remove(System.String path);
 		void Clear();
 		void Save();
@@ -710,7 +710,7 @@ namespace Alrora.Core.Interface
 		/// <summary>
 		/// Looks up an attachment by the same path that was given when it was added.
 		/// </summary>
-		Alrora.Core.Interface.IMessageAttachment this[System.String path] { get; }
+		Alrora.Core.IMessageAttachment this[System.String path] { get; }
 		System.Boolean HasUpdates { get; }
 		/// <summary>
 		/// Copies the attachments of another collection into this one.

@@ -353,12 +353,14 @@ namespace Alrora.Core
 
     /// <summary>
     /// The byte base type keeps the value to one byte. The default value, zero, is
-    /// LZ4_Max_Throughput.
+    /// Lz4.
     /// </summary>
     public enum DataFormatType : byte
     {
-        LZ4_Max_Throughput,
-        GZIP_Max_Compression
+        Lz4,
+        GZip,
+        Uncompressed,
+        Object
     }
 
 
@@ -390,7 +392,23 @@ namespace Alrora.Core
         NonProcessingDevice = 4,
         Disabled = 8,
         Invisible = 16,
-        CanPause = 32
+        CanPause = 32,
+        OutboundDevice = 64,
+        DefaultReadOnly = 128,
+        CanSourceMessages = 256,
+        CanRespond = 512,
+        CanStop = 1024,
+        Hidden = 2048,
+        LegacyPlugin = 4096,
+        OutboundQueue = 8192,
+        RemoteDevice = 16384,
+        Service = 32768,
+        SupportsStreaming = 65536,
+        SupportsUnitProcedures = 131072,
+        SystemCategory = 262144,
+        SystemDevice = 524288,
+        SystemFacilitySource = 1048576,
+        UnsupportedFramework = 2097152
     }
 
     public enum HandlerType
@@ -407,18 +425,10 @@ namespace Alrora.Core
         Stopped,
         Stopping,
         Starting,
-        Running
-    }
-
-    public enum HandlerRestriction
-    {
-        /// <summary>
-        /// None is -1, so default(HandlerRestriction) and an unset field read as Synchronous, not
-        /// None.
-        /// </summary>
-        None = -1,
-        Synchronous = 0,
-        Asynchronous = 1
+        Running,
+        Paused,
+        Disabled,
+        Attached
     }
 
     /// <summary>

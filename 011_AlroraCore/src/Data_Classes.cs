@@ -62,6 +62,52 @@ namespace Alrora.Core
                 return Namespace + "." + Name;
             }
         }
+
+        private string _Warning;
+
+        /// <summary>
+        /// The store item's full name as the model generator gives it, e.g. "Model.Store.Orders".
+        /// </summary>
+        [DataMember]
+        public string RawName { get; set; }
+
+        [DataMember]
+        public bool IsView { get; set; }
+
+        [DataMember]
+        public bool IsStoredProcedure { get; set; }
+
+        [DataMember]
+        public bool? IsComposable { get; set; }
+
+        [DataMember]
+        public EdmFunctionWrapper EdmFunction { get; set; }
+
+        /// <summary>
+        /// Warnings of the model generator about this item, one per line; empty, never null.
+        /// </summary>
+        public string Warning
+        {
+            get { return _Warning ?? string.Empty; }
+            set
+            {
+                if (_Warning == value) return;
+                _Warning = value;
+                this.RaisePropertyChanged(false, "Warning");
+            }
+        }
+
+        /// <summary>
+        /// "Procedure", "View" or "Table".
+        /// </summary>
+        public string TypeName
+        {
+            get
+            {
+                if (IsStoredProcedure || ItemType == SchemaItemType.Func) return "Procedure";
+                return IsView || ItemType == SchemaItemType.View ? "View" : "Table";
+            }
+        }
     }
 
     [DataContract]

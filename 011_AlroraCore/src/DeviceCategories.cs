@@ -38,6 +38,10 @@ namespace Alrora.Core
         {
             get { return "CDA"; }
         }
+        public static string Database
+        {
+            get { return "Database"; }
+        }
         public static string Templating
         {
             get { return "Templating"; }

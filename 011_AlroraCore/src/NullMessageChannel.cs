@@ -39,6 +39,19 @@ namespace Alrora.Core
             get { return true; }
         }
 
+        public bool IsClientMessageChannel
+        {
+            get { return IsClientChannel; }
+        }
+
+        /// <summary>
+        /// No message factories: a null channel serializes nothing.
+        /// </summary>
+        public IMessageFactoryProvider MessageFactory
+        {
+            get { return null; }
+        }
+
         public ILog Logger
         {
             get { return logger; }

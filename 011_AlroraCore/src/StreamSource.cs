@@ -4,13 +4,14 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Alrora.Core.HL7;
+using Alrora.Core.Internal.MessageReader;
 
 namespace Alrora.Core
 {
     /// <summary>
     /// Defines a source of messages.
     /// </summary>
-    public class StreamSource : IMessageSource, IDisposable
+    public class StreamSource : IMessageSource, IStreamedMessageSource, IDisposable
     {
         /// <summary>
         /// Maximum size of a single buffer used for parsing.
@@ -364,9 +365,9 @@ namespace Alrora.Core
 
             // Line-ending style is worked out once per message from the text up to the first
             // letter or digit after a line break, then cached in DataState.
-            if ((streamedMessage.DataState & DataContentState.Set) == 0)
+            if ((streamedMessage.ContentState & DataContentState.Set) == 0)
             {
-                streamedMessage.DataState = DataContentState.Set;
+                streamedMessage.ContentState = DataContentState.Set;
                 bool hasLineFeed = false;
                 bool hasCarriageReturn = false;
 
@@ -382,17 +383,17 @@ namespace Alrora.Core
                 }
 
                 if (hasLineFeed)
-                    streamedMessage.DataState |= DataContentState.LineFeed;
+                    streamedMessage.ContentState |= DataContentState.Has0x0A;
 
                 if (hasCarriageReturn)
-                    streamedMessage.DataState |= DataContentState.CarriageReturn;
+                    streamedMessage.ContentState |= DataContentState.Has0x0D;
             }
 
             // HL7 segments end with CR, so LF-only text has each LF turned into CR and CR LF pairs
             // are collapsed to CR.
-            if ((streamedMessage.DataState & DataContentState.LineFeed) != 0)
+            if ((streamedMessage.ContentState & DataContentState.Has0x0A) != 0)
             {
-                if ((streamedMessage.DataState & DataContentState.CarriageReturn) == 0)
+                if ((streamedMessage.ContentState & DataContentState.Has0x0D) == 0)
                     text = text.Replace('\n', '\r');
                 else
                     text = text.Replace("\r\n", "\r");
@@ -790,6 +791,7 @@ namespace Alrora.Core
 
                 for (var i = 0; i < count; i++)
                 {
+#if WITH_TYPED_SEGMENTS
                     // Only the first message is examined; the loop ends after the first one with a
                     // CR.
                     string data = _messages[0].Data;
@@ -849,6 +851,7 @@ namespace Alrora.Core
 
                         break;
                     }
+#endif
                 }
             }
             catch
@@ -866,7 +869,7 @@ namespace Alrora.Core
             // Messages ended by CR only are marked as already classified, so no line-ending
             // conversion is done when their text is read.
             if (!eofAtEnd)
-                message.DataState = DataContentState.Set;
+                message.ContentState = DataContentState.Set;
 
             _messages.Add(message);
         }

@@ -173,6 +173,16 @@ namespace Alrora.Core
 		{
 		}
 
+		/// <summary>
+		/// Nothing is stored, so there is nothing to commit.
+		/// </summary>
+		public System.Threading.Tasks.Task CommitAsync()
+		{
+			return System.Threading.Tasks.Task.FromResult(true);
+		}
+
+		public bool DelayCommit { get; set; }
+
 		public void WriteEvent(EventSeverity severity, string format, params object[] args)
 		{
 			_processingEvents.AddEvent(severity, format, args);

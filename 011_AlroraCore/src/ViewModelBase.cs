@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Linq.Expressions;
 using Alrora.Core;
-using Alrora.Core.Configuration;
 using System.Windows.Input;
 
 namespace Alrora.Core

@@ -69,9 +69,9 @@ namespace Alrora.Core.Convert {
             HL7Message msg = new HL7Message();
 
             // These header values are fixed and do not depend on the tables passed in.
-            msg.MSH.SendingApplication_03.NamespaceID_01 = "CNXN";
-            msg.MSH.ProcessingID_11.ProcessingID_01 = "P";
-            msg.MSH.VersionID_12.VersionID_01 = "2.3";
+            msg["MSH", 1, 3, 1, 1] = "CNXN";
+            msg["MSH", 1, 11, 1, 1] = "P";
+            msg["MSH", 1, 12, 1, 1] = "2.3";
             for (int i = 0; i < tables.Length; i++) {
                 DataTable table = tables[i];
                 // Only table names that pass IsSegmentValid become the segment id, uppercased.

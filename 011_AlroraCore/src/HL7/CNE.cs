@@ -4,7 +4,7 @@ namespace Alrora.Core.HL7
     /// Coded entry with nine components. The layout and types match CWE position for position: the
     /// six CE positions plus version IDs at 7 and 8 and original text at 9.
     /// </summary>
-    public class CNE : HL7Node
+    public partial class CNE : HL7Node
     {
         private ST Identifier_1;
         private ST Text_2;

@@ -4,7 +4,7 @@ namespace Alrora.Core.HL7
     /// Price composite. Position 1 is an MO composite, positions 3 and 4 are numeric range bounds,
     /// and position 5 is a CWE composite for the units.
     /// </summary>
-    public class CP : HL7Node
+    public partial class CP : HL7Node
     {
         private MO Price_1;
         private ID PriceType_2;

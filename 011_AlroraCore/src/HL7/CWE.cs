@@ -5,7 +5,7 @@ namespace Alrora.Core.HL7
     /// match their suffixes. Positions 1 to 6 mirror CE, and 7 to 9 add the version IDs and
     /// original text.
     /// </summary>
-    public class CWE : HL7Node
+    public partial class CWE : HL7Node
     {
         private ST Identifier_1;
         private ST Text_2;

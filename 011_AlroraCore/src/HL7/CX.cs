@@ -4,7 +4,7 @@ namespace Alrora.Core.HL7
     /// Composite field type whose getters create each numbered component on first read, set its
     /// Parent to this node and its 1-based Position, and return the same instance on later reads.
     /// </summary>
-    public class CX : HL7Node
+    public partial class CX : HL7Node
     {
         private ST idNumber;
         private ST identifierCheckDigit;

@@ -7,7 +7,7 @@ namespace Alrora.Core.HL7
     /// <summary>
     /// Represents an HL7 component, which can contain one or more subcomponents.
     /// </summary>
-    public class Component
+    public class HL7Component
     {
         private readonly HL7SubcomponentCollection subcomponents;
         private HL7Repeat repeat;
@@ -16,7 +16,7 @@ namespace Alrora.Core.HL7
         /// <summary>
         /// Creates a new component.
         /// </summary>
-        public Component()
+        public HL7Component()
         {
             // The collection is given this component as its owner so its entries can reach the
             // owning message.

@@ -3,7 +3,7 @@ namespace Alrora.Core.HL7
     /// <summary>
     /// Range made of a start and an end date-time, each created on first read.
     /// </summary>
-    public class DR : HL7Node
+    public partial class DR : HL7Node
     {
         private DTM rangeStartDateTime;
         private DTM rangeEndDateTime;

@@ -4,7 +4,7 @@ namespace Alrora.Core.HL7
     /// Five-component composite; each getter creates its component once, sets Parent to this node
     /// and a fixed 1-based position, then reuses it.
     /// </summary>
-    public class ED : HL7Node
+    public partial class ED : HL7Node
     {
         private HD sourceApplication;
         private ID typeOfData;

@@ -4,7 +4,7 @@ namespace Alrora.Core.HL7
     /// Four-component composite; components are lazily created and kept, each carrying its Parent
     /// and position.
     /// </summary>
-    public class EI : HL7Node
+    public partial class EI : HL7Node
     {
         private ST entityIdentifier;
         private IS namespaceID;

@@ -3,7 +3,7 @@ namespace Alrora.Core.HL7
     /// <summary>
     /// Pair of entity identifiers, each a composite created on first read.
     /// </summary>
-    public class EIP : HL7Node
+    public partial class EIP : HL7Node
     {
         private EI placerAssignedIdentifier;
         private EI fillerAssignedIdentifier;

@@ -1,3 +1,4 @@
+#if WITH_TYPED_SEGMENTS
 using System;
 
 namespace Alrora.Core.HL7
@@ -20,3 +21,4 @@ namespace Alrora.Core.HL7
         }
     }
 }
+#endif

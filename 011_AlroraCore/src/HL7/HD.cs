@@ -4,7 +4,7 @@ namespace Alrora.Core.HL7
     /// Three-component composite that other types nest; each getter creates its component once,
     /// parented to this node.
     /// </summary>
-    public class HD : HL7Node
+    public partial class HD : HL7Node
     {
         private IS namespaceID;
         private ST universalID;

@@ -28,7 +28,9 @@ namespace Alrora.Core.HL7
 
 		private readonly HL7SegmentCollection segments;
 		private EncodingCharacters encodingCharacters;
+#if WITH_TYPED_SEGMENTS
 		private MSH msh;
+#endif
 		private string cachedMessage;
 		private string originalMessage;
 		private bool fieldTerminateSegments;
@@ -113,7 +115,7 @@ namespace Alrora.Core.HL7
 
 				foreach (var seg in this.segments)
 				{
-					seg.RecalculateSegment();
+					seg.EnsureParsed();
 
 					foreach (HL7Subcomponent sc in seg.AllNodes)
 					{
@@ -127,7 +129,7 @@ namespace Alrora.Core.HL7
 
 					if (seg.IsMsh)
 					{
-						seg.ChangeMshEncodingCharacters(value);
+						seg.SetEncodingCharacters(value);
 					}
 
 					// Marking each segment dirty makes the next serialization rebuild it with the
@@ -142,6 +144,16 @@ namespace Alrora.Core.HL7
 		/// </summary>
 		/// <value>The parser.</value>
 		internal HL7Parser Parser => this.parser;
+
+		/// <summary>
+		/// The parser that read the message text; segments parse their location with it.
+		/// </summary>
+		internal HL7Parser fyn => this.parser;
+
+		/// <summary>
+		/// The parser handed to segments of this message (it returns empty fields).
+		/// </summary>
+		internal HL7Parser fyo => this.ParserReturnEmptyFields;
 
         /// <summary>
         /// Gets the parser reconfigured to return segments with empty fields.
@@ -253,7 +265,7 @@ namespace Alrora.Core.HL7
 
 			foreach (HL7Segment seg in this.Segments)
 			{
-				result.segments.Add(seg.CopyTo(encoding));
+				result.segments.Add(seg.Clone(encoding));
 			}
 
 			return result;
@@ -291,6 +303,7 @@ namespace Alrora.Core.HL7
 		    }
 	    }
 
+#if WITH_TYPED_SEGMENTS
 		#region Common Segments Properties
 
 		/// <summary>
@@ -334,6 +347,7 @@ namespace Alrora.Core.HL7
 		public IList<OBX> OBXs => new ReadOnlyCollection<OBX>((IList<OBX>)this.segments.OfType<OBX>());
 
 	    #endregion
+#endif
 
 		/// <summary>
 		/// Gets or sets raw HL7 message data
@@ -374,7 +388,9 @@ namespace Alrora.Core.HL7
 			// since the Lazy Get() method of accessing the MSH segment relies on a parse of the data, 
 			// when the message is non-connected (has not message data) this operation fails
 			// so we will need to clear out MSH so a new one will be read when accessed
+#if WITH_TYPED_SEGMENTS
 			msh = null;
+#endif
 
 			// Leading whitespace is trimmed only when the first character is a control character,
 			// such as a framing byte or a stray line break; data that starts with a space is kept
@@ -796,7 +812,7 @@ namespace Alrora.Core.HL7
 				return null;
 			}
 
-			return seg.Get(field, repeat, component, subcomponent);
+			return seg.GetValue(field, repeat, component, subcomponent);
 		}
 
 		/// <summary>
@@ -820,7 +836,7 @@ namespace Alrora.Core.HL7
 				return;
 			}
 
-			seg.Set(field, repeat, component, subcomponent, val);
+			seg.SetValue(field, repeat, component, subcomponent, val);
 		}
 
 		#region Message Format Support
@@ -876,6 +892,7 @@ namespace Alrora.Core.HL7
 				{
 					// For an ADT message with no trigger in MSH-9.2, the event type code from EVN
 					// is used instead.
+#if WITH_TYPED_SEGMENTS
 					if (this.MessageCode == "ADT")
 					{
 						EVN evn = this.segments.FirstOrDefault<EVN>();
@@ -885,6 +902,7 @@ namespace Alrora.Core.HL7
 							s = evn.EventTypeCode_01.Value;
 						}
 					}
+#endif
 				}
 
 				return s;
@@ -1263,6 +1281,7 @@ namespace Alrora.Core.HL7
 		/// OBX segments
 		/// 
 		/// </remarks>
+#if WITH_TYPED_SEGMENTS
 		public IList<OrderGroup> GetOrderGroups()
 		{
             bool prevSegmentWasOBX = false;
@@ -1332,6 +1351,8 @@ namespace Alrora.Core.HL7
 		/// <returns>
 		/// The raw HL7 message
 		/// </returns>
+#endif
+
 		public override string ToString()
 		{
 			// A non-null cache is returned as is; edits have to set IsDirty so that a new string

@@ -498,6 +498,7 @@ namespace Alrora.Core.HL7
             return (HL7Segment)null;
         }
 
+#if WITH_TYPED_SEGMENTS
         /// <summary>
         /// Wraps this segment as a concrete segment
         /// </summary>
@@ -524,6 +525,7 @@ namespace Alrora.Core.HL7
             obj.Segment = this;
             return obj;
         }
+#endif
 
         public string Get()
         {

@@ -6,6 +6,15 @@ namespace Alrora.Core.HL7
     {
         HL7Subcomponent valueNode;
 
+        public HL7ValueNode()
+        {
+        }
+
+        public HL7ValueNode(int position, HL7Segment segment)
+            : base(position, segment)
+        {
+        }
+
         public string Value
         {
             get
@@ -51,12 +60,21 @@ namespace Alrora.Core.HL7
             if (segment == null)
                 return;
             
-            this.valueNode = segment.GetOrCreate(_path.Repeat, _path.Component > 0 ? _path.Component : (byte)1, _path.Subcomponent > 0 ? _path.Subcomponent : (byte)1, true);
+            this.valueNode = segment.GetOrCreate(_path.Repeat, _path.Component > 0 ? _path.Component : (byte)1, _path.Subcomponent > 0 ? _path.Subcomponent : (byte)1, create);
         }
     }
 
     public class DT : HL7ValueNode
     {
+        public DT()
+        {
+        }
+
+        public DT(int position, HL7Segment segment)
+            : base(position, segment)
+        {
+        }
+
         public bool Get(out DateTimeOffset dt)
         {
             HL7DateTime hl7dt;
@@ -79,6 +97,15 @@ namespace Alrora.Core.HL7
 
     public class DTM : HL7ValueNode
     {
+        public DTM()
+        {
+        }
+
+        public DTM(int position, HL7Segment segment)
+            : base(position, segment)
+        {
+        }
+
         public bool Get(out DateTimeOffset dt)
         {
             HL7DateTime hl7dt;
@@ -105,5 +132,14 @@ namespace Alrora.Core.HL7
     }
     public class ID : HL7ValueNode 
     { 
+        public ID()
+        {
+        }
+
+        public ID(int position, HL7Segment segment)
+            : base(position, segment)
+        {
+        }
+
     }
 }

@@ -3,7 +3,7 @@ namespace Alrora.Core.HL7
     /// <summary>
     /// Coded value for user-defined tables
     /// </summary>
-    public class IS : HL7ValueNode
+    public partial class IS : HL7ValueNode
     {
         /// <summary>
         /// Returns false when Value is not a whole number that fits in an int. In that case val is

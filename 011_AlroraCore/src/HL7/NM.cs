@@ -3,7 +3,7 @@ namespace Alrora.Core.HL7
     /// <summary>
     /// Numeric (may have implied decimal)
     /// </summary>
-    public class NM : HL7ValueNode
+    public partial class NM : HL7ValueNode
     {
         /// <summary>
         /// Returns false when Value is not a number, and val is then 0. Parsing follows the current

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Diagnostics.CodeAnalysis;
-using Alrora.Core.HL7.Primitives;
 using Alrora.Core.HL7;
 
 namespace Alrora.Core.HL7

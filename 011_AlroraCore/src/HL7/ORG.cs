@@ -1,5 +1,3 @@
-using Alrora.Core.HL7.DataType;
-using Alrora.Core.HL7.Meta;
 namespace Alrora.Core.HL7 {
     
     /// <summary>

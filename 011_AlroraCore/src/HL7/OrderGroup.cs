@@ -1,3 +1,4 @@
+#if WITH_TYPED_SEGMENTS
 using System.Collections.Generic;
 
 namespace Alrora.Core.HL7
@@ -22,3 +23,4 @@ namespace Alrora.Core.HL7
         }
     }
 }
+#endif

@@ -1,10 +1,6 @@
 namespace Alrora.Core.HL7
 {
     using System.Collections.Concurrent;
-    using NHapi.Base;
-    using NHapi.Base.Model;
-    using NHapi.Base.Parser;
-    using NHapi.Base.Util;
     
     /// <summary>
     /// Typed accessors for the PDC segment, which describes a product or device. Fields are created

@@ -2,10 +2,6 @@ namespace Alrora.Core.HL7
 {
     using System;
     using System.Collections.Concurrent;
-    using NHapi.Base;
-    using NHapi.Base.Model;
-    using NHapi.Base.Parser;
-    using NHapi.Base.Util;
     
     /// <summary>
     /// Typed accessors for the PES segment, which describes the reporting sender. Fields are

@@ -6,7 +6,7 @@ namespace Alrora.Core.HL7
   /// Person location: point of care, room and bed come first, then facility and status fields, up
   /// to position 11.
   /// </summary>
-  public class PL : HL7Node
+  public partial class PL : HL7Node
   {
     private IS iSPointOfCare_01;
 

@@ -40,7 +40,6 @@ namespace Alrora.Core.HL7
         public int Component { get { return _component; } private set { _component = value < 1 ? 1 : value; } }
         public int SubcomponentCount { get { return _value == null ? 0 : Value.Split(_parser.EncodingCharacters.Subcomponent).Length - 1; } }
         public int Subcomponent { get { return _subcomponent; } private set { _subcomponent = value < 1 ? 1 : value; } }
-        public HL7Path Path { get { return new HL7Path(Segment, Field, SegmentRepeat, Repeat, Component, Subcomponent); } }
         public int Offset { get; private set; }
         #endregion
 

@@ -1,6 +1,4 @@
 using Alrora.Core;
-using Alrora.Core.Utility;
-using Alrora.Core.HL7.Enum;
 
 namespace Alrora.Core.HL7
 {

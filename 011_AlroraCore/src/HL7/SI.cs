@@ -3,7 +3,7 @@ namespace Alrora.Core.HL7
     /// <summary>
     /// Sequence ID
     /// </summary>
-    public class SI : HL7ValueNode
+    public partial class SI : HL7ValueNode
     {
     }
 }

@@ -5,7 +5,7 @@ namespace Alrora.Core.HL7
     /// <summary>
     /// String
     /// </summary>
-    public class ST : HL7ValueNode
+    public partial class ST : HL7ValueNode
     {
     }
 }

@@ -1,4 +1,5 @@
 using System.Text;
+using Alrora.Core.Internal.MessageReader;
 
 namespace Alrora.Core.HL7
 {
@@ -11,7 +12,7 @@ namespace Alrora.Core.HL7
         /// Null only when the message was built from text; the stream constructor substitutes
         /// StreamSource.Empty for a null source.
         /// </summary>
-        private readonly StreamSource _source;
+        private readonly IStreamedMessageSource _source;
         /// <summary>
         /// Null means unmodified, and the text is then read from the source on every access.
         /// Non-null means an in-memory change.
@@ -34,7 +35,7 @@ namespace Alrora.Core.HL7
         /// <param name="source">Soure</param>
         /// <param name="position">Data position in bytes</param>
         /// <param name="size">Data size in bytes</param>
-        public StreamedMessage(StreamSource source, long position, int size)
+        public StreamedMessage(IStreamedMessageSource source, long position, int size)
         {
             Position = position;
             _size = size;
@@ -54,9 +55,9 @@ namespace Alrora.Core.HL7
         /// <summary>
         /// Source for the message
         /// </summary>
-        public StreamSource Source
+        public IMessageSource Source
         {
-            get { return _source; }
+            get { return _source as IMessageSource; }
         }
 
         /// <summary>
@@ -159,7 +160,7 @@ namespace Alrora.Core.HL7
         /// </summary>
         public long Position
         {
-            get; private set;
+            get; internal set;
         }
     }
 }

@@ -4,7 +4,7 @@ namespace Alrora.Core.HL7
     /// Twelve-part composite; two parts are composites, so reading them builds nested nodes with
     /// their own numbering.
     /// </summary>
-    public class TQ : HL7Node
+    public partial class TQ : HL7Node
     {
         CQ _component1;
         /// <summary>

@@ -5,7 +5,7 @@ namespace Alrora.Core.HL7
 	/// node and fyk to the part's position, and then caches it. The position always equals the
 	/// suffix on the property name.
 	/// </summary>
-	public  class XCN : HL7Node
+	public  partial class XCN : HL7Node
 	{
 		private Alrora.Core.HL7.ST idNumber;
 		private Alrora.Core.HL7.FN familyName;

@@ -4,7 +4,7 @@ namespace Alrora.Core.HL7
 	/// Extended organization name with 10 parts. Each part is created on first read and linked to
 	/// this node with its position in fyk.
 	/// </summary>
-	public  class XON : HL7Node
+	public  partial class XON : HL7Node
 	{
 		private Alrora.Core.HL7.ST organizationName;
 		private Alrora.Core.HL7.IS organizationNameTypeCode;

@@ -4,7 +4,7 @@ namespace Alrora.Core.HL7
     /// Component accessor for a composite data type. Each component is created on first access and
     /// bound to this node through ParentNode, with Field holding its 1-based component position.
     /// </summary>
-    public class XTN : HL7Node
+    public partial class XTN : HL7Node
     {
         public XTN() : base()
         {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Reflection;
+using Alrora.Core.HL7;
 using Alrora.Core.Internal.MessageReader;
 
 namespace Alrora.Core.Internal

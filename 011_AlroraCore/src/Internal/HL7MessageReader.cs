@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using Alrora.Core.HL7;
 using Alrora.Core.Internal.MessageReader;
 
 namespace Alrora.Core.Internal

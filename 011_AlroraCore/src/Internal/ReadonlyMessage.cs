@@ -82,7 +82,7 @@ namespace Alrora.Core.Internal
         /// <summary>
         ///     Gets the stream from which this message was created.
         /// </summary>
-        public IStreamedMessageSource Source
+        public IMessageSource Source
         {
             get { return null;}    
         }

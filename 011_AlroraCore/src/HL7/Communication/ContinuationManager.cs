@@ -90,7 +90,7 @@ namespace Alrora.Core.HL7.Communication
             var forwardPointer = message[_ForwardPointerPath];
 
             if (String.IsNullOrEmpty(backPointer) && String.IsNullOrEmpty(forwardPointer))
-                return ContinuationType.None;
+                return ContinuationType.NonContinuation;
             // Any part that has a forward pointer is intermediate, even the first one.
             var continuationType = String.IsNullOrEmpty(forwardPointer) ? ContinuationType.Last : ContinuationType.Interm;
             if (continuationType == ContinuationType.Interm)
@@ -133,7 +133,11 @@ namespace Alrora.Core.HL7.Communication
             // Start a new message, otherwise our HL7 message will have the DSC inside it after the merged items.
             message = new HL7Message();
             message.Segments.Clear();
+#if WITH_TYPED_SEGMENTS
             message.Segments.Append(originalMessage.MSH.Segment.Clone());
+#else
+            message.Segments.Append(originalMessage.Segments.Get("MSH", 1).Clone());
+#endif
 
             // Get all continuation messages in right order.
             var messages = itemsToRemove;
@@ -189,6 +193,7 @@ namespace Alrora.Core.HL7.Communication
                     }
                     else
                     {   // In continuation mode, we have to merge the OBX-5 of same OBX segments into one segment.
+#if WITH_TYPED_SEGMENTS
                         if (String.Compare(segment.SegmentName, "OBX", StringComparison.OrdinalIgnoreCase) == 0)
                         {
                             var currentOBX = foundSegmentInCurrentMessage.Cast<OBX>();
@@ -197,6 +202,7 @@ namespace Alrora.Core.HL7.Communication
                             // first.
                             currentOBX.ObservationValue_05.Set(currentOBX.ObservationValue_05.ToString() + historyOBX.ObservationValue_05.ToString());
                         }
+#endif
                     }
                 }
                 else
