@@ -791,7 +791,6 @@ namespace Alrora.Core
 
                 for (var i = 0; i < count; i++)
                 {
-#if WITH_TYPED_SEGMENTS
                     // Only the first message is examined; the loop ends after the first one with a
                     // CR.
                     string data = _messages[0].Data;
@@ -851,7 +850,6 @@ namespace Alrora.Core
 
                         break;
                     }
-#endif
                 }
             }
             catch

@@ -1,4 +1,3 @@
-#if WITH_TYPED_SEGMENTS
 using System;
 
 namespace Alrora.Core.HL7
@@ -21,4 +20,3 @@ namespace Alrora.Core.HL7
         }
     }
 }
-#endif

@@ -166,7 +166,6 @@ namespace Alrora.Core.HL7
             return sb.ToString();
         }
 
-#if WITH_TYPED_SEGMENTS
         /// <summary>
         /// Object form of the same ACK: it copies whole MSH-3 to MSH-6 values, so unlike the text
         /// version every component is kept.
@@ -216,6 +215,5 @@ namespace Alrora.Core.HL7
 
             return nakMessage;
         }
-#endif
     }
 }

@@ -28,9 +28,7 @@ namespace Alrora.Core.HL7
 
 		private readonly HL7SegmentCollection segments;
 		private EncodingCharacters encodingCharacters;
-#if WITH_TYPED_SEGMENTS
 		private MSH msh;
-#endif
 		private string cachedMessage;
 		private string originalMessage;
 		private bool fieldTerminateSegments;
@@ -303,7 +301,6 @@ namespace Alrora.Core.HL7
 		    }
 	    }
 
-#if WITH_TYPED_SEGMENTS
 		#region Common Segments Properties
 
 		/// <summary>
@@ -347,7 +344,6 @@ namespace Alrora.Core.HL7
 		public IList<OBX> OBXs => new ReadOnlyCollection<OBX>((IList<OBX>)this.segments.OfType<OBX>());
 
 	    #endregion
-#endif
 
 		/// <summary>
 		/// Gets or sets raw HL7 message data
@@ -388,9 +384,7 @@ namespace Alrora.Core.HL7
 			// since the Lazy Get() method of accessing the MSH segment relies on a parse of the data, 
 			// when the message is non-connected (has not message data) this operation fails
 			// so we will need to clear out MSH so a new one will be read when accessed
-#if WITH_TYPED_SEGMENTS
 			msh = null;
-#endif
 
 			// Leading whitespace is trimmed only when the first character is a control character,
 			// such as a framing byte or a stray line break; data that starts with a space is kept
@@ -892,7 +886,6 @@ namespace Alrora.Core.HL7
 				{
 					// For an ADT message with no trigger in MSH-9.2, the event type code from EVN
 					// is used instead.
-#if WITH_TYPED_SEGMENTS
 					if (this.MessageCode == "ADT")
 					{
 						EVN evn = this.segments.FirstOrDefault<EVN>();
@@ -902,7 +895,6 @@ namespace Alrora.Core.HL7
 							s = evn.EventTypeCode_01.Value;
 						}
 					}
-#endif
 				}
 
 				return s;
@@ -1281,7 +1273,6 @@ namespace Alrora.Core.HL7
 		/// OBX segments
 		/// 
 		/// </remarks>
-#if WITH_TYPED_SEGMENTS
 		public IList<OrderGroup> GetOrderGroups()
 		{
             bool prevSegmentWasOBX = false;
@@ -1351,7 +1342,6 @@ namespace Alrora.Core.HL7
 		/// <returns>
 		/// The raw HL7 message
 		/// </returns>
-#endif
 
 		public override string ToString()
 		{

@@ -498,7 +498,6 @@ namespace Alrora.Core.HL7
             return (HL7Segment)null;
         }
 
-#if WITH_TYPED_SEGMENTS
         /// <summary>
         /// Wraps this segment as a concrete segment
         /// </summary>
@@ -525,7 +524,6 @@ namespace Alrora.Core.HL7
             obj.Segment = this;
             return obj;
         }
-#endif
 
         public string Get()
         {

@@ -88,7 +88,6 @@ namespace Alrora.Core.HL7
             return segment;
         }
 
-#if WITH_TYPED_SEGMENTS
         public T Append<T>(T segment) where T : BaseSegment
         {
             InternalAdd(segment.Segment, true);
@@ -112,7 +111,6 @@ namespace Alrora.Core.HL7
             string name = new T().SegmentName;
             return segments.Where(s => s.SegmentName == name).Select(s => s.Cast<T>()).ToList();
         }
-#endif
 
         /// <summary>Adds a segment to the end of the message; change marks the message dirty</summary>
         internal void InternalAdd(HL7Segment segment, bool change)

@@ -1,4 +1,3 @@
-#if WITH_TYPED_SEGMENTS
 using System.Collections.Generic;
 
 namespace Alrora.Core.HL7
@@ -23,4 +22,3 @@ namespace Alrora.Core.HL7
         }
     }
 }
-#endif

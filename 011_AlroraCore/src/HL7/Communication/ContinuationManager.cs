@@ -133,11 +133,7 @@ namespace Alrora.Core.HL7.Communication
             // Start a new message, otherwise our HL7 message will have the DSC inside it after the merged items.
             message = new HL7Message();
             message.Segments.Clear();
-#if WITH_TYPED_SEGMENTS
             message.Segments.Append(originalMessage.MSH.Segment.Clone());
-#else
-            message.Segments.Append(originalMessage.Segments.Get("MSH", 1).Clone());
-#endif
 
             // Get all continuation messages in right order.
             var messages = itemsToRemove;
@@ -193,7 +189,6 @@ namespace Alrora.Core.HL7.Communication
                     }
                     else
                     {   // In continuation mode, we have to merge the OBX-5 of same OBX segments into one segment.
-#if WITH_TYPED_SEGMENTS
                         if (String.Compare(segment.SegmentName, "OBX", StringComparison.OrdinalIgnoreCase) == 0)
                         {
                             var currentOBX = foundSegmentInCurrentMessage.Cast<OBX>();
@@ -202,7 +197,6 @@ namespace Alrora.Core.HL7.Communication
                             // first.
                             currentOBX.ObservationValue_05.Set(currentOBX.ObservationValue_05.ToString() + historyOBX.ObservationValue_05.ToString());
                         }
-#endif
                     }
                 }
                 else
