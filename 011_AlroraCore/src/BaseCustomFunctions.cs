@@ -8,7 +8,7 @@ namespace Alrora.Core
     /// Base class of user-written function classes (transform and branching functions). The device
     /// sets the channel and the map tables before Start; MapTablesByName looks tables up by name.
     /// </summary>
-    public class BaseCustomFunctions
+    public class BaseCustomFunctions : IBaseCustomCode
     {
         private List<MapTable> m_MapTables = new List<MapTable>();
         private Dictionary<string, MapTable> m_MapTablesByName;

@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Linq;
 using System.Runtime.Serialization;
 
 namespace Alrora.Core
@@ -40,16 +38,17 @@ namespace Alrora.Core
         public DateTime ModifiedDateTime { get; set; }
 
         /// <summary>
-        /// e.g. "002 HL7 Listener.device"; characters not allowed in file names become '_'.
+        /// Free for the code handling an import (not exported), e.g. the device's configuration
+        /// text read from the archive.
+        /// </summary>
+        public string Tag { get; set; }
+
+        /// <summary>
+        /// e.g. "002 HL7 Listener.device"; characters not allowed in file names are dropped.
         /// </summary>
         public string FileName
         {
-            get
-            {
-                var invalid = Path.GetInvalidFileNameChars();
-                var name = new string((DeviceDisplayName ?? String.Empty).Select(c => invalid.Contains(c) ? '_' : c).ToArray());
-                return String.Format("{0} {1}.device", Sequence.ToString().PadLeft(3, '0'), name);
-            }
+            get { return String.Format("{0} {1}.device", Sequence.ToString().PadLeft(3, '0'), (DeviceDisplayName ?? String.Empty).CleanFileName()); }
         }
     }
 }

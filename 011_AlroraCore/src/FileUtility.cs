@@ -30,7 +30,7 @@ namespace Alrora.Core
         /// with '|' invalid becomes "ab".
         /// </summary>
         public static string CleanPath(string filePath, string replacement = "") { return FullPathInvalidCharReplaceRegex.Value.Replace(filePath, replacement); }
-        public static string CleanFileName(string fileName, string replacement = "") { return FileNameInvalidCharReplaceRegex.Value.Replace(fileName, replacement); }
+        public static string CleanFileName(this string fileName, string replacement = "") { return FileNameInvalidCharReplaceRegex.Value.Replace(fileName, replacement); }
 
 		/// <summary>
 		/// Gets the CLSID of the My Computer folder

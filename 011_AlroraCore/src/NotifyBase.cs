@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 
@@ -99,6 +100,16 @@ namespace Alrora.Core {
         /// and not have the raised event skipped in a Release build</param>
         public void RaisePropertyChanged(string propertyName, bool ignorePropertyExistsCheck) {
             RaisePropertyChanged(propertyName, ignorePropertyExistsCheck, true);
+        }
+
+        /// <summary>
+        /// Raises PropertyChanged for the property the expression reads, e.g.
+        /// RaisePropertyChanged(() => Name).
+        /// </summary>
+        public void RaisePropertyChanged<T>(Expression<Func<T>> property) {
+            var body = property.Body as UnaryExpression;
+            var member = (MemberExpression)(body != null ? body.Operand : property.Body);
+            RaisePropertyChanged(member.Member.Name);
         }
 
         /// <summary>

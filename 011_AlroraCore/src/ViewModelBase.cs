@@ -5,6 +5,7 @@ using System.Windows;
 using System.Linq.Expressions;
 using Alrora.Core;
 using System.Windows.Input;
+using System.Linq;
 
 namespace Alrora.Core
 {
@@ -187,6 +188,17 @@ namespace Alrora.Core
             // doubled, or string.Format throws a FormatException.
             this.DisplayErrorDialog(string.Format(ex, p));
         }
+
+		/// <summary>
+		/// The open window of type T, or the application's main window when none is open; used as
+		/// the owner of dialogs this view model opens.
+		/// </summary>
+		public Window GetOwner<T>() where T : Window
+		{
+			var application = Application.Current;
+			if (application == null) return null;
+			return (Window)application.Windows.OfType<T>().FirstOrDefault() ?? application.MainWindow;
+		}
 
 		/// <summary>
 		/// Invalidates the WPF command manager so that all can-execute commands

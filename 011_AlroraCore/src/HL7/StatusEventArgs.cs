@@ -26,6 +26,8 @@ namespace Alrora.Core
 
         public string Status { get; private set; }
 
+        public string Message { get; set; }
+
         public int Maximum { get; private set; }
 
         public int PercentComplete { get; set; }
