@@ -321,7 +321,7 @@ namespace Alrora.Integrator
             }
         }
 
-        private sealed class Validator : X509NTAuthChainTrustValidator
+        private sealed class Validator : X509CertificateValidator
         {
             private readonly RemoteAgentConfiguration m_remoteAgentConfiguration;
 
@@ -339,7 +339,7 @@ namespace Alrora.Integrator
                         return;
                     }
 
-                    base.Validate(certificate);
+                    X509CertificateValidator.ChainTrust.Validate(certificate);
                 }
                 catch (Exception exception)
                 {

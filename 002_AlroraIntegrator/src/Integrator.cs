@@ -12,6 +12,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Alrora.Core;
 using Alrora.Integrator.Common;
+using Alrora.Integrator.Configuration;
 using NLog;
 
 
@@ -146,6 +147,21 @@ namespace Alrora.Integrator
                 throw new Exception("The channel runner process is disconnected.");
             }
             return remoteAgentHost.ChannelRunnerProxy.InvokeAsyncMethodOnRemote(onRemoteRequest);
+        }
+
+        /// <summary>
+        /// Stores the hub address the hub sends; the connection uses it from the next start.
+        /// </summary>
+        public Task<UpdateRemoteAgentEndpointResponse> UpdateRemoteAgentEndpointAsync(UpdateRemoteAgentEndpointRequest request)
+        {
+            return Task.Run(() =>
+            {
+                var configuration = remoteAgentHost.Configuration;
+                RemoteAgentConfiguration.SaveRemoteAgentConfiguration(new RemoteAgentConfiguration(configuration.InstallationKey,
+                    configuration.HubKey, configuration.SiteName, request.NewUri.ToString().TrimEnd('/'), configuration.HubSecurityType));
+                logger.Info("Hub endpoint changed to {0}", request.NewUri);
+                return new UpdateRemoteAgentEndpointResponse();
+            });
         }
 
         /// <summary>

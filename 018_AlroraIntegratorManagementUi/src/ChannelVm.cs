@@ -13,6 +13,7 @@ using Alrora.Core;
 using Alrora.Integrator.Common;
 using Alrora.Integrator.Entity;
 using Alrora.Share;
+using SaveChannelRequest = Alrora.Integrator.Common.SaveChannelRequest;
 using Ionic.Zip;
 using Microsoft.Win32;
 
@@ -35,7 +36,7 @@ namespace Alrora.Integrator.ManagementUi
                 string.Empty) {IsAllDevice = true});
             foreach (var route in channel.Routes)
             {
-                if (route.RouteDirectionType == RouteDirection.To)
+                if (route.RouteDirectionType == RouteDirection.RemoteAgentToDataCenter)
                     TargetChannel =
                         remoteAgentVm.MainWindowVm.AlroraChannels.FirstOrDefault(
                             c => c.ChannelKey == route.AlroraChannelKey);
@@ -287,14 +288,14 @@ namespace Alrora.Integrator.ManagementUi
                 try
                 {
                     var sourceRoute = RemoteAgentVm.MainWindowVm.Routes.FirstOrDefault(
-                        r => r.RouteDirectionType == RouteDirection.From &&
+                        r => r.RouteDirectionType == RouteDirection.DataCenterToRemoteAgent &&
                              r.RemoteAgentChannelKey == ChannelKey);
                     if (sourceRoute == null)
                     {
                         sourceRoute = Channel.Routes.AddWithReturn(new Route
                         {
                             RemoteAgentChannelKey = ChannelKey,
-                            RouteDirectionType = RouteDirection.From,
+                            RouteDirectionType = RouteDirection.DataCenterToRemoteAgent,
                             RouteKey = Guid.NewGuid(),
                             CreatedDateTime = DateTime.UtcNow,
                             CreatedByUser =
@@ -346,14 +347,14 @@ namespace Alrora.Integrator.ManagementUi
                     if (m_TargetChannel == null || m_IsLoading)
                         return;
                     var targetRoute = RemoteAgentVm.MainWindowVm.Routes.FirstOrDefault(
-                        r => r.RouteDirectionType == RouteDirection.To &&
+                        r => r.RouteDirectionType == RouteDirection.RemoteAgentToDataCenter &&
                              r.RemoteAgentChannelKey == ChannelKey);
                     if (targetRoute == null)
                     {
                         targetRoute = Channel.Routes.AddWithReturn(new Route
                         {
                             RemoteAgentChannelKey = ChannelKey,
-                            RouteDirectionType = RouteDirection.To,
+                            RouteDirectionType = RouteDirection.RemoteAgentToDataCenter,
                             RouteKey = Guid.NewGuid(),
                             CreatedDateTime = DateTime.UtcNow,
                             CreatedByUser =
@@ -422,14 +423,14 @@ namespace Alrora.Integrator.ManagementUi
                     SourceChannel = null;
                     route =
                         RemoteAgentVm.MainWindowVm.Routes.FirstOrDefault(
-                            r => r.RouteDirectionType == RouteDirection.From && r.RemoteAgentChannelKey == ChannelKey);
+                            r => r.RouteDirectionType == RouteDirection.DataCenterToRemoteAgent && r.RemoteAgentChannelKey == ChannelKey);
                 }
                 else
                 {
                     TargetChannel = null;
                     route =
                         RemoteAgentVm.MainWindowVm.Routes.FirstOrDefault(
-                            r => r.RouteDirectionType == RouteDirection.To && r.RemoteAgentChannelKey == ChannelKey);
+                            r => r.RouteDirectionType == RouteDirection.RemoteAgentToDataCenter && r.RemoteAgentChannelKey == ChannelKey);
                 }
                 if (route == null)
                     return;
@@ -601,7 +602,7 @@ namespace Alrora.Integrator.ManagementUi
                 var dr = yesDialog.ShowDialog();
                 if (!dr.HasValue || !dr.Value) return;
 
-                if (Channel.ActualState == ChannelState.Started)
+                if (Channel.ActualState == ChannelState.Running)
                 {
                     await StopChannel(false);
                 }
@@ -652,7 +653,7 @@ namespace Alrora.Integrator.ManagementUi
 
                     }
                 });
-                Channel.RequestedState = ChannelState.Started;
+                Channel.RequestedState = ChannelState.Running;
                 Channel.ActualState = ChannelState.Starting;
                 var saved =
                     await
@@ -664,7 +665,7 @@ namespace Alrora.Integrator.ManagementUi
                     ChannelHasPendingChanges = true;
                 }
 
-                Channel.ActualState = ChannelState.Started;
+                Channel.ActualState = ChannelState.Running;
             }
             catch (Exception ex)
             {
@@ -1086,7 +1087,7 @@ namespace Alrora.Integrator.ManagementUi
         {
             get
             {
-                return Channel.ActualState == ChannelState.Started ||
+                return Channel.ActualState == ChannelState.Running ||
                        Channel.ActualState == ChannelState.Starting;
             }
         }
@@ -1117,7 +1118,7 @@ namespace Alrora.Integrator.ManagementUi
 
         public DeviceState GetDeviceState(Guid queueDeviceKey)
         {
-            return DeviceState.STOPPED;
+            return DeviceState.Paused;
         }
 
         public void SetDeviceState(Guid queueDeviceKey, DeviceState queueState)

@@ -124,7 +124,7 @@ namespace Alrora.Integrator.ManagementUi {
 			}
 			// The severity comes from the NLog level's hash code, so the EventSeverity values must
 			// line up with it.
-			eventHistory.EventSeverity = (EventSeverity)eventInfo.Level.GetHashCode();
+			eventHistory.EventSeverityId = eventInfo.Level.GetHashCode();
 			eventHistory.CreatedDateTime = eventInfo.TimeStamp.ToUniversalTime();
 
 			eventHistory.Event = string.Format("@{0}:{1}", eventInfo.LoggerName, Layout.Render(eventInfo));

@@ -112,6 +112,7 @@ namespace Alrora.Integrator.ManagementUi
 			// Try to connect for up to 5 minutes before giving up.
 			for (int i = 1; i <= connectionAttempts; i++)
 			{
+				int waitMs = 0;
 				if(i >= 60) // Attempt not > 5 minutes
 				{
 					m_MainWindowVm.LoadingText = string.Format("Unable to establish a connection to {0} for 5 minutes. Please double-check connectivity with the Alrora server and restart.", m_MainWindowVm.HubConnection.HubUri);
@@ -139,7 +140,7 @@ namespace Alrora.Integrator.ManagementUi
 					FaultException faultEx = ex as FaultException;
 					bool accessDenied = faultEx != null && faultEx.Message == "[FaultException] Access Denied";
 					m_MainWindowVm.IsLoading = true;
-					int waitMs = 5000;
+					waitMs = 5000;
 
 					if (ex is EndpointNotFoundException)
 					{

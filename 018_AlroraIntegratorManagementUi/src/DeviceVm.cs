@@ -6,6 +6,7 @@ namespace Alrora.Integrator.ManagementUi
     using System.ComponentModel;
     using System.Reflection;
     using System.ServiceModel;
+    using IClientChannel = Alrora.Core.IClientChannel;
     using System.Threading.Tasks;
     using System.Windows;
     using System.Windows.Controls;
@@ -104,7 +105,7 @@ namespace Alrora.Integrator.ManagementUi
             this.ModifiedDateTime = device.ModifiedDateTime;
 
             // Reading DeviceEntity here builds the entity if it does not exist yet.
-            this.DeviceEntity.Name = device.DeviceName;
+            this.DeviceEntity.Name = device.DeviceDisplayName;
         }
 
         /// <summary>

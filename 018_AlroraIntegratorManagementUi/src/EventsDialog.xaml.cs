@@ -359,11 +359,11 @@ namespace Alrora.Integrator.ManagementUi
                         return CustomDateRangeStart.ToUniversalTime();
                     case DateRangesWithCustom.Today:
                         return DateTime.Now.Date.ToUniversalTime();
-                    case DateRangesWithCustom.Yesterday:
+                    case DateRangesWithCustom.Last_2_Days:
                         return DateTime.Now.Date.AddDays(-1).ToUniversalTime();
-                    case DateRangesWithCustom.LastWeek:
+                    case DateRangesWithCustom.Last_7_Days:
                         return DateTime.Now.AddDays(-6).ToUniversalTime();
-                    case DateRangesWithCustom.LastMonth:
+                    case DateRangesWithCustom.Last_30_Days:
                         return DateTime.Now.AddDays(-29).ToUniversalTime();
                     default:
                         return null;

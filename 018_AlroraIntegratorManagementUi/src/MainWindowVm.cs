@@ -22,6 +22,8 @@ namespace Alrora.Integrator.ManagementUi
 	using Alrora.Integrator.Configuration;
 	using Alrora.Integrator.Entity;
 	using Alrora.Share;
+	using SaveChannelRequest = Alrora.Integrator.Common.SaveChannelRequest;
+	using GetChannelsRequest = Alrora.Integrator.Common.GetChannelsRequest;
 	using Ionic.Zip;
 	using Microsoft.Win32;
 	using LogManager = Alrora.Share.Logger.LogManager;
@@ -723,7 +725,7 @@ namespace Alrora.Integrator.ManagementUi
 
 				await ConnectionManager.Hub.UpdateRemoteAgentAuthorizationAsync(
 					new UpdateRemoteAgentAuthorizationRequest(remoteAgent.RemoteAgent.RemoteAgentKey,
-					                                          AuthorizationRequestType.Delete));
+					                                          AuthorizationRequestType.Deauthorize));
 
 				// Cleared locally so the site leaves the authorized views at once, before the next
 				// status poll reports it.

@@ -105,7 +105,7 @@ namespace Alrora.Integrator.ManagementUi {
 				return false;
 			}
 			// Authorization is offered only for agents still in the Pending state.
-			return remoteAgentVm.RemoteAgentState == RemoteAgentStates.Pending;
+			return remoteAgentVm.RemoteAgentState == RemoteAgentStates.Awaiting_Authorization;
 		}
 
 		async void Authorize(object p) {
@@ -116,7 +116,7 @@ namespace Alrora.Integrator.ManagementUi {
 			try {
 				var result = MessageDialog.ShowFormat("Authorize?", false, MessageDialogStyle.YesNo, "Authorize '{0}'?", remoteAgentVm.RemoteAgent.SiteName);
 				if (result == true) {
-					var response = await m_MainWindowVm.ConnectionManager.Hub.UpdateRemoteAgentAuthorizationAsync(new UpdateRemoteAgentAuthorizationRequest(remoteAgentVm.RemoteAgent.RemoteAgentKey, AuthorizationRequestType.Approved));
+					var response = await m_MainWindowVm.ConnectionManager.Hub.UpdateRemoteAgentAuthorizationAsync(new UpdateRemoteAgentAuthorizationRequest(remoteAgentVm.RemoteAgent.RemoteAgentKey, AuthorizationRequestType.Authorize));
 					// The flag is taken from the hub response rather than assumed to be true.
 					remoteAgentVm.RemoteAgent.IsAuthorized = response.IsAuthorized;
 				

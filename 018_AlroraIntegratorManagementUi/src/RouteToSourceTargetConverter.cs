@@ -31,9 +31,9 @@ namespace Alrora.Integrator.ManagementUi
 			string integratorSiteDescription = match == null ? "Unknown Integrator" : match.SiteName;
 
 			if(parameter.ToString() == "source")
-				return route.RouteDirection == RouteDirection.Outbound ? $"{integratorSiteDescription} >> {route.Channel.ChannelName}" : $"Alrora >> {route.AlroraChannelName}";
+				return route.RouteDirectionType == RouteDirection.RemoteAgentToDataCenter ? $"{integratorSiteDescription} >> {route.Channel.ChannelName}" : $"Alrora >> {route.AlroraChannelName}";
 			else
-				return route.RouteDirection == RouteDirection.Outbound ? $"Alrora >> {route.AlroraChannelName}" : $"{integratorSiteDescription} >> {route.Channel.ChannelName}";
+				return route.RouteDirectionType == RouteDirection.RemoteAgentToDataCenter ? $"Alrora >> {route.AlroraChannelName}" : $"{integratorSiteDescription} >> {route.Channel.ChannelName}";
 		}
 
 		public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)

@@ -33,5 +33,8 @@ namespace Alrora.Integrator.Common
 
 		[OperationContract]
 		Task<InvokeMethodOnRemoteResponse> InvokeAsyncMethod(InvokeMethodOnRemoteRequest onRemoteRequest);
+
+		[OperationContract]
+		Task<UpdateRemoteAgentEndpointResponse> UpdateRemoteAgentEndpointAsync(UpdateRemoteAgentEndpointRequest request);
 	}
 }

@@ -10,7 +10,7 @@ namespace Alrora.Integrator.Common
 	{
 		None = 0,
 		ChannelRunner = 1,
-		RemoteAgent = 2,
+		Integrator = 2,
 		Updater = 4,
 		Mongo = 8,
 	}

@@ -30,6 +30,7 @@ namespace Alrora.Core
 		/// </summary>
 		void Warn(int eventId, object message);
 		void WarnFormat(int eventId, string format, params object[] args);
+		void WarnFormat(string format, params object[] args);
 		void WarnFormat(int eventId, IFormatProvider formatProvider, string format, params object[] args);
 
 		void Error(int eventId, object message);

@@ -8,6 +8,7 @@ using System.Windows.Input;
 using Alrora.Core;
 using Alrora.Share.Entity;
 using Alrora.Share.Logger;
+using LocalizationResources = Alrora.Share.Properties.Resources;
 
 namespace Alrora.Share
 {
@@ -97,7 +98,7 @@ namespace Alrora.Share
                     foreach (var definition in deviceDefinitions
                         .Where(def => def.AssemblyName.Name == plugin.AssemblyName.Name))
                     {
-                        existing.AddRange(proxy.GetPluginAssemblyFiles(deviceUiParams.DeviceKey, definition.PluginClassName, false));
+                        existing.AddRange(proxy.GetPluginAssemblyFiles(deviceUiParams.DeviceKey, definition.PluginKey, false));
                     }
                 }
             }

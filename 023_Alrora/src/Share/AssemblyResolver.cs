@@ -96,8 +96,9 @@ namespace Alrora.Share
 
 		public static void Initialize()
 		{
+			var instance = Instance;
 			_logger.DebugFormat("AssemblyResolver Initialized. [RootDir:{0}] [Debugger:{1}]", RootDirectory,
-				Instance.isAlroraDesigner ? "Attached" : null);
+				instance.isAlroraDesigner ? "Attached" : null);
 		}
 
 		#region Assembly Type and Cache Methods
@@ -947,6 +948,69 @@ namespace Alrora.Share
 		}
 
 		#region Private methods
+
+		/// <summary>
+		/// Deletes the cached plug-in assemblies; they are cached again from the database when
+		/// needed. Files in use are skipped.
+		/// </summary>
+		public void PurgePluginFolder()
+		{
+			DeleteContents(PluginDirectory);
+		}
+
+		/// <summary>
+		/// Deletes the reflection data gathered by plug-in scans; the next scan rebuilds it.
+		/// </summary>
+		public void PurgeReflectionData()
+		{
+			DeleteContents(ReflectionDataDirectory);
+		}
+
+		/// <summary>
+		/// Deletes the cached assemblies that RenameToOld set aside (*.old.*.dll), once nothing
+		/// holds them any more.
+		/// </summary>
+		public static void PurgeAssembliesMarkedOld()
+		{
+			if (PluginDirectory == null || !Directory.Exists(PluginDirectory))
+				return;
+			foreach (var file in Directory.GetFiles(PluginDirectory, "*.old.*.dll"))
+			{
+				try
+				{
+					File.Delete(file);
+				}
+				catch
+				{ //The file could be loaded, so ignore
+				}
+			}
+		}
+
+		private static void DeleteContents(string path)
+		{
+			if (path == null || !Directory.Exists(path))
+				return;
+			foreach (var file in Directory.GetFiles(path))
+			{
+				try
+				{
+					File.Delete(file);
+				}
+				catch
+				{ //The file could be locked, so ignore
+				}
+			}
+			foreach (var directory in Directory.GetDirectories(path))
+			{
+				try
+				{
+					Directory.Delete(directory, true);
+				}
+				catch
+				{ //The directory could be locked, so ignore
+				}
+			}
+		}
 
 		public void CleanupTempDirectories()
 		{

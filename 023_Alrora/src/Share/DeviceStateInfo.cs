@@ -13,6 +13,11 @@ namespace Alrora.Share
     [DataContract(IsReference = true)]
     public class DeviceStateInfo : NotifyBase
     {
+        /// <summary>
+        /// Set when an error-count update reported this device, so the reset pass leaves it alone.
+        /// </summary>
+        internal bool _touch4ErrorsLastHour;
+
         private string deviceName;
 
         private string keywords;
@@ -284,6 +289,18 @@ namespace Alrora.Share
         /// handlers fired by it still see the old Rowversion and Version. A null argument throws
         /// NullReferenceException.
         /// </summary>
+        /// <summary>
+        /// When the device's worker last reported its state (UTC).
+        /// </summary>
+        [DataMember(Order = 20)]
+        public DateTime LastUpdateDateTime { get; set; }
+
+        /// <summary>
+        /// The state the device's worker reported (its DeviceState name).
+        /// </summary>
+        [DataMember(Order = 21)]
+        public string OperationalState { get; set; }
+
         public void UpdateFrom(DeviceStateInfo deviceStateInfo)
         {
             this.ChannelKey = deviceStateInfo.ChannelKey;

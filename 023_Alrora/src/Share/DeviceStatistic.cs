@@ -12,6 +12,11 @@ namespace Alrora.Share
     [DataContract(IsReference = true)]
     public class DeviceStatistic : Alrora.Core.NotifyBase
     {
+        /// <summary>
+        /// Set when a statistics update reported this device, so the sweep of untouched devices skips it.
+        /// </summary>
+        internal bool _touchStatistics;
+
         private long queued;
 
         private long queuedDeleted;

@@ -21,7 +21,7 @@ namespace Alrora.Share
         /// </summary>
         /// <param name="path"><para>The Portable Executable (PE) file.</para></param>
         /// <returns>The data and time that the PE file was linked, or <see cref="F:System.DateTime.MinValue"/> if the linker timestamp uses an unsupported format.</returns>
-        public static DateTime GetBuildDateTime(string path)
+        public static DateTime GetBuildDateTime(this string path)
         {
             // See WinNT.h for the definition of the field
 

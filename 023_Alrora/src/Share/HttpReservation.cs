@@ -114,7 +114,7 @@ namespace Alrora.Share
       HTTP_SERVICE_CONFIG_SSL_SET configSet;
       sddl = null;
       var result = QueryServiceConfiguration(url, out configSet);
-      if (result == HttpReservationError.Success)
+      if (result == HttpReservationError.NO_ERROR)
       {
         sddl = configSet.ParamDesc.pStringSecurityDescriptor;
       }

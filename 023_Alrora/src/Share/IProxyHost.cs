@@ -322,6 +322,24 @@ namespace Alrora.Share
         /// </summary>
         Task<IList<AssemblyFile>> GetPluginAssemblyFilesAsync(Guid deviceKey, Guid pluginKey, bool includeFileBytes);
         /// <summary>
+        /// The stored assembly files with the given assembly names.
+        /// </summary>
+        IList<AssemblyFile> GetAssemblyFiles(Guid deviceKey, List<string> assemblyNameStrings, bool includeFileBytes);
+        Task<IList<AssemblyFile>> GetAssemblyFilesAsync(Guid deviceKey, List<string> assemblyNameStrings, bool includeFileBytes);
+        /// <summary>
+        /// The assembly files of the device itself (its custom code references).
+        /// </summary>
+        IList<AssemblyFile> GetDeviceAssemblyFiles(Guid deviceKey, bool includeFileBytes);
+        Task<IList<AssemblyFile>> GetDeviceAssemblyFilesAsync(Guid deviceKey, bool includeFileBytes);
+        /// <summary>
+        /// The keys of the devices referencing the named assembly.
+        /// </summary>
+        IList<Guid> GetDevicesReferencedByAssemblyName(Guid deviceKey, string assemblyNameString);
+        /// <summary>
+        /// Moves the given messages of a queue device to another queue.
+        /// </summary>
+        Task ChangeMessageQueueNamesAsync(Guid deviceKey, List<long> messageIds, Guid destinationQueueKey);
+        /// <summary>
         /// Gets the all plugins.
         /// </summary>
         /// <param name="deviceKey">The device key.</param>

@@ -1,4 +1,5 @@
 using Alrora.Share.Entity;
+using Alrora.Share.Properties;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -254,7 +255,7 @@ namespace Alrora.Share
                 // The channel JSON is written last, after all device entries, so it lists only
                 // devices whose entries were attempted. Its name is "<folder>\<channel
                 // name>.json".
-                string channelFilePath = String.Format(@"{0}\{1}", channelFileName, channel.Name.CleanFileName() + @".json");
+                string channelFilePath = String.Format(@"{0}\{1}", channelFileName, channel.Name.CleanFileName() + @".cgmz");
                 if (zipFile.ContainsEntry(channelFilePath))
                 {
                     zipFile.RemoveEntry(channelFilePath);
@@ -881,7 +882,7 @@ namespace Alrora.Share
 
                         if (displayErrors)
                         {
-                            MessageDialog.ShowFormat("", true, MessageDialogStyle.Affirmative, error + Resources.msgImportDevicesErrorCustomDevicePluginDeletedCrashRisk);
+                            MessageDialog.ShowFormat("", true, MessageDialogStyle.Ok, error + Resources.msgImportDevicesErrorCustomDevicePluginDeletedCrashRisk);
                         }
 
                         saveDeviceDetected = true;

@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 using Alrora.Core;
 using Alrora.Share.Entity;
 using Alrora.License;
-using Alrora.Share.Reporting;
 
 namespace Alrora.Share
 {
@@ -97,7 +96,7 @@ namespace Alrora.Share
 			}
 		}
 
-		public InstallConfiguration Clone(bool nullPasswords)
+		public InstallConfiguration Clone(bool nullPasswords = false)
 		{
 			// Works on a deep copy so this instance keeps its real passwords.
 			var retval = Serialization.Clone(this);

@@ -63,7 +63,7 @@ namespace Alrora.Share
 		/// </summary>
 		public byte[] SerializeAndCompress( object obj )
 		{
-			return Serialization.Serialize( obj );
+			return Compression.Compress( Serialization.Serialize( obj ) );
 		}
 
 		public string SymmetricEncrypt( string data )

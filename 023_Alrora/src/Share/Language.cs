@@ -9,6 +9,11 @@ namespace Alrora.Share
         /// Source language to operate in, with C# as the first value.
         /// </summary>
         CSharp,
-        VisualBasic
+        VisualBasic,
+        /// <summary>
+        /// Other names of CSharp used by device configurations.
+        /// </summary>
+        CS = CSharp,
+        Csharp = CSharp
     }
 }

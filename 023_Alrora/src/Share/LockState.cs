@@ -9,6 +9,11 @@ namespace Alrora.Share
         /// Lock or unlock operation applied to a channel.
         /// </summary>
         Lock,
-        Unlock
+        Unlock,
+        /// <summary>
+        /// Other names of Lock and Unlock used by the server and the client.
+        /// </summary>
+        Locked = Lock,
+        UnLock = Unlock
     }
 }

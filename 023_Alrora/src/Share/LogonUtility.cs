@@ -128,7 +128,8 @@ namespace Alrora.Share
           LOGON32_LOGON_SERVICE,
           LOGON32_LOGON_UNLOCK = 7,
           LOGON32_LOGON_NETWORK_CLEARTEXT,
-          LOGON32_LOGON_NEW_CREDENTIALS
+          LOGON32_LOGON_NEW_CREDENTIALS,
+          NewCredentials = LOGON32_LOGON_NEW_CREDENTIALS
       }
 
       private enum SecurityImpersonationLevel

@@ -109,6 +109,11 @@ namespace Alrora.Share
             return this.Device as T;
         }
 
+        public System.Collections.Generic.List<T> GetDevices<T>() where T : IDevice
+        {
+            return MessageChannel.GetDevices<T>();
+        }
+
         public bool IsAlive()
         {
             return Device.IsAlive();
@@ -635,7 +640,7 @@ namespace Alrora.Share
                     string name = ToString();
                     if (name != logger.Name)
                     {
-                        logger.LoggerChanged -= LoggerLogged;
+                        logger.LogDelegate -= LoggerLogged;
                         logger = null;
                     }
                 }
@@ -656,7 +661,7 @@ namespace Alrora.Share
                     Share.Logger.Logger NLogInternalLogger = LogManager.GetLogger(ToString());
                     // Subscribes once per logger instance; EnsureLoggerImpl unsubscribes before
                     // dropping it, so handlers do not pile up across renames.
-                    NLogInternalLogger.LoggerChanged += LoggerLogged;
+                    NLogInternalLogger.LogDelegate += LoggerLogged;
                     logger = NLogInternalLogger;
                 }
 

@@ -7,12 +7,6 @@ using Alrora.Core;
 
 namespace Alrora.Share
 {
-    public enum Language
-    {
-        CSharp,
-        VisualBasic
-    }
-
     /// <summary>
     /// Call Initialize before RegisterTemplate. Templates added to the Templates list before
     /// Initialize are registered when the machine is built.

@@ -170,10 +170,12 @@ namespace Alrora.Share
         private ObservableCollection<AuditItem> _auditLog;
         private DateTime _lastBackupDateTime;
         private StatisticsManager _statisticsManager;
+#if WITH_CLIENT_VIEWMODELS
         private ObservableCollection<GroupVm> _groups;
         private Dictionary<Guid, GroupVm> _groupsByKey;
         private Dictionary<Guid, TabVm> _tabsByKey;
         private Dictionary<Guid, ChannelVm> _channelsByKey;
+#endif
         private ObservableCollection<ApplicationServerStatus> _applicationServerStatuses;
         private ObservableCollection<RepositoryStatus> _repositoryStatuses;
         private OperationContext _operationContext;
@@ -260,6 +262,7 @@ namespace Alrora.Share
             return os;
         }
 
+#if WITH_CLIENT_VIEWMODELS
         public ObservableCollection<GroupVm> Groups
         {
             get
@@ -345,6 +348,7 @@ namespace Alrora.Share
                 return _channelsByKey;
             }
         }
+#endif
 
         public ObservableCollection<ApplicationServerStatus> ApplicationServerStatuses
         {

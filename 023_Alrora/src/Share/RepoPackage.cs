@@ -5,7 +5,6 @@ using NuGet;
 using System.Windows;
 using System.Windows.Controls;
 using Alrora.Share.Entity;
-using Alrora.Share.UserInterface;
 using Alrora.Core;
 
 namespace Alrora.Share

@@ -14,6 +14,7 @@ namespace Alrora.Share
         MessageViewer,
         CodeSnippet,
         Unknown,
-        NotSet
+        NotSet,
+        Local
     }
 }

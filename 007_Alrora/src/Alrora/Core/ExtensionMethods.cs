@@ -619,7 +619,7 @@ namespace Alrora.Core
 			return sb.ToString();
 		}
 
-		public static bool AreEquivalent<TSource>(IList<TSource> first, IList<TSource> second)
+		public static bool AreEquivalent<TSource>(this IList<TSource> first, IList<TSource> second)
 		{
 			if(first == null && second == null)
 				return true;

@@ -23,14 +23,16 @@ namespace Alrora.Queue.Entity
         {
             switch (status)
             {
-                case "P":
-                    return QueueType.Processing;
+                case "A":
+                    return QueueType.All;
                 case "E":
                     return QueueType.Error;
-                case "C":
-                    return QueueType.Complete;
-                case "H":
-                    return QueueType.History;
+                case "F":
+                    return QueueType.Filtered;
+                case "P":
+                    return QueueType.Processed;
+                case "Q":
+                    return QueueType.Queued;
                 default:
                     throw new ArgumentException("QueueTypeCode is wrong  [" + status);
             }

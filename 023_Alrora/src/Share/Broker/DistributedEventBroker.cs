@@ -23,10 +23,10 @@ namespace Alrora.Share.Broker
     {
       // Restriction -1 is passed unchanged to the broker; sender is used both as publisher and as
       // the event sender.
-      eventBroker.Fire(topic, sender, (HandlerRestriction)(-1), sender, args);
+      eventBroker.Fire(topic, sender, (Appccelerate.EventBroker.HandlerRestriction)(-1), sender, args);
     }
 
-    internal Appccelerate.EventBroker.EventBroker Instance => eventBroker;
+    internal Appccelerate.EventBroker.EventBroker EventBroker => eventBroker;
 
     public void Dispose()
     {

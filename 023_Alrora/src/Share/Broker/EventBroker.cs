@@ -34,7 +34,7 @@ namespace Alrora.Share.Broker
 
     public void Fire(string topic, object sender, EventArgs args)
     {
-      eventBroker.Fire(topic, sender, (HandlerRestriction)(-1), sender, args);
+      eventBroker.Fire(topic, sender, (Appccelerate.EventBroker.HandlerRestriction)(-1), sender, args);
     }
 
     public void Dispose()

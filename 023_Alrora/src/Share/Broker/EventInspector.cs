@@ -119,7 +119,7 @@ namespace Alrora.Share.Broker
                 {
                     // Only HandlerType.OnBackground maps to subscriberType; every other value uses
                     // publisherType.
-                    var Subscription = new PropertySubscriptionScanResult(EventSubscriptionAttribute.Topic, method, EventSubscriptionAttribute.HandlerType == Alrora.Core.HandlerType.OnBackground ? this.subscriberType : this.publisherType, EventSubscriptionAttribute.MatcherTypes);
+                    var Subscription = new PropertySubscriptionScanResult(EventSubscriptionAttribute.Topic, method, EventSubscriptionAttribute.HandlerType == Alrora.Core.HandlerType.OnBackgroundThread ? this.subscriberType : this.publisherType, EventSubscriptionAttribute.MatcherTypes);
                     Subscriptions.Add(Subscription);
                 }
             }

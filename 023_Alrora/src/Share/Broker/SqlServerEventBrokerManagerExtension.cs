@@ -95,7 +95,7 @@ namespace Alrora.Share.Broker
         /// <summary>
         /// Value passed to the broker when firing the events received from the database
         /// </summary>
-        private const HandlerRestriction FireHandlerRestriction = (HandlerRestriction)(-1);
+        private const Appccelerate.EventBroker.HandlerRestriction FireHandlerRestriction = (Appccelerate.EventBroker.HandlerRestriction)(-1);
 
         /// <summary>
         /// connection string for communicating with the DB

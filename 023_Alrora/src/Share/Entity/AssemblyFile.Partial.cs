@@ -7,13 +7,12 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using System.Security.Cryptography;
 using Alrora.Core;
-using Alrora.Share.Helpers;
 using Alrora.Share.Logger;
 namespace Alrora.Share.Entity
 {
 	[Serializable]
 	[DataContract(IsReference = true)]
-	public class AssemblyFile : INotifyPropertyChanged, IAttachment {
+	public partial class AssemblyFile : INotifyPropertyChanged, IAttachment {
 
         
 

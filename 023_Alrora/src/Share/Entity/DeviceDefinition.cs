@@ -200,7 +200,6 @@ namespace Alrora.Share.Entity
             }
         }
 
-        public string FileName { get; set; }
 
         /// <summary>
         /// Only flags, UI type, data types and the disabled state are merged here; IsCustomDevice,

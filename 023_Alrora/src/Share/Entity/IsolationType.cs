@@ -7,7 +7,11 @@ namespace Alrora.Share.Entity
     {
         DefaultProcess,
         x86,
-        x64
+        x64,
+        /// <summary>
+        /// Runs in the server process itself, as older versions did.
+        /// </summary>
+        Legacy
     }
 
 }

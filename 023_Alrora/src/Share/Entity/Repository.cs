@@ -4,7 +4,6 @@ using System.Linq;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.Serialization;
-using Alrora.Share.Persistence;
 using System.Xml.Serialization;
 using Alrora.Share.Statistics;
 using System.Collections.Specialized;
@@ -548,7 +547,7 @@ namespace Alrora.Share.Entity
                 // parsing fails, the value stays None and the code is parsed again on each read.
                 // Once the type is cached, a later change to RepositoryTypeCode alone is not
                 // picked up.
-                if (_mRepositoryType == RepositoryType.None)
+                if (_mRepositoryType == RepositoryType.NotSet)
                     Enum.TryParse<RepositoryType>(RepositoryTypeCode, out _mRepositoryType);
                 return _mRepositoryType;
             }
@@ -556,7 +555,7 @@ namespace Alrora.Share.Entity
             {
                 _mRepositoryType = value;
                 // Keeps the stored code in step with the enum. None is stored as null.
-                RepositoryTypeCode = value == RepositoryType.None ? null : value.ToString();
+                RepositoryTypeCode = value == RepositoryType.NotSet ? null : value.ToString();
             }
         }
 

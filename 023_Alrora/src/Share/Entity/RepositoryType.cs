@@ -11,7 +11,8 @@ namespace Alrora.Share.Entity
         NotSet=0,
         Queue =1,
         CNXN  =2,
-        External=3
+        External=3,
+        SqlLocalDb=4
         
     }
 }

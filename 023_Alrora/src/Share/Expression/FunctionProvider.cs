@@ -8,7 +8,6 @@ using System.Xml.XPath;
 using Antlr.Runtime.Tree;
 using Alrora.Core;
 using Alrora.Core.HL7;
-using Alrora.Share.Views;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using System.DirectoryServices.AccountManagement;
@@ -85,7 +84,7 @@ namespace Alrora.Share.Expression
         /// <summary>
         /// Gets or sets the message.
         /// </summary>
-        public IMessage Message { get; set; }
+        public Alrora.Core.IMessage Message { get; set; }
 
         /// <summary>
         /// Gets or sets the message index.
@@ -449,7 +448,7 @@ namespace Alrora.Share.Expression
         {
             switch (tree.Type)
             {
-                case ExpressionEvaluatorParser.Columns:
+                case ExpressionEvaluatorParser.EXPLIST:
                     PreProcess((BaseTree)tree);
                     // Every collected column, not only those from this clause, must have a
                     // positive segment repeat, or the whole query is rejected.
@@ -457,17 +456,17 @@ namespace Alrora.Share.Expression
                     if (invalidColumn != null)
                         throw new InvalidOperationException(string.Format("Invalid column path: {0}", invalidColumn.Path));
                     break;
-                case ExpressionEvaluatorParser.Selectivity:
+                case ExpressionEvaluatorParser.ANY:
                 case ExpressionEvaluatorParser.EOF:
                     // ignore
                     break;
-                case ExpressionEvaluatorParser.Where:
+                case ExpressionEvaluatorParser.WHERE:
                     PreProcessWhere(tree);
                     break;
-                case ExpressionEvaluatorParser.Top:
+                case ExpressionEvaluatorParser.TOP:
                     PreProcessTop(tree);
                     break;
-                case ExpressionEvaluatorParser.Into:
+                case ExpressionEvaluatorParser.INTO:
                     if (tree.ChildCount > 0)
                     {
                         var t = (CommonTree)tree.Children[0];
@@ -477,7 +476,7 @@ namespace Alrora.Share.Expression
                     break;
                 default:
                     // Any clause type not listed above makes the statement invalid.
-                    throw new Exception(string.Format(Localization.Instance.Messages.QueryFilterInvalidTreeNode, tree.Token));
+                    throw new Exception(string.Format("Invalid node {0} in the query.", tree.Token));
             }
         }
 
@@ -487,7 +486,7 @@ namespace Alrora.Share.Expression
             {
                 foreach (CommonTree child in tree.Children)
                 {
-                    if (child.Type == ExpressionEvaluatorParser.AsClause)
+                    if (child.Type == ExpressionEvaluatorParser.AS)
                     {
                         // An AS clause has the expression as its first child and the alias as its
                         // second.
@@ -495,13 +494,13 @@ namespace Alrora.Share.Expression
                         var alias = (CommonTree)child.Children[1];
                         QueryColumn q = new QueryColumn
                         {
-                            Path = expr.Type == ExpressionEvaluatorParser.ExpressionPath ? GetPath(expr) : HL7Path.Empty,
+                            Path = expr.Type == ExpressionEvaluatorParser.HL7PATH ? GetPath(expr) : HL7Path.Empty,
                             Alias = alias.Text.Trim('\''),
                             ExpressionEvaluator = new ExpressionEvaluator((CommonTree)child.Children[0])
                         };
                         result.Columns.Add(q);
                     }
-                    else if (child.Type == ExpressionEvaluatorParser.Star)
+                    else if (child.Type == ExpressionEvaluatorParser.MULT)
                     {
                         // A star column has no evaluator and an empty path, so ExecuteQuery leaves
                         // its Value untouched.
@@ -512,7 +511,7 @@ namespace Alrora.Share.Expression
                         var q = new QueryColumn
                         {
                             ExpressionEvaluator = new ExpressionEvaluator(child),
-                            Path = child.Type == ExpressionEvaluatorParser.ExpressionPath ? GetPath(child) : HL7Path.Empty
+                            Path = child.Type == ExpressionEvaluatorParser.HL7PATH ? GetPath(child) : HL7Path.Empty
                         };
 
                         result.Columns.Add(q);
@@ -541,7 +540,7 @@ namespace Alrora.Share.Expression
             {
                 foreach (CommonTree child in tree.Children)
                 {
-                    if (child.Type == ExpressionEvaluatorParser.NUMERIC)
+                    if (child.Type == ExpressionEvaluatorParser.INTEGER)
                     {
                         // If several numbers appear, the last one wins. int.Parse throws for
                         // values beyond the int range.

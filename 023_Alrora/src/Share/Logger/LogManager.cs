@@ -6,6 +6,11 @@ namespace Alrora.Share.Logger
 {
 	public class LogManager
 	{
+		public static Logger GetLogger( Type type )
+		{
+			return GetLogger( type.FullName );
+		}
+
 		public static Logger GetLogger( String name )
 		{
 			return new Logger( NLog.LogManager.GetLogger( name ) );

@@ -12,7 +12,7 @@ namespace Alrora.Share.Logger
 	/// Wraps an NLog logger, adding event ids, audit properties and in-process subscribers that see
 	/// each event before NLog writes it.
 	/// </summary>
-	public class Logger : ILogger, ILog
+	public class Logger : Alrora.Core.ILogger, ILog
 	{
 		/// <summary>
 		/// Ids below this value are shifted up by it in Write, so 42 becomes 10042 and 0 becomes
@@ -216,6 +216,11 @@ namespace Alrora.Share.Logger
 		{
 			if( IsWarnEnabled )
 				PublishLogEvent( eventId, LogLevel.Warn, message );
+		}
+
+		public void WarnFormat( string format, params object[] args )
+		{
+			WarnFormat( 0, format, args );
 		}
 
 		public void WarnFormat( int eventId, string format, params object[] args )

@@ -1,7 +1,7 @@
 namespace Alrora.Share.Properties {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-    internal class Resources {
+    internal partial class Resources {
         
         private static global::System.Resources.ResourceManager resourceMan;
         

@@ -53,6 +53,7 @@ namespace Alrora.Integrator.Updater
                             s.WhenStarted(tc => tc.Start());
                             s.WhenStopped(tc => tc.Stop());
                         });
+                        x.ApplyCommandLine(options.TopShelfCommand ?? string.Empty);
                         x.RunAsLocalSystem();
                         x.SetDescription("Alrora RemoteAgent Updater Service");
                         x.SetDisplayName("Alrora.Updater");
@@ -126,6 +127,8 @@ namespace Alrora.Integrator.Updater
             {
                 NotifyFilter = NotifyFilters.FileName
             };
+            _updateWatcher.Changed += OnChanged;
+            _updateWatcher.Renamed += OnRenamed;
         }
 
         private void OnChanged(object sender, FileSystemEventArgs e)

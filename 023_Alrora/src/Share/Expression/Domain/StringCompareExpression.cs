@@ -16,7 +16,7 @@ namespace Alrora.Share.Expression.Domain
 			this.pattern = pattern;
 			// A RegEx pattern is always compiled ignoring case, and an invalid pattern throws
 			// here.
-			if (this.Type == StringCompareExpressionType.RegEx)
+			if (this.Type == StringCompareExpressionType.Regex)
 			{
 				this.regex = new Regex(this.pattern, RegexOptions.IgnoreCase);
 			}

@@ -1,0 +1,176 @@
+using System;
+using System.CodeDom.Compiler;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Alrora.Core;
+using Alrora.Core.HL7;
+using Alrora.Share;
+using Alrora.Share.Expression;
+using Alrora.Share.Entity;
+using Microsoft.CSharp;
+using Xunit;
+
+namespace Alrora.Share.Tests
+{
+    public class ShareJobsTests
+    {
+        static ShareJobsTests()
+        {
+            // The resolver's data folders (plugins, temp, ...) go under a test folder.
+            if (AssemblyResolver.RootDirectory == null)
+                AssemblyResolver.RootDirectory = Path.Combine(Path.GetTempPath(), "share-tests-root");
+        }
+
+        private const string AdtMessage =
+            "MSH|^~\\&|SENDER|FAC|RECEIVER|FAC|20240101120000||ADT^A01|MSG0001|P|2.3\r" +
+            "PID|1||12345^^^HOSP||DOE^JOHN||19800101|M\r";
+
+        [Fact]
+        public void ExpressionIsEvaluatedAgainstAnHl7Message()
+        {
+            var resolver = new HL7PathResolver { Resolver = new HL7Message(AdtMessage) };
+
+            var condition = new ExpressionEvaluator("MSH-9.1 = 'ADT' AND PID-5.1 = 'doe' AND PID-8 NOT IN ('F','U')") { IsCondition = true };
+            Assert.Null(condition.ValidationError);
+            Assert.Equal(true, condition.Evaluate(resolver));
+
+            var table = new ExpressionEvaluator("TABLE(PID-8, 'M'->'Male', 'F'->'Female', ?->'Unknown')");
+            Assert.Equal("Male", table.Evaluate(resolver));
+
+            var always = new ExpressionEvaluator { DefaultExpression = "ALWAYS", IsCondition = true };
+            Assert.Equal(true, always.Evaluate(resolver));
+        }
+
+        [Fact]
+        public void MalformedExpressionIsRejected()
+        {
+            var evaluator = new ExpressionEvaluator("PID-5.1 = ");
+
+            Assert.NotNull(evaluator.ValidationError);
+            Assert.Throws<EvaluationException>(() => evaluator.Evaluate(new HL7Message(AdtMessage)));
+        }
+
+        [Fact]
+        public void ChannelIsExportedToAnEldetorFileAndImportedBack()
+        {
+            var plugin = DeviceDefinition.GetDefinition(typeof(NullDevice));
+            var channel = new Channel { ChannelKey = Guid.NewGuid(), Name = "Inbound ADT", Sequence = 3, ConfigurationVersion = 2 };
+            channel.Devices.Add(new Device { DeviceKey = Guid.NewGuid(), ChannelKey = channel.ChannelKey, Sequence = 0, Plugin = plugin, PluginKey = plugin.PluginKey, Name = "Null" });
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".eldetor");
+            try
+            {
+                ImportExport.ExportChannelToFileForBackup(null, channel, file, null).Wait();
+
+                var errors = new StringBuilder();
+                var parsed = ImportExport.ParseZipFile(ref errors, file, null, new System.Collections.Generic.List<Plugin> { plugin }).ToList();
+                using (var zip = Ionic.Zip.ZipFile.Read(file))
+                    Assert.True(parsed.Count == 1, errors + " | " + string.Join(";", zip.EntryFileNames));
+                var imported = parsed[0];
+
+                Assert.Equal(channel.ChannelKey, imported.ChannelKey);
+                Assert.Equal(3, imported.Sequence);
+                var device = imported.Devices.Single();
+                Assert.Equal(channel.Devices[0].DeviceKey, device.DeviceKey);
+                Assert.Equal(typeof(NullDevice).FullName, device.Plugin.PluginClassName);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void MessagesRoundTripThroughMessageFactory()
+        {
+            var factory = MessageFactory.GlobalInstance;
+            factory.RegisterType(typeof(HL7Message), new HL7MessageFactory());
+            factory.RegisterType(typeof(string), new StringMessageFactory());
+
+            Type hl7Type = null;
+            var text = factory.Serialize(new HL7Message(AdtMessage), ref hl7Type);
+            var hl7 = (HL7Message)factory.Deserialize(hl7Type.FullName, text);
+            Assert.Equal("MSG0001", hl7[new HL7Path("MSH-10")]);
+
+            Type stringType = null;
+            var plain = factory.Serialize("hello", ref stringType);
+            Assert.Equal("hello", factory.Deserialize(stringType.FullName, plain));
+        }
+
+        public class Subscriber
+        {
+            public int Received;
+
+            [EventSubscription("topic://ShareTests/Fired")]
+            public void OnFired(object sender, EventArgs e)
+            {
+                Received++;
+            }
+        }
+
+        [Fact]
+        public void EventIsFiredToARegisteredSubscriber()
+        {
+            using (var broker = new Broker.EventBroker())
+            {
+                var subscriber = new Subscriber();
+                broker.Register(subscriber);
+
+                broker.Fire("topic://ShareTests/Fired", this, EventArgs.Empty);
+                broker.Fire("topic://ShareTests/Other", this, EventArgs.Empty);
+
+                Assert.Equal(1, subscriber.Received);
+            }
+        }
+
+        [Fact]
+        public void PluginAssemblyIsLoadedFromAFolder()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "share-plugins-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var assemblyPath = Path.Combine(folder, "SharePluginSample.dll");
+            using (var provider = new CSharpCodeProvider())
+            {
+                var result = provider.CompileAssemblyFromSource(
+                    new CompilerParameters { OutputAssembly = assemblyPath, GenerateInMemory = false },
+                    "namespace SharePluginSample { public class Plugin { public string Name { get { return \"sample\"; } } } }");
+                Assert.False(result.Errors.HasErrors);
+            }
+
+            AssemblyResolver.Instance.AddProbeDirectory(folder, false);
+            var assembly = AssemblyResolver.Instance.Resolve(AssemblyName.GetAssemblyName(assemblyPath));
+
+            Assert.NotNull(assembly);
+            Assert.Equal(Path.GetFullPath(assemblyPath), Path.GetFullPath(assembly.Location));
+            Assert.NotNull(assembly.GetType("SharePluginSample.Plugin"));
+        }
+        [Fact]
+        public void StoredSecretRoundTripsAndIsNotPlainText()
+        {
+            var encrypted = Encryption.SymmetricEncryptData("s3cret password");
+
+            Assert.NotEqual("s3cret password", encrypted);
+            Assert.Equal("s3cret password", Encryption.SymmetricDecryptData(encrypted));
+            Assert.Throws<FormatException>(() => Encryption.SymmetricDecryptData("not base64 !"));
+        }
+
+        [Fact]
+        public void BrokenHl7PathInExpressionIsAValidationError()
+        {
+            var evaluator = new ExpressionEvaluator("PID[2-5 = 'x'");
+
+            Assert.NotNull(evaluator.ValidationError);
+        }
+        [Fact]
+        public void InitializerBindsTheSharedServices()
+        {
+            Initializer.Initialize();
+
+            Assert.IsType<JsonConfigurationSerializer>(Initializer.GetInstance<ISerializationProvider>());
+            Assert.Same(Initializer.GetInstance<ISerializationProvider>(), ServiceProvider.GetInstance<ISerializationProvider>());
+            Assert.Same(MessageFactory.GlobalInstance, Initializer.GetInstance<IMessageFactoryProvider>());
+            Assert.Null(Initializer.TryGetInstance<IZipService>());
+        }
+    }
+}
