@@ -5,6 +5,7 @@ namespace Alrora.License
 		None,
 		Empty,
 		Hardware,
-		User
+		User,
+		Trial
 	};
 }

@@ -89,6 +89,14 @@ namespace Alrora.License
 			}
 		}
 	
+		/// <summary>
+		/// The name of the machine whose hardware key the licence is checked against
+		/// </summary>
+		public static string MachineName
+		{
+			get { return System.Environment.MachineName; }
+		}
+
 		[System.Reflection.Obfuscation(Feature = "msil encryption", Exclude = false)]
 		public static Guid GenerateHardwareKey()
 		{

@@ -4,6 +4,9 @@ namespace Alrora.License
 	{
 		None,
 		Alrora,
-		HL7Spy
+		HL7Spy,
+		Lite,
+		Gemini,
+		ExternalQueue
 	};
 }

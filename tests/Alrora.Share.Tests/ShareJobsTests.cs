@@ -172,5 +172,17 @@ namespace Alrora.Share.Tests
             Assert.Same(MessageFactory.GlobalInstance, Initializer.GetInstance<IMessageFactoryProvider>());
             Assert.Null(Initializer.TryGetInstance<IZipService>());
         }
+        [Fact]
+        public void ChannelEntitiesRoundTripThroughSerialization()
+        {
+            var channel = new Channel { ChannelKey = Guid.NewGuid(), Name = "Entities" };
+            channel.Devices.Add(new Device { DeviceKey = Guid.NewGuid(), Name = "Null", Plugin = new Plugin { PluginClassName = typeof(NullDevice).FullName }, Configuration = "{\"a\":1}" });
+
+            var copy = Serialization.Deserialize<Channel>(Serialization.Serialize(channel));
+
+            Assert.Equal(channel.ChannelKey, copy.ChannelKey);
+            Assert.Equal("{\"a\":1}", copy.Devices.Single().Configuration);
+            Assert.Equal(typeof(NullDevice).FullName, copy.Devices.Single().Plugin.PluginClassName);
+        }
     }
 }

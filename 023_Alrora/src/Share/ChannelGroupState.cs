@@ -90,5 +90,15 @@ namespace Alrora.Share
 
         [DataMember(Order = 27)]
         public byte[] Rowversion { get; set; }
+
+        /// <summary>Copies every reported value of another snapshot of this channel group.</summary>
+        public void UpdateFrom(ChannelGroupState other)
+        {
+            foreach (var property in typeof(ChannelGroupState).GetProperties())
+            {
+                if (property.CanWrite && property.IsDefined(typeof(DataMemberAttribute), false))
+                    property.SetValue(this, property.GetValue(other));
+            }
+        }
     }
 }

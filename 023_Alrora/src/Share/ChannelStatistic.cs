@@ -121,6 +121,22 @@ namespace Alrora.Share
         [DataMember(Order = 37)]
         public byte[] Rowversion { get; set; }
 
+        /// <summary>True when the channel's last state change failed (it holds an error).</summary>
+        public bool StateErrored => !string.IsNullOrEmpty(LastError);
+
+        /// <summary>True for channels flagged as production channels.</summary>
+        public bool IsProductionChannel => (Flags & (int)Entity.ChannelFlags.Production_Channel) != 0;
+
+        /// <summary>Copies every reported value of another snapshot of this channel.</summary>
+        public void UpdateFrom(ChannelStatistic other)
+        {
+            foreach (var property in typeof(ChannelStatistic).GetProperties())
+            {
+                if (property.CanWrite && property.IsDefined(typeof(DataMemberAttribute), false))
+                    property.SetValue(this, property.GetValue(other));
+            }
+        }
+
         /// <summary>
         /// Set when an error-count update reported this channel, so the reset pass leaves it alone.
         /// </summary>

@@ -40,6 +40,12 @@ namespace Alrora.Share
 		[OperationContract]
 		GetChannelResponse GetChannel(GetChannelRequest request);
 
+		/// <summary>
+		/// Restarts an application server of the cluster (routed to it).
+		/// </summary>
+		[OperationContract]
+		void RestartApplicationServer(RestartAppServerRequest request);
+
 		[OperationContract]
 		ChannelDeleteResponse DeleteChannels(ChannelDeleteRequest request);
 

@@ -29,6 +29,9 @@ namespace Alrora.Share
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IChannelService/GetChannel", ReplyAction="http://tempuri.org/IChannelService/GetChannelResponse")]
         System.Threading.Tasks.Task<Alrora.Share.GetChannelResponse> GetChannelAsync(Alrora.Share.GetChannelRequest request);
 
+        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IChannelService/RestartApplicationServer", ReplyAction="http://tempuri.org/IChannelService/RestartApplicationServerResponse")]
+        System.Threading.Tasks.Task RestartApplicationServerAsync(Alrora.Share.RestartAppServerRequest request);
+
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IChannelService/DeleteChannels", ReplyAction="http://tempuri.org/IChannelService/DeleteChannelsResponse")]
         System.Threading.Tasks.Task<Alrora.Share.ChannelDeleteResponse> DeleteChannelsAsync(Alrora.Share.ChannelDeleteRequest request);
 

@@ -725,7 +725,7 @@ namespace Alrora.Share
                     string devicedFilePath = string.Format(@"{0}-{1}", sd.Sequence.ToString(CultureInfo.InvariantCulture).PadLeft(3, '0'), pluginClassName);
                     string modelFilePath = Path.GetDirectoryName(entry.FileName);
 
-                    ZipEntry deviceEntry = zipFile.FirstOrDefault(a => string.Compare(Path.GetDirectoryName(a.FileName), modelFilePath, StringComparison.OrdinalIgnoreCase) == 0 && string.Compare(devicedFilePath, Path.GetFileNameWithoutExtension(a.FileName), StringComparison.OrdinalIgnoreCase) == 0);
+                    ZipEntry deviceEntry = zipFile.FirstOrDefault(a => string.Compare(Path.GetDirectoryName(a.FileName), modelFilePath, StringComparison.OrdinalIgnoreCase) == 0 && (string.Compare(devicedFilePath, Path.GetFileNameWithoutExtension(a.FileName), StringComparison.OrdinalIgnoreCase) == 0 || string.Compare(sd.FileName, Path.GetFileName(a.FileName), StringComparison.OrdinalIgnoreCase) == 0));
                     if (deviceEntry == null)
                     {
                         // A device without a configuration entry is still added, with its

@@ -195,17 +195,39 @@ namespace Alrora.Share
                     var device = devices[i];
                     if (device.DeviceEntity.IsDeleted || device.DeviceEntity.IsPaused)
                         continue;
-                    try
+                    // A failing device is told through OnError; when it asks for a retry, the same
+                    // device gets the message again after the pause it chose, otherwise the message
+                    // stops as an error.
+                    for (var retries = 0; ; retries++)
                     {
-                        if (IsClientChannel || context.IsClientMessageContext)
-                            device.Device.ClientProcessMessage(context);
-                        else
-                            await device.Device.ProcessMessageAsync(context, CancellationToken).ConfigureAwait(false);
-                    }
-                    catch (Exception ex)
-                    {
-                        context.FilterMessage(true, ex.GetExceptionChain(false));
-                        device.OnError(context, new ErrorEventArgs(0, ex));
+                        Exception failure;
+                        try
+                        {
+                            if (IsClientChannel || context.IsClientMessageContext)
+                                device.Device.ClientProcessMessage(context);
+                            else
+                                await device.Device.ProcessMessageAsync(context, CancellationToken).ConfigureAwait(false);
+                            break;
+                        }
+                        catch (Exception ex)
+                        {
+                            failure = ex;
+                        }
+
+                        var args = new ErrorEventArgs(retries, failure);
+                        device.OnError(context, args);
+                        if (args.ShouldRetry && !CancellationToken.IsCancellationRequested)
+                        {
+                            try
+                            {
+                                await Task.Delay(args.SleepTime, CancellationToken).ConfigureAwait(false);
+                                continue;
+                            }
+                            catch (OperationCanceledException)
+                            {
+                            }
+                        }
+                        context.FilterMessage(true, failure.GetExceptionChain(false));
                         break;
                     }
                 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using Alrora.Core;
 using Alrora.Share.Entity;
 
@@ -13,9 +14,57 @@ namespace Alrora.Share
     /// them (an IDevice with DevicePluginAttribute) a DeviceDefinition. Problems are collected in the
     /// result's Errors instead of thrown.
     /// </summary>
-    public static class PluginScanner
+    public class PluginScanner : MarshalByRefObject
     {
         private static readonly Type DeviceInterface = typeof(IDevice);
+        private AssemblyResolverCallback m_ResolveCallback;
+
+        /// <summary>
+        /// In the scanner's application domain, assemblies that do not resolve otherwise are looked
+        /// up through the callback (a path of a cached copy) and loaded from there.
+        /// </summary>
+        public void SetAssemblyResolveCallback(AssemblyResolverCallback callback)
+        {
+            if (m_ResolveCallback == null)
+                AppDomain.CurrentDomain.AssemblyResolve += OnAssemblyResolve;
+            m_ResolveCallback = callback;
+        }
+
+        /// <summary>
+        /// The categories of a plug-in's configuration factory and its device image as PNG bytes
+        /// (null when it has none).
+        /// </summary>
+        public Tuple<string[], byte[]> GetPluginCategoriesAndIcon(string assemblyNameString, string userInterfaceTypeName)
+        {
+            var assembly = Assembly.Load(new AssemblyName(assemblyNameString));
+            var factoryType = assembly.GetType(userInterfaceTypeName, false) ?? Serialization.ResolveType(userInterfaceTypeName);
+            var factory = (IConfigurationFactory)Activator.CreateInstance(factoryType);
+            byte[] icon = null;
+            var image = factory.DeviceImage;
+            if (image != null)
+            {
+                var encoder = new System.Windows.Media.Imaging.PngBitmapEncoder();
+                encoder.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(image));
+                using (var stream = new MemoryStream())
+                {
+                    encoder.Save(stream);
+                    icon = stream.ToArray();
+                }
+            }
+            return Tuple.Create(factory.Categories, icon);
+        }
+
+        public override object InitializeLifetimeService()
+        {
+            // Lives as long as the application domain that hosts it.
+            return null;
+        }
+
+        private Assembly OnAssemblyResolve(object sender, ResolveEventArgs args)
+        {
+            var path = m_ResolveCallback == null ? null : m_ResolveCallback.Resolve(new AssemblyResolveEventArgs(args.Name));
+            return string.IsNullOrEmpty(path) ? null : Assembly.LoadFrom(path);
+        }
 
         /// <param name="assemblyPaths">The assembly files to read.</param>
         /// <param name="includeFileBytes">Whether the AssemblyFiles carry the file contents.</param>
@@ -63,6 +112,11 @@ namespace Alrora.Share
                 }
             }
             return result;
+        }
+
+        public static Task<PluginScannerResult> GetPluginsAsync(List<string> assemblyPaths, bool includeFileBytes = true)
+        {
+            return Task.Run(() => GetPlugins(assemblyPaths, includeFileBytes));
         }
 
         /// <summary>The given assembly names with CodeBase set to where each assembly loads from.</summary>

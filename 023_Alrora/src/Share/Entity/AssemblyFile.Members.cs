@@ -13,6 +13,10 @@ namespace Alrora.Share.Entity
             get { return m_DeviceDefinitions ?? (m_DeviceDefinitions = new List<Plugin>()); }
         }
 
+        /// <summary>The assembly name of the plug-in this file belongs to.</summary>
+        [DataMember]
+        public string PluginAssemblyName { get; set; }
+
         /// <summary>The plug-in class (or assembly) this reference was added for.</summary>
         [DataMember]
         public string DeviceDefinitionPluginClassName { get; set; }

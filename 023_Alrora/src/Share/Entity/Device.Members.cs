@@ -92,6 +92,72 @@ namespace Alrora.Share.Entity
 
         public DeviceDefinition DeviceDefinition => Plugin as DeviceDefinition;
 
+        // Held as object so the class loads where WPF is absent (the server under Mono).
+        [NonSerialized]
+        private object m_DeviceUi;
+        private int? m_MessageRetentionInDays;
+
+        /// <summary>The device's configuration UI, once loaded by the client.</summary>
+
+        /// <summary>
+        /// The device's configuration UI (a FrameworkElement), once loaded by the client. Typed
+        /// object so that entities load and serialize where WPF is absent (the server under Mono).
+        /// </summary>
+        public object DeviceUi
+        {
+            get { return m_DeviceUi; }
+            set
+            {
+                if (m_DeviceUi == value) return;
+                m_DeviceUi = value;
+                OnPropertyChanged("DeviceUi");
+            }
+        }
+
+        /// <summary>How long the queue keeps this device's messages; null for the queue's default.</summary>
+        [DataMember]
+        public int? MessageRetentionInDays
+        {
+            get { return m_MessageRetentionInDays; }
+            set
+            {
+                if (m_MessageRetentionInDays == value) return;
+                m_MessageRetentionInDays = value;
+                OnPropertyChanged("MessageRetentionInDays");
+            }
+        }
+
+        /// <summary>True for devices that pass messages on without processing them (plug-in flag NonProcessingDevice).</summary>
+        public bool IsNonProcessingDevice
+        {
+            get { return Plugin != null && (((DeviceDefinitionFlags)Plugin.Flags) & DeviceDefinitionFlags.NonProcessingDevice) != 0; }
+        }
+
+        /// <summary>A device slot with no plug-in chosen yet.</summary>
+        public bool IsPlaceHolder
+        {
+            get { return Plugin == null && PluginKey == Guid.Empty; }
+        }
+
+        /// <summary>When the device was created and last changed (UTC times).</summary>
+        public string DeviceInfo
+        {
+            get { return string.Format("Created {0:yyyy-MM-dd HH:mm:ss}, modified {1:yyyy-MM-dd HH:mm:ss}, configuration version {2} of {3:yyyy-MM-dd HH:mm:ss}", CreatedDateTime, ModifiedDateTime, ConfigurationVersion, ConfigurationModifiedDateTime); }
+        }
+
+        /// <summary>Forgets the found event topics, so FindDeviceEventTopics reads them again.</summary>
+        public void ResetEventTopics()
+        {
+            EventTopics.Clear();
+        }
+
+        /// <summary>Clears the device's own name, so it shows its plug-in's name again.</summary>
+        public void ResetName()
+        {
+            Name = null;
+            OnPropertyChanged("DeviceDisplayName");
+        }
+
         private const string QueueDevicePluginClassName = "Alrora.SystemDevice.QueueDevice.QueueDevice";
 
         /// <summary>True for the channel's queue devices (the system queue device plug-in).</summary>
@@ -110,7 +176,7 @@ namespace Alrora.Share.Entity
         /// Creates the configuration factory named by the plug-in (its UserInterfaceTypeName); null
         /// when there is no plug-in or the type cannot be found.
         /// </summary>
-        public IConfigurationFactory CreateConfigurationFactory(Plugin plugin)
+        public IConfigurationFactory CreateConfigurationFactory(Plugin plugin = null)
         {
             plugin = plugin ?? Plugin;
             if (plugin == null || string.IsNullOrEmpty(plugin.UserInterfaceTypeName))

@@ -50,66 +50,6 @@ namespace Alrora.Share.Entity
             }
         }
 
-        [DataMember]
-        public int Flags
-        {
-            get { return _flags; }
-            set
-            {
-                if (value == _flags) return;
-                _flags = value;
-                OnPropertyChanged("Flags");
-            }
-        }
-
-        [DataMember]
-        public bool IsDisabled
-        {
-            get { return _isDisabled; }
-            set
-            {
-                if (value == _isDisabled) return;
-                _isDisabled = value;
-                OnPropertyChanged("IsDisabled");
-            }
-        }
-
-        [DataMember]
-        public string UserInterfaceTypeName
-        {
-            get { return _userInterfaceTypeName; }
-            set
-            {
-                if (value == _userInterfaceTypeName) return;
-                _userInterfaceTypeName = value;
-                OnPropertyChanged("UserInterfaceTypeName");
-            }
-        }
-
-        [DataMember]
-        public string InDataTypeName
-        {
-            get { return _inDataTypeName; }
-            set
-            {
-                if (value == _inDataTypeName) return;
-                _inDataTypeName = value;
-                OnPropertyChanged("InDataTypeName");
-            }
-        }
-
-        [DataMember]
-        public string OutDataTypeName
-        {
-            get { return _outDataTypeName; }
-            set
-            {
-                if (value == _outDataTypeName) return;
-                _outDataTypeName = value;
-                OnPropertyChanged("OutDataTypeName");
-            }
-        }
-
         /// <summary>
         /// Virtual so a subclass can override it; replacing the collection raises one Devices
         /// change, but adding or removing items only raises the collection's own events.
@@ -199,7 +139,6 @@ namespace Alrora.Share.Entity
                 OnPropertyChanged("Factory");
             }
         }
-
 
         /// <summary>
         /// Only flags, UI type, data types and the disabled state are merged here; IsCustomDevice,
@@ -317,12 +256,6 @@ namespace Alrora.Share.Entity
         // ReSharper disable once InconsistentNaming
         private static readonly string m_IDeviceType = typeof(IDevice).FullName;
         private bool _isCustomDevice;
-        private int _flags;
-        private bool _isDisabled;
-
-        private string _userInterfaceTypeName;
-        private string _inDataTypeName;
-        private string _outDataTypeName;
 
         private IConfigurationFactory m_Factory;
         private AssemblyFile m_AssemblyFile;

@@ -6,6 +6,18 @@ namespace Alrora.Share.Entity
     {
         private string m_OriginalData;
 
+        /// <summary>True while the note has not been stored yet.</summary>
+        public bool IsNew
+        {
+            get { return CreatedDateTime == default(System.DateTime); }
+        }
+
+        /// <summary>True while an edit changed the text.</summary>
+        public bool IsDirty
+        {
+            get { return m_OriginalData != null && m_OriginalData != Data; }
+        }
+
         public void BeginEdit()
         {
             m_OriginalData = Data;

@@ -13,6 +13,51 @@ namespace Alrora.Share.Entity
         private bool m_IsImporting;
         private bool m_IsAssemblyFilePaneExpanded;
         private string m_UsedBy;
+        private bool m_IsChecked;
+        // Held as object so the class loads where WPF is absent (the server under Mono).
+        [NonSerialized]
+        private object m_DeviceImage;
+
+        /// <summary>Whether the plug-in is ticked in an import list.</summary>
+        public bool IsChecked
+        {
+            get { return m_IsChecked; }
+            set
+            {
+                if (m_IsChecked == value) return;
+                m_IsChecked = value;
+                OnPropertyChanged("IsChecked");
+            }
+        }
+
+        /// <summary>The icon shown for the plug-in in the device palette.</summary>
+
+        /// <summary>
+        /// The icon shown for the plug-in in the device palette (a BitmapImage). Typed object so
+        /// that entities load and serialize where WPF is absent (the server under Mono).
+        /// </summary>
+        public object DeviceImage
+        {
+            get { return m_DeviceImage; }
+            set
+            {
+                if (m_DeviceImage == value) return;
+                m_DeviceImage = value;
+                OnPropertyChanged("DeviceImage");
+            }
+        }
+
+        public DeviceDefinitionFlags DeviceDefinitionFlags
+        {
+            get { return (DeviceDefinitionFlags)Flags; }
+            set { Flags = (int)value; }
+        }
+
+        /// <summary>A new instance of the plug-in's configuration factory (its UserInterfaceTypeName); null when it cannot be created.</summary>
+        public IConfigurationFactory CreatePluginDeviceConfigurationFactory()
+        {
+            return new Device { Plugin = this }.CreateConfigurationFactory(this);
+        }
 
         /// <summary>The assembly file the plug-in was scanned from.</summary>
         public string FileName { get; set; }

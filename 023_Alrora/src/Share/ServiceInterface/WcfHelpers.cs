@@ -255,7 +255,7 @@ namespace Alrora.Share.ServiceInterface
             switch (messageCredentialType)
             {
                 case MessageCredentialType.Windows:
-                    serviceHost.Credentials.ServiceCertificate.SetCertificate(StoreLocation.LocalMachine, StoreName.My, X509FindType.FindByIssuerDistinguishedName, $"CN={Environment.MachineName}");
+                    serviceHost.Credentials.ServiceCertificate.SetCertificate(StoreLocation.LocalMachine, StoreName.My, X509FindType.FindByIssuerDistinguishedName, "CN=AlroraV14");
                     if (serviceAuthorizationManager == null)
                         throw new Exception("Service authorization manager cannot be null.");
                     serviceHost.Authorization.ServiceAuthorizationManager = serviceAuthorizationManager;
