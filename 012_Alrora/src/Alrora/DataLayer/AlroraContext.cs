@@ -324,7 +324,7 @@ namespace Alrora.DataLayer
                 Database.Log = s => Logger.Trace(s);
         }
 
-        private static EntityConnectionStringBuilder GetEntityConnectionStringBuilder(string providerConnectionString)
+        internal static EntityConnectionStringBuilder GetEntityConnectionStringBuilder(string providerConnectionString)
         {
             // The metadata names the model resources in this assembly, and the provider is fixed
             // to SqlClient whatever the given connection string.

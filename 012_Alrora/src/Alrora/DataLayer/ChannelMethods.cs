@@ -22,7 +22,7 @@ namespace Alrora.DataLayer
 {
 	public class ChannelMethods
 	{
-		private readonly ILicenseInfoProvider m_LicenseInfoProvider;
+		private ILicenseInfoProvider m_LicenseInfoProvider => Initializer.TryGetInstance<ILicenseInfoProvider>();
 
 		private const string m_AssemblyTableNullCompressedBytes = "SELECT a.AssemblyFileKey, a.Name, a.AssemblyVersion, a.AssemblyNameString, a.FileVersion, a.BuildDateTime, a.IsDevice, a.ProductName, a.CompanyName, a.Comments, a.CompressionTypeCode, null as CompressedFileBytes, a.CompressedSize, a.UncompressedSize, a.Rowversion, a.CreatedDateTime FROM AssemblyFile a";
 
@@ -32,7 +32,9 @@ namespace Alrora.DataLayer
 		{
 			Added,
 			Updated,
-			Error
+			Error,
+			NotSaved = Error,
+			CanceledDueToExisting
 		}
 
 		#region ChannelAndDeviceEvents Class
@@ -49,9 +51,14 @@ namespace Alrora.DataLayer
 
 		#region Instance Management
 
-		private static readonly ILogger Logger = Log.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+		private static readonly ILogger Logger = Alrora.Share.Logger.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
 		public static readonly ChannelMethods Instance = new ChannelMethods();
+
+		private ChannelMethods()
+		{
+			m_UpdateDeviceStatusTimer = new Timer(OnUpdateDeviceStatusTimeout, null, Timeout.Infinite, Timeout.Infinite);
+		}
 
 		public string ProviderConnectionString { get { return AlroraContext.DefaultProviderConnectionString; } }
 
@@ -571,7 +578,7 @@ namespace Alrora.DataLayer
 				var summary = string.Format("Channel {0} Updated {1}", channel.Name, changes.SummarizeChanges(false, "Name"));
 				
 				Logger.Debug(string.Format("{0} - {1}", user, summary));
-				Logger.Audit(user, string.Empty, EventSeverity.Information, summary);
+				Logger.Audit(user, string.Empty, EventSeverity.Info, summary);
 			}
 			catch (Exception e)
 			{
@@ -992,6 +999,21 @@ WHERE c.ActualStateTypeCode != 'Stopped' AND g.ApplicationServerKey = {0}",
 			}
 		}
 
+		/// <summary>
+		/// The assemblies of the plugin held in the named assembly (its newest undeleted row);
+		/// empty when no plugin comes from that assembly.
+		/// </summary>
+		public IList<AssemblyFile> GetPluginAssemblyFiles(string assemblyNameString, bool includeFileBytes)
+		{
+			Guid? pluginKey;
+			using (var context = new AlroraContext())
+			{
+				pluginKey = context.Plugins.Where(p => p.AssemblyNameString == assemblyNameString && !p.IsDeleted)
+					.OrderByDescending(p => p.CreatedDateTime).Select(p => (Guid?)p.PluginKey).FirstOrDefault();
+			}
+			return pluginKey == null ? new List<AssemblyFile>() : PluginMethods.Instance.GetPluginAssemblyFiles(pluginKey.Value, includeFileBytes);
+		}
+
 		private List<AssemblyFile> GetDeviceAssemblyFilesNoData(AlroraContext context, Guid deviceKey)
 		{
 			// The shared SELECT returns null for CompressedFileBytes, so file metadata is loaded
@@ -1364,6 +1386,17 @@ WHERE d.DeviceKey = {0}", deviceKey).ToList();
 			}
 		}
 		#endregion
+
+		/// <summary>
+		/// Clears the statuses devices left from an earlier run.
+		/// </summary>
+		public void ResetDeviceStatus()
+		{
+			using (var context = new AlroraContext())
+			{
+				context.Database.ExecuteSqlCommand("UPDATE Device SET Status = NULL WHERE Status IS NOT NULL");
+			}
+		}
 
 		#region LaunchStatus
 		// Specifies that Service has been told to shutdown, so do not restart Device Update Timer
@@ -2116,7 +2149,7 @@ WHERE d.DeviceKey = {0}", deviceKey).ToList();
 					{
 						ChannelKey = r.GetGuid(r.GetOrdinal("ChannelKey")),
 						ExecutionGroupKey = r.GetGuid(r.GetOrdinal("ExecutionGroupKey")),
-						ActualState = (ChannelState)Enum.Parse(typeof(ChannelState), r.GetString(r.GetOrdinal("ActualStateTypeCode"))),
+						ActualStateTypeCode = r.GetString(r.GetOrdinal("ActualStateTypeCode")),
 						MessageCount = r["MessageCount"] as long? ?? -1,
 						InProcessCount = r["InProcessCount"] as long? ?? -1,
 						CacheCountOverride = r["CacheCountOverride"] as int? ?? -1,
@@ -2181,19 +2214,19 @@ WHERE d.DeviceKey = {0}", deviceKey).ToList();
 		readonly static Materializer<RepositoryInfo> m_DatabaseStatusMaterializer = Materializer
 					.CreateMaterializer<RepositoryInfo>(r => new RepositoryInfo
 					{
-						RepositoryName = r.GetString(r.GetOrdinal("Catalog")),
-						RepositoryDataSource = r.GetString(r.GetOrdinal("DataSource")),
-						SqlServerVersion = r.GetString(r.GetOrdinal("ProductVersion")),
-						SqlServerEdition = r.GetString(r.GetOrdinal("Edition")),
-						SqlServerStatus = r.GetString(r.GetOrdinal("Status")),
-						RecoveryModel = r.GetString(r.GetOrdinal("Recovery")),
+						Catalog = r.GetString(r.GetOrdinal("Catalog")),
+						DataSource = r.GetString(r.GetOrdinal("DataSource")),
+						ProductVersion = r.GetString(r.GetOrdinal("ProductVersion")),
+						Edition = r.GetString(r.GetOrdinal("Edition")),
+						Status = r.GetString(r.GetOrdinal("Status")),
+						Recovery = r.GetString(r.GetOrdinal("Recovery")),
 						MessageCount = r.GetInt32(r.GetOrdinal("MessageCount"))
 					});
 
 		readonly static Materializer<DatabaseFileInfo> m_DatabaseFileInfoMaterializer = Materializer
 					.CreateMaterializer<DatabaseFileInfo>(r => new DatabaseFileInfo
 					{
-						Name = r.GetString(r.GetOrdinal("LogicalName")),
+						LogicalName = r.GetString(r.GetOrdinal("LogicalName")),
 						PhysicalName = r.GetString(r.GetOrdinal("PhysicalName")),
 						SizeInMB = r.GetInt32(r.GetOrdinal("SizeInMB")),
 						UsedSizeInMB = r.GetInt32(r.GetOrdinal("UsedSizeInMB"))
@@ -2498,7 +2531,7 @@ SELECT * FROM ApplicationServerStatusView WITH(NOLOCK) WHERE IsDisabled = 0 AND 
 
 			if (channels.Count > 0)
 			{
-				ImportExport.ImportChannels(eldetorZipFile, string.Empty, channels, plugins, service, canUpdate).Wait();
+				ImportExport.ImportChannels(eldetorZipFile, string.Empty, channels, plugins, service, false, canUpdate, false).Wait();
 				Logger.InfoFormat("Imported channels: {0}. {1}", channels.Select(c => c.Name).Stringify(", "), log);
 			}
 			return channels;

@@ -15,6 +15,35 @@ namespace Alrora.DataLayer
         #region Fields/Properties
         static readonly Materializer<EventHistory> m_MessageAndMessageDataMaterializer2;
         static readonly Materializer<EventHistory> m_MessageAndMessageDataMaterializer;
+
+        /// <summary>
+        /// Both shapers read the event columns by name; the summary one also reads eventCount.
+        /// </summary>
+        static EventMethods()
+        {
+            m_MessageAndMessageDataMaterializer = Materializer.CreateMaterializer(ReadEventHistory);
+            m_MessageAndMessageDataMaterializer2 = Materializer.CreateMaterializer(r =>
+            {
+                EventHistory e = ReadEventHistory(r);
+                e.EventCount = r.GetInt32(r.GetOrdinal("eventCount"));
+                return e;
+            });
+        }
+
+        private static EventHistory ReadEventHistory(System.Data.IDataRecord r)
+        {
+            return new EventHistory
+            {
+                EventHistoryId = r.GetInt32(r.GetOrdinal("EventHistoryId")),
+                ApplicationServerKey = r["ApplicationServerKey"] as Guid?,
+                ChannelKey = r["ChannelKey"] as Guid?,
+                DeviceKey = r["DeviceKey"] as Guid?,
+                EventId = r.GetInt32(r.GetOrdinal("EventId")),
+                EventSeverityId = r.GetInt32(r.GetOrdinal("EventSeverityId")),
+                Event = r["Event"] as string,
+                CreatedDateTime = r.GetDateTime(r.GetOrdinal("CreatedDateTime"))
+            };
+        }
         #endregion
 
 

@@ -25,7 +25,7 @@ namespace Alrora.Queue
     /// </summary>
     public class DatabaseMigrator : MarshalByRefObject
     {
-        public static ILog Logger;
+        public static log4net.ILog Logger;
 
         public DatabaseMigrator()
         {

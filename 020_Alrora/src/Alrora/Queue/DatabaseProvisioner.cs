@@ -91,21 +91,8 @@ namespace Alrora.Queue
 
                 if (logPath == null)
                     logPath = databasePath;
-                
-                // {0} is the bracketed database name, {1} to {3} are the data, index and log
-                // folders, and {4} is the name inside a string literal. The IF NOT EXISTS repeats
-                // the earlier check, so a database created in between is left alone.
-                var commandLineBuilder = new StringBuilder(@"IF NOT EXISTS (SELECT name FROM sys.databases WHERE name = N'{4}')CREATE DATABASE [{0}] ON PRIMARY
-(NAME = [{0}], FILENAME = '{1}\{4}.mdf' , SIZE = 50MB , MAXSIZE = UNLIMITED, FILEGROWTH = 100MB )
-");
-                if (hasIndexFileGroup)
-                    commandLineBuilder.Append(@", FILEGROUP [INDEX]
-(NAME = [{0}_Index], FILENAME = '{2}\{4}_Index.ndf' , SIZE = 50MB , MAXSIZE = UNLIMITED, FILEGROWTH = 100MB )
-");
 
-                commandLineBuilder.Append(@"LOG ON(NAME = [{0}_log], FILENAME = '{3}\{4}_log.ldf' , SIZE = 20MB , MAXSIZE = UNLIMITED , FILEGROWTH = 10%)");
-                
-                using (var command = new SqlCommand(string.Format(commandLineBuilder.ToString(), EscapeIdentifier(catalogName), EscapeLiteral(databasePath), EscapeLiteral(indexPath), EscapeLiteral(logPath), EscapeLiteral(catalogName)), sqlConnection))
+                using (var command = new SqlCommand(BuildCreateDatabaseCommand(catalogName, hasIndexFileGroup, databasePath, indexPath, logPath), sqlConnection))
                 {
                     command.ExecuteNonQuery();
                 }
@@ -117,6 +104,25 @@ namespace Alrora.Queue
                 return true;
             }
         }
+
+        internal static string BuildCreateDatabaseCommand(string catalogName, bool hasIndexFileGroup, string databasePath, string indexPath, string logPath)
+        {
+            // {0} is the bracketed database name, {1} to {3} are the data, index and log
+            // folders, and {4} is the name inside a string literal. The IF NOT EXISTS repeats
+            // the earlier check, so a database created in between is left alone.
+            var commandLineBuilder = new StringBuilder(@"IF NOT EXISTS (SELECT name FROM sys.databases WHERE name = N'{4}')CREATE DATABASE [{0}] ON PRIMARY
+(NAME = [{0}], FILENAME = '{1}\{4}.mdf' , SIZE = 50MB , MAXSIZE = UNLIMITED, FILEGROWTH = 100MB )
+");
+            if (hasIndexFileGroup)
+                commandLineBuilder.Append(@", FILEGROUP [INDEX]
+(NAME = [{0}_Index], FILENAME = '{2}\{4}_Index.ndf' , SIZE = 50MB , MAXSIZE = UNLIMITED, FILEGROWTH = 100MB )
+");
+
+            commandLineBuilder.Append(@"LOG ON(NAME = [{0}_log], FILENAME = '{3}\{4}_log.ldf' , SIZE = 20MB , MAXSIZE = UNLIMITED , FILEGROWTH = 10%)");
+
+            return string.Format(commandLineBuilder.ToString(), EscapeIdentifier(catalogName), EscapeLiteral(databasePath), EscapeLiteral(indexPath), EscapeLiteral(logPath), EscapeLiteral(catalogName));
+        }
+
         public void DropDatabase(string catalogName)
         {
             using (var sqlConnection = new SqlConnection(m_ConnectionString))

@@ -10,6 +10,7 @@ using Alrora.Share.Logger;
 
 namespace Alrora.Queue
 {
+    [DbConfigurationType(typeof(Alrora.DataLayer.AlroraContextConfiguration))]
     public class QueueContext : DbContext
     {
         private static readonly ILogger Logger = LogManager.GetLogger("QueueContext");

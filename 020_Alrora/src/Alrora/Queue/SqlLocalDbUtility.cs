@@ -198,7 +198,7 @@ namespace Alrora.Queue
 
             // The statements run as the given account, which needs rights to create logins and
             // assign roles.
-            using (Impersonation.LogonUser(account.Domain, account.UserWithoutDomain, account.PlainTextPassword, LogonType.Interactive))
+            using (LogonUtility.ImpersonateUser(account.FullAccountName, account.PlainTextPassword, LogonUtility.LogonTypes.LOGON32_LOGON_INTERACTIVE))
             {
                 using (var connection = instance.CreateConnection())
                 {
