@@ -19,6 +19,8 @@ using Alrora.Integrator.Entity;
 using Alrora.Queue.Entity;
 using Alrora.Share;
 using Alrora.Share.Logger;
+using SaveChannelRequest = Alrora.Integrator.Common.SaveChannelRequest;
+using SaveChannelResponse = Alrora.Integrator.Common.SaveChannelResponse;
 
 namespace Alrora.Integrator.ChannelRunner
 {
@@ -509,13 +511,13 @@ namespace Alrora.Integrator.ChannelRunner
 		{
 			ChannelHolder channelHolder = channelHolderKp.Value;
 
-			if(channelHolder.RequestedState == ChannelState.None && channelHolder.ActualState != ChannelState.None)
+			if(channelHolder.RequestedState == ChannelState.Stopped && channelHolder.ActualState != ChannelState.Stopped)
 			{
 				StopChannel( channelHolder );
 				return;
 			}
 
-			if(channelHolder.RequestedState == ChannelState.Started && channelHolder.ActualState != ChannelState.Started)
+			if(channelHolder.RequestedState == ChannelState.Running && channelHolder.ActualState != ChannelState.Running)
 			{
 				StartChannel( channelHolder );
 				return;
@@ -530,7 +532,7 @@ namespace Alrora.Integrator.ChannelRunner
 		/// <param name="channelHolder">The Channel holder instance.</param>
 		private void AddChannel( ChannelHolder channelHolder )
 		{
-			channelHolder.ActualState = ChannelState.None;
+			channelHolder.ActualState = ChannelState.Stopped;
 			_holder.AddOrUpdate( channelHolder.ChannelEntity.ChannelKey, channelHolder, ( key, existing ) =>
 			{
 				StopChannel( existing );
@@ -548,7 +550,7 @@ namespace Alrora.Integrator.ChannelRunner
 			GetChannelFromDataCenterResponse response = await _remoteAgentConnection.GetChannelFromDataCenterAsync( new GetChannelFromDataCenterRequest( channelKey ) );
 
 			// Make sure we are to start...
-			response.Channel.RequestedState = ChannelState.Started;
+			response.Channel.RequestedState = ChannelState.Running;
 			_channelLoader.UpdateChannelFile( response.Channel );
 
 			// For memory efficiency we don't want to save the configuration.
@@ -578,7 +580,7 @@ namespace Alrora.Integrator.ChannelRunner
 				logger.ErrorFormat( 5658, "Error starting channel {0} ({1}). {2}", channelHolder.ChannelEntity.ChannelName, channelHolder.ChannelEntity.ChannelKey, ex.GetExceptionChain() );
 			}
 
-			channelHolder.ActualState = ChannelState.None;
+			channelHolder.ActualState = ChannelState.Stopped;
 			_crStatsManager.UpdateChannelRun( channelHolder.ChannelEntity.ChannelKey, channelHolder.RequestedState, channelHolder.ActualState );
 		}
 
@@ -592,13 +594,13 @@ namespace Alrora.Integrator.ChannelRunner
 			{
 				try
 				{
-					channelHolder.RequestedState = ChannelState.Started;
+					channelHolder.RequestedState = ChannelState.Running;
 					channelHolder.Channel.Start();
-					channelHolder.ActualState = ChannelState.Started;
+					channelHolder.ActualState = ChannelState.Running;
 				}
 				catch(Exception ex)
 				{
-					channelHolder.ActualState = ChannelState.None;
+					channelHolder.ActualState = ChannelState.Stopped;
 
 					if(channelHolder.Channel != null)
 					{
@@ -705,7 +707,7 @@ namespace Alrora.Integrator.ChannelRunner
 				holder.RequestedState = request.Channel.RequestedState;
 
 				// Stop the channel...
-				if(holder.ActualState != ChannelState.None)
+				if(holder.ActualState != ChannelState.Stopped)
 					StopChannel( holder );
 
 				// A deleted channel is not restarted...

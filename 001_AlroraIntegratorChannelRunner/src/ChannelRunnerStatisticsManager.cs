@@ -170,7 +170,7 @@ namespace Alrora.Integrator.ChannelRunner
       }
     }
 
-    public void SetStatistics(PushStatusRequest statRequest, int batchLookback, out int packCount)
+    public void GetStatistics(PushStatusRequest statRequest, int batchLookback, out int packCount)
     {
       List<RemoteAgentChannelStatistic> statistics;
       List<Entity.AlertDto> alerts;
@@ -195,6 +195,45 @@ namespace Alrora.Integrator.ChannelRunner
 
       _remoteAgentStatistics.Alerts = alerts;
       statRequest.SetStatistics(_remoteAgentStatistics);
+    }
+
+    /// <summary>
+    /// A channel starts running the given configuration.
+    /// </summary>
+    public void BeginChannelRun(Guid channelKey, Guid channelConfigurationKey)
+    {
+      SetChannelVersion(channelKey, channelConfigurationKey);
+    }
+
+    public void UpdateChannelRun(Guid channelKey, ChannelState requestedState, ChannelState actualState)
+    {
+      SetState(channelKey, requestedState, actualState);
+    }
+
+    /// <summary>
+    /// A deleted channel is no longer reported.
+    /// </summary>
+    public void EndChannelRun(Guid channelKey)
+    {
+      RemoveChannel(channelKey);
+    }
+
+    public void StateChanged(Guid channelGuid, ChannelState sourceChannelState, ChannelState targetChannelState)
+    {
+      SetState(channelGuid, GetHolder(channelGuid).Statistic.RequestedState, targetChannelState);
+    }
+
+    /// <summary>
+    /// A batch pulled into the channel counts as queued, a batch pushed out of it as processed.
+    /// </summary>
+    public void PayloadPulled(Guid channelGuid, int batchId, DateTime pulledDate)
+    {
+      SetQueued(channelGuid, GetHolder(channelGuid).Statistic.Queued + 1, pulledDate);
+    }
+
+    public void PayloadPushed(Guid channelGuid, int batchId, DateTime pushedDate)
+    {
+      SetProcessed(channelGuid, GetHolder(channelGuid).Statistic.Processed + 1, pushedDate);
     }
 
     private class StatisticsHolder

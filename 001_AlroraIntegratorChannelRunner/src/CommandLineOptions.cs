@@ -85,7 +85,11 @@ namespace Alrora.Integrator.ChannelRunner
     public bool DisplayHelp
     {
       get { return _displayHelp; }
-      private set { _displayHelp = value; }
+      private set
+      {
+        OptionCount++;
+        _displayHelp = value;
+      }
     }
 
     #endregion

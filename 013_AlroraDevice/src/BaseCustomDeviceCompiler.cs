@@ -12,7 +12,6 @@ namespace Alrora.Device
     using Alrora.Core;
     using Alrora.Share;
     using Alrora.Share.Entity;
-    using Alrora.Share.Extensions;
     using Alrora.Share.Logger;
 
     [SuppressMessage("Microsoft.Design", "CA1014:MarkAssembliesWithClsCompliant")]
@@ -90,6 +89,7 @@ namespace Alrora.Device
 
         public CreationType GetOrCreateBaseCustomDevice<T>(out T baseCustomDevice, IMessageChannelDevice imessageChannel) where T : class, IBaseCustomCode
         {
+            var creationType = CreationType.CachedAssembly;
             lock (this.m_CompileLock)
             {
                 // A cast failure here throws if the cached instance was built for a different T.
@@ -98,7 +98,7 @@ namespace Alrora.Device
                 // templates, references and broker registration are not refreshed.
                 if (baseCustomDevice != null && !this.HasCodeChanged)
                 {
-                    return CreationType.CachedType;
+                    return CreationType.CachedObject;
                 }
 
                 if (this.DirectoryKey == Guid.Empty)
@@ -118,7 +118,6 @@ namespace Alrora.Device
 
                 
                 var messageChannel = (MessageChannelDevice) imessageChannel;
-                var creationType = CreationType.CachedAssembly;
 
                 // The cached assembly is tried first; any failure to load or cast it falls through
                 // to a full compile.
@@ -174,7 +173,7 @@ namespace Alrora.Device
             // Runs outside the lock. Only if breakpoints were marked within the last five minutes
             // on a debug build does it wait, up to five one-second polls, for a debugger to
             // attach, stopping early once one is attached.
-            if (m_Configuration.BuildType == EBuildType.Debug && DateTime.UtcNow.Subtract(m_Configuration.HasBreakpointsStamp).TotalMinutes < 5)
+            if (m_Configuration.BuildType == BuildType.Debug && DateTime.UtcNow.Subtract(m_Configuration.HasBreakpointsStamp).TotalMinutes < 5)
             {
                 // Prefere 'Visual Studio' (i.e. not 'Just In Time') debugger (assume it's installed if debugging is on)
                 //  in order to ensure that Breakpoints are hit, sometimes the JIT debugger doesn't start in time.

@@ -198,6 +198,12 @@ namespace Alrora.Device
             set { isTemplate = value; }
         }
 
+        /// <summary>A code file the user writes: not generated, not a template, service or entity file.</summary>
+        public bool IsUserCode
+        {
+            get { return !IsInternal && !IsTransient && !IsTemplate && !IsServiceCode && !IsEntity; }
+        }
+
         [DataMember]
         public bool IsEnabled
         {

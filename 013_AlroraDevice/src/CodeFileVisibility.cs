@@ -7,8 +7,6 @@ using System.Windows.Data;
 using ActiproSoftware.Text.Languages.CSharp;
 using ActiproSoftware.Text.Languages.CSharp.Implementation;
 using ActiproSoftware.Text.Languages.DotNet;
-using ActiproSoftware.Text.Languages.VisualBasic;
-using ActiproSoftware.Text.Languages.VisualBasic.Implementation;
 using ActiproSoftware.Text.Languages.Xml.Implementation;
 using ActiproSoftware.Text.Utility;
 using ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt;

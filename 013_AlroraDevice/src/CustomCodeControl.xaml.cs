@@ -19,7 +19,6 @@ using Alrora.Core.HL7;
 using Alrora.MessageViewers;
 using Alrora.Share;
 using Alrora.Share.Entity;
-using Alrora.Share.View;
 using Antlr.Runtime;
 
 namespace Alrora.Device
@@ -64,10 +63,10 @@ namespace Alrora.Device
             SubscribeToSessionAdding();
         }
 
-        public CustomCodeControl(CustomCodeControlViewModel vm)
+        public CustomCodeControl(CustomCodeControlViewModel viewModel)
             : this()
         {
-            DataContext = _vm = vm;
+            DataContext = _vm = viewModel;
 
             //fix null-related context menu problem in references treeview
             Loaded += (c,e) => _vm.OwnerWindow = WPFHelpers.GetParentOfType(this, typeof(Window), false) as Window;
@@ -157,7 +156,7 @@ namespace Alrora.Device
                 _vm.EditorDocument.CodeFile.IsLocked = false;
                 return;
             }
-            MessageDialog.Show("Incorrect password.", "Unlock Document", true);
+            MessageDialog.Show("Incorrect password.", "Unlock Document", true, MessageDialogStyle.Ok);
         }
 
         private void OnSearchKeyDown(object sender, KeyEventArgs e)

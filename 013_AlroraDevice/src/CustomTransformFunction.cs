@@ -373,7 +373,7 @@ namespace Alrora.Device
             return tb;
         }
 
-        public TextBlock SignatureControl
+        public object SignatureControl
         {
             get
             {
@@ -386,7 +386,7 @@ namespace Alrora.Device
         }
 
 
-        public TextBlock FullSignatureControl
+        public object FullSignatureControl
         {
             get
             {

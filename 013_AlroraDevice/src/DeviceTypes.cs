@@ -39,10 +39,10 @@ namespace Alrora.Device
 	/// </summary>
 	public interface ITransformFunction
 	{
-		System.Windows.FrameworkElement Editor { get; }
-		System.Windows.FrameworkElement PopupEditor { get; }
+		object Editor { get; }
+		object PopupEditor { get; }
 		string Source { get; set; }
-		System.Windows.Controls.Image Icon { get; }
+		object Icon { get; }
 		string Name { get; }
 		string Description { get; }
 		ITransformFunction CreateNew(Transform transform, Alrora.Core.HL7.HL7Path? targetPath);

@@ -86,21 +86,22 @@ namespace Alrora.Device
         }
 
 
-        private ExpressionViewerControl expressionEditor;
-        public FrameworkElement Editor
+        private object expressionEditor; // an ExpressionViewerControl; object so the class loads without WPF
+        public object Editor
         {
             get
             {
                 // Each access builds a new control, so the handler is moved off the previous one
                 // to stop two editors from both writing Source.
                 if (expressionEditor != null)
-                    expressionEditor.ExpressionTextChanged -= OnEditorExpressionTextChanged;
-                expressionEditor = new ExpressionViewerControl()
+                    ((ExpressionViewerControl)expressionEditor).ExpressionTextChanged -= OnEditorExpressionTextChanged;
+                var newEditor = new ExpressionViewerControl()
                 {
                     ExpressionEvaluator = ExpressionEvaluator
                 };
 
-                expressionEditor.ExpressionTextChanged += OnEditorExpressionTextChanged;
+                newEditor.ExpressionTextChanged += OnEditorExpressionTextChanged;
+                expressionEditor = newEditor;
                 return expressionEditor;
             }
         }
@@ -112,7 +113,7 @@ namespace Alrora.Device
             RaisePropertyChanged("SetsTargetPath", false, false); 
         }
 
-        public FrameworkElement PopupEditor
+        public object PopupEditor
         {
             get { return null; }
         }
@@ -141,7 +142,7 @@ namespace Alrora.Device
             get { return "Expression"; }
         }
 
-        public System.Windows.Controls.Image Icon
+        public object Icon
         {
             get
             {

@@ -91,7 +91,7 @@ namespace Alrora.Device {
 		}
 
 		private Window Owner { get {
-			if (_owner == null) _owner = GetOwner<HL7SchemaUI>();
+			if (_owner == null) _owner = Application.Current.Windows.OfType<HL7SchemaUI>().FirstOrDefault();
 			return _owner;
 		}}
 

@@ -121,13 +121,23 @@ namespace Alrora.Device
             // On a client channel the setup runs on the WPF dispatcher, presumably because the
             // editor reads the same configuration lists.
             if (MessageChannel.IsClientChannel)
-                Application.Current.Dispatcher.Invoke(() => SetFunctions(instance));
+                SetFunctionsOnUiThread(instance);
             else
                 SetFunctions(instance);
 
             _configurationInstance.CustomClassInstance = instance;
             instance.MapTables = _configurationInstance.MapTables.ToList();
             instance.MessageChannel = MessageChannel;
+        }
+
+        /// <summary>
+        /// Client channels build the function list on the WPF UI thread. Kept in a method of its
+        /// own so SetFunctionsType also runs on hosts without WPF.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void SetFunctionsOnUiThread(BaseCustomFunctions instance)
+        {
+            Application.Current.Dispatcher.Invoke(() => SetFunctions(instance));
         }
 
         private void SetFunctions(BaseCustomFunctions customClassInstance)

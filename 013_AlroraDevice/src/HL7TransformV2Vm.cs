@@ -1239,7 +1239,7 @@ namespace Alrora.Device
 
 				// The client-runnable flag is only updated when the compile did not fail. A failed
 				// compile keeps the flag from the last successful one.
-				if (compilerResult != CompilerResult.Failed)
+				if (customClass != null)
 				{
 					this.isClientRunable = AlroraHelper.ClientRunnable(customClass);
 				}
@@ -1879,7 +1879,7 @@ namespace Alrora.Device
 								// Sometimes we attempt to change this object in the message viewer from a non-
 								// GUI thread that will result in a cross thread exception.  We can ignore
 								// these exceptions.
-								Logger.Info("Unable to set selected symbol.", e);
+								Logger.InfoFormat("Unable to set selected symbol. {0}", e);
 							}
 						}
 
@@ -1946,7 +1946,7 @@ namespace Alrora.Device
 			bool isRunValidationError = e.PropertyName == nameof(Transform.RunValidationError);
 			bool isDesignValidationError = e.PropertyName == nameof(Transform.DesignValidationError);
 			bool isSteppedInto = e.PropertyName == nameof(Transform.IsSteppedInto);
-			bool isValidationError = e.PropertyName == nameof(Transform.ValidationError);
+			bool isValidationError = e.PropertyName == "ValidationError";
 			bool isTransforms = e.PropertyName == nameof(TransformBaseConfiguration.Transforms);
 
 			// These properties do not affect the processed message.
@@ -2017,7 +2017,7 @@ namespace Alrora.Device
 			{
 				// Switching language swaps in the matching templates. Every language other than VB
 				// uses the C# templates.
-				case Language.VB:
+				case Language.VisualBasic:
 				{
 					this.customCodeControlVm.PrimaryClassCode = this.PrimaryVbTemplate;
 					this.customCodeControlVm.SecondaryClassCode = this.SecondaryVbTemplate;

@@ -31,7 +31,7 @@ namespace Alrora.Device
         /// </summary>
         private List<Func<IMessageContext, int, int, object>> _invokationChain;
         private Transform _transform;
-        private FrameworkElement _popupEditor;
+        private object _popupEditor; // object so the class loads without WPF
         private string _source;
         private List<ParameterWrapper> _parameters;
         private object[] _parameterValues;
@@ -81,14 +81,14 @@ namespace Alrora.Device
             return new CustomCodeFunction(transform);
         }
 
-        public FrameworkElement Editor
+        public object Editor
         {
             get { return new CustomCodeEditor(this); }
         }
 
-        public FrameworkElement PopupEditor
+        public object PopupEditor
         {
-            get { return _popupEditor ?? (_popupEditor = Editor.Resources["PopupEditor"] as FrameworkElement); }
+            get { return _popupEditor ?? (_popupEditor = ((FrameworkElement)Editor).Resources["PopupEditor"] as FrameworkElement); }
         }
 
         [DataMember]
@@ -113,7 +113,7 @@ namespace Alrora.Device
             get { return "Custom Function"; }
         }
 
-        public virtual Image Icon
+        public virtual object Icon
         {
             get
             {

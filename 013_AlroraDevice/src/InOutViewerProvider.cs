@@ -237,7 +237,7 @@ namespace Alrora.Device
 
                 // Clear the custom inbound message viewable flags from
                 // the queue list
-                _deviceUiParams.ResetCustomMessages(moveToNextMessage: false, resetInboundMessage: false);
+                _deviceUiParams.ResetCustomMessages(false, false);
                 // QueueMessageIndex is one-based, so index 1 selects Messages[0] and index Count
                 // selects the last message.
                 UpstreamQueue.SelectedMessage = UpstreamQueue.Messages[QueueMessageIndex - 1];
@@ -544,7 +544,7 @@ namespace Alrora.Device
 
                     // Each out viewer assigned here gets a handler that resets custom messages and
                     // moves on when its message changes.
-                    OutViewer.MessageChanged += (s, e) => _deviceUiParams.ResetCustomMessages(moveToNextMessage: true, resetInboundMessage: false);
+                    OutViewer.MessageChanged += (s, e) => _deviceUiParams.ResetCustomMessages(true, false);
                 }
             }
         }
@@ -791,12 +791,12 @@ namespace Alrora.Device
             foreach (var change in diff.Changes)
             {
                 // Skip unmodified and empty fields
-                if (change.ChangeType == ChangeType.Unchg || change.ChangeType == ChangeType.Empt)
+                if (change.ChangeType == ChangeType.None || string.IsNullOrEmpty(change.CurrentValue))
                     continue;
 
-                if (change.ChangeType == ChangeType.Insr)
+                if (change.ChangeType == ChangeType.Added)
                     added++;
-                else if (change.ChangeType == ChangeType.Delt)
+                else if (change.ChangeType == ChangeType.Deleted)
                     removed++;
                 else
                     changed++;
@@ -832,7 +832,7 @@ namespace Alrora.Device
         /// </summary>
         private void DoResetCustomMessage()
         {
-            _deviceUiParams.ResetCustomMessages(moveToNextMessage: true, resetInboundMessage: true);
+            _deviceUiParams.ResetCustomMessages(true, true);
             SetCurrentMessages();
         }
 
@@ -1199,7 +1199,7 @@ namespace Alrora.Device
         /// <returns>True when the event argument is an addition</returns>
         private static bool FilterByChangeTypeAdded(ChangeEvent e)
         {
-            return e.ChangeType == ChangeType.Insr;
+            return e.ChangeType == ChangeType.Added;
         }
 
         /// <summary>
@@ -1208,7 +1208,7 @@ namespace Alrora.Device
         /// <param name="e">Change event argument</param>
         private static void ConvertAddToDelete(ChangeEvent e)
         {
-            e.ChangeType = ChangeType.Delt;
+            e.ChangeType = ChangeType.Deleted;
         }
 
         /// <summary>
@@ -1218,7 +1218,7 @@ namespace Alrora.Device
         /// <returns>True when the change event is unchanged</returns>
         private static bool FilterByNoChange(ChangeEvent e)
         {
-            return e.ChangeType == ChangeType.Unchg;
+            return e.ChangeType == ChangeType.None;
         }
 
         /// <summary>

@@ -77,7 +77,7 @@ namespace Alrora.Device
                 return this.removeInTableCommand ?? (this.removeInTableCommand = new Core.RelayCommand((o) =>
                 {
                     // Runs only while a table is selected, so the name is there for the prompt.
-                    if (true == Core.MessageDialog.ShowFormat("Remove Table?", false, Core.MessageDialogStyle.AffirmativeNegative, "Remove In Table '{0}'?", this.SelectedInTable.InTableName))
+                    if (true == Core.MessageDialog.ShowFormat("Remove Table?", false, Core.MessageDialogStyle.YesNo, "Remove In Table '{0}'?", this.SelectedInTable.InTableName))
                     {
                         this.InTables.Remove(this.SelectedInTable);
                     }

@@ -8,5 +8,5 @@ namespace Alrora.Device
     /// <summary>
     /// Carries no payload; handlers must read the newly selected language from the sender.
     /// </summary>
-    public delegate void LanguageChangedEventHandler(object sender, EventArgs e);
+    public delegate void LanguageChangedEventHandler(object sender, LanguageChangedEventArgs e);
 }

@@ -65,18 +65,18 @@ namespace Alrora.Device
         }
 
 
-        public FrameworkElement Editor
+        public object Editor
         {
             get { return new MapTableEditor(this); }
         }
 
 
-        private FrameworkElement popupEditor;
-        public FrameworkElement PopupEditor
+        private object popupEditor; // object so the class loads without WPF
+        public object PopupEditor
         {
             // The popup editor is taken from the resources of a throwaway editor and cached, so
             // later calls return the same element.
-            get { return popupEditor ?? (popupEditor = Editor.Resources["PopupEditor"] as FrameworkElement); }
+            get { return popupEditor ?? (popupEditor = ((FrameworkElement)Editor).Resources["PopupEditor"] as FrameworkElement); }
         }
 
         private string source;
@@ -104,7 +104,7 @@ namespace Alrora.Device
         }
 
 
-        public System.Windows.Controls.Image Icon
+        public object Icon
         {
             get
             {

@@ -84,7 +84,7 @@ namespace Alrora.Device
                 {
                     // The command runs only while a table is selected (see its can-execute), so
                     // reading the name here has a table to read.
-                    if (true == Core.MessageDialog.ShowFormat("Remove Table?", false, Core.MessageDialogStyle.AffirmativeNegative, "Remove Map Table '{0}'?", this.SelectedMapTable.MappingTableName))
+                    if (true == Core.MessageDialog.ShowFormat("Remove Table?", false, Core.MessageDialogStyle.YesNo, "Remove Map Table '{0}'?", this.SelectedMapTable.MappingTableName))
                     {
                         this.MapTables.Remove(this.SelectedMapTable);
                     }

@@ -212,7 +212,7 @@ namespace Alrora.Device {
     public class MessageFilterFunction : NotifyBase, ITransformFunction {
 
         Transform transform;
-        System.Windows.FrameworkElement popupEdiotr;
+        object popupEdiotr; // object so the class loads without WPF
         string source;
         Exception validationError;
         MessageFilterConfiguration filterConfig;
@@ -254,7 +254,7 @@ namespace Alrora.Device {
         /// <summary>
         /// Creates a new editor for this function.
         /// </summary>
-        public System.Windows.FrameworkElement Editor {
+        public object Editor {
             get {
                 return new TransformBase.Editors.MessageFilterEditor(this);
             }
@@ -263,11 +263,11 @@ namespace Alrora.Device {
         /// <summary>
         /// The popup editor, taken from the resources of the editor
         /// </summary>
-        public System.Windows.FrameworkElement PopupEditor {
+        public object PopupEditor {
             get { 
                 // The popup comes from a fresh editor's resources and is cached, so later reads
                 // return the same element even though Editor builds a new editor on every call.
-                return popupEdiotr ?? (popupEdiotr = Editor.Resources["PopupEditor"] as System.Windows.FrameworkElement);
+                return popupEdiotr ?? (popupEdiotr = ((System.Windows.FrameworkElement)Editor).Resources["PopupEditor"] as System.Windows.FrameworkElement);
             }
         }
 
@@ -289,7 +289,7 @@ namespace Alrora.Device {
         }
 
 
-        public System.Windows.Controls.Image Icon {
+        public object Icon {
             get {
                 var ret = new System.Windows.Controls.Image();
                 ret.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Alrora.Device;component/Images/FilterMessage.png", UriKind.RelativeOrAbsolute));

@@ -53,7 +53,7 @@ namespace Alrora.Device
             return new SegmentFilterFunction(transform);
         }
 
-        public FrameworkElement Editor
+        public object Editor
         {
             get
             {
@@ -61,14 +61,14 @@ namespace Alrora.Device
             }
         }
 
-        FrameworkElement mPopupEditor;
-        public FrameworkElement PopupEditor
+        object mPopupEditor; // object so the class loads without WPF
+        public object PopupEditor
         {
             get
             {
                 // The popup editor is taken from a new editor's resources and cached. If it is not
                 // found, lookup repeats on each get.
-                return mPopupEditor ?? (mPopupEditor = Editor.Resources["PopupEditor"] as FrameworkElement);
+                return mPopupEditor ?? (mPopupEditor = ((FrameworkElement)Editor).Resources["PopupEditor"] as FrameworkElement);
             }
         }
 
@@ -94,7 +94,7 @@ namespace Alrora.Device
             }
         }
 
-        public Image Icon
+        public object Icon
         {
             get
             {

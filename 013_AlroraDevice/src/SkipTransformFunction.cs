@@ -74,7 +74,7 @@ namespace Alrora.Device
             return new SkipTransformFunction(transform);
         }
 
-        public FrameworkElement Editor
+        public object Editor
         {
             get { return new SkipTransformEditor(this); }
         }
@@ -82,7 +82,7 @@ namespace Alrora.Device
         /// <summary>
         /// This step has nothing to configure in a popup.
         /// </summary>
-        public FrameworkElement PopupEditor
+        public object PopupEditor
         {
             get { return null; }
         }
@@ -109,7 +109,7 @@ namespace Alrora.Device
             get { return "Skip Transforms"; }
         }
 
-        public Image Icon
+        public object Icon
         {
             get
             {

@@ -29,7 +29,7 @@ namespace Alrora.Device
 			// are filled.
 			if (string.IsNullOrWhiteSpace(bp.Title) || string.IsNullOrWhiteSpace(bp.Keyword) || string.IsNullOrWhiteSpace(bp.Description))
 			{
-				Core.MessageDialog.Show("Title, Keyword, and Description must all be filled in.", "Missing Data", true);
+				Core.MessageDialog.Show("Title, Keyword, and Description must all be filled in.", "Missing Data", true, Core.MessageDialogStyle.Ok);
 				return;
 			}
 

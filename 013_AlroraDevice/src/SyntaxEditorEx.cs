@@ -132,7 +132,7 @@ namespace Alrora.Device
             {
                 // Any failure while writing, reading settings or packaging is shown to the user
                 // with the full exception chain instead of propagating.
-                MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.DefaultIcon, "Package Operation Failed: {0}", ex.GetExceptionChain());
+                MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.Ok, "Package Operation Failed: {0}", ex.GetExceptionChain());
             }
         }
 

@@ -206,6 +206,12 @@ namespace Alrora.Device
         /// Forces a dirty notification by raising a change for "Resources", even though no resource
         /// has changed.
         /// </summary>
+        /// <summary>Sets the language the code files are edited and compiled in.</summary>
+        public void ResetSyntaxEditorLanguage(Language language)
+        {
+            Language = language;
+        }
+
         public void SetDirty()
         {
             RaisePropertyChanged("Resources");

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Alrora.Core;
 using System.Linq;
 using System.Windows.Media;
 using ActiproSoftware.Text;

@@ -77,7 +77,7 @@ namespace Alrora.MessageViewers
             foreach (var snapshotRange in snapshotRanges)
             {
                 // None and PathChange entries are never coloured.
-                foreach (var ce in m_Viewer.Diff.Changes.Where(c => c.ChangeType != ChangeType.None && c.ChangeType != ChangeType.PathChange))
+                foreach (var ce in m_Viewer.Diff.Changes.Where(c => c.ChangeType != ChangeType.None && c.ChangeType != ChangeType.SegmentIndex))
                 {
                     // Paths that do not resolve in the current message are skipped.
                     var node = ((HL7Message)m_Viewer.Message).GetSubComponentFromPath(ce.Path, false);
@@ -91,9 +91,9 @@ namespace Alrora.MessageViewers
                         continue;
                     ClassificationTag tag;
                     // Every type other than Add or Delete gets the changed colour.
-                    if (ce.ChangeType == ChangeType.Add)
+                    if (ce.ChangeType == ChangeType.Added)
                         tag = m_AddedTag;
-                    else if (ce.ChangeType == ChangeType.Delete)
+                    else if (ce.ChangeType == ChangeType.Deleted)
                         tag = m_DeletedTag;
                     else
                         tag = m_ChangedTag;

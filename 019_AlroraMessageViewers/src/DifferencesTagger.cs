@@ -89,7 +89,7 @@ namespace Alrora.MessageViewers
 
                         // Deleted entries and empty values are dropped because they have no text
                         // in the shown message to colour.
-                        m_Diffs = m_Parent.HighlightOnlyDeleted ? diffs.Changes.Where(d => d.ChangeType == Alrora.Core.HL7.ChangeType.Inserted && d.CurrentValue.Length > 0).ToList() : diffs.Changes.Where(d => d.ChangeType != Alrora.Core.HL7.ChangeType.Deleted && d.CurrentValue.Length > 0).ToList();
+                        m_Diffs = m_Parent.HighlightOnlyDeleted ? diffs.Changes.Where(d => d.ChangeType == Alrora.Core.HL7.ChangeType.Added && d.CurrentValue.Length > 0).ToList() : diffs.Changes.Where(d => d.ChangeType != Alrora.Core.HL7.ChangeType.Deleted && d.CurrentValue.Length > 0).ToList();
                     }
                 }
                 else
@@ -166,7 +166,7 @@ namespace Alrora.MessageViewers
                     yield break;
                 foreach (var change in m_Diffs)
                 {
-                    Alrora.Core.HL7.HL7Subcomponent comp = message.GetSubComponentFromPath(change.Path);
+                    Alrora.Core.HL7.HL7Subcomponent comp = message.GetSubComponentFromPath(change.Path, false);
                     if (comp != null)
                     {
                         // Subtracting the tag offset turns the offset in the message into an
@@ -190,7 +190,7 @@ namespace Alrora.MessageViewers
                             
                             // HighlightOnlyDeleted wins over the change type, so every tag becomes
                             // pink in that mode.
-                            yield return new TagSnapshotRange<IClassificationTag>(new TextSnapshotRange(view.CurrentSnapshot, TextRange.FromSpan(relativeOffset, change.CurrentValue.Length)), new ClassificationTag(m_Parent.HighlightOnlyDeleted ? DifferencesTagger.wordHighlightClassificationTypeDeleted : change.ChangeType == Alrora.Core.HL7.ChangeType.Inserted ? DifferencesTagger.wordHighlightClassificationTypeAdded : DifferencesTagger.wordHighlightClassificationType));
+                            yield return new TagSnapshotRange<IClassificationTag>(new TextSnapshotRange(view.CurrentSnapshot, TextRange.FromSpan(relativeOffset, change.CurrentValue.Length)), new ClassificationTag(m_Parent.HighlightOnlyDeleted ? DifferencesTagger.wordHighlightClassificationTypeDeleted : change.ChangeType == Alrora.Core.HL7.ChangeType.Added ? DifferencesTagger.wordHighlightClassificationTypeAdded : DifferencesTagger.wordHighlightClassificationType));
                         }
                         
                     }

@@ -25,7 +25,7 @@ namespace Alrora.MessageViewers
         {
             InitializeComponent();
             DataContext = this;
-            this.SetWindowOwner();
+            WPFHelpers.SetWindowOwner(this);
 
             // A closed WPF window cannot be shown again, so this flag stops the editor's Loaded
             // and Unloaded handlers from calling Show or Hide after Close.

@@ -8,7 +8,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Shapes;
 using ActiproSoftware.Windows.Controls.SyntaxEditor;
-using ActiproSoftware.Windows.Controls.SyntaxEditor.Rendering;
 using ActiproSoftware.Text.Utility;
 using ActiproSoftware.Text.Implementation;
 using ActiproSoftware.Text.Tagging.Implementation;
@@ -152,14 +151,14 @@ namespace Alrora.MessageViewers
             {
                 // The assignment inside the call moves the search start one character past the
                 // previous match.
-                int nextEol = sb.IndexOf("\r\n", prevEol = prevEol + 1, exhaustive: true);
+                int nextEol = sb.IndexOf("\r\n", prevEol = prevEol + 1, false);
                 //No more EOLs found, break out
                 if (nextEol < 0)
                 {
                     //No single line exceeded the threshold, collapse the whole message
                     if (replacementCount == 0)
                     {
-                        string replacementText = string.Format("{{{0}:Large Data ({1}): {2}}}", replacementCount, msg.Length, msg.Truncate(20, collapseLinebreaks: true));
+                        string replacementText = string.Format("{{{0}:Large Data ({1}): {2}}}", replacementCount, msg.Length, msg.Replace("\r", " ").Replace("\n", " ").Truncate(20));
                         m_CollapsedRegions.Add(new CollapsedRegionTag() { Mime = "Large Data", OriginalEncodedValue = msg, ReplacementText = replacementText, Offset = 0, ID = 0 });
                         return replacementText;
                     }
@@ -171,7 +170,7 @@ namespace Alrora.MessageViewers
                 if (charLineLength > CollapseThreshold)
                 {
                     string originalValue = sb.ToString(prevEol, charLineLength);
-                    string replacementText = string.Format("{{{0}:Large Data ({1}): {2}}}", replacementCount, charLineLength, originalValue.Truncate(20, collapseLinebreaks: true));
+                    string replacementText = string.Format("{{{0}:Large Data ({1}): {2}}}", replacementCount, charLineLength, originalValue.Replace("\r", " ").Replace("\n", " ").Truncate(20));
                     // Offset is the position in the builder after earlier replacements. IDs count
                     // up from 0 in the order lines were found.
                     m_CollapsedRegions.Add(new CollapsedRegionTag() { Mime = "Large Data", OriginalEncodedValue = originalValue, ReplacementText = replacementText, Offset = prevEol, ID = replacementCount++ });
@@ -181,6 +180,14 @@ namespace Alrora.MessageViewers
 
                 prevEol = nextEol;
             }
+        }
+
+        /// <summary>The regions Collapse would fold in the message.</summary>
+        public static List<CollapsedRegionTag> CalculateReplacementTags(string msg)
+        {
+            var viewer = new TextViewer();
+            viewer.Collapse(msg);
+            return viewer.m_CollapsedRegions.ToList();
         }
 
         private string UnCollapse(string msg)
@@ -263,7 +270,7 @@ namespace Alrora.MessageViewers
                 {
                     // Non-string values are pretty-printed through Serialization. If that gives
                     // blank text or "{}", the value's own ToString is shown instead.
-                    object msgValue = (value is string) ? value : Serialization.Serialize(value, bPrettyPrint: true);
+                    object msgValue = (value is string) ? value : Serialization.Serialize(value, true);
                     if (string.IsNullOrWhiteSpace(msgValue as string) || (msgValue.ToString() == "{}"))
                     {
                         msgValue = Message.ToString();

@@ -7,6 +7,62 @@ namespace Alrora.MessageViewers
 {
     public static class ViewerHelpers
     {
+        /// <summary>
+        /// Deletes the temporary files LaunchExternalViewer wrote in earlier sessions
+        /// (GetTempFileName() plus an extension: tmp*.tmp.* in the temp folder). Files still open
+        /// in a viewer are locked and skipped.
+        /// </summary>
+        public static void CleanupTempFiles()
+        {
+            string[] files;
+            try
+            {
+                files = Directory.GetFiles(Path.GetTempPath(), "tmp*.tmp.*");
+            }
+            catch (Exception)
+            {
+                return;
+            }
+
+            foreach (var file in files)
+            {
+                try
+                {
+                    File.Delete(file);
+                }
+                catch (Exception)
+                {
+                    // In use or not ours to delete: left for a later start.
+                }
+            }
+        }
+
+        /// <summary>Removes the trailing white space (line ends included) of the text.</summary>
+        public static void TrimEnd(System.Text.StringBuilder text)
+        {
+            int length = text.Length;
+            while (length > 0 && char.IsWhiteSpace(text[length - 1])) length--;
+            text.Length = length;
+        }
+
+        /// <summary>The XPath of the element from the root, with positions among same-named siblings, e.g. /root/item[2].</summary>
+        public static string GetAbsoluteXPath(this System.Xml.Linq.XElement element)
+        {
+            var path = new System.Text.StringBuilder();
+            for (var e = element; e != null; e = e.Parent)
+            {
+                var siblings = e.Parent == null ? null : System.Linq.Enumerable.ToList(e.Parent.Elements(e.Name));
+                var index = siblings != null && siblings.Count > 1 ? "[" + (siblings.IndexOf(e) + 1) + "]" : string.Empty;
+                path.Insert(0, "/" + e.Name.LocalName + index);
+            }
+            return path.ToString();
+        }
+
+        public static string GetAbsoluteXPath(this System.Xml.Linq.XAttribute attribute)
+        {
+            return (attribute.Parent == null ? string.Empty : attribute.Parent.GetAbsoluteXPath()) + "/@" + attribute.Name.LocalName;
+        }
+
         public static void LaunchExternalViewer(string value)
         {
             try
@@ -40,7 +96,7 @@ namespace Alrora.MessageViewers
             {
                 // Any failure is shown to the user instead of being thrown.
                 MessageDialog.Show(string.Format("Failed to launch external viewer: {0}", ex.Message), "Operation Failed",
-                                   true);
+                                   true, MessageDialogStyle.Ok);
             }
         }
     }

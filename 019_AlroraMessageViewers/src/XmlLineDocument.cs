@@ -70,4 +70,37 @@ namespace Alrora.MessageViewers
 	   }
 
     }
+
+    public class PositionXmlAttribute : XmlAttribute, IXmlLineInfo {
+
+	   private readonly int lineNumber;
+	   private readonly int linePosition;
+	   private readonly bool hasLineInfo;
+
+	   internal PositionXmlAttribute(string prefix, string localName, string namespaceURI, XmlDocument doc, IXmlLineInfo lineInfo) : base(prefix, localName, namespaceURI, doc)
+	   {
+		  if ( lineInfo != null ) {
+			 this.lineNumber = lineInfo.LineNumber;
+			 this.linePosition = lineInfo.LinePosition;
+			 this.hasLineInfo = true;
+		  }
+	   }
+
+	   public bool HasLineInfo() {
+		  return hasLineInfo;
+	   }
+
+	   public int LineNumber {
+		  get {
+			 return lineNumber;
+		  }
+	   }
+
+	   public int LinePosition {
+		  get {
+			 return linePosition;
+		  }
+	   }
+
+    }
 }

@@ -183,7 +183,7 @@ namespace Alrora.Device.DatabasePoller
                 this.discriminatorColumns.Clear();
                 // The query-field list gets its own copies of the columns. Checking a query field
                 // therefore does not change which columns are returned, and the reverse holds too.
-                this.discriminatorColumns.AddRange(list.Clone());
+                this.discriminatorColumns.AddRange(list.ToList());
                 this.DispatchBackground(this.RefreshColumnsView);
             }
             catch (Exception e)

@@ -76,7 +76,7 @@ namespace Alrora.Device.DatabasePoller
 		{
 			get
 			{
-				return base.MessageChannel.Logger;
+				return (ILogger)base.MessageChannel.Logger;
 			}
 		}
 
@@ -195,8 +195,8 @@ namespace Alrora.Device.DatabasePoller
 			IS hl7Base = msg.MSH.SendingFacility_04.NamespaceID_01;
 			string channelName = MessageChannel.ChannelName;
 			hl7Base.Value = channelName;
-			msg.MSH.DateTimeOfMessage_07.Value = HL7DateTime.Now.ToDTM(HL7DateTimeFormat.Date_Time, false);
-			msg.MSH.MessageControlID_10.Value = HL7DateTime.UtcNow.ToDTM(HL7DateTimeFormat.DateTime, false) + "." + Interlocked.Increment(ref _SequenceNumber).ToString("D5");
+			msg.MSH.DateTimeOfMessage_07.Value = HL7DateTime.Now.ToDTM(HL7DateTimeFormat.yyyyMMddHHmmss, false);
+			msg.MSH.MessageControlID_10.Value = HL7DateTime.UtcNow.ToDTM(HL7DateTimeFormat.yyyyMMddHHmmss, false) + "." + Interlocked.Increment(ref _SequenceNumber).ToString("D5");
 		}
 
 		private async void PolTimerCallback(object state)

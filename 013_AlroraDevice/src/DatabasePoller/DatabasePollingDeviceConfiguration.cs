@@ -320,8 +320,8 @@ namespace Alrora.Device.DatabasePoller {
                         break;
                     case "PostProcessSQL":
                         // The update query is required only when post-processing can run. With a
-                        // frequency of Never, an empty UpdateSql is accepted.
-                        if ( PostProcessFrequency != PostProcessFrequency.Never && string.IsNullOrWhiteSpace( UpdateSql ) ) result = "Please input an SQL statement used to update the database";
+                        // frequency of None, an empty UpdateSql is accepted.
+                        if ( PostProcessFrequency != PostProcessFrequency.None && string.IsNullOrWhiteSpace( UpdateSql ) ) result = "Please input an SQL statement used to update the database";
                         break;
                     case nameof(ConnectionString):
                         if ( string.IsNullOrWhiteSpace( ConnectionString ) ) result = "Please input a connection string for the database you wish to poll";

@@ -96,7 +96,7 @@ namespace Alrora.Device.EmailDevice
                     _config.EmailConfig.SMTPServer, _config.EmailConfig.Port, _config.EmailConfig.EnableSsl);
                     // The busy flag is cleared before the success dialog is shown.
                     IsSending = false;
-                    MessageDialog.Show("Email Sent.", "Success", false, MessageDialogStyle.Default, showInTaskbar: true);
+                    MessageDialog.Show("Email Sent.", "Success", false, MessageDialogStyle.Ok, true);
                 }
             }
             catch (Exception exception)

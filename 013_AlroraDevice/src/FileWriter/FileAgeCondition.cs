@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Alrora.Core;
-using Alrora.Device.FileWriter.Collation;
 using Alrora.Share;
 
 namespace Alrora.Device.FileWriter
@@ -18,7 +17,7 @@ namespace Alrora.Device.FileWriter
         /// </summary>
         private DateTime fileCreated = DateTime.MinValue;
         private string currentFilePath;
-        private FrameworkElement userControl;
+        private object userControl; // object, so the condition loads on hosts without WPF
 
         public override string Name
         {
@@ -70,14 +69,14 @@ namespace Alrora.Device.FileWriter
             return (MaxFileAge * 60) - (int)DateTime.UtcNow.Subtract(context.FileInfo.CreationTimeUtc).TotalSeconds;
         }
 
-        public override FrameworkElement TableCellControl
+        public override object TableCellControl
         {
             get
             {
                 // Built on first access and then reused for this condition instance.
                 if (this.userControl == null)
                     this.userControl = new FileAgeUI();
-                return userControl;
+                return (FrameworkElement)userControl;
             }
         }
 

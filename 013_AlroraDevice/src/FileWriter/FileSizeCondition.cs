@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Alrora.Core;
-using Alrora.Device.FileWriter.Collation;
 using Alrora.Share;
 
 namespace Alrora.Device.FileWriter
@@ -12,7 +11,7 @@ namespace Alrora.Device.FileWriter
     [DataContract(IsReference = true)]
     public class FileSizeCondition : HighLimitCondition, System.ComponentModel.IDataErrorInfo
     {
-        private FrameworkElement userControl;
+        private object userControl; // object, so the condition loads on hosts without WPF
 
         public override string Name
         {
@@ -34,13 +33,13 @@ namespace Alrora.Device.FileWriter
             return int.MaxValue;
         }
 
-        public override FrameworkElement TableCellControl
+        public override object TableCellControl
         {
             get
             {
                 if (this.userControl == null)
                     this.userControl = new FileSizeInline();
-                return userControl;
+                return (FrameworkElement)userControl;
             }
         }
 

@@ -310,7 +310,7 @@ namespace Alrora.Device.FileWriter
             {
                 if (_parsedDestinationTemplate == null)
                 {
-                    _parsedDestinationTemplate = DestinationType == DestinationType.FileSystem ?
+                    _parsedDestinationTemplate = DestinationType == DestinationType.File ?
                         Init_ParseFilenameTemplate(FileDestination) :
                         Init_ParseFilenameTemplate(FtpDestination);
                 }
@@ -343,7 +343,7 @@ namespace Alrora.Device.FileWriter
 
                 if (string.IsNullOrEmpty(PurgeDirectory)) return false;
                 if (PurgeDirectory == ".") return false;
-                if (DestinationType != DestinationType.FileSystem) return false;
+                if (DestinationType != DestinationType.File) return false;
                 return !string.IsNullOrEmpty(PurgeExtension);
             }
         }

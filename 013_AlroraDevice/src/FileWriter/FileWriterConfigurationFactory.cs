@@ -74,7 +74,7 @@ namespace Alrora.Device.FileWriter
         {
             get
             {
-                return new List<String>(new String[] { Configuration.DestinationType == FileWriterConfiguration.FileWriterDestinationType.File ? Configuration.FileDestination : Configuration.FtpHost });
+                return new List<String>(new String[] { Configuration.DestinationType == DestinationType.File ? Configuration.FileDestination : Configuration.FtpHost });
             }
         }
     }

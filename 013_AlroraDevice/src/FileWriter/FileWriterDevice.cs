@@ -14,7 +14,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Media;
 using Nito.AsyncEx;
-using Rebex.Net;
+using FluentFTP;
+using FluentFTP.Exceptions;
 using ErrorEventArgs = Alrora.Core.ErrorEventArgs;
 
 #endregion
@@ -93,7 +94,7 @@ namespace Alrora.Device.FileWriter
 
     private string _localProcessDirectory;
 
-    private Ftp _client;
+    private AsyncFtpClient _client;
 
     private int _purgeTimerInterval;
 
@@ -159,7 +160,7 @@ namespace Alrora.Device.FileWriter
 
       try
       {
-        if (Configuration.DestinationType == DestinationType.FileSystem)
+        if (Configuration.DestinationType == DestinationType.File)
         {
           _decryptedPassword = _decryption.DecryptToString(Configuration.Password);
         }
@@ -214,7 +215,7 @@ namespace Alrora.Device.FileWriter
 
       _currentFileContext.FileNameTemplate = Configuration.FileNameTemplate;
       _currentFileContext.UseFileTemplate = Configuration.Rename;
-      _currentFileContext.RenameFileMethod = Configuration.RenameFile;
+      _currentFileContext.RenameFileMethod = Configuration.GetFilename;
       _currentFileContext.ProcessingDirectory = _localProcessDirectory;
 
       if (Configuration.FrameMessages)
@@ -646,7 +647,7 @@ namespace Alrora.Device.FileWriter
 
     private async Task RunActions(string filePath, CancellationToken cancellationToken)
     {
-      _afterProcessFileEventArgs.Reset();
+      _afterProcessFileEventArgs.StartTimer();
 
       var filesToDelete = new List<string> { filePath };
 
@@ -671,7 +672,7 @@ namespace Alrora.Device.FileWriter
 
       InferDestination(filePath, zipFile, outputFileName, out var sourceFile, out var tempFile, out var destFile);
 
-      if (Configuration.DestinationType == DestinationType.FileSystem)
+      if (Configuration.DestinationType == DestinationType.File)
       {
         await CopyFile(sourceFile, tempFile, destFile, cancellationToken).ConfigureAwait(false);
       }
@@ -736,7 +737,7 @@ namespace Alrora.Device.FileWriter
         }
       }
 
-      _afterProcessFileEventArgs.Complete();
+      _afterProcessFileEventArgs.StopTimer();
 
       if (AfterProcessFile != null)
       {
@@ -957,13 +958,13 @@ namespace Alrora.Device.FileWriter
       // outbound access. If both fail, _identity stays null and work runs as the process account.
       try
       {
-        _identity = LogonUtility.ImpersonateIdentity(user, _decryptedPassword, LogonUtility.LogonTypes.Interactive);
+        _identity = LogonUtility.ImpersonateIdentity(user, _decryptedPassword, LogonUtility.LogonTypes.LOGON32_LOGON_INTERACTIVE);
       }
       catch
       {
         try
         {
-          _identity = LogonUtility.ImpersonateIdentity(user, _decryptedPassword, LogonUtility.LogonTypes.NewCredentials);
+          _identity = LogonUtility.ImpersonateIdentity(user, _decryptedPassword, LogonUtility.LogonTypes.LOGON32_LOGON_NEW_CREDENTIALS);
         }
         catch (Exception ex)
         {
@@ -1033,7 +1034,7 @@ namespace Alrora.Device.FileWriter
         fileBase = baseName;
       }
 
-      var dir = Configuration.GetDestinationDirectory();
+      var dir = Configuration.GetDestinationFolder();
 
       // The temp and final names share a base name in the destination folder. The final name is
       // used only after the rename, so readers never see a partial file.
@@ -1155,7 +1156,7 @@ namespace Alrora.Device.FileWriter
 
       try
       {
-        if (await client.FileExistsAsync(targetFile).ConfigureAwait(false))
+        if (await client.FileExists(targetFile, cancellationToken).ConfigureAwait(false))
         {
           Logger.ErrorFormat(5273, "Destination file {0} already exists, skipping ftp upload.", targetFile);
 
@@ -1175,9 +1176,9 @@ namespace Alrora.Device.FileWriter
 
         if (!string.IsNullOrEmpty(targetFile))
         {
-          if (await client.DirectoryExistsAsync(targetFile).ConfigureAwait(false))
+          if (await client.DirectoryExists(targetFile, cancellationToken).ConfigureAwait(false))
           {
-            await client.CreateDirectoryAsync(destinationDir).ConfigureAwait(false);
+            await client.CreateDirectory(destinationDir, cancellationToken).ConfigureAwait(false);
           }
         }
       }
@@ -1190,9 +1191,9 @@ namespace Alrora.Device.FileWriter
 
       try
       {
-        if (await client.FileExistsAsync(tempFile).ConfigureAwait(false))
+        if (await client.FileExists(tempFile, cancellationToken).ConfigureAwait(false))
         {
-          await client.DeleteFileAsync(tempFile).ConfigureAwait(false);
+          await client.DeleteFile(tempFile, cancellationToken).ConfigureAwait(false);
         }
       }
       catch (Exception ex)
@@ -1204,7 +1205,11 @@ namespace Alrora.Device.FileWriter
 
       try
       {
-        await client.PutFileAsync(sourceFile, tempFile).ConfigureAwait(false);
+        var status = await client.UploadFile(sourceFile, tempFile, FtpRemoteExists.Overwrite, true, FtpVerify.None, null, cancellationToken).ConfigureAwait(false);
+        if (status == FtpStatus.Failed)
+        {
+          throw new FtpException($"Uploading {sourceFile} to {tempFile} failed.");
+        }
       }
       catch (Exception ex)
       {
@@ -1215,7 +1220,7 @@ namespace Alrora.Device.FileWriter
 
       try
       {
-        await client.RenameAsync(tempFile, targetFile).ConfigureAwait(false);
+        await client.Rename(tempFile, targetFile, cancellationToken).ConfigureAwait(false);
       }
       catch (Exception ex)
       {
@@ -1223,89 +1228,53 @@ namespace Alrora.Device.FileWriter
       }
     }
 
-    private async Task<Ftp> OpenConnection(CancellationToken cancellationToken)
+    private async Task<AsyncFtpClient> OpenConnection(CancellationToken cancellationToken)
     {
-      Ftp ftp;
+      AsyncFtpClient ftp;
 
-      // Only creation and swapping of the client are locked. Connect, secure and login run outside
-      // the lock on the shared instance.
+      // Only creation and swapping of the client are locked. Connecting (TLS and login included:
+      // FluentFTP does all three in Connect) runs outside the lock on the shared instance.
       lock (_ftpLocker)
       {
         if (_client == null)
         {
-          _client = new Ftp
+          var password = string.IsNullOrEmpty(Configuration.FtpPassword) ? string.Empty : _decryptedFtpPassword;
+          var config = new FtpConfig
           {
-            Settings =
-            {
-              SslAcceptAllCertificates = Configuration.AllowUntrustedServerCertificates,
-              TimeoutAsynchronousMethods = true,
-              KeepAliveDuringIdleInterval = 60,
-              KeepAliveDuringTransfer = true,
-              SslClientCertificateRequestHandler = CertificateRequestHandler.StoreSearch
-            },
-            Timeout = 10000
+            // Unsecure: plain FTP; Explicit: AUTH TLS on the control port; Implicit: TLS from the
+            // start (FTPS).
+            EncryptionMode = Configuration.FtpSecurityMode == FtpSecurityMode.Explicit ? FtpEncryptionMode.Explicit
+                           : Configuration.FtpSecurityMode == FtpSecurityMode.Implicit ? FtpEncryptionMode.Implicit
+                           : FtpEncryptionMode.None,
+            ValidateAnyCertificate = Configuration.AllowUntrustedServerCertificates,
+            ConnectTimeout = 10000,
+            ReadTimeout = 10000,
+            DataConnectionConnectTimeout = 10000,
+            DataConnectionReadTimeout = 10000,
+            SocketKeepAlive = true,
+            NoopInterval = 60000
           };
 
-          _client.StateChanged += OnStateChanged;
+          _client = new AsyncFtpClient(Configuration.FtpHost, Configuration.FtpUsername ?? string.Empty, password, Configuration.FtpPort.Value, config);
         }
 
         ftp = _client;
       }
 
-      if (!ftp.IsConnected)
+      if (!ftp.IsConnected || !ftp.IsAuthenticated)
       {
         try
         {
           cancellationToken.ThrowIfCancellationRequested();
-
-          if (Configuration.FtpSecurityMode == FtpSecurityMode.Explicit)
-          {
-            await ftp.ConnectAsync(Configuration.FtpHost, Configuration.FtpPort.Value, SslMode.Explicit).ConfigureAwait(false);
-          }
-          else if (Configuration.FtpSecurityMode == FtpSecurityMode.Implicit)
-          {
-            await ftp.ConnectAsync(Configuration.FtpHost, Configuration.FtpPort.Value, SslMode.Implicit).ConfigureAwait(false);
-          }
-          else
-          {
-            await ftp.ConnectAsync(Configuration.FtpHost, Configuration.FtpPort.Value, SslMode.None).ConfigureAwait(false);
-          }
+          await ftp.Connect(cancellationToken).ConfigureAwait(false);
         }
         catch (Exception ex)
         {
-          throw new FtpException("Failed to connect to server.", ex);
+          throw new FtpException(Configuration.FtpSecurityMode == FtpSecurityMode.Unsecure ? "Failed to connect or log in to server." : "Failed to connect, secure or log in to server.", ex);
         }
-      }
-
-      if (!ftp.IsSecured && Configuration.FtpSecurityMode != FtpSecurityMode.None)
-      {
-        try
+        finally
         {
-          await ftp.SecureAsync();
-        }
-        catch (Exception ex)
-        {
-          throw new FtpException("Failed to connect to secure server.", ex);
-        }
-      }
-
-      if (!ftp.IsAuthenticated)
-      {
-        try
-        {
-          cancellationToken.ThrowIfCancellationRequested();
-
-          // An empty configured password logs in with an empty string instead of the decrypted
-          // value.
-          var password = string.IsNullOrEmpty(Configuration.FtpPassword) ? string.Empty : _decryptedFtpPassword;
-
-          await ftp.LoginAsync(Configuration.FtpUsername, password).ConfigureAwait(false);
-
           UpdateDeviceStatus();
-        }
-        catch (Exception ex)
-        {
-          throw new FtpException("Failed to Login to server.", ex);
         }
       }
 
@@ -1316,7 +1285,7 @@ namespace Alrora.Device.FileWriter
     {
       if (Configuration.DestinationType != DestinationType.Ftp)
       {
-        RealtimeDeviceDisplayStatus.Set(string.Empty, Colors.White);
+        DisplayStatus.Set(this, string.Empty, "White");
         return;
       }
 
@@ -1326,7 +1295,7 @@ namespace Alrora.Device.FileWriter
       {
         lock (_ftpLocker)
         {
-          if (_client != null && _client.IsAuthenticated)
+          if (_client != null && _client.IsConnected && _client.IsAuthenticated)
           {
             connected = true;
           }
@@ -1337,17 +1306,7 @@ namespace Alrora.Device.FileWriter
         Logger.DebugFormat("Exception in UpdateDeviceStatus. {0}", ex.GetExceptionChain());
       }
 
-      RealtimeDeviceDisplayStatus.Set($"{Configuration.FtpHost}:{Configuration.FtpPort}", connected?Colors.LightGreen : Colors.White);
-    }
-
-    private void OnStateChanged(object client, FtpStateChangedEventArgs args)
-    {
-      // The status display is refreshed only on Ready or Disconnected, so the indicator follows
-      // login and connection loss.
-      if (args.NewState == FtpState.Ready || args.NewState == FtpState.Disconnected)
-      {
-        UpdateDeviceStatus();
-      }
+      DisplayStatus.Set(this, $"{Configuration.FtpHost}:{Configuration.FtpPort}", connected ? "LightGreen" : "White");
     }
 
     private void CloseFtpConnection()
@@ -1368,6 +1327,9 @@ namespace Alrora.Device.FileWriter
           _client = null;
         }
       }
+
+      // FluentFTP raises no state events, so the status under the icon is renewed here.
+      UpdateDeviceStatus();
     }
 
     #endregion

@@ -89,7 +89,7 @@ namespace Alrora.Device.FileWriter
         /// </summary>
         private void Instructions_Click(object sender, MouseButtonEventArgs e)
         {
-            var dialog = new InstuctionsDialog();
+            var dialog = new InstructionsDialog();
             dialog.Show();
         }
 

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Alrora.Core;
-using Alrora.Device.FileWriter.Collation;
 using Alrora.Share;
 
 namespace Alrora.Device.FileWriter
@@ -11,7 +10,7 @@ namespace Alrora.Device.FileWriter
     [DataContract]
     public class MessageCountCondition : HighLimitCondition, System.ComponentModel.IDataErrorInfo
     {
-        private MessageCountUI userControl;
+        private object userControl; // object, so the condition loads on hosts without WPF
 
         public override string Name
         {
@@ -46,14 +45,14 @@ namespace Alrora.Device.FileWriter
             return int.MaxValue;
         }
 
-        public override FrameworkElement TableCellControl
+        public override object TableCellControl
         {
             get
             {
                 // Built on first access and then reused for this condition instance.
                 if (this.userControl == null)
                     this.userControl = new MessageCountUI();
-                return userControl;
+                return (FrameworkElement)userControl;
             }
         }
 

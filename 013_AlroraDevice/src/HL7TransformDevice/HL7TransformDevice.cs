@@ -60,7 +60,7 @@ namespace Alrora.Device.HL7TransformDevice
                 // The resolver is a single shared instance, so it is repointed at each message
                 // before the condition is evaluated.
                 _pathResolver.Resolver = message;
-                if (Configuration.RunCondition.Evaluate(_pathResolver))
+                if ((bool)Configuration.RunCondition.Evaluate(_pathResolver))
                 {
                     context.ProcessingEvents.AddEvent(EventSeverity.Info, "Global condition '{0}' met. Processing.", Configuration.RunCondition.Expression);                  
                 }

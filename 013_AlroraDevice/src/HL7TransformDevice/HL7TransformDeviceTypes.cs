@@ -10,8 +10,10 @@ namespace Alrora.Device.HL7TransformDevice
 	{
 		string Transform(IMessageContext context, IPathResolver resolver, IMessageChannelDevice messageChannelDevice);
 		string Expression { get; set; }
-		System.Windows.FrameworkElement Editor { get; }
-		System.Windows.Window PopupEditor { get; set; }
+		/// <summary>The WPF FrameworkElement editing this step (object so the type loads without WPF).</summary>
+		object Editor { get; }
+		/// <summary>The WPF Window of the pop-up editor, if open (object so the type loads without WPF).</summary>
+		object PopupEditor { get; set; }
 		bool HasValidationErrors { get; set; }
 		string ErrorMessage { get; set; }
 		bool HasConditionErrors { get; set; }

@@ -11,7 +11,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.ComponentModel;
 using Alrora.Core;
-using Alrora.Core.IntegratorDevice;
 using Alrora.Core.HL7;
 using Alrora.Share;
 using Alrora.Share.Entity;
@@ -90,13 +89,13 @@ namespace Alrora.Device.HL7TransformDevice
                                                                           // equals the generated description of the previous
                                                                           // path, so text the user typed is kept when the path
                                                                           // changes.
-                                                                          if (this.SelectedTransformer.Description == HL7MessageInfo.HL7Standard.GetPathDescription("", this.SelectedTransformer.PreviousPath))
+                                                                          if (this.SelectedTransformer.Description == HL7TransformV2Vm.HL7StandardInfo.GetPathDescription("", this.SelectedTransformer.PreviousPath))
                                                                           {
-                                                                              SelectedTransformer.Description = HL7MessageInfo.HL7Standard.GetPathDescription("", this.SelectedTransformer.Path);
+                                                                              SelectedTransformer.Description = HL7TransformV2Vm.HL7StandardInfo.GetPathDescription("", this.SelectedTransformer.Path);
                                                                           }
                                                                           else if (string.IsNullOrEmpty(this.SelectedTransformer.Description))
                                                                           {
-                                                                              this.SelectedTransformer.Description = HL7MessageInfo.HL7Standard.GetPathDescription("", this.SelectedTransformer.Path);
+                                                                              this.SelectedTransformer.Description = HL7TransformV2Vm.HL7StandardInfo.GetPathDescription("", this.SelectedTransformer.Path);
                                                                           }
                                                                       }
                                                                   }
@@ -199,7 +198,7 @@ namespace Alrora.Device.HL7TransformDevice
             try
             {
                 // Nothing runs until the input viewer is hosted in a Window.
-                if (this.RootViewer.GetParentOfType(typeof(Window), false) == null)
+                if (WPFHelpers.GetParentOfType(this.RootViewer, typeof(Window), false) == null)
                 {
                     return;
                 }
@@ -502,7 +501,7 @@ namespace Alrora.Device.HL7TransformDevice
             }
             catch (Exception ex)
             {
-                MessageDialog.ShowFormat("Delete Failed", true, MessageDialogStyle.Affirmative, "Delete Failed: {0}", ex.GetExceptionChain(false));
+                MessageDialog.ShowFormat("Delete Failed", true, MessageDialogStyle.Ok, "Delete Failed: {0}", ex.GetExceptionChain(false));
             }
         }
 
@@ -679,7 +678,7 @@ namespace Alrora.Device.HL7TransformDevice
                 // IsSingleStepping setter selects one when any is enabled.
                 if (IsSingleStepping)
                 {
-                    return this.SelectedTransformer.NoMatchVisibility;
+                    return (Visibility)this.SelectedTransformer.NoMatchVisibility;
                 }
 
                 return Visibility.Collapsed;
@@ -692,7 +691,7 @@ namespace Alrora.Device.HL7TransformDevice
             {
                 if (IsSingleStepping)
                 {
-                    return this.SelectedTransformer.FilteredVisibility;
+                    return (Visibility)this.SelectedTransformer.FilteredVisibility;
                 }
 
                 return Visibility.Collapsed;
@@ -1179,7 +1178,7 @@ namespace Alrora.Device.HL7TransformDevice
 
             if (transformer.Transformer.PopupEditor != null)
             {
-                transformer.Transformer.PopupEditor.Close();
+                ((Window)transformer.Transformer.PopupEditor).Close();
             }
             DeviceConfiguration.HL7Transformers.Remove(transformer);
 

@@ -132,7 +132,7 @@ namespace Alrora.Device.InboundHL7Device
 
             // Set before cancelling and closing so the Shutdown transition is logged while the
             // protocol logger is still open.
-            Status = ConnectionStatus.Shutdown;
+            Status = ConnectionStatus.ShuttingDown;
 
             // By time this was called, it might already been cancelled by
             //  either client breaking connection or the program is ending.

@@ -103,7 +103,7 @@ namespace Alrora.Device.InboundHL7Device
                 return;
             }
             // Channel states arrive as strings, so the comparison is against the enum's name.
-            if (e.NewChannelState == ChannelState.Started.ToString())
+            if (e.NewChannelState == ChannelState.Running.ToString())
             {
                 PortCheckString = string.Empty;
             }

@@ -246,7 +246,7 @@ namespace Alrora.Device.MessageReader
              where field.Sequence >= i
              select field).ForEach(e => e.Sequence += 1);
 
-            this.SelectedField = new DelimitedField { FieldName = ColumnColumnName, Sequence = i }.AddWithReturn(this.Config.DelimitedConfiguration.Fields);
+            this.SelectedField = this.Config.DelimitedConfiguration.Fields.AddWithReturn(new DelimitedField { FieldName = ColumnColumnName, Sequence = i });
 
             this.FieldsView.Refresh();
         }

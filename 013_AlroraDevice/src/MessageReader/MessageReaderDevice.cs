@@ -11,7 +11,7 @@ namespace Alrora.Device.MessageReader
     using System.Threading;
     using System.Xml.Serialization;
 
-    [DevicePlugin("File Reader Device", "Reads messages from a file", DeviceDefinitionFlags.Source | DeviceDefinitionFlags.DefaultReadOnly, configurationFactoryType: typeof(MessageReaderConfigurationFactory))]
+    [DevicePlugin("File Reader Device", "Reads messages from a file", DeviceDefinitionFlags.Source | DeviceDefinitionFlags.DefaultReadOnly, null, typeof(object), typeof(MessageReaderConfigurationFactory))]
     public class MessageReaderDevice : VelreVanBaseDevice<MessageReaderConfiguration>
     {
         #region EventTopics
@@ -274,6 +274,12 @@ namespace Alrora.Device.MessageReader
 
                     this.AfterDirectoryScanned.Invoke(this, directoryScannedEventArguments);
                 }
+                else
+                {
+                    // Without a subscriber the matched files are processed as found (mend: the list
+                    // was only filled for a subscriber, so an unsubscribed reader read nothing).
+                    directoryScannedEventArguments.Files = filesToProcess;
+                }
 
                 // An empty or missing list, or an abort from the handler, ends the cycle; a
                 // positive handler delay overrides the polling interval.
@@ -299,9 +305,9 @@ namespace Alrora.Device.MessageReader
                     // entries are removed and re-added in the finally block below.
                     FileReaderState readerState = this.readerStates.FirstOrDefault((element) => string.Compare(element.FileName, file.FileInfo.FullName, StringComparison.OrdinalIgnoreCase) == 0);
 
-                    // Processing means a stored state exists and must be rewritten once this file
+                    // Remove means a stored state exists and must be rewritten once this file
                     // is handled; None means nothing is persisted for this file.
-                    var searchStateAction = readerState != null ? SearchResult.Processing : SearchResult.None;
+                    var searchStateAction = readerState != null ? ReadStateAction.Remove : ReadStateAction.None;
 
                     processingState.SetState(file, readerState);
 
@@ -312,7 +318,7 @@ namespace Alrora.Device.MessageReader
                         // while disabled.
                         if (!this.enabled || !this.MessageChannel.IsRunning)
                         {
-                            searchStateAction = SearchResult.Add;
+                            searchStateAction = ReadStateAction.Add;
                             return;
                         }
 
@@ -322,11 +328,11 @@ namespace Alrora.Device.MessageReader
                         // Must be refreshed to retrieve the latest values.
                         file.FileInfo.Refresh();
 
-                        // Marked Processing so the finally block drops any stale stored state for
+                        // Marked Remove so the finally block drops any stale stored state for
                         // a file that no longer exists.
                         if (file.FileInfo.Exists == false)
                         {
-                            searchStateAction = SearchResult.Processing;
+                            searchStateAction = ReadStateAction.Remove;
                             continue;
                         }
 
@@ -405,7 +411,7 @@ namespace Alrora.Device.MessageReader
                                 // LastMessagePosted is saved and reading resumes there.
                                 if (!this.enabled || !this.MessageChannel.IsRunning)
                                 {
-                                    searchStateAction = SearchResult.Add;
+                                    searchStateAction = ReadStateAction.Add;
                                     return;
                                 }
 
@@ -429,7 +435,7 @@ namespace Alrora.Device.MessageReader
                             // Send it off to the listner so they can decide.
                             var afterProcessingFileEventArgs = new ProcessFileEventArgs(file)
                                                                {
-                                                                   ProcessInstruction = (exception is IOException || exception is System.Security.SecurityException || exception is UnauthorizedAccessException) ? MessageReaderProcessInstructionType.AbortAndSleep : MessageReaderProcessInstructionType.SkipAndDeleteError,
+                                                                   ProcessInstruction = (exception is IOException || exception is System.Security.SecurityException || exception is UnauthorizedAccessException) ? MessageReaderProcessInstructionType.AbortAndSleep : MessageReaderProcessInstructionType.SkipAndDeleteFile,
                                                                    Exception = exception
                                                                };
 
@@ -544,12 +550,12 @@ namespace Alrora.Device.MessageReader
 
                         // Keep trying
                         nextScheduledWait = pollingInterval;
-                        searchStateAction = SearchResult.Add;
+                        searchStateAction = ReadStateAction.Add;
                     }
                     finally
                     {
                         // Only update the stored state when the state of this file changed.
-                        if (searchStateAction != SearchResult.None)
+                        if (searchStateAction != ReadStateAction.None)
                         {
                             // The state file lives in the service's own folder, so it is written
                             // under the process identity, not the impersonated one.
@@ -563,7 +569,7 @@ namespace Alrora.Device.MessageReader
                             }
 
                             // Update the state of this file we just processed.
-                            if (searchStateAction == SearchResult.Add && processingState.LastMessagePosted > 0)
+                            if (searchStateAction == ReadStateAction.Add && processingState.LastMessagePosted > 0)
                             {
                                 this.readerStates.Add(new FileReaderState { FileName = processingState.File.FileInfo.FullName, LastMessagePosted = processingState.LastMessagePosted });
                             }
@@ -716,14 +722,14 @@ namespace Alrora.Device.MessageReader
             {
                 // An interactive logon is tried first; NewCredentials is the fallback. If both
                 // fail, the identity stays null and the scan runs under the process account.
-                this.windowsIdentity = LogonUtility.ImpersonateIdentity(this.Configuration.Username, password, LogonUtility.LogonTypes.Interactive);
+                this.windowsIdentity = LogonUtility.ImpersonateIdentity(this.Configuration.Username, password, LogonUtility.LogonTypes.LOGON32_LOGON_INTERACTIVE);
             }
             catch
             {
                 // When the interactive logon fails, attempt to use new credentials.
                 try
                 {
-                    this.windowsIdentity = LogonUtility.ImpersonateIdentity(this.Configuration.Username, password, LogonUtility.LogonTypes.NewCredentials);
+                    this.windowsIdentity = LogonUtility.ImpersonateIdentity(this.Configuration.Username, password, LogonUtility.LogonTypes.LOGON32_LOGON_NEW_CREDENTIALS);
                 }
                 catch (Exception exception)
                 {

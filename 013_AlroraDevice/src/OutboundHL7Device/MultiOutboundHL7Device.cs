@@ -91,7 +91,7 @@ namespace Alrora.Device.OutboundHL7Device
 
         public override void Start()
         {
-            RealtimeDeviceDisplayStatus.Set("TEST DEVICE", Colors.Orange);
+            DisplayStatus.Set(this, "TEST DEVICE", "Orange");
             
             // Clearing first keeps a restart from adding a second set of devices next to the
             // first.
@@ -137,7 +137,7 @@ namespace Alrora.Device.OutboundHL7Device
                 }
             }
 
-            RealtimeDeviceDisplayStatus.Set("", Colors.White);
+            DisplayStatus.Set(this, "", "White");
         }
 
         private MessageContext context;

@@ -41,7 +41,7 @@ namespace Alrora.Device.OutboundHL7Device
             catch (Exception ex)
             {
                 // Failures are shown to the user and leave the previous certificate untouched.
-                MessageDialog.Show(string.Format("Certificate generation failed: {0}", ex.Message), "Operation Failed");
+                MessageDialog.Show(string.Format("Certificate generation failed: {0}", ex.Message), "Operation Failed", true, MessageDialogStyle.Ok);
             }
         }
     }

@@ -329,12 +329,12 @@ namespace Alrora.Device.OutboundHL7Device
 
         private void OnConnected()
         {
-            RealtimeDeviceDisplayStatus.Set(String.Format("{0}:{1}", Configuration.Destination.Host, Configuration.Destination.Port), _client != null && _client.Connected ? Colors.LightGreen : Colors.White);
+            DisplayStatus.Set(this, String.Format("{0}:{1}", Configuration.Destination.Host, Configuration.Destination.Port), _client != null && _client.Connected ? "LightGreen" : "White");
         }
 
-        private void OnConnectionClosed(HL7Client client, Exception ex)
+        private void OnConnectionClosed(HL7Client client)
         {
-            Logger.Warn(5647, ex.Message);
+            Logger.Warn(5647, String.Format("Connection to {0} closed.", client));
         }
 
         public override void OnError(IMessageContext context, Alrora.Core.ErrorEventArgs args)
@@ -368,7 +368,7 @@ namespace Alrora.Device.OutboundHL7Device
                 return;
             }
 
-            RealtimeDeviceDisplayStatus.Set(message, Colors.Orange);
+            DisplayStatus.Set(this, message, "Orange");
         }
 
         [AllowInvocation]
@@ -457,6 +457,11 @@ namespace Alrora.Device.OutboundHL7Device
                 Logger.ErrorFormat(5353, "Unable to process the received ack:\n\nMessage: {0}\n\nAck: {1}\n\nError: {2}", context.MessageId, message, ex.Message);
             }
             return false;
+        }
+
+        private void OnException(HL7Client client, Exception ex)
+        {
+            OnException(client, new ExceptionEventArg(ex));
         }
 
         private void OnException(object sender, ExceptionEventArg exEventArg)

@@ -246,5 +246,142 @@ namespace Alrora.Device.Properties {
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
+            internal static string CSProject {
+            get {
+                return ResourceManager.GetString("CSProject", resourceCulture);
+            }
+        }
+        
+        internal static string CSharpPrimaryClass {
+            get {
+                return ResourceManager.GetString("CSharpPrimaryClass", resourceCulture);
+            }
+        }
+        
+        internal static string CSharpSecondaryClass {
+            get {
+                return ResourceManager.GetString("CSharpSecondaryClass", resourceCulture);
+            }
+        }
+        
+        internal static string ExpressionLanguage {
+            get {
+                return ResourceManager.GetString("ExpressionLanguage", resourceCulture);
+            }
+        }
+        
+        internal static string HL7CDACommon_CDASampleTemplate {
+            get {
+                return ResourceManager.GetString("HL7CDACommon_CDASampleTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string HL7CDACommon_CDASampleTemplateVB {
+            get {
+                return ResourceManager.GetString("HL7CDACommon_CDASampleTemplateVB", resourceCulture);
+            }
+        }
+        
+        internal static string HL7CDACommon_InternalCode_CSharp {
+            get {
+                return ResourceManager.GetString("HL7CDACommon_InternalCode_CSharp", resourceCulture);
+            }
+        }
+        
+        internal static string HL7CDACommon_InternalCode_VisualBasic {
+            get {
+                return ResourceManager.GetString("HL7CDACommon_InternalCode_VisualBasic", resourceCulture);
+            }
+        }
+        
+        internal static string HL7CDACommon_TemplateContext {
+            get {
+                return ResourceManager.GetString("HL7CDACommon_TemplateContext", resourceCulture);
+            }
+        }
+        
+        internal static string HL7CDACommon_TemplateContextVB {
+            get {
+                return ResourceManager.GetString("HL7CDACommon_TemplateContextVB", resourceCulture);
+            }
+        }
+        
+        internal static string HL7CDACommon_UserCode_CSharp {
+            get {
+                return ResourceManager.GetString("HL7CDACommon_UserCode_CSharp", resourceCulture);
+            }
+        }
+        
+        internal static string HL7CDACommon_UserCode_VisualBasic {
+            get {
+                return ResourceManager.GetString("HL7CDACommon_UserCode_VisualBasic", resourceCulture);
+            }
+        }
+        
+        internal static string PrimaryTemplate {
+            get {
+                return ResourceManager.GetString("PrimaryTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string PrimaryVbTemplate {
+            get {
+                return ResourceManager.GetString("PrimaryVbTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string SecondaryTemplate {
+            get {
+                return ResourceManager.GetString("SecondaryTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string SecondaryVbTemplate {
+            get {
+                return ResourceManager.GetString("SecondaryVbTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string VBPrimaryClass {
+            get {
+                return ResourceManager.GetString("VBPrimaryClass", resourceCulture);
+            }
+        }
+        
+        internal static string VBProject {
+            get {
+                return ResourceManager.GetString("VBProject", resourceCulture);
+            }
+        }
+        
+        internal static string VBSecondaryClass {
+            get {
+                return ResourceManager.GetString("VBSecondaryClass", resourceCulture);
+            }
+        }
+        
+        internal static string XSLTransformCda {
+            get {
+                return ResourceManager.GetString("XSLTransformCda", resourceCulture);
+            }
+        }
+        
+        internal static string XSLTransformSimpleTemplate {
+            get {
+                return ResourceManager.GetString("XSLTransformSimpleTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string default_template {
+            get {
+                return ResourceManager.GetString("default_template", resourceCulture);
+            }
+        }
+        
+        internal static string esh {
+            get {
+                return ResourceManager.GetString("esh", resourceCulture);
+            }
+        }
     }
 }

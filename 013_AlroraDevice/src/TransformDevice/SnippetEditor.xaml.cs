@@ -6,11 +6,9 @@ using ActiproSoftware.Windows.Controls.SyntaxEditor;
 using ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt;
 using ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.Implementation;
 using Alrora.Core;
-using Alrora.Device.Tokens;
 using Alrora.Share;
 using Alrora.Share.Entity;
 using Alrora.Share.Logger;
-using Alrora.Share.ViewModel;
 using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
@@ -21,7 +19,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-using ActiproSoftware.Text.Languages.DotNet.Reflection.Implementation;
 using ActiproSoftware.Text.Languages.DotNet;
 
 

@@ -42,7 +42,7 @@ namespace Alrora.Device.TransformDevice
 		public Transform()
 		{
 			// The no-match indicator starts hidden for every new instance.
-			NoMatchVisibility = Visibility.Collapsed;
+			noMatchVisibility = (int)Visibility.Collapsed;
 		}
 
 		private string _TransformId;
@@ -164,10 +164,10 @@ namespace Alrora.Device.TransformDevice
 			set { outputMessage = value; }
 		}
 
-		public Visibility NoMatchVisibility
+		public object NoMatchVisibility // a Visibility; object so the class loads without WPF
 		{
-			get { return noMatchVisibility; }
-			set { noMatchVisibility = value; }
+			get { return (Visibility)noMatchVisibility; }
+			set { noMatchVisibility = (int)(Visibility)value; }
 		}
 
 		public MethodInfo ExpressionMethodInfo
@@ -176,27 +176,28 @@ namespace Alrora.Device.TransformDevice
 			set { expressionMethodInfo = value; }
 		}
 
-		private Visibility _pathOverlayVisibility = Visibility.Collapsed;
-		public Visibility PathOverlayVisibility
+		// Visibility values kept as int so the class loads on hosts without WPF.
+		private int _pathOverlayVisibility = (int)Visibility.Collapsed;
+		public object PathOverlayVisibility // a Visibility; object so the class loads without WPF
 		{
-			get { return _pathOverlayVisibility; }
+			get { return (Visibility)_pathOverlayVisibility; }
 			set
 			{
-				if (_pathOverlayVisibility != value)
+				if (_pathOverlayVisibility != (int)(Visibility)value)
 				{
-					_pathOverlayVisibility = value;
+					_pathOverlayVisibility = (int)(Visibility)value;
 					RaisePropertyChanged("PathOverlayVisibility");
 
 				}
 			}
 		}
 
-		private SnippetEditor _transformUI;
-		private SnippetEditor _conditionUI;
+		private object _transformUI; // a SnippetEditor; object so the class loads on hosts without WPF
+		private object _conditionUI; // a SnippetEditor; object so the class loads on hosts without WPF
 
         private TransformDeviceConfiguration transformDeviceConfiguration;
         private object outputMessage;
-        private Visibility noMatchVisibility;
+        private int noMatchVisibility;
         private MethodInfo expressionMethodInfo;
 
 	    /// <summary>
@@ -215,7 +216,7 @@ namespace Alrora.Device.TransformDevice
 		/// Created on first access and cached until ResetUIs; the false argument marks this as the
 		/// expression editor rather than the condition editor.
 		/// </summary>
-		public virtual SnippetEditor TransformUI
+		public virtual object TransformUI // a SnippetEditor; object so the class loads on hosts without WPF
 		{
 			get
 			{
@@ -227,7 +228,7 @@ namespace Alrora.Device.TransformDevice
 			}
 		}
 
-		public SnippetEditor ConditionUI
+		public object ConditionUI // a SnippetEditor; object so the class loads on hosts without WPF
 		{
 			get
 			{

@@ -64,7 +64,7 @@ namespace Alrora.Device.TransformDevice
                 SnippetBase device;
                 // Initialization and template loading run only when this call made a new instance;
                 // a reused one keeps its state.
-                if (this.compiler.GetOrCreateBaseCustomDevice(out device, this.MessageChannel))
+                if (this.compiler.GetOrCreateBaseCustomDevice(out device, this.MessageChannel) != CreationType.CachedObject)
                 {
                     device.Initialize(this.DeviceKey, this.Configuration.InTables, this.Configuration.MapTables, this);
 
@@ -135,7 +135,7 @@ namespace Alrora.Device.TransformDevice
             this.Configuration.ExtendedConfiguration = configuration;
         }
 
-        [Core.Interface.AllowInvocation]
+        [Core.AllowInvocation]
         public PdbContainer GetPdbInformation()
         {
             var pdb = this.compiler.GetPdb();

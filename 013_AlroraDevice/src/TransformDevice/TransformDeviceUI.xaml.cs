@@ -70,10 +70,10 @@ namespace Alrora.Device.TransformDevice
 
                         if (cf != null)
                         {
-                            SnippetEditor se = trans.ConditionUI;
+                            SnippetEditor se = (SnippetEditor)trans.ConditionUI;
                             se.LoadSnippedEditor(viewModel, cf.Code);
 
-                            se = trans.TransformUI;
+                            se = (SnippetEditor)trans.TransformUI;
                             se.LoadSnippedEditor(viewModel, cf.Code);
                         }
                     }

@@ -243,7 +243,7 @@ namespace Alrora.MessageViewers.EmailViewer
             {
                 // Every failure, including a rejected file name, is reported to the user here and
                 // not rethrown.
-                MessageDialog.ShowFormat("Shell Failed", true, MessageDialogStyle.Default, "Failed to open attachment: {0}", ex);
+                MessageDialog.ShowFormat("Shell Failed", true, MessageDialogStyle.Ok, "Failed to open attachment: {0}", ex);
             }
         }
 
@@ -271,7 +271,7 @@ namespace Alrora.MessageViewers.EmailViewer
             }
             catch (Exception ex)
             {
-                MessageDialog.ShowFormat("Save Failed", true, MessageDialogStyle.Default, "Failed to save attachment: {0}", ex);
+                MessageDialog.ShowFormat("Save Failed", true, MessageDialogStyle.Ok, "Failed to save attachment: {0}", ex);
             }
         }
         #endregion

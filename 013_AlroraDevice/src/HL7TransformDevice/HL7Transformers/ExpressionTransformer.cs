@@ -8,7 +8,6 @@ using Alrora.Core;
 using Alrora.Core.HL7;
 using Alrora.Share.Expression;
 
-using StringExtensions = Alrora.Core.StringExtensions;
 
 namespace Alrora.Device.HL7TransformDevice.HL7Transformers
 {
@@ -20,7 +19,7 @@ namespace Alrora.Device.HL7TransformDevice.HL7Transformers
         private ExpressionEvaluator _expressionEvaluator;
         private bool _hasConditionErrors;
         private string _conditionErrorMessage;
-        private FrameworkElement _editor;
+        private object _editor; // object, so the transformer loads on hosts without WPF
 
         public ExpressionTransformer(string configuration, HL7Transformer transformerBase)
         {
@@ -89,27 +88,35 @@ namespace Alrora.Device.HL7TransformDevice.HL7Transformers
 
                     // Without a view model there is no device error list to keep in sync, so only
                     // the property notifications above are raised.
+                    // The device error list (WPF ValidationError) is kept in a method of its own, so
+                    // this setter also runs on hosts without WPF.
                     if (_transformerBase.BaseViewModel == null) return;
-                    // At most one entry per transformer is kept, found by this instance being its
-                    // BindingInError.
-                    var validationError = _transformerBase.BaseViewModel.DeviceUIParameters.ValidationErrors.FirstOrDefault(IsThisError);
-                    // Index is zero-based and is shown one-based, so index 0 reads "Transformer 1:
-                    // ...".
-                    var validationMessage = string.Format("Transformer {0}: {1}", TransformerBase.Index + 1, ErrorMessage);
-                    if (value)
-                    {
-                        if (validationError == null)
-                            _transformerBase.BaseViewModel.DeviceUIParameters.ValidationErrors.Add(new ValidationError(new ExceptionValidationRule(), this)
-                            {
-                                ErrorContent = validationMessage
-                            });
-                        else
-                            validationError.ErrorContent = validationMessage;
-                    }
-                    else if (validationError != null)
-                        _transformerBase.BaseViewModel.DeviceUIParameters.ValidationErrors.Remove(validationError);
+                    UpdateDeviceValidationErrors(value);
                 }
             }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void UpdateDeviceValidationErrors(bool value)
+        {
+            // At most one entry per transformer is kept, found by this instance being its
+            // BindingInError.
+            var validationError = _transformerBase.BaseViewModel.DeviceUIParameters.ValidationErrors.FirstOrDefault(IsThisError);
+            // Index is zero-based and is shown one-based, so index 0 reads "Transformer 1:
+            // ...".
+            var validationMessage = string.Format("Transformer {0}: {1}", TransformerBase.Index + 1, ErrorMessage);
+            if (value)
+            {
+                if (validationError == null)
+                    _transformerBase.BaseViewModel.DeviceUIParameters.ValidationErrors.Add(new ValidationError(new ExceptionValidationRule(), this)
+                    {
+                        ErrorContent = validationMessage
+                    });
+                else
+                    validationError.ErrorContent = validationMessage;
+            }
+            else if (validationError != null)
+                _transformerBase.BaseViewModel.DeviceUIParameters.ValidationErrors.Remove(validationError);
         }
 
         public string ErrorMessage
@@ -175,12 +182,12 @@ namespace Alrora.Device.HL7TransformDevice.HL7Transformers
             }
         }
 
-        public FrameworkElement Editor
+        public object Editor
         {
-            get { return _editor ?? (_editor = new ExpressionEditor(this)); }
+            get { return (FrameworkElement)(_editor ?? (_editor = new ExpressionEditor(this))); }
         }
 
-        public Window PopupEditor
+        public object PopupEditor
         {
             get { return null; }
             set { }

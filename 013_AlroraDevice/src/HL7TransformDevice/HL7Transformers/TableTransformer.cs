@@ -36,8 +36,8 @@ namespace Alrora.Device.HL7TransformDevice.HL7Transformers
         private string _conditionErrorMessage;
         private string _errorMessage;
         private HL7TableMappingWithPath _tableMappingWithPath;
-        private FrameworkElement _editor;
-        private Window _editorWindow;
+        private object _editor; // object (and the window below), so the transformer loads on hosts without WPF
+        private object _editorWindow;
         private HL7TableMapping _selectedTable;
         #endregion
 
@@ -251,23 +251,7 @@ namespace Alrora.Device.HL7TransformDevice.HL7Transformers
                     if (_parent == null || _parent.BaseViewModel == null)
                         return;
 
-                    if (_tableMappingErrors)
-                    {
-                        // Index is zero-based; the +1 gives a one-based transform number in the
-                        // message.
-                        _parent.BaseViewModel.DeviceUIParameters.ValidationErrors.Add(
-                            new ValidationError(new ExceptionValidationRule(), this)
-                            {
-                                ErrorContent = string.Format("Transform {0}: {1}",
-                                    TransformerBase.Index + 1, ErrorString)
-                            });
-                    }
-                    else
-                    {
-                        // Removes every entry this transformer added, matched by BindingInError.
-                        _parent.BaseViewModel.DeviceUIParameters.ValidationErrors.Remove(
-                            e => e.BindingInError == this);
-                    }
+                    UpdateDeviceValidationErrors(); // own method: WPF ValidationError, so the setter runs without WPF
                 }
                 catch
                 {
@@ -395,17 +379,39 @@ namespace Alrora.Device.HL7TransformDevice.HL7Transformers
         /// <summary>
         /// Return instance of the editor UserControl for this transform
         /// </summary>
-        public FrameworkElement Editor => _editor ?? (_editor = new TableEditor(this));
+        public object Editor => (FrameworkElement)(_editor ?? (_editor = new TableEditor(this)));
 
         /// <summary>
         /// Return instance of the editorWindow window for this transform
         /// </summary>
-        public Window PopupEditor
+        public object PopupEditor
         {
             get { return _editorWindow; }
             set { _editorWindow = value; }
         }
         #endregion
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void UpdateDeviceValidationErrors()
+        {
+            if (_tableMappingErrors)
+            {
+                // Index is zero-based; the +1 gives a one-based transform number in the
+                // message.
+                _parent.BaseViewModel.DeviceUIParameters.ValidationErrors.Add(
+                    new ValidationError(new ExceptionValidationRule(), this)
+                    {
+                        ErrorContent = string.Format("Transform {0}: {1}",
+                            TransformerBase.Index + 1, ErrorString)
+                    });
+            }
+            else
+            {
+                // Removes every entry this transformer added, matched by BindingInError.
+                _parent.BaseViewModel.DeviceUIParameters.ValidationErrors.Remove(
+                    e => e.BindingInError == this);
+            }
+        }
+
         public HL7Transformer TransformerBase => _parent;
         public ICommand ResetDescriptionCommand => _resetDescriptionCommand ?? (_resetDescriptionCommand = new RelayCommand(e => TransformerBase.Description = _selectedTable.Description, e => true));
 

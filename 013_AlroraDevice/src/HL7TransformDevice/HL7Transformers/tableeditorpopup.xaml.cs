@@ -230,7 +230,7 @@ namespace Alrora.Device.HL7TransformDevice.HL7Transformers
             }
             catch ( Exception ce )
             {
-                MessageDialog.Show( "Clipboard operation failed:\n\n" + ce.GetExceptionChain(), "Copy Failed" );
+                MessageDialog.Show( "Clipboard operation failed:\n\n" + ce.GetExceptionChain(), "Copy Failed", true, MessageDialogStyle.Ok );
             }
         }
 
