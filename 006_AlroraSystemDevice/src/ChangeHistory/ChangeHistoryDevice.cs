@@ -51,7 +51,7 @@ namespace Alrora.SystemDevice.ChangeHistory {
             // Forced synchronous so ProcessFile finishes with the archive before the timer is
             // rearmed.
             if (!Configuration.FileWriterConfig.IsSynchronous) Configuration.FileWriterConfig.IsSynchronous = true; // Shouldn't ever use asynchronous
-            if (Configuration.FileWriterConfig.DestinationType == DestinationType.LocalDisk
+            if (Configuration.FileWriterConfig.DestinationType == DestinationType.File
              && String.IsNullOrEmpty(Configuration.FileWriterConfig.FileDestination)) {
                 // A local destination with no path defaults to a Backup folder under the install
                 // root; failing to create it is logged, not thrown.

@@ -30,7 +30,7 @@ namespace Alrora.SystemDevice.DatabaseMaintenance
 
         public DatabaseMaintenanceDevice()
         {
-            _Timer = new MinuteBoundaryTimer(scheduledTimer, MinuteBoundaryTimerFrequency.Hourly);
+            _Timer = new MinuteBoundaryTimer(scheduledTimer, MinuteBoundaryTimerFrequency.EveryHour_60);
         }
 
         public override bool DeviceChangesMessage
@@ -60,7 +60,7 @@ namespace Alrora.SystemDevice.DatabaseMaintenance
                 try
                 {
                     string providerConnectionString = null;
-                    if (db.RepositoryType == RepositoryType.Channel)
+                    if (db.RepositoryType == RepositoryType.Queue)
                     {
                         var repositoryProxy = RepositoryProxyFactory.Instance.GetRepositoryByRepositoryKey(db.RepositoryKey);
                         if (repositoryProxy.IsSpaceLimitedDatabase)
@@ -72,7 +72,7 @@ namespace Alrora.SystemDevice.DatabaseMaintenance
                             continue;
                         }
                     }
-                    else if (db.RepositoryType == RepositoryType.AlroraDb)
+                    else if (db.RepositoryType == RepositoryType.CNXN)
                     {
                         if (ChannelMethods.Instance.IsSpaceLimitedDatabase)
                         {
@@ -91,7 +91,7 @@ namespace Alrora.SystemDevice.DatabaseMaintenance
                     if (remainingFreeSpace <= 512)
                     {
                         this.Logger.ErrorFormat(5795, "CRITICAL PLEASE INVESTIGATE, the database {0}\\{1} is reaching its maximum allowed size (10 GB). There is currently {2} MB of free space available.", db.DataSource, db.Catalog, remainingFreeSpace);
-                        if (db.RepositoryType == RepositoryType.Channel)
+                        if (db.RepositoryType == RepositoryType.Queue)
                         {
                             if ((DateTime.UtcNow - this.emergencyFreeSpaceDateTime).TotalHours > 24)
                             {

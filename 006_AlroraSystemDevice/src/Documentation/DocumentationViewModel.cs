@@ -246,7 +246,7 @@ namespace Alrora.SystemDevice.Documentation
                     if (fi.Length > 20971520)
                     {
                         Alrora.Core.MessageDialog.ShowFormat("Oversize Attachment", false,
-                            MessageDialogStyle.OK, "File '{0}' is larger than 20 MB and will be skipped.",
+                            MessageDialogStyle.Ok, "File '{0}' is larger than 20 MB and will be skipped.",
                             file);
                         continue;
                     }
@@ -270,7 +270,7 @@ namespace Alrora.SystemDevice.Documentation
                 catch (Exception e)
                 {
                     DisplayErrorDialog("Failed to read or upload attachment {0}: {1}",
-                        file, e.GetExceptionChain(ignoreXml:false));
+                        file, e.GetExceptionChain(false));
                 }
             }
             ProgressBar = null;
@@ -564,7 +564,7 @@ namespace Alrora.SystemDevice.Documentation
                 {
                     Description = "Select the folder where attachments will be saved"
                 };
-                if (fileDialog.ShowDialog() != DialogResult.OK)
+                if (fileDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                 {
                     return;
                 }
@@ -653,7 +653,7 @@ namespace Alrora.SystemDevice.Documentation
             }
             catch (Exception e)
             {
-                var message = $"Failed to save attachment: {e.GetExceptionChain(ignoreXml: false)}";
+                var message = $"Failed to save attachment: {e.GetExceptionChain(false)}";
                 DisplayErrorDialog(message);
                 _log.Warn(5178, message);
             }

@@ -13,6 +13,14 @@ namespace Alrora.SystemDevice.QueueDevice
 	public partial class ColumnVisibilityConverter : IValueConverter
 	{
 		/// <summary>
+		/// A column is shown when its captured property text is not empty.
+		/// </summary>
+		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+		{
+			return string.IsNullOrEmpty(value as string) ? Visibility.Collapsed : Visibility.Visible;
+		}
+
+		/// <summary>
 		/// Converts a value.
 		/// </summary>
 		/// <param name="value">The value produced by the binding source.</param>

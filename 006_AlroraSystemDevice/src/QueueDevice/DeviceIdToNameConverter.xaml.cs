@@ -6,6 +6,8 @@ using Alrora.Share.Entity;
 
 namespace Alrora.SystemDevice.QueueDevice
 {
+    using Device = Alrora.Share.Entity.Device;
+
     public class DeviceIdToNameConverter : IMultiValueConverter
     {
         public object Convert(object[] value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

@@ -72,7 +72,7 @@ namespace Alrora.SystemDevice.QueueDevice
             {
                 if (this.Processed) queues.Add(QueueType.Processed);
                 if (this.Filtered) queues.Add(QueueType.Filtered);
-                if (this.Errored) queues.Add(QueueType.Errored);
+                if (this.Errored) queues.Add(QueueType.Error);
                 if (this.Queued) queues.Add(QueueType.Queued);
             }
 
@@ -83,7 +83,7 @@ namespace Alrora.SystemDevice.QueueDevice
                 var state = _vm.DeviceUIParams.OwnerChannel.GetDeviceState(_vm.DeviceUIParams.DeviceKey);
                 var paused = false;
                 if (_vm.DeviceUIParams.OwnerChannel.IsChannelRunning &&
-                    state == DeviceState.Started)
+                    state == DeviceState.Running)
                 {
                     var ok = MessageDialog.Show("This channel is currently running. The queue device must be paused before purging can continue. Continue?", "Pause?",
                         false, MessageDialogStyle.YesNo);

@@ -555,12 +555,12 @@ namespace Alrora.SystemDevice.QueueDevice
                     string diff;
                     diffResults = _messageDiffer.CreateDiff(originalSerializedMessage, content, out diff);
 
-                    if (diffResults == DiffResults.NoChanges)
+                    if (diffResults == DiffResults.StringsEqual)
                         return; // Same message could happen if a device adds then removes a data element for instance
 
                     // Only store the diff when it is smaller than two thirds of the original message
 
-                    if (diffResults == DiffResults.DiffSerialized && diff.Length < originalSerializedMessage.Length * 2 / 3)
+                    if (diffResults == DiffResults.DiffSuccess && diff.Length < originalSerializedMessage.Length * 2 / 3)
                     {
                         Interlocked.Increment(ref _increaseDiffThreshold);
                         var info = new DiffInfo();

@@ -1,16 +1,11 @@
 using Alrora.Core;
 using Alrora.Share;
 using Alrora.Queue.Entity;
-using Alrora.UI.Framework.Commands;
-using Alrora.UI.Framework.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
-using Alrora.Queue.DataLayer;
 using Alrora.Device;
-using Alrora.Core.Search;
-using Alrora.Core.Util;
 using Alrora.License;
 
 namespace Alrora.SystemDevice.QueueDevice

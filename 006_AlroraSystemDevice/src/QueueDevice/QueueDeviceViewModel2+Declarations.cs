@@ -132,11 +132,6 @@ namespace Alrora.SystemDevice.QueueDevice
             this.CopyHandler();
         }
 
-        private static bool CanCopy(object parameter)
-        {
-            return true;
-        }
-
         private void ViewMessage_Click(object parameter)
         {
             OpenQueueMessageDialog(SelectedMessage);
@@ -262,7 +257,7 @@ namespace Alrora.SystemDevice.QueueDevice
                 DeviceUIParams.ProgressBars.Add(progressBar);
                 NotifyText = "Purge in progress...";
                 await
-                    PurgeMessagesAsync(new List<QueueType> {QueueType.Primary}, 0,
+                    PurgeMessagesAsync(new List<QueueType> {QueueType.All}, 0,
                         restart);
 
                 DeviceUIParams.ProgressBars.Remove(progressBar);

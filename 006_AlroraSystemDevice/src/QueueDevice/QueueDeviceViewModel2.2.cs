@@ -129,7 +129,7 @@ namespace Alrora.SystemDevice.QueueDevice
                 // Columns follow the grid's visibility settings so pasted rows line up with what
                 // is shown; each field ends with a tab and rows get no line break, so several
                 // selected rows paste as one line.
-                sb.Append(msg.LocalCreatedDateTime + "\t" + msg.MessageLatency + "\t" + msg.QueueType + "\t");
+                sb.Append(msg.CreatedDateTime.ToLocalTime() + "\t" + msg.MessageLatency + "\t" + msg.QueueType + "\t");
                 if (Config.ShowDBKeyColumn)
                     sb.Append(msg.MessageId + "\t");
                 if (Config.ShowCorrIdColumn)
@@ -227,10 +227,10 @@ namespace Alrora.SystemDevice.QueueDevice
             }
 
             // Attachments are not part of the edited text, so they are carried over from the
-            // selected message, and the copy is queued as unprocessed so it runs again.
+            // selected message, and the copy is queued so it runs again.
             cm.AttachmentDataBytes = m.AttachmentDataBytes;
             cm.AttachmentSize = m.AttachmentSize;
-            cm.QueueType = QueueType.Unprocessed;
+            cm.QueueType = QueueType.Queued;
             // The returned task is not awaited, so the dialog flow returns at once and any failure
             // of the queue call is not seen here.
             fl.OwnerChannel.QueueMessageAsync(DeviceEntity.DeviceKey, cm);
@@ -252,10 +252,9 @@ namespace Alrora.SystemDevice.QueueDevice
         {
             var bulkReprocessType = QueryParameterQueueType;
 
-            // The ProcessedHold view holds messages from several queues, so the bulk reprocess
-            // targets the queue of the selected message; with nothing selected it stays
-            // ProcessedHold.
-            if (bulkReprocessType == QueueType.ProcessedHold && SelectedMessage != null)
+            // The All view holds messages of every queue type, so the bulk reprocess targets the
+            // queue type of the selected message; with nothing selected it stays All.
+            if (bulkReprocessType == QueueType.All && SelectedMessage != null)
             {
                 bulkReprocessType = ((Message)SelectedMessage).QueueType;
             }
@@ -278,7 +277,7 @@ namespace Alrora.SystemDevice.QueueDevice
         /// spaces, e.g. Last_7_Days becomes "Last 7 Days".
         /// </summary>
         public string ReprocessAllHeader => string.Format("Bulk Reprocess Messages in Queue \"{0}\", Date Range \"{1}\"...",
-                    (QueryParameterQueueType != QueueType.ProcessedHold ? QueryParameterQueueType : (SelectedMessage != null ? ((Message)SelectedMessage).QueueType : QueryParameterQueueType)),
+                    (QueryParameterQueueType != QueueType.All ? QueryParameterQueueType : (SelectedMessage != null ? ((Message)SelectedMessage).QueueType : QueryParameterQueueType)),
                     (QueryParameterDateRange != DateRangesWithCustomAndAll.Custom ? QueryParameterDateRange.ToString().Replace('_', ' ') : (CustomStartDate.ToString("yyyy-MM-dd HH:mm") + " -> " + CustomEndDate.ToString("yyyy-MM-dd HH:mm"))));
 
         #endregion

@@ -169,11 +169,11 @@ namespace Alrora.SystemDevice.QueueDevice
                 Alrora.Core.IClientChannel previousChannel = null;
 
                 int duplicateCount = 0;
-                // The filter keeps only enabled queues that have a non-empty device key, an owner
-                // channel and a queue type. Ordering by group name is what lets the loop count
+                // The filter keeps only queues that have a non-empty device key and an owner
+                // channel. Ordering by group name is what lets the loop count
                 // consecutive queues of the same channel. The delegates are built once and reused
                 // on later reads.
-                if (jb == null) jb = (queue) => queue.DeviceKey != System.Guid.Empty && queue.OwnerChannel != null && queue.IsEnabled && queue.QueueType.HasValue;
+                if (jb == null) jb = (queue) => queue.DeviceKey != System.Guid.Empty && queue.OwnerChannel != null;
                 if (jc == null) jc = (queue) => queue.OwnerChannel.GroupName;
                 foreach (Alrora.Core.IDeviceUIParams queue in queues.Where(jb).OrderBy(jc))
                 {
@@ -241,7 +241,7 @@ namespace Alrora.SystemDevice.QueueDevice
         }
 
         /// <summary>
-        /// The parameter must be an IList of HL7MessageTracking. A row of any other type throws an
+        /// The parameter must be an IList of queue messages. A row of any other type throws an
         /// invalid cast inside the foreach.
         /// </summary>
         private async void CopySelectedToQueue(object e)
@@ -255,29 +255,19 @@ namespace Alrora.SystemDevice.QueueDevice
 
             System.Collections.IList items = (System.Collections.IList) parameter;
 
-            foreach (Alrora.Share.HL7MessageTracking message in items) keys.Add(message.DBKey);
+            foreach (Alrora.Queue.Entity.Message message in items) keys.Add(message.MessageId);
             System.Collections.Generic.List<long> dbKeys = keys;
 
-            Alrora.Core.IQueueDeviceParams queueParams = (Alrora.Core.IQueueDeviceParams) fl;
-            // Outbound dates are reset unless the user-level environment variable equals "false",
-            // ignoring case. If it is missing or has any other value, the reset stays on.
-            bool resetOutboundDates = string.Compare((string) System.Environment.GetEnvironmentVariable("HL7_Manager_HBD_Reprocess", System.EnvironmentVariableTarget.User), "false", System.StringComparison.OrdinalIgnoreCase) != 0;
-            // The warning appears only when this device is an outbound queue and the reset is on.
-            // It is shown before the copy starts.
-            if (queueParams.QueueType == Alrora.Core.QueueType.Outbound && resetOutboundDates)
-            {
-                Alrora.Core.AmgDateTime.DisplayAlroraMessageBoxWarning("When attempting to reprocess an Outbound message to the HL7 Outbound Queue, HL7 Browser now resets the Outbound Created And Outbound Send dates.\nThis is done to avoid double-billing when resending outbound messages. It is a deviation from prior Alrora behavior which if it occurs at your site can be restored in the Site Customizations.", true);
-            }
 
-            // The keys here are the explicit selection, and the count argument is 0. ServerPort
-            // must parse as an int, or int.Parse throws before the copy is sent.
-            int copiedCount = await Alrora.Core.StaticHelpers.CopyToQueueAsync(queueParams.OwnerChannel.IPAddress, int.Parse(queueParams.OwnerChannel.ServerPort), dbKeys, fl.DeviceKey, 0, resetOutboundDates, false);
+            // The selected messages are copied into this same queue, where they are processed again.
+            await _host.CopyMessagesToQueueAsync(fl.DeviceKey, dbKeys, fl.DeviceKey);
+            int copiedCount = dbKeys.Count;
             IsExportOrCopyInProgress = false;
 
             // No confirmation is shown when nothing was copied.
             if (copiedCount > 0)
             {
-                base.MessageBox(copiedCount + (copiedCount != 1 ? " messages were" : " message was") + " successfully copied to the queue.\n\nReprocessing is asynchronous and may take a few seconds depending upon the current size of the queue.");
+                Alrora.Core.MessageDialog.Show(copiedCount + (copiedCount != 1 ? " messages were" : " message was") + " successfully copied to the queue.\n\nReprocessing is asynchronous and may take a few seconds depending upon the current size of the queue.", "Copy Message(s)", false, MessageDialogStyle.Ok);
             }
         }
 
@@ -298,24 +288,19 @@ namespace Alrora.SystemDevice.QueueDevice
 
             System.Collections.Generic.List<long> keys = new System.Collections.Generic.List<long>();
             System.Collections.IList items = (System.Collections.IList) parameter;
-            foreach (Alrora.Share.HL7MessageTracking message in items) keys.Add(message.DBKey);
+            foreach (Alrora.Queue.Entity.Message message in items) keys.Add(message.MessageId);
             System.Collections.Generic.List<long> dbKeys = keys;
 
-            Alrora.Core.IQueueDeviceParams queueParams = (Alrora.Core.IQueueDeviceParams) fl;
-            bool resetOutboundDates = string.Compare((string) System.Environment.GetEnvironmentVariable("HL7_Manager_HBD_Reprocess", System.EnvironmentVariableTarget.User), "false", System.StringComparison.OrdinalIgnoreCase) != 0;
-            if (queueParams.QueueType == Alrora.Core.QueueType.Outbound && resetOutboundDates)
-            {
-                Alrora.Core.AmgDateTime.DisplayAlroraMessageBoxWarning("When attempting to reprocess an Outbound message to the HL7 Outbound Queue, HL7 Browser now resets the Outbound Created And Outbound Send dates.\nThis is done to avoid double-billing when resending outbound messages. It is a deviation from prior Alrora behavior which if it occurs at your site can be restored in the Site Customizations.", true);
-            }
 
             // Unlike the selected copy, the server re-runs the current query from
-            // GetQueryParameters. Only the count of the passed rows is sent, not their keys.
-            int copiedCount = await Alrora.Core.StaticHelpers.CopyToQueueAsync(queueParams.OwnerChannel.IPAddress, int.Parse(queueParams.OwnerChannel.ServerPort), GetQueryParameters(), fl.DeviceKey, dbKeys.Count, resetOutboundDates, false);
+            // GetQueryParameters. The passed rows only give the count shown.
+            await _host.CopyMessagesToQueueAsync(GetQueryParameters(), fl.DeviceKey);
+            int copiedCount = dbKeys.Count;
             IsExportOrCopyInProgress = false;
 
             if (copiedCount > 0)
             {
-                base.MessageBox(copiedCount + (copiedCount != 1 ? " messages were" : " message was") + " successfully copied to the queue.\n\nReprocessing is asynchronous and may take a few seconds depending upon the current size of the queue.");
+                Alrora.Core.MessageDialog.Show(copiedCount + (copiedCount != 1 ? " messages were" : " message was") + " successfully copied to the queue.\n\nReprocessing is asynchronous and may take a few seconds depending upon the current size of the queue.", "Copy Message(s)", false, MessageDialogStyle.Ok);
             }
         }
 
@@ -366,17 +351,12 @@ namespace Alrora.SystemDevice.QueueDevice
             }
 
             System.Collections.Generic.List<long> keys = new System.Collections.Generic.List<long>();
-            // The rows come from ActiveControl, not from the command parameter, so ActiveControl
-            // must hold an IList of HL7MessageTracking.
-            System.Collections.IList items = (System.Collections.IList) this.ActiveControl;
-            foreach (Alrora.Share.HL7MessageTracking message in items) keys.Add(message.DBKey);
+            // The rows come from the selected messages, not from the command parameter.
+            System.Collections.IList items = (System.Collections.IList) this.SelectedMessages;
+            foreach (Alrora.Queue.Entity.Message message in items) keys.Add(message.MessageId);
             System.Collections.Generic.List<long> dbKeys = keys;
 
-            var channel = fl.OwnerChannel;
-            System.Guid deviceKey = fl.DeviceKey;
-            // A missing MessageKey is sent as 0.
-            long messageKey = fl.MessageKey.GetValueOrDefault(0);
-            await Alrora.Core.StaticHelpers.ExportMessagesAsync(filePath, openInViewer, channel.ChannelName, channel.IPAddress, Convert.ToInt32(channel.ServerPort), dbKeys, deviceKey, messageKey, option);
+            ExportAllMessages(filePath, openInViewer, option);
             IsExportOrCopyInProgress = false;
         }
 
@@ -469,7 +449,8 @@ namespace Alrora.SystemDevice.QueueDevice
             Task.Run(async () =>
                      {
                          IsExportOrCopyInProgress = true;
-                         await Alrora.Core.StaticHelpers.ExportQueryAsync(filePath, openInViewer, description, GetQueryParameters(), fl.OwnerChannel.ChannelName, fl.OwnerChannel.IPAddress, Convert.ToInt32(fl.OwnerChannel.ServerPort), fl.DeviceKey, fl.MessageKey.GetValueOrDefault(0), option);
+                         SelectedMessages = await GetMessagesAsync(0, 0);
+                         Dispatch(() => ExportAllMessages(filePath, openInViewer, option));
                          IsExportOrCopyInProgress = false;
                      }).ContinueWith(bbj);
         }
@@ -486,8 +467,8 @@ namespace Alrora.SystemDevice.QueueDevice
                                                           {
                                                               DeviceKey = fl.DeviceKey,
                                                               Count = Config.QueuePageSize <= 0 ? 100 : Config.QueuePageSize,
-                                                              SortOrder = IsSortedDescending ? Alrora.Share.SortOrder.DESC : Alrora.Share.SortOrder.ASC,
-                                                              QueryOptions = Alrora.Share.QueryOptions.ExcludeNullUncoded
+                                                              SortOrder = IsSortedDescending ? Alrora.Share.SortOrder.Descending : Alrora.Share.SortOrder.Ascending,
+                                                              QueryOptions = Alrora.Share.QueryOptions.IncludeResults
                                                           };
 
             // The DBKey text goes into MessageId only if it parses as an int. Text that does not
@@ -537,13 +518,13 @@ namespace Alrora.SystemDevice.QueueDevice
                 case Alrora.Share.DateRangesWithCustomAndAll.Today:
                     request.StartRange = DateTime.Now.Date.ToUniversalTime();
                     break;
-                case Alrora.Share.DateRangesWithCustomAndAll.Yesterday:
+                case Alrora.Share.DateRangesWithCustomAndAll.Last_2_Days:
                     request.StartRange = DateTime.Now.Date.AddDays(-1).ToUniversalTime();
                     break;
-                case Alrora.Share.DateRangesWithCustomAndAll.Last_seven_days:
+                case Alrora.Share.DateRangesWithCustomAndAll.Last_7_Days:
                     request.StartRange = DateTime.Now.Date.AddDays(-6).ToUniversalTime();
                     break;
-                case Alrora.Share.DateRangesWithCustomAndAll.Last_thirty_days:
+                case Alrora.Share.DateRangesWithCustomAndAll.Last_30_Days:
                     request.StartRange = DateTime.Now.Date.AddDays(-29).ToUniversalTime();
                     break;
                 case Alrora.Share.DateRangesWithCustomAndAll.Custom:

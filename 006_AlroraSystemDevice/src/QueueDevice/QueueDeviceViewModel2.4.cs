@@ -6,14 +6,10 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Alrora.Core;
 using Alrora.Core.HL7;
-using Alrora.Core.HL7.Segments;
-using Alrora.Core.HL7.Utils;
 using Alrora.Device;
 using Alrora.Queue.Entity;
-using Alrora.Queue.ViewModel;
 using Alrora.Share;
 using Message = Alrora.Queue.Entity.Message;
-using MVVM.Services;
 
 namespace Alrora.SystemDevice.QueueDevice
 {
@@ -42,8 +38,8 @@ namespace Alrora.SystemDevice.QueueDevice
                     // those matching the typed text.
                     var distinctKeyword = 
                         from message in Messages.Cast<Message>()
-                        where message.Keyword != null
-                        select message.Keyword;
+                        where message.Keywords != null
+                        select message.Keywords;
                     // Distinct uses the default case-sensitive string equality, so "abc" and "ABC"
                     // are kept as separate entries. OrderBy uses the default culture-aware string
                     // comparer.
@@ -74,8 +70,8 @@ namespace Alrora.SystemDevice.QueueDevice
 
                     var distinctKeyword =
                         from message in Messages.Cast<Message>()
-                        where message.Keyword != null
-                        select message.Keyword;
+                        where message.Keywords != null
+                        select message.Keywords;
                     var result = distinctKeyword.Distinct().OrderBy(x => x).ToList();
                     QueueData_ExamDoc = result.Count == 1 ? null : result;
                 }
@@ -99,8 +95,8 @@ namespace Alrora.SystemDevice.QueueDevice
 
                     var distinctMrn =
                         from message in Messages.Cast<Message>()
-                        where message.MRN != null
-                        select message.MRN;
+                        where message.PatientId != null
+                        select message.PatientId;
                     var result = distinctMrn.Distinct().OrderBy(x => x).ToList();
                     // An empty list (no message has an MRN) is still assigned, while a single MRN
                     // collapses to null.
@@ -126,8 +122,8 @@ namespace Alrora.SystemDevice.QueueDevice
 
                     var distinctAccount =
                         from message in Messages.Cast<Message>()
-                        where message.Account != null
-                        select message.Account;
+                        where message.AccountNumber != null
+                        select message.AccountNumber;
                     var result = distinctAccount.Distinct().OrderBy(x => x).ToList();
                     QueueData_Account = result.Count == 1 ? null : result;
                 }
@@ -177,8 +173,8 @@ namespace Alrora.SystemDevice.QueueDevice
 
                     var distinctMessageId =
                         from message in Messages.Cast<Message>()
-                        where message.UniqueId != null
-                        select  message.UniqueId;
+                        where message.MessageIdentifier != null
+                        select  message.MessageIdentifier;
                     var result = distinctMessageId.Distinct().OrderBy(x => x).ToList();
                     QueueData_MsgId = result.Count == 1 ? null : result;
                 }
@@ -202,8 +198,8 @@ namespace Alrora.SystemDevice.QueueDevice
 
                     var distinctCorrelationId =
                         from message in Messages.Cast<Message>()
-                        where message.CorrelationId != null
-                        select message.CorrelationId;
+                        where message.CorrelationKey != null
+                        select message.CorrelationKey.ToString();
                     var result = distinctCorrelationId.Distinct().OrderBy(x => x).ToList();
                     QueueData_CorrId = result.Count == 1 ? null : result;
                 }
@@ -227,8 +223,8 @@ namespace Alrora.SystemDevice.QueueDevice
 
                     var distinctDbKey =
                         from message in Messages.Cast<Message>()
-                        where message.DBKey != null
-                        select message.DBKey;
+                        where message.MessageId != 0
+                        select message.MessageId.ToString();
                     var result = distinctDbKey.Distinct().OrderBy(x => x).ToList();
                     QueueData_DbKey = result.Count == 1 ? null : result;
                 }
@@ -282,7 +278,7 @@ namespace Alrora.SystemDevice.QueueDevice
                     return;
                 // The option is written into the stored request, so any later reuse of that
                 // request also runs as Accurate.
-                queryInfoHolder.queryRequest.QueryOptions = QueryOptions.Accurate;
+                queryInfoHolder.queryRequest.QueryOptions = QueryOptions.IncludeResults | QueryOptions.IncludeTotalCount;
                 // This is a synchronous remote call, so the setter of QueryIncludeCount blocks
                 // until the proxy answers.
                 MessageQueryResponse messageQueryResponse = _proxyHost.QueryMessages(_deviceUIParams, queryInfoHolder.queryRequest);

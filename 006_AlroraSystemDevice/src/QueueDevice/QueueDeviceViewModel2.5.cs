@@ -56,7 +56,7 @@ namespace Alrora.SystemDevice.QueueDevice
 				{
 					// History entries are not assumed to be stored in time order; sorting by
 					// EventTime makes the last entry the most recent processing result.
-					var lastHistory = message.ProcessingHistory.OrderBy(history => history.EventTime).LastOrDefault();
+					var lastHistory = message.ProcessingHistory.OrderBy(history => history.DateTime).LastOrDefault();
 					if (lastHistory != null)
 					{
 						return lastHistory.ReconstructMessageText();
@@ -106,7 +106,7 @@ namespace Alrora.SystemDevice.QueueDevice
 				return message.Object;
 			}
 
-			var lastHistory = message.ProcessingHistory.OrderBy(it => it.EventTime).LastOrDefault();
+			var lastHistory = message.ProcessingHistory.OrderBy(it => it.DateTime).LastOrDefault();
 
 			try
 			{
@@ -134,7 +134,7 @@ namespace Alrora.SystemDevice.QueueDevice
 				return message.OriginalSerializedMessage;
 			}
 
-			var lastHistory = message.ProcessingHistory.OrderBy(it => it.EventTime).LastOrDefault();
+			var lastHistory = message.ProcessingHistory.OrderBy(it => it.DateTime).LastOrDefault();
 
 			try
 			{
@@ -171,11 +171,10 @@ namespace Alrora.SystemDevice.QueueDevice
 			// Host and message keys are compared without regard to case. Entries for the same host
 			// and message are grouped, and the earliest of them supplies the outbound view.
 			var matchingHistory = from it in message.ProcessingHistory
-					  where string.Equals(it.HostKey, selectedHistory.HostKey, StringComparison.InvariantCultureIgnoreCase)
-						&& string.Equals(it.MessageKey, selectedHistory.MessageKey, StringComparison.InvariantCultureIgnoreCase)
+					  where it.Grouping == selectedHistory.Grouping
 					  select it;
 
-			var firstHistory = matchingHistory.OrderBy(it => it.EventTime).FirstOrDefault();
+			var firstHistory = matchingHistory.OrderBy(it => it.DateTime).FirstOrDefault();
 			// If nothing matches, the cached message object and history are cleared, so they can
 			// be loaded again.
 			if (firstHistory == null)
@@ -223,47 +222,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
 		public async Task PurgeMessagesAsync(List<Message> messages)
 		{
-			// A purge of specific messages passes 0 days and never asks for a queue restart.
-			await PurgeMessagesAsync(messages, 0, false).ConfigureAwait(false);
-		}
-
-		public async Task PurgeMessagesAsync(List<QueueType> statuses, int olderThanXDays,
-			Boolean shouldRestartQueue)
-		{
-			var purgeResult = await Task.Run(() =>
-			{
-				// Runs on a worker thread so the database purge does not block the UI; the same
-				// call returns the count that was removed.
-				return DataLayer.Get().QueueMessageQuery(DeviceUIParams.DeviceKey, statuses.ToArray(), olderThanXDays);
-			}).ConfigureAwait(false);
-
-			uint purgedCount = purgeResult.PurgedCount;
-
-			// With nothing purged there is no need to dispose the device queues or run database
-			// maintenance.
-			if (purgedCount != 0)
-			{
-				await Task.Run(async () =>
-				{
-					if (shouldRestartQueue)
-					{
-						// Disposing the device queues is sent through the caller's dispatcher,
-						// while the maintenance task stays on the worker thread.
-						Action<Action> dispatch = CallerDispatch;
-
-						dispatch(() => Alrora.Share.ServiceProvider.GetInstance<IProxyHost>()
-							.DisposeDeviceQueues(fl.DeviceKey));
-					}
-
-					await DataLayer.Get().RunMaintenanceTasksSQLCE();
-				}).ConfigureAwait(false);
-			}
-
-			OperationStatusText = string.Format("Successfully purged {0} message{1}", purgedCount, purgedCount == 1 ? string.Empty : "s");
-
-			// The query is started without being awaited, so this method returns once the status
-			// text is set, before the list reloads.
-			QueryForMessagesAsync(true, false).ConfigureAwait(false);
+			await PurgeAllMessagesAsync(messages).ConfigureAwait(false);
 		}
 
 		#region Get Messages
@@ -277,17 +236,9 @@ namespace Alrora.SystemDevice.QueueDevice
             QueryParameterMessageType = string.Empty;
             SelectedMessages.Clear();
             Messages.Clear();
-            // Loading is synchronous, with a null filter, after all query fields have been reset.
-            var loadedMessages = DataLayer.Get().QueueMessageQueryShort(DeviceUIParams.DeviceKey, null);
-            InOutViewers.Clear();
-            // Messages was just cleared, so the check only guards against a null list.
-            if (Messages != null)
-            {
-                loadedMessages.ForEach(loaded =>
-                {
-                    Messages.Add(loaded);
-                });
-            }
+            InOutViewers.InMessage = null;
+            InOutViewers.OutMessage = null;
+            QueryForMessagesAsync(true);
         }
 
 		#endregion Get Messages
@@ -333,10 +284,10 @@ namespace Alrora.SystemDevice.QueueDevice
             {
                 // A usable certificate can only be made from an elevated client on the service
                 // machine, so the attempt stops early without one.
-                if (!fl.IsRunningWithElevatedPriviliges)
+                if (!WPFHelpers.IsRunningAsLocalAdmin())
                 {
                     MessageDialog.Show("The client application must be running with elevated priviliges "
-                        + "on the same machine as the Alrora service to be able to generate valid certificates.", "Elevated Privileges Required");
+                        + "on the same machine as the Alrora service to be able to generate valid certificates.", "Elevated Privileges Required", false, MessageDialogStyle.Ok);
                     return;
                 }
 
@@ -484,7 +435,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
 		private bool CanToggleSortOrder(object parameter)
 		{
-			return QueueView == QueueView.Active && !IsQuerying && !IsPurging;
+			return QueueView == QueueView.Messages && !IsQuerying && !IsPurging;
 		}
 
         private void ToggleIncludeCount(object parameter)
@@ -495,7 +446,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
 		private bool CanToggleIncludeCount(object parameter)
 		{
-            return QueueView == QueueView.Active && !IsQuerying && !IsPurging;
+            return QueueView == QueueView.Messages && !IsQuerying && !IsPurging;
 		}
 
         private bool CanRunQueryAction(object parameter)

@@ -99,7 +99,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
 			try
 			{
-				this.isExportOrCopyInProgress = true;
+				this.IsExportOrCopyInProgress = true;
 
 				// A temp file is the fallback target when no path is supplied.
 				string exportFileName = System.IO.Path.GetTempFileName();
@@ -207,7 +207,7 @@ namespace Alrora.SystemDevice.QueueDevice
 			}
 			catch (Exception ex)
 			{
-				MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.OK,
+				MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.Ok,
 					"Operation Failed: {0}", ex.GetExceptionChain());
 			}
 			finally
@@ -216,7 +216,7 @@ namespace Alrora.SystemDevice.QueueDevice
 				// file is flushed and closed even when serialization or dialogs throw; in
 				// file-per-message mode sw stays null.
 				sw?.Dispose();
-				this.isExportOrCopyInProgress = false;
+				this.IsExportOrCopyInProgress = false;
 			}
 		}
     #endregion

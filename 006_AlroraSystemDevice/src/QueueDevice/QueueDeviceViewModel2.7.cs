@@ -306,7 +306,7 @@ namespace Alrora.SystemDevice.QueueDevice
                                 {
                                     // IncludeCount is added to the caller's request object, which
                                     // is also stored in the history.
-                                    queryRequest.QueryOptions |= QueryOptions.IncludeCount;
+                                    queryRequest.QueryOptions |= QueryOptions.IncludeTotalCount;
                                 }
                                 bool flag7 = !newQuery;
                                 if (flag7)

@@ -32,7 +32,7 @@ namespace Alrora.SystemDevice.QueueDevice
                 this.NotifyText = "Changing Message Status...";
                 // The status is changed on the server first, and the query runs only if that
                 // succeeds. On failure the list keeps showing the old state.
-                await this.m_serviceAgent.ChangeMessageStatusAsync( this.m_queueDeviceParams, messageIdList, QueueType.Send );
+                await this.m_serviceAgent.ChangeMessageStatusAsync( this.m_queueDeviceParams, messageIdList, QueueType.Queued );
                 await this.QueryForMessagesAsync( true, false, null );  // Run a new query to update what is visible
             }
             catch ( Exception ex )
@@ -142,7 +142,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
                 // Re-queues everything in the range of the current query on the server, not just
                 // the selected rows.
-                await this.m_serviceAgent.BulkChangeMessageStatusAsync( this.m_queueDeviceParams, queueType, qparams.StartRange, qparams.EndRange, QueueType.Send );
+                await this.m_serviceAgent.BulkChangeMessageStatusAsync( this.m_queueDeviceParams, queueType, qparams.StartRange, qparams.EndRange, QueueType.Queued );
                 await this.QueryForMessagesAsync( true, false, null );  // Run a new query to update the messages
             }
             catch ( Exception ex )
@@ -158,7 +158,7 @@ namespace Alrora.SystemDevice.QueueDevice
             }
         }
 
-        private async Task PurgeMessagesAsync( List<QueueType> queueTypes, int intervalDays, bool undeployDevice )
+        public async Task PurgeMessagesAsync( List<QueueType> queueTypes, int intervalDays, bool undeployDevice )
         {
             try
             {
@@ -166,10 +166,10 @@ namespace Alrora.SystemDevice.QueueDevice
 
                 await this.m_serviceAgent.PurgeMessagesAsync( this.m_queueDeviceParams, queueTypes, intervalDays );
 
-                // The device is taken offline only after the purge succeeds. If the purge throws,
-                // the device state is left unchanged.
+                // A device paused for the purge is set running again only after the purge succeeds.
+                // If the purge throws, the device state is left unchanged.
                 if ( undeployDevice )
-                    await this.m_queueDeviceParams.OwnerChannel.SetDeviceStateAsync( this.m_queueDeviceParams.DeviceKey, DeviceState.Undeployed );
+                    await this.m_queueDeviceParams.OwnerChannel.SetDeviceStateAsync( this.m_queueDeviceParams.DeviceKey, DeviceState.Running );
 
                 // Repeats the most recent query so the visible page reflects the purge. With no
                 // earlier query, nothing is refreshed.
@@ -197,6 +197,15 @@ namespace Alrora.SystemDevice.QueueDevice
     /// Keeps one query with its response and zero-based page number, and supplies the page label
     /// text.
     /// </summary>
+    /// <summary>
+    /// Whether a cached page's total is the estimate (NO) or was counted exactly (YES).
+    /// </summary>
+    public enum EstimateFlag
+    {
+        NO,
+        YES
+    }
+
     public class QueryInfoHolder2
     {
         private MessageQueryRequest m_queryRequest;
@@ -226,6 +235,8 @@ namespace Alrora.SystemDevice.QueueDevice
                 this.m_queryResponse = value;
             }
         }
+
+        public EstimateFlag Estimate { get; set; }
 
         public int queryPage
         {

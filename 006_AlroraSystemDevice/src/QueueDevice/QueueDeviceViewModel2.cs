@@ -149,11 +149,11 @@ namespace Alrora.SystemDevice.QueueDevice
                 // Devices are filled only from the channel whose key matches
                 // DeviceUIParams.ChannelKey; when no channel matches, Devices stays empty and
                 // DeviceEntity stays null.
-                var selectedChannel = channels.FirstOrDefault(channel => channel.Key == DeviceUIParams.ChannelKey);
+                var selectedChannel = channels.FirstOrDefault(channel => channel.ChannelKey == DeviceUIParams.OwnerChannel.ChannelKey);
                 if (selectedChannel == null)
                     return;
                 Devices.AddRange(selectedChannel.Devices);
-                DeviceEntity = Devices.FirstOrDefault(device => device.Key == DeviceUIParams.DeviceKey);
+                DeviceEntity = Devices.FirstOrDefault(device => device.DeviceKey == DeviceUIParams.DeviceKey);
             }
             catch (Exception ex)
             {

@@ -27,7 +27,7 @@ namespace Alrora.SystemDevice.Statistics
 
         public StatisticsDevice()
         {
-            _statisticsTimer = new MinuteBoundaryTimer(OnTakeStatistics, MinuteBoundaryTimerFrequency.TenMinutes);
+            _statisticsTimer = new MinuteBoundaryTimer(OnTakeStatistics, MinuteBoundaryTimerFrequency.EveryTenMinutes_10);
             _installConfiguration = Initializer.GetInstance<InstallConfiguration>();
         }
 

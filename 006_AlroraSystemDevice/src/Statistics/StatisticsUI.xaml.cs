@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Alrora.Core;
-using Alrora.Core.Themes;
 using Microsoft.Research.DynamicDataDisplay;
 
 namespace Alrora.SystemDevice.Statistics

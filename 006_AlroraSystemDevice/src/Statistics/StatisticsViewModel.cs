@@ -15,7 +15,6 @@ using Microsoft.Research.DynamicDataDisplay;
 using Microsoft.Research.DynamicDataDisplay.Charts;
 using MsgEntity = Alrora.Queue.Entity;
 using System.Windows.Media;
-using Microsoft.Research.DynamicDataDisplay.Charts.ViewportRestrictions;
 using System.Windows.Controls;
 
 namespace Alrora.SystemDevice.Statistics
@@ -706,15 +705,15 @@ namespace Alrora.SystemDevice.Statistics
                         case DateRangesWithCustom.Today:
                             startDate = now.Date;
                             break;
-                        case DateRangesWithCustom.Yesterday:
+                        case DateRangesWithCustom.Last_2_Days:
                             startDate = now.Date.AddDays(-1);
                             break;
-                        case DateRangesWithCustom.LastWeek:
+                        case DateRangesWithCustom.Last_7_Days:
                             // Today plus the six days before it makes seven calendar days.
                             // LastMonth likewise covers 30 days.
                             startDate = now.Date.AddDays(-6);
                             break;
-                        case DateRangesWithCustom.LastMonth:
+                        case DateRangesWithCustom.Last_30_Days:
                             startDate = now.Date.AddDays(-29);
                             break;
                         default:
@@ -755,7 +754,7 @@ namespace Alrora.SystemDevice.Statistics
 
                 // Errors are shown to the user as well as logged. Because a failure still shows a
                 // dialog, a failing timer refresh can show one every minute.
-                MessageDialog.Show(errorStr, @"Charting Error");
+                MessageDialog.Show(errorStr, @"Charting Error", false, MessageDialogStyle.Ok);
             }
         }
          
@@ -771,10 +770,10 @@ namespace Alrora.SystemDevice.Statistics
 
             foreach (var evt in events)
             {
-                if (!_eventsCache.ContainsKey(evt.ChannelKey))
-                    _eventsCache.Add(evt.ChannelKey, new EventCache());
+                if (!_eventsCache.ContainsKey(evt.ChannelKey.GetValueOrDefault()))
+                    _eventsCache.Add(evt.ChannelKey.GetValueOrDefault(), new EventCache());
 
-                var channelCache = _eventsCache[evt.ChannelKey];
+                var channelCache = _eventsCache[evt.ChannelKey.GetValueOrDefault()];
 
                 switch (evt.EventSeverity)
                 {
@@ -875,13 +874,13 @@ namespace Alrora.SystemDevice.Statistics
                 case DateRangesWithCustom.Today:
                     startDate = endDate.Date;
                     break;
-                case DateRangesWithCustom.Yesterday:
+                case DateRangesWithCustom.Last_2_Days:
                     startDate = endDate.Date.AddDays(-1);
                     break;
-                case DateRangesWithCustom.LastWeek:
+                case DateRangesWithCustom.Last_7_Days:
                     startDate = endDate.Date.AddDays(-6);
                     break;
-                case DateRangesWithCustom.LastMonth:
+                case DateRangesWithCustom.Last_30_Days:
                     startDate = endDate.Date.AddDays(-29);
                     break;
                 case DateRangesWithCustom.Custom:

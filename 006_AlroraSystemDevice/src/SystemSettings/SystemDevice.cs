@@ -249,7 +249,7 @@ namespace Alrora.SystemDevice.SystemSettings
                     mail.AlternateViews.Add(htmlView);
 
                     //Embedd charts into the email
-                    var chartFiles = DashboardHTMLGenerator.GenerateHistoricalCharts(channels.Where(c => c.Flags.HasFlag(ChannelFlags.DashboardOnly)), cutOffDate);
+                    var chartFiles = DashboardHTMLGenerator.GenerateHistoricalCharts(channels.Where(c => ((ChannelFlags)c.Flags).HasFlag(ChannelFlags.Include_Historical_Charts_In_Status_Email)), cutOffDate);
 
                     foreach (var chartFile in chartFiles)
                     {

@@ -25,7 +25,7 @@ namespace Alrora.SystemDevice.SystemSettings
                 if (emailConfig == null)
                 {
                     emailConfig = new EmailNotificationConfiguration();
-                    emailConfig.PropertyChanged += (s, e) => RaisePropertyChanged(e.PropertyName, updateDirty: true);
+                    emailConfig.PropertyChanged += (s, e) => RaisePropertyChanged(e.PropertyName, true, true);
                 }
                 return emailConfig;
             }
