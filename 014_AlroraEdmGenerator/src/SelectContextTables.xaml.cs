@@ -103,7 +103,7 @@ namespace Alrora.EdmGenerator
           // The EntityStoreSchemaGenerator Type annotation on the entity set tells views apart
           // from tables.
           var type = container.GetEntitySetByName(((EntityType)item).Name, true).MetadataProperties["http://schemas.microsoft.com/ado/2007/12/edm/EntityStoreSchemaGenerator:Type"].Value.ToString();
-          var contextItem = new ContextItem { IsChecked = isChecked, RawName = item.ToString() };
+          var contextItem = new ContextItem { IsChecked = isChecked, RawName = item.ToString(), Name = ((EntityType)item).Name };
           if (type == "Views")
           {
             contextItem.IsView = true;
@@ -121,11 +121,11 @@ namespace Alrora.EdmGenerator
           {
             // The nullable cast lets a null attribute value through instead of throwing.
             var isComposable = (bool?)function.MetadataProperties["IsComposableAttribute"].Value;
-            var parameters = new List<FunctionParameterWrapper>();
+            var parameters = new List<Core.FunctionParameterWrapper>();
             foreach (var parameter in function.Parameters)
-              parameters.Add(new FunctionParameterWrapper { Name = parameter.Name, BaseTypeName = parameter.TypeUsage.EdmType.BaseType.Name, Mode = parameter.Mode.ToString() });
+              parameters.Add(new Core.FunctionParameterWrapper { Name = parameter.Name, BaseTypeName = parameter.TypeUsage.EdmType.BaseType.Name, Mode = parameter.Mode.ToString() });
 
-            var wrapper = new EdmFunctionWrapper
+            var wrapper = new Core.EdmFunctionWrapper
             {
               Name = function.Name,
               BaseTypeName = function.ReturnParameter == null ? null : function.ReturnParameter.TypeUsage.EdmType.BaseType.Name,
@@ -133,7 +133,7 @@ namespace Alrora.EdmGenerator
               Parameters = parameters,
               ReturnParameterIsNull = function.ReturnParameter == null
             };
-            StoredProcedures.Add(new ContextItem { IsChecked = isChecked, RawName = item.ToString(), IsStoredProcedure = true, EdmFunction = wrapper, IsComposable = isComposable });
+            StoredProcedures.Add(new ContextItem { IsChecked = isChecked, RawName = item.ToString(), Name = function.Name, IsStoredProcedure = true, EdmFunction = wrapper, IsComposable = isComposable });
           }
         }
       }

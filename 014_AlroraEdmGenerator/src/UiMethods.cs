@@ -41,7 +41,7 @@ namespace Alrora.EdmGenerator
       {
         // On any failure the caller gets its filters back untouched, so a bad Edmx does not wipe
         // earlier choices.
-        MessageDialog.ShowFormat("Operation Failed", true, text: "Failed to parse entity information from Edmx file: {0}", parms: ex);
+        MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.Ok, "Failed to parse entity information from Edmx file: {0}", ex);
         return filters;
       }
     }

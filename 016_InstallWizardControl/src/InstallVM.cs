@@ -15,7 +15,7 @@ using Alrora.Queue;
 using Alrora.Share;
 using Alrora.Share.Logger;
 using InstallWizardControl.ViewModels;
-using ExtensionMethods = Alrora.Share.ExtensionMethods;
+using ExtensionMethods = Alrora.Core.ExtensionMethods;
 
 namespace InstallWizardControl
 {
@@ -193,7 +193,7 @@ namespace InstallWizardControl
             if (!Configuration.InstallationSuccessful)
             {
                 var response = MessageDialog.Show("Closing the configuration wizard before completion may cause Alrora to become inoperable. Continue closing?",
-                    "Cancel?", false, MessageDialogStyle.Yes, true);
+                    "Cancel?", false, MessageDialogStyle.YesNo, true);
 
                 // A null reply, from dismissing the dialog, counts as No and keeps the wizard
                 // open.
@@ -238,14 +238,14 @@ namespace InstallWizardControl
         {
             Logger.InfoFormat("Setting target database to {0}.", Configuration.InstallAccount.DataSource);
 
-            if (Configuration.AlroraServiceAccountType == ServiceAccountType.Custom)
+            if (Configuration.AlroraServiceAccountType == ServiceAccountType.AlroraServiceAccount)
             {
                 // A custom account is given a fixed local name and a fresh random GUID password on
                 // every call.
                 Configuration.AlroraServiceAccount.Account = String.Format(".\\{0}", "__cxne_user__");
                 Configuration.AlroraServiceAccount.SetPassword(Guid.NewGuid().ToString());
             }
-            else if (Configuration.AlroraServiceAccountType == ServiceAccountType.LocalSystem)
+            else if (Configuration.AlroraServiceAccountType == ServiceAccountType.LocalSystemAccount)
             {
                 Configuration.AlroraServiceAccount.Account = "NT AUTHORITY\\SYSTEM";
             }
@@ -463,7 +463,7 @@ namespace InstallWizardControl
             }
             catch (Exception ex)
             {
-                MessageDialog.ShowFormat("Unexpected Error", true, MessageDialogStyle.OK, "Unexpected error: {0}", ex);
+                MessageDialog.ShowFormat("Unexpected Error", true, MessageDialogStyle.Ok, "Unexpected error: {0}", ex);
             }
         }
 

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Alrora.Core;
 using Alrora.Share;
-using ExtensionMethods = Alrora.Share.ExtensionMethods;
+using ExtensionMethods = Alrora.Core.ExtensionMethods;
 
 namespace InstallWizardControl
 {

@@ -98,7 +98,7 @@ namespace InstallWizardControl
                     HardwareId = Configuration.HardwareId,
                     LicenseType = Alrora.License.LicenseType.Trial,
                     GrantDate = DateTime.Now,
-                    Features = Alrora.License.FeatureType.None,
+                    Features = Alrora.License.FeatureType.Free,
                     Company = Configuration.Company
                 };
 

@@ -125,7 +125,7 @@ namespace Alrora.ServerTray
                         return;
                     }
 
-                    AssemblyResolver.Initialize(null);
+                    AssemblyResolver.Initialize();
 
                     // Placed far off-screen so the window stays invisible while it hosts the tray
                     // icon and its bindings.

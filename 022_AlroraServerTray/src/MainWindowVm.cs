@@ -305,7 +305,7 @@ namespace Alrora.ServerTray
             }
             catch (Exception ex)
             {
-                MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.OK, "Operation Failed: {0}", ex.Message);
+                MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.Ok, "Operation Failed: {0}", ex.Message);
             }
         }
 
@@ -389,7 +389,7 @@ namespace Alrora.ServerTray
             }
             catch (Exception ex)
             {
-                MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.OK, "Operation Failed: {0}", ex.Message);
+                MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.Ok, "Operation Failed: {0}", ex.Message);
             }
         }
 
@@ -470,7 +470,7 @@ namespace Alrora.ServerTray
             }
             catch (Exception ex)
             {
-                MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.OK, "Operation Failed: {0}", ex.Message);
+                MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.Ok, "Operation Failed: {0}", ex.Message);
             }
         }
 
@@ -516,7 +516,7 @@ namespace Alrora.ServerTray
             }
             catch (Exception ex)
             {
-                MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.OK, "Operation Failed: {0}", ex.Message);
+                MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.Ok, "Operation Failed: {0}", ex.Message);
             }
         }
 
@@ -565,7 +565,7 @@ namespace Alrora.ServerTray
             }
             catch (Exception ex)
             {
-                MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.OK, "Operation Failed: {0}", ex.Message);
+                MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.Ok, "Operation Failed: {0}", ex.Message);
             }
         }
 
@@ -607,7 +607,7 @@ namespace Alrora.ServerTray
             }
             catch (Exception ex)
             {
-                MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.OK, "Operation Failed: {0}", ex.Message);
+                MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.Ok, "Operation Failed: {0}", ex.Message);
             }
         }
 
@@ -651,7 +651,7 @@ namespace Alrora.ServerTray
             }
             catch (Exception ex)
             {
-                MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.OK, "Operation Failed: {0}", ex.Message);
+                MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.Ok, "Operation Failed: {0}", ex.Message);
             }
         }
 

@@ -357,7 +357,7 @@ internal sealed class AppServerHost
                     {
                         this.hasbag.AvailableMemoryMB = SystemStatusProvider.GetAvailableMemoryInMB();
                         this.hasbag.ProcessorPercentageUsed = SystemStatusProvider.GetCpuUsePercentage();
-                        ChannelMethods.Instance.UpdateApplicationServerLastHeartBeatDateTime(AlroraApplication.ApplicationServerKey, Serialization.Serialize(this.hasbag));
+                        ChannelMethods.Instance.UpdateApplicationServerLastHeartBeatDateTime(AlroraApplication.ApplicationServerKey, System.Text.Encoding.UTF8.GetBytes(Serialization.Serialize(this.hasbag)));
                     }
 
                     List<ProcessWrapper> restartProcessList;
@@ -427,7 +427,7 @@ internal sealed class AppServerHost
                             restartProcessList = (from d in ChannelMethods.Instance.GetManagedExecutionGroups(applicationServer, true)
                                                   select this.CreateProcessWrapper(d)).ToList();
 
-                            ChannelMethods.Instance.SetChannelStateToStopped(AlroraApplication.ApplicationServerKey);
+                            ChannelMethods.Instance.SetChannelStateToStopped(AlroraApplication.ApplicationServerKey, null);
                         }
                         catch (Exception e)
                         {
@@ -522,7 +522,7 @@ internal sealed class AppServerHost
             // re-announce our presence every 10 seconds so that we don't time-out and purge processes while we're asleep
             if ((cnt % 10) == 0)
             {
-                ChannelMethods.Instance.UpdateApplicationServerLastHeartBeatDateTime(AlroraApplication.ApplicationServerKey, Serialization.Serialize(this.hasbag));
+                ChannelMethods.Instance.UpdateApplicationServerLastHeartBeatDateTime(AlroraApplication.ApplicationServerKey, System.Text.Encoding.UTF8.GetBytes(Serialization.Serialize(this.hasbag)));
             }
 
             cnt++;
@@ -550,7 +550,7 @@ internal sealed class AppServerHost
                 {
                     try
                     {
-                        ChannelMethods.Instance.SetChannelStateToStopped(AlroraApplication.ApplicationServerKey);
+                        ChannelMethods.Instance.SetChannelStateToStopped(AlroraApplication.ApplicationServerKey, null);
                     }
                     catch (Exception e)
                     {

@@ -154,6 +154,7 @@ namespace ActiproSoftware.Text
         public char Character { get { return Offset >= 0 && Offset < Snapshot.Length ? Snapshot.Text[Offset] : '\0'; } }
         public ITextSnapshotLine Line { get { return Snapshot.Lines[Snapshot.OffsetToPosition(Offset).Line]; } }
         public TextSnapshotOffset TranslateTo(ITextSnapshot snapshot, TextOffsetTrackingMode mode) { return new TextSnapshotOffset(snapshot, Math.Min(Offset, snapshot.Length)); }
+        public static explicit operator int(TextSnapshotOffset offset) { return offset.Offset; }
     }
 
     public struct TextSnapshotRange
@@ -200,6 +201,7 @@ namespace ActiproSoftware.Text
         private readonly TextSnapshotRange range;
         public TextVersionRange(TextSnapshotRange range) { this.range = range; }
         public TextSnapshotRange Translate(ITextSnapshot snapshot) { return range.TranslateTo(snapshot, TextRangeTrackingModes.Default); }
+        public bool IntersectsWith(TextVersionRange other) { return other != null && range.IntersectsWith(other.range); }
     }
 
     [Flags]
@@ -295,6 +297,7 @@ namespace ActiproSoftware.Text
     {
         ISyntaxLanguage Language { get; set; }
         Parsing.IParseData ParseData { get; set; }
+        IndicatorManager IndicatorManager { get; }
         event EventHandler<ParseDataPropertyChangedEventArgs> ParseDataChanged;
     }
 

@@ -8,7 +8,7 @@ using ActiproSoftware.Text.Parsing;
 
 namespace ActiproSoftware.Text.Implementation
 {
-    public class CodeDocument : ICodeDocument
+    public class CodeDocument : TextDocumentBase, ICodeDocument
     {
         private ITextSnapshot snapshot;
         private ISyntaxLanguage language;
@@ -19,7 +19,7 @@ namespace ActiproSoftware.Text.Implementation
             Properties = new PropertyDictionary();
         }
 
-        public ITextSnapshot CurrentSnapshot { get { return snapshot; } }
+        public override ITextSnapshot CurrentSnapshot { get { return snapshot; } }
         public string Text { get { return snapshot.Text; } set { SetText(value); } }
         public int TabSize { get; set; } = 4;
         public bool AutoConvertTabsToSpaces { get; set; }
@@ -28,6 +28,7 @@ namespace ActiproSoftware.Text.Implementation
         public string FileName { get; set; }
         public PropertyDictionary Properties { get; private set; }
         public IParseData ParseData { get; set; }
+        public IndicatorManager IndicatorManager { get; } = new IndicatorManager();
 
         public ISyntaxLanguage Language
         {

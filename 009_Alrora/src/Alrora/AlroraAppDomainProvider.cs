@@ -112,7 +112,7 @@ namespace Alrora
                     AppDomain.CurrentDomain.FirstChanceException += OutOfMemmoryExceptionHandler;
 
                     Initializer.RegisterSingle<IDecryption>(new SymmetricDecryptionProvider());
-                    Initializer.RegisterSingle<IEmailService>(new EmailService());
+                    Initializer.RegisterSingle<IEmailService>(new QueueEmailService());
                     Initializer.RegisterSingle<IZipService>(new ZipProvider());
                     Initializer.RegisterSingle<IDataLayer>(new PublicDataLayer());
                     Initializer.RegisterSingle<IKeyValueStorageProvider>(new KeyValueStorageProvider());

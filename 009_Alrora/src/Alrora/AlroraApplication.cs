@@ -10,7 +10,7 @@ using Alrora.Core.Extensions;
 using Alrora.DataLayer;
 using Alrora.Share;
 using Alrora.Share.Logger;
-using Alrora.Provisioning;
+using Alrora.Queue;
 
 namespace Alrora
 {
@@ -76,7 +76,7 @@ namespace Alrora
                 // still returns true.
                 try
                 {
-                    SqlLocalDbUtility.StartInstance(SqlLocalDbUtility.C_AlroraInstanceName);
+                    SqlLocalDbUtility.StartInstance(SqlLocalDbUtility.AlroraSqlLocalDbInstanceName);
                 }
                 catch (Exception ex)
                 {
@@ -126,7 +126,7 @@ namespace Alrora
                     {
                         try
                         {
-                            SqlLocalDbUtility.StopInstance(SqlLocalDbUtility.C_AlroraInstanceName);
+                            SqlLocalDbUtility.StopInstance(SqlLocalDbUtility.AlroraSqlLocalDbInstanceName);
                         }
                         catch (Exception ex)
                         {

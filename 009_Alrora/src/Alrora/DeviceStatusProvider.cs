@@ -7,7 +7,7 @@ using Alrora.Share;
 
 namespace Alrora
 {
-    public class DeviceStatusProvider : IDeviceStatusProvider
+    public class DeviceStatusProvider : Alrora.Core.IDeviceStatusProvider
     {
         public void SetStatus(Guid deviceKey, RealtimeDeviceDisplayStatus displayStatus)
         {

@@ -44,6 +44,13 @@ namespace Alrora
 
         public static readonly ProcessLogger Instance = new ProcessLogger();
 
+        /// <summary>
+        /// Makes Instance be built on first use only, so the server process, which ships no logs, never builds it.
+        /// </summary>
+        static ProcessLogger()
+        {
+        }
+
         public ProcessLogger()
         {
             // The endpoint and binding are built once; the channel factory and channel are created

@@ -125,13 +125,13 @@ namespace Alrora
             {
                 // The old configuration is cleared first, and any exception from doing so is
                 // ignored.
-                LogManager.Configuration = null;
+                NLog.LogManager.Configuration = null;
             }
             catch
             {
             }
 
-            LogManager.Configuration = config;
+            NLog.LogManager.Configuration = config;
         }
 
         /// <summary>

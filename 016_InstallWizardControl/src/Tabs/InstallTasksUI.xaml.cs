@@ -46,7 +46,7 @@ namespace InstallWizardControl.Tabs
                 // error does nothing.
                 if (!string.IsNullOrWhiteSpace(txt.Text))
                 {
-                    MessageDialog.Show(txt.Text, "Configuration Error", true, MessageDialogStyle.Ok, silence: true);
+                    MessageDialog.Show(txt.Text, "Configuration Error", true, MessageDialogStyle.Ok);
                 }
             }
         }

@@ -189,7 +189,7 @@ namespace InstallWizardControl.ViewModels
                 // The status of the "AlroraV14" service is read again on every check, so it
                 // reflects a service started or stopped after this step opened.
                 var svcCommStatus = ServiceInstaller.GetServiceStatus("AlroraV14");
-                var wasRunning = svcCommStatus == SERVICE_STATE.RUNNING;
+                var wasRunning = svcCommStatus == SERVICE_STATE.SERVICE_RUNNING;
                 // Skips the bind test only when the service is running and the port is still the
                 // one read at construction. A running service already holds that port, so a bind
                 // test would report it as taken. Once the administrator changes the port, the new
@@ -227,7 +227,7 @@ namespace InstallWizardControl.ViewModels
                 Logger.InfoFormat("Checking healthcheck port availability: {0}", Configuration.AlroraHealthCheckPort);
 
                 var svcCommStatus = ServiceInstaller.GetServiceStatus("AlroraV14");
-                var wasRunning = svcCommStatus == SERVICE_STATE.RUNNING;
+                var wasRunning = svcCommStatus == SERVICE_STATE.SERVICE_RUNNING;
                 if (wasRunning && m_OriginalHcPort == Configuration.AlroraHealthCheckPort)
                 {
                     HealthCheckPortAvailability = "Alrora Running";
@@ -261,7 +261,7 @@ namespace InstallWizardControl.ViewModels
                 Logger.InfoFormat("Checking external queue port availability: {0}", Configuration.ExternalQueueServicePort);
 
                 var svcCommStatus = ServiceInstaller.GetServiceStatus("AlroraV14");
-                var wasRunning = svcCommStatus == SERVICE_STATE.RUNNING;
+                var wasRunning = svcCommStatus == SERVICE_STATE.SERVICE_RUNNING;
                 if (wasRunning && m_OriginalEqPort == Configuration.ExternalQueueServicePort)
                 {
                     ExternalQueuePortAvailability = "Alrora Running";

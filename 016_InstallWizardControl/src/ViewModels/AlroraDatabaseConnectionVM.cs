@@ -135,7 +135,7 @@ namespace InstallWizardControl.ViewModels
             // must go through its own option so the install steps run.
             if (UseExistingSqlInstance && Configuration.AlroraDatabaseAccount.DataSource.Trim().StartsWith("(localdb)", StringComparison.InvariantCultureIgnoreCase))
             {
-                Alrora.Core.MessageDialog.Show("Please use the LocalDb option above to use LocalDb.", title: "LocalDb Validation");
+                Alrora.Core.MessageDialog.Show("Please use the LocalDb option above to use LocalDb.", "LocalDb Validation", false, MessageDialogStyle.Ok);
                 return false;
             }
             BaseVm.RunSettingRules();
@@ -415,7 +415,7 @@ namespace InstallWizardControl.ViewModels
                 // this same value.
                 Configuration.AlroraServiceAccount.Account = @".\__cxne_user__";
                 Configuration.AlroraServiceAccount.SetPassword(Guid.NewGuid().ToString());
-                Configuration.AlroraServiceAccountType = ServiceAccountType.LocalAccount;
+                Configuration.AlroraServiceAccountType = ServiceAccountType.AlroraServiceAccount;
                 Configuration.AlroraDatabaseAccount.InitialCatalog = "ELDETOR_AlroraLdb";
                 Configuration.AlroraDatabaseAccount.UseIntegratedSecurity = true;
 

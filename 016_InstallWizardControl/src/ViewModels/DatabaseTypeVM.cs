@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Alrora.Core;
 using Alrora.Provisioning;
+using Alrora.Share;
 using InstallWizardControl.Tabs;
 
 namespace InstallWizardControl.ViewModels {
@@ -35,9 +36,9 @@ namespace InstallWizardControl.ViewModels {
             return Task.Run<TabVmBase> (() => {
                 switch (Configuration.TargetDatabaseType) {
                 case AlroraDatabaseType.LocalDB:
-                    return null;
+                    return (TabVmBase)null;
 
-                case AlroraDatabaseType.Express:
+                case AlroraDatabaseType.ExistingSqlServer:
                     return null;
 
                 default:
@@ -75,11 +76,11 @@ namespace InstallWizardControl.ViewModels {
                 break;
 
             case "Express":
-                Configuration.TargetDatabaseType = AlroraDatabaseType.Express;
+                Configuration.TargetDatabaseType = AlroraDatabaseType.ExistingSqlServer;
                 break;
 
             case "Existing":
-                Configuration.TargetDatabaseType = AlroraDatabaseType.Existing;
+                Configuration.TargetDatabaseType = AlroraDatabaseType.ExistingSqlServer;
                 break;
             }
           

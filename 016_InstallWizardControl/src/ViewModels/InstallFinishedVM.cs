@@ -73,8 +73,8 @@ namespace InstallWizardControl.ViewModels
                     }
                 }
                 BaseVm.IsCloseRequested = true;
-                BaseVm.CloseWizardWithoutDialog("Configuration Finished");
-                return null;
+                BaseVm.CloseWizardWithoutDialog("Configuration Finished", 0);
+                return (TabVmBase)null;
             });
         }
 

@@ -335,7 +335,7 @@ namespace InstallWizardControl.ViewModels
                     
                     // All three failure actions restart the service. The failure count resets
                     // after 3600 seconds, and each restart waits 60000 ms.
-                    ServiceInstaller.SetRecovery("AlroraV14", SC_ACTION_TYPE.SC_ACTION_RESTART, SC_ACTION_TYPE.SC_ACTION_RESTART, SC_ACTION_TYPE.SC_ACTION_RESTART, (int)TimeSpan.FromHours(1.0).TotalSeconds, (int)TimeSpan.FromMinutes(1.0).TotalMilliseconds);
+                    ServiceInstaller.SetRecovery("AlroraV14", SC_ACTION_TYPE.RestartService, SC_ACTION_TYPE.RestartService, SC_ACTION_TYPE.RestartService, (int)TimeSpan.FromHours(1.0).TotalSeconds, (int)TimeSpan.FromMinutes(1.0).TotalMilliseconds);
                 }
             });
 

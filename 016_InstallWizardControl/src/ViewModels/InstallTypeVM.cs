@@ -147,7 +147,7 @@ namespace InstallWizardControl.ViewModels
                     }
 
                     // NOTE: Be sure to return a value (causes compiler ambiguity).
-                    Dispatch(() => MessageDialog.ShowFormat(string.Format("Application Server '{0}' Already Defined", machineName), false, MessageDialogStyle.OkOnly, string.Format(@"There is already an application server with MachineName = '{0}' defined.
+                    Dispatch(() => MessageDialog.ShowFormat(string.Format("Application Server '{0}' Already Defined", machineName), false, MessageDialogStyle.Ok, string.Format(@"There is already an application server with MachineName = '{0}' defined.
 
 Continuing will result in the application server being installed assuming ownership of the existing one.", existingByName.MachineName)));
 
@@ -236,7 +236,7 @@ NO = This is an image of an existing machine (VM Clone)", existingByKey.MachineN
                 {
                     // In interactive mode the exception is shown but loading stops, so the summary
                     // may be incomplete and warnings may be unset while Next stays enabled.
-                    Dispatch(() => MessageDialog.ShowFormat("State Detection Error", true, MessageDialogStyle.OkOnly,
+                    Dispatch(() => MessageDialog.ShowFormat("State Detection Error", true, MessageDialogStyle.Ok,
 "State detection failed. Manually confirm that any database upgrades performed by this install will not cause other instances of Alrora to fail.\n\n{0}", ex));
                 }
             }

@@ -122,7 +122,7 @@ namespace InstallWizardControl.ViewModels
 
                     switch (serviceAccountType)
                     {
-                        case ServiceAccountType.Default:
+                        case ServiceAccountType.AlroraServiceAccount:
                             Logger.Info("Setting the alrora service account to 'Default Alrora Service Account'");
                             // The default choice always maps to a fixed local account, written as
                             // ".\name". Its password is left as whatever the configuration already
@@ -130,7 +130,7 @@ namespace InstallWizardControl.ViewModels
                             Configuration.AlroraServiceAccount.Account = String.Format(@".\{0}", "__cxne_user__");
                             break;
 
-                        case ServiceAccountType.LocalSystem:
+                        case ServiceAccountType.LocalSystemAccount:
                             Logger.Info("Setting the alrora service account to LocalSystem");
                             Configuration.AlroraServiceAccount.Account = @"NT AUTHORITY\SYSTEM";
                             // The built-in system account takes no password, so any earlier entry
@@ -138,7 +138,7 @@ namespace InstallWizardControl.ViewModels
                             Configuration.AlroraServiceAccount.Password = "";
                             break;
 
-                        case ServiceAccountType.CustomAccount:
+                        case ServiceAccountType.UserAccount:
                             // Matching only the end of the name covers both a bare name and a
                             // prefixed name. For example, "NT AUTHORITY\Local Service" and "local
                             // service" both match, in any letter case.
@@ -165,7 +165,7 @@ namespace InstallWizardControl.ViewModels
                                         BaseVm.ExitWithError();
                                         return null;
                                     }
-                                    Dispatch(() => MessageDialog.Show("Password Empty!", "Password Missing", true, MessageDialogStyle.Ok, silence: true));
+                                    Dispatch(() => MessageDialog.Show("Password Empty!", "Password Missing", true, MessageDialogStyle.Ok));
                                     return null;
                                 }
                             }

@@ -295,7 +295,7 @@ namespace Alrora.InstallWizard
                                                         // order.
                                                         if (!m_InstallConfiguration.AlroraDatabaseAccount.IsLocalDb)
                                                         {
-                                                            m_InstallConfiguration.TargetDatabaseType = AlroraDatabaseType.External;}
+                                                            m_InstallConfiguration.TargetDatabaseType = AlroraDatabaseType.ExistingSqlServer;}
                                                     }
                                                     catch (Exception ex)
                                                     {
@@ -340,7 +340,7 @@ namespace Alrora.InstallWizard
                                                 // -ConnectionString came first.
                                                 if (!m_InstallConfiguration.AlroraDatabaseAccount.IsLocalDb)
                                                 {
-                                                    m_InstallConfiguration.TargetDatabaseType = AlroraDatabaseType.External;}
+                                                    m_InstallConfiguration.TargetDatabaseType = AlroraDatabaseType.ExistingSqlServer;}
                                             }
                                             catch (Exception ex)
                                             {

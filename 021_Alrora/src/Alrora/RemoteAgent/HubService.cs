@@ -12,6 +12,7 @@ using System.Text;
 using System.Threading.Tasks;
 using Alrora.Core;
 using Alrora.RemoteAgent.Common;
+using Alrora.RemoteAgent.Common.ServiceInterface;
 using Alrora.RemoteAgent.Entity;
 using Alrora.Share;
 using Alrora.Share.Logger;
@@ -19,6 +20,8 @@ using Alrora.Share.ServiceInterface;
 using Insight.Database;
 using Channel = Alrora.RemoteAgent.Entity.Channel;
 using Contact = Alrora.RemoteAgent.Entity.Contact;
+using GetChannelsRequest = Alrora.RemoteAgent.Common.GetChannelsRequest;
+using GetChannelResponse = Alrora.RemoteAgent.Common.GetChannelResponse;
 
 namespace Alrora.RemoteAgent
 {
@@ -212,6 +215,108 @@ namespace Alrora.RemoteAgent
     }
 
     #endregion UpdateRemoteAgentAsync
+
+    #region Provision/FindPending/Authorize
+
+    public async Task<ProvisionRemoteAgentResponse> ProvisionRemoteAgentAsync(ProvisionRemoteAgentRequest request)
+    {
+      // A provisioned agent is a new row awaiting its first connection (Awaiting_Connection); it is
+      // authorized only through AuthorizeRemoteAgentAsync.
+      request.RemoteAgent.AuthorizedByUser = null;
+      request.RemoteAgent.AuthorizedDateTime = null;
+      var remoteAgent = await AddOrUpdateRemoteAgentAsync(request.RemoteAgent, throwIfExists: true);
+      return new ProvisionRemoteAgentResponse(remoteAgent);
+    }
+
+    public async Task<FindPendingRemoteAgentResponse> FindPendingRemoteAgentAsync(FindPendingRemoteAgentRequest request)
+    {
+      using (var context = GetContext())
+      {
+        // Pending are the agents not authorized yet (Awaiting_Connection, Awaiting_Authorization)
+        // that are not deleted.
+        var remoteAgents = await context.RemoteAgents
+          .Where(r => r.AuthorizedDateTime == null && !r.IsDeleted)
+          .ToListAsync();
+        return new FindPendingRemoteAgentResponse(remoteAgents);
+      }
+    }
+
+    public async Task<AuthorizeRemoteAgentResponse> AuthorizeRemoteAgentAsync(AuthorizeRemoteAgentRequest request)
+    {
+      var dateTime = DateTime.UtcNow;
+      List<Entity.RemoteAgent> replaced;
+      using (var context = GetContext())
+      {
+        var remoteAgent = await context.RemoteAgents.FirstOrDefaultAsync(r => r.RemoteAgentKey == request.PendingRemoteAgentKey);
+        if (remoteAgent == null)
+          throw new Exception($"A RemoteAgent with RemoteAgentKey = '{request.PendingRemoteAgentKey}' does not exists");
+
+        // An authorized agent of the same installation (the site installed again) is replaced, that
+        // is deleted, only when the caller asks for it.
+        replaced = await context.RemoteAgents
+          .Where(r => r.InstallationKey == remoteAgent.InstallationKey && r.RemoteAgentKey != remoteAgent.RemoteAgentKey &&
+                      r.AuthorizedDateTime != null && !r.IsDeleted)
+          .ToListAsync();
+        if (replaced.Count > 0 && !request.OverwriteExisting)
+          throw new Exception($"There is already an authorized RemoteAgent with InstallationKey = '{remoteAgent.InstallationKey}'");
+
+        foreach (var r in replaced)
+        {
+          r.IsDeleted = true;
+          r.ModifiedDateTime = dateTime;
+        }
+
+        remoteAgent.AuthorizedByUser = WcfHelpers.GetUserFromContext();
+        remoteAgent.AuthorizedDateTime = dateTime;
+        remoteAgent.ModifiedDateTime = dateTime;
+        await context.SaveChangesAsync();
+      }
+
+      if (m_RemoteAgentRegistration != null)
+      {
+        foreach (var r in replaced)
+          await m_RemoteAgentRegistration.UnregisterRemoteAgentAsync(new UnregisterRequest(r.RemoteAgentKey));
+      }
+
+      IList<AuthorizedRemoteAgent> authorized = await GetConnection()
+          .QuerySqlAsync<AuthorizedRemoteAgent>("SELECT * FROM RemoteAgent WHERE RemoteAgentKey = @RemoteAgentKey",
+                new
+                {
+                  RemoteAgentKey = request.PendingRemoteAgentKey
+                });
+      return new AuthorizeRemoteAgentResponse(authorized.FirstOrDefault());
+    }
+
+    #endregion
+
+    #region GetOperationalStatusAsync
+
+    public async Task<GetOperationalStatusResponse> GetOperationalStatusAsync(GetOperationalStatusRequest request)
+    {
+      // The incremental rowversion scheme of FindRemoteAgentsAsync with the rowversion carried as a
+      // number: zero returns every authorized agent, the version returned only those changed since.
+      var rowversion = BitConverter.GetBytes(request.Version);
+      Array.Reverse(rowversion);
+      IList<AuthorizedRemoteAgent> remoteAgents = await GetConnection()
+          .QuerySqlAsync<AuthorizedRemoteAgent>("SELECT * FROM RemoteAgent WHERE AuthorizedDateTime IS NOT NULL AND Rowversion > @Rowversion ORDER BY Rowversion",
+                new
+                {
+                  Rowversion = rowversion
+                });
+
+      var version = request.Version;
+      var last = remoteAgents.LastOrDefault();
+      if (last != null)
+      {
+        var bytes = (byte[])last.Rowversion.Clone();
+        Array.Reverse(bytes);
+        version = BitConverter.ToInt64(bytes, 0);
+      }
+
+      return new GetOperationalStatusResponse(version, remoteAgents);
+    }
+
+    #endregion
 
     #region GetRemoteAgentDetailAsync
 
@@ -652,6 +757,34 @@ namespace Alrora.RemoteAgent
     }
 
     #endregion Route
+
+    #region QueueMessage/InvokeMethod/NoOp
+
+    public Task<Common.QueueMessageResponse> QueueMessageAsync(Common.QueueMessageRequest request)
+    {
+      // The registration routes the message to the remote agent of the route from its source
+      // channel (the routes it caches are those SaveRouteAsync and UpdateChannelAsync flush).
+      return m_RemoteAgentRegistration.QueueMessageToRemoteAgentAsync(request.Message);
+    }
+
+    public Common.InvokeMethodResponse InvokeMethod(Common.InvokeMethodRequest request)
+    {
+      // The request names the remote agent; the registration calls the method on it.
+      return m_RemoteAgentRegistration.InvokeMethod(request);
+    }
+
+    public Task<Common.InvokeMethodResponse> InvokeAsyncMethod(Common.InvokeMethodRequest request)
+    {
+      return m_RemoteAgentRegistration.InvokeAsyncMethod(request);
+    }
+
+    public Task NoOpAsync()
+    {
+      // Nothing to do: the caller only waits for the hub to answer.
+      return Task.FromResult(0);
+    }
+
+    #endregion
 
     #region RemoteAgentStatus
 

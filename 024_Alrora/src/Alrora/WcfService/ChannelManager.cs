@@ -338,7 +338,7 @@ namespace Alrora.WcfService
                 // Stopped pauses and Started unpauses the device. Any other target state reloads
                 // the device from the database and applies it, unless the device or its channel is
                 // deleted.
-                if (request.TargetState == DeviceState.Stopped)
+                if (request.TargetState == DeviceState.Paused)
                 {
                     messageChannel.DeviceEntity.IsPaused = true;
                     messageChannel.Stop();
@@ -346,7 +346,7 @@ namespace Alrora.WcfService
                     return;
                 }
 
-                if (request.TargetState == DeviceState.Started)
+                if (request.TargetState == DeviceState.Running)
                 {
                     messageChannel.DeviceEntity.IsPaused = false;
                     messageChannel.Start();
@@ -704,7 +704,7 @@ namespace Alrora.WcfService
                 var result = method.Invoke(device, parameters);
                 if (result != null)
                 {
-                    return new InvokeMethodResponse(result.GetType(), Serialization.Serialize(result, false), null);
+                    return new InvokeMethodResponse(result.GetType(), Serialization.Serialize(result, false), (string)null);
                 }
                 return new InvokeMethodResponse();
             }
@@ -755,7 +755,7 @@ namespace Alrora.WcfService
 
                 if (result != null)
                 {
-                    return new InvokeMethodResponse(result.GetType(), Serialization.Serialize(result, false), null);
+                    return new InvokeMethodResponse(result.GetType(), Serialization.Serialize(result, false), (string)null);
                 }
                 return new InvokeMethodResponse();
             }

@@ -142,6 +142,22 @@ namespace Alrora.WcfService
             return new GetChannelsResponse(ChannelMethods.Instance.GetChannels(request.ChannelGroupKey));
         }
 
+        /// <summary>
+        /// The channels a remote agent's routes can target: each with its first queue device and whether it
+        /// holds a remote agent inbound or outbound connector device.
+        /// </summary>
+        public Task<List<RemoteAgentChannelWrapper>> GetChannelsForRemoteAgentUiAsync()
+        {
+            return Task.Run(() => ChannelMethods.Instance.GetChannels(null).Where(c => !c.IsDeleted).Select(c => new RemoteAgentChannelWrapper
+            {
+                ChannelKey = c.ChannelKey,
+                ChannelName = c.Name,
+                FirstQueueDevice = c.Devices.Where(d => d.IsQueueDevice && !d.IsDeleted).OrderBy(d => d.Sequence).Select(d => (Guid?)d.DeviceKey).FirstOrDefault(),
+                HasInboundConnectorDevice = c.Devices.Any(d => d.Plugin.PluginClassName == "Alrora.Device.RemoteAgentConnector.RemoteAgentInboundConnectorDevice"),
+                HasOutboundConnectorDevice = c.Devices.Any(d => d.Plugin.PluginClassName == "Alrora.Device.RemoteAgentConnector.RemoteAgentOutboundConnectorDevice")
+            }).ToList());
+        }
+
         public GetChannelResponse GetChannel(GetChannelRequest request)
         {
             if (HandleForwardedMessage(OperationContext.Current))
@@ -346,9 +362,9 @@ namespace Alrora.WcfService
                 return;
             }
 
-            Device device;
+            Share.Entity.Device device;
 
-            if (request.TargetState == DeviceState.Detached)
+            if (request.TargetState == DeviceState.Paused)
             {
                 AddForwardingMessage(string.Format(ResourceStrings.ChannelService_UpdateDevice_Stopping_deviceKey__0_, request.DeviceKey));
                 device = ChannelMethods.Instance.StopDevice(request.DeviceKey);
@@ -1028,7 +1044,7 @@ namespace Alrora.WcfService
 
             foreach (var m in messages)
             {
-                Logger.WarnFormat(m.EventId ?? 0, ResourceStrings.ChannelService_LogClientEvents_log_event_by_client__user______0__Remote_IP_____1____Event_message______2_, OperationContext.Current.GetUser(), OperationContext.Current.GetIpAddress(), m.Event);
+                Logger.WarnFormat(m.EventId, ResourceStrings.ChannelService_LogClientEvents_log_event_by_client__user______0__Remote_IP_____1____Event_message______2_, OperationContext.Current.GetUser(), OperationContext.Current.GetIpAddress(), m.Event);
             }
         }
 
@@ -1580,7 +1596,7 @@ namespace Alrora.WcfService
             {
                 try
                 {
-                    bytes = RemoteEldetorManager.GetRemoteEldetor(OperationContext.Current).GetStatisticsBytes(version, ref newVersion);
+                    bytes = RemoteEldetorManager.GetRemoteEldetor(OperationContext.Current).GetStatisticsBytes(version, out newVersion);
                 }
                 catch (Exception ex)
                 {
@@ -1638,7 +1654,7 @@ namespace Alrora.WcfService
             if(debug)
                 ChannelService.Logger.Debug(string.Format(ResourceStrings.ChannelService_AddForwardingMessage_user___0____message____1_, ctx.GetUser(), message));
 
-            ChannelService.Logger.Audit(ctx, EventSeverity.Informational, message);
+            ChannelService.Logger.Audit(ctx, EventSeverity.Info, message);
         }
 
         private void AddForwardingMessage(string message, bool debug = true)

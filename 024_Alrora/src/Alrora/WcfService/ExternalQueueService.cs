@@ -27,13 +27,13 @@ namespace Alrora.WcfService
         private static readonly ILogger _logger = LogManager.GetLogger("External");
         private readonly ConcurrentDictionary<Guid, Dictionary<string, string>> _clients;
         private readonly ConcurrentDictionary<Guid, System.Security.Cryptography.RSACryptoServiceProvider> _privateKeyCacheDict = new ConcurrentDictionary<Guid, System.Security.Cryptography.RSACryptoServiceProvider>();
-        private readonly IDeviceStatusProvider _deviceStatusProvider;
+        private readonly Alrora.Core.IDeviceStatusProvider _deviceStatusProvider;
         private Uri _endpoint;
 
         public ExternalQueueService()
         {
             _clients = new ConcurrentDictionary<Guid, Dictionary<string, string>>();
-            _deviceStatusProvider = ServiceProvider.GetInstance<IDeviceStatusProvider>();
+            _deviceStatusProvider = ServiceProvider.GetInstance<Alrora.Core.IDeviceStatusProvider>();
         }
 
         public Uri Endpoint { get => this._endpoint; set => this._endpoint = value; }
@@ -69,11 +69,11 @@ namespace Alrora.WcfService
 
             var item = Serialization.Deserialize<Alrora.Queue.Entity.Message>(Encryption.SymmetricDecrypt(message.Message, aesKey, iv));
             item.MessageId = item.MessageDataId = 0;
-            item.QueueType = QueueType.External;
+            item.QueueType = QueueType.Queued;
             var op = OperationContext.Current;
 
             if (String.IsNullOrEmpty(item.SourceUri))
-                item.SourceUri = op.GetCallerUri();
+                item.SourceUri = WcfHelpers.GetCallerUri(op);
 
             var repository = RepositoryProxyFactory.Instance.GetRepositoryByDeviceKey(message.QueueKey);
             var ctx = new MessageContext(null, item);
@@ -84,7 +84,7 @@ namespace Alrora.WcfService
             }
             else
             {
-                var callerUri = op.GetCallerUri();
+                var callerUri = WcfHelpers.GetCallerUri(op);
                 if (!String.IsNullOrEmpty(callerUri))
                 {
                     try
@@ -111,9 +111,9 @@ namespace Alrora.WcfService
 
             var item = Serialization.Deserialize<Alrora.Queue.Entity.Message>(message.Message);
             item.MessageId = item.MessageDataId = 0;
-            item.QueueType = QueueType.External;
+            item.QueueType = QueueType.Queued;
             if (String.IsNullOrEmpty(item.SourceUri))
-                item.SourceUri = opContext.GetCallerUri();
+                item.SourceUri = WcfHelpers.GetCallerUri(opContext);
 
             var repository = RepositoryProxyFactory.Instance.GetRepositoryByDeviceKey(message.QueueKey);
             var keywords = item.Keywords;

@@ -10,7 +10,7 @@ namespace Alrora.WcfService
     {
         private static readonly ILogger _log = LogManager.GetLogger("HealthCheckHost");
 
-        private ServiceHost _serviceHost;
+        private System.ServiceModel.ServiceHost _serviceHost;
         public void Start()
         {
             InternalStart();
@@ -29,7 +29,7 @@ namespace Alrora.WcfService
             healthCheckBinding.ReceiveTimeout = TimeSpan.FromSeconds(Constant.SERVICE_IO_TIMEOUT_RECEIVE_SEND);
             healthCheckBinding.MaxReceivedMessageSize = Constant.SERVICE_IO_MAX_MESSAGE_SIZE;
 
-            _serviceHost = new ServiceHost(typeof(HealthCheck));
+            _serviceHost = new System.ServiceModel.ServiceHost(typeof(HealthCheck));
             _serviceHost.AddServiceEndpoint(typeof(IHealthCheck), healthCheckBinding, Constant.HEALTH_CHECK_END_POINT);
             _serviceHost.UnknownMessageReceived += (sender, args) =>
             {

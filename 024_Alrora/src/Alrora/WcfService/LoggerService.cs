@@ -20,7 +20,7 @@ namespace Alrora.WcfService
 
                 foreach (var logEventInfo in events)
                 {
-                    LogManager.GetLogger(logEventInfo.LoggerName).Log(logEventInfo);
+                    NLog.LogManager.GetLogger(logEventInfo.LoggerName).Log(logEventInfo);
                 }
             }
             catch (Exception ex)

@@ -17,7 +17,7 @@ namespace Alrora.WcfService
 
         private readonly ProcessCallbackManager _processCallbackManager = new ProcessCallbackManager();
 
-        private ServiceHost _serviceHost;
+        private System.ServiceModel.ServiceHost _serviceHost;
 
         private readonly ProcessService _processService;
 

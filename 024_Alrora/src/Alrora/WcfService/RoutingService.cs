@@ -166,7 +166,7 @@ namespace Alrora.WcfService
         public RestartExecutionGroupResponse RestartExecutionGroup(
             RestartExecutionGroupRequest request )
         {
-            return _serviceHost.ProcessManagerHandle.ProcessRequest( request );
+            return _serviceHost.ProcessManagerHandle.HandleRestartExecutionGroup( request );
         }
 
         public StartStopDeviceResponse StartStopDevice( StartStopDeviceRequest request )
@@ -198,13 +198,13 @@ namespace Alrora.WcfService
         public ReconfigureAppServerResponse ReconfigureAppServer(
             ReconfigureAppServerRequest request )
         {
-            return _serviceHost.ProcessManagerHandle.ProcessRequest( request );
+            return _serviceHost.ProcessManagerHandle.HandleReconfigure( request );
         }
         
         public RestartAppServerResponse RestartAppServer(
             RestartAppServerRequest request )
         {
-            return _serviceHost.ProcessManagerHandle.ProcessRequest( request );
+            return _serviceHost.ProcessManagerHandle.HandleRestartAppServer( request );
         }
 
         public Task QueueMessageToRemoteAgentAsync( ExternalMessage externalMessage )

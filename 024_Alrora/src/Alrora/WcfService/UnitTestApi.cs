@@ -15,6 +15,9 @@ using Alrora.Core;
 using Alrora.Queue;
 using Alrora.Share;
 using Alrora.Share.Logger;
+using GetChannelResponse = Alrora.Core.WebApi.GetChannelResponse;
+using GetChannelsRequest = Alrora.Core.WebApi.GetChannelsRequest;
+using GetChannelsResponse = Alrora.Core.WebApi.GetChannelsResponse;
 
 namespace Alrora.WcfService
 {
@@ -76,7 +79,7 @@ namespace Alrora.WcfService
         /// </summary>
         public void StartChannel(Guid channelKey)
         {
-            ChannelStartStopRequest request = new ChannelStartStopRequest(ChannelState.Started, channelKey);
+            ChannelStartStopRequest request = new ChannelStartStopRequest(ChannelState.Running, channelKey);
             channelService.StartStopChannels(request);
         }
 
@@ -164,7 +167,7 @@ namespace Alrora.WcfService
                 StartRange = request.StartRange,
                 EndRange = request.EndRange,
                 Severity = request.Severity,
-                PagingId = request.PagingId
+                PagingId = (int?)request.PagingId
             }).Events;
 
             // Return the list
@@ -275,7 +278,7 @@ namespace Alrora.WcfService
                 throw new Exception(String.Format("Channel key {0} not found in applications datatabase", channelKey));
             }
 
-            foreach (Device device in channel.Devices.Where(d => d.IsQueueDevice))
+            foreach (Share.Entity.Device device in channel.Devices.Where(d => d.IsQueueDevice))
             {
                 RepositoryProxy proxy = RepositoryProxyFactory.Instance.GetRepositoryByDeviceKey(device.DeviceKey);
 
@@ -283,7 +286,7 @@ namespace Alrora.WcfService
 
                 //don't try to clear filtered because it has no queue table
                 proxy.PurgeMessages(device.DeviceKey,
-                    new List<QueueType> { QueueType.Inbound },
+                    new List<QueueType> { QueueType.Queued },
                     0);
             }
         }
@@ -303,7 +306,7 @@ namespace Alrora.WcfService
             if (request.QueueType.HasValue)
             {
                 //future repositories may wish to combine both Inbound and outbound into the same table:
-                proxy.PurgeMessages(request.DeviceKey, new List<QueueType> { QueueType.Inbound }, 0);
+                proxy.PurgeMessages(request.DeviceKey, new List<QueueType> { QueueType.Queued }, 0);
             }
             else  //request.MessagesToDelete is not null.  Purge list of message ids.
             {

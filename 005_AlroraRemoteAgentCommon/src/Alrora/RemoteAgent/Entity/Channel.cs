@@ -2,6 +2,7 @@ namespace Alrora.RemoteAgent.Entity
 {
 	using System;
 	using System.ComponentModel;
+	using Alrora.Core;
 	using System.Runtime.Serialization;
 
 	/// <summary>
@@ -26,7 +27,7 @@ namespace Alrora.RemoteAgent.Entity
 
 		private string _channelName;
 
-		private Guid? _activeChannelConfigurationKey;
+		private Guid _activeChannelConfigurationKey;
 
 		private bool _isProduction;
 
@@ -93,7 +94,7 @@ namespace Alrora.RemoteAgent.Entity
 		}
 
 		[DataMember]
-		public Guid? ActiveChannelConfigurationKey
+		public Guid ActiveChannelConfigurationKey
 		{
 			get
 			{
@@ -233,6 +234,43 @@ namespace Alrora.RemoteAgent.Entity
 				if (value == this._modifiedDateTime) return;
 				this._modifiedDateTime = value;
 				this.OnPropertyChanged("ModifiedDateTime");
+			}
+		}
+
+		private ChannelConfiguration _channelConfiguration;
+
+		[DataMember]
+		public virtual ChannelConfiguration ChannelConfiguration
+		{
+			get
+			{
+				return this._channelConfiguration;
+			}
+
+			set
+			{
+				if ((object)value == (object)this._channelConfiguration) return;
+				this._channelConfiguration = value;
+				this.OnPropertyChanged("ChannelConfiguration");
+			}
+		}
+
+		/// <summary>
+		/// RequestedStateTypeCode as a channel state: the code is the state's name, and a missing or
+		/// unknown code reads as the default state.
+		/// </summary>
+		public ChannelState RequestedState
+		{
+			get
+			{
+				ChannelState state;
+				Enum.TryParse(this.RequestedStateTypeCode, out state);
+				return state;
+			}
+
+			set
+			{
+				this.RequestedStateTypeCode = value.ToString();
 			}
 		}
 	}

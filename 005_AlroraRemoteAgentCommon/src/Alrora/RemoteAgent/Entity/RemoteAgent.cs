@@ -2,6 +2,7 @@ namespace Alrora.RemoteAgent.Entity
 {
 	using System;
 	using System.ComponentModel;
+	using System.Collections.ObjectModel;
 	using System.Runtime.Serialization;
 
 	/// <summary>
@@ -433,5 +434,82 @@ namespace Alrora.RemoteAgent.Entity
 				this.OnPropertyChanged("ModifiedDateTime");
 			}
 		}
+
+		private Hub _hub;
+
+		private RemoteAgentStatus _remoteAgentStatus;
+
+		private ObservableCollection<Contact> _contacts = new ObservableCollection<Contact>();
+
+		private ObservableCollection<Channel> _channels = new ObservableCollection<Channel>();
+
+		[DataMember]
+		public virtual Hub Hub
+		{
+			get
+			{
+				return this._hub;
+			}
+
+			set
+			{
+				if ((object)value == (object)this._hub) return;
+				this._hub = value;
+				this.OnPropertyChanged("Hub");
+			}
+		}
+
+		[DataMember]
+		public virtual RemoteAgentStatus RemoteAgentStatus
+		{
+			get
+			{
+				return this._remoteAgentStatus;
+			}
+
+			set
+			{
+				if ((object)value == (object)this._remoteAgentStatus) return;
+				this._remoteAgentStatus = value;
+				this.OnPropertyChanged("RemoteAgentStatus");
+			}
+		}
+
+		[DataMember]
+		public virtual ObservableCollection<Contact> Contacts
+		{
+			get
+			{
+				return this._contacts;
+			}
+
+			set
+			{
+				if ((object)value == (object)this._contacts) return;
+				this._contacts = value;
+				this.OnPropertyChanged("Contacts");
+			}
+		}
+
+		[DataMember]
+		public virtual ObservableCollection<Channel> Channels
+		{
+			get
+			{
+				return this._channels;
+			}
+
+			set
+			{
+				if ((object)value == (object)this._channels) return;
+				this._channels = value;
+				this.OnPropertyChanged("Channels");
+			}
+		}
+
+		/// <summary>
+		/// Set by the hub on an agent it has just created and not yet saved; not a column and not sent.
+		/// </summary>
+		public bool IsNew { get; set; }
 	}
 }

@@ -181,5 +181,23 @@ namespace Alrora.RemoteAgent.Entity
 				this.OnPropertyChanged("CreatedDateTime");
 			}
 		}
+
+		private Channel _channel;
+
+		[DataMember]
+		public virtual Channel Channel
+		{
+			get
+			{
+				return this._channel;
+			}
+
+			set
+			{
+				if ((object)value == (object)this._channel) return;
+				this._channel = value;
+				this.OnPropertyChanged("Channel");
+			}
+		}
 	}
 }

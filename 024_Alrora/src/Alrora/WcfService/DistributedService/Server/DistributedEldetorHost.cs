@@ -59,7 +59,7 @@ namespace Alrora.WcfService.DistributedService.Server
                                 MessageCredentialType.Certificate ), uri );
 
                 {
-                    _serviceHost.TurnOnExceptionHandling();
+                    WcfHelpers.TurnOnExceptionHandling(_serviceHost);
 
                     _serviceHost.Credentials.ServiceCertificate.SetCertificate(
                         StoreLocation.LocalMachine,

@@ -1,0 +1,43 @@
+using System;
+using System.ServiceModel;
+using Alrora.Share;
+using Alrora.Share.Interface;
+using Alrora.Share.ServiceInterface;
+
+namespace Alrora.WcfService
+{
+    public partial class ServiceHost
+    {
+        /// <summary>
+        /// Opens the WCF endpoints of the services built in the constructor, all on this machine, and starts the
+        /// routing connections and the application server loop. An endpoint that cannot open is logged by
+        /// <see cref="OpenWcfService"/> and the others still open.
+        /// </summary>
+        private void InitializeServices()
+        {
+            var port = _installConfiguration.AlroraServicePrimaryPort;
+
+            OpenWcfService("ChannelService", new Uri(string.Format("net.tcp://localhost:{0}/AlroraV14/ChannelService.svc", port)), _channelService,
+                typeof(IChannelService), SecurityMode.TransportWithMessageCredential, MessageCredentialType.Windows, new WcfSecurityManager(), false);
+
+            OpenWcfService("RoutingService", new Uri(string.Format("net.tcp://localhost:{0}/RouteThis/", port)), _routingService,
+                typeof(IRoutingService), SecurityMode.Transport, MessageCredentialType.Certificate, null, false);
+
+            OpenWcfService("ProcessManager", new Uri(NetPipeEndPointAddress), _routingService,
+                typeof(IProcessManager), SecurityMode.None, MessageCredentialType.None, null, false);
+
+            OpenWcfService("LoggerService", new Uri(ProcessLoggerNetPipeEndPointAddress), _logger,
+                typeof(ILoggerService), SecurityMode.None, MessageCredentialType.None, null, false);
+
+            OpenWcfService("ExternalQueueService", new Uri(string.Format("net.tcp://localhost:{0}/AlroraV14/ExternalQueueService.svc", _installConfiguration.ExternalQueueServicePort)), _externalQueueService,
+                typeof(IExternalQueue), SecurityMode.None, MessageCredentialType.None, null, false);
+
+            if (_installConfiguration.UnitTestApiEnabled)
+                OpenWcfService("UnitTestApi", new Uri(string.Format("net.tcp://localhost:{0}/AlroraV14/UnitTestApi.svc", _installConfiguration.ApiServicePort)), _unitTestApi,
+                    typeof(Alrora.Core.WebApi.IUnitTestApi), SecurityMode.None, MessageCredentialType.None, null, false);
+
+            _routingServiceConnectionManager.Start();
+            _serviceAccount.Start();
+        }
+    }
+}
