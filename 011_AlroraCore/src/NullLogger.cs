@@ -72,6 +72,21 @@ namespace Alrora.Core
             // list.AddWithReturn(new T()).
             return item;
         }
+
+        /// <summary>
+        /// Updates in place each member that matches one of the given items. Members without a
+        /// match are left as they are, and items without a match are not added.
+        /// </summary>
+        public static void UpdateItems<TU, TI>(this System.Collections.Generic.IEnumerable<TU> collection, System.Collections.Generic.IEnumerable<TI> items, System.Func<TU, TI, bool> match, System.Action<TU, TI> update)
+        {
+            foreach (var item in items)
+                foreach (var member in collection)
+                    if (match(member, item))
+                    {
+                        update(member, item);
+                        break;
+                    }
+        }
     }
 
 }

@@ -27,11 +27,34 @@ namespace Alrora.Core
         /// <summary>
         /// Creates the collection on the dispatcher's thread when called from another thread.
         /// </summary>
-        public static SafeObservable<T> CreateSafeObservable(Dispatcher dispatcher)
+        public static SafeObservable<T> CreateSafeObservable(Dispatcher dispatcher, IEnumerable<T> items = null)
         {
             if (dispatcher != null && !dispatcher.CheckAccess())
-                return dispatcher.Invoke(() => new SafeObservable<T>(dispatcher));
-            return new SafeObservable<T>(dispatcher);
+                return dispatcher.Invoke(() => new SafeObservable<T>(dispatcher, items));
+            return new SafeObservable<T>(dispatcher, items);
+        }
+
+        /// <summary>
+        /// Makes the collection hold exactly the given items: members without an equal item are
+        /// removed, items without an equal member are added, and equal members are kept as they are.
+        /// </summary>
+        public void SyncUp(IEnumerable<T> items, IEqualityComparer<T> comparer)
+        {
+            var wanted = new List<T>(items);
+            for (int i = Count - 1; i >= 0; i--)
+            {
+                T member = this[i];
+                if (!wanted.Exists(w => comparer.Equals(member, w)))
+                    RemoveAt(i);
+            }
+            foreach (var item in wanted)
+            {
+                bool present = false;
+                foreach (var member in this)
+                    if (comparer.Equals(member, item)) { present = true; break; }
+                if (!present)
+                    Add(item);
+            }
         }
 
         public Dispatcher Dispatcher => m_Dispatcher;

@@ -85,6 +85,16 @@ namespace Alrora.Core
                     Add(item);
         }
 
+        /// <summary>
+        /// Creates the collection on the dispatcher's thread when called from another thread.
+        /// </summary>
+        public static SafeTracker<T> CreateSafeTracker(Dispatcher dispatcher, IEnumerable<T> items = null)
+        {
+            if (dispatcher != null && !dispatcher.CheckAccess())
+                return dispatcher.Invoke(() => new SafeTracker<T>(dispatcher, items));
+            return new SafeTracker<T>(dispatcher, items);
+        }
+
         protected override void InsertItem(int index, T item)
         {
             base.InsertItem(index, item);
