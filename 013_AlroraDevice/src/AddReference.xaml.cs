@@ -393,7 +393,7 @@ namespace Alrora.Device
                     var get = Assemblies.Where(r => r.IsSelected == true && r.Name == o.Name && r != o);
                     if (get.Any())
                     {
-                        MessageDialog.ShowFormat("Duplicates Detected", true, MessageDialogStyle.None, "Multiple instances of '{0}' are selected. Only one can be selected.", o.Name);
+                        MessageDialog.ShowFormat("Duplicates Detected", true, MessageDialogStyle.Ok, "Multiple instances of '{0}' are selected. Only one can be selected.", o.Name);
                         return;
                     }
                 }
@@ -456,7 +456,7 @@ namespace Alrora.Device
             }
             catch (Exception exception)
             {
-                MessageDialog.ShowFormat("Add Reference(s) Failed", true, MessageDialogStyle.None, "Failed to load assembly information.\n\n{0}", exception.GetExceptionChain(false));
+                MessageDialog.ShowFormat("Add Reference(s) Failed", true, MessageDialogStyle.Ok, "Failed to load assembly information.\n\n{0}", exception.GetExceptionChain(false));
             }
         }
 

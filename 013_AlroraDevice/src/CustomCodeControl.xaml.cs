@@ -453,7 +453,7 @@ namespace Alrora.Device
         {
             // Checked again here because Execute can be called without consulting CanExecute.
             if (_vm.Config.Language == language) return;
-            _vm.ChangeLanguage(language);
+            _vm.UpdateLanguage(language);
         }
         #endregion
 

@@ -13,6 +13,7 @@ using Alrora.Core;
 using Alrora.Share;
 using Alrora.Device.Razor;
 using Codes = Alrora.Device.Properties.Resources;
+using IServiceLocator = ActiproSoftware.Text.Utility.IServiceLocator;
 
 namespace Alrora.Device
 {

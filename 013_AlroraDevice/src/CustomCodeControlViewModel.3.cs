@@ -162,7 +162,7 @@ namespace Alrora.Device
 
 	        if(warnings != null && warnings.Any())
 	        {
-	          MessageDialog.ShowFormat("EF Warning(s)", false, MessageDialogStyle.OkOnly, "The following warning(s) were returned from your database schema:\n{0}", warnings.Stringify("\n"));
+	          MessageDialog.ShowFormat("EF Warning(s)", false, MessageDialogStyle.Ok, "The following warning(s) were returned from your database schema:\n{0}", warnings.Stringify("\n"));
 	        }
 
 	        // Stored procedures picked by the user get a FunctionImport in the conceptual model
@@ -209,17 +209,17 @@ namespace Alrora.Device
 				  // FullPath otherwise, so old csdl, ssdl and msl entries are found either way.
 				  // Removing them first keeps a single resource per name before the new ones are
 				  // added.
-				  var oldAsset1 = Config.Resources.FirstOrDefault(x => string.CompareOrdinal(x.Include ? x.AssemblyNameString : x.FullPath, efName + "Context.csdl") == 0);
+				  var oldAsset1 = Config.Resources.FirstOrDefault(x => string.CompareOrdinal(x.Include ? x.AssemblyNameString : x.Path, efName + "Context.csdl") == 0);
 	        if(oldAsset1 != null)
 	        {
 	          Config.Resources.Remove(oldAsset1);
 	        }
-				  var oldAsset2 = Config.Resources.FirstOrDefault(x => string.CompareOrdinal(x.Include ? x.AssemblyNameString : x.FullPath, efName + "Context.ssdl") == 0);
+				  var oldAsset2 = Config.Resources.FirstOrDefault(x => string.CompareOrdinal(x.Include ? x.AssemblyNameString : x.Path, efName + "Context.ssdl") == 0);
 	        if(oldAsset2 != null)
 	        {
 	          Config.Resources.Remove(oldAsset2);
 	        }
-				  var oldAsset3 = Config.Resources.FirstOrDefault(x => string.CompareOrdinal(x.Include ? x.AssemblyNameString : x.FullPath, efName + "Context.msl") == 0);
+				  var oldAsset3 = Config.Resources.FirstOrDefault(x => string.CompareOrdinal(x.Include ? x.AssemblyNameString : x.Path, efName + "Context.msl") == 0);
 	        if(oldAsset3 != null)
 	        {
 	          Config.Resources.Remove(oldAsset3);
@@ -333,7 +333,7 @@ namespace Alrora.Device
 	        // model namespace and the Objects namespace imported. Each import is inserted before
 	        // the first "using System;" or "Imports System" and is skipped if already present or
 	        // if that line cannot be found.
-	        foreach(var doc in CodeFileDocuments.Where(x => StringComparer.OrdinalIgnoreCase.Compare(Path.GetFileNameWithoutExtension(x.CodeFileName), efName + "Repository") == 0))
+	        foreach(var doc in CodeFileDocuments.Where(x => StringComparer.OrdinalIgnoreCase.Compare(Path.GetFileNameWithoutExtension(x.CodeFile.CodeFileName), efName + "Repository") == 0))
 	        {
 	          if(doc.Document.Text.IndexOf(usingCode, StringComparison.Ordinal) < 0)
 	          {
@@ -360,7 +360,7 @@ namespace Alrora.Device
 	    }
 	    catch(Exception ex)
 	    {
-        MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.OkOnly, "Failed to retreive database entity information: {0}", ex);
+        MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.Ok, "Failed to retreive database entity information: {0}", ex);
       }
 	    finally
 	    {

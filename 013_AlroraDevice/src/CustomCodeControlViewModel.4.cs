@@ -15,6 +15,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading.Tasks;
 using System.Windows;
+using IServiceLocator = ActiproSoftware.Text.Utility.IServiceLocator;
 
 namespace Alrora.Device
 {

@@ -30,7 +30,7 @@ namespace Alrora.Device
 
         private readonly WPFCustomCodeControlConfiguration _config;
         private readonly IDeviceUIParams _deviceUiParams;
-        private readonly BaseCustomDeviceCompiler _compiler;
+        private readonly BaseCustomDeviceCompiler projectManager;
         private readonly ObservableCollection<CodeFileDocument> _codeFileDocuments = new ObservableCollection<CodeFileDocument>();
         private CodeFileDocument _editorDocument;
         private object _selectedTreeItem;
@@ -50,7 +50,7 @@ namespace Alrora.Device
             _deviceUiParams = deviceUiParams;
             PrimaryClassCode = primaryClassCode;
             SecondaryClassCode = secondaryClassCode;
-            _compiler = new BaseCustomDeviceCompiler(customCodeConfiguration, deviceUiParams == null || deviceUiParams.DeviceKey == Guid.Empty ? Guid.NewGuid() : deviceUiParams.DeviceKey, baseType, customClassFullyQualifiedName);
+            projectManager = new BaseCustomDeviceCompiler(customCodeConfiguration, deviceUiParams == null || deviceUiParams.DeviceKey == Guid.Empty ? Guid.NewGuid() : deviceUiParams.DeviceKey, baseType, customClassFullyQualifiedName);
 
             if (!_config.CodeFiles.Any() && !string.IsNullOrEmpty(primaryClassCode))
             {
@@ -75,7 +75,7 @@ namespace Alrora.Device
 
         public bool IsCustomDevice { get; private set; }
 
-        public BaseCustomDeviceCompiler Compiler => _compiler;
+        public BaseCustomDeviceCompiler Compiler => projectManager;
 
         public string PrimaryClassCode { get; set; }
 
@@ -127,20 +127,10 @@ namespace Alrora.Device
         /// <summary>Compiles the code files after the delay (milliseconds) unless they change again.</summary>
         public void QueueCompile(int delay)
         {
-            _compiler.QueueCompile(delay);
+            projectManager.QueueCompile(delay);
         }
 
-        /// <summary>The template language shares the code language; templates are edited as plain text.</summary>
-        public Task InitTemplateLanguageAsync(bool force)
-        {
-            if (TemplateLanguage == null || force)
-            {
-                TemplateLanguage = EditorLanguage;
-            }
-            return Task.FromResult(0);
-        }
-
-        /// <summary>Switches the code language; the primary code file is replaced when it still holds the default code.</summary>
+        /// <summary>Switches the code language without asking (the transform editors follow their configuration); the primary code file is replaced when it still holds the default code. The user's switch goes through UpdateLanguage.</summary>
         public void ChangeLanguage(Language language)
         {
             var args = new LanguageChangedEventArgs { NewLanguage = language };
@@ -150,18 +140,13 @@ namespace Alrora.Device
                 _config.CodeFiles.Clear();
             }
             _config.Language = language;
-            _compiler.ChangeLanguage(language);
+            projectManager.ChangeLanguage(language);
             SetEditorLanguage(language);
             if (!args.DocumentChangeHandled && !_config.CodeFiles.Any() && !string.IsNullOrEmpty(PrimaryClassCode))
             {
                 _config.CodeFiles.Add(new CodeFile { CodeFileName = "CustomCode", Code = PrimaryClassCode, IsPrimaryCode = true });
             }
             QueueCompile(1000);
-        }
-
-        /// <summary>Breakpoints need an attached debugger; the plain editor keeps none.</summary>
-        public void ToggleBreakpoint(int offset)
-        {
         }
 
         public ICommand RemoveResourceCommand
@@ -229,6 +214,149 @@ namespace Alrora.Device
         {
             QueueCompile(1000);
         }
+
+        #region Debugging and templates (members the partial files use)
+
+        private RelayCommand ajp;
+        private bool ajq;
+        private bool _isDebuggerAttaching;
+        private SafeObservable<SnippetMenuItem> _codeSnippets;
+
+        /// <summary>The Visual Studio automation object (DTE, late bound) the debugger runs in; null when none is attached.</summary>
+        public object Dte { get; set; }
+
+        public bool IsTargetingClient { get; set; }
+
+        public int RemoteDebuggingPort { get; set; }
+
+        public bool IsDebuggerAttaching
+        {
+            get { return _isDebuggerAttaching; }
+            set { if (_isDebuggerAttaching != value) { _isDebuggerAttaching = value; RaisePropertyChanged("IsDebuggerAttaching"); } }
+        }
+
+        /// <summary>The snippet menu (folders of the snippet provider).</summary>
+        public SafeObservable<SnippetMenuItem> CodeSnippets => _codeSnippets ?? (_codeSnippets = new SafeObservable<SnippetMenuItem>(Dispatcher));
+
+        /// <summary>The breakpoints of the open files, as handed to the debugger.</summary>
+        public System.Collections.Generic.IEnumerable<Breakpoint> Breakpoints => GetBreakpointsForAllOpenFiles();
+
+        public System.Collections.Generic.IEnumerable<CodeFileDocument> TemplateDocuments => _codeFileDocuments.Where(d => d.CodeFile.IsTemplate);
+
+        private string DebugDirectory => Path.Combine(AssemblyResolver.RootDirectory, Path.Combine("Temp", (IsTargetingClient ? "Alrora.Client" : "Alrora")), DeviceUiParams.DeviceKey.ToString("N"));
+
+        private string DebugProjectFile => Path.Combine(DebugDirectory, Config.Language == Language.CSharp ? "EldetorDebug.csproj" : "EldetorDebug.vbproj");
+
+        private PdbLoader assemblyResolver => new PdbLoader(this);
+
+        /// <summary>Without an attached debugger the breakpoints stay with the documents; the view is told they changed.</summary>
+        private void ToggleBreakpoint()
+        {
+            RaisePropertyChanged("Breakpoints");
+        }
+
+        private System.Collections.Generic.IEnumerable<Breakpoint> GetCodeBreakpoints(CodeFileDocument document, System.Collections.Generic.IEnumerable<ActiproSoftware.Text.Tagging.TagVersionRange<ActiproSoftware.Text.Tagging.Implementation.BreakpointIndicatorTag>> tags)
+        {
+            return GetBreakpointsForDocument(document, tags);
+        }
+
+        /// <summary>Sets the breakpoints of the shown document in Visual Studio.</summary>
+        private void AddBreakpointInDevenv()
+        {
+            VsAutomation.AddBreakpoints(Dte, DebugDirectory, GetCodeBreakpoints(EditorDocument, EditorDocument.Document.IndicatorManager.Breakpoints.GetInstances()));
+        }
+
+        /// <summary>Removes from Visual Studio the breakpoints of the shown document that the editor no longer has.</summary>
+        private void RemoveBreakpointInDevenv()
+        {
+            var current = GetCodeBreakpoints(EditorDocument, EditorDocument.Document.IndicatorManager.Breakpoints.GetInstances()).ToList();
+            VsAutomation.RemoveBreakpointsExcept(Dte, EditorDocument.CodeFile.CodeFileName + (Config.Language == Language.CSharp ? ".cs" : ".vb"), current);
+        }
+
+        private Task InitializeVisualStudio()
+        {
+            return InitializeVisualStudioForClient(0);
+        }
+
+        /// <summary>Writes the code files and the project file of the debug project.</summary>
+        private void CreateDebugProject()
+        {
+            var extension = Config.Language == Language.CSharp ? ".cs" : ".vb";
+            Directory.CreateDirectory(DebugDirectory);
+            foreach (var cf in Config.CodeFiles)
+            {
+                File.WriteAllText(Path.Combine(DebugDirectory, cf.CodeFileName + extension), cf.Code);
+            }
+            File.WriteAllText(DebugProjectFile, GetTargets(DebugProjectFile, Config.Language));
+        }
+
+        /// <summary>Attaches the Visual Studio debugger to the process running the code and sets the breakpoints.</summary>
+        private void AttachVisualStudioDebugger()
+        {
+            if (IsTargetingClient)
+                VsAutomation.Attach(Dte, System.Diagnostics.Process.GetCurrentProcess().Id);
+            else if (DeviceUiParams.IsRunningOnServer)
+                VsAutomation.Attach(Dte, DeviceUiParams.ProcessId);
+            else
+                VsAutomation.AttachRemote(Dte, string.Format("{0}:{1}", DeviceUiParams.ProcessHost, RemoteDebuggingPort), DeviceUiParams.ProcessId);
+            VsAutomation.AddBreakpoints(Dte, DebugDirectory, GetBreakpointsForAllOpenFiles());
+        }
+
+        /// <summary>A device assembly was compiled again: its symbols are fetched for the debugger.</summary>
+        private void DcWatcherOnCreated(object sender, FileSystemEventArgs e)
+        {
+            assemblyResolver.GetPdbInformation();
+        }
+
+        private void OnEditorInitialized(Task task)
+        {
+            DispatchBackground(() =>
+            {
+                foreach (var document in _codeFileDocuments.ToList())
+                {
+                    document.CreateDoc();
+                }
+                RaisePropertyChanged("EditorLanguage");
+            });
+        }
+
+        private void AddReferencesToProject()
+        {
+            UpdateEditorProjectReferences();
+        }
+
+        /// <summary>The Razor parse of the selected template and its model type.</summary>
+        private Tuple<ParserResults, string> GetSelectedTemplateParserResults(ActiproSoftware.Text.Parsing.IParseRequest request)
+        {
+            var document = TemplateDocuments.FirstOrDefault(d => d.CodeFile.IsSelected) ?? TemplateDocuments.FirstOrDefault();
+            return document == null ? null : Tuple.Create(document.ParseResults, document.ModelType);
+        }
+
+        private string GetDefaultTemplateName()
+        {
+            var i = 1;
+            while (Config.Templates.Any(t => t.CodeFileName == "Template" + i)) i++;
+            return "Template" + i;
+        }
+
+        /// <summary>Fetches the debug symbols of the device compiled on the server into the debug folder.</summary>
+        private class PdbLoader
+        {
+            private readonly CustomCodeControlViewModel vm;
+
+            public PdbLoader(CustomCodeControlViewModel vm) { this.vm = vm; }
+
+            public void GetPdbInformation()
+            {
+                var device = vm.DeviceUiParams.GetServerDeviceProxy<IDebuggable>();
+                var pdb = device == null ? null : device.GetPdbInformation();
+                if (pdb == null || pdb.PdbBytes == null) return;
+                Directory.CreateDirectory(vm.DebugDirectory);
+                File.WriteAllBytes(Path.Combine(vm.DebugDirectory, Path.GetFileName(pdb.PdbName)), pdb.PdbBytes);
+            }
+        }
+
+        #endregion
 
         private static string EventName(EventPublicationAttributeWrapper wrapper)
         {

@@ -10,6 +10,7 @@ using ActiproSoftware.Text.Languages.DotNet;
 using ActiproSoftware.Text.Languages.DotNet.Ast;
 using ActiproSoftware.Text.Languages.DotNet.Ast.Implementation;
 using ActiproSoftware.Text.Languages.DotNet.Reflection;
+using ActiproSoftware.Windows.Controls.SyntaxEditor;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -31,7 +32,7 @@ namespace Alrora.Device
         {
             var references = new StringBuilder();
 
-            foreach (var x in Config.References.Where(x => !x.IsAlroraAssembly && !x.IsDevice))
+            foreach (var x in Config.References.Where(x => !AssemblyResolver.IsAlroraAssembly(x) && !x.IsDevice))
             {
                 references.AppendFormat("<Reference Include=\"{0}\" />\r\n", x.AssemblyName.Name);
             }
@@ -44,7 +45,7 @@ namespace Alrora.Device
             // Alrora assemblies get a HintPath relative to the project file so the project
             // resolves them from where the resolver finds them rather than from the GAC; device
             // assemblies are never listed.
-            foreach (var x in Config.References.Where(x => x.IsAlroraAssembly && !(x.IsDevice)))
+            foreach (var x in Config.References.Where(x => AssemblyResolver.IsAlroraAssembly(x) && !(x.IsDevice)))
             {
                 var aap = new Uri(AssemblyResolver.Instance.GetAssemblyPath(x.AssemblyName, true));
                 references.AppendFormat(

@@ -1,3 +1,5 @@
+using Alrora.Share;
+
 namespace Alrora.Device
 {
     /// <summary>One match of a text search through the code files of a custom code device.</summary>

@@ -18,6 +18,7 @@ namespace Alrora.Device
     using ActiproSoftware.Text.Tagging;
     using ActiproSoftware.Text.Tagging.Implementation;
     using ActiproSoftware.Text.Utility;
+    using IServiceLocator = ActiproSoftware.Text.Utility.IServiceLocator;
     using ActiproSoftware.Windows.Controls.SyntaxEditor;
     using ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt;
     using ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.Implementation;
@@ -112,7 +113,7 @@ namespace Alrora.Device
 
             if (!this.handlersWired)
             {
-                this.codeControlViewModel.ParentWindow = this.GetParentOfType(typeof(Window), false) as Window;
+                this.codeControlViewModel.ParentWindow = WPFHelpers.GetParentOfType(this, typeof(Window), false) as Window;
 
                 this.codeControlViewModel.ControlConfiguration.CodeCompiled += this.OnCodeCompiled;
 
@@ -362,7 +363,7 @@ namespace Alrora.Device
             {
                 MessageDialog.ShowFormat("Operation Failed",
                                          true,
-                                         MessageDialogStyle.Error,
+                                         MessageDialogStyle.Ok,
                                          "Failed to save resource: {0}",
                                          ex);
             }
@@ -455,7 +456,7 @@ namespace Alrora.Device
             {
                 MessageDialog.ShowFormat("Operation Failed",
                                          true,
-                                         MessageDialogStyle.Error,
+                                         MessageDialogStyle.Ok,
                                          "Operation Failed: {0}",
                                          ex.GetExceptionChain());
             }
@@ -594,7 +595,7 @@ namespace Alrora.Device
 
         private void OnLockMenuItemClick(object sender, RoutedEventArgs e)
         {
-            PasswordDialog pwDialog = new PasswordDialog();
+            InputPasswordDialog pwDialog = new InputPasswordDialog();
 
             if (pwDialog.ShowDialog() == true)
             {
@@ -607,7 +608,7 @@ namespace Alrora.Device
 
         private void OnRemoveLockMenuItemClick(object sender, RoutedEventArgs e)
         {
-            PasswordDialog pwDialog = new PasswordDialog();
+            InputPasswordDialog pwDialog = new InputPasswordDialog();
 
             if (pwDialog.ShowDialog() == true)
             {

@@ -212,6 +212,51 @@ namespace Alrora.Device
             Language = language;
         }
 
+        private System.Threading.CancellationTokenSource clientCompileDelay;
+
+        /// <summary>The last client-side build of the code files (see QueueCompileClientOnly); null before the first one.</summary>
+        public DynamicClass DynamicClass { get; private set; }
+
+        /// <summary>The errors and warnings of the last build of the code files.</summary>
+        public System.Collections.Generic.List<System.CodeDom.Compiler.CompilerError> CompileErrors { get; set; }
+
+        /// <summary>Raised after each client-side build.</summary>
+        public event CodeCompiledEventArgs CodeCompiled;
+
+        /// <summary>
+        /// Builds the code files and references here in the client, one second after the last
+        /// call (a burst of edits gives one build), and raises CodeCompiled.
+        /// </summary>
+        public void QueueCompileClientOnly(Language language)
+        {
+            if (clientCompileDelay != null) clientCompileDelay.Cancel();
+            var delay = clientCompileDelay = new System.Threading.CancellationTokenSource();
+            System.Threading.Tasks.Task.Delay(1000, delay.Token).ContinueWith(t =>
+            {
+                if (t.IsCanceled) return;
+                var dynamicClass = new DynamicClass(typeof(object), language);
+                foreach (var codeFile in CodeFiles.Where(c => !c.IsTemplate))
+                {
+                    dynamicClass.SourceFiles.Add(new SourceCodeFile { Path = codeFile.CodeFileName, SourceCode = codeFile.Code });
+                }
+                foreach (var reference in References)
+                {
+                    if (reference.IsGac) dynamicClass.GacReferences.Add(reference.AssemblyName);
+                    else
+                    {
+                        var path = AssemblyResolver.Instance.GetAssemblyPath(reference.AssemblyName, false);
+                        if (!string.IsNullOrEmpty(path)) dynamicClass.References.Add(path);
+                    }
+                }
+                dynamicClass.Compile();
+                var previous = DynamicClass;
+                DynamicClass = dynamicClass;
+                CompileErrors = dynamicClass.CompilerResults == null ? null : dynamicClass.CompilerResults.Errors.Cast<System.CodeDom.Compiler.CompilerError>().ToList();
+                if (previous != null) previous.Dispose();
+                CodeCompiled?.Invoke(this, dynamicClass);
+            });
+        }
+
         public void SetDirty()
         {
             RaisePropertyChanged("Resources");

@@ -602,7 +602,7 @@ namespace Alrora.Device
                 // Only assemblies that are not from the GAC, not Alrora DLLs and not devices go
                 // through the import step. If the user cancels the import dialog, the references
                 // are left unchanged.
-                var resolvableAssemblies = dlg.ReferencedAssemblies.Where(r => !r.IsGac && !AssemblyResolver.IsAlroraDll(r) && !r.IsDevice).ToList();
+                var resolvableAssemblies = dlg.ReferencedAssemblies.Where(r => !r.IsGac && !AssemblyResolver.IsAlroraAssembly(r) && !r.IsDevice).ToList();
 
                 AssemblyImporter importInfo = null;
                 if (resolvableAssemblies.Any())
@@ -616,7 +616,7 @@ namespace Alrora.Device
                 ControlConfiguration.References.Remove(e => string.IsNullOrEmpty(e.ServiceReferenceUrl));
                 ControlConfiguration.References.AddRange(dlg.ReferencedAssemblies);
 
-                if (importInfo != null && importInfo.RestartClient)
+                if (importInfo != null && importInfo.ImportAssemblies.Any(a => a.Reboot))
                 {
                     // The channel is saved before the restart parameters are set and the main
                     // window is closed. After that the method returns and skips caching and
@@ -625,9 +625,9 @@ namespace Alrora.Device
 
                     // if we've gotta restart, set the restart params and close down the wpf app
                     // we're not doing any SQL inserts/updates so this is safe
-                    if (importInfo.RestartClient)
+                    if (importInfo.ImportAssemblies.Any(a => a.Reboot))
                     {
-                        DeviceUIParams.SetRestartParameters(true);
+                        DeviceUIParams.SetRestartParameters(true, false, null);
                         if (System.Windows.Application.Current != null)
                         {
                             System.Windows.Application.Current.MainWindow.Close();
@@ -646,7 +646,7 @@ namespace Alrora.Device
             }
             catch (Exception ex)
             {
-                MessageDialog.Show(string.Format("An error occurred when adding ControlConfiguration.References:\n\n{0}", ex.GetExceptionChain()), "ControlConfiguration.References Error");
+                MessageDialog.Show(string.Format("An error occurred when adding ControlConfiguration.References:\n\n{0}", ex.GetExceptionChain()), "ControlConfiguration.References Error", true, MessageDialogStyle.Ok);
             }
         }
 
@@ -1138,7 +1138,7 @@ namespace Alrora.Device
                 Mouse.OverrideCursor = null;
 
 
-                MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.SingleClose, "Failed to retreive database entity information: {0}", ex);
+                MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.Ok, "Failed to retreive database entity information: {0}", ex);
             }
             finally
             {
@@ -1206,7 +1206,7 @@ namespace Alrora.Device
                         fileSystemWatcher.EnableRaisingEvents = false;
                         var oldResource = resource;
                         var tempFilePath = fileName;
-                        if (MessageDialog.Show("Resource updated, reload in Alrora?", "Reload?", false, "Yes", MessageDialogStyle.OKCancel) == true)
+                        if (MessageDialog.Show("Resource updated, reload in Alrora?", "Reload?", false, "Yes", MessageDialogStyle.OkCancel) == true)
                         {
                             oldResource.SetFileBytes(File.ReadAllBytes(tempFilePath));
                             ControlConfiguration.QueueCompileClientOnly(CodeLanguage);
@@ -1227,7 +1227,7 @@ namespace Alrora.Device
             }
             catch (Exception ex)
             {
-                MessageDialog.ShowFormat("Update Failed", true, MessageDialogStyle.SingleClose, "Failed to edit/update the resource: {0}", ex);
+                MessageDialog.ShowFormat("Update Failed", true, MessageDialogStyle.Ok, "Failed to edit/update the resource: {0}", ex);
             }
 
         }
@@ -1599,7 +1599,7 @@ namespace Alrora.Device
             catch (Exception ex)
             {
                 // This handler may not run on the UI thread, so the error dialog is dispatched.
-                Dispatcher.BeginInvoke(new Action(() => MessageDialog.Show(string.Format("Failed to update device references, unexpected behavior may occur: {0}", ex.Message), "Operation Failed")));
+                Dispatcher.BeginInvoke(new Action(() => MessageDialog.Show(string.Format("Failed to update device references, unexpected behavior may occur: {0}", ex.Message), "Operation Failed", true, MessageDialogStyle.Ok)));
             }
         }
 

@@ -38,6 +38,7 @@ namespace ActiproSoftware.Text.Languages.DotNet
         public DotNetSyntaxLanguage(string key) : base(key)
         {
             RegisterService<IProjectAssembly>(new ProjectAssembly(key));
+            RegisterService<ActiproSoftware.Text.Lexing.ILexer>(new ActiproSoftware.Text.Lexing.Implementation.DynamicLexer("Default"));
         }
     }
 }
@@ -81,6 +82,23 @@ namespace ActiproSoftware.Text.Languages.DotNet.Reflection
         public void AddFrom(string path) { AddAssembly(path); }
         public void AddAssembly(string path) { if (!Contains(path)) Add(path); }
         public void Add(System.Reflection.Assembly assembly) { AddAssembly(assembly.Location); }
+        /// <summary>Removes the references the predicate picks.</summary>
+        public int Remove(Func<IProjectAssemblyReference, bool> predicate) { return RemoveAll(r => predicate(new ProjectAssemblyReference(r))); }
+    }
+
+    /// <summary>An assembly the project refers to.</summary>
+    public interface IProjectAssemblyReference
+    {
+        System.Reflection.AssemblyName Assembly { get; }
+    }
+
+    public class ProjectAssemblyReference : IProjectAssemblyReference
+    {
+        public ProjectAssemblyReference(string reference)
+        {
+            Assembly = reference.IndexOf(',') >= 0 ? new System.Reflection.AssemblyName(reference) : new System.Reflection.AssemblyName(System.IO.Path.GetFileNameWithoutExtension(reference));
+        }
+        public System.Reflection.AssemblyName Assembly { get; private set; }
     }
 
     /// <summary>The source files of the project, by key.</summary>
@@ -118,13 +136,13 @@ namespace ActiproSoftware.Text.Languages.CSharp.Implementation
         protected virtual ActiproSoftware.Text.Languages.DotNet.IDotNetContext CreateContext(IEditorView view) { return null; }
     }
 
-    public class CSharpParameterInfoProvider
+    public class CSharpParameterInfoProvider : ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.Implementation.ParameterInfoProviderBase
     {
         public virtual bool RequestSession(IEditorView view) { return false; }
         protected virtual ActiproSoftware.Text.Languages.DotNet.IDotNetContext CreateContext(IEditorView view) { return null; }
     }
 
-    public class CSharpQuickInfoProvider
+    public class CSharpQuickInfoProvider : ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.Implementation.QuickInfoProviderBase
     {
         public virtual object GetContext(IEditorView view, int offset) { return null; }
     }
@@ -143,7 +161,10 @@ namespace ActiproSoftware.Text.Languages.Xml.Implementation
 {
     public class XmlSyntaxLanguage : SyntaxLanguage
     {
-        public XmlSyntaxLanguage() : base("XML") { }
+        public XmlSyntaxLanguage() : base("XML")
+        {
+            RegisterService<ActiproSoftware.Text.Lexing.ILexer>(new ActiproSoftware.Text.Lexing.Implementation.DynamicLexer("Default", "Comment", "StartTag", "EndTag", "AttributeValue"));
+        }
     }
 }
 

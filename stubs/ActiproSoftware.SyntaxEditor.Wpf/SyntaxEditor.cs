@@ -27,6 +27,7 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor
         void InsertText(string text);
         int PositionToOffset(TextPosition position);
         TextPosition OffsetToPosition(int offset);
+        TextPosition FirstVisiblePosition { get; set; }
         TextPosition LocationToPosition(Point location, LocationToPositionAlgorithm algorithm = LocationToPositionAlgorithm.BestFit);
         TextBounds GetCharacterBounds(TextPosition position);
         TextBounds GetCharacterBounds(int offset);
@@ -49,6 +50,7 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor
         TextPosition EndPosition { get; set; }
         TextPosition CaretPosition { get; set; }
         TextSnapshotRange SnapshotRange { get; }
+        TextSnapshotOffset EndSnapshotOffset { get; }
         TextRange TextRange { get; }
         void SelectAll();
         void SelectRange(int startOffset, int length);
@@ -212,6 +214,12 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor
             public void ReplaceSelectedText(TextChangeTypes type, string text) { editor.SelectedText = text; }
             public void InsertText(string text) { editor.SelectedText = text; editor.SelectionLength = 0; editor.SelectionStart += text.Length; }
             public int PositionToOffset(TextPosition position) { return CurrentSnapshot.PositionToOffset(position); }
+            /// <summary>The first line shown (the text box's first visible line).</summary>
+            public TextPosition FirstVisiblePosition
+            {
+                get { return new TextPosition(Math.Max(0, editor.GetFirstVisibleLineIndex()), 0); }
+                set { editor.ScrollToLine(Math.Min(value.Line, Math.Max(0, editor.LineCount - 1))); }
+            }
             public TextPosition OffsetToPosition(int offset) { return CurrentSnapshot.OffsetToPosition(offset); }
             public TextPosition LocationToPosition(Point location, LocationToPositionAlgorithm algorithm)
             {
@@ -245,6 +253,7 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor
             public TextPosition EndPosition { get { return OffsetToPosition(EndOffset); } set { EndOffset = PositionToOffset(value); } }
             public TextPosition CaretPosition { get { return OffsetToPosition(CaretOffset); } set { CaretOffset = PositionToOffset(value); } }
             public TextSnapshotRange SnapshotRange { get { return new TextSnapshotRange(CurrentSnapshot, StartOffset, EndOffset); } }
+            public TextSnapshotOffset EndSnapshotOffset { get { return new TextSnapshotOffset(CurrentSnapshot, EndOffset); } }
             public TextRange TextRange { get { return new TextRange(StartOffset, EndOffset); } }
             public void SelectAll() { editor.SelectAll(); }
             public void SelectRange(int startOffset, int length) { editor.Select(Math.Max(0, startOffset), Math.Max(0, length)); }

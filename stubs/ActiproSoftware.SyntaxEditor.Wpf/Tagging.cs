@@ -97,14 +97,27 @@ namespace ActiproSoftware.Text.Tagging.Implementation
     public class TextViewTaggerProvider<T> where T : class
     {
         public TextViewTaggerProvider(Type taggerType) { TaggerType = taggerType; }
+        public TextViewTaggerProvider(string key) { TaggerType = typeof(T); }
         public Type TaggerType { get; private set; }
     }
 
-    public class CodeDocumentTaggerProvider<T> where T : class
+    public class CodeDocumentTaggerProvider<T> : ICodeDocumentTaggerProvider where T : class
     {
         public CodeDocumentTaggerProvider(Type taggerType) { TaggerType = taggerType; }
         public CodeDocumentTaggerProvider(string key, Type taggerType) { TaggerType = taggerType; }
         public Type TaggerType { get; private set; }
+
+        /// <summary>The document's tagger of this type, made on first use (taggers take the document in their constructor).</summary>
+        public ITagger<TTag> GetTagger<TTag>(ICodeDocument document) where TTag : ITag
+        {
+            object tagger;
+            if (!document.Properties.TryGetValue(TaggerType, out tagger))
+            {
+                tagger = Activator.CreateInstance(TaggerType, document);
+                document.Properties[TaggerType] = tagger;
+            }
+            return tagger as ITagger<TTag>;
+        }
     }
 }
 

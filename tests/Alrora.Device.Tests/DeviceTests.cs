@@ -7,6 +7,7 @@ using System.Threading;
 using System.Xml;
 using Alrora.Core;
 using Alrora.Core.HL7;
+using Alrora.Share;
 using Alrora.Device.DatabasePoller;
 using Alrora.Device.FileWriter;
 using Alrora.Device.HL7TransformDevice;

@@ -318,6 +318,18 @@ namespace Alrora.Device.Properties {
             }
         }
         
+        internal static string SchemaTemplate {
+            get {
+                return ResourceManager.GetString("SchemaTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string VBSchemaTemplate {
+            get {
+                return ResourceManager.GetString("VBSchemaTemplate", resourceCulture);
+            }
+        }
+        
         internal static string PrimaryTemplate {
             get {
                 return ResourceManager.GetString("PrimaryTemplate", resourceCulture);

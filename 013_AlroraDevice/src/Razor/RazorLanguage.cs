@@ -3,7 +3,6 @@ using ActiproSoftware.Text;
 using ActiproSoftware.Text.Implementation;
 using ActiproSoftware.Text.Languages.CSharp.Implementation;
 using ActiproSoftware.Text.Languages.DotNet;
-using ActiproSoftware.Text.Languages.DotNet.Parsing;
 using ActiproSoftware.Text.Languages.DotNet.Reflection;
 using ActiproSoftware.Text.Languages.Xml.Implementation;
 using ActiproSoftware.Text.Lexing;
@@ -12,7 +11,6 @@ using ActiproSoftware.Text.Parsing;
 using ActiproSoftware.Text.Tagging.Implementation;
 using ActiproSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.Implementation;
 using System.Web.Razor;
-using ActiproSoftware.Text.Languages.DotNet.Lexing.EmbeddedLanguages;
 
 namespace Alrora.Device.Razor
 {

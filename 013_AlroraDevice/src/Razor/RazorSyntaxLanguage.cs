@@ -1,7 +1,7 @@
 using ActiproSoftware.Text;
 using ActiproSoftware.Text.Languages.CSharp.Implementation;
 using ActiproSoftware.Text.Languages.DotNet;
-using ActiproSoftware.Text.Languages.VisualBasic.Implementation;
+using ActiproSoftware.Text.Languages.VB.Implementation;
 using ActiproSoftware.Text.Languages.Xml.Implementation;
 using ActiproSoftware.Text.Lexing;
 using ActiproSoftware.Text.Lexing.Implementation;

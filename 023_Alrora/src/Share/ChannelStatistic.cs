@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Runtime.Serialization;
 
 namespace Alrora.Share
@@ -8,8 +9,16 @@ namespace Alrora.Share
     /// State and message counts of one channel as shown in the statistics views.
     /// </summary>
     [DataContract(IsReference = true)]
-    public class ChannelStatistic
+    public class ChannelStatistic : INotifyPropertyChanged
     {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected virtual void OnPropertyChanged(string propertyName)
+        {
+            var handler = PropertyChanged;
+            if (handler != null) handler(this, new PropertyChangedEventArgs(propertyName));
+        }
+
         [DataMember(Order = 1)]
         public Guid ChannelKey { get; set; }
 
@@ -121,8 +130,28 @@ namespace Alrora.Share
         [DataMember(Order = 37)]
         public byte[] Rowversion { get; set; }
 
-        /// <summary>True when the channel's last state change failed (it holds an error).</summary>
-        public bool StateErrored => !string.IsNullOrEmpty(LastError);
+        private bool? _stateErrored;
+
+        /// <summary>
+        /// True when the channel's last state change failed (it holds an error), unless the client
+        /// set it from the requested and actual states.
+        /// </summary>
+        public bool StateErrored
+        {
+            get { return _stateErrored ?? !string.IsNullOrEmpty(LastError); }
+            set
+            {
+                if (_stateErrored == value) return;
+                _stateErrored = value;
+                OnPropertyChanged("StateErrored");
+            }
+        }
+
+        /// <summary>Counts of the channel's devices by device key (filled by the client's cache).</summary>
+        public Dictionary<Guid, DeviceStatistic> DeviceStatistics { get; } = new Dictionary<Guid, DeviceStatistic>();
+
+        /// <summary>States of the channel's devices by device key (filled by the client's cache).</summary>
+        public Dictionary<Guid, DeviceStateInfo> DeviceStates { get; } = new Dictionary<Guid, DeviceStateInfo>();
 
         /// <summary>True for channels flagged as production channels.</summary>
         public bool IsProductionChannel => (Flags & (int)Entity.ChannelFlags.Production_Channel) != 0;
@@ -133,7 +162,12 @@ namespace Alrora.Share
             foreach (var property in typeof(ChannelStatistic).GetProperties())
             {
                 if (property.CanWrite && property.IsDefined(typeof(DataMemberAttribute), false))
-                    property.SetValue(this, property.GetValue(other));
+                {
+                    var value = property.GetValue(other);
+                    if (Equals(property.GetValue(this), value)) continue;
+                    property.SetValue(this, value);
+                    OnPropertyChanged(property.Name);
+                }
             }
         }
 

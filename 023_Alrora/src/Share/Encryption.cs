@@ -70,6 +70,21 @@ namespace Alrora.Share
             return obj != null && (obj.GetType().IsDefined(typeof(EncryptedAttribute), true) || EncryptedMembers(obj).Any());
         }
 
+        /// <summary>
+        /// Protects the entries of a zip with the given password (AES-256). Without a password the
+        /// zip is written unencrypted, as ZipProvider does.
+        /// </summary>
+        public static void SetZipPassword(Ionic.Zip.ZipFile zip, string password = null)
+        {
+            if (string.IsNullOrEmpty(password))
+            {
+                zip.Encryption = Ionic.Zip.EncryptionAlgorithm.None;
+                return;
+            }
+            zip.Password = password;
+            zip.Encryption = Ionic.Zip.EncryptionAlgorithm.WinZipAes256;
+        }
+
         public static byte[] SymmetricEncrypt(byte[] data)
         {
             return Transform(data, true, s_KeyAndIv.Value.Item1, s_KeyAndIv.Value.Item2);

@@ -251,6 +251,23 @@ namespace Alrora.Share.Entity
             return changed;
         }
 
+        /// <summary>
+        /// Takes the state a channel reports for this device (name, keywords, paused/deleted,
+        /// status); returns whether any changed.
+        /// </summary>
+        public bool UpdateFrom(DeviceStateInfo deviceState)
+        {
+            if (deviceState == null)
+                return false;
+            var changed = false;
+            if (deviceState.DeviceName != null && Name != deviceState.DeviceName) { Name = deviceState.DeviceName; changed = true; }
+            if (Keywords != deviceState.Keywords) { Keywords = deviceState.Keywords; changed = true; }
+            if (IsDeleted != deviceState.IsDeleted) { IsDeleted = deviceState.IsDeleted; changed = true; }
+            if (IsPaused != deviceState.IsPaused) { IsPaused = deviceState.IsPaused; changed = true; }
+            if (Status != deviceState.Status) { Status = deviceState.Status; changed = true; }
+            return changed;
+        }
+
         public void BeginEdit()
         {
             m_OriginalObject = new Device();

@@ -312,6 +312,9 @@ namespace Alrora.Share.Entity
 		public bool IsNew { get; set; }
 		public bool IsDirty { get; set; }
 
+		/// <summary>The plug-in list of the connection this repository belongs to.</summary>
+		public SafeObservable<Plugin> Plugins { get; set; }
+
 		public override string ToString()
 		{
 			return string.Format("{0} ({1})",Name,Uri);

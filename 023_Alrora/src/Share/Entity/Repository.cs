@@ -1,4 +1,5 @@
 using System;
+using Alrora.Core;
 using System.Collections.Generic;
 using System.Linq;
 using System.Collections.ObjectModel;
@@ -858,6 +859,21 @@ namespace Alrora.Share.Entity
             }
         }
         private bool m_IsSelected = false;
+
+        /// <summary>The application servers of the connection this repository belongs to.</summary>
+        public SafeObservable<ApplicationServer> ApplicationServers
+        {
+            get { return m_ApplicationServers; }
+            set
+            {
+                if (!ReferenceEquals(m_ApplicationServers, value))
+                {
+                    m_ApplicationServers = value;
+                    OnPropertyChanged("ApplicationServers");
+                }
+            }
+        }
+        private SafeObservable<ApplicationServer> m_ApplicationServers;
 
         /// <summary>
         /// Indicates that backup is executing.
