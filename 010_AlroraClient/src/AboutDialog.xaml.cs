@@ -167,7 +167,7 @@ namespace Alrora.Client
                 // deletes it. The ".txt" extension lets the shell open the file with the default
                 // text viewer.
                 string filename = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".txt");
-                File.WriteAllText(filename, Resources.licenses);
+                File.WriteAllText(filename, Properties.Resources.licenses);
 
                 // Process.Start with a file path opens it through its shell association. Any
                 // failure, including a missing association, goes to the error dialog.

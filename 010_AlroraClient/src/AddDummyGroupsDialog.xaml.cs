@@ -27,7 +27,7 @@ namespace Alrora.Client
             ServerVm = serverVm;
             // Starts at one group so the count box is never empty.
             NumGroups = 1;
-            SelectedRepository = repository ?? serverVm.Repositories.FirstOrDefault(r => r.RepositoryType == RepositoryType.SqlServer);
+            SelectedRepository = repository ?? serverVm.Repositories.FirstOrDefault(r => r.RepositoryType == RepositoryType.Queue);
             SelectedApplicationServer = applicationServer ?? serverVm.ApplicationServers.FirstOrDefault();
             
             // The properties are set before InitializeComponent so the first bindings read their

@@ -306,14 +306,14 @@ namespace Alrora.Client
                 // usual case-insensitive database names.
                 if (m_ServerVm.Repositories.Any(repository => string.Compare(repository.Catalog, DatabaseSafeName, StringComparison.InvariantCultureIgnoreCase) == 0))
                 {
-                    MessageDialog.ShowFormat("Catalog Exists", false, MessageDialogStyle.Default, "A catalog with the name '{0}' already exists.", DatabaseSafeName);
+                    MessageDialog.ShowFormat("Catalog Exists", false, MessageDialogStyle.Ok, "A catalog with the name '{0}' already exists.", DatabaseSafeName);
                     // The finally block still removes the progress bar on this early return.
                     return;
                 }
 
                 var qDb = new Repository
                 {
-                    RepositoryType = RepositoryType.Redundent,
+                    RepositoryType = RepositoryType.Queue,
                     IsNew = true,
                     Catalog = DatabaseSafeName,
                     DataSource = Server,

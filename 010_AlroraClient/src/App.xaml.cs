@@ -88,7 +88,7 @@ namespace Alrora.Client
             }
             catch (TypeLoadException ex)
             {
-                Logger.ErrorFormat("Failed to load the WPF code editor resolver types. Code editing may fail: {0}.", ex.ToString());
+                Logger.ErrorFormat(0, "Failed to load the WPF code editor resolver types. Code editing may fail: {0}.", ex.ToString());
             }
             // Temp cleanup runs in the background and its failures are ignored, so a locked file
             // cannot block startup.
@@ -120,7 +120,7 @@ namespace Alrora.Client
 
         private void HandleException(Exception ex)
         {
-            Logger.Fatal(ex);
+            Logger.Fatal(0, ex);
         }
 
         protected override void OnExit(ExitEventArgs e)

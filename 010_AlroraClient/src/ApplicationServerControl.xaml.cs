@@ -32,8 +32,8 @@ namespace Alrora.Client
             // sit in the visual tree.
             Loaded += (o, e) =>
                           {
-                m_ServerVm = (ServerVm)((ServerUi)this.GetParentOfType(typeof(ServerUi))).DataContext;
-                m_ServersUiVm = (ServersUiVm)((ServersUi)this.GetParentOfType(typeof(ServersUi))).DataContext;
+                m_ServerVm = (ServerVm)((ServersUi)WPFHelpers.GetParentOfType(this, typeof(ServersUi))).DataContext;
+                m_ServersUiVm = (ServersUiVm)((ServersUi)WPFHelpers.GetParentOfType(this, typeof(ServersUi))).DataContext;
                           };
         }
 

@@ -1,7 +1,3 @@
-using Alrora.Client.UserControls;
-using Alrora.Core.AlroraIndex;
-using Alrora.Core.AlroraServer;
-using Alrora.Core.Library;
 using System.Windows;
 
 namespace Alrora.Client

@@ -30,7 +30,7 @@ namespace Alrora.Client
                     m_Vm.SelectedGroup = m_Vm.MainWindowVm.SelectedServer.SelectedGroup;
                 }
 
-                m_Vm.QueryChangeTrackers(true);
+                m_Vm.QueryChangeTrackers(true, true, false);
             };
         }
 

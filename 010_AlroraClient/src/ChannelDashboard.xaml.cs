@@ -84,7 +84,7 @@ namespace Alrora.Client
             if (directlyOver == null)
                 return;
 
-            var chart = directlyOver.GetParentOfType(typeof (MicroXYChart)) as MicroXYChart;
+            var chart = WPFHelpers.GetParentOfType(directlyOver, typeof (MicroXYChart)) as MicroXYChart;
 
             if (chart == null)
                 return;

@@ -4,15 +4,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using Alrora.Client.ExMarkup;
-using Alrora.Client.Resources.Images;
 using Alrora.Core;
 using Alrora.Device;
 using Alrora.Share;
 using Alrora.Share.Entity;
 using System;
 using System.Threading.Tasks;
-using Alrora.Communication;
 using System.Windows.Threading;
 using Ionic.Zip;
 using System.IO;
@@ -261,7 +258,7 @@ namespace Alrora.Client
           // only.
           var allCollection = new SafeObservable<Repository>(Dispatcher, new[] { AllRepo });
           var cc1 = new CollectionContainer { Collection = allCollection };
-          var cc2 = new CollectionContainer { Collection = Server.Repositories.Where(r => r.RepositoryType == RepositoryType.Global) };
+          var cc2 = new CollectionContainer { Collection = Server.Repositories.Where(r => r.RepositoryType == RepositoryType.Queue) };
           m_RepositoriesWithAll.Add(cc1);
           m_RepositoriesWithAll.Add(cc2);
         }
@@ -431,7 +428,7 @@ namespace Alrora.Client
       string deleted = (from c in channels select c.ChannelName).Stringify("\n");
       if (!string.IsNullOrWhiteSpace(mustStop))
       {
-        MessageDialog.ShowFormat("Stop Channels", true, MessageDialogStyle.Info, "The following channels must be stopped before deleting:\n\n{0}", mustStop);
+        MessageDialog.ShowFormat("Stop Channels", true, MessageDialogStyle.Ok, "The following channels must be stopped before deleting:\n\n{0}", mustStop);
         return;
       }
       bool? result = new YesDialog { MessageText = string.Format("Permanently delete the following channels?\n\n{0}", deleted) }.ShowDialog();
@@ -477,7 +474,7 @@ namespace Alrora.Client
       {
         if (selectedChannels.Any(c => c.ChannelStatistic.ChannelStatistic.ActualStateTypeCode == ChannelState.Running.ToString()))
         {
-          var result = MessageDialog.Show("Any running channels will be stopped before being moved to the target tab. Continue?", "Channel State Change Warning", canCancel: false, dialogType: MessageDialogStyle.Question, hideCancel: true);
+          var result = MessageDialog.Show("Any running channels will be stopped before being moved to the target tab. Continue?", "Channel State Change Warning", false, MessageDialogStyle.YesNo);
           if (!result.HasValue || !result.Value) // set to NO, override or cancel
             return;
         }
@@ -500,7 +497,7 @@ namespace Alrora.Client
         // A channel is saved here only when moving it changed its name. Otherwise it is left
         // unsaved at this step.
         if (originalChannelName != c.ChannelEntity.Name)
-          await c.SaveChannelAsync(saveAsync: true);
+          await c.SaveChannelAsync();
       }
 
       // Source tabs and the target tab are resequenced before the server is told about the moved
@@ -624,7 +621,7 @@ namespace Alrora.Client
         vm.SetChannelType(false);
         // A channel is saved only if changing its type marked it dirty.
         if (vm.IsDirty)
-          vm.SaveChannel(async: true, processDeviceUpdates: true);
+          vm.SaveChannel(async: true);
       }
     }
 
@@ -641,7 +638,7 @@ namespace Alrora.Client
         vm.SetChannelType(true);
         // A channel is saved only if changing its type marked it dirty.
         if (vm.IsDirty)
-          vm.SaveChannel(async: true, processDeviceUpdates: true);
+          vm.SaveChannel(async: true);
       }
     }
 
@@ -702,7 +699,7 @@ namespace Alrora.Client
     {
       try
       {
-        var targetTabSel = new SelectTabDialog(m_ServerVm, canMultiSelect: true)
+        var targetTabSel = new SelectTabDialog(m_ServerVm, allowMultiple: true)
         {
           Owner = GetOwner<ChannelOperationsDialog>()
         };
@@ -743,7 +740,7 @@ namespace Alrora.Client
         {
           m_ServerVm.LoadGroupChannels(groupVm);
         }
-        MessageDialog.Show("All groups loaded. Select 'All' in the groups combobox to see all channels.", "Groups Loaded", false, MessageDialogStyle.Info, true);
+        MessageDialog.Show("All groups loaded. Select 'All' in the groups combobox to see all channels.", "Groups Loaded", false, MessageDialogStyle.Ok, true);
       }
       catch (Exception e) { base.DisplayErrorDialog(e); }
       finally { Mouse.OverrideCursor = null; }

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using ActiproSoftware.Windows;
 using Alrora.Core;
 using Alrora.Share;
 using Alrora.Share.Entity;
@@ -204,7 +203,7 @@ namespace Alrora.Client {
         }
 
         public ICommand StopChannelCommand {
-            get { return m_StopChannelCommand ?? (m_StopChannelCommand = new RelayCommand(p => StopChannelAsync(), p => (ChannelStatistic.ActualStateTypeCode == ChannelState.Started.ToString() && m_ServerVm.ConnectionManager.ConnectionState == ConnectionState.Connected) || m_ServerVm.MainWindowVm.IsInAdminMode || ChannelStatistic.ActualStateTypeCode != ChannelStatistic.RequestedStateTypeCode)); }
+            get { return m_StopChannelCommand ?? (m_StopChannelCommand = new RelayCommand(p => StopChannelAsync(), p => (ChannelStatistic.ActualStateTypeCode == ChannelState.Running.ToString() && m_ServerVm.ConnectionManager.ConnectionState == ConnectionState.Connected) || m_ServerVm.MainWindowVm.IsInAdminMode || ChannelStatistic.ActualStateTypeCode != ChannelStatistic.RequestedStateTypeCode)); }
         }
 
         public async Task StartChannelAsync() {
@@ -217,7 +216,7 @@ namespace Alrora.Client {
                     await matchingChannel.StartChannelAsync();
                 else {
                     ChannelStatistic.ActualStateTypeCode = ChannelState.Starting.ToString();
-                    await m_ServerVm.Proxy.StartStopChannelsAsync(new ChannelStartStopRequest(ChannelState.Started, new[] { ChannelStatistic.ChannelKey }));
+                    await m_ServerVm.Proxy.StartStopChannelsAsync(new ChannelStartStopRequest(ChannelState.Running, new[] { ChannelStatistic.ChannelKey }));
                 }
             } catch (Exception e) {
                 DisplayErrorDialog(e);

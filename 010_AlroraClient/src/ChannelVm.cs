@@ -269,7 +269,7 @@ namespace Alrora.Client
         private bool CanStartChannel()
         {
             // Under a EldetorOne licence, channels can be started only in the server's default group.
-            if (Tab.Group.Server.LicenseInfo.Product == ProductType.EldetorOne && Tab.Group != Tab.Group.Server.DefaultGroupVm)
+            if (Tab.Group.Server.LicenseInfo.Product == ProductType.Lite && Tab.Group != Tab.Group.Server.DefaultGroupVm)
             {
                 return false; // Can't manage groups in EldetorOne.
             }
@@ -650,7 +650,7 @@ namespace Alrora.Client
 
         public void RefreshDevicesView()
         {
-            DevicesView.Refresh();
+            ((ICollectionView)DevicesView).Refresh();
         }
 
         public DeviceVm SelectedDevice
@@ -1013,7 +1013,7 @@ namespace Alrora.Client
                         // The warning is only queued. The lock is requested anyway.
                         if (ChangedByOtherUser)
                         {
-                            DispatchBackground(() => MessageDialog.ShowFormat("Warning!", false, MessageDialogStyle.Default, "Warning! {0} was changed by another user and has not been reloaded. Reload this channel before making changes.", ChannelName));
+                            DispatchBackground(() => MessageDialog.ShowFormat("Warning!", false, MessageDialogStyle.Ok, "Warning! {0} was changed by another user and has not been reloaded. Reload this channel before making changes.", ChannelName));
                         }
                         // Not awaited. CreateLockAsync reports its own failures.
                         CreateLockAsync();
@@ -1089,8 +1089,8 @@ namespace Alrora.Client
                     // && binds tighter than ||. Under ChannelAndSettings a note is asked on every
                     // save. Under ChannelAndMessagePurge it is asked only until one has been
                     // submitted.
-                    if (Server.InstallConfiguration.AlroraManagementChangeTrackingMode == ChangeTrackingMode.ChannelAndMessagePurge && !ChannelNotesSubmitted ||
-                        Server.InstallConfiguration.AlroraManagementChangeTrackingMode == ChangeTrackingMode.ChannelAndSettings)
+                    if (Server.InstallConfiguration.AlroraManagementChangeTrackingMode == ChangeTrackingMode.OncePerSession && !ChannelNotesSubmitted ||
+                        Server.InstallConfiguration.AlroraManagementChangeTrackingMode == ChangeTrackingMode.OncePerSave)
                     {
                         var dialog = new ChangeTrackingDialog(ChannelName);
                         var result = dialog.ShowDialog();
@@ -1155,8 +1155,8 @@ namespace Alrora.Client
 
                 if (!skipChannelChangeDialog)
                 {
-                    if (Server.InstallConfiguration.AlroraManagementChangeTrackingMode == ChangeTrackingMode.ChannelAndMessagePurge && !ChannelNotesSubmitted ||
-                        Server.InstallConfiguration.AlroraManagementChangeTrackingMode == ChangeTrackingMode.ChannelAndSettings)
+                    if (Server.InstallConfiguration.AlroraManagementChangeTrackingMode == ChangeTrackingMode.OncePerSession && !ChannelNotesSubmitted ||
+                        Server.InstallConfiguration.AlroraManagementChangeTrackingMode == ChangeTrackingMode.OncePerSave)
                     {
                         var dialog = new ChangeTrackingDialog(ChannelName);
                         var result = dialog.ShowDialog();
@@ -1178,7 +1178,7 @@ namespace Alrora.Client
             {
 
                 // The error dialog is shown through Dispatch, on the UI thread.
-                Dispatch(() => MessageDialog.Show(string.Format("Saving failed with the following exception:\n\n{0}", ex), "Save Failed"));
+                Dispatch(() => MessageDialog.Show(string.Format("Saving failed with the following exception:\n\n{0}", ex), "Save Failed", false, MessageDialogStyle.Ok));
             }
         }
         /// <summary>
@@ -1224,9 +1224,9 @@ namespace Alrora.Client
                 if (saveChannelResponse.SaveCanceledByServer)
                 {
                     //channel was not saved (other user trying to save)
-                    await DispatchAsync(() =>
+                    DispatchAsync(() =>
                     {
-                        MessageDialog.ShowFormat("Save Rejected", false, MessageDialogStyle.Default, "The channel save was rejected by the server: {0}", saveChannelResponse.SaveCanceledByServerReason);
+                        MessageDialog.ShowFormat("Save Rejected", false, MessageDialogStyle.Ok, "The channel save was rejected by the server: {0}", saveChannelResponse.SaveCanceledByServerReason);
                         Tab.Channels.Remove(this);
                     });
                     return;
@@ -1278,7 +1278,7 @@ namespace Alrora.Client
                 if (saveChannelResponse.SaveCanceledByServer)
                 {
                     //channel was not saved (other user trying to save)
-                    MessageDialog.ShowFormat("Save Rejected", false, MessageDialogStyle.Default, "The channel save was rejected by the server: {0}", saveChannelResponse.SaveCanceledByServerReason);
+                    MessageDialog.ShowFormat("Save Rejected", false, MessageDialogStyle.Ok, "The channel save was rejected by the server: {0}", saveChannelResponse.SaveCanceledByServerReason);
                     Tab.Channels.Remove(this);
                     return;
                 }
@@ -1396,7 +1396,7 @@ namespace Alrora.Client
                 device.ValidationErrors.Clear();
                 // Errors are rebuilt from WPF validation on each device's current UI after the
                 // restore.
-                device.ValidationErrors.AddRange(Validation.GetErrors(device.DeviceEntity.DeviceUi));
+                device.ValidationErrors.AddRange(Validation.GetErrors((DependencyObject)device.DeviceEntity.DeviceUi));
             }
         }
 
@@ -1528,7 +1528,7 @@ namespace Alrora.Client
 
         public void ShowChannelEventsDialog()
         {
-            var eventsDialog = new EventDialog(this)
+            var eventsDialog = new EventDialog(this, null)
             {
                 Owner = Application.Current != null ? Application.Current.MainWindow : null,
                 WindowStartupLocation = WindowStartupLocation.CenterOwner
@@ -1855,7 +1855,7 @@ namespace Alrora.Client
                     queueDevice.LoadDeviceUi(false);
                 }
                 // Returns null if the DataContext does not implement IQueueDeviceUI.
-                return queueDevice.DeviceEntity.DeviceUi.DataContext as IQueueDeviceUI;
+                return ((FrameworkElement)queueDevice.DeviceEntity.DeviceUi).DataContext as IQueueDeviceUI;
             }
             catch (Exception ex)
             {
@@ -1936,7 +1936,7 @@ namespace Alrora.Client
             }
 
             // A paused device is reported as Stopped and any other device as Running.
-            return deviceState.DeviceEntity.IsPaused ? DeviceState.Stopped : DeviceState.Running;
+            return deviceState.DeviceEntity.IsPaused ? DeviceState.Paused : DeviceState.Running;
         }
 
         [Obsolete("Use the async/await version")]
@@ -1948,8 +1948,8 @@ namespace Alrora.Client
                 throw new Exception($"No device found with key {deviceKey}");
             }
             // The local paused state is set before the server call so the button updates at once.
-            device.DeviceEntity.IsPaused = deviceState == DeviceState.Stopped; // Set's local paused state so that button updates.
-            this.Server.Proxy.UpdateDevice(new StartStopDeviceRequest(device.DeviceEntity.IsPaused ? DeviceState.Stopped : DeviceState.Running, Tab.TabEntity.ChannelGroupKey, ChannelKey, deviceKey));
+            device.DeviceEntity.IsPaused = deviceState == DeviceState.Paused; // Set's local paused state so that button updates.
+            this.Server.Proxy.UpdateDevice(new StartStopDeviceRequest(device.DeviceEntity.IsPaused ? DeviceState.Paused : DeviceState.Running, Tab.TabEntity.ChannelGroupKey, ChannelKey, deviceKey));
         }
 
         public async Task SetDeviceStateAsync(Guid deviceKey, DeviceState deviceState)
@@ -1959,8 +1959,8 @@ namespace Alrora.Client
             {
                 throw new Exception($"No device found with key {deviceKey}");
             }
-            device.DeviceEntity.IsPaused = deviceState == DeviceState.Stopped; // Set's local paused state so that button updates.
-            await this.Server.Proxy.UpdateDeviceAsync(new StartStopDeviceRequest(device.DeviceEntity.IsPaused ? DeviceState.Stopped : DeviceState.Running, Tab.TabEntity.ChannelGroupKey, ChannelKey, deviceKey));
+            device.DeviceEntity.IsPaused = deviceState == DeviceState.Paused; // Set's local paused state so that button updates.
+            await this.Server.Proxy.UpdateDeviceAsync(new StartStopDeviceRequest(device.DeviceEntity.IsPaused ? DeviceState.Paused : DeviceState.Running, Tab.TabEntity.ChannelGroupKey, ChannelKey, deviceKey));
         }
 
         public Guid ExecutionGroupKey
@@ -2047,7 +2047,7 @@ namespace Alrora.Client
         {
             try
             {
-                var d = new SelectTabDialog(Tab.Group.Server) { Owner = System.Windows.Application.Current.MainWindow };
+                var d = new SelectTabDialog(Tab.Group.Server, false) { Owner = System.Windows.Application.Current.MainWindow };
                 if (d.ShowDialog() == true)
                 {
                     await MoveToTabAndSaveAsync(d.TargetTab);
@@ -2500,7 +2500,7 @@ namespace Alrora.Client
             }
             catch (Exception ex)
             {
-                MessageDialog.Show(string.Format("{0}", ex.Message), "Operation Failed");
+                MessageDialog.Show(string.Format("{0}", ex.Message), "Operation Failed", false, MessageDialogStyle.Ok);
             }
         }
 
@@ -2585,7 +2585,7 @@ namespace Alrora.Client
             }
             catch (Exception ex)
             {
-                MessageDialog.Show("Reloading " + ChannelName + " failed with the following exception:\n\n" + ex.GetExceptionChain(false), "Operation Failed");
+                MessageDialog.Show("Reloading " + ChannelName + " failed with the following exception:\n\n" + ex.GetExceptionChain(false), "Operation Failed", false, MessageDialogStyle.Ok);
             }
             finally
             {
@@ -2917,7 +2917,7 @@ namespace Alrora.Client
             {
                 var channelFlags = (ChannelFlags)ChannelStatistic.ChannelStatistic.Flags;
 
-                var hasProductionFlag = channelFlags.HasFlag(ChannelFlags.ProductionChannel);
+                var hasProductionFlag = channelFlags.HasFlag(ChannelFlags.Production_Channel);
                 
                 if (asProduction)
                 {
@@ -2925,14 +2925,14 @@ namespace Alrora.Client
                     {
                         // Same double write as ToggleChannelFlag, so this also dirties the
                         // channel.
-                        ChannelStatistic.ChannelStatistic.Flags = ChannelEntity.Flags = (int)channelFlags | (int)ChannelFlags.ProductionChannel;
+                        ChannelStatistic.ChannelStatistic.Flags = ChannelEntity.Flags = (int)channelFlags | (int)ChannelFlags.Production_Channel;
                     }
                 }
                 else
                 {  
                     if (hasProductionFlag)
                     {
-                        channelFlags &= ~ChannelFlags.ProductionChannel;
+                        channelFlags &= ~ChannelFlags.Production_Channel;
                         ChannelStatistic.ChannelStatistic.Flags = ChannelEntity.Flags = (int)channelFlags;                        
                     }
                 }
@@ -2952,15 +2952,15 @@ namespace Alrora.Client
                 var flagString = new StringBuilder();
                 ChannelFlags flags = (ChannelFlags) ChannelStatistic.ChannelStatistic.Flags;
 
-                if (flags.HasFlag(ChannelFlags.ProductionChannel))
+                if (flags.HasFlag(ChannelFlags.Production_Channel))
                 {
                     flagString.Append("Production channel, ");
                 }
-                if (flags.HasFlag(ChannelFlags.ExcludeFromAlerting))
+                if (flags.HasFlag(ChannelFlags.Exclude_From_Email_Alerts))
                 {
                     flagString.Append("Excluded from alerting, ");
                 }
-                if (flags.HasFlag(ChannelFlags.IncludeHistoricalStatsInStatusEmails))
+                if (flags.HasFlag(ChannelFlags.Include_Historical_Charts_In_Status_Email))
                 {
                     flagString.Append("Historical charts included in status emails, ");
                 }
@@ -3132,25 +3132,25 @@ namespace Alrora.Client
             foreach (DeviceVm device in Devices.Where(d => d.Diffs == null || !d.Diffs.Any()).OrderBy(d => d.DeviceEntity.Sequence).ToList())
             {// Ignore devices that already have diffs (avoids working twice in foreach)
                 // A device without a match in the other channel is marked as added.
-                Device matchingDevice = ImportExport.MatchDevice(device.DeviceEntity, ChannelEntity, channelVm.ChannelEntity);
+                Device matchingDevice = DeviceMatcher.MatchDevice(device.DeviceEntity, ChannelEntity, channelVm.ChannelEntity);
                 if (matchingDevice == null)
                 {// This is a new device.
                     device.Diffs = new List<Diff>()
                     {
-                        new Diff(Operation.Add, String.Empty)
+                        new Diff(Operation.INSERT, String.Empty)
                     };
                     continue;
                 }
                 device.Diffs = DeviceVm.Diff(matchingDevice.Configuration, device.DeviceEntity.Configuration);
                 // Any operation other than Unchanged counts as a difference.
-                hasDiffs = device.Diffs != null && device.Diffs.Any(d => d.Operation != Operation.Unchanged);
+                hasDiffs = device.Diffs != null && device.Diffs.Any(d => d.Operation != Operation.EQUAL);
             }
 
             // Check to see if the target channel has additional devices.
             foreach (DeviceVm device in channelVm.Devices)
             {
                 // A device that exists only in the other channel also counts as a difference.
-                if (ImportExport.MatchDevice(device.DeviceEntity, channelVm.ChannelEntity, ChannelEntity) == null)
+                if (DeviceMatcher.MatchDevice(device.DeviceEntity, channelVm.ChannelEntity, ChannelEntity) == null)
                 {
                     hasDiffs = true;
                     break;
@@ -3168,7 +3168,7 @@ namespace Alrora.Client
                 var channelMatchingChanges = changes.Where(p => !String.IsNullOrWhiteSpace(p.PropertyName)).ToList(); //Remove global property changes.
                 foreach (DeviceVm device in channelVm.Devices.OrderBy(d => d.DeviceEntity.Sequence).ToList())
                 {
-                    Device snapshotDeviceEntity = ImportExport.MatchDevice(device.DeviceEntity, channelVm.ChannelEntity, ChannelEntity);
+                    Device snapshotDeviceEntity = DeviceMatcher.MatchDevice(device.DeviceEntity, channelVm.ChannelEntity, ChannelEntity);
                     DeviceVm matchingDevice = this.Devices.FirstOrDefault(d => d.DeviceEntity == snapshotDeviceEntity);
                     // Devices without a match, or whose property changes were already set, are
                     // skipped.
@@ -3320,7 +3320,7 @@ namespace Alrora.Client
             bool updated = false;
             foreach (DeviceVm device in mergeChannel.Devices)
             {
-                Device matchingDeviceEntity = ImportExport.MatchDevice(device.DeviceEntity, mergeChannel.ChannelEntity, this.ChannelEntity);
+                Device matchingDeviceEntity = DeviceMatcher.MatchDevice(device.DeviceEntity, mergeChannel.ChannelEntity, this.ChannelEntity);
                 if (matchingDeviceEntity == null)
                 {// create a new device with the configuration of the sent device, matches the construction done by Channel.xaml & a modified configuration
                     Alrora.Share.DeviceStateInfo deviceState;
@@ -3381,14 +3381,14 @@ namespace Alrora.Client
             }
             foreach (DeviceVm device in Devices.ToList())
             {
-                if (ImportExport.MatchDevice(device.DeviceEntity, this.ChannelEntity, mergeChannel.ChannelEntity) == null)
+                if (DeviceMatcher.MatchDevice(device.DeviceEntity, this.ChannelEntity, mergeChannel.ChannelEntity) == null)
                 {
                     // If this is a queue device exclude that and give a warning.. This is not perfect, but a good start.
                     if (device.IsQueueDevice)
                     {
                         // A merge never removes queue devices; a warning is shown for each one
                         // kept.
-                        MessageDialog.Show(string.Format("Queue device with key '{0}' in channel '{1}' will not be removed. Queues must be manually removed.", device.DeviceKey, ChannelName), "Queue Removal Skipped", false, MessageDialogStyle.Default, true);
+                        MessageDialog.Show(string.Format("Queue device with key '{0}' in channel '{1}' will not be removed. Queues must be manually removed.", device.DeviceKey, ChannelName), "Queue Removal Skipped", false, MessageDialogStyle.Ok, true);
                         continue;
                     }
                     this.Devices.Remove(device);

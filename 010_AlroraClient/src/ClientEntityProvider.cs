@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Collections.ObjectModel;
 using Alrora.Share;
 using Alrora.Share.Entity;
@@ -49,7 +50,11 @@ namespace Alrora.Client
             }
 
             DeviceVm deviceVm = m_Vm.FindDeviceVm(callingDeviceKey.Value);
-            return ((IChannelService)deviceVm.Channel.Server.Proxy).GetPluginAssemblyFiles(pluginClassName, false);
+            // The contract looks plug-in files up by plug-in key: the server's plug-in of that class.
+            var plugin = deviceVm.Channel.Server.Plugins.FirstOrDefault(p => p.PluginClassName == pluginClassName);
+            if (plugin == null)
+                return new List<AssemblyFile>();
+            return ((IChannelService)deviceVm.Channel.Server.Proxy).GetPluginAssemblyFiles(plugin.PluginKey, false);
         }
 
 

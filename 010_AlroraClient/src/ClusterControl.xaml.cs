@@ -20,7 +20,7 @@ namespace Alrora.Client
         /// </summary>
         private void ClusterControl_OnMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            ServerVm serverVm = (ServerVm)((ServerUi)this.GetParentOfType(typeof(ServerUi))).DataContext;
+            ServerVm serverVm = (ServerVm)((ServersUi)WPFHelpers.GetParentOfType(this, typeof(ServersUi))).DataContext;
 
             serverVm.MainWindowVm.ServersUiVm.SelectionType = ServerUiSelection.ServerEntity;
             serverVm.MainWindowVm.ServersUiVm.SelectedServer = serverVm;

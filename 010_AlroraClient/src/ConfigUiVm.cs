@@ -115,7 +115,7 @@ namespace Alrora.Client
                 // The progress bar is hidden before the dialog opens so that it does not stay
                 // visible behind the modal message.
                 ShowAlertSettingsProgressBar = false;
-                MessageDialog.Show("Email Successfully Sent.", "Success");
+                MessageDialog.Show("Email Successfully Sent.", "Success", false, MessageDialogStyle.Ok);
             }
             catch (Exception ex)
             {
@@ -139,7 +139,7 @@ namespace Alrora.Client
         {
             // Created once on first access and reused, so the change-history view keeps its state
             // between visits.
-            get { return m_ChangeHistoryUi ?? (m_ChangeHistoryUi = new ChangeHistoryUi(){DataContext = new ChangeHistoryUiVm(MainWindowVm)}); }
+            get { return m_ChangeHistoryUi ?? (m_ChangeHistoryUi = new ChangeHistoryUi(){DataContext = new ChangeHistoryUiVm(MainWindowVm, null, null)}); }
         }
 
         #endregion ChangeHistoryUi

@@ -68,8 +68,7 @@ namespace Alrora.Client
             
             if (endpointAddress == null)
             {
-                var endpointIdentity = EndpointIdentity.CreateDnsIdentity("AlroraV14");
-                endpointAddress = new EndpointAddress(new Uri(m_ServerVm.ServerEntity.Uri), endpointIdentity);
+                endpointAddress = m_ServerVm.ServerEntity.EndpointAddress;
             }
 
             var factory = new DuplexChannelFactory<IChannelServiceClient>(m_Callback, binding, endpointAddress);
@@ -119,8 +118,7 @@ namespace Alrora.Client
 
             if (endpointAddress == null)
             {
-                var endpointIdentity = EndpointIdentity.CreateDnsIdentity("AlroraV14");
-                endpointAddress = new EndpointAddress(new Uri(m_ServerVm.ServerEntity.Uri), endpointIdentity);
+                endpointAddress = m_ServerVm.ServerEntity.EndpointAddress;
             }
 
             CreateProxy(SecurityMode.TransportWithMessageCredential, MessageCredentialType.Windows, endpointAddress);
@@ -152,7 +150,7 @@ namespace Alrora.Client
                     }
 
                     await ServiceMethods.RegisterAsync(new ClientRegisterRequest(m_ServerVm.StatsCache == null ? 0 : m_ServerVm.StatsCache.Version,
-                        ClientTypes.WindowsClient));
+                        ClientTypes.ManagementUI));
 
                     ConnectionState = ConnectionState.Connected;
 
@@ -185,8 +183,7 @@ namespace Alrora.Client
                                 endpointAddress.Uri.Host,
                                 endpointAddress.Uri.Port);
 
-                        var endpointIdentity = EndpointIdentity.CreateDnsIdentity("AlroraV14");
-                        endpointAddress = new EndpointAddress(new Uri(m_ServerVm.ServerEntity.Uri), endpointIdentity);
+                        endpointAddress = m_ServerVm.ServerEntity.EndpointAddress;
                     }
                     else if (exc is CommunicationObjectFaultedException)
                     {

@@ -17,7 +17,6 @@ using Alrora.Share.Entity;
 using Alrora.Device;
 using Forms = System.Windows.Forms;
 using System.Threading.Tasks;
-using Alrora.Share.Telemetry;
 using NLog;
 
 
@@ -149,7 +148,7 @@ namespace Alrora.Client
                VsAutomation.UnRegisterFilter();
                VsAutomation.GenerateCustomDeviceProject(
                   solutionFile, DeviceName, DeviceDescription, IconFile,
-                  m_CustomCodeControlConfiguration == null ? Language.VBNet : m_CustomCodeControlConfiguration.Language, UpdateStatus,
+                  m_CustomCodeControlConfiguration == null ? Share.Language.VisualBasic : m_CustomCodeControlConfiguration.Language, UpdateStatus,
                   codeFiles, references, resources, templates);
             }).ContinueWith(r =>
             {
@@ -201,11 +200,11 @@ namespace Alrora.Client
             // anything else shows the full exception.
             if (ex.InnerException != null && ex.InnerException.Message.Contains("The requested operation requires elevation"))
             {
-               MessageDialog.Show("Project creation requires elevated trust. Please restart the client application using \"Run as Administrator\".", "Elevation Required");
+               MessageDialog.Show("Project creation requires elevated trust. Please restart the client application using \"Run as Administrator\".", "Elevation Required", false, MessageDialogStyle.Ok);
             }
             else
             {
-               MessageDialog.Show(string.Format("Project creation failed: {0}", ex), "Operation Failed");
+               MessageDialog.Show(string.Format("Project creation failed: {0}", ex), "Operation Failed", false, MessageDialogStyle.Ok);
             }
             Status = ex.GetExceptionChain();
          });

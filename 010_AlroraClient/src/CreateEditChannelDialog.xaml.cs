@@ -40,7 +40,7 @@ namespace Alrora.Client {
 						if (channel.Tab.Channels.Any(c => c != channel && !c.ChannelEntity.IsDeleted && string.Compare(c.ChannelEntity.Name, channel.ChannelEntity.Name, StringComparison.OrdinalIgnoreCase) == 0)) {
 							//Duplicate name - cancel save.
 							MessageDialog.ShowFormat("Duplicate Channel Name", true,
-								MessageDialogStyle.Standard, string.Format("A channel with name '{0}' already exists in this tab. Names must be unique within a tab.",
+								MessageDialogStyle.Ok, string.Format("A channel with name '{0}' already exists in this tab. Names must be unique within a tab.",
 								channel.ChannelEntity.Name));
 
 							ChannelName.SelectAll();

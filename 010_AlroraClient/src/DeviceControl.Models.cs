@@ -19,14 +19,11 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using Alrora.Client.Dialogs;
 using Alrora.Client.Properties;
-using Alrora.Client.ViewModels;
 using Alrora.Core;
 using Alrora.Device;
 using Alrora.Queue.Entity;
 using Alrora.Share;
-using Alrora.Share.Configuration;
 using Alrora.Share.Entity;
 using Microsoft.Win32;
 using Alrora.Share.Logger;
@@ -1860,7 +1857,7 @@ namespace Alrora.Client
 						LoadDeviceUiInternal();
 					}
 
-					return this.DeviceEntity.DeviceUi.DataContext;
+					return ((FrameworkElement)this.DeviceEntity.DeviceUi).DataContext;
 				});
 
 			return result;
@@ -1964,7 +1961,7 @@ namespace Alrora.Client
 		private void SetDeviceValidationErrors(object sender, EventArgs e)
 		{
 			if (this.DeviceEntity != null && this.DeviceEntity.DeviceUi != null)
-				ControlValidator.RePopValidationErrors(this.DeviceEntity.DeviceUi);
+				ControlValidator.RePopValidationErrors((DependencyObject)this.DeviceEntity.DeviceUi);
 		}
 
 		private FrameworkElement m_ClonedDeviceUi;
@@ -2421,7 +2418,7 @@ namespace Alrora.Client
 				var setting = Channel.Server.DeviceImportSettings.FirstOrDefault(i => i.PluginClassName == DeviceEntity.Plugin.PluginClassName);
 				if (setting == null) return null;
 
-				var af = AssemblyFile.CreateFrom(setting.DeviceDllPath);
+				var af = AssemblyFile.CreateFrom(setting.DeviceDllPath, true);
 				return af;
 
 			}
@@ -2455,7 +2452,7 @@ namespace Alrora.Client
 				var dis = Channel.Server.DeviceImportSettings.FirstOrDefault(i => i.PluginClassName == DeviceEntity.Plugin.PluginClassName) ??
 							Channel.Server.DeviceImportSettings.AddWithReturn(new DeviceImportSetting { PluginClassName = DeviceEntity.Plugin.PluginClassName, Dlls = new List<String>() });
 
-				MessageDialog.Show("Please select the location of the solution for this device.", "Sln Location");
+				MessageDialog.Show("Please select the location of the solution for this device.", "Sln Location", false, MessageDialogStyle.Ok);
 
 				var dlg = new OpenFileDialog
 				{
@@ -2473,7 +2470,7 @@ namespace Alrora.Client
 
 				dis.SolutionPath = dlg.FileName;
 
-				MessageDialog.Show("Please select the DLLs required for this device (typically in \\bin\\debug or \\bin\\release).", "Device Assemblies");
+				MessageDialog.Show("Please select the DLLs required for this device (typically in \\bin\\debug or \\bin\\release).", "Device Assemblies", false, MessageDialogStyle.Ok);
 
 				dlg = new OpenFileDialog
 				{
@@ -2580,7 +2577,7 @@ namespace Alrora.Client
 				Mouse.OverrideCursor = Cursors.Wait;
 				if (!Process.GetProcessesByName("Alrora").Any())
 				{
-					MessageDialog.Show("No running Alrora services were found. Ensure the client application is running on the same machine as the Alrora service.", "No Process Found");
+					MessageDialog.Show("No running Alrora services were found. Ensure the client application is running on the same machine as the Alrora service.", "No Process Found", false, MessageDialogStyle.Ok);
 					return;
 				}
 
@@ -2607,7 +2604,7 @@ namespace Alrora.Client
 		/// Line-mode diff of two JSON configurations after whitespace removal and reformatting, so
 		/// differences in formatting alone do not show as changes. Either input null gives null.
 		/// </summary>
-		public static List<Share.Diff> Diff(string firstDeviceConfiguration, string secondDeviceConfiguration)
+		public static List<Core.Diff> Diff(string firstDeviceConfiguration, string secondDeviceConfiguration)
 		{
 			if (firstDeviceConfiguration == null || secondDeviceConfiguration == null) return null;
 
@@ -2648,8 +2645,8 @@ namespace Alrora.Client
 			}
 		}
 
-		private List<Share.Diff> m_Diffs;
-		public List<Share.Diff> Diffs
+		private List<Core.Diff> m_Diffs;
+		public List<Core.Diff> Diffs
 		{
 			get
 			{
@@ -2666,7 +2663,7 @@ namespace Alrora.Client
 					// read.
 					m_DiffsView = null;
 					RaisePropertyChanged("DiffsView");
-					HasDiffs = m_Diffs != null && m_Diffs.Any(d => d.Operation != Operation.Equal);
+					HasDiffs = m_Diffs != null && m_Diffs.Any(d => d.Operation != Operation.EQUAL);
 				}
 			}
 		}
@@ -2695,7 +2692,7 @@ namespace Alrora.Client
 				if (m_DiffsView == null && Diffs != null)
 				{
 					m_DiffsView = new ListCollectionView(Diffs);
-					m_DiffsView.Filter = f => ShowUnchangedBlocks || (!ShowUnchangedBlocks && ((Share.Diff)f).Operation != Operation.Equal);
+					m_DiffsView.Filter = f => ShowUnchangedBlocks || (!ShowUnchangedBlocks && ((Core.Diff)f).Operation != Operation.EQUAL);
 				}
 
 				return m_DiffsView;
@@ -2730,24 +2727,24 @@ namespace Alrora.Client
 			{
 				if (Diffs == null) return null;
 
-				if (Diffs.All(d => d.Operation == Operation.Equal))
+				if (Diffs.All(d => d.Operation == Operation.EQUAL))
 				{
-					return Operation.Equal;
+					return Operation.EQUAL;
 				}
 
-				if (Diffs.All(d => d.Operation == Operation.Insert))
+				if (Diffs.All(d => d.Operation == Operation.INSERT))
 				{
-					return Operation.Insert;
+					return Operation.INSERT;
 				}
 
-				if (Diffs.All(d => d.Operation == Operation.Delete))
+				if (Diffs.All(d => d.Operation == Operation.DELETE))
 				{
-					return Operation.Delete;
+					return Operation.DELETE;
 				}
 
 				if (Diffs.Any())
 				{
-					return Operation.Mixed;
+					return Operation.MIXED;
 				}
 
 				return null;
@@ -2943,10 +2940,10 @@ namespace Alrora.Client
 				throw new InvalidInvocationException(String.Format("Cannot call server-side methods during import. The method '{0}' will not be invoked.", methodName));
 			}
 
-			var request = new InvokeMethodRequest(DeviceKey, Channel.ChannelKey, Channel.ChannelGroupKey, methodName, parameters.Select(p => new Parameter(p)).ToList());
+			var request = new InvokeMethodRequest(DeviceKey, Channel.ChannelKey, Channel.ChannelGroupKey, methodName, parameters.Select(p => new Parameter(p.GetType(), p)).ToList());
 			var result = Channel.Tab.Group.Server.Proxy.InvokeDeviceMethod(request);
 
-			if (result.Exception != null && !result.Exception.IsEmpty)
+			if (!string.IsNullOrEmpty(result.Exception))
 			{
 				throw new Exception(result.Exception.ToString());
 			}
@@ -2961,12 +2958,12 @@ namespace Alrora.Client
 				throw new InvalidInvocationException(String.Format("Cannot call server-side methods during import. The method '{0}' will not be invoked.", methodName));
 			}
 
-			var request = new InvokeMethodRequest(DeviceKey, Channel.ChannelKey, Channel.ChannelGroupKey, methodName, parameters.Select(p => new Parameter(p)).ToList());
+			var request = new InvokeMethodRequest(DeviceKey, Channel.ChannelKey, Channel.ChannelGroupKey, methodName, parameters.Select(p => new Parameter(p.GetType(), p)).ToList());
 			var r = await Channel.Tab.Group.Server.Proxy.InvokeDeviceAsyncMethod(request);
 
 			var result = r;
 
-			if (result.Exception != null && !result.Exception.IsEmpty)
+			if (!string.IsNullOrEmpty(result.Exception))
 			{
 				throw new Exception(result.Exception.ToString());
 			}

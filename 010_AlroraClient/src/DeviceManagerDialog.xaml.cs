@@ -1,6 +1,5 @@
 using Alrora.Client.Properties;
 using Alrora.Core;
-using Alrora.Share.Components;
 using Alrora.Share.Entity;
 using System;
 using System.Collections.Generic;

@@ -9,7 +9,8 @@ namespace Alrora.Client
     public enum ImportTargetTypes
     {
         Tab = 0,
-        System = 1
+        System = 1,
+        Group = 2
     }
 
     /// <summary>

@@ -34,7 +34,7 @@ namespace Alrora.Client
             // With no device given, the filter covers all of the channel's devices.
             viewerVm.SelectedDevice = deviceVm ?? vm.AllDevice;
             viewerVm.SuspendQuerying = false;
-            viewerVm.QueryForEvents(top:false);
+            viewerVm.QueryForEvents(true, false);
 
 
             eventsUiContainer.Content = viewerUi;

@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Alrora.Core;
 using Alrora.Share;
-using Alrora.Share.DeviceService;
 using Alrora.Share.Entity;
 
 namespace Alrora.Client
@@ -132,7 +131,7 @@ namespace Alrora.Client
 				Events = result.Events;
 				// The server's paging id is recorded after each page so later forward or backward
 				// queries can continue from it.
-				m_QueryHistory.Add(result.PagingId);
+				m_QueryHistory.Add(result.PagingId.GetValueOrDefault());
 
 				NotifyText = Events.Any() ? String.Empty : "No Events";
 
@@ -318,13 +317,13 @@ namespace Alrora.Client
 						return CustomDateRangeStart.ToUniversalTime();
 					case DateRangesWithCustom.Today:
 						return DateTime.Now.Date.ToUniversalTime();
-					case DateRangesWithCustom.Yesterday:
+					case DateRangesWithCustom.Last_2_Days:
 						return DateTime.Now.Date.AddDays(-1).ToUniversalTime();
-					case DateRangesWithCustom.LastSeven:
+					case DateRangesWithCustom.Last_7_Days:
 						// The rolling ranges count back from the current time, not midnight:
 						// LastSeven at 15:00 starts at 15:00 six days ago.
 						return DateTime.Now.AddDays(-6).ToUniversalTime();
-					case DateRangesWithCustom.LastThirty:
+					case DateRangesWithCustom.Last_30_Days:
 						return DateTime.Now.AddDays(-29).ToUniversalTime();
 				}
 
@@ -541,7 +540,7 @@ namespace Alrora.Client
 		public async void ClearEvents()
 		{
 			// Allow canceling
-			if (MessageDialog.ShowFormat("Clear?", false, MessageDialogStyle.OKCancel, "Clear events in channel '{0}', older than {1} days, and with severity {2}?",
+			if (MessageDialog.ShowFormat("Clear?", false, MessageDialogStyle.OkCancel, "Clear events in channel '{0}', older than {1} days, and with severity {2}?",
 			                             ClearEventsChannelFilter.ChannelName, ClearOlderThanDays, ClearSeverity) != true) return;
 
 			try

@@ -33,7 +33,7 @@ namespace Alrora.Client
       private string m_DestinationFile;
       private bool m_DestinationFileExists;
       private bool m_DestinationIsValid;
-      private ExportOperation m_ExportOperation = ExportOperation.Replace;
+      private ExportOperation m_ExportOperation = ExportOperation.Overwrite;
       private bool m_ExcludeDeviceFiles;
 
       public ExportChannelsDialog()
@@ -227,7 +227,7 @@ namespace Alrora.Client
             var server = m_ChannelsToExport.First().Tab.Group.Server;
 
             // Create a zip file holder to store the individual Channel XML files.
-            using (var zipFile = ExportOperation == ExportOperation.Replace ? new ZipFile() : new ZipFile(DestinationFile))
+            using (var zipFile = ExportOperation == ExportOperation.Overwrite ? new ZipFile() : new ZipFile(DestinationFile))
             {
                zipFile.ParallelDeflateThreshold = -1; // Disable parallel deflate - causes problems with reading bytes - see http://dotnetzip.codeplex.com/workitem/12836
                // An empty password means no encryption.
@@ -266,7 +266,7 @@ namespace Alrora.Client
 
             if (summaryMessage.Length > 0)
             {
-               MessageDialog.ShowFormat("Export Warnings", false, MessageDialogStyle.Warning, "{0}", summaryMessage);
+               MessageDialog.ShowFormat("Export Warnings", false, MessageDialogStyle.Ok, "{0}", summaryMessage);
             }
             DialogResult = true;
             Close();

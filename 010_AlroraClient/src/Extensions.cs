@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Interop;
 using Alrora.Share;
@@ -15,6 +18,16 @@ namespace Alrora.Client
         public static void SetPlacement(this Window window, string placementXml)
         {
             WindowPlacement.SetPlacement(new WindowInteropHelper(window).Handle, placementXml);
+        }
+
+        /// <summary>
+        /// The items of the first sequence that equal no item of the second, by the given equality
+        /// (e.g. same key), for synchronising a collection with what the server sent.
+        /// </summary>
+        public static IEnumerable<T> Except<T>(this IEnumerable<T> first, IEnumerable<T> second, Func<T, T, bool> equal)
+        {
+            var others = second.ToList();
+            return first.Where(a => !others.Any(b => equal(a, b))).ToList();
         }
 
         public static T Clone<T>(this object item)

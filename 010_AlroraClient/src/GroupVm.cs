@@ -743,7 +743,7 @@ namespace Alrora.Client
 				{
 					if ( string.IsNullOrWhiteSpace( frm.TabName ) )
 					{
-						MessageDialog.Show( "Tab name empty.", "Empty", true, MessageDialogStyle.Normal, true );
+						MessageDialog.Show( "Tab name empty.", "Empty", true, MessageDialogStyle.Ok, true );
 						return null;
 					}
 
@@ -751,7 +751,7 @@ namespace Alrora.Client
 					// matches a new name of "tab a".
 					if ( this.Tabs.Any( t => string.Compare( t.TabEntity.Name.Trim(), frm.TabName, StringComparison.OrdinalIgnoreCase ) == 0 ) )
 					{
-						MessageDialog.ShowFormat( "Duplicate", true, MessageDialogStyle.Normal, "Tab '{0}' already exists.", frm.TabName );
+						MessageDialog.ShowFormat( "Duplicate", true, MessageDialogStyle.Ok, "Tab '{0}' already exists.", frm.TabName );
 						return null;
 					}
 
@@ -881,13 +881,13 @@ namespace Alrora.Client
 			{
 				if ( string.IsNullOrWhiteSpace( frm.TabName ) )
 				{
-					MessageDialog.Show( "Tab name empty.", "Empty", true, MessageDialogStyle.Normal, true );
+					MessageDialog.Show( "Tab name empty.", "Empty", true, MessageDialogStyle.Ok, true );
 					return;
 				}
 
 				if ( this.Tabs.Any( t => t != this.SelectedTab && string.Compare( t.TabEntity.Name.Trim(), frm.TabName, StringComparison.OrdinalIgnoreCase ) == 0 ) )
 				{
-					MessageDialog.ShowFormat( "Duplicate", true, MessageDialogStyle.Normal, "TabEntity {0} already exists.", frm.TabName );
+					MessageDialog.ShowFormat( "Duplicate", true, MessageDialogStyle.Ok, "TabEntity {0} already exists.", frm.TabName );
 					return;
 				}
 
@@ -1021,7 +1021,7 @@ namespace Alrora.Client
 			catch ( Exception ex )
 			{
 				Mouse.OverrideCursor = null;
-				MessageDialog.ShowFormat( "Operation Failed", true, MessageDialogStyle.Normal, "Move to Tab failed: {0}", ex.GetExceptionChain( false ) );
+				MessageDialog.ShowFormat( "Operation Failed", true, MessageDialogStyle.Ok, "Move to Tab failed: {0}", ex.GetExceptionChain( false ) );
 			}
 			finally
 			{

@@ -224,7 +224,7 @@ namespace Alrora.Client
         {
             if (SelectedServer.LicenseInfo == null) return false;
             // Only the Online edition is capped; with no licence info nothing can be added.
-            if (SelectedServer.LicenseInfo.Product != ProductType.Online) return true;    // No restriction
+            if (SelectedServer.LicenseInfo.Product != ProductType.Lite) return true;    // No restriction
             // Online allows one user group: adding is refused once any group exists that is not
             // the All group, not a system group and not flagged deleted.
             return !SelectedServer.Groups.Any(g => !g.GroupEntity.IsAllGroup && !g.GroupEntity.IsDeleted &&  !g.GroupEntity.IsSystemGroup);
@@ -236,7 +236,7 @@ namespace Alrora.Client
             {
                 if (SelectedServer == null) return;
                 var appServer = SelectedServer.ApplicationServers.FirstOrDefault(a=>!a.IsAllApplicationServer);
-                var repo = SelectedServer.Repositories.FirstOrDefault(r => r.RepositoryType == RepositoryType.Primary);
+                var repo = SelectedServer.Repositories.FirstOrDefault(r => r.RepositoryType == RepositoryType.Queue);
                 // With no application server or primary repository the keys become Guid.Empty and
                 // the references null; the save that follows then throws, and the group stays in
                 // the list unsaved.

@@ -92,24 +92,24 @@ namespace Alrora.Client
 
                 switch (FilterDateStamp)
                 {
-                    case DateRangesWithCustom.LastTwoDays:
+                    case DateRangesWithCustom.Last_2_Days:
                         {
                             // Rolling ranges count back from the current time, not from midnight,
                             // so "last two days" is exactly 48 hours.
                             start = DateTime.Now.AddDays(-2);
                             break;
                         }
-                    case DateRangesWithCustom.LastSevenDays:
+                    case DateRangesWithCustom.Last_7_Days:
                         {
                             start = DateTime.Now.AddDays(-7);
                             break;
                         }
-                    case DateRangesWithCustom.LastThirtyDays:
+                    case DateRangesWithCustom.Last_30_Days:
                         {
                             start = DateTime.Now.AddDays(-30);
                             break;
                         }
-                    case DateRangesWithCustom.CustomRange:
+                    case DateRangesWithCustom.Custom:
                         {
                             start = CustomDateRangeStart;
                             end = CustomDateRangeEnd;
@@ -284,7 +284,7 @@ namespace Alrora.Client
 
                     // Choosing CustomRange only reveals the date pickers; the query runs when a
                     // custom date changes, so the prior results stay until then.
-                    if (m_FilterDateStamp == DateRangesWithCustom.CustomRange)
+                    if (m_FilterDateStamp == DateRangesWithCustom.Custom)
                     {
                         CustomDateRangeVisibility = Visibility.Visible;
                     }

@@ -100,6 +100,11 @@ namespace Alrora.Client
             m_PreviewWindow.Show();
         }
 
+        private void Import_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+        }
+
         void SetPreviewWindowLocation()
         {
             if (m_PreviewWindow != null)

@@ -65,11 +65,11 @@ namespace Alrora.Client
 				var tabs = m_Vm.Groups.SelectMany(g => g.Tabs.Where(t => !t.IsSystemTab && !t.TabEntity.IsAllTab)).ToList();
 				if (tabs.Count == 1)
 				{
-					ChannelsTreeView.ItemsSource = tabs[0].ChannelsView;
+					ChannelsTreeView.ItemsSource = (System.Collections.IEnumerable)tabs[0].ChannelsView;
 					m_Vm.ShowAllNoneLinks = true;
 				}
 				else
-					ChannelsTreeView.ItemsSource = m_Vm.Groups[0].TabsView;
+					ChannelsTreeView.ItemsSource = (System.Collections.IEnumerable)m_Vm.Groups[0].TabsView;
 			}
 		}
 	
@@ -126,6 +126,11 @@ namespace Alrora.Client
 			// width change.
 			m_PreviewWindow.Left = Left + ActualWidth;
 			m_PreviewWindow.Top = Top;
+		}
+
+		private void Import_Click(object sender, RoutedEventArgs e)
+		{
+			DialogResult = true;
 		}
 
 		#region checkbox handling

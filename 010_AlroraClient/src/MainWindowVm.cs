@@ -217,7 +217,7 @@ public class MainWindowVm : ViewModelBase, ILicenseInfoProvider
         // selected.
         Initializer.RegisterSingle<ILicenseInfoProvider>(this);
         // Device status is served by DummyDeviceStatusProvider in this client.
-        Initializer.RegisterSingle<IDeviceStatusProvider>(new DummyDeviceStatusProvider());
+        Initializer.RegisterSingle<Alrora.Core.IDeviceStatusProvider>(new DummyDeviceStatusProvider());
     }
 
     #endregion
@@ -437,56 +437,24 @@ public class MainWindowVm : ViewModelBase, ILicenseInfoProvider
         var selectedServer = Servers.FirstOrDefault(s => s.ServerEntity.IsDefault) ?? Servers.FirstOrDefault();
 
         // Check to see if the server was specified from the command-line
-        var serverArg = m_StartArgs.Args.FirstOrDefault(a => a.StartsWith("/host=", StringComparison.InvariantCultureIgnoreCase));
-        if (serverArg != null)
+        try
         {
-            try
+            // The command-line server is added alongside the saved ones, even if an entry for
+            // the same host exists. It becomes the selected server. A port that is not a number
+            // throws, the catch drops the command-line server, and the default selection stays.
+            var newServer = ServerEntity.FromCommandLine(m_StartArgs.Args);
+            if (newServer != null)
             {
-                // 6 is the length of "/host=". The same fixed offset strips "/port=" and "/name=",
-                // and 10 strips "/instance=". Only the first of each argument is used.
-                var host = serverArg.Substring(6, serverArg.Length - 6);
-                var port = 8081;
-                var portArg = m_StartArgs.Args.FirstOrDefault(a => a.StartsWith("/port=", StringComparison.InvariantCultureIgnoreCase));
-                if (portArg != null)
-                {
-                    // A port that is not a number throws, the catch below drops the whole
-                    // command-line server, and the default selection stays.
-                    port = Int32.Parse(portArg.Substring(6, portArg.Length - 6));
-                }
-                var serverName = String.Empty;
-                var nameArg = m_StartArgs.Args.FirstOrDefault(a => a.StartsWith("/name=", StringComparison.InvariantCultureIgnoreCase));
-                if (nameArg != null)
-                {
-                    serverName = nameArg.Substring(6, nameArg.Length - 6);
-                }
-                var instanceKeyString = String.Empty;
-                var instanceArg = m_StartArgs.Args.FirstOrDefault(a => a.StartsWith("/instance=", StringComparison.InvariantCultureIgnoreCase));
-                if (instanceArg != null)
-                {
-                    instanceKeyString = instanceArg.Substring(10, instanceArg.Length - 10);
-                }
-
-                // The command-line server is added alongside the saved ones, even if an entry for
-                // the same host exists. It becomes the selected server, named after the host when
-                // /name is absent.
-                var newServer = serverEntities.AddWithReturn(new ServerEntity()
-                                                        {
-                                                            Host = host,
-                                                            Port = port.ToString(CultureInfo.InvariantCulture),
-                                                            Name = String.IsNullOrWhiteSpace(serverName) ? host : serverName,
-                                                            InstanceKeyString = instanceKeyString,
-                                                            DefaultUser = String.Format("{0}\\{1}", Environment.UserDomainName, Environment.UserName)
-                                                        });
-
+                serverEntities.Add(newServer);
                 var vm = new ServerVm(this, newServer);
                 Servers.Add(vm);
 
                 selectedServer = vm;
             }
-            catch (Exception ex)
-            {
-                Logger.ErrorFormat(5448, "Failed to launch with command-line args: {0}", ex.GetExceptionChain());
-            }
+        }
+        catch (Exception ex)
+        {
+            Logger.ErrorFormat(5448, "Failed to launch with command-line args: {0}", ex.GetExceptionChain());
         }
         // The selection is assigned once at the end, so the SelectedServer setter starts loading
         // only the chosen server.
@@ -820,7 +788,7 @@ public class MainWindowVm : ViewModelBase, ILicenseInfoProvider
         }
         else
         {
-            var restart = MessageDialog.Show("Administrator priviledges are required to create a Visual Studio template. Restart Alrora with administrator priviliges?", "Elevation Required", true, MessageDialogStyle.OKCancel);
+            var restart = MessageDialog.Show("Administrator priviledges are required to create a Visual Studio template. Restart Alrora with administrator priviliges?", "Elevation Required", true, MessageDialogStyle.OkCancel);
             if (!restart.GetValueOrDefault()) { return; }
             MainWindow.ShouldRestartClientOnExit = true;
             MainWindow.RestartWithAdminPriviliges = true;
@@ -881,7 +849,7 @@ public class MainWindowVm : ViewModelBase, ILicenseInfoProvider
         var filePath = Path.Combine(ProfileFactory.DefaultProfileDirectory, config.SchemaName + ".sdf");
         if (!File.Exists(filePath))
         {
-            MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.OK, "Could not find the schema definition file: {0}", filePath);
+            MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.Ok, "Could not find the schema definition file: {0}", filePath);
             return;
         }
 
@@ -1013,7 +981,7 @@ public class MainWindowVm : ViewModelBase, ILicenseInfoProvider
                     // cached list.
                     if (!EventsVm.Events.Any())
                     {
-                        EventsVm.QueryForEvents();
+                        EventsVm.QueryForEvents(true, false);
                     }
                     NavigationCollection.AddView("Events Viewer", Nav_EventsViewKey, () =>
                         {
@@ -1302,7 +1270,7 @@ public class MainWindowVm : ViewModelBase, ILicenseInfoProvider
                 }
                 // Channel state is compared as the enum's name string because the stats carry
                 // ActualStateTypeCode as text.
-                var stateRunning = ChannelState.Started.ToString();
+                var stateRunning = ChannelState.Running.ToString();
                 var stateStopped = ChannelState.Stopped.ToString();
 
                 // Find all channel that match groups, tags, and keywords
@@ -1478,13 +1446,13 @@ public class MainWindowVm : ViewModelBase, ILicenseInfoProvider
                         {
                             // Unpublished channels are shown only while dev channels are included,
                             // and then get a " [DEV]" suffix.
-                            if (IncludeDevChannelsInSearch || channelStat.Flags.HasFlag(ChannelFlags.Published))
+                            if (IncludeDevChannelsInSearch || ((ChannelFlags)channelStat.Flags).HasFlag(ChannelFlags.Production_Channel))
                             {
 
                                 results.Add(new SearchResult()
                                 {
                                     ChannelKey = channelStat.ChannelKey,
-                                    ChannelName = channelStat.ChannelName + (channelStat.Flags.HasFlag(ChannelFlags.Published) ? "" : " [DEV]"),
+                                    ChannelName = channelStat.ChannelName + (((ChannelFlags)channelStat.Flags).HasFlag(ChannelFlags.Production_Channel) ? "" : " [DEV]"),
                                     MatchText = devices.ToString(),
                                     Server = myServer,
                                     Tab = tabVm,

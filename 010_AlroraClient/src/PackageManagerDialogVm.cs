@@ -33,7 +33,7 @@ namespace Alrora.Client
 		private bool m_SkipWarningDialogs;
 
 		public static readonly string AlroraDefaultRepoUrl = "http://nuget1.vendor.example/nuget/";
-		private static readonly ILogger Logger = LogManager.GetLogger("PackageManagerDialogVm");
+		private static readonly Alrora.Core.ILogger Logger = LogManager.GetLogger("PackageManagerDialogVm");
 
 		public PackageManagerDialogVm(ServerVm serverVm)
 		{

@@ -27,13 +27,13 @@ namespace Alrora.Client
             InitializeComponent();
 
             // All references are resolved when the DataContext is set, which assumes the control
-            // already sits inside an ApplicationServerControl and a ServerUi.
+            // already sits inside an ApplicationServerControl and a ServersUi.
             DataContextChanged += (o, e) =>
                 {
                     m_Repository = (Repository)this.DataContext;
-                    m_ApplicationServerControl = (ApplicationServerControl)this.GetParentOfType(typeof(ApplicationServerControl));
+                    m_ApplicationServerControl = (ApplicationServerControl)WPFHelpers.GetParentOfType(this, typeof(ApplicationServerControl));
                     m_ApplicationServer = (ApplicationServer)m_ApplicationServerControl.DataContext;
-                    m_Server = (ServerVm)((ServerUi)this.GetParentOfType(typeof(ServerUi))).DataContext;
+                    m_Server = (ServerVm)((ServersUi)WPFHelpers.GetParentOfType(this, typeof(ServersUi))).DataContext;
 
                     // Registered so that the servers view can reach every repository control;
                     // removed again on Unloaded.

@@ -1,5 +1,8 @@
 using Alrora.Core;
 using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using System.ComponentModel;
 using System.Runtime.Serialization;
 using System.Security;
@@ -48,6 +51,52 @@ namespace Alrora.Client {
 		public SecureString Password { get; set; }
 		public string Uri { get { return string.Format("net.tcp://{0}:{1}/AlroraV14/ChannelService.svc", Host, Port); } }
 		public string ProxyUri { get { return string.Format("net.tcp://{0}:{1}/DistributedAlrora/0/ClientChannelService.svc", Host, Port); } }
+
+		/// <summary>
+		/// The address of the server's channel service, with the DNS identity its service
+		/// certificate carries.
+		/// </summary>
+		public System.ServiceModel.EndpointAddress EndpointAddress
+		{
+			get { return new System.ServiceModel.EndpointAddress(new System.Uri(Uri), System.ServiceModel.EndpointIdentity.CreateDnsIdentity("AlroraV14")); }
+		}
+
+		/// <summary>
+		/// The server entry named by the command-line switches /host= (required), /port= (8081 when
+		/// absent), /name= (the host when absent) and /instance=; null without /host=. Only the
+		/// first of each switch is used; a port that is no number throws.
+		/// </summary>
+		public static ServerEntity FromCommandLine(IList<string> args)
+		{
+			var serverArg = args.FirstOrDefault(a => a.StartsWith("/host=", StringComparison.InvariantCultureIgnoreCase));
+			if (serverArg == null)
+				return null;
+
+			// 6 is the length of "/host=". The same fixed offset strips "/port=" and "/name=",
+			// and 10 strips "/instance=".
+			var host = serverArg.Substring(6, serverArg.Length - 6);
+			var port = 8081;
+			var portArg = args.FirstOrDefault(a => a.StartsWith("/port=", StringComparison.InvariantCultureIgnoreCase));
+			if (portArg != null)
+				port = Int32.Parse(portArg.Substring(6, portArg.Length - 6));
+			var serverName = String.Empty;
+			var nameArg = args.FirstOrDefault(a => a.StartsWith("/name=", StringComparison.InvariantCultureIgnoreCase));
+			if (nameArg != null)
+				serverName = nameArg.Substring(6, nameArg.Length - 6);
+			var instanceKeyString = String.Empty;
+			var instanceArg = args.FirstOrDefault(a => a.StartsWith("/instance=", StringComparison.InvariantCultureIgnoreCase));
+			if (instanceArg != null)
+				instanceKeyString = instanceArg.Substring(10, instanceArg.Length - 10);
+
+			return new ServerEntity()
+			{
+				Host = host,
+				Port = port.ToString(CultureInfo.InvariantCulture),
+				Name = String.IsNullOrWhiteSpace(serverName) ? host : serverName,
+				InstanceKeyString = instanceKeyString,
+				DefaultUser = String.Format("{0}\\{1}", Environment.UserDomainName, Environment.UserName)
+			};
+		}
 
 		public ServerEntity()
 		{

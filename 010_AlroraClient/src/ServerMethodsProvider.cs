@@ -86,7 +86,7 @@ namespace Alrora.Client
         /// Same rules as the UI-params overload: it throws for an unknown key or a disconnected
         /// server, so callers never get null back.
         /// </summary>
-        private DeviceVm GetDeviceVm(Guid deviceKey)
+        internal DeviceVm GetDeviceVm(Guid deviceKey)
         {
             DeviceVm deviceVm = FindDeviceVm(deviceKey);
             if (deviceVm == null)
@@ -497,6 +497,13 @@ namespace Alrora.Client
             await deviceVm.Channel.Server.Proxy.CopyQueueMessagesByMessageIdAsync(sourceDeviceKey, messageIds, destinationDeviceKey);
         }
 
+
+        public async Task ChangeMessageQueueNamesAsync(Guid deviceKey, List<long> messageIds, Guid destinationQueueKey)
+        {
+            // The contract has no move operation: the messages are copied by id to the other queue.
+            var deviceVm = GetDeviceVm(deviceKey);
+            await deviceVm.Channel.Server.Proxy.CopyQueueMessagesByMessageIdAsync(deviceKey, messageIds, destinationQueueKey);
+        }
 
         public IList<AssemblyFile> GetAssemblyFiles(Guid deviceKey, List<string> assemblyNameStrings, bool includeFileBytes)
         {

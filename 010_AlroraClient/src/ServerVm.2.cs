@@ -53,7 +53,7 @@ namespace Alrora.Client
 							// that has one, or stays empty if none exists.
 							foreach (var group in Groups.Where(g => !g.GroupEntity.IsAllGroup))
 							{
-								var tab = group.Tabs.FirstOrDefault(t => !String.IsNullOrWhiteSpace(t.TabEntity.ProcessInfo) && t.TabEntity.IsolationType == IsolationType.Thread);
+								var tab = group.Tabs.FirstOrDefault(t => !String.IsNullOrWhiteSpace(t.TabEntity.ProcessInfo) && t.TabEntity.IsolationType == IsolationType.Legacy);
 								if (tab != null)
 								{
 									processInfo = tab.TabEntity.ProcessInfo;
@@ -135,7 +135,7 @@ namespace Alrora.Client
 				m_ConnectionAttempts++;
 				// Version 0 tells the server this client holds no cached stats.
 				var version = StatsCache == null ? 0 : StatsCache.Version;
-				await Proxy.RegisterAsync(new ClientRegisterRequest(version, ClientTypes.WpfClient));
+				await Proxy.RegisterAsync(new ClientRegisterRequest(version, ClientTypes.ManagementUI));
 
 				IsLoading = false;
 				m_ConnectionAttempts = 0;
@@ -597,9 +597,9 @@ namespace Alrora.Client
 			{
 				var assemblyInfo = Assembly.GetExecutingAssembly();
 				var diagInfo = Proxy.GetDiagnosticInformation();
-				var diagInfoString = $"Client Version: {assemblyInfo.GetName().Version}\nBuild Date: {assemblyInfo.GetBuildDateTime()}\n\n{diagInfo}\n";
+				var diagInfoString = $"Client Version: {assemblyInfo.GetName().Version}\nBuild Date: {ExtractAssemblyBuildDate.GetBuildDateTime(assemblyInfo)}\n\n{diagInfo}\n";
 				if (showDialog)
-					MessageDialog.Show(diagInfoString, "Server Info", false, MessageDialogStyle.Okay, true);
+					MessageDialog.Show(diagInfoString, "Server Info", false, MessageDialogStyle.Ok, true);
 				return diagInfoString;
 			}
 			catch (Exception ex)

@@ -1,16 +1,9 @@
-using ActiproSoftware.Windows.Data;
 using Alrora.Client.DialogWindows;
-using Alrora.Client.Wizards;
-using Alrora.Client.Wizards.GroupWizard;
-using Alrora.Client.Wizards.ServerWizard;
-using Alrora.Client.Wizards.TabWizard;
 using Alrora.Core;
 using Alrora.Share;
 using Alrora.Share.Entity;
 using Alrora.SystemDevice;
-using Alrora.SystemDevice.CodeEditor;
 using Alrora.SystemDevice.SystemSettings;
-using Alrora.SystemDevice.Timer;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -54,12 +47,12 @@ namespace Alrora.Client
                 // The output is the client version, the build date, a blank line, then the
                 // server's diagnostic text.
                 string stateInfo = $"Client Version: {clientAssembly.GetName().Version}\n" +
-                                   $"Build Date: {clientAssembly.GetBuildDateTime()}\n\n" +
+                                   $"Build Date: {ExtractAssemblyBuildDate.GetBuildDateTime(clientAssembly)}\n\n" +
                                    $"{serverInfo}\n";
 
                 if (showDialog)
                 {
-                    MessageDialog.Show(stateInfo, "Server Info");
+                    MessageDialog.Show(stateInfo, "Server Info", false, MessageDialogStyle.Ok);
                 }
 
                 return stateInfo;
@@ -127,7 +120,7 @@ namespace Alrora.Client
         void ShowDeviceManagerDialog(object p)
         {
             // create the dialog
-            var devMgrDialog = new DialogWindows.DeviceManagerDialog(this, (p as string))
+            var devMgrDialog = new DeviceManagerDialog(this, (p as string))
             {
                 WindowStartupLocation = WindowStartupLocation.CenterOwner,
                 Owner = Application.Current.MainWindow,
@@ -150,7 +143,7 @@ namespace Alrora.Client
         public void ShowPackageManager()
         {
             // create the dialog
-            var pkgMgrDialog = new DialogWindows.PackageManagerDialog(this)
+            var pkgMgrDialog = new PackageManagerDialog(this)
             {
                 Owner = Application.Current.MainWindow,
             };
@@ -192,7 +185,7 @@ namespace Alrora.Client
                 }
 
                 var devicesString = $"The following plugin(s) were exported from {Environment.MachineName} by {Environment.UserName} on {DateTime.Now}: {plugin.DisplayName}";
-                var assembly = Assembly.LoadFile(plugin.AssemblyName.GetCachedFilePath());
+                var assembly = Assembly.LoadFile(AssemblyResolver.GetCachedFilePath(plugin.AssemblyName));
                 var id = plugin.AssemblyName.Name;
                 var version = plugin.AssemblyVersion;
                 var summary = string.Empty;
@@ -306,7 +299,7 @@ namespace Alrora.Client
 
                 // The package metadata is stored server-side under the plugin key, so the next
                 // export of this plugin starts from these values.
-                var config = new Configuration { ConfigurationBytes = devicePackage.Serialize(), ConfigurationKey = plugin.PluginKey, Namespace = "Nuget" };
+                var config = new Configuration { ConfigurationBytes = System.Text.Encoding.UTF8.GetBytes(devicePackage.Serialize()), ConfigurationKey = plugin.PluginKey, Namespace = "Nuget" };
                 await Proxy.SaveConfigurationAsync(config);
 
                 // The destination folder and FTP user are remembered in client settings and
@@ -319,7 +312,7 @@ namespace Alrora.Client
             }
             catch (Exception ex)
             {
-                MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.OkOnly, "Operation Failed: {0}", ex.GetExceptionChain());
+                MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.Ok, "Operation Failed: {0}", ex.GetExceptionChain());
             }
             finally
             {
@@ -482,7 +475,7 @@ namespace Alrora.Client
                     return;
                 }
 
-                var config = new Configuration { ConfigurationBytes = channelPackage.Serialize(), ConfigurationKey = channel.ChannelKey, Namespace = "Nuget" };
+                var config = new Configuration { ConfigurationBytes = System.Text.Encoding.UTF8.GetBytes(channelPackage.Serialize()), ConfigurationKey = channel.ChannelKey, Namespace = "Nuget" };
                 await Proxy.SaveConfigurationAsync(config);
 
                 ClientSettings.SetNugetSettings(new NugetSettings
@@ -506,7 +499,7 @@ namespace Alrora.Client
             {
                 // Any failure, including the export or the save, is shown as a dialog instead of
                 // propagating to the caller.
-                MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.OkOnly, "Operation Failed: {0}", ex.GetExceptionChain());
+                MessageDialog.ShowFormat("Operation Failed", true, MessageDialogStyle.Ok, "Operation Failed: {0}", ex.GetExceptionChain());
             }
         }
 
@@ -626,7 +619,7 @@ namespace Alrora.Client
             {
                 // Exceptions are not logged because a missing configuration simply ends the check
                 // below.
-                systemdevice.LoadDeviceConfiguration(logExceptions: false);
+                systemdevice.LoadDeviceConfiguration();
             }
 
             // get the system device configuration, if still not loaded, then exit

@@ -11,11 +11,7 @@ using System.Windows.Data;
 using Alrora.Share.Properties;
 using System.ServiceModel;
 using System.Collections.ObjectModel;
-using Alrora.Share.Bindings;
-using Alrora.System.Device;
-using Alrora.Share.Utility;
 using System.Windows.Controls;
-using Alrora.Client.PropertyEditors;
 using System.Timers;
 
 namespace Alrora.Client {
@@ -400,7 +396,7 @@ namespace Alrora.Client {
 
     public Repository AllRepository {
       get {
-        return this.m_AllRepository ?? ( this.m_AllRepository = new Repository { Catalog = "All", RepositoryKey = Repository.AllQueueKey, RepositoryType = RepositoryType.AllDatabases } );
+        return this.m_AllRepository ?? ( this.m_AllRepository = new Repository { Catalog = "All", RepositoryKey = Repository.AllQueueKey, RepositoryType = RepositoryType.NotSet } );
       }
     }
 
@@ -426,7 +422,7 @@ namespace Alrora.Client {
       get {
         // Cached on first non-null lookup; a read before repositories load returns null and is
         // retried next time.
-        return this.m_ConfigRepository ?? ( this.m_ConfigRepository = this.Repositories.FirstOrDefault( r => r.RepositoryType == RepositoryType.SqlConfiguration ) );
+        return this.m_ConfigRepository ?? ( this.m_ConfigRepository = this.Repositories.FirstOrDefault( r => r.RepositoryType == RepositoryType.CNXN ) );
       }
     }
 

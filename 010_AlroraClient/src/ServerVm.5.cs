@@ -246,7 +246,7 @@ namespace Alrora.Client
             }
             catch (Exception ex)
             {
-                Logger.ErrorFormat("Failed to set the selected group: {0}", ex.GetExceptionChain());
+                Logger.ErrorFormat(0, "Failed to set the selected group: {0}", ex.GetExceptionChain());
             }
         }
         private void AfterGroupSelected(GroupVm group)
@@ -339,12 +339,12 @@ namespace Alrora.Client
                     }
                     catch (Exception ex)
                     {
-                        Logger.ErrorFormat("Could not load device plugin {0}. {1}", definition, ex.GetExceptionChain());
+                        Logger.ErrorFormat(0, "Could not load device plugin {0}. {1}", definition, ex.GetExceptionChain());
                     }
                 }
                 if (definition.Factory == null)
                 {
-                    Logger.Warn("Failed to create device factory. Device category not processed.");
+                    Logger.Warn(0, "Failed to create device factory. Device category not processed.");
                     return;
                 }
                 categories = definition.Factory.Categories;
@@ -566,8 +566,8 @@ namespace Alrora.Client
         private void RemoveSelectedNugetRepo()
         {
             var result =
-                Core.MessageDialog.ShowFormat("Remove?", showCancel: false, customStyle: MessageDialogStyle.YesNo, text: "Remove {0}?",
-                args: SelectedNugetRepository.Name);
+                Core.MessageDialog.ShowFormat("Remove?", false, MessageDialogStyle.YesNo, "Remove {0}?",
+                SelectedNugetRepository.Name);
             // Only an explicit Yes removes the repository. No or closing the dialog leaves it in
             // place.
             if (result != true) return;
@@ -736,7 +736,7 @@ namespace Alrora.Client
                     await Proxy.TestDatabaseConnectionAsync(param);
 
                 if (showDialogs)
-                    Core.MessageDialog.Show("Connection Successful", "Success", showCancel: false, customStyle: MessageDialogStyle.Ok);
+                    Core.MessageDialog.Show("Connection Successful", "Success", false, MessageDialogStyle.Ok);
             }
             catch (Exception ex)
             {
@@ -755,7 +755,7 @@ namespace Alrora.Client
             if (ConnectionManager.IsConnected)
             {
                 var config = await Proxy.GetConfigurationAsync(EnterpriseSettings.EnterpriseSettingsKey, "ELDETOR");
-                m_ServerConfiguration = new Configuration<EnterpriseSettings>(config);
+                m_ServerConfiguration = new Alrora.DataLayer.Configuration<EnterpriseSettings>(config);
                 // Each parameter set is built only once. Later reads of the configuration do not
                 // overwrite parameters that already exist.
                 if (m_ConfigDatabaseConnectionParameters == null)

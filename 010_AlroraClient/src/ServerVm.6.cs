@@ -299,7 +299,7 @@ namespace Alrora.Client
                     // is captured so the queued update shows this step's count.
                     DispatchAsync(() => pb.Progress = (double)c / (double)groups.Count);
                 }
-                MessageDialog.Show("Load Complete.", "Groups Loaded");
+                MessageDialog.Show("Load Complete.", "Groups Loaded", false, MessageDialogStyle.Ok);
             }
             catch (Exception ex)
             {
@@ -369,7 +369,7 @@ namespace Alrora.Client
 
                 // This request differs from CleanupDatabase only in which flag is set.
                 await Proxy.RunDatabaseOperationAsync(new DatabaseOperationRequest(repository, false, false, false, false, true));
-                MessageDialog.Show("Space reclamation complete.", "Operation Complete");
+                MessageDialog.Show("Space reclamation complete.", "Operation Complete", false, MessageDialogStyle.Ok);
             }
             catch (Exception ex)
             {
@@ -429,7 +429,7 @@ namespace Alrora.Client
                 }
 
                 await Proxy.RunDatabaseOperationAsync(new DatabaseOperationRequest(repository, false, true, false, false, false));
-                MessageDialog.Show("Cleanup Complete.", "Operation Complete");
+                MessageDialog.Show("Cleanup Complete.", "Operation Complete", false, MessageDialogStyle.Ok);
             }
             catch (Exception ex)
             {
@@ -510,7 +510,7 @@ namespace Alrora.Client
                 Mouse.OverrideCursor = Cursors.AppStarting;
                 await Proxy.RestartApplicationServerAsync(new RestartAppServerRequest(aps.ApplicationServerKey, resetRepository: false, 
                                                                 withPluginPurge: withPluginPurge));
-                MessageDialog.Show("Restart Command Sent.", "Complete");
+                MessageDialog.Show("Restart Command Sent.", "Complete", false, MessageDialogStyle.Ok);
             }
             catch (Exception ex)
             {
@@ -550,7 +550,7 @@ namespace Alrora.Client
                 if (dr == true && dialog.NumGroups > 0)
                 {
                     // At most 4000 groups are created per request, whatever number was entered.
-                    await CreateDummyGroupsAsync(Math.Min(dialog.NumGroups, 4000), dialog.SelectedRepository, appServer, dialog.ChannelFile);
+                    await AddDummyGroupsAsync(dialog.ChannelFile, dialog.SelectedRepository, appServer, Math.Min(dialog.NumGroups, 4000));
                 }
             }
             catch (Exception ex)

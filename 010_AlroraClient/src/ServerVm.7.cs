@@ -15,7 +15,6 @@ using Alrora.Share.Logger;
 
 using Ionic.Zip;
 using Microsoft.Win32;
-using NuGet;
 
 using System.ComponentModel;
 using System.Linq;
@@ -200,7 +199,7 @@ namespace Alrora.Client
 						// Hiding test channels never hides system or summary channels. Only
 						// regular channels without the VisibleInDashboard flag are dropped, and
 						// only while DashboardHideTestChannels is set.
-						if (!v.IsSystemEntity && !v.IsSummaryChannel && !v.ChannelStatistic.Flags.HasFlag(ChannelFlags.VisibleInDashboard) && DashboardHideTestChannels)
+						if (!v.IsSystemEntity && !v.IsSummaryChannel && !((ChannelFlags)v.ChannelStatistic.Flags).HasFlag(ChannelFlags.Production_Channel) && DashboardHideTestChannels)
 						{
 							return false;
 						}
@@ -697,7 +696,7 @@ namespace Alrora.Client
 
 			// This also adds channels whose own PluginKey matches, matched by key so they are not
 			// duplicated. That covers channels with no device state for the plugin.
-			var chans = Channels.Where(c => c.ChannelEntity.PluginKey == pluginKey).ToList();
+			var chans = Channels.Where(c => c.ChannelEntity.Devices.Any(d => d.PluginKey == pluginKey)).ToList();
 			foreach (var channel in chans)
 			{
 				if (!lst.Any(c => c.ChannelEntity.ChannelKey == channel.ChannelEntity.ChannelKey))

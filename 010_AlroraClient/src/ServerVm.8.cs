@@ -16,7 +16,6 @@ using System.Net;
 using System.Collections.Generic;
 using Alrora.Share.Statistics;
 using Alrora.Client.Properties;
-using Alrora.Client.Pages.Configuration;
 
 namespace Alrora.Client
 {
@@ -72,7 +71,7 @@ namespace Alrora.Client
                 // Repositories the server no longer reports are removed, except ones still marked
                 // new (not yet saved) and file repositories, which are kept even when absent from
                 // the incoming list.
-                Repositories.Remove(Repositories.Except(repositories, (q1, q2) => q1.RepositoryKey == q2.RepositoryKey).Where(q => !q.IsNew && q.RepositoryType != RepositoryType.File).ToList());
+                Repositories.Remove(Repositories.Except(repositories, (q1, q2) => q1.RepositoryKey == q2.RepositoryKey).Where(q => !q.IsNew && q.RepositoryType != RepositoryType.External).ToList());
             });
         }
 
@@ -272,7 +271,7 @@ namespace Alrora.Client
                         var tasks = new List<Task>();
                         foreach (var c in channels)
                         {
-                            var channel = c.Clone();
+                            var channel = c.Clone<Channel>();
                             var newChannelKey = Guid.NewGuid();
                             keys.Add(c.ChannelKey, newChannelKey);
                             channel.ChannelKey = newChannelKey;
@@ -366,6 +365,8 @@ namespace Alrora.Client
             }
         }
 
+#if OTHER_VERSION_STATE_LOOKUP
+        // Lookups of another version (a proxy state cache and channel groups this version does not have); nothing calls them.
         public bool IsRabbitMqPluginCompatible(Guid pluginKey)
         {
             var plugin = Plugins.FirstOrDefault(p => p.PluginKey == pluginKey);
@@ -416,6 +417,7 @@ namespace Alrora.Client
             // channel, or null.
             return Groups.SelectMany(g => g.SubGroups).FirstOrDefault(g => g.Channels.Any(c => c.ChannelKey == channel.ChannelKey));
         }
+#endif
     }
 
     public class ChannelSelectionChangedEventArgs : EventArgs

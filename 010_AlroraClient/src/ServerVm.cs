@@ -20,17 +20,12 @@ using ActiproSoftware.Windows.Controls.MicroCharts;
 using Alrora.Core;
 using Alrora.License;
 using Alrora.MessageViewers;
-using Alrora.MessageViewers.Client;
 using Microsoft.Win32;
 using Alrora.Share;
 using Alrora.Share.Entity;
 using Alrora.Share.Monitoring;
 using Alrora.Share.Provisioning;
-using Alrora.Share.Security;
-using NLog;
-using WindowSettings = Alrora.MessageViewers.Client.WindowSettings;
 using WindowState = System.Windows.WindowState;
-using WpfDataGrid = ActiproSoftware.Windows.Controls.DataGrid.WpfDataGrid;
 
 namespace Alrora.Client
 {
@@ -192,7 +187,7 @@ namespace Alrora.Client
             {
                 return m_AllChannel ??
                        (m_AllChannel =
-                        new ChannelVm(new Channel { Name = "All", ChannelKey = Channel.AllChannelKey, Flags = ChannelFlags.AllChannel }, null));
+                        new ChannelVm(new Channel { Name = "All", ChannelKey = Channel.AllChannelKey, Flags = (int)ChannelFlags.None }, null));
             }
         }
 
@@ -474,7 +469,7 @@ namespace Alrora.Client
         {
             // Assumes LicenseInfo has been loaded; the command can always execute, so this runs
             // even when it is null.
-            MessageDialog.Show(LicenseInfo.Summary, "License Info", false, MessageDialogStyle.OkOnly);
+            MessageDialog.Show(LicenseInfo.Summary, "License Info", false, MessageDialogStyle.Ok);
         }
 
         private RelayCommand m_UpgradeTrialInfoCommand;
@@ -795,7 +790,7 @@ namespace Alrora.Client
             }
             catch (Exception ex)
             {
-                MessageDialog.Show(string.Format("Custom device import failed: {0}", ex), "Import Error");
+                MessageDialog.Show(string.Format("Custom device import failed: {0}", ex), "Import Error", false, MessageDialogStyle.Ok);
             }
         }
 
@@ -973,7 +968,7 @@ namespace Alrora.Client
 
 
 
-        private Configuration<EnterpriseSettings> m_ServerConfiguration;
+        private Alrora.DataLayer.Configuration<EnterpriseSettings> m_ServerConfiguration;
 
         private DatabaseConnectionParameters m_ConfigDatabaseConnectionParameters;
 

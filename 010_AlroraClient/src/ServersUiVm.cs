@@ -10,8 +10,6 @@ using System.Windows.Input;
 using Alrora.Core;
 using Alrora.License;
 using Alrora.Share;
-using Alrora.Share.Contracts;
-using Alrora.Share.Diagnostics;
 using Alrora.Share.Entity;
 using HL7Spy.Profile;
 
@@ -227,7 +225,7 @@ namespace Alrora.Client
                   // Ask first, we may just want to close this connection:
                   if (serverVm == MainWindowVm.SelectedServer)
                   {
-                     bool? result = MessageDialog.ShowFormat("Endpoint Changed", false, MessageDialogStyle.Prompt,
+                     bool? result = MessageDialog.ShowFormat("Endpoint Changed", false, MessageDialogStyle.YesNo,
                          "The uri of {0} has changed and this server is currently active. Reconnect using the new uri?",
                          serverVm.ServerEntity.Name);
                      if (result == true)
@@ -361,7 +359,7 @@ namespace Alrora.Client
       {
          if (SelectedServer != null)
          {
-            var result = MessageDialog.ShowFormat("Remove Connection?", false, MessageDialogStyle.Prompt,
+            var result = MessageDialog.ShowFormat("Remove Connection?", false, MessageDialogStyle.YesNo,
                      "Remove Connection to '{0}'?", SelectedServer.ServerEntity.Name);
             if (result == true)
             {
@@ -530,7 +528,7 @@ namespace Alrora.Client
       /// </summary>
       void GetRepoInfo(Repository repository, ServerVm serverVm)
       {
-         var task = new Task<Statistics.RepositoryInfo>(() => serverVm.Proxy.GetRepositoryInfo(repository.RepositoryKey));
+         var task = new Task<Share.Statistics.RepositoryInfo>(() => serverVm.Proxy.GetRepositoryInfo(repository.RepositoryKey));
          task.ContinueWith(r =>
          {
             if (r.Exception != null)
@@ -621,7 +619,7 @@ namespace Alrora.Client
                var groups = SelectedServer.Groups.Where(g => g.GroupEntity.ApplicationServerKey == SelectedApplicationServer.ApplicationServerKey);
                if (groups.Any())
                {
-                  var result = MessageDialog.ShowFormat("Take Offline?", false, MessageDialogStyle.Prompt, 
+                  var result = MessageDialog.ShowFormat("Take Offline?", false, MessageDialogStyle.YesNo, 
                      "Take '{0}' Offline? Any hosted channels will be transfered to an alternate application server if one is available.", SelectedApplicationServer.MachineName);
                   if (result != true)
                      return;
@@ -944,7 +942,7 @@ namespace Alrora.Client
 
             if (!repository.IsBackupEnabled)
             {
-               Alrora.Core.MessageDialog.Show("Backup is disabled, please enable before running.", "Backup Disabled");
+               Alrora.Core.MessageDialog.Show("Backup is disabled, please enable before running.", "Backup Disabled", false, MessageDialogStyle.Ok);
                return;
             }
 
@@ -952,7 +950,7 @@ namespace Alrora.Client
             // explicit backup path is required.
             if (!repository.IsConfigurationDatabase && repository.IsLocalDb && string.IsNullOrWhiteSpace(repository.BackupPath))
             {
-               Alrora.Core.MessageDialog.Show("Please set an explicit backup path.", "Backup Path Required");
+               Alrora.Core.MessageDialog.Show("Please set an explicit backup path.", "Backup Path Required", false, MessageDialogStyle.Ok);
                return;
             }
 
@@ -971,7 +969,7 @@ namespace Alrora.Client
 
 
             await SelectedServer.SyncRepositoriesAsync();
-            Alrora.Core.MessageDialog.Show("Backup complete.", "Operation Complete");
+            Alrora.Core.MessageDialog.Show("Backup complete.", "Operation Complete", false, MessageDialogStyle.Ok);
          }
          catch (Exception e)
          {
@@ -1010,7 +1008,7 @@ namespace Alrora.Client
          try
          {
             var repo = SelectedRepository;
-            if (repo == null || repo.RepositoryType != RepositoryType.Replica)
+            if (repo == null || repo.RepositoryType != RepositoryType.Queue)
                return false;
 
             var server = SelectedServer;
@@ -1096,7 +1094,7 @@ namespace Alrora.Client
                return;
 
             // Copy the repository so we can send dirty, then do the endEdit.
-            var repositoryCopy = repository.Clone();
+            var repositoryCopy = repository.Clone<Repository>();
             repositoryCopy.ChannelGroups.Clear();
             
             var tasks = new List<Task> { server.Proxy.UpdateRepositoryAsync(repositoryCopy) };
@@ -1172,7 +1170,7 @@ namespace Alrora.Client
 
             MainWindowVm.ProgressBars.Remove(pb);
 
-            MessageDialog.ShowFormat("Connection Result", false, MessageDialogStyle.Message, "Connection from {0} to {1} successful", SelectedApplicationServer.MachineName, repo.Catalog);
+            MessageDialog.ShowFormat("Connection Result", false, MessageDialogStyle.Ok, "Connection from {0} to {1} successful", SelectedApplicationServer.MachineName, repo.Catalog);
          }
          catch (Exception e)
          {
@@ -1205,7 +1203,7 @@ namespace Alrora.Client
          // The SingleController product allows only one user group; the all-groups, system and
          // deleted groups are not counted. Without license info, no group can be added.
          if (SelectedServer != null && SelectedServer.LicenseInfo != null)
-            if (SelectedServer.LicenseInfo.Product == ProductType.SingleController)
+            if (SelectedServer.LicenseInfo.Product == ProductType.Lite)
                return !SelectedServer.Groups.Any(g => !g.GroupEntity.IsAllGroup && !g.GroupEntity.IsDeleted && !g.GroupEntity.IsSystemGroup);
             else
                return true;

@@ -205,7 +205,7 @@ namespace Alrora.Client
 				var enterpriseSettingsConfiguration= await ServerVm.Proxy.GetConfigurationAsync(EnterpriseSettings.EnterpriseSettingsKey, "ELDETOR");
 
 				var configuration= enterpriseSettingsConfiguration;
-				var seConfiguration= new Configuration<EnterpriseSettings>(enterpriseSettingsConfiguration);
+				var seConfiguration= new Alrora.DataLayer.Configuration<EnterpriseSettings>(enterpriseSettingsConfiguration);
 				// A new EnterpriseSettings is built that keeps the existing
 				// GlobalDatabaseUserAccount and replaces only the administrator account.
 				seConfiguration.Item = new Alrora.Share.Provisioning.EnterpriseSettings()

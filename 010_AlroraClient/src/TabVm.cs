@@ -19,7 +19,6 @@ namespace Alrora.Client
     using Alrora.Share.Entity;
     using Ionic.Zip;
     using Microsoft.Win32;
-    using Alrora.Share.Exceptions;
 
     public class TabVm : ViewModelBase
     {
@@ -686,7 +685,7 @@ namespace Alrora.Client
             if (frm.ShowDialog() != true)
                 return;
 
-            SimpleProgressBar pb = Group.Server.MainWindowVm.ProgressBars.AddWithReturn(new SimpleProgressBar()
+            SimpleProgressBar pb = (SimpleProgressBar)Group.Server.MainWindowVm.ProgressBars.AddWithReturn(new SimpleProgressBar()
             {
                 CanCancel = true
             });
@@ -726,7 +725,7 @@ namespace Alrora.Client
                         List<ChannelVm> newChannels = new List<ChannelVm>();
                         foreach (Channel chlNewChannel in sourceChannels)
                         {
-                            Channel chlClone = Alrora.Share.Extensions.Clone(chlNewChannel);
+                            Channel chlClone = chlNewChannel.Clone<Channel>();
                             Guid newChannelKey = Guid.NewGuid();
                             newKeyDict.Add(chlNewChannel.ChannelKey, newChannelKey);
                             chlClone.ChannelKey = newChannelKey;
@@ -1006,7 +1005,7 @@ namespace Alrora.Client
                         IChannelServiceClient proxy = Server.Proxy;
                         // Channels are exported one at a time in sequence order, with the counter
                         // giving each its index in the archive.
-                        await ImportExport.ExportChannelToFile(serverName, channelEntity, zipFile, proxy, counter++, writeFile: false, useHl7spyNaming: false);
+                        await ImportExport.ExportChannelToFile(serverName, channelEntity, zipFile, proxy, counter++);
                     }
 
                     zf.Save(tmp);

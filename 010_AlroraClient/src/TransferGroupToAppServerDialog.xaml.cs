@@ -298,7 +298,7 @@ namespace Alrora.Client
                                 }
 
                                 // Refresh repository every 5 moved groups, since it takes so long to move thousands of groups.
-                                if (curCount%5 == 0 && ServerVm.MainWindowVm.SystemSelection == SystemSelectionEnum.Repositories)
+                                if (curCount%5 == 0 && ServerVm.MainWindowVm.SystemSelection == SystemSelection.Servers)
                                     DispatchAsync(() => ServerVm.MainWindowVm.ServersUiVm.RefreshRepo(repo));
                             }
                             catch (Exception ex1)

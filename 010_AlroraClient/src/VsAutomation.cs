@@ -64,5 +64,82 @@ namespace Alrora.Client
 
             return runningIDEInstances.FirstOrDefault(dte2 => dte2.Solution.FullName == solutionPath);
         }
+
+        /// <summary>
+        /// The ProgId of the newest Visual Studio automation server registered on this machine, or
+        /// null when none is (the attach command is then disabled).
+        /// </summary>
+        public static string GetActivationType()
+        {
+            foreach (var progId in new[] { "VisualStudio.DTE.12.0", "VisualStudio.DTE.11.0", "VisualStudio.DTE.10.0" })
+            {
+                try
+                {
+                    if (Type.GetTypeFromProgID(progId) != null)
+                        return progId;
+                }
+                catch
+                {
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Attaches the debugger of the Visual Studio instance that has the solution open (or the
+        /// given instance) to the process with the given id, and brings that instance forward.
+        /// </summary>
+        public static void AttachVs(DTE2 dte, string solutionPath, int processId)
+        {
+            dte = dte ?? GetVsBySolution(solutionPath);
+            if (dte == null)
+                throw new Exception(string.Format("No running Visual Studio has the solution {0} open.", solutionPath));
+
+            MessageFilter.Register();
+            try
+            {
+                foreach (Process2 process in dte.Debugger.LocalProcesses)
+                {
+                    if (process.ProcessID != processId)
+                        continue;
+                    process.Attach2();
+                    dte.MainWindow.Activate();
+                    return;
+                }
+                throw new Exception(string.Format("The process {0} was not found.", processId));
+            }
+            finally
+            {
+                MessageFilter.Revoke();
+            }
+        }
+
+        /// <summary>
+        /// Removes the COM message filter registered for automating Visual Studio.
+        /// </summary>
+        public static void UnRegisterFilter()
+        {
+            MessageFilter.Revoke();
+        }
+
+        /// <summary>
+        /// Creates the Visual Studio solution of a custom device; with code files, references,
+        /// resources or templates of a custom code device they are put into the project.
+        /// </summary>
+        public static void GenerateCustomDeviceProject(string solutionPath, string deviceName, string deviceDescription, string iconFileName,
+            Alrora.Share.Language language, VisualStudioProjectCreation.AlroraProjectVisualStudio.StatusUpdate update,
+            List<Alrora.Share.CodeFile> codeFiles, List<Alrora.Share.Entity.AssemblyFile> references, List<Alrora.Share.Entity.AssemblyFile> resources, List<Alrora.Share.CodeFile> templates)
+        {
+            Alrora.Device.WPFCustomCodeControlConfiguration configuration = null;
+            if (codeFiles != null || references != null || resources != null || templates != null)
+            {
+                configuration = new Alrora.Device.WPFCustomCodeControlConfiguration { Language = language };
+                (codeFiles ?? new List<Alrora.Share.CodeFile>()).ForEach(c => configuration.CodeFiles.Add(c));
+                (templates ?? new List<Alrora.Share.CodeFile>()).ForEach(t => configuration.Templates.Add(t));
+                (references ?? new List<Alrora.Share.Entity.AssemblyFile>()).ForEach(r => configuration.References.Add(r));
+                (resources ?? new List<Alrora.Share.Entity.AssemblyFile>()).ForEach(r => configuration.Resources.Add(r));
+            }
+            VisualStudioProjectCreation.AlroraProjectVisualStudio.GenerateProject(solutionPath, deviceName, deviceDescription, iconFileName, update, configuration);
+        }
     }
 }

@@ -1,18 +1,10 @@
 using System;
-using Alrora.Client.Agility;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Alrora.Client.Control;
-using Alrora.Client.Localization;
-using Alrora.Client.Resource;
-using Alrora.Client.Windows;
 using Alrora.Core;
-using Alrora.Core.Management.Server;
 using Alrora.Share;
-using Alrora.Share.Framework.Serialization;
 using System.Windows.Threading;
-using Alrora.System.Extension;
 
 namespace Alrora.Client
 {

@@ -162,6 +162,10 @@ namespace EnvDTE{ using System; using System.Collections; using System.Component
         [DispId(0)]
         [return: MarshalAs(UnmanagedType.Interface)]
          EnvDTE.Property Item([In] [MarshalAs(UnmanagedType.Struct)] object index);
+
+        [DispId(-4)]
+        [return: MarshalAs(UnmanagedType.CustomMarshaler, MarshalType = "System.Runtime.InteropServices.CustomMarshalers.EnumeratorToEnumVariantMarshaler, CustomMarshalers, Version=2.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a")]
+        new IEnumerator GetEnumerator();
     } 
 } 
 
@@ -197,5 +201,7 @@ namespace EnvDTE{ using System; using System.Collections; using System.Component
             [param: MarshalAs(UnmanagedType.Struct)]
             set; 
         } 
+
+        string Name { [DispId(40)] [return: MarshalAs(UnmanagedType.BStr)] get; }
     } 
 } 

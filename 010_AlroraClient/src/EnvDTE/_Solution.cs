@@ -12,6 +12,14 @@ namespace EnvDTE{ using System; using System.Collections;
     [TypeIdentifier()]
     public interface _Solution : 
         IEnumerable {
+
+        [DispId(0x10)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        Project AddFromFile([In, MarshalAs(UnmanagedType.BStr)] string FileName, [In] bool Exclusive = false);
+        [DispId(0x11)]
+        void Open([In, MarshalAs(UnmanagedType.BStr)] string FileName);
+        [DispId(0x12)]
+        void Close([In] bool SaveFirst = false);
         
         /// <summary>
         ///   <para>Retrieves the solution's full name.</para>
@@ -27,5 +35,7 @@ namespace EnvDTE{ using System; using System.Collections;
             [return: MarshalAs(UnmanagedType.BStr)]
             get; 
         } 
+
+        Projects Projects { [DispId(0x29)] [return: MarshalAs(UnmanagedType.Interface)] get; }
     } 
 } 

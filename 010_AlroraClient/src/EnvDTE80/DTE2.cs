@@ -11,10 +11,11 @@ namespace EnvDTE80{ using System; using System.Collections;
 /// </summary>
 [ComImport]
 [Guid("2EE1E9FA-0AFE-4348-A89F-ED9CB45C99CF")]
-    [DefaultMember("Name")]
     [TypeIdentifier()]
     public interface DTE2 : 
             EnvDTE._DTE {
+
+        EnvDTE.Window MainWindow { [DispId(0xcc)] [return: MarshalAs(UnmanagedType.Interface)] get; }
         
     /// <summary>
     ///   <para>Causes Visual Studio to close.</para>
@@ -37,6 +38,17 @@ namespace EnvDTE80{ using System; using System.Collections;
             [return: MarshalAs(UnmanagedType.Interface)]
     get; 
         } 
+
+        /// <summary>
+        /// IndexerName exposes the parameterised Properties getter as a C# indexer keyed by
+        /// category and page.
+        /// </summary>
+        [IndexerName("Properties")]
+        EnvDTE.Properties this[[MarshalAs(UnmanagedType.BStr)] string Category, [MarshalAs(UnmanagedType.BStr)] string Page] { [DispId(0xd4)] [return: MarshalAs(UnmanagedType.Interface)] get; }
+        /// <summary>
+        /// Setting SuppressUI to true keeps the IDE from showing modal prompts during automation.
+        /// </summary>
+        bool SuppressUI { [DispId(0xf3)] get; [DispId(0xf3)] [param: In] set; }
         
         /// <summary>
         ///   <para>Gets the Debugger object that provides access to debugging code, suspending execution to examine variables, and stepping through code.</para>
