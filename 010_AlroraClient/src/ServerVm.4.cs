@@ -202,13 +202,13 @@ namespace Alrora.Client {
     private async Task SyncNugetReposAsync() {
       List<NugetRepository> repos = await this.Proxy.GetNugetRepositoriesAsync();
       this.DispatchAsync( delegate {
-        this.Plugins.NugetRepositories.SuspendEvents();
+        this.NugetRepos.SuspendEvents();
         foreach ( NugetRepository nugetRepository in repos ) {
           nugetRepository.Plugins = this.Plugins;
-          this.Plugins.NugetRepositories.Add( nugetRepository );
+          this.NugetRepos.Add( nugetRepository );
         }
 
-        this.Plugins.NugetRepositories.ResumeEvents();
+        this.NugetRepos.ResumeEvents();
       } );
     }
 

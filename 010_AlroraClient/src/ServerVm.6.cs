@@ -166,37 +166,11 @@ namespace Alrora.Client
                 {
 
                     // Servers are matched by ApplicationServerKey and updated in place, so
-                    // existing bindings and selection stay intact. Only the listed fields are
-                    // copied.
-                    ApplicationServers.UpdateItems<ApplicationServer, OperationalStatus>(opStatus,
+                    // existing bindings and selection stay intact; a server being edited keeps
+                    // the user's edits.
+                    ApplicationServers.UpdateItems<ApplicationServer, ApplicationServer>(opStatus.ApplicationServers,
                             (u, t) => u.ApplicationServerKey == t.ApplicationServerKey,
-                            (u, i) =>
-                            {
-                                u.Size = i.Size;
-                                u.ProcessorEnvironment = i.ProcessorEnvironment;
-                                u.LastHeartbeat = i.LastHeartbeatUtc.ToLocalTime();
-                                u.AssemblyVersion = i.AssemblyVersion;
-                                u.LicenseValidationState = i.LicenseValidationState;
-                                u.ReferenceCount = i.ReferenceCount;
-
-                                // The machine name is taken from the status only for the owner
-                                // server. Other entries keep their stored name.
-                                if (u.IsOwner && u.MachineName != i.MachineName)
-                                {
-                                    u.MachineName = i.MachineName;
-                                }
-
-                                // Repositories are matched by RepositoryKey. Only the running and
-                                // disabled state is copied.
-                                u.Repositories.UpdateItems<Repository, Repository>(i.Repositories.Actual,
-                                    (x, y) => x.RepositoryKey == y.RepositoryKey,
-                                    (x, y) =>
-                                    {
-                                        x.IsRunning = y.IsRunning;
-                                        x.IsDisabled = y.IsDisabled;
-                                    }
-                                );
-                            }
+                            (u, i) => u.UpdateFrom(i, u.IsDirty)
                         );
                 });
             }

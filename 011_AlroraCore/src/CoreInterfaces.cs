@@ -348,6 +348,8 @@ namespace Alrora.Core
     public interface ICustomCodeDeviceConfiguration 
     {
         void UpdateReference(string toAssemblyName, Guid fromPluginKey, Guid toPluginKey);
+        void UpgradeInternalReferences(Dictionary<Guid, string> pluginClassNames);
+        void UpdateInternalReferences(List<System.Reflection.AssemblyName> references);
     }
 
 

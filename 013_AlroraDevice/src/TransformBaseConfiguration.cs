@@ -52,6 +52,16 @@ namespace Alrora.Device
         {
             CustomCodeConfiguration.UpdateReference(toAssemblyName, fromPluginKey, toPluginKey);
         }
+
+        public void UpgradeInternalReferences(System.Collections.Generic.Dictionary<Guid, string> pluginClassNames)
+        {
+            CustomCodeConfiguration.UpgradeInternalReferences(pluginClassNames);
+        }
+
+        public void UpdateInternalReferences(System.Collections.Generic.List<System.Reflection.AssemblyName> references)
+        {
+            CustomCodeConfiguration.UpdateInternalReferences(references);
+        }
         private WPFCustomCodeControlConfiguration _CustomCodeConfiguration;
 
         [DataMember]

@@ -131,6 +131,28 @@ namespace Alrora.Device
             }
         }
 
+        /// <summary>
+        /// Gives each reference to a device plug-in the plug-in class named for its plugin key.
+        /// </summary>
+        public void UpgradeInternalReferences(System.Collections.Generic.Dictionary<Guid, string> pluginClassNames)
+        {
+            foreach (var assemblyFile in References.Where(a => a.PluginKey.HasValue && pluginClassNames.ContainsKey(a.PluginKey.Value)))
+                assemblyFile.DeviceDefinitionPluginClassName = pluginClassNames[assemblyFile.PluginKey.Value];
+        }
+
+        /// <summary>
+        /// Repoints each reference at the version of its assembly in the given list.
+        /// </summary>
+        public void UpdateInternalReferences(System.Collections.Generic.List<AssemblyName> references)
+        {
+            foreach (var assemblyFile in References)
+            {
+                var reference = references.FirstOrDefault(r => string.Equals(r.Name, assemblyFile.AssemblyName.Name, StringComparison.OrdinalIgnoreCase));
+                if (reference != null)
+                    assemblyFile.Update(reference);
+            }
+        }
+
         [DataMember]
         public ObservableCollection<AssemblyFile> Resources
         {
