@@ -276,23 +276,24 @@ namespace Alrora.Device.Tests
 
         private static DatabasePollingDeviceConfiguration PollerConfig()
         {
-            // SQLite through the provider factory Mono registers (Mono.Data.Sqlite), created by the same factory.
-            var file = Path.Combine(TestEnvironment.NewFolder(), "poll.db");
-            var connectionString = "Data Source=" + file + ";Version=3;";
-            var factory = System.Data.Common.DbProviderFactories.GetFactory("Mono.Data.Sqlite");
+            // PostgreSQL on this machine (.ci/run starts it; ALRORA_TEST_POSTGRES overrides the connection string),
+            // through the provider the configuration names, registered in App.config.
+            var connectionString = Environment.GetEnvironmentVariable("ALRORA_TEST_POSTGRES") ?? "Host=localhost;Username=postgres;Password=alrora;Database=postgres";
+            var table = "patients_" + Guid.NewGuid().ToString("N");
+            var factory = System.Data.Common.DbProviderFactories.GetFactory("Npgsql");
             using (var connection = factory.CreateConnection())
             {
                 connection.ConnectionString = connectionString;
                 connection.Open();
                 using (var command = connection.CreateCommand())
                 {
-                    command.CommandText = "CREATE TABLE patients (id INTEGER PRIMARY KEY, name TEXT); INSERT INTO patients VALUES (1, 'DOE'); INSERT INTO patients VALUES (2, 'ROE');";
+                    command.CommandText = "CREATE TABLE " + table + " (id INTEGER PRIMARY KEY, name TEXT); INSERT INTO " + table + " VALUES (1, 'DOE'), (2, 'ROE');";
                     command.ExecuteNonQuery();
                 }
             }
             return new DatabasePollingDeviceConfiguration
             {
-                Provider = "Mono.Data.Sqlite", ConnectionString = connectionString, QuerySql = "SELECT id, name FROM patients ORDER BY id",
+                Provider = "Npgsql", ConnectionString = connectionString, QuerySql = "SELECT id, name FROM " + table + " ORDER BY id",
                 PollingStrategy = PollingStrategies.Interval, PollingIntervalInSeconds = 1,
                 OutputFormat = OutputFormats.XML, OutputMode = OutputModes.Message_Per_Row, ProcessingBehavior = ProcessingBehavior.Run_Once
             };
@@ -321,7 +322,7 @@ namespace Alrora.Device.Tests
         public void DatabasePolling_ConditionFieldWithoutStartValue_RefusesToStart()
         {
             var config = PollerConfig();
-            config.QuerySql = "SELECT id, name FROM patients WHERE id > @id";
+            config.QuerySql = config.QuerySql.Replace("ORDER BY", "WHERE id > @id ORDER BY");
             config.QueryConditionField = "id";
             var device = TestEnvironment.Load(() => new DatabasePollingDevice(), config);
             var error = Assert.Throws<Exception>(() => device.Start());
