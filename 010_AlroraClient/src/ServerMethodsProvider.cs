@@ -581,6 +581,14 @@ namespace Alrora.Client
             return deviceVm.Channel.Server.Plugins;
         }
 
+        public SafeObservable<DeviceDefinition> GetDeviceDefinitions(Guid deviceKey)
+        {
+            // The device plugins among the plugins the server view model holds; no remote call is made.
+            DeviceVm deviceVm = GetDeviceVm(deviceKey);
+
+            return new SafeObservable<DeviceDefinition>(m_Dispatcher, deviceVm.Channel.Server.Plugins.OfType<DeviceDefinition>());
+        }
+
         /// <summary>
         /// isDefaultValue reports whether the returned retention is the server default rather than
         /// a value set for this device.

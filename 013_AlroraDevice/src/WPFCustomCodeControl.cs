@@ -127,7 +127,7 @@ namespace Alrora.Device
 
                 if (this.codeControlViewModel.DeviceUIParams != null)
                 {
-                    this.codeControlViewModel.DeviceUIParams.OwnerChannel.OnAfterChannelSaved += this.OnAfterChannelSaved;
+                    this.codeControlViewModel.DeviceUIParams.OnAfterChannelSaved += this.OnAfterChannelSaved;
                 }
 
                 // Classification types are registered only on the first wiring.

@@ -245,6 +245,21 @@ namespace Alrora.Device
         /// <summary>Raised after each client-side build.</summary>
         public event CodeCompiledEventArgs CodeCompiled;
 
+        /// <summary>Raised when a client-side build is about to start.</summary>
+        public event EventHandler OnBeforeCodeCompiled;
+
+        /// <summary>The folder the device's code is built in.</summary>
+        public string CompileDirectory { get; set; }
+
+        /// <summary>The compiler's error collection of the last build; empty before the first one.</summary>
+        public System.CodeDom.Compiler.CompilerErrorCollection OriginalCompileErrors
+        {
+            get { return DynamicClass?.CompilerResults?.Errors ?? new System.CodeDom.Compiler.CompilerErrorCollection(); }
+        }
+
+        /// <summary>"n Errors" or "Compiled" for the last build.</summary>
+        public string CompileStatus { get; private set; }
+
         /// <summary>
         /// Builds the code files and references here in the client, one second after the last
         /// call (a burst of edits gives one build), and raises CodeCompiled.
@@ -270,10 +285,12 @@ namespace Alrora.Device
                         if (!string.IsNullOrEmpty(path)) dynamicClass.References.Add(path);
                     }
                 }
+                OnBeforeCodeCompiled?.Invoke(this, EventArgs.Empty);
                 dynamicClass.Compile();
                 var previous = DynamicClass;
                 DynamicClass = dynamicClass;
                 CompileErrors = dynamicClass.CompilerResults == null ? null : dynamicClass.CompilerResults.Errors.Cast<System.CodeDom.Compiler.CompilerError>().ToList();
+                CompileStatus = OriginalCompileErrors.HasErrors ? string.Format("{0} Errors", CompileErrors.Count(e => !e.IsWarning)) : "Compiled";
                 if (previous != null) previous.Dispose();
                 CodeCompiled?.Invoke(this, dynamicClass);
             });

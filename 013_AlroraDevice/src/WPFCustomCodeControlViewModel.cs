@@ -87,7 +87,7 @@ namespace Alrora.Device
             deviceConfig.PropertyChanged += ControlConfiguration_PropertyChanged;
 
             if (deviceUIParams != null)
-                deviceUIParams.OwnerChannel.OnAfterChannelSaved += OwnerChannel_OnAfterChannelSaved;
+                deviceUIParams.OnAfterChannelSaved += OwnerChannel_OnAfterChannelSaved;
 
             // The event-topic scan calls the server, so it runs on a separate task. It refreshes
             // Devices when it finishes.

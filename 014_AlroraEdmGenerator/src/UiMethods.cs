@@ -45,5 +45,43 @@ namespace Alrora.EdmGenerator
         return filters;
       }
     }
+
+    /// <summary>
+    /// The same selection over a database schema (tables, views and functions as the server lists
+    /// them) instead of an Edmx: an item starts checked unless an unchecked filter of the same name
+    /// excludes it; with no filters every item starts unchecked.
+    /// </summary>
+    public static List<ContextItem> SelectTables(List<ContextItem> schema, List<ContextItem> filters)
+    {
+      var selectTablesWindow = new SelectContextTables { WindowStartupLocation = WindowStartupLocation.CenterOwner };
+      selectTablesWindow.DataContext = selectTablesWindow;
+      foreach (var item in schema.OrderBy(i => i.NameWithNamespace))
+      {
+        item.IsChecked = filters != null && !filters.Any(f => f.Name == item.Name && !f.IsChecked);
+        if (item.ItemType == SchemaItemType.View)
+        {
+          item.IsView = true;
+          selectTablesWindow.Views.Add(item);
+        }
+        else if (item.ItemType == SchemaItemType.Func)
+        {
+          item.IsStoredProcedure = true;
+          selectTablesWindow.StoredProcedures.Add(item);
+        }
+        else
+          selectTablesWindow.Tables.Add(item);
+      }
+      WPFHelpers.SetWindowOwner(selectTablesWindow);
+      if (filters == null)
+        filters = new List<ContextItem>();
+      if (selectTablesWindow.ShowDialog() != true)
+        return null;
+
+      filters.Clear();
+      filters.AddRange(selectTablesWindow.Tables.Where(t => !t.IsChecked).ToList());
+      filters.AddRange(selectTablesWindow.Views.Where(v => !v.IsChecked).ToList());
+      filters.AddRange(selectTablesWindow.StoredProcedures.ToList());
+      return filters;
+    }
   }
 }

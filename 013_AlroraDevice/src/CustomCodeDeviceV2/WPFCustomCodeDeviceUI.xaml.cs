@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -12,9 +13,7 @@ using System.Windows.Threading;
 
 using Alrora.Core;
 using Alrora.Share;
-using ActiproSoftware.Windows.Controls.SyntaxEditor.Commands;
 using ActiproSoftware.Windows.Controls.SyntaxEditor.Highlighting;
-using ActiproSoftware.Windows.Data;
 using IOPath = System.IO.Path;
 
 namespace Alrora.Device.CustomCodeDeviceV2
@@ -22,7 +21,7 @@ namespace Alrora.Device.CustomCodeDeviceV2
     /// <summary>
     /// Interaction logic for WPFCustomCodeDeviceUI.xaml
     /// </summary>
-    public partial class WPFCustomCodeDeviceUI : UserControl, IDeviceInfoControls, IEmbeddedHelpFile
+    public partial class WPFCustomCodeDeviceUI : UserControl, IDeviceInfoControls, IDeviceContextMenuItems, IEmbeddedHelpFile
     {
         private readonly WPFCustomCodeDeviceViewModel _viewModel;
 
@@ -71,7 +70,7 @@ namespace Alrora.Device.CustomCodeDeviceV2
 
             }
 
-            vm.Config.BaseClassCode.CodeCompiled += new CodeCompiledEventArgs(CodeControl_CodeCompiled);
+            vm.Config.BaseClassCode.CodeCompiled += (sender, e) => CodeControl_CodeCompiled();
             this.Loaded += UserControl_Loaded;
             this.Unloaded += UserControl_Unloaded;
         }
@@ -171,6 +170,22 @@ namespace Alrora.Device.CustomCodeDeviceV2
                     }
                 }
                 return buttonBar;
+            }
+        }
+        #endregion
+
+        #region IDeviceContextMenuItems Members
+        /// <summary>
+        /// The device's own context menu entry: create a Visual Studio device from the code.
+        /// </summary>
+        public List<MenuItem> DeviceContextMenuItems
+        {
+            get
+            {
+                var items = new List<MenuItem>();
+                if (_viewModel != null)
+                    items.Add(new MenuItem { Header = "Create Visual Studio Device", Command = _viewModel.CreateVsDeviceCommand });
+                return items;
             }
         }
         #endregion

@@ -98,7 +98,7 @@ namespace Alrora.Device.CustomCodeDeviceV2
             _device = new CustomCodeDeviceV2
                 {
                     Configuration = _config,
-                    MessageChannel = new MessageChannelDevice(),
+                    MessageChannel = MessageChannelDevice.CreateTestMessageChannelDevice(),
                     RunFromUserInterface = true,
                     DeviceKey = deviceUIParams == null ? Guid.Empty : deviceUIParams.DeviceKey
                 };
@@ -112,7 +112,7 @@ namespace Alrora.Device.CustomCodeDeviceV2
             // throws here. Every log line is appended to DebugOutput, and RunTransform clears it
             // before each run.
             Logger logger = (Logger)_device.MessageChannel.Logger;
-            logger.Logging += delegate (object sender, LogEventArgs e)
+            logger.LoggingEvent += delegate (object sender, LogEventArgs e)
             {
                 // This handler can run on the transform thread, so the property change may be
                 // raised off the UI thread.
@@ -574,7 +574,7 @@ namespace Alrora.Device.CustomCodeDeviceV2
                         // appear in the compile errors. They are still shown as the output
                         // message.
                         if (!(exception is CustomCodeDeviceV2.CodeCompilationException))
-                            _device.MessageChannel.Logger.WarnFormat(5243, "Unexpected Exception {0}", exception.ToString());
+                            _device.Logger.WarnFormat(5243, "Unexpected Exception {0}", exception.ToString());
 
                         if (_deviceUIParams != null)
                             _deviceUIParams.ClientChannelDeviceContext.MessageContext.Message = exception;
@@ -700,7 +700,7 @@ namespace Alrora.Device.CustomCodeDeviceV2
             catch (Exception e)
             {
                 TransformHistory += string.Format("failed @ {0}.  ", e);
-                _device.MessageChannel.Logger.ErrorFormat(5244, "Unexpected Exception {0}", e.ToString());
+                _device.Logger.ErrorFormat(5244, "Unexpected Exception {0}", e.ToString());
                 if (_deviceUIParams != null)
                     _deviceUIParams.ClientChannelDeviceContext.MessageContext.Message = e;
             }
@@ -747,7 +747,7 @@ namespace Alrora.Device.CustomCodeDeviceV2
             catch (Exception e)
             {
                 TransformHistory += string.Format("failed @ {0}.  ", e);
-                _device.MessageChannel.Logger.ErrorFormat(5245, "Unexpected Exception {0}", e.ToString());
+                _device.Logger.ErrorFormat(5245, "Unexpected Exception {0}", e.ToString());
                 if (_deviceUIParams != null)
                     _deviceUIParams.ClientChannelDeviceContext.MessageContext.Message = e;
             }
@@ -777,7 +777,7 @@ namespace Alrora.Device.CustomCodeDeviceV2
                 _isTogglingLanguage = true;
                 // Cancelling flips the language back. The flag stops the language-change callback
                 // from reentering this method.
-                _config.BaseClassLanguage = language == Language.CSharp ? Language.VB : Language.CSharp;
+                _config.BaseClassLanguage = language == Language.CSharp ? Language.VisualBasic : Language.CSharp;
                 _isTogglingLanguage = false;
                 return;
             }

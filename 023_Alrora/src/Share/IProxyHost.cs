@@ -345,6 +345,12 @@ namespace Alrora.Share
         /// <param name="deviceKey">The device key.</param>
         SafeObservable<Plugin> GetPlugins(Guid deviceKey);
 
+        /// <summary>
+        /// Gets the device definitions (the device plugins) of the device's server.
+        /// </summary>
+        /// <param name="deviceKey">The device key.</param>
+        SafeObservable<DeviceDefinition> GetDeviceDefinitions(Guid deviceKey);
+
         #endregion
 
 

@@ -1,10 +1,9 @@
-namespace Alrora.Client
+namespace Alrora.Share
 {
     using System;
     using System.Collections.Generic;
     using System.IO;
     using System.Windows;
-    using Alrora.Share;
     using NuGet;
 
     /// <summary>

@@ -1,7 +1,7 @@
 using System.Windows;
 using Alrora.Core;
 
-namespace Alrora.Client
+namespace Alrora.Share
 {
     /// <summary>
     /// The package details of PackageCreator, confirmed with Create.
