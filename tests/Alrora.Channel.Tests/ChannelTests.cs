@@ -66,7 +66,10 @@ namespace Alrora.Channel.Tests
             try
             {
                 Assert.Equal(ChannelState.Running, engine.Status);
-                File.WriteAllText(Path.Combine(input, "adt.txt"), Adt);
+                // Written elsewhere and moved in whole, so the reader never sees the file half written.
+                var file = Path.Combine(NewFolder(), "adt.txt");
+                File.WriteAllText(file, Adt);
+                File.Move(file, Path.Combine(input, "adt.txt"));
                 for (var i = 0; i < 200 && !Directory.GetFiles(output).Any(); i++)
                     Thread.Sleep(100);
             }

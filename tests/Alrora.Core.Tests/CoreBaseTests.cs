@@ -3,6 +3,10 @@ using Alrora.Core;
 using Alrora.Core.HL7;
 using Xunit;
 
+// Under Mono, test classes loading the engine's types at the same time now and then crash the
+// runtime's class loader, so the classes run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Alrora.Core.Tests
 {
     public class CoreBaseTests
