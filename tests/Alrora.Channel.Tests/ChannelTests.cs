@@ -42,8 +42,10 @@ namespace Alrora.Channel.Tests
         /// <summary>File reader -> HL7 transform (PID-5.1 := 'SMITH') -> file writer (one message per file).</summary>
         private static MessageChannel CreateChannel(string input, string output)
         {
+            // FileAge 1: the reader's first scan then comes after the channel has marked it running
+            // (a scan before that would not schedule the next one).
             var channel = new Alrora.Share.Entity.Channel { ChannelKey = Guid.NewGuid(), Name = "ADT to file", ConfigurationVersion = 1 };
-            AddDevice(channel, typeof(MessageReaderDevice), new MessageReaderConfiguration { SourcePath = input, FileAge = 0, PollingInterval = 1, ReaderType = ReaderTypes.File_Reader });
+            AddDevice(channel, typeof(MessageReaderDevice), new MessageReaderConfiguration { SourcePath = input, FileAge = 1, PollingInterval = 1, ReaderType = ReaderTypes.File_Reader });
             var transform = new HL7TransformDeviceConfiguration();
             transform.HL7Transformers.Add(new HL7Transformer { Index = 0, Path = new HL7Path("PID-5.1"), TransformType = TransformType.Expression, TransformString = "'SMITH'" });
             AddDevice(channel, typeof(HL7TransformDevice), transform);
@@ -66,10 +68,7 @@ namespace Alrora.Channel.Tests
             try
             {
                 Assert.Equal(ChannelState.Running, engine.Status);
-                // Written elsewhere and moved in whole, so the reader never sees the file half written.
-                var file = Path.Combine(NewFolder(), "adt.txt");
-                File.WriteAllText(file, Adt);
-                File.Move(file, Path.Combine(input, "adt.txt"));
+                File.WriteAllText(Path.Combine(input, "adt.txt"), Adt);
                 for (var i = 0; i < 200 && !Directory.GetFiles(output).Any(); i++)
                     Thread.Sleep(100);
             }
