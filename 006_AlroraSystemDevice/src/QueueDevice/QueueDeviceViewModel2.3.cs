@@ -306,12 +306,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
         public System.Windows.Input.ICommand ExportSelectedToHl7SpyCommand
         {
-            get => hn ?? (hn = new Alrora.Core.RelayCommand(ld, parameter =>
-                                                                   {
-                                                                       if (parameter == null) return false;
-                                                                       if (!(parameter is System.Collections.IList)) return false;
-                                                                       return true;
-                                                                   }));
+            get => hn ?? (hn = new Alrora.Core.RelayCommand(ld, CanOpenInHL7Spy));
         }
 
         private void ExportSelectedToFile(object e)
@@ -329,12 +324,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
         public System.Windows.Input.ICommand ExportSelectedToFileCommand
         {
-            get => ho ?? (ho = new Alrora.Core.RelayCommand(ExportSelectedToFile, parameter =>
-                                                                   {
-                                                                       if (parameter == null) return false;
-                                                                       if (!(parameter is System.Collections.IList)) return false;
-                                                                       return true;
-                                                                   }));
+            get => ho ?? (ho = new Alrora.Core.RelayCommand(ExportSelectedToFile, CanExportSelectedMessages));
         }
 
         private async void ExportSelectedMessages(string fileName, bool openInViewer, bool option)
@@ -362,12 +352,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
         public System.Windows.Input.ICommand ExportQueryToFileCommand
         {
-            get => hp ?? (hp = new Alrora.Core.RelayCommand(ExportQueryToFile, parameter =>
-                                                                   {
-                                                                       if (parameter == null) return false;
-                                                                       if (!(parameter is System.Collections.IList)) return false;
-                                                                       return true;
-                                                                   }));
+            get => hp ?? (hp = new Alrora.Core.RelayCommand(ExportQueryToFile, CanExport));
         }
 
         private void ExportQueryToFile(object e)
@@ -380,12 +365,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
         public System.Windows.Input.ICommand ExportQueryToHl7SpyCommand
         {
-            get => hq ?? (hq = new Alrora.Core.RelayCommand(le, parameter =>
-                                                                   {
-                                                                       if (parameter == null) return false;
-                                                                       if (!(parameter is System.Collections.IList)) return false;
-                                                                       return true;
-                                                                   }));
+            get => hq ?? (hq = new Alrora.Core.RelayCommand(le, CanSendToHL7Spy));
         }
 
         private void ExportQueryMessages(string fileName, bool openInViewer, bool option)
