@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Threading;
 using Alrora;
 using Alrora.Share;
 using NLog;
@@ -48,6 +50,50 @@ namespace Alrora.Service.Tests
             Alrora.WcfService.ChannelManager.StartExecutionGroup(System.Guid.NewGuid(), group);
 
             Assert.Contains(memory.Logs, l => l.StartsWith("Error|") && l.Contains("Mutex does not exist") && l.Contains(group.ToString()));
+        }
+
+        [Fact]
+        public void AStartedWorkerTriesToRegisterWithTheProcessManagerOnItsHeartbeat()
+        {
+            var memory = new MemoryTarget { Layout = "${level}|${message}" };
+            var configuration = new LoggingConfiguration();
+            configuration.AddRuleForAllLevels(memory);
+            LogManager.Configuration = configuration;
+            var manager = new Alrora.WcfService.ChannelManager(System.Guid.NewGuid(), System.Guid.NewGuid());
+
+            manager.Start();
+            try
+            {
+                // The first beat finds no process manager and reconnects to the server's pipe to register; no server is
+                // listening here, so the attempt faults and the timer is re-armed.
+                Assert.True(SpinWait.SpinUntil(() => Logs(memory).Any(l => l.StartsWith("Warn|HeartBeatRestart Faulted")), 30000));
+                Assert.Contains(Logs(memory), l => l.StartsWith("Warn|HeartBeat Faulted"));
+            }
+            finally
+            {
+                manager.Stop();
+            }
+        }
+
+        [Fact]
+        public void TheInstallersScanFindsTheDevicePluginsAndFailsWithoutTheDatabase()
+        {
+            var memory = new MemoryTarget { Layout = "${level}|${message}" };
+            var configuration = new LoggingConfiguration();
+            configuration.AddRuleForAllLevels(memory);
+            LogManager.Configuration = configuration;
+
+            // As the install wizard's "Scan Alrora Devices" task starts it; this folder holds the Alrora assemblies.
+            Assert.NotEqual(0, Program.Main(new[] { "-scan", "-debuggerbreak" }));
+
+            Assert.Contains(memory.Logs, l => l.StartsWith("Info|Scan found") && l.Contains("Alrora.SystemDevice.SystemSettings.SystemDevice"));
+            Assert.Contains(memory.Logs, l => l.StartsWith("Error|Scan of the device assemblies failed"));
+        }
+
+        // A copy without enumerating: the heartbeat and the channel refresh log from other threads meanwhile.
+        private static string[] Logs(MemoryTarget memory)
+        {
+            return memory.Logs.ToArray().Where(l => l != null).ToArray();
         }
     }
 }

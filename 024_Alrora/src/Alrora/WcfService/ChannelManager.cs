@@ -75,7 +75,7 @@ namespace Alrora.WcfService
             // scheduler as current, not the priority scheduler.
             factory = new TaskFactory(CancellationToken.None, TaskCreationOptions.HideScheduler, TaskContinuationOptions.None, scheduler);
             AssemblyResolver.ExecutionGroupKey = executionGroupKey;
-            // Created without a due time; it only fires after a Change call.
+            // Created without a due time; Start arms it and each callback re-arms it.
             _heartBeat = new Timer(HeartBeat);
         }
 
@@ -86,6 +86,8 @@ namespace Alrora.WcfService
             // Task.Run lets Start return at once; RefreshChannels reads the database synchronously
             // before its first await.
             Task.Run(async () => await RefreshChannels());
+            // The first beat registers this worker with the server's process manager at once.
+            _heartBeat.Change(0, -1);
         }
 
         public void Stop()
