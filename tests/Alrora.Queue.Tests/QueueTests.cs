@@ -10,6 +10,8 @@ using Alrora.Queue;
 using Alrora.Queue.Entity;
 using Alrora.Share;
 using Alrora.Share.Entity;
+using NLog.Config;
+using NLog.Targets;
 using Xunit;
 
 namespace Alrora.Queue.Tests
@@ -105,6 +107,30 @@ namespace Alrora.Queue.Tests
             Assert.DoesNotContain(-1, order);
             Assert.Equal(order.OrderBy(i => i), order);
             Assert.Contains("Migration of AlroraQueueTest failed", log);
+        }
+
+        [Fact]
+        public void QueueRepositoriesAreMigratedWhenCreatedOrUpdatedOtherTypesOnlyGetTheUserGrant()
+        {
+            var memory = new MemoryTarget { Layout = "${level}|${message}" };
+            var configuration = new LoggingConfiguration();
+            configuration.AddRuleForAllLevels(memory);
+            NLog.LogManager.Configuration = configuration;
+            var account = new DatabaseAccountInfo { Account = "alrora" };
+
+            // The install wizard's default queue and the client's Add Repository pass RepositoryType.Queue; with its file
+            // folder given the migrator does not ask the server for its default one first.
+            var queue = new Repository { RepositoryKey = Guid.NewGuid(), RepositoryType = RepositoryType.Queue, DataSource = "127.0.0.1,1", Catalog = "AlroraQueueTest", DataFilePath = Path.GetTempPath() };
+            Assert.ThrowsAny<SqlException>(() => RepositoryProxyFactory.Instance.CreateOrUpdateDatabase(queue, AbsentServer, account));
+            var error = Assert.Single(memory.Logs, l => l.StartsWith("Error|Migration of queue database AlroraQueueTest on 127.0.0.1,1 failed"));
+            Assert.Contains(@"Found up\0001_CreateTables.sql", error);
+            Assert.Contains(@"Found sprocs\QueueMessage.sql", error);
+
+            memory.Logs.Clear();
+            var external = new Repository { RepositoryKey = Guid.NewGuid(), RepositoryType = RepositoryType.External, DataSource = "127.0.0.1,1", Catalog = "AlroraExternalTest" };
+            RepositoryProxyFactory.Instance.CreateOrUpdateDatabase(external, AbsentServer, account);
+            Assert.DoesNotContain(memory.Logs, l => l.Contains("Migration of queue database"));
+            Assert.Contains(memory.Logs, l => l.StartsWith("Error|Error assigning user alrora to database AlroraExternalTest"));
         }
 
         [Fact]

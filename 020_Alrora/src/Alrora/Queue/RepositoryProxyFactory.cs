@@ -52,7 +52,7 @@ namespace Alrora.Queue
         }
 
         /// <summary>
-        /// Only SqlLocalDb repositories get a migration, and a migration error stops the method.
+        /// Queue and SqlLocalDb repositories get a migration, and a migration error stops the method.
         /// The user grant runs for every repository type.
         /// </summary>
         public void CreateOrUpdateDatabase(Repository repository, string elevatedCredentials, DatabaseAccountInfo account)
@@ -65,7 +65,7 @@ namespace Alrora.Queue
 
             var proxy = new RepositoryProxy(repository, elevatedCredentials);
 
-            if (repository.RepositoryType == RepositoryType.SqlLocalDb)
+            if (repository.RepositoryType == RepositoryType.Queue || repository.RepositoryType == RepositoryType.SqlLocalDb)
             {
                 proxy.PerformMigration(true);
             }
