@@ -70,7 +70,7 @@ internal sealed class AppServerHost
     public AppServerHost()
     {
         this.alroraDefaultPath = System.Reflection.Assembly.GetEntryAssembly().Location;
-        this.alroraDebugPath = this.alroraDefaultPath.Replace(@"\Alrora.Service.exe", @"\Alrora.Worker.exe");
+        this.alroraDebugPath = this.alroraDefaultPath.Replace(@"\Alrora.exe", @"\Alrora.Worker.exe");
         this.applicationLock.ConnectionString = AlroraContext.DefaultProviderConnectionString;
     }
 
@@ -248,7 +248,7 @@ internal sealed class AppServerHost
             {
                 if (String.IsNullOrEmpty(ChannelMethods.Instance.EnterpriseSettings.GlobalDatabaseUserAccount.ConnectionString))
                 {
-                    Logger.Fatal(5475, "Alrora.Service start failed - cannot connect to the database/server specified in Alrora.Service.exe.config.");
+                    Logger.Fatal(5475, "Alrora.Service start failed - cannot connect to the database/server specified in Alrora.exe.config.");
                     // Without a database connection string the service cannot operate, so the
                     // whole process exits.
                     Environment.Exit(0);
@@ -256,7 +256,7 @@ internal sealed class AppServerHost
             }
             catch (Exception e)
             {
-                Logger.ErrorFormat(5476, "Encountered an unknown error while querying the server specified in the Alrora.Service.exe.config: {0}", e.GetExceptionChain());
+                Logger.ErrorFormat(5476, "Encountered an unknown error while querying the server specified in the Alrora.exe.config: {0}", e.GetExceptionChain());
             }
 
             int heartBeatCount = 0;

@@ -32,6 +32,18 @@ namespace Alrora.Service.Tests
         }
 
         [Fact]
+        public void TheInstallersScanArgumentsSelectTheScanUnderEitherName()
+        {
+            var options = new AlroraOptions(new[] { "-scan", "-debuggerbreak" });
+            Assert.True(options.ScanAlroraAssemblies);
+            Assert.True(options.DebuggerBreak);
+            Assert.Null(options.ExecutionGroup);
+
+            Assert.True(new AlroraOptions(new[] { "-scanassemblies" }).ScanAlroraAssemblies);
+            Assert.False(new AlroraOptions(new[] { "-console" }).ScanAlroraAssemblies);
+        }
+
+        [Fact]
         public void ABareArgumentThatIsNoGuidLeavesNoExecutionGroup()
         {
             var options = new AlroraOptions(new[] { "not-a-guid" });

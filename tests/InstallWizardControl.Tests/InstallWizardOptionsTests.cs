@@ -1,6 +1,8 @@
 using System;
+using System.IO;
 using Alrora.InstallWizard;
 using Alrora.Share;
+using InstallWizardControl.ViewModels;
 using Xunit;
 
 namespace InstallWizardControl.Tests
@@ -59,6 +61,13 @@ namespace InstallWizardControl.Tests
             var ex = Record.Exception(() => ServiceInstaller.Install("AlroraV14", "AlroraV14", "Alrora Channel Service", false, "/nonexistent/Alrora.exe", "NT AUTHORITY\\SYSTEM", null));
 
             Assert.True(ex is DllNotFoundException || ex is System.ComponentModel.Win32Exception, ex?.ToString());
+        }
+
+        // The service install and "Scan Alrora Devices" tasks run this file of the installation folder.
+        [Fact]
+        public void The_service_and_scan_tasks_name_the_server_program_the_build_makes()
+        {
+            Assert.Equal(InstallTasksVM.ServerExe, Path.GetFileName(typeof(Alrora.Program).Assembly.Location));
         }
     }
 }

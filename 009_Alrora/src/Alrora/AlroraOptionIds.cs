@@ -30,8 +30,12 @@ namespace Alrora
         public const string AddOrUpdateChannels = "addorupdatechannels=";
         public const string AddOrUpdateChannelsDescription = "Installs or updates the channels in the given channel file (repeatable).";
 
-        public const string ScanAlroraAssemblies = "scanassemblies";
-        public const string ScanAlroraAssembliesDescription = "Scans the Alrora assemblies.";
+        /// <summary>The install wizard's device scan runs "Alrora.exe -scan [-debuggerbreak]" and reads its exit code.</summary>
+        public const string ScanAlroraAssemblies = "scan|scanassemblies";
+        public const string ScanAlroraAssembliesDescription = "Registers the device plug-ins of the Alrora assemblies in the program folder, then exits (0 on success).";
+
+        public const string DebuggerBreak = "debuggerbreak";
+        public const string DebuggerBreakDescription = "Breaks into the debugger when the program starts.";
 
         /// <summary>The default handler: every bare argument; a GUID names the execution group this worker runs.</summary>
         public const string ExecutionGroup = "<>";
@@ -40,7 +44,7 @@ namespace Alrora
         /// <summary>Options whose prototype contains this marker are parsed but not listed in the help.</summary>
         public const string Hide = "<>";
 
-        public const string HelpUsage = "Usage: Alrora.Service.exe [options]";
+        public const string HelpUsage = "Usage: Alrora.exe [options]";
         public const string HelpHeader = "Options:";
         public const string HelpSeperator = "--------";
         public const string HelpFieldDelimeter = "\t";

@@ -57,6 +57,8 @@ namespace Alrora
 
                 .Add(AlroraOptionIds.ScanAlroraAssemblies, AlroraOptionIds.ScanAlroraAssembliesDescription, v => { ScanAlroraAssemblies = v != null; })
 
+                .Add(AlroraOptionIds.DebuggerBreak, AlroraOptionIds.DebuggerBreakDescription, v => { DebuggerBreak = v != null; })
+
                 .Add(AlroraOptionIds.ExecutionGroup, AlroraOptionIds.ExecutionGroupDescription, v => { Guid newGuid; if (Guid.TryParse(v, out newGuid)) ExecutionGroup = newGuid; });
                 
                 // Parsing runs the handlers above in argument order; arguments that match no

@@ -33,6 +33,9 @@ namespace InstallWizardControl.ViewModels
     {
         private static readonly ILogger Logger = LogManager.GetLogger("InstallTasksVM");
 
+        /// <summary>The server program in the installation folder: the service installed and the device scan run.</summary>
+        public const string ServerExe = "Alrora.exe";
+
         private bool m_IsInstalling;
 
         private InstallTasksUI m_InstallTasksUI;
@@ -323,7 +326,7 @@ namespace InstallWizardControl.ViewModels
                 CanContinueIfErrored = Configuration.ContinueOnTaskError && !BaseVm.IsSilentInstall,
                 TaskMethod = (config, baseTask) =>
                 {
-                    string serviceExe = Path.Combine(BaseVm.InstallationFolder, "Alrora.exe");
+                    string serviceExe = Path.Combine(BaseVm.InstallationFolder, ServerExe);
                     ServiceInstaller.Install(
                         "AlroraV14",
                         "AlroraV14",
@@ -526,7 +529,7 @@ namespace InstallWizardControl.ViewModels
                 {
                     ProcessStartInfo psi = new ProcessStartInfo
                     {
-                        FileName = Path.Combine(BaseVm.InstallationFolder, "Alrora.exe"),
+                        FileName = Path.Combine(BaseVm.InstallationFolder, ServerExe),
                         Arguments = BaseVm.InstallWizardOptions.DebuggerBreak ? "-scan -debuggerbreak" : "-scan",
                         WindowStyle = ProcessWindowStyle.Hidden
                     };

@@ -1,10 +1,13 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.ServiceProcess;
 using System.Threading;
 using Alrora.Core;
 using Alrora.DataLayer;
 using Alrora.License;
 using Alrora.Share;
+using Alrora.Share.Entity;
 using Alrora.Share.Logger;
 using Alrora.WcfService;
 using Alrora.WcfService.DistributedService.Server;
@@ -130,6 +133,36 @@ namespace Alrora
             Initializer.RegisterSingle<IAppDomainProvider>(new AlroraAppDomainProvider());
             Initializer.RegisterSingle<Alrora.Core.IDeviceStatusProvider>(new DeviceStatusProvider());
             Initializer.RegisterSingle<IEntityProvider>(new ServerEntityProvider());
+        }
+
+        /// <summary>
+        /// -scan: scans the Alrora assemblies of the program folder and registers their device plug-ins through the
+        /// data layer as the product's own plug-ins (one row per class, updated on each scan); 0 when all are registered.
+        /// </summary>
+        public static int ScanAssemblies()
+        {
+            InitializeDomain(false);
+            var folder = AppDomain.CurrentDomain.BaseDirectory;
+            try
+            {
+                var result = PluginScanner.GetPlugins(Directory.GetFiles(folder, "Alrora*.dll").ToList(), false, false, false, true);
+                result.Errors.ForEach(e => Logger.DebugFormat("Scan: {0}", e));
+                if (result.Definitions.Count == 0)
+                    throw new Exception(string.Format("No device plug-ins found in {0} ({1} errors).", folder, result.Errors.Count));
+                Logger.InfoFormat("Scan found {0} device plug-ins in {1}: {2}", result.Definitions.Count, folder, result.Definitions.Select(d => d.PluginClassName).Stringify(", "));
+                foreach (var plugin in result.Definitions)
+                {
+                    plugin.PluginType |= EPluginType.AlroraPlugin;
+                    PluginMethods.Instance.GetOrCreatePlugin(plugin);
+                }
+                Logger.InfoFormat("{0} device plug-ins registered.", result.Definitions.Count);
+                return 0;
+            }
+            catch (Exception e)
+            {
+                Logger.ErrorFormat(5816, "Scan of the device assemblies failed: {0}", e.GetExceptionChain(false));
+                return 1;
+            }
         }
 
         /// <summary>The install options of the command line; they need the channel service registered.</summary>
