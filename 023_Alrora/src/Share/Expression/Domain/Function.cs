@@ -14,50 +14,26 @@ namespace Alrora.Share.Expression.Domain
 
 		static Function()
 		{
-			// Names match case-insensitively under the invariant culture, so "startswith" resolves
-			// to StartsWith. Add throws on a duplicate, and that includes names differing only in
-			// case, which would fail type initialisation.
+			// Names match case-insensitively under the invariant culture, so "len" resolves to
+			// LEN. Add throws on a duplicate, and that includes names differing only in case,
+			// which would fail type initialisation. These are the functions EvaluationVisitor
+			// evaluates, with the argument counts it reads.
 			Dictionary<string, ArityRange> functions = new Dictionary<string, ArityRange>(StringComparer.InvariantCultureIgnoreCase);
-			functions.Add("StartsWith", new ArityRange(1, 1));
-			functions.Add("EndsWith", new ArityRange(1, 1));
-			functions.Add("Left", new ArityRange(1, 1));
-			functions.Add("Right", new ArityRange(1, 1));
-			functions.Add("ToInt", new ArityRange(1, 1));
-			functions.Add("ToLower", new ArityRange(1, 1));
-			functions.Add("ToString", new ArityRange(1, 1));
-			functions.Add("ToUpper", new ArityRange(1, 1));
-			functions.Add("Insert", new ArityRange(2, 2));
-			functions.Add("Replace", new ArityRange(2, 2));
-			functions.Add("Substring", new ArityRange(1, 1));
-			functions.Add("Concat", new ArityRange(2, 2));
-			functions.Add("IndexOf", new ArityRange(2, 2));
-			functions.Add("Now", new ArityRange(1, 1));
-			functions.Add("Today", new ArityRange(1, 1));
-			functions.Add("AddDays", new ArityRange(1, 1));
-			functions.Add("AddMonths", new ArityRange(1, 1));
-			functions.Add("AddYears", new ArityRange(2, 2));
-			functions.Add("Day", new ArityRange(2, 2));
-			functions.Add("DayOfWeek", new ArityRange(3, 3));
-			functions.Add("DayOfYear", new ArityRange(1, 2));
-			functions.Add("Hour", new ArityRange(1, 2));
-			functions.Add("Minute", new ArityRange(1, 2));
-			functions.Add("Month", new ArityRange(1, 1));
-			functions.Add("ChangeTimeZone", new ArityRange(2, 2));
-			functions.Add("Randomize", new ArityRange(2, 2));
-			functions.Add("Round", new ArityRange(2, 2));
-			functions.Add("ValueAndUnit", new ArityRange(3, 3));
-			functions.Add("Set", new ArityRange(3, 3));
-			functions.Add("Get", new ArityRange(3, 3));
+			foreach (var name in new[] { "ABS", "ACOS", "ASIN", "ATAN", "CEILING", "COS", "EXP", "FLOOR", "LOG10", "SIGN", "SIN", "SQRT", "TAN", "LEN", "GETBYNAME", "HL7ESCAPE", "HL7UNESCAPE" })
+				functions.Add(name, new ArityRange(1, 1));
+			foreach (var name in new[] { "IEEEREMAINDER", "LOG", "POW", "ROUND", "MAX", "MIN", "INDEXOF", "AFTER", "BEFORE", "KEEP" })
+				functions.Add(name, new ArityRange(2, 2));
+			foreach (var name in new[] { "IIF", "SPLIT", "SUBSTR", "REPLACE" })
+				functions.Add(name, new ArityRange(3, 3));
+			functions.Add("TRIM", new ArityRange(1, 2));
+			functions.Add("LTRIM", new ArityRange(1, 2));
+			functions.Add("RTRIM", new ArityRange(1, 2));
+			functions.Add("NOW", new ArityRange(0, 1));
 			// int.MaxValue as the maximum means there is no upper limit.
-			functions.Add("Clear", new ArityRange(2, int.MaxValue));
-			functions.Add("SetString", new ArityRange(1, int.MaxValue));
-			functions.Add("SetInt", new ArityRange(2, 2));
-			functions.Add("SetLong", new ArityRange(0, 1));
-			functions.Add("GetString", new ArityRange(1, int.MaxValue));
-			functions.Add("GetInt", new ArityRange(1, 1));
-			functions.Add("GetLong", new ArityRange(1, 1));
-			functions.Add("Concat2", new ArityRange(1, 1));
-			functions.Add("Concat3", new ArityRange(2, int.MaxValue));
+			functions.Add("REMOVE", new ArityRange(2, int.MaxValue));
+			functions.Add("COALESCE", new ArityRange(1, int.MaxValue));
+			functions.Add("SETMSH", new ArityRange(1, int.MaxValue));
+			functions.Add("EXISTS", new ArityRange(2, int.MaxValue));
 			Functions = functions;
 		}
 		
@@ -76,8 +52,8 @@ namespace Alrora.Share.Expression.Domain
 			// A null expressions array throws NullReferenceException here.
 			if (expressions.Length < functionDefinition.MinArgs || expressions.Length > functionDefinition.MaxArgs)
 			{
-				// The message depends on the range. Clear with 1 argument gives "requires at least
-				// 2 parameter". DayOfYear with 3 gives "between 1 and 2".
+				// The message depends on the range. REMOVE with 1 argument gives "requires at least
+				// 2 parameter". TRIM with 3 gives "between 1 and 2".
 				if(functionDefinition.MaxArgs == int.MaxValue)
 				{
 					throw new ArgumentException(string.Format("Function {0} requires at least {1} parameter.", identifier, functionDefinition.MinArgs));

@@ -22,14 +22,12 @@ namespace Alrora.Share.Expression.Domain
 			}
 			else if(this.Type == StringCompareExpressionType.Like)
 			{
-				this.pattern = Regex.Escape(pattern);
-				this.pattern = this.pattern.Replace("%5C_", "%%%5C_%%%").Replace("%5C%25", "_");
-				this.pattern = this.pattern.Replace("%5C%25", "%").Replace("%%%5C_%%%", "%5C%25").Replace("%%%5C_%%%", ".");
-				// Only a rewritten Like pattern gets a regex. An unchanged one, like every other
-				// type, falls back to substring search.
-				if (this.pattern != pattern)//there were wildcards as % or _
+				// Only a Like pattern with wildcards gets a regex, matching the whole value: % stands
+				// for any run of characters and _ for one. One without, like every other type,
+				// falls back to substring search.
+				if (pattern.IndexOfAny(new[] { '%', '_' }) >= 0)//there were wildcards as % or _
 				{
-					this.regex = new Regex(this.pattern, RegexOptions.IgnoreCase);
+					this.regex = new Regex("^" + Regex.Escape(pattern).Replace("%", ".*").Replace("_", ".") + "$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 				}
 			}
 		}
