@@ -50,7 +50,7 @@ namespace Alrora.Share
 
             // TryAdd keeps an earlier entry, so a type registered before with a factory keeps that
             // factory for deserializing.
-            _requestFactoryCache.TryAdd(type.FullName, new MessageFactoryAndType(type, null));
+            _requestFactoryCache.TryAdd(type.FullName, value);
 
             // A factory type name maps to the message type, so a name recorded by Serialize
             // (FactoryType) can be passed back to Deserialize.
