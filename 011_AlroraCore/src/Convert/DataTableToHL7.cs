@@ -106,7 +106,7 @@ namespace Alrora.Core.Convert {
                     // only row 7 writes "1" here, while convertFunc still receives 7.
                     seg[1] = (++convertedRows).ToString();
                     for (int j = 0; j < dataRow.ItemArray.Length; j++) {                        
-                        seg[j + 3] = Val(dataRow, j);
+                        seg[j + 3] = msg.EncodingCharacters.EscapeValue(Val(dataRow, j));
                         if (convertFunc != null) {
                             // This runs once per column with the same row and table index every
                             // time. A non-null result therefore overwrites every column field of

@@ -752,7 +752,7 @@ namespace Alrora.Core.HL7
                 }
 
                 // Decode the response string
-                ack = Framing.Encoding.GetString(buffer.Array, startOffset, endOffset);
+                ack = Framing.Encoding.GetString(buffer.Array, startOffset, endOffset - startOffset);
                 // Leaves the loop only once both frame markers are found; the decoded ACK is then
                 // published through LastAck and AckReceived.
                 break;

@@ -210,7 +210,7 @@ namespace Alrora.Core.HL7
             var msa = segments.Segments.Append(new MSA());
             msa[1] = msa1Code;
             msa[2] = msh[10];
-            msa[3] = ackMessage;
+            msa[3] = message.EncodingCharacters.EscapeValue(ackMessage);
             msa[4] = "";
 
             return nakMessage;

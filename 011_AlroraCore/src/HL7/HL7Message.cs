@@ -536,7 +536,8 @@ namespace Alrora.Core.HL7
 				// Looked up with create set to false so a read never adds a field to the message.
 				HL7Field field = segment.GetOrCreate(path.Field, create: false);
 
-				if (field == null)
+				// A repeat past the field's last one is not found either.
+				if (field == null || path.Repeat > field.Repeats.Count)
 				{
 					return SeekResult.NotFound;
 				}
