@@ -96,11 +96,11 @@ namespace Alrora.Core
         }
 
         /// <summary>
-        /// Nothing to warn about: the device is exported.
+        /// Nothing to strip or warn about: the configuration is exported as it is.
         /// </summary>
         public override string OnBeforeExport(string configuration, StringBuilder warnings)
         {
-            return null;
+            return configuration;
         }
     }
 }

@@ -91,9 +91,8 @@ namespace Alrora.Device.InboundHL7Device
 				return Share.Serialization.Serialize(deviceConfig, false);	
 			}
 
-			// With nothing to strip, the factory's current configuration is returned rather than
-			// the string passed in.
-			return GetConfiguration();
+			// With nothing to strip, the configuration is exported as passed in.
+			return configuration;
 		}
 
 		public override ObservableCollection<FrameworkElement> DeviceOverlays

@@ -17,7 +17,7 @@ namespace Alrora.Share
     /// Writes channels into zip archives and reads them back. Each channel gets a folder holding a
     /// channel JSON file and one configuration entry per device. Next to it sit folders for each
     /// device's attachments and assemblies, and folders for plugin assemblies. Import matches these
-    /// entries by the same sequence-and-class-name naming that export uses, so changes to either
+    /// entries by the same sequence-and-display-name naming that export uses, so changes to either
     /// side must keep the names in step.
     /// </summary>
     public static class ImportExport
@@ -685,6 +685,7 @@ namespace Alrora.Share
                     Device d = new Device
                     {
                         DeviceKey = sd.DeviceKey,
+                        Name = sd.DeviceDisplayName,
                         Sequence = sd.Sequence,
                         ChannelKey = channel.ChannelKey,
                         Channel = channel,
@@ -1097,15 +1098,16 @@ namespace Alrora.Share
                     zipFile.Password = password;
                 }
 
-                // Files are matched by substring: the path must contain "<channel
-                // name>-<three-digit sequence>" and the plugin class name. That is the folder
-                // layout written at export, where sequence 2 of channel "Line" gives "Line-002".
-                IEnumerable<ZipEntry> attachmentEntries = zipFile.Entries.Where(a => (!a.IsDirectory) && a.FileName.Contains($@"{channel.Name}-{device.Sequence.ToString(CultureInfo.InvariantCulture).PadLeft(3, '0')}") && a.FileName.Contains($@"{device.Plugin.PluginClassName}"));
+                // Files are matched by substring: the path must contain the channel name and
+                // "-<device file name>/". That is the folder layout written at export, where
+                // device 2 "ADT" of channel "Line" gives "000_Line-002 ADT.device/".
+                IEnumerable<ZipEntry> attachmentEntries = zipFile.Entries.Where(a => (!a.IsDirectory) && a.FileName.Contains(channel.Name) && a.FileName.Contains($@"-{new ExportedDevice { Sequence = device.Sequence, DeviceDisplayName = device.DeviceDisplayName }.FileName}/"));
                 foreach (ZipEntry entry in attachmentEntries)
                 {
                     using (MemoryStream ms = new MemoryStream())
                     {
                         entry.Extract(ms);
+                        ms.Position = 0;
                         Attachment attachment = new Attachment();
                         // The hash key of the attachment is derived from its content. It decides
                         // below whether the server already has this attachment.
@@ -1152,10 +1154,12 @@ namespace Alrora.Share
                     zipFile.Password = password;
                 }
 
+                // Device assemblies share their folder with the device's attachments, so only the
+                // DLLs in it are read as assemblies.
                 IEnumerable<ZipEntry> assemblyEntries =
-                    zipFile.Entries.Where(a => (!a.IsDirectory) &&
-                        a.FileName.Contains($@"{channel.Name}-{device.Sequence.ToString(CultureInfo.InvariantCulture).PadLeft(3, '0')}") &&
-                        a.FileName.Contains($@"{device.Plugin.PluginClassName}"));
+                    zipFile.Entries.Where(a => (!a.IsDirectory) && a.FileName.EndsWith(@".dll", StringComparison.OrdinalIgnoreCase) &&
+                        a.FileName.Contains(channel.Name) &&
+                        a.FileName.Contains($@"-{new ExportedDevice { Sequence = device.Sequence, DeviceDisplayName = device.DeviceDisplayName }.FileName}/"));
 
                 foreach (ZipEntry entry in assemblyEntries)
                 {
