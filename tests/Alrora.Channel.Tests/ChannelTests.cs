@@ -1,14 +1,20 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Text;
 using System.Threading;
 using Alrora.Core;
 using Alrora.Core.HL7;
 using Alrora.Device.FileWriter;
 using Alrora.Device.HL7TransformDevice;
+using Alrora.Device.InboundHL7Device;
 using Alrora.Device.MessageReader;
 using Alrora.Share;
 using Alrora.Share.Entity;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Alrora.Channel.Tests
@@ -105,6 +111,74 @@ namespace Alrora.Channel.Tests
 
             Assert.Equal(QueueType.Error, context.QueueType);
             Assert.Empty(Directory.GetFiles(output));
+        }
+
+        /// <summary>
+        /// The server's attachment store (SQL Server, not here): keeps the attachments an import
+        /// uploads; any other call is an error.
+        /// </summary>
+        private class AttachmentServer : RealProxy
+        {
+            public readonly List<Attachment> Attachments = new List<Attachment>();
+
+            public AttachmentServer() : base(typeof(IChannelService)) { }
+
+            public override System.Runtime.Remoting.Messaging.IMessage Invoke(System.Runtime.Remoting.Messaging.IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                object result = null;
+                if (call.MethodName == "HasAttachment")
+                    result = Attachments.Any(a => a.AttachmentHashKey == (Guid)call.Args[0]);
+                else if (call.MethodName == "SaveAttachment")
+                    Attachments.Add((Attachment)call.Args[0]);
+                else
+                    return new ReturnMessage(new NotSupportedException(call.MethodName), call);
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        [Fact]
+        public void ChannelWithConfiguredDevicesAndAnAttachmentIsExportedAndImportedBack()
+        {
+            var channel = new Alrora.Share.Entity.Channel { ChannelKey = Guid.NewGuid(), Name = "ADT export", ConfigurationVersion = 1 };
+            AddDevice(channel, typeof(InboundHL7Device), new InboundHL7DeviceConfiguration { ListeningPorts = new List<int> { 12001 }, AcceptedHostList = "127.0.0.1" });
+            var transform = new HL7TransformDeviceConfiguration();
+            transform.HL7Transformers.Add(new HL7Transformer { Index = 0, Path = new HL7Path("PID-5.1"), TransformType = TransformType.Expression, TransformString = "'SMITH'" });
+            AddDevice(channel, typeof(HL7TransformDevice), transform);
+            var table = new Attachment();
+            table.SetFromStream("sex.csv", new MemoryStream(Encoding.UTF8.GetBytes("M,Male\nF,Female\n")));
+            channel.Devices[1].Attachments.Add(table);
+            var file = Path.Combine(NewFolder(), "ADT export.eldetor");
+            string exportErrors;
+            using (var zip = new Ionic.Zip.ZipFile())
+            {
+                exportErrors = ImportExport.ExportChannelToFile(null, channel, zip, null, 0).Result;
+                zip.Save(file);
+            }
+
+            // Read back as the import does: the channel file, then each device's attachments uploaded to the server.
+            var errors = new StringBuilder();
+            var imported = Assert.Single(ImportExport.ParseZipFile(ref errors, file, null, channel.Devices.Select(d => d.Plugin).ToList()));
+            var server = new AttachmentServer();
+            var attachments = imported.Devices.Select(d => ImportExport.ImportDeviceAttachments(imported, d, file, null, (IChannelService)server.GetTransparentProxy()).Result).ToList();
+
+            Assert.Equal(channel.Devices.Select(d => d.DeviceKey), imported.Devices.Select(d => d.DeviceKey));
+            for (var i = 0; i < 2; i++)
+            {
+                Assert.Equal(channel.Devices[i].Name, imported.Devices[i].Name);
+                // The configuration goes out through the device's configuration factory. Where WPF is
+                // absent (Mono) no factory loads: the export then names the device and writes none.
+                if (exportErrors.Contains(channel.Devices[i].Name))
+                    Assert.Null(imported.Devices[i].Configuration);
+                else
+                    Assert.True(JToken.DeepEquals(JToken.Parse(channel.Devices[i].Configuration), JToken.Parse(imported.Devices[i].Configuration)), imported.Devices[i].Configuration);
+            }
+            Assert.Empty(attachments[0]);
+            var attachment = Assert.Single(attachments[1]);
+            Assert.Same(attachment, Assert.Single(server.Attachments));
+            Assert.Equal("sex.csv", attachment.Name);
+            Assert.Equal(table.AttachmentHashKey, attachment.AttachmentHashKey);
+            Assert.Equal(table.GetFileBytes(), attachment.GetFileBytes());
         }
     }
 }

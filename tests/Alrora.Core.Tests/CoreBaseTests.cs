@@ -56,31 +56,19 @@ namespace Alrora.Core.Tests
             }, diffs);
         }
 
-        private class TwoObxResolver : IPathResolver
-        {
-            // OBX 1 and 2 exist; OBX-5 repeats twice in OBX 1 only.
-            public SeekResult TryGet(HL7Path path, out string val)
-            {
-                val = null;
-                if (path.Segment != "OBX" || path.SegmentRepeat > 2) return SeekResult.SegmentNotFound;
-                if (path.Field != 5 || (path.SegmentRepeat == 2 ? path.Repeat > 1 : path.Repeat > 2)) return SeekResult.NotFound;
-                val = "v" + path.SegmentRepeat + "." + path.Repeat;
-                return SeekResult.Found;
-            }
-        }
-
         [Fact]
         public void HL7PathResolver_walks_the_repeats_of_wildcard_paths()
         {
-            var resolver = new HL7PathResolver { Resolver = new TwoObxResolver() };
-            var path = new HL7Path("OBX", -1, 5, -1, 1, 1);
+            // OBX-5 repeats twice in the first OBX and once in the second.
+            var message = HL7Message.Create("MSH|^~\\&|App|Fac|||20240101||ORU^R01|1|P|2.5\rOBX|1|TX|||a~b\rOBX|2|TX|||c\r");
+            var resolver = new HL7PathResolver { Resolver = message };
+            var path = new HL7Path("OBX[x]-5[x]");
 
-            Assert.Equal("v1.1", resolver[path]);
-            Assert.True(resolver.Next());
-            Assert.Equal("v1.2", resolver[path]);
-            Assert.True(resolver.Next());
-            Assert.Equal("v2.1", resolver[path]);
-            Assert.False(resolver.Next());
+            var values = new System.Collections.Generic.List<string>();
+            do
+                values.Add(resolver[path]);
+            while (resolver.Next() && values.Count < 10);
+            Assert.Equal(new[] { "a", "b", "c" }, values);
 
             Assert.Throws<HL7PathResolverException>(() => new HL7PathResolver()[path]);
         }

@@ -60,6 +60,12 @@ namespace Alrora.Core.Tests
             Assert.Equal("MSG0001", message["MSA-2"]);
             Assert.Equal("Done|ok", message.EncodingCharacters.UnescapeValue(message["MSA-3"]));
             Assert.Equal(14, message["MSH-7"].Length);
+
+            HL7Message built = HL7Helper.BuildAckFromMessage(HL7Message.Create(Adt), "ACK^A01", "ACK0002", "AE", "Stored|ok");
+            message = HL7Message.Create(built.ToString());
+            Assert.Equal("MSG0001", message["MSA-2"]);
+            Assert.Equal("Stored|ok", message.EncodingCharacters.UnescapeValue(message["MSA-3"]));
+            Assert.Equal("", message["MSA-4"]);
         }
 
         [Fact]
@@ -97,6 +103,7 @@ namespace Alrora.Core.Tests
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            string sentAck = null;
             Task<string> server = Task.Run(() =>
             {
                 using (TcpClient peer = listener.AcceptTcpClient())
@@ -108,7 +115,8 @@ namespace Alrora.Core.Tests
                         received.Append((char)b);
                     stream.ReadByte();
                     string message = received.ToString().TrimStart('\x0b');
-                    byte[] ack = Encoding.ASCII.GetBytes("\x0b" + HL7Helper.BuildAckFromMessage(message, "ACK", "A1", "AA", "") + "\r\x1c\r");
+                    sentAck = HL7Helper.BuildAckFromMessage(message, "ACK", "A1", "AA", "") + "\r";
+                    byte[] ack = Encoding.ASCII.GetBytes("\x0b" + sentAck + "\x1c\r");
                     stream.Write(ack, 0, ack.Length);
                     return message;
                 }
@@ -119,13 +127,31 @@ namespace Alrora.Core.Tests
             {
                 client.Send(Adt);
                 Assert.Equal(Adt, await server);
-                Assert.Equal("AA", HL7Message.Create(client.LastAck)["MSA-1"]);
+                Assert.Equal(sentAck, client.LastAck);
             }
             finally
             {
                 client.Close();
                 listener.Stop();
             }
+        }
+
+        [Fact]
+        public void Table_rows_become_segments_with_escaped_values()
+        {
+            var table = new System.Data.DataTable("ZPT");
+            table.Columns.Add("Name");
+            table.Columns.Add("Age", typeof(int));
+            table.Rows.Add("Bob|Jr", 42);
+            table.Rows.Add("Ann", DBNull.Value);
+
+            HL7Message message = HL7Message.Create(Alrora.Core.Convert.DataTableToHL7.Convert(table).ToString());
+
+            Assert.Equal("Name", message["ZTP-3"]);
+            Assert.Equal("Bob|Jr", message.EncodingCharacters.UnescapeValue(message["ZPT[1]-3"]));
+            Assert.Equal("42", message["ZPT[1]-4"]);
+            Assert.Equal("2", message["ZPT[2]-1"]);
+            Assert.Equal("", message["ZPT[2]-4"]);
         }
 
         [Fact]
@@ -154,6 +180,9 @@ namespace Alrora.Core.Tests
             string value;
             Assert.Equal(SeekResult.SegmentNotFound, message.TryGet(new HL7Path("ZZZ-1"), out value));
             Assert.Equal(SeekResult.NotFound, message.TryGet(new HL7Path("PID-30"), out value));
+            Assert.Equal(SeekResult.NotFound, message.TryGet(new HL7Path("OBX[2]-5[2]"), out value));
+            Assert.Equal(SeekResult.Found, message.TryGet(new HL7Path("OBX[2]-5[1]"), out value));
+            Assert.Equal("second", value);
             Assert.Null(message["NK1-2"]);
         }
     }

@@ -41,6 +41,42 @@ namespace Alrora.Share.Tests
 
             var always = new ExpressionEvaluator { DefaultExpression = "ALWAYS", IsCondition = true };
             Assert.Equal(true, always.Evaluate(resolver));
+
+            var functions = new ExpressionEvaluator("LEN(PID-5.1) = 3 AND IIF(PID-8 = 'M', 'Male', 'Female') = 'Male' AND TRIM(COALESCE(PID-30, ' x ')) = 'x'") { IsCondition = true };
+            Assert.Null(functions.ValidationError);
+            Assert.Equal(true, functions.Evaluate(resolver));
+            Assert.Equal("DOE\\S\\JOHN", new ExpressionEvaluator("HL7ESCAPE(PID-5)").Evaluate(resolver));
+
+            var like = new ExpressionEvaluator("PID-5.1 LIKE 'd_e' AND PID-3.1 LIKE '12%' AND PID-3.1 NOT LIKE '%4'") { IsCondition = true };
+            Assert.Null(like.ValidationError);
+            Assert.Equal(true, like.Evaluate(resolver));
+        }
+
+        [Fact]
+        public void FunctionNamesAndArgumentCountsAreCheckedAsTheEvaluatorReadsThem()
+        {
+            Assert.Null(new ExpressionEvaluator("NOW()").ValidationError);
+            Assert.Null(new ExpressionEvaluator("now('yyyy')").ValidationError);
+            Assert.Null(new ExpressionEvaluator("REMOVE(PID-5, '^', 'O', 'E')").ValidationError);
+            Assert.Contains("does not exists", new ExpressionEvaluator("StartsWith(PID-5.1, 'D')").ValidationError.Message);
+            Assert.NotNull(new ExpressionEvaluator("LEN(PID-5.1, 2)").ValidationError);
+            Assert.NotNull(new ExpressionEvaluator("TRIM(PID-5.1, ' ', 'x')").ValidationError);
+            Assert.NotNull(new ExpressionEvaluator("EXISTS(PID-8)").ValidationError);
+            Assert.Equal("DJN", new ExpressionEvaluator("REMOVE(PID-5, '^', 'O', 'E', 'H')").Evaluate(new HL7Message(AdtMessage)));
+        }
+
+        [Fact]
+        public void LikeMatchesTheWholeValueWithWildcardsAndOtherwiseContainsTheText()
+        {
+            var message = new HL7Message(AdtMessage);
+            Func<string, object> like = pattern => new ExpressionEvaluator("PID-5 LIKE '" + pattern + "'").Evaluate(message);
+
+            Assert.Equal(true, like("D_E^%"));
+            Assert.Equal(false, like("_OE"));
+            Assert.Equal(false, like("%DOE"));
+            Assert.Equal(true, like("E^J"));
+            Assert.Equal(false, like("D.E%"));
+            Assert.Equal(false, like("D.E"));
         }
 
         [Fact]
@@ -82,20 +118,23 @@ namespace Alrora.Share.Tests
         }
 
         [Fact]
-        public void MessagesRoundTripThroughMessageFactory()
+        public void StoredMessagesAreReadBackThroughMessageFactory()
         {
             var factory = MessageFactory.GlobalInstance;
             factory.RegisterType(typeof(HL7Message), new HL7MessageFactory());
             factory.RegisterType(typeof(string), new StringMessageFactory());
 
-            Type hl7Type = null;
-            var text = factory.Serialize(new HL7Message(AdtMessage), ref hl7Type);
-            var hl7 = (HL7Message)factory.Deserialize(hl7Type.FullName, text);
-            Assert.Equal("MSG0001", hl7[new HL7Path("MSH-10")]);
+            // As the queue stores a message and a later device reads it back.
+            var channel = new MessageChannel();
+            var entity = new Alrora.Queue.Entity.Message();
+            new MessageContext(channel, new HL7Message(AdtMessage)).SaveMessageTo(entity);
+            Assert.Equal(AdtMessage, entity.OriginalSerializedMessage);
+            Assert.Equal("MSG0001", new MessageContext(channel, entity).GetMessage<HL7Message>()[new HL7Path("MSH-10")]);
+            Assert.Equal("MSG0001", ((HL7Message)new MessageContext(channel, entity).Message)[new HL7Path("MSH-10")]);
 
-            Type stringType = null;
-            var plain = factory.Serialize("hello", ref stringType);
-            Assert.Equal("hello", factory.Deserialize(stringType.FullName, plain));
+            var plain = new Alrora.Queue.Entity.Message();
+            new MessageContext(channel, "hello").SaveMessageTo(plain);
+            Assert.Equal("hello", new MessageContext(channel, plain).GetMessage<string>());
         }
 
         public class Subscriber
