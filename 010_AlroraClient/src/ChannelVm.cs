@@ -662,6 +662,7 @@ namespace Alrora.Client
                 {
                     m_selectedDevice = value;
                     RaisePropertyChanged(ReflectionUtil.GetPropertyName((ChannelVm d) => d.SelectedDevice));
+                    Tab?.Group?.Server?.MainWindowVm.RaisePropertyChanged("CurrentDevice");
                     if (SelectedDevice != null)
                     {
                         // The device UI must be loaded on the dispatcher thread. From other

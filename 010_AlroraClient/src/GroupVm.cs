@@ -371,6 +371,7 @@ namespace Alrora.Client
 				{
 					m_SelectedTab = value;
 					this.RaisePropertyChanged( "SelectedTab" );
+					this.Server?.MainWindowVm.RaisePropertyChanged( "CurrentDevice" );
 
                     this.Tabs.ForEach( t => t.IsSelected = false );
 

@@ -350,6 +350,7 @@ public class MainWindowVm : ViewModelBase, ILicenseInfoProvider
             {
                 m_SelectedServer = value;
                 RaisePropertyChanged("SelectedServer");
+                RaisePropertyChanged("CurrentDevice");
                 // Listeners are notified before the new server is loaded or given a default group,
                 // so they can see a server that is not loaded yet.
                 if (OnSelectedServerChanged != null)

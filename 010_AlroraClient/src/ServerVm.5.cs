@@ -207,6 +207,7 @@ namespace Alrora.Client
                 {
                     m_SelectedGroup = value;
                     RaisePropertyChanged("SelectedGroup");
+                    MainWindowVm.RaisePropertyChanged("CurrentDevice");
                     // Every group is deselected before the new one is marked, so at most one group
                     // has IsSelected set. Setting the property to null leaves no group selected.
                     Groups.ForEach(g => g.IsSelected = false);

@@ -404,6 +404,7 @@ namespace Alrora.Client
                 {
                     m_SelectedChannel = value;
                     RaisePropertyChanged("SelectedChannel");
+                    Group?.Server?.MainWindowVm.RaisePropertyChanged("CurrentDevice");
                 }
 
                 if (SelectedChannel == null || this.m_IsSelectionSuspended)
