@@ -32,7 +32,7 @@ namespace Alrora.Client
             // sit in the visual tree.
             Loaded += (o, e) =>
                           {
-                m_ServerVm = (ServerVm)((ServersUi)WPFHelpers.GetParentOfType(this, typeof(ServersUi))).DataContext;
+                m_ServerVm = ((ServersUiVm)((ServersUi)WPFHelpers.GetParentOfType(this, typeof(ServersUi))).DataContext).SelectedServer; // ServersUi shows its view model's selected server
                 m_ServersUiVm = (ServersUiVm)((ServersUi)WPFHelpers.GetParentOfType(this, typeof(ServersUi))).DataContext;
                           };
         }

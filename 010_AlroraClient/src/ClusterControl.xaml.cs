@@ -20,7 +20,7 @@ namespace Alrora.Client
         /// </summary>
         private void ClusterControl_OnMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            ServerVm serverVm = (ServerVm)((ServersUi)WPFHelpers.GetParentOfType(this, typeof(ServersUi))).DataContext;
+            ServerVm serverVm = ((ServersUiVm)((ServersUi)WPFHelpers.GetParentOfType(this, typeof(ServersUi))).DataContext).SelectedServer; // ServersUi shows its view model's selected server
 
             serverVm.MainWindowVm.ServersUiVm.SelectionType = ServerUiSelection.ServerEntity;
             serverVm.MainWindowVm.ServersUiVm.SelectedServer = serverVm;

@@ -33,7 +33,7 @@ namespace Alrora.Client
                     m_Repository = (Repository)this.DataContext;
                     m_ApplicationServerControl = (ApplicationServerControl)WPFHelpers.GetParentOfType(this, typeof(ApplicationServerControl));
                     m_ApplicationServer = (ApplicationServer)m_ApplicationServerControl.DataContext;
-                    m_Server = (ServerVm)((ServersUi)WPFHelpers.GetParentOfType(this, typeof(ServersUi))).DataContext;
+                    m_Server = ((ServersUiVm)((ServersUi)WPFHelpers.GetParentOfType(this, typeof(ServersUi))).DataContext).SelectedServer; // ServersUi shows its view model's selected server
 
                     // Registered so that the servers view can reach every repository control;
                     // removed again on Unloaded.
