@@ -41,6 +41,12 @@ namespace Alrora.Device
         public AddReference()
         {
             this.InitializeComponent();
+            // addreference.xaml has no x:Class (its loader and connector are kept above), so the
+            // handlers the connector names are joined here.
+            ((DataGrid)FindName("AssembliesGrid")).Sorting += this.MyDataGrid_Sorting;
+            AddHandler(TreeViewItem.ExpandedEvent, new RoutedEventHandler((s, e) => ReferenceTreeViewItem_Expanded(e.OriginalSource, e)));
+            AddHandler(System.Windows.Controls.Primitives.ToggleButton.CheckedEvent, new RoutedEventHandler((s, e) => AssemblyFile_CheckedChanged(e.OriginalSource, e)));
+            AddHandler(System.Windows.Controls.Primitives.ToggleButton.UncheckedEvent, new RoutedEventHandler((s, e) => AssemblyFile_CheckedChanged(e.OriginalSource, e)));
 
             base.DataContext = this;
 
