@@ -1,17 +1,16 @@
+using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Data;
 
 namespace Alrora.Device.TransformBase.Editors
 {
-    /// <summary>Editor of a custom code step: its source text.</summary>
-    public class CustomCodeEditor : UserControl
+    /// <summary>Editor of a custom code step: its source text; its PopupEditor picks the function.</summary>
+    public partial class CustomCodeEditor : UserControl
     {
         public CustomCodeEditor(CustomCodeFunction function)
         {
+            InitializeComponent();
             DataContext = function;
-            var box = new TextBox { AcceptsReturn = true };
-            box.SetBinding(TextBox.TextProperty, new Binding("Source") { UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
-            Content = box;
+            ((FrameworkElement)Resources["PopupEditor"]).DataContext = function;
         }
     }
 }

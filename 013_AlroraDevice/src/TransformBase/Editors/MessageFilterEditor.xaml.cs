@@ -1,17 +1,16 @@
+using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Data;
 
 namespace Alrora.Device.TransformBase.Editors
 {
-    /// <summary>Editor of a message filter step: its source text.</summary>
-    public class MessageFilterEditor : UserControl
+    /// <summary>Editor of a message filter step: its source text; its PopupEditor holds the filter settings.</summary>
+    public partial class MessageFilterEditor : UserControl
     {
         public MessageFilterEditor(MessageFilterFunction function)
         {
+            InitializeComponent();
             DataContext = function;
-            var box = new TextBox { AcceptsReturn = true };
-            box.SetBinding(TextBox.TextProperty, new Binding("Source") { UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
-            Content = box;
+            ((FrameworkElement)Resources["PopupEditor"]).DataContext = function;
         }
     }
 }

@@ -1,17 +1,16 @@
+using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Data;
 
 namespace Alrora.Device.TransformBase.Editors
 {
-    /// <summary>Editor of a segment filter step: its source text.</summary>
-    public class SegmentFilterEditor : UserControl
+    /// <summary>Editor of a segment filter step: its source text; its PopupEditor sets include/exclude and the segments.</summary>
+    public partial class SegmentFilterEditor : UserControl
     {
         public SegmentFilterEditor(SegmentFilterFunction function)
         {
+            InitializeComponent();
             DataContext = function;
-            var box = new TextBox { AcceptsReturn = true };
-            box.SetBinding(TextBox.TextProperty, new Binding("Source") { UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
-            Content = box;
+            ((FrameworkElement)Resources["PopupEditor"]).DataContext = function;
         }
     }
 }
