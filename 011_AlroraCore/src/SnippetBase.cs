@@ -29,6 +29,11 @@ namespace Alrora.Core
         public Dictionary<string, string> Templates => m_Templates;
 
         /// <summary>
+        /// Objects the device hands its code by name (the template device's Razor engine as "razorEngine").
+        /// </summary>
+        public Dictionary<string, object> DeviceContext { get; } = new Dictionary<string, object>();
+
+        /// <summary>
         /// The message being processed.
         /// </summary>
         public IMessageContext MessageContext { get; set; }

@@ -10,6 +10,7 @@ namespace Alrora.Device
     /// <summary>
     /// A transform device that renders Razor templates
     /// </summary>
+    [DevicePlugin("HL7 to CDA Device", "Renders Razor templates, such as CDA documents, from messages", DeviceDefinitionFlags.None, typeof(Core.HL7.HL7Message), typeof(object), typeof(HL7CdaConfigurationFactory))]
     public class HL7CDADevice : TransformDevice.TransformDevice
     {
         /// <summary>
@@ -39,6 +40,7 @@ namespace Alrora.Device
 
             //Add boiler plate code to device configuration
             Configuration.MergeConfigWithBoilerPlate();
+            compiler.Update(Configuration.BaseClassCode, DeviceKey, MessageChannel);
         }
 
         /// <summary>
@@ -50,9 +52,9 @@ namespace Alrora.Device
 
             //Register Templates
             _lastEngine = new RazorEngine();
-            // Dictionary.Add throws if "razorEngine" is already present, so this assumes a fresh
-            // DeviceContext on each Start.
-            CustomClass.DeviceContext.Add("razorEngine", _lastEngine);
+            // A restart keeps the compiled instance and its DeviceContext, so the new engine replaces
+            // the one of the last Start.
+            CustomClass.DeviceContext["razorEngine"] = _lastEngine;
             // The engine takes its language from the configuration, so templates must be written
             // in that same language.
             _lastEngine.Initialize(Configuration.BaseClassLanguage, true, true, false);

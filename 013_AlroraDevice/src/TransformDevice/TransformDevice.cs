@@ -9,8 +9,15 @@ namespace Alrora.Device.TransformDevice
     [DevicePlugin("Transform Device", "Performs transformations on messages", DeviceDefinitionFlags.None, typeof(object), typeof(object), typeof(TransformDeviceConfigurationFactory))]
     public class TransformDevice : VelreVanBaseDevice<TransformDeviceConfiguration>, IExtendedConfigurationProvider, IDebuggable
     {
-        private readonly BaseCustomDeviceCompiler compiler = new BaseCustomDeviceCompiler(Language.CS, Guid.Empty, typeof(SnippetBase), "Alrora.Device.TransformCode");
+        protected readonly BaseCustomDeviceCompiler compiler = new BaseCustomDeviceCompiler(Language.CS, Guid.Empty, typeof(SnippetBase), "Alrora.Device.TransformCode");
         private SnippetBase snippet;
+
+        /// <summary>The compiled snippet instance; null before Start.</summary>
+        protected SnippetBase CustomClass
+        {
+            get { return this.snippet; }
+        }
+
         /// <summary>
         /// True only when the configuration holds code files; with none, the device leaves messages
         /// unchanged.
