@@ -12,6 +12,7 @@ namespace Alrora.Device.CustomCodeDeviceV2
     /// its configuration and hands it the device's start, stop and messages. The V2 screen runs one
     /// in the client to try the code on the device's message.
     /// </summary>
+    [DevicePlugin("Custom Code Device V2", "Runs your own C# or VB.NET code on each message", DeviceDefinitionFlags.None, typeof(object), typeof(object), typeof(CustomCodeDeviceV2Factory))]
     public class CustomCodeDeviceV2 : VelreVanBaseDevice<WPFCustomCodeConfiguration>
     {
         private BaseCustomDeviceCompiler compiler;
