@@ -22,10 +22,20 @@ namespace Alrora.Device.HL7TransformDevice
         public override bool DeviceChangesMessage => true;
         private readonly List<HL7Transformer> _hl7Transformers = new List<HL7Transformer>();
         private readonly HL7PathResolver _pathResolver = new HL7PathResolver() ;
+        private BaseCustomDeviceCompiler _compiler;
         public override void Load(string configuration)
         {
             base.Load(configuration);
             Initialize();
+            // The custom functions are compiled as methods of one class, as V2 compiles its code.
+            if (!Configuration.CustomFunctions.Any()) return;
+            var code = new WPFCustomCodeControlConfiguration { Language = Language.CSharp };
+            code.CodeFiles.Add(new CodeFile { CodeFileName = "CustomFunctions", IsPrimaryCode = true, Code =
+                "using System;\r\nusing System.Linq;\r\nusing Alrora.Core;\r\nusing Alrora.Core.HL7;\r\n\r\nnamespace Alrora.Device\r\n{\r\n    public partial class CustomFunctions : BaseCustomFunctions\r\n    {\r\n"
+                + string.Concat(Configuration.CustomFunctions.Select(f => string.Format("        public object {0}(IMessageContext context)\r\n        {{\r\n{1}\r\n        }}\r\n", f.Name, f.Code)))
+                + "    }\r\n}\r\n" });
+            _compiler = new BaseCustomDeviceCompiler(Language.CSharp, Guid.Empty, typeof(BaseCustomFunctions), "Alrora.Device.CustomFunctions");
+            _compiler.Update(code, DeviceKey, MessageChannel);
         }
 
         public void Initialize()
@@ -45,7 +55,11 @@ namespace Alrora.Device.HL7TransformDevice
 
         public override void Start()
         {
-            
+            if (_compiler == null) return;
+            BaseCustomFunctions customClass;
+            _compiler.GetOrCreateBaseCustomDevice(out customClass, MessageChannel);
+            foreach (var function in Configuration.CustomFunctions)
+                function.CustomClass = customClass;
         }
 
 
