@@ -42,6 +42,7 @@ namespace ProxySample1
   /// Runs on the server; the settings screen reaches it through an IDiagnostics proxy, so this
   /// returns the server's machine name, not the client's.
   /// </summary>
+  [AllowInvocation]
   public string GetDiagnostics()
   {
    return Environment.MachineName;

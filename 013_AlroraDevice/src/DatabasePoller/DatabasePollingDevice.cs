@@ -454,7 +454,8 @@ namespace Alrora.Device.DatabasePoller
 
 		private async Task<DataTable> ExecuteSqlCommandAsync(DbCommand command, CancellationToken token)
 		{
-			using (command)
+			// The cached query command is used again by the next poll; only one-off commands are disposed.
+			using (command == _querySqlCommand ? null : command)
 			{
 				using (DbDataReader reader = await command.ExecuteReaderAsync(CommandBehavior.Default, token))
 				{
@@ -670,6 +671,7 @@ namespace Alrora.Device.DatabasePoller
 		/// for embedding directly in to the query sql.
 		/// </summary>
 		/// <returns>A task that yields a string representation of the value.</returns>
+		[AllowInvocation]
 		public Task<string> GetCurrentDiscriminatorValueAsync()
 		{
 			return Task.Run(() =>
@@ -684,6 +686,7 @@ namespace Alrora.Device.DatabasePoller
 		/// </summary>
 		/// <param name="newValue">The new value to set the discriminator field to.</param>
 		/// <returns>A task that sets the value.</returns>
+		[AllowInvocation]
 		public Task SetDiscriminatorValueAsync(string newValue)
 		{
 			return Task.Run(() =>

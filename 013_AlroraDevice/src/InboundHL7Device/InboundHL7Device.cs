@@ -389,6 +389,7 @@ namespace Alrora.Device.InboundHL7Device
             return ack.ToString();
         }
 
+        [AllowInvocation]
         public Task<string> GetHl7LogLocationAsync()
         {
             return Task.FromResult(LogFileDirectory);

@@ -59,9 +59,8 @@ namespace Alrora.Device.OutboundHL7Device
                 {
                     var startAndEnd = range.Split(new char[] { '-' }, StringSplitOptions.RemoveEmptyEntries);
 
-                    // The end of a range is excluded: "5000-5003" yields 5000, 5001 and 5002, and
-                    // "5000-5000" yields no port.
-                    for (var i = int.Parse(startAndEnd[0]); i < int.Parse(startAndEnd[1]); i++)
+                    // Both ends of a range are included: "5000-5003" yields 5000 to 5003.
+                    for (var i = int.Parse(startAndEnd[0]); i <= int.Parse(startAndEnd[1]); i++)
                     {
                         ports.Add(i);
                     }
