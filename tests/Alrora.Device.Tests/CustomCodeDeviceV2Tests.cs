@@ -9,23 +9,20 @@ namespace Alrora.Device.Tests
     public class CustomCodeDeviceV2Tests
     {
         [Fact]
-        public void CustomCodeDeviceV2_RunsTheUsersProcessMessage()
+        public void CustomCodeDeviceV2_RunsTheUsersProcessMessageInAChannel()
         {
+            // The device record made from its [DevicePlugin] class (which names its factory), with a configuration of our own code.
             var config = new WPFCustomCodeConfiguration();
             config.BaseClassCode.CodeFiles.Add(new CodeFile { CodeFileName = "Custom Device", IsPrimaryCode = true,
                 Code = "namespace Alrora.Device { public partial class CustomDevice : Alrora.Core.BaseCustomDevice { public override void ProcessMessage(Alrora.Core.IMessageContext context) { context.Message = context.Message.ToString().Replace(\"DOE\", \"ROE\"); } } }" });
-            CustomCodeDeviceV2.CustomCodeDeviceV2 device;
-            var channel = TestEnvironment.LoadInShareChannel(() => new CustomCodeDeviceV2.CustomCodeDeviceV2(), config, out device);
-            device.Start();
+            var engine = TestEnvironment.StartChannel(out _, (typeof(CustomCodeDeviceV2.CustomCodeDeviceV2), config));
             try
             {
-                var context = channel.CreateMessageContext(new HL7Message(TestEnvironment.Adt));
-                device.ProcessMessage(context);
-                Assert.Contains("ROE^JOHN", context.Message.ToString());
+                Assert.Contains("ROE^JOHN", TestEnvironment.Post(engine, new HL7Message(TestEnvironment.Adt)).Message.ToString());
             }
             finally
             {
-                device.Stop();
+                engine.Stop();
             }
         }
     }

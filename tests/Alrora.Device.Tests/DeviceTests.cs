@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
@@ -199,6 +200,53 @@ namespace Alrora.Device.Tests
             Assert.Equal("SMITH", message["PID-5.1"]);
         }
 
+        [Fact]
+        public void HL7TransformV1_CustomFunctionStepRunsTheCompiledFunction()
+        {
+            var config = new HL7TransformDeviceConfiguration();
+            var function = new CustomFunction { FunctionKey = Guid.NewGuid(), Name = "Shout", Code = "return ((HL7Message)context.Message)[\"PID-5.1\"] + \"!\";" };
+            config.CustomFunctions.Add(function);
+            config.HL7Transformers.Add(new HL7Transformer { Index = 0, Path = new HL7Path("PID-5.1"), TransformType = TransformType.Code, TransformString = function.FunctionKey.ToString() });
+            var engine = TestEnvironment.StartChannel(out _, (typeof(HL7TransformDevice.HL7TransformDevice), config));
+            try
+            {
+                Assert.Equal("DOE!", ((HL7Message)TestEnvironment.Post(engine, new HL7Message(TestEnvironment.Adt)).Message)["PID-5.1"]);
+            }
+            finally
+            {
+                engine.Stop();
+            }
+        }
+
+        [Fact]
+        public void TemplateDevice_RendersOurTemplateForEachMessage()
+        {
+            var config = new HL7CDAConfiguration();
+            config.BaseClassCode.Templates.Add(new CodeFile { CodeFileName = "Patient", IsTemplate = true, Code = "<patient>@Model.HL7[\"PID-5.2\"] @Model.HL7[\"PID-5.1\"]</patient>" });
+            config.Transforms.Add(new TransformDevice.Transform { TransformId = "Render", Index = 0, IsEnabled = true,
+                Expression = "((Alrora.Share.RazorEngine)DeviceContext[\"razorEngine\"]).Execute(\"~/Patient\", this).Result" });
+            MessageChannel engine = null;
+            var error = Record.Exception(() => engine = TestEnvironment.StartChannel(out _, (typeof(HL7CDADevice), config)));
+            if (error != null)
+            {
+                // Share's RazorEngine takes the template controls' assembly through Core's WPF controls: without
+                // PresentationFramework (Mono) Start stops there, after the device's code has compiled.
+                Assert.Contains("PresentationFramework", error.Message);
+                return;
+            }
+            try
+            {
+                Assert.Equal("<patient>JOHN DOE</patient>", TestEnvironment.Post(engine, new HL7Message(TestEnvironment.Adt)).Message);
+                engine.Stop();
+                engine.Start();
+                Assert.Equal("<patient>JANE ROE</patient>", TestEnvironment.Post(engine, new HL7Message(Msg2)).Message);
+            }
+            finally
+            {
+                engine.Stop();
+            }
+        }
+
         private static TransformDevice.TransformDeviceConfiguration SnippetConfig(string expression)
         {
             var config = new TransformDevice.TransformDeviceConfiguration();
@@ -274,59 +322,88 @@ namespace Alrora.Device.Tests
             Assert.Throws<CodeCompilationException>(() => device.Start());
         }
 
-        private static DatabasePollingDeviceConfiguration PollerConfig()
+        // PostgreSQL on this machine (.ci/run starts it; ALRORA_TEST_POSTGRES overrides the connection string),
+        // through the provider the configuration names, registered in App.config.
+        private static readonly string PostgresConnection = Environment.GetEnvironmentVariable("ALRORA_TEST_POSTGRES") ?? "Host=localhost;Username=postgres;Password=alrora;Database=postgres";
+
+        private static void ExecuteSql(string sql)
         {
-            // PostgreSQL on this machine (.ci/run starts it; ALRORA_TEST_POSTGRES overrides the connection string),
-            // through the provider the configuration names, registered in App.config.
-            var connectionString = Environment.GetEnvironmentVariable("ALRORA_TEST_POSTGRES") ?? "Host=localhost;Username=postgres;Password=alrora;Database=postgres";
-            var table = "patients_" + Guid.NewGuid().ToString("N");
             var factory = System.Data.Common.DbProviderFactories.GetFactory("Npgsql");
             using (var connection = factory.CreateConnection())
             {
-                connection.ConnectionString = connectionString;
+                connection.ConnectionString = PostgresConnection;
                 connection.Open();
                 using (var command = connection.CreateCommand())
                 {
-                    command.CommandText = "CREATE TABLE " + table + " (id INTEGER PRIMARY KEY, name TEXT); INSERT INTO " + table + " VALUES (1, 'DOE'), (2, 'ROE');";
+                    command.CommandText = sql;
                     command.ExecuteNonQuery();
                 }
             }
+        }
+
+        private static DatabasePollingDeviceConfiguration PollerConfig(out string table)
+        {
+            table = "patients_" + Guid.NewGuid().ToString("N");
+            ExecuteSql("CREATE TABLE " + table + " (id INTEGER PRIMARY KEY, name TEXT); INSERT INTO " + table + " VALUES (1, 'DOE'), (2, 'ROE');");
             return new DatabasePollingDeviceConfiguration
             {
-                Provider = "Npgsql", ConnectionString = connectionString, QuerySql = "SELECT id, name FROM " + table + " ORDER BY id",
+                Provider = "Npgsql", ConnectionString = PostgresConnection, QuerySql = "SELECT id, name FROM " + table + " ORDER BY id",
                 PollingStrategy = PollingStrategies.Interval, PollingIntervalInSeconds = 1,
                 OutputFormat = OutputFormats.XML, OutputMode = OutputModes.Message_Per_Row, ProcessingBehavior = ProcessingBehavior.Run_Once
             };
         }
 
         [Fact]
-        public void DatabasePolling_PostsOneXmlMessagePerRow()
+        public void DatabasePolling_PostsOneXmlMessagePerRow_AndALaterPollReadsARowAddedAfterTheFirst()
         {
+            string table;
+            BlockingCollection<IMessageContext> received;
+            var engine = TestEnvironment.StartChannel(out received, (typeof(DatabasePollingDevice), PollerConfig(out table)));
+            try
+            {
+                IMessageContext context;
+                Assert.True(received.TryTake(out context, TimeSpan.FromSeconds(20)));
+                Assert.Contains("<name>DOE</name>", ((XmlDocument)context.Message).OuterXml);
+                Assert.True(received.TryTake(out context, TimeSpan.FromSeconds(20)));
+                Assert.Contains("<name>ROE</name>", ((XmlDocument)context.Message).OuterXml);
+
+                ExecuteSql("INSERT INTO " + table + " VALUES (3, 'POE')");
+                var added = false;
+                while (!added && received.TryTake(out context, TimeSpan.FromSeconds(20)))
+                    added = ((XmlDocument)context.Message).OuterXml.Contains("<name>POE</name>");
+                Assert.True(added);
+            }
+            finally
+            {
+                engine.Stop();
+            }
+        }
+
+        [Fact]
+        public void DatabasePolling_ConditionFieldWithoutStartValue_RefusesToStart_AndStartsFromTheValueTheScreenSets()
+        {
+            string table;
+            var config = PollerConfig(out table);
+            config.QuerySql = config.QuerySql.Replace("ORDER BY", "WHERE id > @id ORDER BY");
+            config.QueryConditionField = "id";
+            config.QueryConditionVariableName = "@id";
             var channel = new TestChannel();
-            var device = TestEnvironment.Load(() => new DatabasePollingDevice(), PollerConfig(), channel);
+            var device = TestEnvironment.Load(() => new DatabasePollingDevice(), config, channel);
+            var error = Assert.Throws<Exception>(() => device.Start());
+            Assert.Contains("No initial value", error.Message);
+            device.Stop();   // as the channel does after a refused start
+
+            // the start value the device's screen sets through the server
+            device.SetDiscriminatorValueAsync("1").Wait();
             device.Start();
             try
             {
-                var first = (XmlDocument)channel.Take(20).Message;
-                var second = (XmlDocument)channel.Take(20).Message;
-                Assert.Contains("<name>DOE</name>", first.OuterXml);
-                Assert.Contains("<name>ROE</name>", second.OuterXml);
+                Assert.Contains("<name>ROE</name>", ((XmlDocument)channel.Take(20).Message).OuterXml);
             }
             finally
             {
                 device.Stop();
             }
-        }
-
-        [Fact]
-        public void DatabasePolling_ConditionFieldWithoutStartValue_RefusesToStart()
-        {
-            var config = PollerConfig();
-            config.QuerySql = config.QuerySql.Replace("ORDER BY", "WHERE id > @id ORDER BY");
-            config.QueryConditionField = "id";
-            var device = TestEnvironment.Load(() => new DatabasePollingDevice(), config);
-            var error = Assert.Throws<Exception>(() => device.Start());
-            Assert.Contains("No initial value", error.Message);
         }
 
         [Fact]
@@ -360,7 +437,8 @@ namespace Alrora.Device.Tests
             using (var first = new MllpListener())
             using (var second = new MllpListener())
             {
-                var config = new MultiOutboundHL7DeviceConfiguration { Ports = first.Port + "\n" + second.Port };
+                // a range takes in its last port
+                var config = new MultiOutboundHL7DeviceConfiguration { Ports = first.Port + "-" + first.Port + "\n" + second.Port };
                 config.Destination.Host = "127.0.0.1";
                 var channel = new TestChannel();
                 var device = TestEnvironment.Load(() => new MultiOutboundHL7Device(), config, channel);

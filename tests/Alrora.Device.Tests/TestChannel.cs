@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -97,6 +98,35 @@ namespace Alrora.Device.Tests
             var channelDevice = new MessageChannelDevice(new MessageChannel(), device, new Alrora.Share.Entity.Device { DeviceKey = device.DeviceKey });
             device.Load(Serialization.Serialize(configuration));
             return channelDevice;
+        }
+
+        /// <summary>
+        /// A started channel built as ChannelLoader builds one from its device records: plug-in records as the
+        /// plug-in scan makes them from the [DevicePlugin] classes, configurations as stored. A Null Device comes
+        /// first (the messages a test posts start there) and last (Received gets what reaches the end).
+        /// </summary>
+        public static MessageChannel StartChannel(out BlockingCollection<IMessageContext> received, params (Type type, object configuration)[] devices)
+        {
+            var channel = new Alrora.Share.Entity.Channel { ChannelKey = Guid.NewGuid(), Name = "Test", ConfigurationVersion = 1 };
+            foreach (var device in new[] { (typeof(NullDevice), (object)null) }.Concat(devices).Concat(new[] { (typeof(NullDevice), (object)null) }))
+            {
+                var plugin = Alrora.Share.Entity.DeviceDefinition.GetDefinition(device.Item1);
+                channel.Devices.Add(new Alrora.Share.Entity.Device { DeviceKey = Guid.NewGuid(), ChannelKey = channel.ChannelKey, Sequence = channel.Devices.Count, Plugin = plugin, PluginKey = plugin.PluginKey,
+                    Name = plugin.DisplayName, Configuration = device.Item2 as string ?? (device.Item2 == null ? null : Serialization.Serialize(device.Item2)) });
+            }
+            var engine = new MessageChannel(channel);
+            engine.UpdateChannel(channel);
+            var end = new BlockingCollection<IMessageContext>();
+            ((NullDevice)engine.Devices.Last().Device).PostProcessingAction = (d, c) => end.Add(c);
+            received = end;
+            engine.Start();
+            return engine;
+        }
+
+        /// <summary>Posts the message at the start of the channel and runs it through the devices.</summary>
+        public static IMessageContext Post(MessageChannel engine, object message)
+        {
+            return engine.Devices.First().PostMessageOnChannel(message);
         }
 
         public const string Adt = "MSH|^~\\&|SENDER|FAC|RECEIVER|RFAC|20240101120000||ADT^A01|MSG00001|P|2.3\rEVN|A01|20240101120000\rPID|1||12345^^^MRN||DOE^JOHN||19700101|M\rPV1|1|I|W^101^1\r";

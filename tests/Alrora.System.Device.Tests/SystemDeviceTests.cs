@@ -46,22 +46,30 @@ namespace Alrora.SystemDevice.Tests
 
             var dataLayer = new RecordingDataLayer();
             Initializer.RegisterSingle<IDataLayer>(dataLayer);
-            var device = new HL7BranchDevice.HL7BranchDevice { DeviceKey = Guid.NewGuid(), MessageChannel = new TestChannel() };
-            device.Load(Serialization.Serialize(config));
+            // in a channel built from its device records, between a source and a last device
+            var reachedTheEnd = 0;
+            var engine = TestChannel.Start(typeof(HL7BranchDevice.HL7BranchDevice), config, (d, c) => Interlocked.Increment(ref reachedTheEnd));
+            IMessageContext lab, other;
+            try
+            {
+                var source = engine.Devices.First();
+                lab = source.PostMessageOnChannel(new HL7Message("MSH|^~\\&|LAB|F|||20240101||ORM^O01|1|P|2.3\r"));
+                source.PostMessageOnChannel(new HL7Message("MSH|^~\\&|RAD|F|||20240101||ORU^R01|2|P|2.3\r"));
+                other = source.PostMessageOnChannel(new HL7Message("MSH|^~\\&|ADT|F|||20240101||ADT^A01|3|P|2.3\r"));
+            }
+            finally
+            {
+                engine.Stop();
+            }
 
-            var lab = new TestMessageContext(new HL7Message("MSH|^~\\&|LAB|F|||20240101||ORM^O01|1|P|2.3\r"));
-            device.ProcessMessage(lab);
-            var labResult = new TestMessageContext(new HL7Message("MSH|^~\\&|RAD|F|||20240101||ORU^R01|2|P|2.3\r"));
-            device.ProcessMessage(labResult);
-            var other = new TestMessageContext(new HL7Message("MSH|^~\\&|ADT|F|||20240101||ADT^A01|3|P|2.3\r"));
-            device.ProcessMessage(other);
-
+            var branchKey = engine.Devices.ElementAt(1).DeviceEntity.DeviceKey;
             Assert.Equal(2, dataLayer.Forwarded.Count);
             Assert.Equal(new[] { labQueue }, dataLayer.Forwarded[0].Item2);
             Assert.Equal(new[] { labQueue, resultQueue }, dataLayer.Forwarded[1].Item2);
-            Assert.All(dataLayer.Forwarded, f => Assert.Equal(device.DeviceKey, f.Item1));
+            Assert.All(dataLayer.Forwarded, f => Assert.Equal(branchKey, f.Item1));
             Assert.True(lab.StopProcessing);
-            Assert.False(other.StopProcessing);   // filtered: matched no branch, nothing sent
+            Assert.Equal(QueueType.Filtered, other.QueueType);   // filtered: matched no branch, nothing sent, and it stops
+            Assert.Equal(0, reachedTheEnd);
         }
 
         [Fact]

@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Alrora.Core;
+using Alrora.Share;
+using Alrora.Share.Entity;
 using NLog;
 using NLog.Config;
 using NLog.Targets;
@@ -29,6 +32,26 @@ namespace Alrora.SystemDevice.Tests
         public void PostOnChannel(IMessageContext messageContext) => throw new NotSupportedException();
         public Task PostOnChannelAsync(IMessageContext messageContext) => throw new NotSupportedException();
         public List<T> GetDevices<T>() where T : IDevice => new List<T>();
+
+        /// <summary>
+        /// A started channel built as ChannelLoader builds one from its device records: a Null Device (the source
+        /// the test posts from), the device with its configuration, and a last Null Device that calls atEnd.
+        /// </summary>
+        public static MessageChannel Start(Type deviceType, object configuration, Action<NullDevice, IMessageContext> atEnd)
+        {
+            var channel = new Alrora.Share.Entity.Channel { ChannelKey = Guid.NewGuid(), Name = "Test Channel", ConfigurationVersion = 1 };
+            foreach (var type in new[] { typeof(NullDevice), deviceType, typeof(NullDevice) })
+            {
+                var plugin = DeviceDefinition.GetDefinition(type);
+                channel.Devices.Add(new Alrora.Share.Entity.Device { DeviceKey = Guid.NewGuid(), ChannelKey = channel.ChannelKey, Sequence = channel.Devices.Count, Plugin = plugin,
+                    PluginKey = plugin.PluginKey, Name = plugin.DisplayName, Configuration = type == deviceType ? Serialization.Serialize(configuration) : null });
+            }
+            var engine = new MessageChannel(channel);
+            engine.UpdateChannel(channel);
+            ((NullDevice)engine.Devices.Last().Device).PostProcessingAction = atEnd;
+            engine.Start();
+            return engine;
+        }
     }
 
     /// <summary>Collects what the product logs (NLog), as "level|message".</summary>
