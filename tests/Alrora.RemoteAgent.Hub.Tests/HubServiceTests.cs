@@ -1,113 +1,123 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Entity.Core.EntityClient;
+using System.Data.Entity.Core.Metadata.Edm;
 using System.Data.Entity.Core.Objects;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using Alrora.Core;
 using Alrora.DataLayer.Tests;
-using Alrora.RemoteAgent.Common;
-using Alrora.RemoteAgent.Entity;
+using Alrora.Integrator;
+using Alrora.Integrator.Common;
+using Alrora.Integrator.Entity;
 using Xunit;
-using QueueMessageRequest = Alrora.RemoteAgent.Common.QueueMessageRequest;
-using QueueMessageResponse = Alrora.RemoteAgent.Common.QueueMessageResponse;
 
 namespace Alrora.RemoteAgent.Hub.Tests
 {
     public class HubServiceTests
     {
         // Nothing listens on port 1 of this machine; the model checks below never connect.
-        private const string EntityConnectionString =
-            "metadata=res://Alrora.RemoteAgent.Hub/Model.csdl|res://Alrora.RemoteAgent.Hub/Model.ssdl|res://Alrora.RemoteAgent.Hub/Model.msl;" +
-            "provider=System.Data.SqlClient;provider connection string=\"Data Source=127.0.0.1,1;Initial Catalog=ELDETOR_AdvancedServices;Connect Timeout=3\"";
+        private const string ProviderConnectionString = "provider=System.Data.SqlClient;provider connection string=\"Data Source=127.0.0.1,1;Initial Catalog=ELDETOR_AdvancedServices;Connect Timeout=3\"";
+        private const string HubModel = "metadata=res://Alrora.Integrator.Hub/Model.csdl|res://Alrora.Integrator.Hub/Model.ssdl|res://Alrora.Integrator.Hub/Model.msl;" + ProviderConnectionString;
+        private const string OlderModel = "metadata=res://Alrora.RemoteAgent.Hub/Model.csdl|res://Alrora.RemoteAgent.Hub/Model.ssdl|res://Alrora.RemoteAgent.Hub/Model.msl;" + ProviderConnectionString;
 
         [Fact]
-        public async Task QueueMessageAndInvokeMethodGoThroughTheRegistrationAndNoOpAnswers()
+        public async Task HubCallsForAnAgentGoToTheRegistrationAndNoOpAnswers()
         {
-            var registration = new Registration();
-            var hub = new HubService(registration, null);
-            var message = new ExternalMessage { SourceChannelKey = Guid.NewGuid() };
+            var hub = new HubService(new RemoteAgentRegistration(), null);
+            var key = Guid.NewGuid();
+            var unknown = "GetRemoteAgentInstanceByKey - Unknown remoteAgentKey " + key;
 
-            await hub.QueueMessageAsync(new QueueMessageRequest(message));
-            var invoke = new InvokeMethodRequest(Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), "Ping", new List<Common.Parameter>());
-            var response = await hub.InvokeAsyncMethod(invoke);
+            // No integrator of that key has registered, so the registration refuses each call for it.
+            Assert.Equal(unknown, Assert.Throws<Exception>(() => hub.InvokeMethod(new InvokeMethodOnRemoteRequest(key, Guid.NewGuid(), Guid.NewGuid(), "Ping", new List<Core.Parameter>()))).Message);
+            Assert.Equal(unknown, (await Assert.ThrowsAsync<Exception>(() => hub.InvokeAsyncMethod(new InvokeMethodOnRemoteRequest(key, Guid.NewGuid(), Guid.NewGuid(), "Ping", new List<Core.Parameter>())))).Message);
+            Assert.Equal(unknown, (await Assert.ThrowsAsync<Exception>(() => hub.RestartProcessAsync(new RestartProcessRequest(key, RestartProcessType.ChannelRunner)))).Message);
             await hub.NoOpAsync();
-
-            Assert.Same(message, registration.Queued);
-            Assert.Same(invoke, registration.Invoked);
-            Assert.Equal("pong", response.SerializedResponse);
         }
 
         [Fact]
-        public async Task RouteCacheAsksOnceUntilFlushedAndDoesNotKeepAMissingRoute()
+        public async Task RouteCacheAsksOncePerDirectionUntilFlushedAndDoesNotKeepAMissingRoute()
         {
             var known = Guid.NewGuid();
-            var asked = new List<Guid>();
-            var cache = new RouteCache(key =>
+            var asked = new List<string>();
+            var cache = new Integrator.RouteCache((key, direction) =>
             {
-                asked.Add(key);
+                asked.Add(direction + " " + (key == known));
                 return Task.FromResult(key == known ? new Route { RemoteAgentChannelKey = key } : null);
             });
 
             Assert.Equal(known, (await cache.FindRemoteAgentToDataCenterRouteAsync(known)).RemoteAgentChannelKey);
             await cache.FindRemoteAgentToDataCenterRouteAsync(known);
+            await cache.FindDataCenterToRemoteAgentRouteAsync(known);
             Assert.Null(await cache.FindDataCenterToRemoteAgentRouteAsync(Guid.Empty));
             Assert.Null(await cache.FindDataCenterToRemoteAgentRouteAsync(Guid.Empty));
             cache.FlushRoute(known);
             await cache.FindRemoteAgentToDataCenterRouteAsync(known);
 
-            Assert.Equal(new[] { known, Guid.Empty, Guid.Empty, known }, asked);
+            Assert.Equal(new[] { "RemoteAgentToDataCenter True", "DataCenterToRemoteAgent True", "DataCenterToRemoteAgent False", "DataCenterToRemoteAgent False", "RemoteAgentToDataCenter True" }, asked);
         }
 
         [Fact]
-        public void EmbeddedModelLoadsAndMapsOntoTheEntityClasses()
+        public void EmbeddedModelsLoadAndMapOntoTheEntityClasses()
         {
-            ModelCheck.AssertModelMapsOntoContext(EntityConnectionString, typeof(AdvancedServiceContext));
+            ModelCheck.AssertModelMapsOntoContext(HubModel, typeof(Integrator.AdvancedServiceContext));
+            ModelCheck.AssertModelMapsOntoContext(OlderModel, typeof(AdvancedServiceContext));
         }
 
         [Fact]
         public void HubServiceQueriesOverTheNavigationsTranslateToSql()
         {
-            using (var context = new ObjectContext(new EntityConnection(EntityConnectionString)) { DefaultContainerName = "AdvancedServiceContext" })
+            using (var context = new ObjectContext(new EntityConnection(HubModel)) { DefaultContainerName = "AdvancedServiceContext" })
             {
                 var key = Guid.NewGuid();
-                var detail = context.CreateObjectSet<Entity.RemoteAgent>("RemoteAgents")
-                    .Include("Contacts").Include("Hub").Include("Channels").Include("RemoteAgentStatus")
+                var detail = context.CreateObjectSet<Integrator.Entity.RemoteAgent>("RemoteAgents")
+                    .Include("Contacts").Include("Hub").Include("Channels")
                     .Where(r => r.RemoteAgentKey == key);
                 var routes = context.CreateObjectSet<Route>("Routes").Where(r => r.Channel.RemoteAgentKey == key);
                 var channels = context.CreateObjectSet<Channel>("Channels").Include("ChannelConfiguration").Where(c => c.ChannelKey == key);
 
                 Assert.Contains("[dbo].[Contact]", ((ObjectQuery)detail).ToTraceString());
-                Assert.Contains("[dbo].[RemoteAgentStatus]", ((ObjectQuery)detail).ToTraceString());
+                Assert.Contains("[dbo].[Hub]", ((ObjectQuery)detail).ToTraceString());
                 Assert.Contains("[dbo].[Channel]", ((ObjectQuery)routes).ToTraceString());
                 Assert.Contains("[dbo].[ChannelConfiguration]", ((ObjectQuery)channels).ToTraceString());
             }
         }
 
-        private class Registration : IRemoteAgentRegistration
+        /// <summary>
+        /// The shipped script against the store side of both models: every table and column they map, the key
+        /// as primary key, a column the model may leave empty nullable (the database fills identity and
+        /// rowversion columns), and a non-nullable column the model does not map with a default.
+        /// </summary>
+        [Fact]
+        public void SchemaScriptCreatesWhatEachModelMaps()
         {
-            public ExternalMessage Queued;
-            public InvokeMethodRequest Invoked;
+            var script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Alrora.AdvancedServices", "createdatabase.sql"));
+            var tables = Regex.Matches(script, @"CREATE TABLE dbo\.(\w+) \((.*?)\)\r?\nGO", RegexOptions.Singleline).Cast<Match>()
+                .ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value.Split('\n').Select(l => l.Trim().TrimEnd(',')).Where(l => l.Length > 0)
+                    .ToDictionary(l => l.Split(' ')[0], l => l));
 
-            public Task<QueueMessageResponse> QueueMessageToRemoteAgentAsync(ExternalMessage message)
+            foreach (var model in new[] { HubModel, OlderModel })
             {
-                Queued = message;
-                return Task.FromResult(new QueueMessageResponse());
+                using (var connection = new EntityConnection(model))
+                {
+                    foreach (var set in connection.GetMetadataWorkspace().GetItems<EntityContainer>(DataSpace.SSpace).Single().BaseEntitySets.OfType<EntitySet>())
+                    {
+                        Assert.True(tables.ContainsKey(set.Table ?? set.Name), set.Name + " is not created");
+                        var columns = tables[set.Table ?? set.Name];
+                        foreach (var property in set.ElementType.Properties)
+                        {
+                            Assert.True(columns.ContainsKey(property.Name), set.Name + "." + property.Name + " is not created");
+                            var column = columns[property.Name];
+                            Assert.Equal(set.ElementType.KeyMembers.Contains(property), column.Contains(" PRIMARY KEY"));
+                            if (property.Nullable && property.StoreGeneratedPattern == StoreGeneratedPattern.None)
+                                Assert.True(column.Contains(" NULL") && !column.Contains(" NOT NULL"), set.Name + "." + property.Name + " must take NULL");
+                        }
+                        foreach (var column in columns.Where(c => !set.ElementType.Properties.Contains(c.Key) && c.Value.Contains(" NOT NULL") && !c.Value.Contains(" rowversion ")))
+                            Assert.True(column.Value.Contains(" DEFAULT "), set.Name + "." + column.Key + " needs a default");
+                    }
+                }
             }
-
-            public Task<InvokeMethodResponse> InvokeAsyncMethod(InvokeMethodRequest request)
-            {
-                Invoked = request;
-                return Task.FromResult(new InvokeMethodResponse(typeof(string), "pong"));
-            }
-
-            public InvokeMethodResponse InvokeMethod(InvokeMethodRequest request) => throw new NotSupportedException();
-            public Task<RegisterResponse> RegisterRemoteAgentAsync(RegisterRequest request) => throw new NotSupportedException();
-            public Task<UnregisterResponse> UnregisterRemoteAgentAsync(UnregisterRequest request) => throw new NotSupportedException();
-            public Task<QueueMessageResponse> QueueMessageAsync(QueueMessageRequest request) => throw new NotSupportedException();
-            public Task<PushStatusResponse> PushStatusAsync(PushStatusRequest request) => throw new NotSupportedException();
-            public Task<UpdateChannelResponse> UpdateChannelAsync(UpdateChannelRequest request) => throw new NotSupportedException();
-            public void FlushRoute(Guid sourceChannelKey) => throw new NotSupportedException();
         }
     }
 }

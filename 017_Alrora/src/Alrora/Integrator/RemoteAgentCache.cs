@@ -38,6 +38,7 @@ namespace Alrora.Integrator
                     remoteAgentInstance = new RemoteAgentInstance(dbRemoteAgent);
                     m_OperationalStatsCache.Add(dbRemoteAgent.RemoteAgentKey, remoteAgentInstance);
                     remoteAgentInstance.RemoteAgentProxy = opContext.GetCallbackChannel<IRemoteAgent>();
+                    remoteAgentInstance.SessionId = opContext.SessionId;
                     // Dictionary.Add throws on a duplicate key, so any earlier entry for this
                     // session is removed first and the session is rebound to this agent.
                     m_RemoteAgents.Remove(sessionId);
@@ -51,6 +52,7 @@ namespace Alrora.Integrator
                         oldRemoteAgentProxy = remoteAgentInstance.RemoteAgentProxy;
                         m_RemoteAgents.Remove(remoteAgentInstance.SessionId ?? string.Empty);
                         remoteAgentInstance.RemoteAgentProxy = opContext.GetCallbackChannel<IRemoteAgent>();
+                        remoteAgentInstance.SessionId = opContext.SessionId;
                         m_RemoteAgents.Remove(sessionId);
                         m_RemoteAgents.Add(sessionId, remoteAgentInstance);
                     }

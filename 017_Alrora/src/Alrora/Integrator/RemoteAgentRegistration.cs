@@ -250,7 +250,8 @@ namespace Alrora.Integrator
                                 EventId = alert.EventId, 
                                 EventSeverity = alert.EventSeverity, 
                                 AlertText = alert.AlertText, 
-                                EventDateTime = alert.EventDateTime
+                                EventDateTime = alert.EventDateTime,
+                                CreatedDateTime = DateTime.UtcNow
                             });
                         }
                         await dbContext.SaveChangesAsync();

@@ -11,17 +11,20 @@ using System.ServiceModel;
 using System.Text;
 using System.Threading.Tasks;
 using Alrora.Core;
-using Alrora.RemoteAgent.Common;
-using Alrora.RemoteAgent.Common.ServiceInterface;
-using Alrora.RemoteAgent.Entity;
+using Alrora.Integrator;
+using Alrora.Integrator.Common;
+using Alrora.Integrator.Common.ServiceInterface;
+using Alrora.Integrator.Entity;
 using Alrora.Share;
 using Alrora.Share.Logger;
 using Alrora.Share.ServiceInterface;
 using Insight.Database;
-using Channel = Alrora.RemoteAgent.Entity.Channel;
-using Contact = Alrora.RemoteAgent.Entity.Contact;
-using GetChannelsRequest = Alrora.RemoteAgent.Common.GetChannelsRequest;
-using GetChannelResponse = Alrora.RemoteAgent.Common.GetChannelResponse;
+using Channel = Alrora.Integrator.Entity.Channel;
+using Contact = Alrora.Integrator.Entity.Contact;
+using GetChannelsRequest = Alrora.Integrator.Common.GetChannelsRequest;
+using GetChannelResponse = Alrora.Integrator.Common.GetChannelResponse;
+using SaveChannelRequest = Alrora.Integrator.Common.SaveChannelRequest;
+using SaveChannelResponse = Alrora.Integrator.Common.SaveChannelResponse;
 
 namespace Alrora.RemoteAgent
 {
@@ -32,17 +35,17 @@ namespace Alrora.RemoteAgent
   [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple,
       MaxItemsInObjectGraph = int.MaxValue, UseSynchronizationContext = false)]
   public class HubService :
-      Common.IHub
+      IHub
   {
     private static Logger Logger = LogManager.GetLogger("HubService");
 
     private static readonly byte[] EmptyRowversion = new byte[0];
     private string m_ConnectionString;
-    private readonly IRemoteAgentRegistration m_RemoteAgentRegistration;
+    private readonly RemoteAgentRegistration m_RemoteAgentRegistration;
     private readonly IChannelService m_ChannelService;
 
     public HubService(
-        IRemoteAgentRegistration remoteAgentRegistration,
+        RemoteAgentRegistration remoteAgentRegistration,
         IChannelService channelService)
     {
       m_RemoteAgentRegistration = remoteAgentRegistration;
@@ -83,9 +86,9 @@ namespace Alrora.RemoteAgent
     /// Lazy loading and proxies are off so entities serialise over WCF as plain objects. Related
     /// data appears only where Include or an explicit load asks for it.
     /// </summary>
-    private AdvancedServiceContext GetContext()
+    private Integrator.AdvancedServiceContext GetContext()
     {
-      return new AdvancedServiceContext
+      return new Integrator.AdvancedServiceContext
       {
         Configuration =
         {
@@ -130,6 +133,7 @@ namespace Alrora.RemoteAgent
 
     #endregion
 
+#if OTHER_VERSION_HUB_CONTRACT
     #region FindRemoteAgentsAsync
 
     public async Task<FindRemoteAgentsResponse> FindRemoteAgentsAsync(FindRemoteAgentsRequest request)
@@ -160,6 +164,7 @@ namespace Alrora.RemoteAgent
     }
 
     #endregion
+#endif
 
     #region FindHubsAsync
 
@@ -196,6 +201,7 @@ namespace Alrora.RemoteAgent
 
     #endregion
 
+#if OTHER_VERSION_HUB_CONTRACT
     #region AddRemoteAgentAsync
 
     public async Task<AddRemoteAgentResponse> AddRemoteAgentAsync(AddRemoteAgentRequest request)
@@ -205,13 +211,14 @@ namespace Alrora.RemoteAgent
     }
 
     #endregion AddRemoteAgentAsync
+#endif
 
     #region UpdateRemoteAgentAsync
 
-    public async Task<UpdateRemoteAgentResponse> UpdateRemoteAgentAsync(UpdateRemoteAgentRequest request)
+    public async Task<UpdateRemoteAgentInstallationResponse> UpdateRemoteAgentAsync(UpdateRemoteAgentInstallationRequest request)
     {
       await AddOrUpdateRemoteAgentAsync(request.RemoteAgent, throwIfExists: false);
-      return new UpdateRemoteAgentResponse();
+      return new UpdateRemoteAgentInstallationResponse();
     }
 
     #endregion UpdateRemoteAgentAsync
@@ -235,56 +242,40 @@ namespace Alrora.RemoteAgent
         // Pending are the agents not authorized yet (Awaiting_Connection, Awaiting_Authorization)
         // that are not deleted.
         var remoteAgents = await context.RemoteAgents
-          .Where(r => r.AuthorizedDateTime == null && !r.IsDeleted)
+          .Where(r => !r.IsAuthorized && !r.IsDeleted)
           .ToListAsync();
         return new FindPendingRemoteAgentResponse(remoteAgents);
       }
     }
 
-    public async Task<AuthorizeRemoteAgentResponse> AuthorizeRemoteAgentAsync(AuthorizeRemoteAgentRequest request)
+    public async Task<UpdateRemoteAgentAuthorizationResponse> UpdateRemoteAgentAuthorizationAsync(UpdateRemoteAgentAuthorizationRequest authorizationRequest)
     {
       var dateTime = DateTime.UtcNow;
-      List<Entity.RemoteAgent> replaced;
       using (var context = GetContext())
       {
-        var remoteAgent = await context.RemoteAgents.FirstOrDefaultAsync(r => r.RemoteAgentKey == request.PendingRemoteAgentKey);
+        var remoteAgent = await context.RemoteAgents.FirstOrDefaultAsync(r => r.RemoteAgentKey == authorizationRequest.RemoteAgentKey);
         if (remoteAgent == null)
-          throw new Exception($"A RemoteAgent with RemoteAgentKey = '{request.PendingRemoteAgentKey}' does not exists");
+          throw new Exception($"A RemoteAgent with RemoteAgentKey = '{authorizationRequest.RemoteAgentKey}' does not exists");
 
-        // An authorized agent of the same installation (the site installed again) is replaced, that
-        // is deleted, only when the caller asks for it.
-        replaced = await context.RemoteAgents
-          .Where(r => r.InstallationKey == remoteAgent.InstallationKey && r.RemoteAgentKey != remoteAgent.RemoteAgentKey &&
-                      r.AuthorizedDateTime != null && !r.IsDeleted)
-          .ToListAsync();
-        if (replaced.Count > 0 && !request.OverwriteExisting)
-          throw new Exception($"There is already an authorized RemoteAgent with InstallationKey = '{remoteAgent.InstallationKey}'");
-
-        foreach (var r in replaced)
+        if (authorizationRequest.AuthorizationRequestType == AuthorizationRequestType.Authorize)
         {
-          r.IsDeleted = true;
-          r.ModifiedDateTime = dateTime;
-        }
+          // An installation has one authorized agent: a site installed again is authorized only
+          // after the agent it replaces is deauthorized.
+          if (await context.RemoteAgents.AnyAsync(r => r.InstallationKey == remoteAgent.InstallationKey && r.RemoteAgentKey != remoteAgent.RemoteAgentKey &&
+                                                      r.IsAuthorized && !r.IsDeleted))
+            throw new DuplicateAuthorizedRemoteAgentException($"There is already an authorized RemoteAgent with InstallationKey = '{remoteAgent.InstallationKey}'");
 
-        remoteAgent.AuthorizedByUser = WcfHelpers.GetUserFromContext();
-        remoteAgent.AuthorizedDateTime = dateTime;
+          remoteAgent.IsAuthorized = true;
+          remoteAgent.AuthorizedByUser = WcfHelpers.GetUserFromContext();
+          remoteAgent.AuthorizedDateTime = dateTime;
+        }
+        else if (authorizationRequest.AuthorizationRequestType == AuthorizationRequestType.Deauthorize)
+          remoteAgent.IsAuthorized = false;
+
         remoteAgent.ModifiedDateTime = dateTime;
         await context.SaveChangesAsync();
+        return new UpdateRemoteAgentAuthorizationResponse(remoteAgent.RemoteAgentKey, remoteAgent.IsAuthorized);
       }
-
-      if (m_RemoteAgentRegistration != null)
-      {
-        foreach (var r in replaced)
-          await m_RemoteAgentRegistration.UnregisterRemoteAgentAsync(new UnregisterRequest(r.RemoteAgentKey));
-      }
-
-      IList<AuthorizedRemoteAgent> authorized = await GetConnection()
-          .QuerySqlAsync<AuthorizedRemoteAgent>("SELECT * FROM RemoteAgent WHERE RemoteAgentKey = @RemoteAgentKey",
-                new
-                {
-                  RemoteAgentKey = request.PendingRemoteAgentKey
-                });
-      return new AuthorizeRemoteAgentResponse(authorized.FirstOrDefault());
     }
 
     #endregion
@@ -293,27 +284,14 @@ namespace Alrora.RemoteAgent
 
     public async Task<GetOperationalStatusResponse> GetOperationalStatusAsync(GetOperationalStatusRequest request)
     {
-      // The incremental rowversion scheme of FindRemoteAgentsAsync with the rowversion carried as a
-      // number: zero returns every authorized agent, the version returned only those changed since.
-      var rowversion = BitConverter.GetBytes(request.Version);
-      Array.Reverse(rowversion);
-      IList<AuthorizedRemoteAgent> remoteAgents = await GetConnection()
-          .QuerySqlAsync<AuthorizedRemoteAgent>("SELECT * FROM RemoteAgent WHERE AuthorizedDateTime IS NOT NULL AND Rowversion > @Rowversion ORDER BY Rowversion",
-                new
-                {
-                  Rowversion = rowversion
-                });
-
-      var version = request.Version;
-      var last = remoteAgents.LastOrDefault();
-      if (last != null)
+      // The registration keeps the agents' operational statistics; the rows changed since its last
+      // refresh are read first, then the agents changed since the caller's version are returned.
+      using (var context = GetContext())
       {
-        var bytes = (byte[])last.Rowversion.Clone();
-        Array.Reverse(bytes);
-        version = BitConverter.ToInt64(bytes, 0);
+        await m_RemoteAgentRegistration.RefreshStats(context);
       }
 
-      return new GetOperationalStatusResponse(version, remoteAgents);
+      return m_RemoteAgentRegistration.GetOperationalStatusAsync(request);
     }
 
     #endregion
@@ -329,7 +307,7 @@ namespace Alrora.RemoteAgent
           .Include(i => i.Hub)
           .Include(i => i.Channels)
           .FirstOrDefaultAsync(i => i.RemoteAgentKey == request.RemoteAgentKey);
-        return new GetRemoteAgentDetailResponse(remoteAgentDetail);
+        return new GetRemoteAgentDetailResponse(remoteAgentDetail, DateTime.UtcNow);
       }
     }
 
@@ -347,32 +325,67 @@ namespace Alrora.RemoteAgent
         StringBuilder sql = new StringBuilder(1024);
         var parameters = new List<object>
         {
-          new SqlParameter("@MaxCount", request.MaxCount),
-          new SqlParameter("@PageId", request.PageId)
+          new SqlParameter("@MaxCount", request.MaxCount)
         };
-        // Paging is keyset based: the caller passes the last AlertId seen as PageId and gets at
+        // Paging is keyset based: the caller passes the last AlertId seen as PagingId and gets at
         // most MaxCount newer ids. Explicit SqlParameters keep the column types instead of the
         // nvarchar constants described above.
-        sql.Append("SELECT TOP(@MaxCount) * FROM Alert WHERE AlertId > @PageId");
-        if (request.RemoteAgentKey != null)
-        {
-          sql.Append(" AND RemoteAgentKey = @RemoteAgentKey");
-          parameters.Add(new SqlParameter("@RemoteAgentKey", request.RemoteAgentKey.Value));
-        }
-        if (request.Severity != null)
-        {
-          sql.Append(" AND EventSeverity = @EventSeverity");
-          parameters.Add(new SqlParameter("@EventSeverity", (int)request.Severity));
-        }
-        if (request.CreatedDateTime != null)
-        {
-          sql.Append(" AND CreatedDateTime >= @CreatedDateTime");
-          // SqlDateTime fails for dates before 1753, so out-of-range filter dates throw here
-          // rather than in SQL.
-          parameters.Add(new SqlParameter("@CreatedDateTime", new SqlDateTime(request.CreatedDateTime.Value)));
-        }
+        sql.Append("SELECT TOP(@MaxCount) * FROM Alert WHERE ");
+        AppendAlertFilters(request, sql, parameters);
         var alerts = await context.Database.SqlQuery<Alert>(sql.ToString(), parameters.ToArray()).ToListAsync();
         return new FindAlertsResponse(alerts);
+      }
+    }
+
+    /// <summary>
+    /// The conditions of the filters the request sets, joined by AND. The date bounds are
+    /// inclusive; OlderThanDays keeps alerts created that many days ago or earlier.
+    /// </summary>
+    private static void AppendAlertFilters(FindAlertsRequest request, StringBuilder sql, List<object> parameters)
+    {
+      sql.Append("AlertId > @PageId");
+      parameters.Add(new SqlParameter("@PageId", request.PagingId ?? 0));
+      if (request.RemoteAgentKey != null)
+      {
+        sql.Append(" AND RemoteAgentKey = @RemoteAgentKey");
+        parameters.Add(new SqlParameter("@RemoteAgentKey", request.RemoteAgentKey.Value));
+      }
+      if (request.ChannelKey != null)
+      {
+        sql.Append(" AND ChannelKey = @ChannelKey");
+        parameters.Add(new SqlParameter("@ChannelKey", request.ChannelKey.Value));
+      }
+      if (request.DeviceKey != null)
+      {
+        sql.Append(" AND DeviceKey = @DeviceKey");
+        parameters.Add(new SqlParameter("@DeviceKey", request.DeviceKey.Value));
+      }
+      if (request.EventId != null)
+      {
+        sql.Append(" AND EventId = @EventId");
+        parameters.Add(new SqlParameter("@EventId", request.EventId.Value));
+      }
+      if (request.Severity != null)
+      {
+        sql.Append(" AND EventSeverity = @EventSeverity");
+        parameters.Add(new SqlParameter("@EventSeverity", (int)request.Severity));
+      }
+      // SqlDateTime fails for dates before 1753, so out-of-range filter dates throw here rather
+      // than in SQL.
+      if (request.StartDateTimeRange != null)
+      {
+        sql.Append(" AND CreatedDateTime >= @StartDateTime");
+        parameters.Add(new SqlParameter("@StartDateTime", new SqlDateTime(request.StartDateTimeRange.Value)));
+      }
+      if (request.EndDateTimeRange != null)
+      {
+        sql.Append(" AND CreatedDateTime <= @EndDateTime");
+        parameters.Add(new SqlParameter("@EndDateTime", new SqlDateTime(request.EndDateTimeRange.Value)));
+      }
+      if (request.OlderThanDays != null)
+      {
+        sql.Append(" AND CreatedDateTime <= @CreatedDateTime");
+        parameters.Add(new SqlParameter("@CreatedDateTime", new SqlDateTime(DateTime.UtcNow.AddDays(-request.OlderThanDays.Value))));
       }
     }
 
@@ -388,20 +401,13 @@ namespace Alrora.RemoteAgent
       using (var context = GetContext())
       {
         var sql = new StringBuilder(1024);
-        var parameters = new List<object>
-        {
-          new SqlParameter("@CreatedDateTime", new SqlDateTime(request.CreatedDateTime))
-        };
-        // The date bound is inclusive. Without a RemoteAgentKey the delete applies to alerts of
-        // all agents.
-        sql.Append("DELETE FROM Alert WHERE CreatedDateTime <= @CreatedDateTime");
-        if (request.RemoteAgentKey != null)
-        {
-          sql.Append(" AND RemoteAgentKey = @RemoteAgentKey");
-          parameters.Add(new SqlParameter("@RemoteAgentKey", request.RemoteAgentKey.Value));
-        }
-        var count = await context.Database.ExecuteSqlCommandAsync(sql.ToString(), parameters.ToArray());
-        return new DeleteAlertsResponse(count);
+        var parameters = new List<object>();
+        // The request filters as a query does. Without a RemoteAgentKey the delete applies to
+        // alerts of all agents.
+        sql.Append("DELETE FROM Alert WHERE ");
+        AppendAlertFilters(request, sql, parameters);
+        await context.Database.ExecuteSqlCommandAsync(sql.ToString(), parameters.ToArray());
+        return new DeleteAlertsResponse();
       }
     }
 
@@ -487,23 +493,19 @@ namespace Alrora.RemoteAgent
       }
     }
 
-    public async Task<UpdateChannelResponse> UpdateChannelAsync(UpdateChannelRequest request)
+    public async Task<SaveChannelResponse> SaveChannelToRemoteAsync(SaveChannelRequest request)
     {
       // Registration is updated before the database, so a failure below leaves the two out of
       // step.
-      await m_RemoteAgentRegistration.UpdateChannelAsync(request);
+      var response = await m_RemoteAgentRegistration.SaveChannelToRemoteAsync(request);
 
       var channel = request.Channel;
+      // Configuration bytes are stored only through UpdateChannelConfigurationAsync, once the
+      // channel row is saved; they are taken off here so this save cannot insert a configuration.
+      var configuration = channel.ChannelConfiguration;
+      channel.ChannelConfiguration = null;
       using (var context = GetContext())
       {
-        // Configuration bytes are stored only through UpdateChannelConfigurationAsync; they are
-        // dropped here so this save cannot insert a configuration.
-        if (channel.ChannelConfiguration != null)
-        {
-          Logger.Error(5665, "UpdateChannelAsync should not be called with ChannelConfiguration bytes set.");
-          channel.ChannelConfiguration = null;
-        }
-
         if (channel.ChannelKey == Guid.Empty)
           throw new Exception("ChannelKey cannot be Guid.Empty");
 
@@ -547,6 +549,11 @@ namespace Alrora.RemoteAgent
         try
         {
           await context.SaveChangesAsync();
+          if (configuration != null)
+          {
+            channel.ChannelConfiguration = configuration;
+            await UpdateChannelConfigurationAsync(new UpdateChannelConfigurationRequest(channel));
+          }
 
           // Once the channel is saved as deleted, its routes are removed and the registration's
           // cached route is flushed so no traffic is sent to it.
@@ -565,7 +572,7 @@ namespace Alrora.RemoteAgent
           throw;
         }
 
-        return new UpdateChannelResponse(false);
+        return response;
       }
     }
 
@@ -609,7 +616,7 @@ namespace Alrora.RemoteAgent
         {
           c.ChannelConfiguration = new ChannelConfiguration
           {
-            ChannelConfigurationKey = channel.ActiveChannelConfigurationKey,
+            ChannelConfigurationKey = channel.ChannelConfiguration.ChannelConfigurationKey,
             ExportedModifiedDateTime = channel.ChannelConfiguration.ExportedModifiedDateTime,
             ChannelKey = channel.ChannelKey,
             ChannelBytes = channel.ChannelConfiguration.ChannelBytes,
@@ -712,10 +719,9 @@ namespace Alrora.RemoteAgent
 
           route.AlroraChannelKey = request.Route.AlroraChannelKey;
           route.AlroraChannelName = request.Route.AlroraChannelName;
-          route.AlroraQueueKey = request.Route.AlroraQueueKey;
+          route.DestinationQueueKey = request.Route.DestinationQueueKey;
           route.CreatedByUser = request.Route.CreatedByUser;
           route.RemoteAgentChannelKey = request.Route.RemoteAgentChannelKey;
-          route.RemoteAgentQueueKey = request.Route.RemoteAgentQueueKey;
           route.RouteDirection = request.Route.RouteDirection;
         }
 
@@ -758,24 +764,29 @@ namespace Alrora.RemoteAgent
 
     #endregion Route
 
-    #region QueueMessage/InvokeMethod/NoOp
+    #region QueueMessage/RestartProcess/InvokeMethod/NoOp
 
-    public Task<Common.QueueMessageResponse> QueueMessageAsync(Common.QueueMessageRequest request)
+    public Task<QueueMessageResponse> QueueMessageAsync(QueueMessageRequest request)
     {
       // The registration routes the message to the remote agent of the route from its source
-      // channel (the routes it caches are those SaveRouteAsync and UpdateChannelAsync flush).
+      // channel (the routes it caches are those SaveRouteAsync and SaveChannelToRemoteAsync flush).
       return m_RemoteAgentRegistration.QueueMessageToRemoteAgentAsync(request.Message);
     }
 
-    public Common.InvokeMethodResponse InvokeMethod(Common.InvokeMethodRequest request)
+    public Task<RestartProcessResponse> RestartProcessAsync(RestartProcessRequest request)
     {
-      // The request names the remote agent; the registration calls the method on it.
-      return m_RemoteAgentRegistration.InvokeMethod(request);
+      return m_RemoteAgentRegistration.RestartProcessAsync(request);
     }
 
-    public Task<Common.InvokeMethodResponse> InvokeAsyncMethod(Common.InvokeMethodRequest request)
+    public InvokeMethodOnRemoteResponse InvokeMethod(InvokeMethodOnRemoteRequest onRemoteRequest)
     {
-      return m_RemoteAgentRegistration.InvokeAsyncMethod(request);
+      // The request names the remote agent; the registration calls the method on it.
+      return m_RemoteAgentRegistration.InvokeMethod(onRemoteRequest);
+    }
+
+    public Task<InvokeMethodOnRemoteResponse> InvokeAsyncMethod(InvokeMethodOnRemoteRequest onRemoteRequest)
+    {
+      return m_RemoteAgentRegistration.InvokeAsyncMethod(onRemoteRequest);
     }
 
     public Task NoOpAsync()
@@ -788,6 +799,7 @@ namespace Alrora.RemoteAgent
 
     #region RemoteAgentStatus
 
+#if OTHER_VERSION_HUB_CONTRACT
     public async Task<GetRemoteAgentStatusesResponse> GetRemoteAgentStatusesAsync(GetRemoteAgentStatusesRequest request)
     {
       // Same incremental rowversion scheme as FindRemoteAgentsAsync; a null Version returns all
@@ -801,26 +813,29 @@ namespace Alrora.RemoteAgent
 
       return new GetRemoteAgentStatusesResponse(list.ToList());
     }
+#endif
 
     /// <summary>
     /// Returns the tracked agent with its status, adding both to the context when missing without
     /// saving. New rows get the shared EmptyRowversion instance, which AddOrUpdateRemoteAgentAsync
     /// relies on to recognise them.
     /// </summary>
-    internal static async Task<Entity.RemoteAgent> GetOrCreateRemoteAgentAsync(
-        AdvancedServiceContext context,
+    internal static async Task<Integrator.Entity.RemoteAgent> GetOrCreateRemoteAgentAsync(
+        Integrator.AdvancedServiceContext context,
         Guid remoteAgentKey,
         DateTime? currentDateTime = null)
     {
       var dateTime = currentDateTime != null ? currentDateTime.Value: DateTime.UtcNow;
 
       var remoteAgent = await context.RemoteAgents
+#if OTHER_VERSION_HUB_CONTRACT
         .Include(i => i.RemoteAgentStatus)
+#endif
         .FirstOrDefaultAsync(i => i.RemoteAgentKey == remoteAgentKey);
 
       if (remoteAgent == null)
       {
-        remoteAgent = new Entity.RemoteAgent
+        remoteAgent = new Integrator.Entity.RemoteAgent
         {
           RemoteAgentKey = remoteAgentKey,
           Rowversion = EmptyRowversion,
@@ -832,6 +847,7 @@ namespace Alrora.RemoteAgent
         context.RemoteAgents.Add(remoteAgent);
       }
 
+#if OTHER_VERSION_HUB_CONTRACT
       // An existing agent may lack a status row; one is created here so every agent read through
       // this path has a status.
       if (remoteAgent.RemoteAgentStatus == null)
@@ -845,6 +861,7 @@ namespace Alrora.RemoteAgent
 
         context.RemoteAgentStatus.Add(remoteAgent.RemoteAgentStatus);
       }
+#endif
 
       return remoteAgent;
     }
@@ -853,7 +870,7 @@ namespace Alrora.RemoteAgent
     /// Shared by add and update. With throwIfExists the call fails when the agent row already
     /// exists; otherwise it creates or updates, guarded by the rowversion check.
     /// </summary>
-    private async Task<Entity.RemoteAgent> AddOrUpdateRemoteAgentAsync(Entity.RemoteAgent remoteAgent, bool throwIfExists)
+    private async Task<Integrator.Entity.RemoteAgent> AddOrUpdateRemoteAgentAsync(Integrator.Entity.RemoteAgent remoteAgent, bool throwIfExists)
     {
       try
       {
@@ -908,7 +925,9 @@ namespace Alrora.RemoteAgent
           existingRemoteAgent.IsProduction = remoteAgent.IsProduction;
           existingRemoteAgent.MachineName = remoteAgent.MachineName;
           existingRemoteAgent.IPAddress = remoteAgent.IPAddress;
+#if OTHER_VERSION_HUB_CONTRACT
           existingRemoteAgent.Timezone = remoteAgent.Timezone;
+#endif
           existingRemoteAgent.City = remoteAgent.City;
           existingRemoteAgent.State = remoteAgent.State;
           existingRemoteAgent.Country = remoteAgent.Country;
@@ -918,8 +937,9 @@ namespace Alrora.RemoteAgent
           existingRemoteAgent.AuthorizedDateTime = remoteAgent.AuthorizedDateTime;
           existingRemoteAgent.InstallationKey = remoteAgent.InstallationKey;
           existingRemoteAgent.InstallationThumbprint = remoteAgent.InstallationThumbprint;
-          existingRemoteAgent.Note = remoteAgent.Note;
           existingRemoteAgent.IsDeleted = remoteAgent.IsDeleted;
+#if OTHER_VERSION_HUB_CONTRACT
+          existingRemoteAgent.Note = remoteAgent.Note;
 
           // A null HubCertificate keeps the stored one, so callers cannot clear it through this
           // method.
@@ -927,9 +947,10 @@ namespace Alrora.RemoteAgent
           {
             existingRemoteAgent.HubCertificate = remoteAgent.HubCertificate;
           }
+#endif
 
-          // A null or empty contact list leaves existing contacts untouched. Contacts can only be
-          // removed by sending them with IsDeleted set.
+          // A null or empty contact list leaves existing contacts untouched. Contacts sent are added
+          // or updated; none is removed here.
           if (remoteAgent.Contacts != null && remoteAgent.Contacts.Count > 0)
           {
             // NOTE: Entity Framework will throw a 'The row was not updated or deleted within the store' exception unless contacts are loaded here
@@ -948,6 +969,7 @@ namespace Alrora.RemoteAgent
               // Matching is by ContactKey against the agent's loaded contacts. A contact sent with
               // a key that belongs to another agent is not found and is added as new.
               Contact contact = existingRemoteAgent.Contacts.FirstOrDefault(c1 => c1.ContactKey == c.ContactKey);
+#if OTHER_VERSION_HUB_CONTRACT
               // A contact flagged IsDeleted is removed if present and otherwise ignored. It is
               // never inserted.
               if (c.IsDeleted)
@@ -959,6 +981,7 @@ namespace Alrora.RemoteAgent
 
                 continue;
               }
+#endif
 
               if (contact == null)
               {
@@ -989,12 +1012,14 @@ namespace Alrora.RemoteAgent
 
           await context.SaveChangesAsync();
 
+#if OTHER_VERSION_HUB_CONTRACT
           // Unregistering happens only after the save succeeded, so a failed save leaves the agent
           // registered.
           if (remoteAgent.IsDeleted && m_RemoteAgentRegistration != null)
           {
             await m_RemoteAgentRegistration.UnregisterRemoteAgentAsync(new UnregisterRequest(remoteAgent.RemoteAgentKey));
           }
+#endif
 
           return existingRemoteAgent;
         }

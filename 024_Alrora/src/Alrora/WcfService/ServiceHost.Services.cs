@@ -3,6 +3,9 @@ using System.ServiceModel;
 using Alrora.Share;
 using Alrora.Share.Interface;
 using Alrora.Share.ServiceInterface;
+using Alrora.Integrator;
+using Alrora.Integrator.Common;
+using Alrora.RemoteAgent;
 
 namespace Alrora.WcfService
 {
@@ -36,8 +39,28 @@ namespace Alrora.WcfService
                 OpenWcfService("UnitTestApi", new Uri(string.Format("net.tcp://localhost:{0}/AlroraV14/UnitTestApi.svc", _installConfiguration.ApiServicePort)), _unitTestApi,
                     typeof(Alrora.Core.WebApi.IUnitTestApi), SecurityMode.None, MessageCredentialType.None, null, false);
 
+            InitializeAdvancedServices();
+
             _routingServiceConnectionManager.Start();
             _serviceAccount.Start();
+        }
+
+        /// <summary>
+        /// The remote integrator hub, when advanced services are enabled: the integrators register on the
+        /// advanced-services hub port, with the hub certificate; the management UI reaches the hub service, which
+        /// hands on to the same registration, on the primary port. Both read the advanced-services database.
+        /// </summary>
+        private void InitializeAdvancedServices()
+        {
+            if (!_installConfiguration.AdvancedServicesEnabled)
+                return;
+
+            var remoteAgentRegistration = new RemoteAgentRegistration();
+            remoteAgentRegistration.ServiceHost = OpenWcfService("RemoteAgentRegistrationService", new Uri(string.Format("net.tcp://localhost:{0}/AlroraV14/RemoteAgentRegistrationService.svc", _installConfiguration.AdvancedServicesHubServicePort)), remoteAgentRegistration,
+                typeof(IRemoteAgentRegistration), SecurityMode.Transport, MessageCredentialType.Certificate, null, false, false, _installConfiguration.AdvancedServicesHubCertificateName);
+
+            OpenWcfService("RemoteAgentHubService", new Uri(string.Format("net.tcp://localhost:{0}/AlroraV14/RemoteAgentHubService.svc", _installConfiguration.AlroraServicePrimaryPort)), new HubService(remoteAgentRegistration, _channelService),
+                typeof(IHub), SecurityMode.TransportWithMessageCredential, MessageCredentialType.Windows, new WcfSecurityManager(), false);
         }
     }
 }
