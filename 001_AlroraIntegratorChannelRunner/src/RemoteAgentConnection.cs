@@ -5,6 +5,7 @@ using Alrora.Share.Logger;
 using Alrora.Share.ServiceInterface;
 using System;
 using System.ServiceModel;
+using System.ServiceModel.Description;
 using System.Threading.Tasks;
 
 namespace Alrora.Integrator.ChannelRunner
@@ -125,6 +126,9 @@ namespace Alrora.Integrator.ChannelRunner
                     duplexClient = new DuplexClient(
              channelRunnerCallback, wcfBinding,
                         new EndpointAddress(channelRunnerRegistratorAddressFull));
+                    // The callback (the ChannelManager) is also the error handler of the Integrator's calls back to it.
+                    if (channelRunnerCallback is IEndpointBehavior callbackBehavior)
+                        duplexClient.Endpoint.Behaviors.Add(callbackBehavior);
 
                     // opening explicitly gives more details about errors when fails
                     duplexClient.Open();

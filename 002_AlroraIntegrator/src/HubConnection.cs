@@ -9,6 +9,7 @@ namespace Alrora.Integrator
     using System.Security.Cryptography.X509Certificates;
     using System.ServiceModel;
     using System.ServiceModel.Channels;
+    using System.ServiceModel.Description;
     using System.ServiceModel.Security;
     using System.Threading;
     using System.Threading.Tasks;
@@ -275,6 +276,9 @@ namespace Alrora.Integrator
                 binding.CloseTimeout = TimeSpan.FromSeconds(1);
 
                 this.m_connectionToDataCenter = new DuplexClient(this.Callback, binding, endpointAddress);
+                // The callback (the Integrator) is also the error handler of the hub's calls back to it.
+                if (this.Callback is IEndpointBehavior callbackBehavior)
+                    this.m_connectionToDataCenter.Endpoint.Behaviors.Add(callbackBehavior);
 
                 ChannelFactory<IRemoteAgentRegistration> channelFactory = this.m_connectionToDataCenter.ChannelFactory;
                 channelFactory.Credentials.ServiceCertificate.Authentication.RevocationMode = X509RevocationMode.Online;
