@@ -39,11 +39,5 @@ namespace Alrora.RemoteAgent.Common
 
         [OperationContract]
         Task<InvokeMethodResponse> InvokeAsyncMethod(InvokeMethodRequest request);
-
-        /// <summary>
-        /// Drops the cached route of a source channel after its route changed; called in-process by
-        /// the hub service, not an operation of the contract.
-        /// </summary>
-        void FlushRoute(System.Guid sourceChannelKey);
     }
 }
