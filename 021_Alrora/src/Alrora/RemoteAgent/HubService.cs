@@ -228,7 +228,7 @@ namespace Alrora.RemoteAgent
     public async Task<ProvisionRemoteAgentResponse> ProvisionRemoteAgentAsync(ProvisionRemoteAgentRequest request)
     {
       // A provisioned agent is a new row awaiting its first connection (Awaiting_Connection); it is
-      // authorized only through AuthorizeRemoteAgentAsync.
+      // authorized only through UpdateRemoteAgentAuthorizationAsync.
       request.RemoteAgent.AuthorizedByUser = null;
       request.RemoteAgent.AuthorizedDateTime = null;
       var remoteAgent = await AddOrUpdateRemoteAgentAsync(request.RemoteAgent, throwIfExists: true);
