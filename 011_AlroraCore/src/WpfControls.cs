@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace Alrora.Core
+namespace Alrora.Core.Controls
 {
     /// <summary>
     /// Base of the simple input controls that form templates (Razor, see Share's RazorEngine) can

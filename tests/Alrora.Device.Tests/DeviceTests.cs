@@ -224,7 +224,7 @@ namespace Alrora.Device.Tests
             var config = new HL7CDAConfiguration();
             config.BaseClassCode.Templates.Add(new CodeFile { CodeFileName = "Patient", IsTemplate = true, Code = "<patient>@Model.HL7[\"PID-5.2\"] @Model.HL7[\"PID-5.1\"]</patient>" });
             config.Transforms.Add(new TransformDevice.Transform { TransformId = "Render", Index = 0, IsEnabled = true,
-                Expression = "((Alrora.Share.RazorEngine)DeviceContext[\"razorEngine\"]).Execute(\"~/Patient\", this).Result" });
+                Expression = "RunTemplate(TemplateFiles.Patient)" });
             MessageChannel engine = null;
             var error = Record.Exception(() => engine = TestEnvironment.StartChannel(out _, (typeof(HL7CDADevice), config)));
             if (error != null)

@@ -4,6 +4,7 @@ using System.Web.Razor;
 using Xipton.Razor;
 using Xipton.Razor.Core.Generator.VB;
 using Alrora.Core;
+using Alrora.Core.Controls;
 
 namespace Alrora.Share
 {
