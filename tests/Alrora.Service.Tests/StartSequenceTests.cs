@@ -93,7 +93,12 @@ namespace Alrora.Service.Tests
         // A copy without enumerating: the heartbeat and the channel refresh log from other threads meanwhile.
         private static string[] Logs(MemoryTarget memory)
         {
-            return memory.Logs.ToArray().Where(l => l != null).ToArray();
+            // The list grows while the heartbeat logs on its timer thread: copy again when a copy raced with a write.
+            while (true)
+            {
+                try { return memory.Logs.ToArray().Where(l => l != null).ToArray(); }
+                catch (System.ArgumentException) { }
+            }
         }
     }
 }
