@@ -9,6 +9,8 @@ using Xunit;
 
 namespace Alrora.Service.Tests
 {
+    // Beside the hub endpoint tests, not in parallel with them: each test points the process's logging at its own target.
+    [Collection("Hub endpoints")]
     public class StartSequenceTests
     {
         [Fact]
@@ -91,7 +93,7 @@ namespace Alrora.Service.Tests
         }
 
         // A copy without enumerating: the heartbeat and the channel refresh log from other threads meanwhile.
-        private static string[] Logs(MemoryTarget memory)
+        internal static string[] Logs(MemoryTarget memory)
         {
             // The list grows while the heartbeat logs on its timer thread: copy again when a copy raced with a write.
             while (true)

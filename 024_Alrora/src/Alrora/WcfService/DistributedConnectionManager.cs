@@ -165,7 +165,7 @@ namespace Alrora.WcfService
 		{
 			try
 			{
-				ChannelFactory.Close(TimeSpan.FromSeconds(5));
+				ChannelFactory?.Close(TimeSpan.FromSeconds(5));
 			}
 			finally
 			{

@@ -40,6 +40,7 @@ namespace Alrora.WcfService
                     typeof(Alrora.Core.WebApi.IUnitTestApi), SecurityMode.None, MessageCredentialType.None, null, false);
 
             InitializeAdvancedServices();
+            ConnectToMasterInstance();
 
             _routingServiceConnectionManager.Start();
             _serviceAccount.Start();
@@ -61,6 +62,21 @@ namespace Alrora.WcfService
 
             OpenWcfService("RemoteAgentHubService", new Uri(string.Format("net.tcp://localhost:{0}/AlroraV14/RemoteAgentHubService.svc", _installConfiguration.AlroraServicePrimaryPort)), new HubService(remoteAgentRegistration, _channelService),
                 typeof(IHub), SecurityMode.TransportWithMessageCredential, MessageCredentialType.Windows, new WcfSecurityManager(), false);
+        }
+
+        /// <summary>
+        /// A remote instance registers with the master's server service (the address the install stored, at the
+        /// path the master's <see cref="DistributedService.Server.DistributedEldetorHost"/> opens), with the channel
+        /// service as the callback and this server's key; the manager connects in the background and retries.
+        /// </summary>
+        private void ConnectToMasterInstance()
+        {
+            if (!_installConfiguration.EnableDistributedServices || !_installConfiguration.IsRemoteInstance)
+                return;
+
+            var master = _installConfiguration.ExternalAlroraUri;
+            _connectionManager.EstablishConnection(new EndpointAddress(new UriBuilder("net.tcp", master.Host, master.Port, "AlroraServer/").Uri),
+                _channelService, AlroraApplication.ApplicationServerKey);
         }
     }
 }

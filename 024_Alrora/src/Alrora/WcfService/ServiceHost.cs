@@ -167,7 +167,20 @@ namespace Alrora.WcfService
             // read it, and they then log the closures at debug level, not as errors.
             _stopping = true;
 
-            // The routing connection manager is stopped first. Only then are the service hosts
+            // A remote instance closes its connection to the master first; a failure is logged and the stop goes on.
+            if (_installConfiguration.EnableDistributedServices && _installConfiguration.IsRemoteInstance)
+            {
+                try
+                {
+                    _connectionManager.CloseConnection();
+                }
+                catch (Exception ex)
+                {
+                    Logger.WarnFormat(5141, "Error closing the connection to the master instance: {0}", ex.Message);
+                }
+            }
+
+            // The routing connection manager is stopped next. Only then are the service hosts
             // aborted, the statistics service stopped, and the process manager host stopped last.
             _routingServiceConnectionManager.Stop();
             foreach (var sh in _serviceHosts)

@@ -39,7 +39,7 @@ namespace Alrora.WcfService.DistributedService.Server
             // Alrora Server To Alrora Server
             _eldetorAlroraServer = new EldetorServerService();
 
-            var builder = new UriBuilder( "https", "127.0.0.1", 8081, "AlroraServer/" );
+            var builder = new UriBuilder( "net.tcp", "127.0.0.1", 8081, "AlroraServer/" );
 
             SetupServiceHost(
                 builder.Uri,
