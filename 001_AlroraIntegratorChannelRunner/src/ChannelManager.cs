@@ -380,13 +380,14 @@ namespace Alrora.Integrator.ChannelRunner
 				return;
 
 			// Check if the mongo process is running...
-			if(!await _mongoProcessManager.IsMongoRunning( 2000 ))
+			try
 			{
-				try { _mongoProcessManager.StartMongo(); }
-				catch(Exception ex)
-				{
-					logger.ErrorFormat(5744, "The mongod process could not be started {0}",ex.GetExceptionChain());
-				}
+				if(!await _mongoProcessManager.IsMongoRunning( 2000 ))
+					_mongoProcessManager.StartMongo();
+			}
+			catch(Exception ex)
+			{
+				logger.ErrorFormat(5744, "The mongod process could not be started {0}",ex.GetExceptionChain());
 			}
 
 			DateTime utcNow = DateTime.UtcNow;
@@ -797,12 +798,14 @@ namespace Alrora.Integrator.ChannelRunner
 				object[] parameters = onRemoteRequest.Parameters.Select( p => Serialization.Deserialize( p.ParameterType, p.SerializedParameter ) ).ToArray();
 
 				// Call async method...
-				var result = device.Device.GetType().GetMethod(onRemoteRequest.MethodName).Invoke(device.Device, parameters) as Task;
+				var method = device.Device.GetType().GetMethod(onRemoteRequest.MethodName);
+				var result = method.Invoke(device.Device, parameters) as Task;
 				object objResult = null;
 				if(result != null)
 				{
 					await result;
-					objResult = result.GetType().GetProperty("Result").GetValue(result);
+					if(method.ReturnType.IsGenericType)
+						objResult = result.GetType().GetProperty("Result").GetValue(result);
 				}
 				return objResult != null ? new InvokeMethodOnRemoteResponse( objResult.GetType(), Serialization.Serialize( objResult, false ), null ) : new InvokeMethodOnRemoteResponse();
 			}
