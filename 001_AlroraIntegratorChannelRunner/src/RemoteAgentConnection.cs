@@ -171,7 +171,17 @@ namespace Alrora.Integrator.ChannelRunner
             }
             // An await cannot sit inside a lock, so registration is sent after the lock is
             // released, and only after a new connection.
-            await channelRunnerRegistrator.RegisterAsync(new RegisterChannelRunnerRequest());
+            try
+            {
+                await channelRunnerRegistrator.RegisterAsync(new RegisterChannelRunnerRequest());
+            }
+            catch
+            {
+                // A failed registration marks the link broken so the next call reconnects and
+                // registers again.
+                connectionFaultedOrClosed = true;
+                throw;
+            }
         }
 
         public RemoteAgentConnection(IChannelRunner channelRunnerCallback)
