@@ -155,7 +155,7 @@ namespace Alrora.Integrator
                     });
 
                     // This blocks until the service stops or the Topshelf command completes.
-                    rc.Run();
+                    exitCode = (int)rc.Run();
 
                     return exitCode;
                 }
