@@ -851,7 +851,7 @@ deallocate cur
                 command.Parameters.Add( "@ReturnValue", SqlDbType.Int ).Direction = ParameterDirection.ReturnValue;
                 command.ExecuteNonQuery();
 
-                return (int)command.Parameters[ "@ReturnValue" ].Value == 1;
+                return (int)command.Parameters[ "@ReturnValue" ].Value >= 0;
             }
         }
 
