@@ -97,7 +97,7 @@ namespace Alrora.Provisioning
             result = HttpQueryServiceConfiguration(IntPtr.Zero, HTTP_SERVICE_CONFIG_ID.HttpServiceConfigUrlAclInfo, pInput, Marshal.SizeOf(query), pOutput, returnLength, out returnLength, IntPtr.Zero);
             if (result == (int)HttpReservationError.ERROR_INSUFFICIENT_BUFFER)
             {
-                Marshal.ZeroFreeCoTaskMemUnicode(pOutput);
+                Marshal.FreeCoTaskMem(pOutput);
                 // The second call is sized from returnLength. Any other result from the first call
                 // is passed through unchanged.
                 pOutput = Marshal.AllocCoTaskMem(Convert.ToInt32(returnLength));
