@@ -17,20 +17,20 @@ namespace Alrora.RemoteAgent
 		{
 			string sid = GetComputerSid();
 			// Now try and get the sid via LookupAccount
-			sid = GetMachineSid(null, Environment.MachineName);
+			sid = TryGetMachineSid(null, Environment.MachineName);
 			if (!String.IsNullOrEmpty(sid))
 			{
 				return sid;
 			}
 			// The account SID ends in a relative id; StripEnding drops it to leave the machine
 			// part, e.g. "S-1-5-21-1-2-3-500" becomes "S-1-5-21-1-2-3".
-			sid = StripEnding(GetMachineSid(null, "Administrator"));
+			sid = StripEnding(TryGetMachineSid(null, "Administrator"));
 			if (!String.IsNullOrEmpty(sid))
 			{
 				return sid;
 			}
 
-			sid = StripEnding(GetMachineSid(null, "Guest"));
+			sid = StripEnding(TryGetMachineSid(null, "Guest"));
 			if (!String.IsNullOrEmpty(sid))
 			{
 				return sid;
@@ -41,8 +41,7 @@ namespace Alrora.RemoteAgent
 		}
 
 		/// <summary>
-		/// Throws on any lookup failure rather than returning empty, so a failure here skips the
-		/// later fallbacks in GetMachineSid.
+		/// Throws on any lookup failure rather than returning empty.
 		/// </summary>
 		public static string GetMachineSid(string systemName, string accountName)
 		{
@@ -62,6 +61,18 @@ namespace Alrora.RemoteAgent
 			}
 
 			return sid;
+		}
+
+		private static string TryGetMachineSid(string systemName, string accountName)
+		{
+			try
+			{
+				return GetMachineSid(systemName, accountName);
+			}
+			catch (Exception)
+			{
+				return String.Empty;
+			}
 		}
 
 		public static string GetComputerSid()
