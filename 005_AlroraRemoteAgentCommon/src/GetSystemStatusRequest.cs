@@ -6,8 +6,17 @@ namespace Alrora.RemoteAgent.Common
 	[DataContract]
 	public class GetSystemStatusRequest
 	{
+		public GetSystemStatusRequest()
+		{
+		}
+
+		public GetSystemStatusRequest(Guid remoteAgentKey)
+		{
+			this.RemoteAgentKey = remoteAgentKey;
+		}
+
 		/// <summary>
-		/// No constructor sets this key; only the serializer fills the private setter.
+		/// The keyed constructor or the serializer sets this key through the private setter.
 		/// </summary>
 		[DataMember]
 		public Guid RemoteAgentKey { get; private set; }
