@@ -100,7 +100,7 @@ namespace Alrora.SystemDevice.ChangeHistory {
                         if (string.IsNullOrWhiteSpace(password)) password = null;
                         // Parallel deflate is turned off to limit memory use on large channel
                         // entries.
-                        using (var export = new ZipFile(fn) { ParallelDeflateThreshold = -1, Password = password }) { // Don't use parallel, as both the MODO xml and resource image get huuge and use massive amounts of memory.
+                        using (var export = new ZipFile(fn) { ParallelDeflateThreshold = -1, Password = password, Encryption = password == null ? EncryptionAlgorithm.None : EncryptionAlgorithm.WinZipAes256 }) { // Don't use parallel, as both the MODO xml and resource image get huuge and use massive amounts of memory.
                             var channels = context.Channels.Include("Devices").Where(c => !c.IsDeleted).ToList();
                             int index = 0;
                             foreach (var channel in channels) {
