@@ -129,10 +129,9 @@ namespace Alrora.SystemDevice.Documentation
             if (_vm.SelectedNote == null)
                 return;
             List<Attachment> selecteditems =
-                e.AddedItems.Cast<Attachment>().ToList();
-            // AddedItems holds only the newly selected items, so the bound SelectedAttachment is
-            // put back in to keep the current attachment in the list.
-            if (!selecteditems.Contains(_vm.SelectedNote.SelectedAttachment))
+                ((ListBox)sender).SelectedItems.Cast<Attachment>().ToList();
+            // The bound SelectedAttachment is put back in to keep the current attachment in the list.
+            if (_vm.SelectedNote.SelectedAttachment != null && !selecteditems.Contains(_vm.SelectedNote.SelectedAttachment))
                 selecteditems.Add(_vm.SelectedNote.SelectedAttachment);
             _vm.SelectedNote.SelectedAttachments = selecteditems;
         }
