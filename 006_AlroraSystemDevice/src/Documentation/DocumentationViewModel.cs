@@ -426,11 +426,16 @@ namespace Alrora.SystemDevice.Documentation
                     // lacks the file between the two steps.
                     note.Attachments.Add(attachment);
                     note.Attachments.Remove(oldAttachment);
+                    oldAttachment = attachment;
 
                     if (!wasChannelDirty)
                     {
                         await _deviceUIParams.OwnerChannel.SaveChannelAsync(true);
                     }
+                }
+                catch (Exception ex)
+                {
+                    DisplayErrorDialog(ex);
                 }
                 finally
                 {
