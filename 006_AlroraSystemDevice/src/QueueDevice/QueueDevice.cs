@@ -441,7 +441,7 @@ namespace Alrora.SystemDevice.QueueDevice
                             processingContext.CommitTask = async () =>
                             {
                                 CheckForErrorMessages(processingContext);
-                                await _repositoryProxy.StoreResults(DeviceKey, processingContext, ProcessingHasHistory(processingContext), Configuration.CompressionType, CancellationToken.None).ContinueWith(t => { Interlocked.Decrement(ref _storeRequestCount); }, TaskContinuationOptions.ExecuteSynchronously);
+                                await _repositoryProxy.StoreResults(DeviceKey, processingContext, ProcessingHasHistory(processingContext), Configuration.CompressionType, CancellationToken.None).ContinueWith(t => { Interlocked.Decrement(ref _storeRequestCount); t.GetAwaiter().GetResult(); }, TaskContinuationOptions.ExecuteSynchronously);
                             };
                         }
                         else
@@ -457,11 +457,11 @@ namespace Alrora.SystemDevice.QueueDevice
                                 processingContext.MessageEntity.MessageSize >= LOB_MESSAGE_SIZE ||
                                 processedCount == messages.Count - 1)
                             {
-                                await _repositoryProxy.StoreResults(DeviceKey, processingContext, ProcessingHasHistory(processingContext), Configuration.CompressionType, _cancellationTokenSource.Token).ContinueWith(t => { Interlocked.Decrement(ref _storeRequestCount); }, TaskContinuationOptions.ExecuteSynchronously);
+                                await _repositoryProxy.StoreResults(DeviceKey, processingContext, ProcessingHasHistory(processingContext), Configuration.CompressionType, _cancellationTokenSource.Token).ContinueWith(t => { Interlocked.Decrement(ref _storeRequestCount); t.GetAwaiter().GetResult(); }, TaskContinuationOptions.ExecuteSynchronously);
                             }
                             else
                             {
-                                _repositoryProxy.StoreResults(DeviceKey, processingContext, ProcessingHasHistory(processingContext), Configuration.CompressionType, _cancellationTokenSource.Token).ContinueWith(t => { Interlocked.Decrement(ref _storeRequestCount); }, TaskContinuationOptions.ExecuteSynchronously);
+                                _repositoryProxy.StoreResults(DeviceKey, processingContext, ProcessingHasHistory(processingContext), Configuration.CompressionType, _cancellationTokenSource.Token).ContinueWith(t => { Interlocked.Decrement(ref _storeRequestCount); if (t.IsFaulted) Logger.ErrorFormat(5038, "Unexpected Error: {0}", t.Exception); }, TaskContinuationOptions.ExecuteSynchronously);
                             }
                         }
 
