@@ -345,7 +345,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
 			var dataGridSender = sender as DataGrid;
 
-			if (dataGridSender == null)
+			if (dataGridSender == null || dataGridSender.CurrentColumn == null)
 				return;
 
 			// Copies the text of the current cell only when it is shown as a TextBlock; other cell
