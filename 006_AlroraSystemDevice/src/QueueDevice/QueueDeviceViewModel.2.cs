@@ -823,6 +823,7 @@ namespace Alrora.SystemDevice.QueueDevice
                 task.ContinueWith((t) =>
                 {
                     this.OperationStatusText = string.Empty;
+                    _cancelOperation = false;
                     // The dialog's streams are closed only after the batch has finished, because
                     // the task reads the dialog's messages while it runs.
                     dlg.CloseStreams();
@@ -1047,9 +1048,19 @@ namespace Alrora.SystemDevice.QueueDevice
         {
             try
             {
-                await this._proxyHost.PurgeMessagesAsync(this.DeviceUIParams, statuses, olderThanXDays);
+                Exception purgeError = null;
+                try
+                {
+                    await this._proxyHost.PurgeMessagesAsync(this.DeviceUIParams, statuses, olderThanXDays);
+                }
+                catch (Exception purgeEx)
+                {
+                    purgeError = purgeEx;
+                }
                 if (shouldRestartQueue)
-                    this.DeviceUIParams.OwnerChannel.SetDeviceStateAsync(this.DeviceUIParams.DeviceKey, DeviceState.Started);
+                    await this.DeviceUIParams.OwnerChannel.SetDeviceStateAsync(this.DeviceUIParams.DeviceKey, DeviceState.Started);
+                if (purgeError != null)
+                    throw purgeError;
 
                 // After a full purge, the last cached request is run again. If nothing was ever
                 // cached, no query is run.
@@ -1234,9 +1245,10 @@ namespace Alrora.SystemDevice.QueueDevice
             this.QueryParameterMessageType = "";
             this.QueryParameterPatientId = "";
             this.QueryParameterAccountNumber = "";
-            // Setting the queue type to All already starts a query when the value changes, so the
-            // query below may run a second time, and the IsQuerying guard will drop that call.
-            this.QueryParameterQueueType = QueueType.All;
+            // The queue type is reset through its field, so only the query below runs, with the
+            // cell value in place.
+            _queryParameterQueueType = QueueType.All;
+            RaisePropertyChanged("QueryParameterQueueType");
 
             textBox.Text = title;
 
@@ -2360,7 +2372,8 @@ namespace Alrora.SystemDevice.QueueDevice
                                     var qq = request.PagingId;
                                     if (qq.GetValueOrDefault() > 0 && qq.HasValue && results.Messages.Count == 0)
                                     {
-                                        request.PagingId = _queryQueue.First(e => e.queryPage == _currentQueryPage - 2).queryResponse.PagingId;
+                                        var rewindHolder = _queryQueue.FirstOrDefault(e => e.queryPage == _currentQueryPage - 2);
+                                        request.PagingId = rewindHolder != null ? rewindHolder.queryResponse.PagingId : (long?)null;
                                         _currentQueryPage--;
                                     }
                                 }
@@ -2673,9 +2686,9 @@ namespace Alrora.SystemDevice.QueueDevice
         {
             if (e.ProcessingHistory.Count > 0)
             {
-                // The export takes the chronologically latest history entry, whether or not it has
-                // an outbound message. The viewer code instead picks the last entry that has one.
-                var lastHx = e.ProcessingHistory.OrderBy(e1 => e1.DateTime).LastOrDefault();
+                // The export takes the chronologically latest history entry that has an outbound
+                // message, like the viewer code.
+                var lastHx = e.ProcessingHistory.Where(e1 => e1.OutboundMessage != null).OrderBy(e1 => e1.DateTime).LastOrDefault();
 
                 try
                 {
