@@ -168,6 +168,8 @@ namespace Alrora.SystemDevice.QueueDevice
 
         private async void btnAdd_Click(object sender)
         {
+            try
+            {
             string sourceName;
             var ofd = new OpenFileDialog();
             if (ofd.ShowDialog() == true)
@@ -193,6 +195,11 @@ namespace Alrora.SystemDevice.QueueDevice
             var mc = Share.MessageContext.CreateFrom(null, newMessageString, false);
 
             await fl.OwnerChannel.QueueMessageAsync(DeviceEntity.DeviceKey, mc.MessageEntity);
+            }
+            catch (Exception ex)
+            {
+                DisplayErrorDialog(ex);
+            }
         }
 
         #endregion
@@ -207,7 +214,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
         public ICommand EditAndReprocessSelectedCommand2 => gx ?? (gx = new RelayCommand(ViewButton_ClickAsync, EditAndReprocessSelectedCanExecute2));
 
-        private void ViewButton_ClickAsync(object sender)
+        private async void ViewButton_ClickAsync(object sender)
         {
             var w = new QueueMessageDialog(this, AllowEdits: true) { WindowStartupLocation = WindowStartupLocation.CenterOwner, Owner = Application.Current.MainWindow };
             if (w.ShowDialog() != true)
@@ -231,9 +238,15 @@ namespace Alrora.SystemDevice.QueueDevice
             cm.AttachmentDataBytes = m.AttachmentDataBytes;
             cm.AttachmentSize = m.AttachmentSize;
             cm.QueueType = QueueType.Queued;
-            // The returned task is not awaited, so the dialog flow returns at once and any failure
-            // of the queue call is not seen here.
-            fl.OwnerChannel.QueueMessageAsync(DeviceEntity.DeviceKey, cm);
+            // The returned task is awaited so a failure of the queue call is shown to the user.
+            try
+            {
+                await fl.OwnerChannel.QueueMessageAsync(DeviceEntity.DeviceKey, cm);
+            }
+            catch (Exception ex)
+            {
+                DisplayErrorDialog(ex);
+            }
         }
 
         #endregion
