@@ -295,13 +295,15 @@ namespace Alrora.SystemDevice.QueueDevice
 
                 // A fresh random password protects each new PFX. The password and the certificate
                 // bytes are both stored in Config, and they must stay paired.
-                Config.X509Password = Guid.NewGuid().ToString();
+                var password = Guid.NewGuid().ToString();
 
                 // The validity starts 7 days back so small clock differences between machines do
                 // not make it "not yet valid". It lasts 20 years from now.
-                Config.SslCertificateBytes = Certificate.CreateSelfSignCertificatePfx(
+                var certificateBytes = Certificate.CreateSelfSignCertificatePfx(
                     string.Format("CN=Alrora_Queue_{0}", DeviceUIParams.DeviceKey),
-                        DateTime.Now.AddDays(-7), DateTime.Now.AddYears(20), Config.X509Password);
+                        DateTime.Now.AddDays(-7), DateTime.Now.AddYears(20), password);
+                Config.X509Password = password;
+                Config.SslCertificateBytes = certificateBytes;
             }
             catch (Exception ex)
             {
