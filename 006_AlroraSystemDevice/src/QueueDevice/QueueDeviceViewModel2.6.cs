@@ -152,6 +152,7 @@ namespace Alrora.SystemDevice.QueueDevice
 							Stream stream = sw.BaseStream;
 							stream.Write(startFrame, 0, startFrame.Length);
 							sw.Write(message);
+							sw.Flush();
 							// Framing bytes go straight to the base stream while text goes through
 							// the writer's buffer, so the frame can land out of order relative to
 							// the message unless the writer is flushed between them.
