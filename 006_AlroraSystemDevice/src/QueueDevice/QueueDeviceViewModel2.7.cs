@@ -125,7 +125,14 @@ namespace Alrora.SystemDevice.QueueDevice
             // is caught and shown in its place.
             this.InOutViewers.SuspendServices();
             object inMessage;
-            inMessage = e.Object;
+            try
+            {
+                inMessage = e.Object;
+            }
+            catch (Exception ex0)
+            {
+                inMessage = ex0;
+            }
             // With no processing history the outbound view shows the same object as the inbound
             // view, and the event list is emptied.
             bool flag2 = System.Linq.Enumerable.Any<Alrora.Share.DeviceHistory>(e.ProcessingHistory);
@@ -332,6 +339,8 @@ namespace Alrora.SystemDevice.QueueDevice
                                     // A null response ends the method here, so the message list,
                                     // paging text and the selected message all keep their previous
                                     // values.
+                                    this.NotifyText = string.Empty;
+                                    this.IsQuerying = false;
                                     return;
                                 }
                                 queryInfoHolder = null;
