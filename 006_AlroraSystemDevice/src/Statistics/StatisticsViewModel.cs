@@ -322,7 +322,7 @@ namespace Alrora.SystemDevice.Statistics
 
                     // When exactly one channel is available, it is selected automatically. Adding
                     // it to SelectedChannels triggers a redraw.
-                    if (ChannelWrappers.Count == 1)
+                    if (ChannelWrappers.Count == 1 && !this.SelectedChannels.Contains(_channelWrappers[0]))
                     {
                         this.SelectedChannels.Add(_channelWrappers[0]);
                         _channelWrappers[0].IsChecked = true;
