@@ -254,10 +254,9 @@ namespace Alrora.SystemDevice.SystemSettings
                     foreach (var chartFile in chartFiles)
                     {
                         var file = Path.GetFileName(chartFile);
-                        // The check is on the bare file name, relative to the working directory,
-                        // while the resource loads the full path. The file name doubles as the
+                        // The check and the resource both use the full path. The file name doubles as the
                         // content id, so the HTML must refer to charts by "cid:" plus that name.
-                        if (File.Exists(file))
+                        if (File.Exists(chartFile))
                         {
                             var img = new LinkedResource(chartFile, MediaTypeNames.Image.Jpeg);
                             img.ContentId = file;
