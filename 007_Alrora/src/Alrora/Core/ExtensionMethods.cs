@@ -703,7 +703,7 @@ namespace Alrora.Core
 
 		public static int ReverseFind<T>(this IList<T> thisArray, int startIndex, T[] array) where T : IEquatable<T>
 		{
-			return ReverseFind(thisArray, startIndex, thisArray.Count - startIndex, array);
+			return ReverseFind(thisArray, startIndex, startIndex + 1, array);
 		}
 
 		public static int ReverseFind<T>(this IList<T> thisArray, int startIndex, int count, T[] array) where T : IEquatable<T>
