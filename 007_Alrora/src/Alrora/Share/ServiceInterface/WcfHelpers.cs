@@ -179,7 +179,8 @@ namespace Alrora.Share.ServiceInterface
             {
                 var metadataBehavior = host.Description.Behaviors.Find<ServiceMetadataBehavior>() ?? new ServiceMetadataBehavior();
                 metadataBehavior.MetadataExporter.PolicyVersion = PolicyVersion.Policy15;
-                host.Description.Behaviors.Add(metadataBehavior);
+                if (host.Description.Behaviors.Find<ServiceMetadataBehavior>() == null)
+                    host.Description.Behaviors.Add(metadataBehavior);
                 host.AddServiceEndpoint("IMetadataExchange", MetadataExchangeBindings.CreateMexTcpBinding(), "mex");
             }           
 
