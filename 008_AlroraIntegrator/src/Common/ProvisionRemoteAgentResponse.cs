@@ -17,6 +17,7 @@ namespace Alrora.Integrator.Common
 			RemoteAgent = remoteAgent;
 		}
 
+		[DataMember]
 		public RemoteAgent RemoteAgent
 		{
 			get { return _remoteAgent; }
