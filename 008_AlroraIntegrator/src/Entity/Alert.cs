@@ -209,11 +209,11 @@ namespace Alrora.Integrator.Entity
 
         public DateTime LocalCreatedDateTime
         {
-            // The name says created, but the value is EventDateTime converted with ToLocalTime. A
+            // The value is CreatedDateTime converted with ToLocalTime. A
             // value of Unspecified kind is treated as UTC, while a Local one is returned
             // unchanged. This property has no DataMember, so clients work it out again from the
-            // EventDateTime they receive.
-            get { return EventDateTime.ToLocalTime(); }
+            // CreatedDateTime they receive.
+            get { return CreatedDateTime.ToLocalTime(); }
         }
 
         public string EventSnippet
