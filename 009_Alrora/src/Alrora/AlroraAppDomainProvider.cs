@@ -244,7 +244,18 @@ namespace Alrora
             {
                 try
                 {
-                    setLatencyModeMethod.Invoke(null, new object[] { GCLatencyMode.LowLatency });
+                    GCLatencyMode oldMode = GCSettings.LatencyMode;
+                    try
+                    {
+                        setLatencyModeMethod.Invoke(null, new object[] { GCLatencyMode.Batch });
+                        GC.Collect();
+                        GC.WaitForPendingFinalizers();
+                        GC.Collect();
+                    }
+                    finally
+                    {
+                        setLatencyModeMethod.Invoke(null, new object[] { oldMode });
+                    }
 
                     logger.InfoFormat("Forced Memory collection after releasing {0}MB", GC.GetTotalMemory(false) / 1024 / 1024);
                     return true;
