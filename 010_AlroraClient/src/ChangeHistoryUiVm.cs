@@ -139,9 +139,10 @@ namespace Alrora.Client
                     if (!SelectedGroup.AreChannelsLoaded)
                     {
                         // Channels load asynchronously. The continuation assigns AllChannel once
-                        // they arrive, and may run off the UI thread.
+                        // they arrive, and runs on the calling thread's synchronization context.
                         MainWindowVm.SelectedServer.LoadGroupChannelsAsync(SelectedGroup)
-                            .ContinueWith(r => SelectedChannel = SelectedGroup.AllChannel);
+                            .ContinueWith(r => SelectedChannel = SelectedGroup.AllChannel,
+                                          TaskScheduler.FromCurrentSynchronizationContext());
                     }
                     else
                     {
@@ -360,7 +361,7 @@ namespace Alrora.Client
                         PageId++;
                         // The smallest id on the current page becomes the bound for the next page.
                         // This relies on ids decreasing down the list.
-                        int minId = ChangeTrackingItems.Min(c => c.ChangeTracking.ChangeTrackingId);
+                        int minId = ChangeTrackingItems.Where(c => !c.IsCurrentChannel).Min(c => c.ChangeTracking.ChangeTrackingId);
                         // Appends on first visit to a page and overwrites on revisits, so the list
                         // length stays at PageId + 1.
                         if (m_PageIds.Count <= PageId)
