@@ -22,8 +22,10 @@ namespace Alrora.Client
 
         public object Convert(object[] value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // value[0] must already be a ChannelFlags; this cast runs before the unset check and
-            // throws on anything else.
+            // value[0] must be unset or a ChannelFlags; this cast throws on anything else.
+            if (value[0] == DependencyProperty.UnsetValue)
+                return false;
+
             var flagValue = (ChannelFlags)value[0];
 
             if (value[1] == DependencyProperty.UnsetValue)
