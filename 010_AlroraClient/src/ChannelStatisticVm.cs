@@ -544,17 +544,17 @@ namespace Alrora.Client {
         public long StatisticsVersion { get; set; }
 
         /// <summary>
-        /// Every field is wrapped in double quotes, but quotes inside values are not escaped. The
+        /// Every field is wrapped in double quotes, and quotes inside text values are doubled. The
         /// field order defines the export columns and must match any header. The row ends with CRLF
         /// and has no trailing delimiter. Tab must be set, or this throws.
         /// </summary>
         public string GetAsDelimited(char delimiter) {
             StringBuilder builder = new StringBuilder();
 
-            builder.AppendFormat("\"{0}\"{1}", ChannelStatistic.ChannelName, delimiter);
+            builder.AppendFormat("\"{0}\"{1}", EscapeQuotes(ChannelStatistic.ChannelName), delimiter);
             builder.AppendFormat("\"{0}\"{1}", ChannelStatistic.ActualStateTypeCode, delimiter);
-            builder.AppendFormat("\"{0}\"{1}", Tab.Group.GroupEntity.Name, delimiter);
-            builder.AppendFormat("\"{0}\"{1}", Tab.TabEntity.Name, delimiter);
+            builder.AppendFormat("\"{0}\"{1}", EscapeQuotes(Tab.Group.GroupEntity.Name), delimiter);
+            builder.AppendFormat("\"{0}\"{1}", EscapeQuotes(Tab.TabEntity.Name), delimiter);
             builder.AppendFormat("\"{0}\"{1}", Tab.Group.GroupEntity.ApplicationServer.MachineName, delimiter);
             builder.AppendFormat("\"{0}\"{1}", ChannelStatistic.ErrorCountLast30Min, delimiter);
             builder.AppendFormat("\"{0}\"{1}", Statistic.Queued, delimiter);
@@ -565,9 +565,13 @@ namespace Alrora.Client {
             builder.AppendFormat("\"{0}\"{1}", Statistic.LastQueuedDateTime, delimiter);
             builder.AppendFormat("\"{0}\"{1}", Statistic.LastProcessedDateTime, delimiter);
             builder.AppendFormat("\"{0}\"{1}", Statistic.LastErroredDateTime, delimiter);
-            builder.AppendFormat("\"{0}\"\r\n", Statistic.LastError);
+            builder.AppendFormat("\"{0}\"\r\n", EscapeQuotes(Statistic.LastError));
 
             return builder.ToString();
+        }
+
+        private static string EscapeQuotes(object value) {
+            return Convert.ToString(value).Replace("\"", "\"\"");
         }
     }
 }
