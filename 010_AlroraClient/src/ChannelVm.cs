@@ -117,6 +117,7 @@ namespace Alrora.Client
             ChannelEntity = channel;
             if (channel != null)
             {
+                ChannelEntity.PropertyChanged -= OnChannelEntityChanged;
                 ChannelEntity.PropertyChanged += OnChannelEntityChanged;
             }
         }
@@ -1098,6 +1099,7 @@ namespace Alrora.Client
                         // Cancelling or closing the notes dialog aborts the save.
                         if (result != true)
                         {
+                            IsSaving = false;
                             return;
                         }
                         ChannelNotesSubmitted = true;
@@ -1112,6 +1114,7 @@ namespace Alrora.Client
             }
             catch (Exception ex)
             {
+                IsSaving = false;
                 DisplayErrorDialog($"Saving failed with the following exception:\n\n{ex}");
             }
         }
@@ -1163,6 +1166,7 @@ namespace Alrora.Client
                         var result = dialog.ShowDialog();
                         if (result != true)
                         {
+                            IsSaving = false;
                             return;
                         }
                         ChannelNotesSubmitted = true;
@@ -1177,6 +1181,7 @@ namespace Alrora.Client
             }
             catch (Exception ex)
             {
+                IsSaving = false;
 
                 // The error dialog is shown through Dispatch, on the UI thread.
                 Dispatch(() => MessageDialog.Show(string.Format("Saving failed with the following exception:\n\n{0}", ex), "Save Failed", false, MessageDialogStyle.Ok));
@@ -1255,6 +1260,7 @@ namespace Alrora.Client
             }
             catch (Exception ex)
             {
+                IsSaving = false;
                 DisplayErrorDialog($"Saving failed with the following exception:\n\n{ex.GetExceptionChain(false)}");
             }
         }
@@ -1273,6 +1279,8 @@ namespace Alrora.Client
                     // Wait for a lock to complete before saving
                     Thread.Sleep(500);
                 }
+                // Remove place holder device before save
+                channel.Devices.Remove(d => d.IsPlaceHolder);
 
                 var saveChannelResponse = Server.Proxy.SaveChannel(new SaveChannelRequest(channel));
                 Channel updatedChannel = saveChannelResponse.Channel;
@@ -1295,12 +1303,14 @@ namespace Alrora.Client
                     {
                         device.CreatedDateTime = updateDevice.CreatedDateTime;
                         device.ModifiedDateTime = updateDevice.ModifiedDateTime == DateTime.MinValue ? updateDevice.CreatedDateTime : updateDevice.ModifiedDateTime;
+                        device.ConfigurationVersion = updateDevice.ConfigurationVersion;
                     }
                 }
                 AfterChannelSave();
             }
             catch (Exception ex)
             {
+                IsSaving = false;
                 DisplayErrorDialog(string.Format("Saving failed with the following exception:\n\n{0}", ex.GetExceptionChain(false)));
             }
         }
@@ -3060,6 +3070,7 @@ namespace Alrora.Client
         private async void CopyChannel()
         {
             string tmp = await CopyChannelInternal();
+            if (String.IsNullOrEmpty(tmp)) return;
             // The exported file path is placed on the clipboard as a file drop list.
             Clipboard.SetFileDropList(new StringCollection(){tmp});
         }
@@ -3339,7 +3350,7 @@ namespace Alrora.Client
                     this.ChannelEntity.Devices.Add(newDeviceEntity);
                     this.Devices.Add(new DeviceVm(newDeviceEntity, this));
 
-                    ReplaceDeviceKeys(device.DeviceEntity, replacementKeys);
+                    ReplaceDeviceKeys(newDeviceEntity, replacementKeys);
                     updated = true;
                 }
                 else if (!device.ImportDevice)
