@@ -153,10 +153,17 @@ namespace Alrora.Client
             try
             {
                 var mgr = m_ServerVm.ConnectionManager;
-                // With no open connection nothing is dequeued and nothing re-arms the timer, so
-                // queued events wait until a later event re-arms it.
+                // With no open connection nothing is dequeued; the flush is re-armed so queued
+                // events are retried later.
                 if (mgr == null || mgr.Connection == null || mgr.Connection.State != System.ServiceModel.CommunicationState.Opened)
+                {
+                    lock (m_LogEvents)
+                    {
+                        if (m_LogEvents.Count > 0)
+                            m_FlushTimer.Change(5000, Timeout.Infinite);
+                    }
                     return;
+                }
                 
                 // Burst of log events - buffer, and send in bulk
                 List<EventHistory> logEvents;
