@@ -237,13 +237,17 @@ namespace Alrora.Client
             try
             {
                 Connection.Close(TimeSpan.FromSeconds(1));
-                ConnectionState = ConnectionState.Disconnected;
 
             }
             catch (TimeoutException)
             {
                 Connection.Abort();
             }
+            catch (CommunicationException)
+            {
+                Connection.Abort();
+            }
+            ConnectionState = ConnectionState.Disconnected;
 
             try
             {
