@@ -167,12 +167,11 @@ namespace Alrora.Client
                      if (MessageBox.Show("Solution successfully created. Open now?", "Open Solution?", MessageBoxButton.YesNo,
                          MessageBoxImage.Question) == MessageBoxResult.Yes)
                      {
-                        // This path has spaces removed, so it matches the created file only when
-                        // the device name has no spaces.
+                        // This is the path of the created solution file, spaces included.
                         Process.Start(new ProcessStartInfo
                         {
                            UseShellExecute = true,
-                           FileName = solDir + "\\" + DeviceName.Replace(" ", "") + ".sln"
+                           FileName = solutionFile
                         });
                      }
                      Close();
