@@ -34,7 +34,6 @@ namespace Alrora.Client {
 			// and can veto the close.
 			Closing += (o, e) => {
 				if (DialogResult == true) {
-					if (Channel.ChannelEntity.IsNew) {
 						// Names are unique per tab, case-insensitive, ignoring deleted channels
 						// and the channel itself; a clash keeps the dialog open.
 						if (channel.Tab.Channels.Any(c => c != channel && !c.ChannelEntity.IsDeleted && string.Compare(c.ChannelEntity.Name, channel.ChannelEntity.Name, StringComparison.OrdinalIgnoreCase) == 0)) {
@@ -49,6 +48,7 @@ namespace Alrora.Client {
 							return;
 						}
 
+					if (Channel.ChannelEntity.IsNew) {
 						Channel.Tab.Channels.Add(Channel);
 						Channel.Tab.SelectedChannel = Channel;
 					}
@@ -68,6 +68,7 @@ namespace Alrora.Client {
 				}
 				else {
 					Channel.CancelEdit();
+					Channel.Server.MainWindowVm.IsCreateEditChannelWindowOpen = false;
 				}
 			};
 
