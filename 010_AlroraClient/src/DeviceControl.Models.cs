@@ -866,8 +866,8 @@ namespace Alrora.Client
 		}
 
 		/// <summary>
-		/// The configuration is edited as raw JSON. On OK the text is written to the selected
-		/// device's entity, and then this device is rebuilt from it.
+		/// The configuration is edited as raw JSON. On OK the text is written to this device's
+		/// entity, and then this device is rebuilt from it.
 		/// </summary>
 		private void EditDeviceConfig()
 		{
@@ -880,7 +880,7 @@ namespace Alrora.Client
 				if (e.ShowDialog() != true)
 					return;
 
-				Channel.SelectedDevice.DeviceEntity.Configuration = e.GetConfiguration();
+				DeviceEntity.Configuration = e.GetConfiguration();
 				ResetDevice();
 				// Re-selecting the device reloads its screen from the configuration that was just
 				// reset.
@@ -2280,7 +2280,7 @@ namespace Alrora.Client
 				DeviceEntity.Plugin = targetDefinition;
 
 				DeviceStateInfo stateInfo;
-				if (Channel.Tab.Group.Server.StatsCache.DeviceStates.TryGetValue(DeviceKey, out stateInfo))
+				if (Channel.Tab.Group.Server.StatsCache != null && Channel.Tab.Group.Server.StatsCache.DeviceStates.TryGetValue(DeviceKey, out stateInfo))
 				{
 					stateInfo.PluginKey = targetDefinition.PluginKey;
 				}
