@@ -30,7 +30,7 @@ namespace Alrora.Client
             // Querying is suspended while the filters are set, and then one query runs.
             viewerVm.SuspendQuerying = true;
             viewerVm.CustomDateRangeEnd = DateTime.UtcNow;
-            viewerVm.ClearEventsChannelFilter = viewerVm.SelectedChannel = channelVm;
+            viewerVm.ClearEventsChannelFilter = viewerVm.SelectedChannel = vm;
             // With no device given, the filter covers all of the channel's devices.
             viewerVm.SelectedDevice = deviceVm ?? vm.AllDevice;
             viewerVm.SuspendQuerying = false;
