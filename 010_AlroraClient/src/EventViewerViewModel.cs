@@ -109,12 +109,13 @@ namespace Alrora.Client
 
 		public async Task QueryForEvents(bool isNewQuery, bool isForwardQuery)
 		{
+			// Setters call this with no await and the flag is only a plain field, so a change
+			// made while a query is running is dropped rather than queued.
+			if (SuspendQuerying || m_IsQuerying || !MainWindowVm.SelectedServer.IsLoaded)
+				return;
+
 			try
 			{
-				// Setters call this with no await and the flag is only a plain field, so a change
-				// made while a query is running is dropped rather than queued.
-				if (SuspendQuerying || m_IsQuerying || !MainWindowVm.SelectedServer.IsLoaded)
-					return;
 
 				var eventQueryRequest = ReadQueryParameters(isNewQuery, isForwardQuery);
 
@@ -645,7 +646,7 @@ namespace Alrora.Client
 				var eventQueryRequest = new EventQueryRequest
 				{
 					OlderThanDays = 0,
-					StartRange = DateTime.UtcNow.Date.AddDays(-1),
+					StartRange = DateTime.Now.Date.ToUniversalTime(),
 					EndRange = DateTime.UtcNow
 				};
 
@@ -744,8 +745,11 @@ namespace Alrora.Client
 							break;
 
 						// If this query is skipped or returns null, Events stays the same and the
-						// same page is written again.
+						// export stops.
+						var previousEvents = Events;
 						await QueryForEvents(false, true);
+						if (Events == previousEvents)
+							break;
 					}
 				}
 			}
@@ -760,7 +764,7 @@ namespace Alrora.Client
 				{
 					MainWindowVm.ProgressBars.Remove(pb);
 					IsExporting = false;
-				});
+				}, TaskScheduler.FromCurrentSynchronizationContext());
 			}
 		}
 	}
