@@ -89,8 +89,8 @@ namespace Alrora.Client
       public string DestinationFile
       {
          get { return m_DestinationFile; }
-         // Every new value is recorded as the last destination before it is checked, even when it
-         // is invalid.
+         // A new value is recorded as the last destination only after it has been checked and found
+         // valid.
          set
          {
             if (m_DestinationFile != value)
@@ -100,7 +100,6 @@ namespace Alrora.Client
                try
                {
                   DestinationFileExists = File.Exists(DestinationFile);
-                  m_LastDestinationFile = DestinationFile;
                   string fileName = Path.GetFileName(DestinationFile);
                   string pathPart = Path.GetDirectoryName(DestinationFile);
                   // Valid only when the name and folder parts both exist and contain no invalid
@@ -109,6 +108,10 @@ namespace Alrora.Client
                   fileName != null && pathPart != null &&
                    fileName.IndexOfAny(Path.GetInvalidFileNameChars()) < 0 &&
                    pathPart.IndexOfAny(Path.GetInvalidPathChars()) < 0;
+                  if (DestinationIsValid)
+                  {
+                     m_LastDestinationFile = DestinationFile;
+                  }
                }
                catch (FileFormatException)
                {
