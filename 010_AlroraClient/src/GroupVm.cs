@@ -1189,7 +1189,7 @@ namespace Alrora.Client
 		#region " Methods "
 
 		/// <summary>
-		/// Selects this server and the given group in the outer Channel tree, then selects this group's first tab on it.
+		/// Selects this server and the given group in the outer Channel tree, then selects the given group's first tab on it.
 		/// </summary>
 		/// <param name="groupVm">The group to jump to.</param>
 		public void JumpToGroup( GroupVm groupVm )
@@ -1199,9 +1199,9 @@ namespace Alrora.Client
 
 			this.Server.MainWindowVm.SelectedServer = this.Server;
 			this.Server.SelectedGroup = groupVm;
-			// This group's FirstTab is assigned to the target group, and reading FirstTab may
-			// create a tab here.
-			groupVm.SelectedTab = this.FirstTab;
+			// The target group's FirstTab is selected, and reading FirstTab may
+			// create a tab in that group.
+			groupVm.SelectedTab = groupVm.FirstTab;
 		}
 
 		#region " LoadDescription "
