@@ -500,9 +500,11 @@ namespace Alrora.Client
                 {
                     await SelectedServer.Proxy.UpdateChannelGroupAsync(clone);
                 }
-                // Commits the edit session on success, which clears IsDirty, and requeries the
-                // command states. A failed save leaves the edit open so Revert still works.
+                // Commits the edit session on success, which clears IsDirty, reopens it for the
+                // selected group, and requeries the command states. A failed save leaves the edit
+                // open so Revert still works.
                 group.GroupEntity.EndEdit();
+                if (group == SelectedGroup) group.GroupEntity.BeginEdit();
                 InvalidateRequerySuggested();
                 // New tabs are saved only after the group exists on the server.
                 if (group.Tabs.Any(t => t.TabEntity.IsNew))
