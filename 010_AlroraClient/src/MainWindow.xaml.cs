@@ -395,7 +395,8 @@ namespace Alrora.Client
 							m_Vm.PrimarySelection = PrimarySelection.LeftBar;
 							m_Vm.SystemSelection = SystemSelection.Search;
 							m_Vm.SearchText = string.Empty;
-							m_Vm.SelectedServer.SelectedGroup.SelectedTab = m_Vm.SelectedServer.SelectedGroup.SearchTab;
+							if (m_Vm.SelectedServer != null && m_Vm.SelectedServer.SelectedGroup != null)
+								m_Vm.SelectedServer.SelectedGroup.SelectedTab = m_Vm.SelectedServer.SelectedGroup.SearchTab;
 						}
 						else
 						{
