@@ -178,10 +178,18 @@ namespace Alrora.Client
 					return;
 				}
 				
-				// Unlike moving back or forward, a jump does not set m_SkipViewAdd, so views added
-				// during NavigateTo go through AddViewInternal.
+				// Like moving back or forward, a jump sets m_SkipViewAdd, so views that re-register
+				// during NavigateTo are not added again.
 				m_Index = idx;
-				view.NavigateTo();
+				m_SkipViewAdd = true;
+				try
+				{
+					view.NavigateTo();
+				}
+				finally
+				{
+					m_SkipViewAdd = false;
+				}
 			}
 			catch(Exception exception)
 			{
