@@ -565,6 +565,7 @@ namespace Alrora.Client
 			{
 				string src = Path.Combine(nugetDir, file.Path);
 				string dst = Path.Combine(viewerDir, file.Path);
+				Directory.CreateDirectory(Path.GetDirectoryName(dst));
 				if (File.Exists(dst))
 				{
 					string oldFile = Path.Combine(viewerDir, $"{Path.GetRandomFileName()}.old");
