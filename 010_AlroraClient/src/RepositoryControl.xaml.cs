@@ -30,7 +30,12 @@ namespace Alrora.Client
             // already sits inside an ApplicationServerControl and a ServersUi.
             DataContextChanged += (o, e) =>
                 {
-                    m_Repository = (Repository)this.DataContext;
+                    Repository repository = this.DataContext as Repository;
+                    if (repository == null)
+                    {
+                        return;
+                    }
+                    m_Repository = repository;
                     m_ApplicationServerControl = (ApplicationServerControl)WPFHelpers.GetParentOfType(this, typeof(ApplicationServerControl));
                     m_ApplicationServer = (ApplicationServer)m_ApplicationServerControl.DataContext;
                     m_Server = ((ServersUiVm)((ServersUi)WPFHelpers.GetParentOfType(this, typeof(ServersUi))).DataContext).SelectedServer; // ServersUi shows its view model's selected server
