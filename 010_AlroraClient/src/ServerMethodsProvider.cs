@@ -241,12 +241,11 @@ namespace Alrora.Client
         [Obsolete("Use the async version")]
         public async void GetAttachment(IDeviceUIParams deviceUIParams, Guid attachmentHashKey, OperationCompleted loadComplete, object userState)
         {
-            var deviceVm = GetDeviceVm(deviceUIParams);
-
             Exception error = null;
             Attachment result = null;
             try
             {
+                var deviceVm = GetDeviceVm(deviceUIParams);
                 result = await deviceVm.Channel.Server.Proxy.GetAttachmentAsync(attachmentHashKey);
             }
             catch (Exception ex)
@@ -438,11 +437,10 @@ namespace Alrora.Client
         [Obsolete("Use Async version")]
         public async void CopyMessagesToQueue(MessageQueryRequest request, Guid destinationQueueKey, OperationCompleted completedCallBack, object userState)
         {
-            var deviceVm = GetDeviceVm(destinationQueueKey);
-
             Exception error = null;
             try
             {
+                var deviceVm = GetDeviceVm(destinationQueueKey);
                 await deviceVm.Channel.Server.Proxy.CopyQueueMessagesByQueryAsync(destinationQueueKey, request);
             }
             catch (Exception ex)
@@ -471,11 +469,10 @@ namespace Alrora.Client
         {
             // The server is resolved from the destination device, not the source. The source key
             // is passed through unchanged.
-            var deviceVm = GetDeviceVm(destinationDeviceKey);
-
             Exception error = null;
             try
             {
+                var deviceVm = GetDeviceVm(destinationDeviceKey);
                 await deviceVm.Channel.Server.Proxy.CopyQueueMessagesByMessageIdAsync(sourceDeviceKey, messageIds, destinationDeviceKey);
             }
             catch (Exception ex)
@@ -652,8 +649,8 @@ namespace Alrora.Client
         /// </summary>
         public bool IsServerConnected(IDeviceUIParams deviceUIParams)
         {
-            DeviceVm deviceVm = GetDeviceVm(deviceUIParams);
-            return deviceVm.Channel.Tab.Group.Server.ConnectionManager.IsConnected;
+            DeviceVm deviceVm = (deviceUIParams as DeviceVm) ?? FindDeviceVm(deviceUIParams);
+            return deviceVm != null && deviceVm.Channel.Tab.Group.Server.ConnectionManager.IsConnected;
         }
     }
 }
