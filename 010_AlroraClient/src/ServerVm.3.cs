@@ -216,6 +216,12 @@ namespace Alrora.Client
                 var tags = $"[Device], [Names: {plugin.DisplayName}], [Min:14.0.0.0], [Max:99.99.99.999], [License:]";
 
                 var nugetParams = ClientSettings.GetNugetSettings();
+                if (nugetParams == null)
+                {
+                    nugetParams = new NugetSettings();
+                    nugetParams.NugetDestinationFolder = string.Empty;
+                    nugetParams.NugetFtpUser = string.Empty;
+                }
 
                 var deviceAssemblies = await Proxy.GetPluginAssemblyFilesAsync(plugin.PluginKey, false);
                 // Each plugin assembly is resolved to a local file location. All of them, plus the
@@ -344,6 +350,7 @@ namespace Alrora.Client
             try
             {
                 string destinationFile;
+                bool isTempFile = false;
 
                 // Check if any of the channels use user device(s)
                 if (channels.Any(c => c.Devices.Any(d => d.DeviceEntity.Plugin.IsUserPlugin)))
@@ -374,6 +381,7 @@ namespace Alrora.Client
                     // Write exported channels to temporary file
 
                     // create temp file
+                    isTempFile = true;
                     destinationFile = Path.Combine(Path.GetTempPath(),
                         string.Format("{0}_v14-{1}.eldetor", Path.GetRandomFileName(), DateTime.Now.Date.ToString("yyyy-MM-dd")));
 
@@ -487,9 +495,12 @@ namespace Alrora.Client
                 // Delete the temporary file from disk
                 try
                 {
-                    // This deletes the packaged file at destinationFile whichever branch produced
-                    // it. Any failure is ignored.
-                    File.Delete(destinationFile);
+                    // This deletes the packaged file at destinationFile only when it is a temp
+                    // file. Any failure is ignored.
+                    if (isTempFile)
+                    {
+                        File.Delete(destinationFile);
+                    }
                 }
                 catch
                 {
