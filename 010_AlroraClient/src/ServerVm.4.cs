@@ -236,7 +236,7 @@ namespace Alrora.Client {
 
     /// <summary>
     /// Builds a fresh list on every read. An active server is dropped when another server in its
-    /// cluster is the owner, so a cluster is represented by its owner and unclustered servers stay
+    /// cluster is an available owner, so a cluster is represented by its owner and unclustered servers stay
     /// as they are.
     /// </summary>
     public List<ApplicationServer> AvailableApplicationServersSnapShot {
@@ -245,7 +245,7 @@ namespace Alrora.Client {
         // Iterates over a copy because the loop removes from snapShot.
         foreach ( ApplicationServer appServer in snapShot.ToList() ) {
           // if this app server is not an owner remove it, we will add the owner back instead. 
-          if ( this.ApplicationServers.FirstOrDefault( a => a != appServer && a.ClusterKey == appServer.ClusterKey && a.IsOwner ) != null ) {
+          if ( snapShot.FirstOrDefault( a => a != appServer && a.ClusterKey == appServer.ClusterKey && a.IsOwner ) != null ) {
             snapShot.Remove( appServer );
           }
         }
