@@ -61,7 +61,7 @@ namespace Alrora.Client
                         if (group.GroupEntity.ParentKey.HasValue || group.IsSystemGroup || group.GroupEntity.IsAllGroup)
                             return false;
 
-                        if (string.IsNullOrWhiteSpace(MainWindowVm.GroupFilter))
+                        if (string.IsNullOrWhiteSpace(MainWindowVm.ConfigUiVm.GroupFilter))
                             return true;
 
                         return group.GroupEntity.Name.IndexOf(MainWindowVm.ConfigUiVm.GroupFilter, 0, StringComparison.InvariantCultureIgnoreCase) >= 0;
