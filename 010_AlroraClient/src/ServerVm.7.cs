@@ -388,7 +388,7 @@ namespace Alrora.Client
 
 	                // The selected group's summary statistic is added to the shared list once, on
 	                // first selection, so the filter can show it. It is never removed here, and
-	                // the setter does not refresh the dashboard itself.
+	                // the setter then refreshes the dashboard.
 	                if (DashboardSelectedGroup != null && DashboardSelectedGroup.SummaryChannel != null && StatsCache != null)
 	                {
 	                    if (!StatsCache.BindableChannelStatistics.Any(c => c == DashboardSelectedGroup.SummaryChannel.ChannelStatistic))
@@ -396,6 +396,8 @@ namespace Alrora.Client
 	                        this.StatsCache.BindableChannelStatistics.Add(DashboardSelectedGroup.SummaryChannel.ChannelStatistic);
 	                    }
 	                }
+
+	                RefreshDashboard();
 	            }
 	        }
 	    }
