@@ -56,7 +56,7 @@ namespace Alrora.Client
                         if (qCache.IsDirty)
                         {
                             qCache.UpdateFromReadOnly(qDb);
-                            return;
+                            continue;
                         }
 
                         qCache.UpdateFrom(qDb);
