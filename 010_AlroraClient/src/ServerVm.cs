@@ -202,10 +202,9 @@ namespace Alrora.Client
             {
                 if (m_ChannelsView == null)
                 {
-                    // GetDefaultView returns the shared default view for Channels, and
-                    // ChannelsViewNoDeleted uses that same view; whichever getter runs last
-                    // replaces the Filter for both, and the sort added here also applies to the
-                    // other.
+                    // GetDefaultView returns the shared default view for Channels;
+                    // ChannelsViewNoDeleted uses its own view, so the Filter and sort set here
+                    // do not affect it.
                     m_ChannelsView = CollectionViewSource.GetDefaultView(Channels);
                     m_ChannelsView.SortDescriptions.Add(new SortDescription("ChannelName", ListSortDirection.Ascending));
                     m_ChannelsView.Filter =
@@ -234,7 +233,7 @@ namespace Alrora.Client
             {
                 if (m_ChannelsViewNoDeleted == null)
                 {
-                    m_ChannelsViewNoDeleted = CollectionViewSource.GetDefaultView(Channels);
+                    m_ChannelsViewNoDeleted = new ListCollectionView(Channels);
                     m_ChannelsViewNoDeleted.Filter =
                         c =>
                             {
