@@ -272,9 +272,12 @@ namespace Alrora.Client
                 if (m_RunningChannelsProcessDialog != value)
                 {
                     m_RunningChannelsProcessDialog = value;
+                    m_RunningChannelsProcessDialogView = null;
                     RaisePropertyChanged("RunningChannelsProcessDialog");
+                    RaisePropertyChanged("RunningChannelsProcessDialogView");
 
-                    ((ICollectionView)RunningChannelsProcessDialogView).Refresh();
+                    if (RunningChannelsProcessDialogView != null)
+                        ((ICollectionView)RunningChannelsProcessDialogView).Refresh();
                 }
             }
         }
@@ -284,8 +287,8 @@ namespace Alrora.Client
         {
             get
             {
-                // Returns null until a list is assigned; the view is then built once over that
-                // first list.
+                // Returns null until a list is assigned; the view is then built once over the
+                // current list.
                 if (RunningChannelsProcessDialog == null)
                     return null;
 
@@ -435,10 +438,10 @@ namespace Alrora.Client
                     SelectedChannel.Devices != null &&
                     SelectedChannel.Devices.Count > 0)
                 {
-                    // First throws if every device is non-processing; this picks the
+                    // Leaves no device selected if every device is non-processing; this picks the
                     // lowest-sequence processing device when none is selected yet.
                     SelectedChannel.SelectedDevice = SelectedChannel.Devices.OrderBy(d => d.DeviceEntity.Sequence)
-                                                                            .First(d => !d.DeviceEntity.IsNonProcessingDevice);
+                                                                            .FirstOrDefault(d => !d.DeviceEntity.IsNonProcessingDevice);
                 }
                 else
                 {
