@@ -277,9 +277,20 @@ namespace Alrora.Client
                                 
                                 // Need to set both the FK and the part of the Object Graph or we won't send the intended 
                                 // entity/request to the App Server.
+                                var oldApplicationServer = g.GroupEntity.ApplicationServer;
+                                var oldApplicationServerKey = g.GroupEntity.ApplicationServerKey;
                                 g.GroupEntity.ApplicationServer = null;
                                 g.GroupEntity.ApplicationServerKey = TargetApplicationServer.ApplicationServerKey;
-                                this.ServerVm.Proxy.UpdateChannelGroup(g.GroupEntity);
+                                try
+                                {
+                                    this.ServerVm.Proxy.UpdateChannelGroup(g.GroupEntity);
+                                }
+                                catch
+                                {
+                                    g.GroupEntity.ApplicationServerKey = oldApplicationServerKey;
+                                    g.GroupEntity.ApplicationServer = oldApplicationServer;
+                                    throw;
+                                }
                                 g.GroupEntity.ApplicationServer = TargetApplicationServer;
                                 
                                 // With 2000 groups, every 5th move gives 400 repository refreshes
