@@ -253,8 +253,9 @@ namespace Alrora.Client.VisualStudioProjectCreation
                                     {
                                         if (ProjectFile.Name == "Device.cs")
                                         {
+                                            string deviceFilePath = ProjectFile[0];
                                             ProjectFile.Remove();
-                                            File.Delete(ProjectFile[0]);
+                                            File.Delete(deviceFilePath);
                                             break;
                                         }
                                     }
@@ -293,9 +294,9 @@ namespace Alrora.Client.VisualStudioProjectCreation
                             {
                                 string destResFileName = Path.Combine(tempFolder, resFile.AssemblyNameString);
                                 File.WriteAllBytes(destResFileName, resFile.GetFileBytes());
-                                // AddFromFile links the temp file in place, unlike the
-                                // AddFromFileCopy used for code and templates.
-                                EnvDTE.ProjectItem resourceX = resourceFolder.ProjectItems.AddFromFile(destResFileName);
+                                // AddFromFileCopy copies the temp file into the project, as is
+                                // done for code and templates.
+                                EnvDTE.ProjectItem resourceX = resourceFolder.ProjectItems.AddFromFileCopy(destResFileName);
                                 resourceX.Properties.Item("BuildAction").Value = 7;
                             }
                         }
