@@ -117,9 +117,17 @@ namespace Alrora.Core
                 if(attr != null) return attr.Value;
 
                 var elm = queryResult as XElement;
-                // Anything that is not an attribute is treated as an element and its concatenated
-                // descendant text is returned.
-                return elm.Value;
+                // An element returns its concatenated descendant text; text and comment nodes
+                // return their own value.
+                if (elm != null) return elm.Value;
+
+                var text = queryResult as XText;
+                if (text != null) return text.Value;
+
+                var comment = queryResult as XComment;
+                if (comment != null) return comment.Value;
+
+                return queryResult.ToString();
             }
 
             // When GetXDocument returns null the message was neither an XDocument nor a string, so
@@ -169,13 +177,11 @@ namespace Alrora.Core
                     predicate = xPathNode.Substring(predicateStartIndex, predicateEndIndex - predicateStartIndex);
                     xPathName = xPathNode.Substring(0, predicateStartIndex - 1);
                 }
-                // A prefixed step "p:x" becomes *[namespace-uri()='p' and local-name()='x'], so
-                // the text before the colon is compared as a namespace URI rather than resolved as
-                // a prefix.
+                // A prefixed step "p:x" becomes *[local-name()='x'], so the text before the colon
+                // is dropped rather than resolved as a prefix.
                 var node = xPathName.Split(':');
                 if (node.Length > 1)
-                    noNamespaceXPathStringBuilder.Append(@"*[namespace-uri()='").Append(node[0])
-                        .Append(@"' and local-name()='").Append(node[1]).Append(@"']").Append("/");
+                    noNamespaceXPathStringBuilder.Append(@"*[local-name()='").Append(node[1]).Append(@"']").Append("/");
                 else
                 {
                     // Attribute steps are kept as written, because wrapping them in
