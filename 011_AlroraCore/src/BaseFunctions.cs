@@ -361,7 +361,9 @@ namespace Alrora.Core
                 var firstFieldRepeatIndex = path.Repeat == -1 ? 1 : path.Repeat;
                 // The field repeat count is recomputed for each segment pass, and the sequence is
                 // lazy, so counts are read as the caller iterates and writes.
-                var lastFieldRepeatIndex = path.Repeat == -1 ? message.Segments.GetFieldRepeatCount(path) : path.Repeat;
+                var lastFieldRepeatIndex = path.Repeat == -1
+                    ? message.Segments.GetFieldRepeatCount(new HL7Path(path.Segment, segmentIndex, path.Field, path.Repeat, path.Component, path.Subcomponent))
+                    : path.Repeat;
 
                 for (var fieldRepeatIndex = firstFieldRepeatIndex; fieldRepeatIndex <= lastFieldRepeatIndex; fieldRepeatIndex++)
                 {
