@@ -155,9 +155,9 @@ namespace Alrora.Core
 
 		public void EndColumnRename(bool cancelEdit = false)
 		{
-			// Cancel, blank input, or a name equal to the underlying DataColumn name all restore
+			// Cancel, blank input, or a name equal to the saved name all restore
 			// the saved name and leave rename mode.
-			if(cancelEdit || string.IsNullOrWhiteSpace(ColumnName) || ColumnName == m_Column.ColumnName)
+			if(cancelEdit || string.IsNullOrWhiteSpace(ColumnName) || ColumnName == m_TempColName)
 			{
 				IsRenamingColumn = false;
 				ColumnName = m_TempColName;
