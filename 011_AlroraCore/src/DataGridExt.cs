@@ -36,8 +36,8 @@ namespace Alrora.Core
             RowEditEnding += DataGridExt_RowEditEnding;
 
             // Loaded can fire again when the grid re-enters the visual tree, so this flag makes
-            // sure the width handlers are attached only once. Columns added after the first load
-            // get no width notification.
+            // sure the width handlers are attached only once while loaded; Unloaded detaches them.
+            // Columns added while loaded get no width notification until the next load.
             bool loaded = false;
             this.Loaded += ((o, e) =>
             {
@@ -52,6 +52,19 @@ namespace Alrora.Core
                     Columns.ForEach(c => desc.AddValueChanged(c, DataGridExt_TextInput));
 
                     loaded = true;
+                }
+            });
+            this.Unloaded += ((o, e) =>
+            {
+                if (loaded)
+                {
+                    var desc = System.ComponentModel.
+                        DependencyPropertyDescriptor.
+                        FromProperty(DataGridColumn.ActualWidthProperty, typeof(DataGridColumn));
+
+                    Columns.ForEach(c => desc.RemoveValueChanged(c, DataGridExt_TextInput));
+
+                    loaded = false;
                 }
             });
 
