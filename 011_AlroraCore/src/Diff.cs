@@ -58,6 +58,6 @@ namespace Alrora.Core
 			return (diff.operation == operation) && (diff.text == text);
 		}
 		public bool Equals(Diff obj) { if(obj == null) { return false; } return (obj.operation == operation) && (obj.text == text); }
-		public override int GetHashCode(){ return text.GetHashCode() ^ operation.GetHashCode(); }
+		public override int GetHashCode(){ return (text == null ? 0 : text.GetHashCode()) ^ operation.GetHashCode(); }
 	}
 }
