@@ -25,10 +25,10 @@ namespace Alrora.Core
         }
         
         [DataMember]
-        public string Path { get; }
+        public string Path { get; private set; }
 
         [DataMember]
-        public string ArchivePath { get; }
+        public string ArchivePath { get; private set; }
 
         List<KeyValue> m_MetaDictionary;
         [DataMember]
@@ -65,6 +65,7 @@ namespace Alrora.Core
             return true;
         }
 
+        [DataContract]
         public class KeyValue
         {
             public KeyValue(string key, string value) { Key = key; Value = value; }
