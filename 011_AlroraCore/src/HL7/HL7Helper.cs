@@ -39,12 +39,11 @@ namespace Alrora.Core.HL7
                 {
                     case 3:
                         // Only the first subcomponent of each component is kept, and components
-                        // are joined with the subcomponent separator rather than the component
-                        // one, so "App^Host" comes out as "App&Host".
+                        // are joined with the component separator, so "App^Host" stays "App^Host".
                         if (param.Subcomponent == 1)
                         {
                             if (sendingApplication.Length > 0)
-                                sendingApplication += parser.EncodingCharacters.Subcomponent;
+                                sendingApplication += parser.EncodingCharacters.Component;
                             sendingApplication += param.Value;
                         }
                         break;
@@ -52,7 +51,7 @@ namespace Alrora.Core.HL7
                         if (param.Subcomponent == 1)
                         {
                             if (sendingFacility.Length > 0)
-                                sendingFacility += parser.EncodingCharacters.Subcomponent;
+                                sendingFacility += parser.EncodingCharacters.Component;
                             sendingFacility += param.Value;
                         }
                         break;
@@ -60,7 +59,7 @@ namespace Alrora.Core.HL7
                         if (param.Subcomponent == 1)
                         {
                             if (receivingApplication.Length > 0)
-                                receivingApplication += parser.EncodingCharacters.Subcomponent;
+                                receivingApplication += parser.EncodingCharacters.Component;
                             receivingApplication += param.Value;
                         }
                         break;
@@ -68,7 +67,7 @@ namespace Alrora.Core.HL7
                         if (param.Subcomponent == 1)
                         {
                             if (receivingFacility.Length > 0)
-                                receivingFacility += parser.EncodingCharacters.Subcomponent;
+                                receivingFacility += parser.EncodingCharacters.Component;
                             receivingFacility += param.Value;
                         }
                         break;
@@ -94,7 +93,7 @@ namespace Alrora.Core.HL7
                         if (param.Subcomponent == 1)
                         {
                             if (version.Length > 0)
-                                version += parser.EncodingCharacters.Subcomponent;
+                                version += parser.EncodingCharacters.Component;
                             version += param.Value;
                         }
                         break;
@@ -168,7 +167,7 @@ namespace Alrora.Core.HL7
 
         /// <summary>
         /// Object form of the same ACK: it copies whole MSH-3 to MSH-6 values, so unlike the text
-        /// version every component is kept.
+        /// version every subcomponent is kept.
         /// </summary>
         public static HL7Message BuildAckFromMessage(HL7Message message, string msh9Code, string controlId, string msa1Code, string ackMessage)
         {
