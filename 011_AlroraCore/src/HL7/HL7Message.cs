@@ -473,6 +473,7 @@ namespace Alrora.Core.HL7
 			for (int segIndex = 0; segIndex < segments.Count; segIndex++)
 			{
 				HL7Segment segment = segments[segIndex];
+				int segRepeat = path.SegmentRepeat <= 0 ? segIndex + 1 : path.SegmentRepeat;
 
 				// A field past the end still gives one result, with a null Field and Value, so
 				// callers can see the path exists but is empty; SetValue on it does nothing.
@@ -482,7 +483,7 @@ namespace Alrora.Core.HL7
 					{
 						Field = null,
 						Value = null,
-						Path = new HL7Path(path.Segment, segIndex + 1, path.Field, 1, path.Component, path.Subcomponent)
+						Path = new HL7Path(path.Segment, segRepeat, path.Field, 1, path.Component, path.Subcomponent)
 					};
 					continue;
 				}
@@ -501,7 +502,7 @@ namespace Alrora.Core.HL7
 						Segment = segment,
 						Field = field,
 						Value = field[rep, path.Component, path.Subcomponent],
-						Path = new HL7Path(path.Segment, segIndex + 1, path.Field, rep, path.Component, path.Subcomponent)
+						Path = new HL7Path(path.Segment, segRepeat, path.Field, rep, path.Component, path.Subcomponent)
 					};
 				}
 			}
