@@ -31,8 +31,8 @@ namespace Alrora.Core.HL7
         private int _segmentStartPosition;
         /// <summary>
         /// Absolute index just past the field separator that closes MSH-2, set by
-        /// CalculateEncodingCharacters. The MSH branch of GetInternalEnumerator uses it to size
-        /// MSH-2 and start MSH-3, so it only fits the MSH segment whose header was read.
+        /// CalculateEncodingCharacters. The MSH branch of GetInternalEnumerator uses its distance
+        /// from _segmentStartPosition to size MSH-2 and start MSH-3 in each MSH segment.
         /// </summary>
         private int _segmentEndPosition;
         /// <summary>
@@ -140,15 +140,15 @@ namespace Alrora.Core.HL7
 
             var lastFoundSegmentStartPosition = _segmentStartPosition;
 
-            // Look for the first control character and use it as the segment terminator.
+            // Look for the first control character other than a tab and use it as the segment terminator.
             var i2 = _segmentStartPosition;
-            // The first control character after the header becomes the segment terminator; if
+            // The first control character other than a tab after the header becomes the segment terminator; if
             // there is none, EndOfSegment keeps its current value. i2 is not reset, so the next
             // loop starts on that terminator and closes the first segment there.
             for (; i2 < _realEnd; i2++)
             {
                 var c = _message[i2];
-                if (!Char.IsControl(c)) continue;
+                if (!Char.IsControl(c) || c == '\t') continue;
                 _encodingChars.EndOfSegment = c;
                 break;
             }
@@ -340,6 +340,7 @@ namespace Alrora.Core.HL7
             // and scanning resumes at 9 as field 3.
             if (_state.Segment == "MSH")
             {
+                var mshEncodingEnd = segmentLocation.StartPosition + _segmentEndPosition - _segmentStartPosition;
                 _state.CurrentState = State.Segment;
                 _state.SetState(0, 1, 1, 1);
                 _state.Seek(segmentStartPosition, 3);
@@ -354,11 +355,11 @@ namespace Alrora.Core.HL7
                 yield return _state;
 
                 _state.SetState(2, 1, 1, 1);
-                _state.Seek(++segmentStartPosition, _segmentEndPosition - segmentStartPosition - 1);
+                _state.Seek(++segmentStartPosition, mshEncodingEnd - segmentStartPosition - 1);
                 yield return _state;
 
                 //Continue after the encoding characters with field 3
-                segmentStartPosition = _segmentEndPosition;
+                segmentStartPosition = mshEncodingEnd;
                 _state.SetState(3, 1, 1, 1);
             }
 
@@ -518,7 +519,7 @@ namespace Alrora.Core.HL7
             if (end >= _message.Length)
                 end = _message.Length - 1;
 
-            // Length before trimming; it bounds the text shown in error messages below.
+            // Length before trimming the end; it bounds the text shown in error messages below.
             var length = end - start + 1;
             // An empty range adds nothing. For example, when the message ends in a terminator,
             // start is one past the last index.
@@ -527,7 +528,10 @@ namespace Alrora.Core.HL7
 
             // Only one leading control character is dropped, such as the '\n' of a "\r\n" pair.
             if (char.IsControl(_message[start]))
+            {
                 start++;
+                length--;
+            }
 
             while (char.IsControl(_message[end]))
                 end--;
