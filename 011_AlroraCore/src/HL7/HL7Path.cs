@@ -482,7 +482,7 @@ namespace Alrora.Core.HL7
             {
                 int hash = (Subcomponent << 28) + (Component << 24) + (Repeat << 20) + (Field << 14) + (SegmentRepeat << 10);
                 if (Segment != null)
-                    hash += Segment.GetHashCode();
+                    hash += StringComparer.OrdinalIgnoreCase.GetHashCode(Segment);
 
                 return hash;
 
