@@ -86,7 +86,7 @@ namespace Alrora.Core.HL7
         /// </summary>
         private FileStream LogStream
         {
-            // Opens the file lazily in append mode, sharing read and write access with other
+            // Opens the file lazily, positioned at its end, sharing read and write access with other
             // handles. If opening fails, logging is switched off so later calls get null, and the
             // exception goes to the caller.
             get
@@ -100,7 +100,9 @@ namespace Alrora.Core.HL7
                     return null;
                 try
                 {
-                    return this.stream = new FileStream( this.FilePath, FileMode.Append, FileAccess.Write, FileShare.ReadWrite );
+                    var newStream = new FileStream( this.FilePath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite );
+                    newStream.Seek( 0, SeekOrigin.End );
+                    return this.stream = newStream;
                 }
                 catch
                 {
