@@ -591,7 +591,7 @@ namespace Alrora.Core.HL7
             bool unescapeValues = Message != null && !Message.EncodingCharacters.Equals(encoding);
             // Fast path: the original source slice is copied verbatim. This is correct only while
             // nothing has been edited and the output delimiters match the message's.
-            if (!unescapeValues && !this.isDirty)
+            if (!unescapeValues && !this.isDirty && this.Location.StartPosition >= 0 && this.Location.Length >= 0)
             {
                 builder.Append(this.Location.Message, this.Location.StartPosition, this.Location.Length);
             }
