@@ -170,7 +170,7 @@ namespace Alrora.Core.HL7
                             break;
                         }
                 }
-            } while (i++ < end);
+            } while (++i < end);
             return sb.ToString();
         }
 
