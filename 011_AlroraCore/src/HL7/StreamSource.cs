@@ -1173,6 +1173,7 @@ namespace Alrora.Core.HL7
                         // usual end of segment \r \n
                         case 0x0A:
                         case 0x0D:
+                            has0x0A |= data == 0x0A;
                             if (activeMessage == null)
                             {
                                 continue;
@@ -1534,7 +1535,7 @@ namespace Alrora.Core.HL7
 
             StatusEventArgs statusArgs = new StatusEventArgs();
             int cnt;
-            long start = -1;
+            long start = this._stream.Position - 1;
 
             var position = this._stream.Position;
             var endOffset = this.EndOffset;
@@ -1689,7 +1690,7 @@ namespace Alrora.Core.HL7
 
                     if (maxMessagesToLoad == 1)
                     {
-                        return;
+                        break;
                     }
                 }
 
