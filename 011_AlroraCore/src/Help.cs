@@ -84,7 +84,7 @@ namespace Alrora.Core
                 {
 	              keyword = FindKeyword(elem);
                 }
-                uri = FindFilename(elem);
+                uri = FindFilename(elem) ?? FindFilename(sender as DependencyObject);
 
                 if (!uri.StartsWith("http", StringComparison.OrdinalIgnoreCase) &&
                     !uri.StartsWith("ftp", StringComparison.OrdinalIgnoreCase) &&
@@ -116,7 +116,7 @@ namespace Alrora.Core
                 var filename = GetFilename(obj);
                 if (!String.IsNullOrEmpty(filename))
                     return filename;
-                obj = VisualTreeHelper.GetParent(obj);
+                obj = (obj is Visual || obj is System.Windows.Media.Media3D.Visual3D) ? VisualTreeHelper.GetParent(obj) : null;
             }
             return null;
         }
@@ -131,7 +131,7 @@ namespace Alrora.Core
                 var keyword = GetKeyword(obj);
                 if (!String.IsNullOrEmpty(keyword))
                     return keyword;
-                obj = VisualTreeHelper.GetParent(obj);
+                obj = (obj is Visual || obj is System.Windows.Media.Media3D.Visual3D) ? VisualTreeHelper.GetParent(obj) : null;
             }
             return null;
         }
