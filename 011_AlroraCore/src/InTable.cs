@@ -87,7 +87,7 @@ namespace Alrora.Core
             // Entries are the lines of FreeText split on "\r\n", with blank lines dropped. The set
             // ignores case, so "A\r\nb\r\n\r\na" yields two entries, A and b. A line that differs
             // only in case from an earlier one is not kept.
-            return _freeTextHashSet ?? (_freeTextHashSet = new HashSet<string>(FreeText.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries), StringComparer.InvariantCultureIgnoreCase));
+            return _freeTextHashSet ?? (_freeTextHashSet = new HashSet<string>((FreeText ?? string.Empty).Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries), StringComparer.InvariantCultureIgnoreCase));
         }
 
         /// <summary>
