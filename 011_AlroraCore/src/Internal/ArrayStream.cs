@@ -109,19 +109,20 @@ namespace Alrora.Core.Internal
             {
                 // we've already consumed these characters, so go back 
                 int bytesLength = _length - _index;
+                int readBehind = Math.Min(_index, _readBehindSize);
                 // The kept region is the read-behind bytes plus the unconsumed tail. For example,
                 // with a buffer of 100, _index 95 and read-behind 10, bytes 85 to 99 move to 0 to
                 // 14 and _index becomes 10.
-                int nextIndex = _readBehindSize + bytesLength;
+                int nextIndex = readBehind + bytesLength;
                 // copy the reminaing bytes into the buffer starting before the index and ending after the definition of 'readBehindSize'
-                Buffer.BlockCopy(_buffer, _index - _readBehindSize, _buffer, 0, nextIndex);
-                _readBehindBytesAvailable = _readBehindSize;
+                Buffer.BlockCopy(_buffer, _index - readBehind, _buffer, 0, nextIndex);
+                _readBehindBytesAvailable = readBehind;
                 
                 // let's read the stream into the buffer regarled the 'readBehindBytesAvailable'
                 int bytesRead = _stream.Read(_buffer, nextIndex, _buffer.Length - nextIndex);
                 // A short read marks the end of the stream, so no further refills are tried.
                 _done = bytesRead < (_buffer.Length - nextIndex);
-                _index = _readBehindSize;
+                _index = readBehind;
                 _length = bytesRead + nextIndex;
             }
             else // we read from the beginning of the buffer to the end
