@@ -59,7 +59,7 @@ namespace Alrora.Core.Internal
             while (true)
             {
                 if (cancellationToken.IsCancellationRequested)
-                    return;
+                    throw new OperationCanceledException(cancellationToken);
 
                 var retrieveChunk = await retrieveDataCallback(request);
                 // Each chunk arrives gzip-compressed, so Position counts decompressed bytes
