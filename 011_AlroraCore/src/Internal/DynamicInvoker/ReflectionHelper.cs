@@ -85,6 +85,11 @@ namespace Alrora.Core.Internal.DynamicInvoker
                 return Enumerable.Empty<MethodInfo>();
             }
 
+            if (type.IsInterface)
+            {
+                return iface.GetMethods(BindingFlags.Public | BindingFlags.Instance);
+            }
+
             InterfaceMapping map = type.GetInterfaceMap(iface);
             return map.TargetMethods;
         }
