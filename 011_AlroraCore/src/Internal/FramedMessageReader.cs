@@ -161,7 +161,10 @@ namespace Alrora.Core.Internal
                         if (message != null)
                         {
                             message.Size = (int)(arrayStream.Position - message.Position);
+                            long arrayStreamPosition = arrayStream.Stream.Position;
                             yield return message;
+                            if (arrayStream.Stream.Position != arrayStreamPosition)
+                                arrayStream.Stream.Position = arrayStreamPosition;
                         }
 
                         message = new StreamedMessage(_source, arrayStream.Position, 0);
