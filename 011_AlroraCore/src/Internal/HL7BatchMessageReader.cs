@@ -126,7 +126,7 @@ namespace Alrora.Core.Internal
                                 _batchMessage = new StreamedMessage(_source, 0, (int)arrayStream.Position);
                             }
 
-                            // Read until CR where 'BTS' should meet and end this method iteration
+                            // Read until CR or LF where 'BTS' should meet and end this method iteration
                             if (isBts)
                             {
                                 // The rest of the BTS line is consumed so its text is not taken as
@@ -134,7 +134,7 @@ namespace Alrora.Core.Internal
                                 for (; ; )
                                 {
                                     next = arrayStream.ReadNext();
-                                    if (next == -1 || next == cr)
+                                    if (next == -1 || next == cr || next == newLine)
                                         break;
                                 }
                                 message = null;
