@@ -28,6 +28,8 @@ namespace Alrora.Core.Internal
             if (objectType == typeof(IPAddress))
             {
                 var token = JToken.Load(reader);
+                if (token.Type == JTokenType.Null)
+                    return null;
                 return IPAddress.Parse(token.ToString());
             }
             if (objectType == typeof (List<IPAddress>))
