@@ -57,9 +57,10 @@ namespace Alrora.Core
                         if (!quoted)
                         {
                             sb.AppendLine();
-                            // An unbalanced closing bracket can take indent below zero, and Range
-                            // then throws on the negative count.
-                            Enumerable.Range(0, --indent).ForEach(item => sb.Append(TAB));
+                            // An unbalanced closing bracket leaves indent at zero rather than
+                            // taking it below zero.
+                            indent = Math.Max(0, indent - 1);
+                            Enumerable.Range(0, indent).ForEach(item => sb.Append(TAB));
                         }
                         sb.Append(ch);
                         runOffCount = 0;
