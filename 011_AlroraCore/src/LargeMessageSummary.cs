@@ -62,6 +62,7 @@ namespace Alrora.Core
                 Message = Message,
                 LoadDelegate = LoadDelegate,
                 MessageSize = MessageSize,
+                IsAttachmentSummary = IsAttachmentSummary,
             };
         }
     }
