@@ -263,11 +263,11 @@ namespace Alrora.Core
                 indexColumns.Add(ext);
             }
 
-            // Without index columns no row can be a duplicate, so RowsInError keeps its previous
-            // contents.
+            // Without index columns no row can be a duplicate, so any rows still flagged are
+            // cleared.
             HasKeyColumns = columnsByIndexKey.Any();
 
-            if (!HasKeyColumns) return;
+            if (!HasKeyColumns && RowsInError.Count == 0) return;
 
             foreach (var index in columnsByIndexKey.Values)
             {
@@ -279,12 +279,11 @@ namespace Alrora.Core
                     var currentRow = m_MapTable.DataTable.Rows[i];
                     // A row already flagged is skipped so that, of two equal rows, the first one
                     // processed stays valid and only later ones are marked.
-                    if (rowsInError.Contains(currentRow)) continue;
+                    if (rowsInError.Contains(currentRow) || currentRow.RowState == DataRowState.Deleted) continue;
                     foreach (var c in index)
                     {
-                        // The cast assumes string cell values; a DBNull cell throws
-                        // InvalidCastException.
-                        searchPattern[c.Column.ColumnName] = (string)currentRow[c.Column.ColumnName];
+                        // Cell values are read as strings; a DBNull cell becomes an empty string.
+                        searchPattern[c.Column.ColumnName] = System.Convert.ToString(currentRow[c.Column.ColumnName]);
                     }
                     var matchingRows = this.MapTable.Lookup(searchPattern);
                     foreach (var match in matchingRows)
@@ -326,10 +325,10 @@ namespace Alrora.Core
 
 	    private string GetDescription()
 	    {
-		    if (m_MapTable.DataTable.Rows.Count == 0) return String.Empty;
+		    if (m_MapTable.DataTable.Rows.Cast<DataRow>().All(r => r.RowState == DataRowState.Deleted)) return String.Empty;
 
 		    var sb = new StringBuilder("{");
-			foreach (var r in m_MapTable.DataTable.Rows.Cast<DataRow>())
+			foreach (var r in m_MapTable.DataTable.Rows.Cast<DataRow>().Where(r => r.RowState != DataRowState.Deleted))
             {
                 foreach (var c in m_MapTable.DataTable.Columns.Cast<DataColumn>())
                 {
