@@ -165,8 +165,8 @@ namespace Alrora.Core {
         {
             try
             {
-                from._dataLock.EnterReadLock();
-                _dataLock.EnterReadLock();
+                from._dataLock.EnterWriteLock();
+                _dataLock.EnterWriteLock();
                 from._sources.Remove(source);
                 source.Owner = this;
                 _sources.Add(source);
@@ -174,8 +174,8 @@ namespace Alrora.Core {
             }
             finally
             {
-                from._dataLock.ExitReadLock();
-                _dataLock.ExitReadLock();
+                from._dataLock.ExitWriteLock();
+                _dataLock.ExitWriteLock();
             }
         }
 
