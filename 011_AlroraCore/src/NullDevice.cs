@@ -209,6 +209,8 @@ namespace Alrora.Core
 
             if (PostProcessingAction != null)
                 PostProcessingAction(this, context);
+
+            Event.Set();
         }
 
 
