@@ -126,10 +126,18 @@ namespace Alrora.Core
             if (e.Action == NotifyCollectionChangedAction.Remove)
                 foreach (var item in e.OldItems.Cast<T>())
                     Remove(item);
-            // A reset from a source collection is forwarded as it is, and the flattened items are
-            // not recomputed.
+            // A reset from a source collection rebuilds the flattened items from all source
+            // collections before the reset is forwarded.
             if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                var wasSuspended = _isNotifySuspended;
+                _isNotifySuspended = true;
+                Clear();
+                foreach (var collection in _collections)
+                    collection.ForEach(Add);
+                _isNotifySuspended = wasSuspended;
                 OnCollectionChanged(e);
+            }
         }
 
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
