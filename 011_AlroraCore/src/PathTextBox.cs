@@ -121,7 +121,7 @@ namespace Alrora.Core
       // text is not written back, which would reset the text and caret mid-typing.
       if (box.mutate) return;
 
-      box.Text = ((HL7Path)e.NewValue).ToString(false, false);
+      box.Text = e.NewValue is HL7Path path ? path.ToString(false, false) : string.Empty;
     }
   }
 }
