@@ -136,16 +136,16 @@ namespace Alrora.Core
 	    {
 	        bool newIsReadOnly = (bool) e.NewValue;
 
-	        // We only deal with FrameworkElements
+	        // We only deal with FrameworkElements and FrameworkContentElements (e.g. Hyperlink)
 	        FrameworkElement element = o as FrameworkElement;
-	        if (element == null) return;
+	        if (element == null && !(o is FrameworkContentElement)) return;
 
 	        // Is this control exempted from getting set to read only?
-	        if (IgnoresReadOnly(element))
+	        if (element == null ? GetIgnoreReadOnly(o) : IgnoresReadOnly(element))
 	            return;
 
 	        // Is the control's templated parent exempted from getting set to read only?
-	        if (element.TemplatedParent != null && IgnoresReadOnly(element.TemplatedParent as FrameworkElement))
+	        if (element?.TemplatedParent != null && IgnoresReadOnly(element.TemplatedParent as FrameworkElement))
 	            return;
 
 	        // If this element is a ReadOnlyPanel, pass the IsReadOnly on to see if its children match
@@ -180,7 +180,8 @@ namespace Alrora.Core
                     {
                         // Only elements the panel itself locked are restored; IsEnabled goes back
                         // to true, IsReadOnly to false.
-                        if (!m_ReadonlyElements.ContainsKey(o))
+                        object removed;
+                        if (!m_ReadonlyElements.TryRemove(o, out removed))
                             typeInfo.PropertyInfo.SetValue(o, typeInfo.IsEnabledDependencyProperty);
                     }
                 }
