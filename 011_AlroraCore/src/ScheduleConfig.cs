@@ -316,7 +316,7 @@ namespace Alrora.Core
                         return null;
                     // The next included slot is the current hour, so poll inside it. If the poll
                     // would cross into the next hour, search again from that later moment.
-                    if (nextHourDay.Value.DayOfWeek == dateTime.DayOfWeek && nextHourDay.Value.Hour == dateTime.Hour)
+                    if (nextHourDay.Value.Date == dateTime.Date && nextHourDay.Value.Hour == dateTime.Hour)
                     {
                         nextHourDay = dateTime.AddSeconds(PollingPeriodInSeconds);
                         if (nextHourDay.Value.Hour != dateTime.Hour)
