@@ -31,10 +31,13 @@ namespace Alrora.Core
             
             if (x.ContentStream != null)
             {
-                // The buffer is sized to the whole stream length. Reading starts at the stream's
-                // current position, so content before that position is not copied.
+                // The buffer is sized to the whole stream length. The stream is rewound and read
+                // until the buffer is full, so the whole content is copied.
+                x.ContentStream.Position = 0;
                 var buffer = new Byte[x.ContentStream.Length];
-                x.ContentStream.Read(buffer, 0, buffer.Length);
+                int read = 0, n;
+                while (read < buffer.Length && (n = x.ContentStream.Read(buffer, read, buffer.Length - read)) > 0)
+                    read += n;
                 // The bytes are copied into a MemoryStream so the snapshot holds its own content
                 // rather than the caller's stream.
                 item.ContentStream = new MemoryStream(buffer);
@@ -267,8 +270,11 @@ namespace Alrora.Core
             
             if (x.ContentStream != null)
             {
+                x.ContentStream.Position = 0;
                 var buffer = new Byte[x.ContentStream.Length];
-                x.ContentStream.Read(buffer, 0, buffer.Length);
+                int read = 0, n;
+                while (read < buffer.Length && (n = x.ContentStream.Read(buffer, read, buffer.Length - read)) > 0)
+                    read += n;
                 item.ContentStream = new MemoryStream(buffer);
             }
 
