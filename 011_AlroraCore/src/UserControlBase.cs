@@ -87,8 +87,9 @@ namespace Alrora.Core
 
             DisplayPropertyName(propertyName);
 
-            EldetorPropertyChangedEventArgs args = GetPropertyChangedEventArgs(propertyName);
-            args.MakesChannelDirty = makesChannelDirty;
+            EldetorPropertyChangedEventArgs args = makesChannelDirty
+                ? GetPropertyChangedEventArgs(propertyName)
+                : new EldetorPropertyChangedEventArgs(propertyName, makesChannelDirty);
 
             handler(this, args);
             AfterPropertyChanged(propertyName);
