@@ -321,7 +321,10 @@ namespace Alrora.Core
                 if (columnIndex > -1)
                 {
                     DataGridCellsPresenter presenter = FindVisualChild<DataGridCellsPresenter>(row);
-                    cellValue = presenter.ItemContainerGenerator.ContainerFromIndex(columnIndex) as System.Windows.Controls.DataGridCell;
+                    if (presenter != null)
+                    {
+                        cellValue = presenter.ItemContainerGenerator.ContainerFromIndex(columnIndex) as System.Windows.Controls.DataGridCell;
+                    }
                 }
             }
 
