@@ -28,7 +28,7 @@ namespace Alrora.Core
       }
       else
       {
-        // Position of the element among the run of same-named element siblings just before it,
+        // Position of the element among the same-named element siblings before it,
         // counted from 1. Non-element nodes such as text or comments are skipped.
         int i = 1;
         XmlNode previousSibling = element;
@@ -38,28 +38,28 @@ namespace Alrora.Core
           if (sibling == null)
             continue;
 
-          // Counting stops at the first element sibling with a different local name, so only an
-          // unbroken run of same-named elements counts.
+          // Element siblings with a different local name are skipped, so every same-named
+          // element before this one counts.
           if (sibling.LocalName != element.LocalName)
-            break;
+            continue;
 
           i++;
         }
 
-        // A position is added only when the element is not the first in its run, so for the first
+        // A position is added only when the element is not the first of its name, so for the first
         // one the expression matches every same-named sibling.
         if (i > 1)
-          xpath = string.IsNullOrWhiteSpace(element.Prefix) ? string.Format("/*[local-name()='{0}'][{1}]", element.LocalName, i) : string.Format("*[namespace-uri()='{0}' and local-name()='{1}'][{2}]", element.Prefix, element.LocalName, i);
+          xpath = string.IsNullOrWhiteSpace(element.Prefix) ? string.Format("/*[local-name()='{0}'][{1}]", element.LocalName, i) : string.Format("/*[namespace-uri()='{0}' and local-name()='{1}'][{2}]", element.NamespaceURI, element.LocalName, i);
         else
-          xpath = string.IsNullOrWhiteSpace(element.Prefix) ? string.Format("/*[local-name()='{0}']", element.LocalName) : string.Format("*[namespace-uri()='{0}' and local-name()='{1}']", element.Prefix, element.LocalName);
+          xpath = string.IsNullOrWhiteSpace(element.Prefix) ? string.Format("/*[local-name()='{0}']", element.LocalName) : string.Format("/*[namespace-uri()='{0}' and local-name()='{1}']", element.NamespaceURI, element.LocalName);
       }
 
       var parentNode = element.ParentNode as XmlElement;
       if (parentNode != null)
       {
-        // Siblings are selected by qualified name relative to the parent. When more than one
+        // Unless namespaces are ignored, siblings are selected by qualified name relative to the parent. When more than one
         // matches, a 1-based index is added to this segment, for example "[3]" for the third.
-        var siblings = parentNode.SelectNodes(element.Name, mgr);
+        var siblings = ignoreNamespaces ? null : parentNode.SelectNodes(element.Name, mgr);
         if (siblings != null && siblings.Count > 1)
         {
           int position = 1;
