@@ -6,6 +6,7 @@ namespace Alrora.DataLayer
     using Alrora.AppConfig;
     using Alrora.Enums;
     using System.Data.Entity.Validation;
+    using System.Threading.Tasks;
     using Alrora.Extensions;
     using Alrora.Interface;
     using Alrora.Logging;
@@ -84,10 +85,10 @@ namespace Alrora.DataLayer
                     // with the exception wrapped again in an AggregateException.
                     throw ex;
                 }
-                // Reached only when the save did not fault; a cancelled task has no Exception, so
-                // reading Result throws for it instead.
-                return task.Result;
-            });
+                // Reached only when the save did not fault; the save's own task is handed on, so a
+                // cancelled save leaves the returned task cancelled.
+                return task;
+            }).Unwrap();
         }
     }
 }
