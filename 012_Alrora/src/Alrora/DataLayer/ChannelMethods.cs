@@ -2610,7 +2610,7 @@ SELECT * FROM ApplicationServerStatusView WITH(NOLOCK) WHERE IsDisabled = 0 AND 
 				{
 					var lockedBy =
 						context.Database.SqlQuery<string>(@"UPDATE Channel SET LockUser = {0}, LockDateTime = SYSUTCDATETIME() WHERE ChannelKey = {1} AND (LockUser IS NULL OR LockUser = '')
-IF @@ROWCOUNT=0  SELECT {0} ELSE SELECT LockUser from Channel WHERE ChannelKey = {1}
+IF @@ROWCOUNT=0  SELECT LockUser from Channel WHERE ChannelKey = {1} ELSE SELECT {0}
 ", user, channelKey).FirstOrDefault();
 
 					if (!string.IsNullOrEmpty(lockedBy) && string.Compare(lockedBy, user, StringComparison.OrdinalIgnoreCase) != 0)
