@@ -104,7 +104,7 @@ namespace Alrora.DataLayer
 
                 if (identifiers != null && identifiers.Length > 0)
                 {
-                    var currentValues = change.CurrentValues;
+                    var currentValues = change.State == EntityState.Deleted ? change.OriginalValues : change.CurrentValues;
                     for (int i = 0; i < currentValues.FieldCount; i++)
                     {
                         if (identifiers.Any(id => String.Compare(currentValues.GetName(i), id, true) == 0))
