@@ -171,8 +171,7 @@ namespace Alrora.DataLayer
                 userSearch.Append(request.Event);
                
                 // escape the LIKE wildcard characters
-                userSearch.Replace("[", "[[]")  // open square bracket
-                    .Replace("]", "[]]")        // closing square bracket
+                userSearch.Replace("[", "[[]")  // open square bracket; a closing bracket on its own is literal
                     .Replace("%", "[%]")        // percent
                     .Replace("_", "[_]");       // underscore
 
@@ -235,7 +234,7 @@ namespace Alrora.DataLayer
             using (var db = new AlroraContext())
             {
                 var comm = db.Database.Connection.CreateCommand();
-                comm.CommandText = "select TOP(@count) eventCount, e.EventHistoryId, e.ApplicationServerKey, e.ChannelKey, e.DeviceKey, e.EventId, e.EventSeverityId, LEFT(e.Event,1024) as Event, e.CreatedDateTime FROM( select MAX(EventHistoryId) as EventHistoryId,  ApplicationServerKey, EventId, COUNT(*) as eventCount from EventHistory ev WITH(NOLOCK) LEFT JOIN Channel c WITH(NOLOCK) on c.ChannelKey = ev.ChannelKey\n where EventHistoryId > @eventHistoryStartId AND EventHistoryId <= @eventHistoryEndId AND EventSeverityId >= @eventSeverity AND (c.Flags is null OR c.Flags & 0x01 = 0x01)\n" 
+                comm.CommandText = "select TOP(@count) eventCount, e.EventHistoryId, e.ApplicationServerKey, e.ChannelKey, e.DeviceKey, e.EventId, e.EventSeverityId, LEFT(e.Event,1024) as Event, e.CreatedDateTime FROM( select MAX(EventHistoryId) as EventHistoryId,  ApplicationServerKey, EventId, COUNT(*) as eventCount from EventHistory ev WITH(NOLOCK) LEFT JOIN Channel c WITH(NOLOCK) on c.ChannelKey = ev.ChannelKey\n where EventHistoryId > @eventHistoryStartId AND EventHistoryId <= @eventHistoryEndId AND EventSeverityId >= @eventSeverity AND (c.Flags is null OR c.Flags & 0x01 != 0x01)\n" 
                     + condition + " group by EventId, ApplicationServerKey) as l join EventHistory e on e.EventHistoryId = l.EventHistoryId order by e.EventHistoryId desc, e.EventSeverityId desc";
 
                 AddParameter(comm, "count", count);
