@@ -64,7 +64,8 @@ namespace Alrora.Device
                 {
                     // Keeps the editor's read-only flag in step with later lock changes. The
                     // initial value is set in CreateDoc.
-                    Document.IsReadOnly = _codeFile.IsLocked;
+                    if (Document != null)
+                        Document.IsReadOnly = _codeFile.IsLocked;
                 }
             };
         }
@@ -179,9 +180,9 @@ namespace Alrora.Device
                 lock (_lockObject)
                 {
                     _modelType = RazorUtilities.GetTemplateModelType(CodeFile.Code);
-                    // Newlines are stripped before parsing, so "@a\n@b" is parsed as "@a@b". The
-                    // model type is read from the unstripped text.
-                    _parseResults = _parentVm.RazorEngine.ParseTemplate(new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(CodeFile.Code.Replace("\n", "")))));
+                    // The template is parsed as written, and the model type is read from the same
+                    // text.
+                    _parseResults = _parentVm.RazorEngine.ParseTemplate(new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(CodeFile.Code))));
                     // Null while CreateDoc is still pending. CreateDoc adds the tree itself once
                     // the document is built.
                     if (Document != null)
