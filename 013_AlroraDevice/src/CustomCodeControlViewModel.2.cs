@@ -87,10 +87,10 @@ namespace Alrora.Device
                 ((IServiceLocator)EditorLanguage).RegisterService<CodeDocumentTaggerProvider<CompileErrorTagger>>(
                     new CodeDocumentTaggerProvider<CompileErrorTagger>(typeof(CompileErrorTagger)));
 
-                // A template language is built only when templates exist. A template language that
-                // already exists is kept, because force is false.
+                // A template language is built only when templates exist. It is always rebuilt,
+                // so it is bound to the new EditorLanguage and EditorProject.
                 if (Config.Templates.Any())
-                    await InitTemplateLanguageAsync(false);
+                    await InitTemplateLanguageAsync(true);
             }
             catch (Exception e)
             {
