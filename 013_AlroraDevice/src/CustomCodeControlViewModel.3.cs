@@ -313,10 +313,10 @@ namespace Alrora.Device
 
 					// Drops any earlier file with the same name so the new Factory and Model files
 					// replace it instead of sitting beside it.
-					Config.CodeFiles.Remove(x => string.CompareOrdinal(x.CodeFileName + (Config.Language == Language.CSharp ? ".cs" : ".vb"), "\\" + efName + "Factory" + (Config.Language == Language.CSharp ? ".cs" : ".vb")) == 0);
+					Config.CodeFiles.Remove(x => string.CompareOrdinal(x.CodeFileName + (Config.Language == Language.CSharp ? ".cs" : ".vb"), efName + "Factory" + (Config.Language == Language.CSharp ? ".cs" : ".vb")) == 0);
 	        Config.CodeFiles.Add(new CodeFile { Code = context, CodeFileName = efName + "Factory" });
 
-	        Config.CodeFiles.Remove(x => string.CompareOrdinal(x.CodeFileName + (Config.Language == Language.CSharp ? ".cs" : ".vb"), "\\" + efName + "Context.cs") == 0);
+	        Config.CodeFiles.Remove(x => string.CompareOrdinal(x.CodeFileName + (Config.Language == Language.CSharp ? ".cs" : ".vb"), efName + "Model" + (Config.Language == Language.CSharp ? ".cs" : ".vb")) == 0);
 	        Config.CodeFiles.Add(new CodeFile { Code = code, CodeFileName = efName + "Model", IsEntity = true, ConnectionString = connStr, Provider = providerName, EfFilters = efFilters });
 
 	        const int delay = 1000;
