@@ -326,7 +326,7 @@ namespace Alrora.Device
             {
                 node =
                     node.Children.OrderBy(y => y.EndOffset - y.StartOffset)
-                        .FirstOrDefault(y => y.StartOffset <= o && o <= y.EndOffset);
+                        .FirstOrDefault(y => y.StartOffset <= o && o <= y.EndOffset) ?? node;
             }
 
             // Walks up to the nearest statement; returns null when none encloses the offset.
