@@ -1154,7 +1154,7 @@ namespace Alrora.Device.CustomCodeDeviceV2
         /// </summary>
         void RunVsDeviceTemplate()
         {
-            _deviceUIParams.RunVsDeviceTemplate(Serialization.Serialize(Config.BaseClassCode, false));
+            _deviceUIParams?.RunVsDeviceTemplate(Serialization.Serialize(Config.BaseClassCode, false));
         }
 
         /// <summary>
