@@ -182,6 +182,11 @@ namespace Alrora.Device
                     Parameters.Remove(item);
                     shouldRaiseUpdate = true;
                 }
+                else if (match.Position != item.ParameterIndex ||
+                         match.ParameterType.AssemblyQualifiedName != item.ParameterType)
+                {
+                    shouldRaiseUpdate = true;
+                }
 
             }
 
@@ -202,7 +207,8 @@ namespace Alrora.Device
                 
             }
 
-            // Indexes are recomputed only when the set of names changed. With old (a, b) and new
+            // Indexes and types are recomputed only when the set of names, a position or a type
+            // changed. With old (a, b) and new
             // (b, c), a is removed, c is added, then b gets index 0 and c gets index 1 with
             // IsLastParameter true.
             if (!shouldRaiseUpdate) return ;
@@ -214,6 +220,7 @@ namespace Alrora.Device
                 if ( match != null )
                 {
                     item.ParameterIndex = match.Position;
+                    item.ParameterType = match.ParameterType.AssemblyQualifiedName;
                     item.IsLastParameter = match.Position == parameterInfos.Count - 1;
                     item.Assembly = Assembly;  
                 }
