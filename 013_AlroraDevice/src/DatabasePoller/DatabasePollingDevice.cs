@@ -599,7 +599,7 @@ namespace Alrora.Device.DatabasePoller
 
 
 					IDbDataParameter thirdParam = command.CreateParameter();
-					thirdParam.ParameterName = "@first";
+					thirdParam.ParameterName = "@last";
 					command.Parameters.Add(thirdParam);
 					if (isDateTime)
 						thirdParam.DbType = DbType.DateTime2;
