@@ -347,7 +347,7 @@ namespace Alrora.Device.DatabasePoller {
             if (varIndex < 0) return -1;
             int varEnd = varIndex+1;
             while (varEnd < sql.Length) {
-                if(!char.IsLetterOrDigit(sql[varEnd])) break;
+                if(!char.IsLetterOrDigit(sql[varEnd]) && sql[varEnd] != '_') break;
                 varEnd++;
             }
             condition = sql.Substring(varIndex, varEnd - varIndex).Trim();
@@ -364,7 +364,7 @@ namespace Alrora.Device.DatabasePoller {
             // The scan stops at index 0 without examining it.
             for (; i > 0; i--) {
                 char c = sql[i];
-                var isLetter = char.IsLetterOrDigit(c);
+                var isLetter = char.IsLetterOrDigit(c) || c == '_';
                 if (!isLetter && colFound) break;
                 if (isLetter && !colFound) {
                     colFound = true;
