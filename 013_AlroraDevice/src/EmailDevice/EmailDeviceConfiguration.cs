@@ -31,11 +31,19 @@ namespace Alrora.Device.EmailDevice
                         AdministratorEmails = "",
                         FromAddress = ""
                     };
-                    // The handler is hooked only when the object is created here; a value set by
-                    // deserialisation bypasses the getter and is not hooked.
+                    // The handler is hooked when the object is created here; a value set by
+                    // deserialisation goes through the setter, which hooks it there.
                     _emailConfig.PropertyChanged += (o, e) => RaisePropertyChanged(e.PropertyName, true);
                 }
                 return _emailConfig;
+            }
+            private set
+            {
+                _emailConfig = value;
+                if (_emailConfig != null)
+                {
+                    _emailConfig.PropertyChanged += (o, e) => RaisePropertyChanged(e.PropertyName, true);
+                }
             }
         }
 
