@@ -54,10 +54,12 @@ namespace Alrora.Device.FileWriter
         {
             ReOpenFile(context);
 
-            // Truncating drops any earlier messages, yet MessageCount still keeps growing from its
-            // earlier value.
+            // Truncating drops any earlier messages, so MessageCount starts again from zero.
             if (overwriteExisting && this.CurrentFileStream.Length > 0)
+            {
                 this.CurrentFileStream.SetLength(0);
+                this.MessageCount = 0;
+            }
 
             if (startFrame.Length > 0)
                 await this.CurrentFileStream.WriteAsync(startFrame, 0, startFrame.Length).ConfigureAwait(false);
@@ -67,7 +69,7 @@ namespace Alrora.Device.FileWriter
             var text = context.ToString();
             // Leaves room for the frame lengths in the 32768-byte buffer, and chunks by the most
             // characters that can fit it, so GetBytes never overruns the array.
-            var maxChars = encoding.GetMaxCharCount(buffer.SpaceAvailable - startFrame.Length - endFrame.Length);
+            var maxChars = (buffer.SpaceAvailable - startFrame.Length - endFrame.Length) / encoding.GetMaxByteCount(1);
             for (int i = 0; i < text.Length; i += maxChars)
             {
                 var count = Math.Min(maxChars, text.Length - i);
