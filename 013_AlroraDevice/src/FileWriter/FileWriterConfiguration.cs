@@ -110,9 +110,9 @@ namespace Alrora.Device.FileWriter
             }
             set
             {
-                // The new value is stored only after MessageFraming has been read at least once.
-                // Until then the assignment is ignored.
-                if (_messageFraming != null)
+                // The new value is stored whenever it differs from the current one.
+                // An equal value is ignored.
+                if (_frameMessages != value)
                 {
                     _frameMessages = value;
                     RaisePropertyChanged("FrameMessages");
