@@ -23,6 +23,11 @@ namespace Alrora.Device
         /// </summary>
         private RazorEngine _razorEngine;
 
+        /// <summary>
+        /// Language the current template engine was initialized with
+        /// </summary>
+        private Language _razorEngineLanguage;
+
         private TransformDeviceConfiguration hl7Config;
 
         public Hl7CdaDeviceViewModel(TransformDeviceConfiguration config, IDeviceUIParams deviceUIParams)
@@ -74,12 +79,13 @@ namespace Alrora.Device
         public override void SetDeviceContext(Dictionary<string, object> deviceContext)
         {
             //build new engine from customtransformdevice razor engine
-            if (_razorEngine == null)
+            if (_razorEngine == null || _razorEngineLanguage != DeviceConfiguration.BaseClassLanguage)
             {
-                // The engine is created once and keeps its first language. A language toggle does
-                // not rebuild it.
+                // The engine is rebuilt whenever the configured language differs from the one it
+                // was initialized with.
                 _razorEngine = new RazorEngine();
-                _razorEngine.Initialize(DeviceConfiguration.BaseClassLanguage, true, true, false);
+                _razorEngineLanguage = DeviceConfiguration.BaseClassLanguage;
+                _razorEngine.Initialize(_razorEngineLanguage, true, true, false);
             }
 
             // Templates are registered again on every call, so edited template code replaces
