@@ -76,8 +76,8 @@ namespace Alrora.Device
         {
             // An expression that calls AppendSegment adds a segment instead of writing the target
             // path. The match ignores case, so "appendsegment" also counts, and a null Source
-            // throws here.
-            get { return Source.IndexOf("AppendSegment", StringComparison.InvariantCultureIgnoreCase) == -1; }
+            // counts as setting the target path.
+            get { return Source == null || Source.IndexOf("AppendSegment", StringComparison.InvariantCultureIgnoreCase) == -1; }
         }
 
         public ITransformFunction CreateNew(Transform transform, HL7Path? targetPath)
