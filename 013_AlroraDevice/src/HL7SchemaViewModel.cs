@@ -249,7 +249,7 @@ namespace Alrora.Device {
 				_dataTypesView = new ListCollectionView(DataTypes);
 				_dataTypesView.SortDescriptions.Add(new SortDescription("Name", ListSortDirection.Ascending));
 			}
-			return _dataTypesFilterView;
+			return _dataTypesView;
 		} }
 
 		public ICollectionView CodeTablesFilterView { get {
@@ -462,7 +462,7 @@ namespace Alrora.Device {
 			if (_filterDataTypeName != value) {
 				_filterDataTypeName = value;
 				RaisePropertyChanged();
-				DataTypesView.Refresh();
+				DataTypesFilterView.Refresh();
 			}
 		} }
 
@@ -470,7 +470,7 @@ namespace Alrora.Device {
 			if (_filterDataTypeDescription != value) {
 				_filterDataTypeDescription = value;
 				RaisePropertyChanged();
-				DataTypesView.Refresh();
+				DataTypesFilterView.Refresh();
 			}
 		} }
 
@@ -1023,7 +1023,7 @@ namespace Alrora.Device {
 			}
 		}
 
-		public ICommand CopyCodeTableCommand { get { return _copyCodeTableCmd ?? (_copyCodeTableCmd = new RelayCommand(e => CopyCodeTable(), o => Clipboard.ContainsText() && SelectedCodeTable != null)); } }
+		public ICommand CopyCodeTableCommand { get { return _copyCodeTableCmd ?? (_copyCodeTableCmd = new RelayCommand(e => CopyCodeTable(), o => SelectedCodeTable != null)); } }
 
 		private void CopyCodeTable() {
 			try {
@@ -1125,7 +1125,7 @@ namespace Alrora.Device {
 
 				var member = result.Result as DataTypeMember;
 				if (member != null) {
-					SelectedDataType = member.DataType;
+					SelectedDataType = member.ParentDataType;
 					SelectedTypeMember = member;
 					SelectedTabIndex = 1;
 					return;
