@@ -53,11 +53,14 @@ namespace Alrora.Device.HL7TransformDevice
                     tableMapping_ = value;
                     RaisePropertyChanged("TableMapping");
                     //if the table mapping is assigned then create the link
-                    TableMappingKey = tableMapping_.Key;
-                    // Forwards every change of the mapping as a change of this object; the handler
-                    // is never removed, so replacing the mapping leaves the old one still
-                    // forwarding.
-                    tableMapping_.PropertyChanged += (e, i) => RaisePropertyChanged(i.PropertyName, true);
+                    if (tableMapping_ != null)
+                    {
+                        TableMappingKey = tableMapping_.Key;
+                        // Forwards every change of the mapping as a change of this object; the handler
+                        // is never removed, so replacing the mapping leaves the old one still
+                        // forwarding.
+                        tableMapping_.PropertyChanged += (e, i) => RaisePropertyChanged(i.PropertyName, true);
+                    }
                 }
             }
         }
