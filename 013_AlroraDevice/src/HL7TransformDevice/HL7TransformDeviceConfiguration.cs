@@ -126,6 +126,12 @@ namespace Alrora.Device.HL7TransformDevice
                 }
                 return _runCondition;
             }
+            private set
+            {
+                if (_runCondition != null) _runCondition.PropertyChanged -= _runCondition_PropertyChanged;
+                _runCondition = value;
+                if (_runCondition != null) _runCondition.PropertyChanged += _runCondition_PropertyChanged;
+            }
         }
 
         private void _runCondition_PropertyChanged(object sender, PropertyChangedEventArgs e)
