@@ -1164,7 +1164,7 @@ namespace Alrora.Device.HL7TransformDevice
                     {
                         // Expression-editor errors are matched by Index, which is still valid here
                         // because reindexing happens after removal.
-                        if (editor.Transformer.TransformerBase.Index == ((ExpressionTransformer) transformer.Transformer).TransformerBase.Index)
+                        if (editor.Transformer.TransformerBase.Index == transformer.Index)
                         {
                             deviceUIParams.ValidationErrors.Remove(validationError);
                         }
