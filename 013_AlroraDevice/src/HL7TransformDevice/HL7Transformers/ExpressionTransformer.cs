@@ -128,6 +128,10 @@ namespace Alrora.Device.HL7TransformDevice.HL7Transformers
                 {
                     _errorMessage = value;
                     OnPropertyChanged("ErrorMessage");
+
+                    // While the flag stays raised, the device-level entry follows the new message.
+                    if (_hasValidationErrors && _transformerBase.BaseViewModel != null)
+                        UpdateDeviceValidationErrors(true);
                 }
             }
         }
