@@ -433,6 +433,9 @@ namespace Alrora.Device.HL7TransformDevice.HL7Transformers
                 // Clearing the selection leaves the transformer's current mapping untouched.
                 if (_selectedTable == null) return;
                 TableMappingWithPath.TableMapping = value;
+                _replacements = null;
+                if (_selectedTable.Mappings != null)
+                    _selectedTable.Mappings.CollectionChanged += (x, y) => { _replacements = null; };
                 SetTransformString();
                 _selectedTable.InsertBlankRecord();
                 _selectedTable.PropertyChanged += (x, y) =>
