@@ -256,10 +256,10 @@ namespace Alrora.Device.HL7TransformDevice.HL7Transformers
                         if (string.IsNullOrEmpty(textRow))
                             continue;
 
-                        // Because empty entries are removed, an empty middle column shifts the
-                        // later columns left. For example, "A\t\tDesc" gives 2 columns, with
-                        // OutValue = "Desc".
-                        var columnData = textRow.Split(new [] { "\t" }, StringSplitOptions.RemoveEmptyEntries);
+                        // Empty entries are kept, so an empty middle column keeps the later
+                        // columns in place. For example, "A\t\tDesc" gives 3 columns, with an
+                        // empty OutValue.
+                        var columnData = textRow.Split(new [] { "\t" }, StringSplitOptions.None);
                         // The tab-separated "Num", "%" and "Len" in the text mark a table in the
                         // C-CDA layout. Its first qualifying row is the header and is skipped.
                         if (columnData.Length >= 4 && clipboardText.Contains("\tNum\t%\tLen"))
