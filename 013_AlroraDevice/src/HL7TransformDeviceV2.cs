@@ -267,9 +267,8 @@ namespace Alrora.Device
                 if (transformDefinition.TransformFunction.SetsTargetPath)
                 {
                     var targetPath = transformDefinition.TargetPath;
-                    // This writes the concrete repeats back into the shared TargetPath of the
-                    // transform definition, so the path's own SegmentRepeat and Repeat change for
-                    // later reads of it.
+                    // HL7Path is a struct, so this sets the concrete repeats on a local copy; the
+                    // transform definition's TargetPath keeps its -1 for later repeats and messages.
                     targetPath.SegmentRepeat = segmentRepeat;
                     targetPath.Repeat = fieldRepeat;
 
