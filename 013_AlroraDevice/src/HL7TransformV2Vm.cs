@@ -820,7 +820,7 @@ namespace Alrora.Device
 
 				// The question is asked once for all conflicting tables together.
 				var result = MessageDialog.Show("Replace existing map table(s) with those on the clipboard?", "Map Tables", false, MessageDialogStyle.YesNo, true);
-				if (result is false)
+				if (result is false or null)
 				{
 					return;
 				}
@@ -1355,8 +1355,8 @@ namespace Alrora.Device
 		/// </summary>
 		private void UpdateValidationErrors()
 		{
-			// Nothing is rebuilt while the error list is null or empty.
-			if (this.deviceUiParams.ValidationErrors is null || !this.deviceUiParams.ValidationErrors.Any())
+			// Nothing is rebuilt while the error list is null.
+			if (this.deviceUiParams.ValidationErrors is null)
 			{
 				return;
 			}
