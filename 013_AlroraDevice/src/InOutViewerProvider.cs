@@ -1113,12 +1113,12 @@ namespace Alrora.Device
                     return;
 
                 // Binary content, which is non-UTF-8 per GetAttachment, is written as is and then
-                // opened.
+                // shown in its folder.
                 var blob = content as byte[];
                 if (blob != null)
                 {
                     File.WriteAllBytes(saveFile.FileName, blob);
-                    Process.Start(saveFile.FileName);
+                    Process.Start("explorer.exe", "/select,\"" + saveFile.FileName + "\"");
                     return;
                 }
 
@@ -1143,8 +1143,8 @@ namespace Alrora.Device
                     File.WriteAllText(saveFile.FileName, Serialization.Serialize(content, true));
                 }
 
-                // Opens the saved file with the program the shell associates with its extension.
-                Process.Start(saveFile.FileName);
+                // Shows the saved file selected in its folder, without running or opening it.
+                Process.Start("explorer.exe", "/select,\"" + saveFile.FileName + "\"");
             }
             catch (Exception ex)
             {
