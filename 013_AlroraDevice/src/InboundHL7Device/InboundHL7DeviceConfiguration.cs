@@ -549,6 +549,7 @@ namespace Alrora.Device.InboundHL7Device
 				{
 					_x509Password = value;
 					RaisePropertyChanged("X509Password");
+					RaisePropertyChanged("SslCertificateThumbprint");
 				}
 			}
 		}
