@@ -45,11 +45,18 @@ namespace Alrora.Device.InboundHL7Device
 
         /// <summary>
         /// This is async void, so the constructor returns before the location arrives, and an
-        /// exception thrown by the server call is not caught here.
+        /// exception thrown by the server call is logged here.
         /// </summary>
         private async void SetHl7LogLocation()
         {
-            HL7LogLocation = await _serverDevice.GetHl7LogLocationAsync();
+            try
+            {
+                HL7LogLocation = await _serverDevice.GetHl7LogLocationAsync();
+            }
+            catch (Exception ex)
+            {
+                _deviceUIParams.Logger.Write(EventSeverity.Error, 0, "HL7 log location lookup failed: {0}", ex.GetExceptionChain(false));
+            }
         }
 
 
