@@ -114,6 +114,11 @@ namespace Alrora.Device
                     return;
                 }
 
+                if (this.SelectedMapTable == null)
+                {
+                    return;
+                }
+
                 e.Handled = true;
                 // Lines split on '\n' keep a trailing '\r' from Windows text; the Trim calls below
                 // drop it, so "A\tB\r" gives In "A", Out "B".
@@ -147,6 +152,11 @@ namespace Alrora.Device
 
         private void OnItemsSourcePreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
+            if (this.SelectedMapTable == null)
+            {
+                return;
+            }
+
             StringBuilder sb = new StringBuilder();
             foreach (var line in this.SelectedMapTable.MappingItems)
             {
