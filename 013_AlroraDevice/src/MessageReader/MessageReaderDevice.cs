@@ -67,6 +67,7 @@ namespace Alrora.Device.MessageReader
         private readonly IDecryption decryption;
         private          bool               enabled;
         private bool directoryValidated;
+        private int scanGeneration;
 
         public MessageReaderDevice()
         {
@@ -122,6 +123,7 @@ namespace Alrora.Device.MessageReader
                 // Validation is reset so the next scan re-checks the folders and re-initializes
                 // the strategy after each restart.
                 this.enabled            = true;
+                this.scanGeneration++;
 
                 #region Create State Folder
 
@@ -196,6 +198,7 @@ namespace Alrora.Device.MessageReader
             var pollingInterval = this.Configuration.PollingInterval * 1000;
 
             var nextScheduledWait = fileAge;
+            var generation        = this.scanGeneration;
 
             // Allow the Before directory scanned override to change the polling interval if desired by setting a property on the event args
             var directoryScannedEventArguments = new DirectoryScannedEventArgs();
@@ -386,10 +389,9 @@ namespace Alrora.Device.MessageReader
                             {
                                 if (beforeProcessFileEventArgs.DelayInSecondsUntilNextDirectoryScan > 0)
                                 {
-                                    // The delay is copied as given into pollingInterval, which is
-                                    // otherwise in milliseconds; the return below leaves
-                                    // nextScheduledWait unchanged.
-                                    pollingInterval = beforeProcessFileEventArgs.DelayInSecondsUntilNextDirectoryScan;
+                                    // The delay is in seconds and becomes the wait before the
+                                    // next scan.
+                                    nextScheduledWait = beforeProcessFileEventArgs.DelayInSecondsUntilNextDirectoryScan * 1000;
                                 }
 
                                 // Ends this directory scan, the next scan is scheduled afterwards.
@@ -450,10 +452,10 @@ namespace Alrora.Device.MessageReader
                             }
                             else if (afterProcessingFileEventArgs.ProcessInstruction == MessageReaderProcessInstructionType.AbortAndSleep)
                             {
-                                // The event delay is used as given here, while the polling
-                                // interval is in milliseconds.
-                                nextScheduledWait = afterProcessingFileEventArgs.DelayInSecondsUntilNextDirectoryScan > 0
-                                    ? afterProcessingFileEventArgs.DelayInSecondsUntilNextDirectoryScan
+                                // A positive event delay, in seconds, replaces the polling
+                                // interval for the rest of this scan.
+                                nextScheduledWait = pollingInterval = afterProcessingFileEventArgs.DelayInSecondsUntilNextDirectoryScan > 0
+                                    ? afterProcessingFileEventArgs.DelayInSecondsUntilNextDirectoryScan * 1000
                                     : pollingInterval;
 
                                 // Rethrowing sends control to the per-file catch, which sets Add
@@ -462,11 +464,8 @@ namespace Alrora.Device.MessageReader
                             }
                             else
                             {
-                                // Add the file to the list of files to delete when no move folder is set.
-                                if (directoryDestination == null)
-                                {
-                                    processingState.FilesToDelete.Add(file);
-                                }
+                                // Add the file to the list of files to move or delete.
+                                processingState.FilesToDelete.Add(file);
 
                                 this.Logger.ErrorFormat(5643, "Error processing file {0}. {1}", file.FileInfo.FullName, exception.GetExceptionChain());
                             }
@@ -495,11 +494,11 @@ namespace Alrora.Device.MessageReader
                                         destinationFile = Path.Combine(directoryDestination.FullName, iteration == 0 ? fileToMove.FileInfo.Name : $"{Path.GetFileNameWithoutExtension(fileToMove.FileInfo.Name)}_{iteration}{fileToMove.FileInfo.Extension}");
 
                                         if (!File.Exists(destinationFile)) break;
+                                        destinationFile = null;
                                     }
 
-                                    // After the loop, destinationFile always holds the last
-                                    // candidate, so this branch runs only if the loop never
-                                    // executed.
+                                    // destinationFile is null after the loop only when every
+                                    // candidate name already exists.
                                     if (destinationFile == null)
                                     {
                                         this.Logger.ErrorFormat(5625, "Error moving file: '{0}' to '{1}'. Destination file already exists. The source file will be deleted.", fileToMove.FileInfo.Name, directoryDestination.FullName);
@@ -595,9 +594,12 @@ namespace Alrora.Device.MessageReader
                 #region Reset the polling interval
                 // The timer is one-shot and re-armed only here, so scans never overlap; once the
                 // device is disabled or the channel stops, no further scan is scheduled.
-                if (this.enabled && this.MessageChannel.IsRunning)
+                lock (this.syncRoot)
                 {
-                    this.directoryScanTimer.Change(nextScheduledWait, Timeout.Infinite);
+                    if (this.enabled && this.MessageChannel.IsRunning && generation == this.scanGeneration)
+                    {
+                        this.directoryScanTimer.Change(nextScheduledWait, Timeout.Infinite);
+                    }
                 }
                 #endregion
             }
