@@ -130,9 +130,15 @@ namespace Alrora.Device.Razor
         /// <param name="args">The event arguments.</param>
         private void OnParseDataChanged(ParseDataPropertyChangedEventArgs args)
         {
-            // Assumes the new parse data is always a RazorParseData; any other type or a null
-            // value throws here.
-            this.OnTagsChanged(new TagsChangedEventArgs(((RazorParseData)args.NewValue).Snapshot.SnapshotRange));
+            // Only a RazorParseData carrying a snapshot raises the notification; any other value
+            // is ignored.
+            var parseData = args.NewValue as RazorParseData;
+            if (parseData == null || parseData.Snapshot == null)
+            {
+                return;
+            }
+
+            this.OnTagsChanged(new TagsChangedEventArgs(parseData.Snapshot.SnapshotRange));
         }
     }
 }
