@@ -281,12 +281,14 @@ namespace Alrora.Device.Razor
         {
           // VB blocks are balanced by counting opening keywords against End and Next; these words
           // must stand alone as whole words to count.
-          int startBlock = CountOccurrences(codeTrim, "If", span2.Start.AbsoluteIndex, request.Snapshot.Text)+
-                          CountOccurrences(codeTrim, "While", span2.Start.AbsoluteIndex, request.Snapshot.Text)+
-                          CountOccurrences(codeTrim, "For", span2.Start.AbsoluteIndex, request.Snapshot.Text)+
-                          CountOccurrences(codeTrim, "@Code", span2.Start.AbsoluteIndex, request.Snapshot.Text);
-          int endBlock = CountOccurrences(codeTrim, "End", span2.Start.AbsoluteIndex, request.Snapshot.Text) +
-                        CountOccurrences(codeTrim, "Next", span2.Start.AbsoluteIndex, request.Snapshot.Text);
+          int startBlock = CountOccurrences(span2.Content, "If", span2.Start.AbsoluteIndex, request.Snapshot.Text)+
+                          CountOccurrences(span2.Content, "While", span2.Start.AbsoluteIndex, request.Snapshot.Text)+
+                          CountOccurrences(span2.Content, "For", span2.Start.AbsoluteIndex, request.Snapshot.Text)+
+                          CountOccurrences(span2.Content, "@Code", span2.Start.AbsoluteIndex, request.Snapshot.Text);
+          int endBlock = CountOccurrences(span2.Content, "End", span2.Start.AbsoluteIndex, request.Snapshot.Text) +
+                        CountOccurrences(span2.Content, "Next", span2.Start.AbsoluteIndex, request.Snapshot.Text);
+          startBlock -= CountOccurrences(span2.Content, "End If", span2.Start.AbsoluteIndex, request.Snapshot.Text) +
+                        CountOccurrences(span2.Content, "End While", span2.Start.AbsoluteIndex, request.Snapshot.Text);
         
           result.Append(span2.Content);
           totalLength += span2.Content.Length;
@@ -294,12 +296,9 @@ namespace Alrora.Device.Razor
           if (startBlock != endBlock)
           {
             i++;
-            // An unclosed block that reaches the end of the document makes the whole VB result
-            // null.
-            if (i >= flatDocument.Count)
-              return null;
-
-            var newSpan = flatDocument[i];
+            // An unclosed block that reaches the end of the document leaves the last method with
+            // an unbalanced block.
+            var newSpan = i < flatDocument.Count ? flatDocument[i] : null;
 
             while (startBlock != endBlock && newSpan != null)
             {
@@ -328,7 +327,7 @@ namespace Alrora.Device.Razor
               {
                 ++i;
                 if (i >= flatDocument.Count)
-                  return null;
+                  break;
                 newSpan = flatDocument[i];
               }
 
