@@ -268,12 +268,13 @@ namespace Alrora.Device.Razor {
                         // "If", "While", "For" and "@Code" open a block; "End" and "Next" close
                         // one. "End If" therefore counts one opener and one closer, which leaves
                         // the balance unchanged.
-                        int startIfCount = (this.GetNumberOfLocations(trimmedContents, "If", node.Start.AbsoluteIndex, request.Snapshot.Text)
-                            + this.GetNumberOfLocations(trimmedContents, "While", node.Start.AbsoluteIndex, request.Snapshot.Text)
-                            + this.GetNumberOfLocations(trimmedContents, "For", node.Start.AbsoluteIndex, request.Snapshot.Text)
-                            + this.GetNumberOfLocations(trimmedContents, "@Code", node.Start.AbsoluteIndex, request.Snapshot.Text));
-                        int endIfCount = this.GetNumberOfLocations(trimmedContents, "End", node.Start.AbsoluteIndex, request.Snapshot.Text)
-                            + this.GetNumberOfLocations(trimmedContents, "Next", node.Start.AbsoluteIndex, request.Snapshot.Text);
+                        int trimmedStart = node.Start.AbsoluteIndex + (node.Content.Length - node.Content.TrimStart().Length);
+                        int startIfCount = (this.GetNumberOfLocations(trimmedContents, "If", trimmedStart, request.Snapshot.Text)
+                            + this.GetNumberOfLocations(trimmedContents, "While", trimmedStart, request.Snapshot.Text)
+                            + this.GetNumberOfLocations(trimmedContents, "For", trimmedStart, request.Snapshot.Text)
+                            + this.GetNumberOfLocations(trimmedContents, "@Code", trimmedStart, request.Snapshot.Text));
+                        int endIfCount = this.GetNumberOfLocations(trimmedContents, "End", trimmedStart, request.Snapshot.Text)
+                            + this.GetNumberOfLocations(trimmedContents, "Next", trimmedStart, request.Snapshot.Text);
 
                         generatedContents.Append(node.Content);
                         nodeLength += node.Content.Length;
