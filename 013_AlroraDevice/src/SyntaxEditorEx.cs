@@ -119,14 +119,15 @@ namespace Alrora.Device
 
                 // Spaces in the title become dots to form the package id, and the version is
                 // today's UTC date in year.month.day form.
-                PackageCreator.ShowCreatePackageDialog(editItem.Authors, "", editItem.Description, new System.Collections.Generic.List<string>
+                var package = PackageCreator.ShowCreatePackageDialog(editItem.Authors, "", editItem.Description, new System.Collections.Generic.List<string>
                 {                    
                     tempFile
                 }, editItem.Title == null ? string.Empty : editItem.Title.Trim().Replace(" ", "."), "", "", "", snippetsource, $"[codesnippet], [{language}]", editItem.Title, DateTime.UtcNow.ToString("yyyy.MM.dd"), settings.NugetDestinationFolder, settings.NugetFtpUser);
 
-                // Destination and user are read back from the edit item after the dialog closes
-                // and saved as the channel's new defaults.
-                this.customCodeControlViewModel.DeviceUiParams.OwnerChannel.SetNugetSettings(new NugetSettings { NugetDestinationFolder = editItem.PackageDestination, NugetFtpUser = editItem.Username });
+                // Destination and user are read back from the package the dialog returns and saved
+                // as the channel's new defaults; a cancelled dialog keeps the stored values.
+                if (package != null)
+                    this.customCodeControlViewModel.DeviceUiParams.OwnerChannel.SetNugetSettings(new NugetSettings { NugetDestinationFolder = package.PackageDestination, NugetFtpUser = package.Username });
             }
             catch (Exception ex)
             {
