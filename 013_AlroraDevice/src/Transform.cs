@@ -121,7 +121,7 @@ namespace Alrora.Device
             get
             {
                 if (_ChangeConditionTypeCommand == null)
-                    _ChangeConditionTypeCommand = new RelayCommand(new Action<object>(SetConditionType), new Predicate<object>(t => this.SelectedConditionType != (t.ToString())));
+                    _ChangeConditionTypeCommand = new RelayCommand(new Action<object>(SetConditionType), new Predicate<object>(t => t != null && this.SelectedConditionType != (t.ToString())));
 
                 return _ChangeConditionTypeCommand;
             }
