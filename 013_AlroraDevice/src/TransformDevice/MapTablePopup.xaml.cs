@@ -15,7 +15,7 @@ namespace Alrora.Device.TransformDevice
 	public partial class MapTablePopup : Window
 	{
 		/// <summary>
-		/// vm.SelectedMapTable is dereferenced on paste, so pasting would fail if Config.MapTables
+		/// vm.SelectedMapTable is dereferenced on paste, so tabbed pasting is skipped if Config.MapTables
 		/// is empty.
 		/// </summary>
 		private TransformViewModel vm;
@@ -89,7 +89,7 @@ namespace Alrora.Device.TransformDevice
                 string clipboard = Clipboard.GetText();
                 // A tab at index 0 does not count, so a plain single value with no tab falls
                 // through to the grid's normal paste.
-                if (clipboard.IndexOf('\t') > 0)
+                if (clipboard.IndexOf('\t') > 0 && this.vm.SelectedMapTable != null)
                 {
                     // Marking the key as handled stops the grid from also pasting the raw text
                     // into the current cell.
