@@ -735,6 +735,8 @@ namespace Alrora.Device
             /// </summary>
             private int ComputeOrderingValue(string preText)
             {
+                if (string.IsNullOrEmpty(preText))
+                    return int.MaxValue;
                 bool startsWithDigit = char.IsDigit(preText.Last());
                 if (!startsWithDigit)
                     return int.MaxValue;
