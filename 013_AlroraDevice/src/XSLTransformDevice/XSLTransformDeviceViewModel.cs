@@ -46,7 +46,15 @@ namespace Alrora.Device.XSLTransformDevice
 			// Input that is not already an XmlDocument is parsed from its ToString text into a new
 			// document.
 			var document = InOutViewers.InMessage as XmlDocument ?? new XmlDocument();
-			if (string.IsNullOrWhiteSpace(document.OuterXml)) document.LoadXml(InOutViewers.InMessage.ToString());
+			try
+			{
+				if (string.IsNullOrWhiteSpace(document.OuterXml)) document.LoadXml(InOutViewers.InMessage.ToString());
+			}
+			catch (XmlException ex)
+			{
+				InOutViewers.OutMessage = ex;
+				return;
+			}
 			// Building the document and the guard above run on the calling thread; only the
 			// transform itself runs in the background, and results return through
 			// DispatchBackground.
