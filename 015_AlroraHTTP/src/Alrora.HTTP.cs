@@ -102,7 +102,11 @@ namespace Alrora.HTTP
                 FileSystem = new PhysicalFileSystem("./web")
             });
 
-            app.UseStaticFiles("/js");
+            app.UseStaticFiles(new StaticFileOptions
+            {
+                RequestPath = new PathString("/js"),
+                FileSystem = new PhysicalFileSystem("./web/js")
+            });
 
             app.UseWelcomePage();
 

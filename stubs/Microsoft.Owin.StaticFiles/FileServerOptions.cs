@@ -1,4 +1,4 @@
-// Stand-in for Microsoft.Owin.StaticFiles (FileServerOptions, UseFileServer, UseStaticFiles): serves files with default documents.
+// Stand-in for Microsoft.Owin.StaticFiles (FileServerOptions, StaticFileOptions, UseFileServer, UseStaticFiles): serves files with default documents.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,6 +9,12 @@ using Microsoft.Owin.FileSystems;
 namespace Microsoft.Owin.StaticFiles
 {
     public class FileServerOptions
+    {
+        public PathString RequestPath { get; set; } = PathString.Empty;
+        public IFileSystem FileSystem { get; set; }
+    }
+
+    public class StaticFileOptions
     {
         public PathString RequestPath { get; set; } = PathString.Empty;
         public IFileSystem FileSystem { get; set; }
@@ -28,9 +34,9 @@ namespace Owin
             return app.Use(Serve(options.RequestPath, options.FileSystem ?? new PhysicalFileSystem("."), true));
         }
 
-        public static IAppBuilder UseStaticFiles(this IAppBuilder app, string requestPath)
+        public static IAppBuilder UseStaticFiles(this IAppBuilder app, Microsoft.Owin.StaticFiles.StaticFileOptions options)
         {
-            return app.Use(Serve(new PathString(requestPath), new PhysicalFileSystem("."), false));
+            return app.Use(Serve(options.RequestPath, options.FileSystem ?? new PhysicalFileSystem("."), false));
         }
 
         private static Func<AppFunc, AppFunc> Serve(PathString requestPath, IFileSystem fileSystem, bool defaultFiles)
