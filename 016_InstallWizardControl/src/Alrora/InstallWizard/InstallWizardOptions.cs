@@ -27,9 +27,6 @@ namespace Alrora.InstallWizard
         {
             m_InstallConfiguration = installInstallConfiguration;
             m_CommandLineOptions = new List<CommandLineOption>();
-            // Captured before any options are added, and BuildCommandLine only walks the option
-            // list, so this always holds just "InstallWizard.exe".
-            SettingsBeforeInstall = GetCurrentCommandLine();
 
             AddOption(new CommandLineOption(new[] {"Silent", "Quiet", "Q", "S"}, null)
                           {
@@ -130,11 +127,11 @@ namespace Alrora.InstallWizard
             AddOption(new CommandLineOption("ServiceAccountPassword", "string")
                           {
                               GetFunction =
-                                  () => string.Format("\"{0}\"", m_InstallConfiguration.AlroraServiceAccount.Password),
+                                  () => "\"<place ServiceAccountPassword here>\"",
                               SetFunction =
                                   v => {
                                           // The password is stored encrypted, so the getter prints
-                                          // the encrypted form, not what the user typed.
+                                          // a placeholder, not the stored form.
                                           m_InstallConfiguration.AlroraServiceAccount.Password = Encryption.SymmetricEncryptData(v);
                                           return null;
                                         },
@@ -425,6 +422,9 @@ namespace Alrora.InstallWizard
                                   "Directory where the installer was launched from. Set by the installer.",
                               ShowToUser = false
                           });
+
+            // Captured once every option is registered, before any argument is applied.
+            SettingsBeforeInstall = GetCurrentCommandLine();
         }
 
 
