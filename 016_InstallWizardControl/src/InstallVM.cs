@@ -77,7 +77,7 @@ namespace InstallWizardControl
                 Logger.Info("Configuration object loaded.");
 
                 m_InstallWizardOptions = new InstallWizardOptions(m_InstallConfiguration);
-                var invalid = m_InstallWizardOptions.ConfigureFromCommandLine(args.Args);
+                var invalid = m_InstallWizardOptions.ConfigureFromCommandLine(args != null ? args.Args : new string[0]);
                 if (invalid.Count > 0)
                 {
                     Logger.ErrorFormat(5601, "Invalid Command Line Detected. {0}", invalid.Stringify("\n"));
@@ -96,9 +96,10 @@ namespace InstallWizardControl
             }
             catch (Exception ex)
             {
-                // A failure here is only logged, so the fields assigned after the failing step
-                // stay null.
+                // A failure here is logged and ends the process with -1, since the fields assigned
+                // after the failing step would stay null.
                 Logger.ErrorFormat(5225, "Unexpected installation error: {0}", ex.GetExceptionChain());
+                Environment.Exit(-1);
             }
         }
 
