@@ -769,7 +769,7 @@ namespace InstallWizardControl.ViewModels
                     // polls it stays at 0.6 until msiexec exits.
                     InstallProgress = Math.Min(1, progress += 0.025)*.6;
 
-                    Thread.Sleep(2000);
+                    await Task.Delay(2000);
                 }
                 // The log is read only after msiexec has exited; the caller writes this text to
                 // the installer log.
