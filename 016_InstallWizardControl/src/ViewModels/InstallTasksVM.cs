@@ -75,9 +75,10 @@ namespace InstallWizardControl.ViewModels
             m_IsInstalling = true;
             RaisePropertyChanged("CanMoveNext");
             RaisePropertyChanged("CanMovePrev");
+            bool succeeded;
             try
             {
-                 await RunInstallTasks();
+                 succeeded = await RunInstallTasks();
             }
             catch (Exception e)
             {
@@ -86,18 +87,27 @@ namespace InstallWizardControl.ViewModels
                 // Returning null keeps the wizard on this tab after an unexpected exception.
                 return null;
             }
+            finally
+            {
+                Dispatch(() => Mouse.OverrideCursor = null);
+                m_IsInstalling = false;
+                RaisePropertyChanged("CanMoveNext");
+                RaisePropertyChanged("CanMovePrev");
 
-            Dispatch(() => Mouse.OverrideCursor = null);
-            m_IsInstalling = false;
-            RaisePropertyChanged("CanMoveNext");
-            RaisePropertyChanged("CanMovePrev");
+                // Forces WPF commands to re-query CanExecute now that navigation is allowed again.
+                Dispatch(CommandManager.InvalidateRequerySuggested);
+            }
+
+            // A stopped run keeps the wizard on this tab so the configuration can be restarted.
+            if (!succeeded)
+            {
+                return null;
+            }
+
             Logger.Info("Installation completed.");
 
-            // This is set only when RunInstallTasks returned without throwing.
+            // This is set only when RunInstallTasks completed its run.
             Configuration.InstallationSuccessful = true;
-
-            // Forces WPF commands to re-query CanExecute now that navigation is allowed again.
-            Dispatch(CommandManager.InvalidateRequerySuggested);
 
             return new InstallFinishedVM(this);
         }
