@@ -100,31 +100,33 @@ namespace InstallWizardControl.ViewModels
                          });
 
                 string desiredVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+                string configurationTargetVersion = GetConfigurationTargetVersion();
+                string queueTargetVersion = GetQueueTargetVersion();
 
                 // If no install found, add defeault non-existent configuration and queue databases.
                 if (!InstallState.HasVersion14Install)
                 {
                     // With no existing install there is nothing to compare against, so application
                     // server detection is skipped and no warnings can be raised.
-                    AddConfigurationDatabase("Not Installed", desiredVersion);
-                    AddDefaultQueueDatabase(null, desiredVersion);
+                    AddConfigurationDatabase("Not Installed", configurationTargetVersion);
+                    AddDefaultQueueDatabase(null, queueTargetVersion);
                     return;
                 }
 
                 // Add Configuration DB (There is only one).
-                AddConfigurationDatabase(InstallState.EnterpriseDatabaseVersion, desiredVersion);
+                AddConfigurationDatabase(InstallState.EnterpriseDatabaseVersion, configurationTargetVersion);
 
                 // If no queue databases are selected, ensure we add at least the default (agressive heal).
                 if (InstallState.QueueDatabases.Count == 0)
                 {
-                    AddDefaultQueueDatabase(null, desiredVersion);
+                    AddDefaultQueueDatabase(null, queueTargetVersion);
                 }
                 // Otherwise, add selected queue databases.
                 else
                 {
                     foreach (var queueDatabase in InstallState.QueueDatabases)
                     {
-                        AddDefaultQueueDatabase(queueDatabase, desiredVersion);
+                        AddDefaultQueueDatabase(queueDatabase, queueTargetVersion);
                     }
                 }
 
