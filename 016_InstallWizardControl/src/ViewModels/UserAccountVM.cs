@@ -44,6 +44,7 @@ namespace InstallWizardControl.ViewModels
         private bool m_IsAppServerInstall;
 
         private RelayCommand m_ResetDbAccountCommand;
+        private bool m_IsDbAccountReset;
         private RelayCommand m_ResetServiceAccountCommand;
 
         #endregion
@@ -261,11 +262,12 @@ namespace InstallWizardControl.ViewModels
                                     "Verification of the service account failed: {0}",
                                     vex);
 
-                                // A silent install still falls through to the dialog code below
-                                // after ExitWithError is called.
+                                // A silent install ends here through ExitWithError, without
+                                // showing the dialog below.
                                 if (BaseVm.IsSilentInstall)
                                 {
                                     BaseVm.ExitWithError();
+                                    return null;
                                 }
 
                                 // OK returns a new instance of this tab, which the wizard moves
@@ -303,7 +305,7 @@ namespace InstallWizardControl.ViewModels
 
                     // Writes the possibly edited database credentials back to the cluster-wide
                     // settings, where the other servers in the cluster read them.
-                    if (IsAppServerInstall)
+                    if (IsAppServerInstall || m_IsDbAccountReset)
                     {
                         InstallState.EnterpriseSettings.GlobalDatabaseUserAccount.Account =
                             Configuration.AlroraDatabaseAccount.Account;
@@ -504,6 +506,7 @@ namespace InstallWizardControl.ViewModels
                 return;
             }
             IsAppServerInstall = false;
+            m_IsDbAccountReset = true;
 
             var obj = p as System.Windows.Controls.Button;
             if (obj != null)
