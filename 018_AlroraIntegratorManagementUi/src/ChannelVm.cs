@@ -178,6 +178,8 @@ namespace Alrora.Integrator.ManagementUi
                 Devices[seq].PrevDevice = seq == 0 ? null : Devices[seq - 1];
                 Devices[seq].NextDevice = seq == Devices.Count - 1 ? null : Devices[seq + 1];
             }
+            if (m_AllDevice != null)
+                Devices.Add(m_AllDevice);
         }
 
         private List<ExportedDevice> UnpackDevices(Channel channel, IList<ExportedDevice> oldDevices, bool replaceKeys)
@@ -784,6 +786,7 @@ namespace Alrora.Integrator.ManagementUi
                         originalChannel.ChannelConfiguration.ChannelKey = ChannelKey;
                         Channel.ChannelConfiguration = originalChannel.ChannelConfiguration;
                         Channel.ActiveChannelConfigurationKey = originalChannel.ChannelConfiguration.ChannelConfigurationKey;
+                        UnpackDevices(false);
                         progressBar = m_RemoteAgentVm.ProgressBars.AddWithReturn<FrameworkElement>(MainWindowVm.CreateIndeterminateProgressBar());
                         Mouse.OverrideCursor = Cursors.AppStarting;
                         var saved =
@@ -795,7 +798,6 @@ namespace Alrora.Integrator.ManagementUi
                         {
                             ChannelHasPendingChanges = true;
                         }
-                        UnpackDevices(false);
                     }
                     catch (Exception ex)
                     {
@@ -908,6 +910,10 @@ namespace Alrora.Integrator.ManagementUi
                                        ReceiverAlroraChannels.Refresh();
                                        SenderAlroraChannels.Refresh();
                                    }
+                                   catch (Exception ex)
+                                   {
+                                       DisplayErrorDialog(ex);
+                                   }
                                    finally
                                    {
                                        DispatchBackground(() => Mouse.OverrideCursor = null);
@@ -937,7 +943,7 @@ namespace Alrora.Integrator.ManagementUi
                         if (existing == null)
                             return true;
                         var ra = this.m_RemoteAgentVm.MainWindowVm.RemoteAgents.FirstOrDefault(r => r.RemoteAgent.RemoteAgentKey == existing.RemoteAgentKey);
-                        return !ra.RemoteAgent.IsDeleted;
+                        return ra == null || ra.RemoteAgent.IsDeleted;
                     };
                 }
                 return m_ReceiverAlroraChannels;
@@ -961,7 +967,7 @@ namespace Alrora.Integrator.ManagementUi
                         if (existing == null)
                             return true;
                         var ra = this.m_RemoteAgentVm.MainWindowVm.RemoteAgents.FirstOrDefault(r => r.RemoteAgent.RemoteAgentKey == existing.RemoteAgentKey);
-                        return !ra.RemoteAgent.IsDeleted;
+                        return ra == null || ra.RemoteAgent.IsDeleted;
                     };
                 }
                 return m_SenderAlroraChannels;
