@@ -197,6 +197,7 @@ namespace Alrora.Integrator.ManagementUi
 			catch (TimeoutException)
 			{
 				Connection.Abort();
+				ConnectionState = ClientConnectionState.Disconnected;
 			}
 
 			try
