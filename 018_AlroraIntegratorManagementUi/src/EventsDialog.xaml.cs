@@ -205,6 +205,7 @@ namespace Alrora.Integrator.ManagementUi
                                                       {
                                                           MaxCount = 1000,
                                                           StartDateTimeRange = StartDate,
+                                                          EndDateTimeRange = EndDate,
                                                           Severity = SelectedSeverity == "All"
                                                                          ? null
                                                                          : (EventSeverity?)
@@ -608,6 +609,11 @@ namespace Alrora.Integrator.ManagementUi
                     request.Severity = (EventSeverity)Enum.Parse(typeof(EventSeverity), ClearSeverity);
 
                 DeleteAlertsRequest alertsRequest = GetDeleteAlertsRequest();
+                if (ClearEventsChannelFilter != SelectedChannel)
+                {
+                    alertsRequest.ChannelKey = ClearEventsChannelFilter.IsAllChannel ? (Guid?)null : ClearEventsChannelFilter.ChannelKey;
+                    alertsRequest.DeviceKey = null;
+                }
                 alertsRequest.OlderThanDays = ClearOlderThanDays;
 
                 // A severity name that does not parse leaves Severity unset, which applies no
@@ -800,7 +806,10 @@ namespace Alrora.Integrator.ManagementUi
 
                         if (Events.Count < 1000)
                             break;
+                        List<Alert> previousEvents = Events;
                         await QueryForEvents(false, true);
+                        if (ReferenceEquals(Events, previousEvents))
+                            break;
                     } while (true);
                 }
             }
@@ -816,7 +825,7 @@ namespace Alrora.Integrator.ManagementUi
                                                          {
                                                              MainWindowVm.ProgressBars.Remove(progressBar);
                                                              IsExporting = false;
-                                                         });
+                                                         }, TaskScheduler.FromCurrentSynchronizationContext());
             }
         }
     }
