@@ -927,7 +927,8 @@ namespace Alrora.Integrator.ManagementUi
 
 				if (remoteAgentVm.RemoteAgent.Channels == null)
 					remoteAgentVm.RemoteAgent.Channels = new ObservableCollection<Channel>();
-				remoteAgentVm.RemoteAgent.Channels.Clear();
+				while (remoteAgentVm.RemoteAgent.Channels.Count > 0)
+					remoteAgentVm.RemoteAgent.Channels.RemoveAt(remoteAgentVm.RemoteAgent.Channels.Count - 1);
 				foreach (var channel in response.Channels)
 				{
 					channel.Routes.AddRange(Routes.Where(r => r.RemoteAgentChannelKey == channel.ChannelKey));
@@ -954,7 +955,7 @@ namespace Alrora.Integrator.ManagementUi
 				{
 					remoteAgentVm.RemoteAgent = response.RemoteAgent;
 					// Mirrors adds and removes in the model's channel list into the view model
-					// list, so the Clear and Add calls in LoadChannelsAsync update the UI; other
+					// list, so the removals and Add calls in LoadChannelsAsync update the UI; other
 					// change kinds, such as a reset, are not mirrored.
 					remoteAgentVm.RemoteAgent.Channels.CollectionChanged += (o, e) =>
 					{
