@@ -167,6 +167,45 @@ namespace Alrora.Integrator.ManagementUi
                                 }
                             }
                         }
+                        // Filter on Queued Count
+                        if (!string.IsNullOrWhiteSpace(FilterQueuedCount))
+                        {
+                            int tmp;
+                            if (int.TryParse(FilterQueuedCount, out tmp))
+                            {
+                                // Test if remote agent item > our filter
+                                if (tmp >= remoteAgent.RemoteAgent.Queued)
+                                {
+                                    return false;
+                                }
+                            }
+                        }
+                        // Filter on Processed Count
+                        if (!string.IsNullOrWhiteSpace(FilterProcessedCount))
+                        {
+                            int tmp;
+                            if (int.TryParse(FilterProcessedCount, out tmp))
+                            {
+                                // Test if remote agent item > our filter
+                                if (tmp >= remoteAgent.RemoteAgent.Processed)
+                                {
+                                    return false;
+                                }
+                            }
+                        }
+                        // Filter on Errored Count
+                        if (!string.IsNullOrWhiteSpace(FilterErroredCount))
+                        {
+                            int tmp;
+                            if (int.TryParse(FilterErroredCount, out tmp))
+                            {
+                                // Test if remote agent item > our filter
+                                if (tmp >= remoteAgent.RemoteAgent.Errored)
+                                {
+                                    return false;
+                                }
+                            }
+                        }
                         // Software Version 
                         if (!string.IsNullOrWhiteSpace(FilterSoftwareVersion))
                         {
