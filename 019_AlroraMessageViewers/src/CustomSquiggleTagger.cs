@@ -70,9 +70,9 @@ namespace Alrora.MessageViewers
 					{
 						SquiggleTag tag = new SquiggleTag();
 						tag.ClassificationType = ClassificationTypes.Warning;
-						// The span starts at the error position counted from the range start and
+						// The span starts at the absolute error position and
 						// is at least one character long, so zero-length errors still show.
-						yield return new TagSnapshotRange<ISquiggleTag>(TextSnapshotRange.FromSpan(textSnapshotRange.Snapshot, textSnapshotRange.StartOffset + m_Exception.ParserError.Position, Math.Max(m_Exception.ParserError.Length, 1)), tag);
+						yield return new TagSnapshotRange<ISquiggleTag>(TextSnapshotRange.FromSpan(textSnapshotRange.Snapshot, m_Exception.ParserError.Position, Math.Max(m_Exception.ParserError.Length, 1)), tag);
 					}
 				}
 			}
