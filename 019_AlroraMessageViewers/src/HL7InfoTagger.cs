@@ -144,6 +144,8 @@ namespace Alrora.MessageViewers
 					// with tag offset 12 looks up message offset 52.
 					int tagOffset = m_Parent.GetTagOffset(i);
 					HL7Subcomponent sc = ((HL7Message)m_Parent.Message).GetNodeFromOffset(i + tagOffset);
+					if (sc == null)
+						return;
 
 					string desc = GetToolTipContent(sc);
 
