@@ -661,10 +661,10 @@ namespace Alrora.MessageViewers
 
     private void InjectCollapsedRegions(StringBuilder sb)
     {
-      // Placeholders are swapped back in ascending ID order, which is the order in which they were
-      // inserted. Each TagOffset is only valid when every earlier region has already been
-      // expanded.
-      foreach (var rgn in CollapsedRegions.OrderBy(c => c.ID))
+      // Placeholders are swapped back in descending ID order, the reverse of the order in which they
+      // were inserted. Each TagOffset is only valid while every earlier region is still
+      // collapsed.
+      foreach (var rgn in CollapsedRegions.OrderByDescending(c => c.ID))
       {
         sb.Remove(rgn.TagOffset, rgn.ReplacementText.Length);
         sb.Insert(rgn.TagOffset, rgn.Node.Value);
