@@ -140,13 +140,13 @@ namespace Alrora.MessageViewers
         /// </summary>
         public string Collapse(string msg)
         {
+            // Only regions from the latest collapse are kept, so UnCollapse restores just those.
+            m_CollapsedRegions.Clear();
+            m_IsCollapsingMessage = true;
             if (msg.Length < CollapseThreshold) return msg;
             var sb = new StringBuilder(msg);
             int replacementCount = 0;
             int prevEol = -1;
-            // Only regions from the latest collapse are kept, so UnCollapse restores just those.
-            m_CollapsedRegions.Clear();
-            m_IsCollapsingMessage = true;
             while (true)
             {
                 // The assignment inside the call moves the search start one character past the
@@ -176,6 +176,7 @@ namespace Alrora.MessageViewers
                     m_CollapsedRegions.Add(new CollapsedRegionTag() { Mime = "Large Data", OriginalEncodedValue = originalValue, ReplacementText = replacementText, Offset = prevEol, ID = replacementCount++ });
                     sb.Remove(prevEol, charLineLength);
                     sb.Insert(prevEol, replacementText);
+                    nextEol = prevEol + replacementText.Length;
                 }
 
                 prevEol = nextEol;
@@ -196,9 +197,9 @@ namespace Alrora.MessageViewers
             if (m_CollapsedRegions.Any())
             {
                 var sb = new StringBuilder(msg);
-                // Swaps each placeholder back for its original value in ID order. With no recorded
-                // regions, the text is returned as is.
-                foreach (var tag in m_CollapsedRegions.OrderBy(c => c.ID))
+                // Swaps each placeholder back for its original value in reverse ID order. With no
+                // recorded regions, the text is returned as is.
+                foreach (var tag in m_CollapsedRegions.OrderByDescending(c => c.ID))
                 {
                     sb.Remove(tag.Offset, tag.ReplacementText.Length);
                     sb.Insert(tag.Offset, tag.OriginalEncodedValue);
@@ -276,8 +277,10 @@ namespace Alrora.MessageViewers
                         msgValue = Message.ToString();
                     }
                     // Collapse sets m_IsCollapsingMessage, so the StringMessage callback skips
-                    // writing this value back.
+                    // writing this value back; it is cleared here in case the text was unchanged
+                    // and the callback did not run.
                     StringMessage = Collapse((string)msgValue);
+                    m_IsCollapsingMessage = false;
                 }
             }
         }
