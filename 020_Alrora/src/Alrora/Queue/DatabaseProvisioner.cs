@@ -906,7 +906,7 @@ deallocate cur
                 status.Direction = ParameterDirection.ReturnValue;
 
                 command.ExecuteNonQuery();
-                return (int)command.Parameters["@ReturnValue"].Value == 1;
+                return (int)command.Parameters["@ReturnValue"].Value >= 0;
             }
         }
 
