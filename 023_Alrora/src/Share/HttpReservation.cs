@@ -162,7 +162,7 @@ namespace Alrora.Share
         // Allocate a bigger buffer if necessary. 
         if (((int)0x7A) /* ERROR_INSUFFICIENT_BUFFER */ == result)
         {
-          Marshal.ZeroFreeCoTaskMemUnicode(pOutputConfigInfo);
+          Marshal.FreeCoTaskMem(pOutputConfigInfo);
           pOutputConfigInfo = Marshal.AllocCoTaskMem(Convert.ToInt32(outputInfoLen));
           result = HttpQueryServiceConfiguration(
               IntPtr.Zero, HTTP_SERVICE_CONFIG_ID.HttpServiceConfigUrlAclInfo,
