@@ -749,7 +749,7 @@ namespace Alrora.WcfService
                     // Read through reflection because the Task's result type is only known at run
                     // time.
                     var resultProperty = task.GetType().GetProperty("Result");
-                    if (resultProperty != null)
+                    if (resultProperty != null && method.ReturnType.IsGenericType)
                     {
                         result = resultProperty.GetValue(task);
                     }
