@@ -133,8 +133,7 @@ namespace Alrora.Integrator.ChannelRunner
                           });
                     });
 
-                    topshelf.Run();
-                    return 0;
+                    return (int)topshelf.Run();
                 }
                 catch (Exception ex)
                 {
