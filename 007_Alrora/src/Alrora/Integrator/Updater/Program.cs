@@ -67,9 +67,7 @@ namespace Alrora.Integrator.Updater
                             r.SetResetPeriod(1); //set the reset interval to one day
                         });
                     });
-                    host.Run();
-
-                    return 0;
+                    return (int)host.Run();
                 }
             }
             catch (Exception ex)
