@@ -3072,10 +3072,12 @@ namespace Alrora.SystemDevice.QueueDevice
                 
                 // A new random password is made each time the certificate is created, and it is
                 // stored with the certificate bytes.
-                Config.X509Password = Guid.NewGuid().ToString();
+                var password = Guid.NewGuid().ToString();
                 // The certificate is valid from 7 days ago until 20 years from now. The start is
                 // backdated, so it is already valid on machines whose clocks run slightly behind.
-                Config.SslCertificateBytes = Certificate.CreateSelfSignCertificatePfx(string.Format("CN=Alrora_Queue_{0}", DeviceUIParams.DeviceKey), DateTime.Now.AddDays(-7), DateTime.Now.AddYears(20), Config.X509Password);
+                var certificateBytes = Certificate.CreateSelfSignCertificatePfx(string.Format("CN=Alrora_Queue_{0}", DeviceUIParams.DeviceKey), DateTime.Now.AddDays(-7), DateTime.Now.AddYears(20), password);
+                Config.X509Password = password;
+                Config.SslCertificateBytes = certificateBytes;
             }
             catch(Exception ex)
             {
