@@ -164,12 +164,17 @@ namespace Alrora.SystemDevice.QueueDevice
             {
                 this.IsPurging = true;
 
-                await this.m_serviceAgent.PurgeMessagesAsync( this.m_queueDeviceParams, queueTypes, intervalDays );
-
-                // A device paused for the purge is set running again only after the purge succeeds.
-                // If the purge throws, the device state is left unchanged.
-                if ( undeployDevice )
-                    await this.m_queueDeviceParams.OwnerChannel.SetDeviceStateAsync( this.m_queueDeviceParams.DeviceKey, DeviceState.Running );
+                try
+                {
+                    await this.m_serviceAgent.PurgeMessagesAsync( this.m_queueDeviceParams, queueTypes, intervalDays );
+                }
+                finally
+                {
+                    // A device paused for the purge is set running again, whether or not the purge
+                    // succeeds.
+                    if ( undeployDevice )
+                        await this.m_queueDeviceParams.OwnerChannel.SetDeviceStateAsync( this.m_queueDeviceParams.DeviceKey, DeviceState.Running );
+                }
 
                 // Repeats the most recent query so the visible page reflects the purge. With no
                 // earlier query, nothing is refreshed.
