@@ -326,7 +326,7 @@ namespace Alrora.Device.Tests
         // through the provider the configuration names, registered in App.config.
         private static readonly string PostgresConnection = Environment.GetEnvironmentVariable("ALRORA_TEST_POSTGRES") ?? "Host=localhost;Username=postgres;Password=alrora;Database=postgres";
 
-        private static void ExecuteSql(string sql)
+        private static object ExecuteSql(string sql)
         {
             var factory = System.Data.Common.DbProviderFactories.GetFactory("Npgsql");
             using (var connection = factory.CreateConnection())
@@ -336,7 +336,7 @@ namespace Alrora.Device.Tests
                 using (var command = connection.CreateCommand())
                 {
                     command.CommandText = sql;
-                    command.ExecuteNonQuery();
+                    return command.ExecuteScalar();
                 }
             }
         }
@@ -399,6 +399,34 @@ namespace Alrora.Device.Tests
             try
             {
                 Assert.Contains("<name>ROE</name>", ((XmlDocument)channel.Take(20).Message).OuterXml);
+            }
+            finally
+            {
+                device.Stop();
+            }
+        }
+
+        [Fact]
+        public void DatabasePolling_AfterBatch_UpdatesTheRowsFromFirstToLast()
+        {
+            string table;
+            var config = PollerConfig(out table);
+            config.QuerySql = config.QuerySql.Replace("ORDER BY", "WHERE id > @id ORDER BY");
+            config.QueryConditionField = "id";
+            config.QueryConditionVariableName = "@id";
+            config.PostProcessFrequency = PostProcessFrequency.AfterBatch;
+            config.UpdateSql = "UPDATE " + table + " SET name = 'SENT' WHERE id >= @first AND id <= @last";
+            var channel = new TestChannel();
+            var device = TestEnvironment.Load(() => new DatabasePollingDevice(), config, channel);
+            device.SetDiscriminatorValueAsync("0").Wait();
+            device.Start();
+            try
+            {
+                channel.Take(20);
+                channel.Take(20);
+                for (var i = 0; i < 100 && Convert.ToInt32(ExecuteSql("SELECT COUNT(*) FROM " + table + " WHERE name = 'SENT'")) < 2; i++)
+                    Thread.Sleep(100);
+                Assert.Equal(2, Convert.ToInt32(ExecuteSql("SELECT COUNT(*) FROM " + table + " WHERE name = 'SENT'")));
             }
             finally
             {
