@@ -98,6 +98,18 @@ namespace Alrora.Device.Tests
         }
 
         [Fact]
+        public void FileReader_MoveFolderHoldingEveryFreeName_DeletesTheReadFileInsteadOfReadingItAgain()
+        {
+            var config = ReaderConfig(ReaderTypes.File_Reader);
+            config.MoveToPath = TestEnvironment.NewFolder();
+            for (int i = 0; i < 10; i++) File.WriteAllText(Path.Combine(config.MoveToPath, i == 0 ? "input.txt" : "input_" + i + ".txt"), "");
+            IMessageContext[] posted;
+            RunReader(config, TestEnvironment.Adt, 1, out posted);
+            for (int i = 0; i < 50 && Directory.GetFiles(config.SourcePath, "*.txt").Any(); i++) Thread.Sleep(100);
+            Assert.Empty(Directory.GetFiles(config.SourcePath, "*.txt"));
+        }
+
+        [Fact]
         public void FileReader_FixedWidth_CutsRecordsIntoFields()
         {
             var config = ReaderConfig(ReaderTypes.Fixed_Width_Reader);
