@@ -91,8 +91,8 @@ namespace InstallWizardControl
                     Logger.WarnFormat(5638, "Unknown command-line options: {0}", m_InstallWizardOptions.UnKnowOptions.Stringify(", "));
                 }
 
-                Logger.InfoFormat("Before command line read: ", m_InstallWizardOptions.SettingsBeforeInstall);
-                Logger.InfoFormat("After command line read: ", m_InstallWizardOptions.GetCurrentCommandLine());
+                Logger.InfoFormat("Before command line read: {0}", m_InstallWizardOptions.SettingsBeforeInstall);
+                Logger.InfoFormat("After command line read: {0}", m_InstallWizardOptions.GetCurrentCommandLine());
             }
             catch (Exception ex)
             {
