@@ -49,6 +49,18 @@ namespace InstallWizardControl.Tests
             Assert.Equal("Option: SiteName missing parameter", errors[3]);
             Assert.False(options.IsSilentInstall);
         }
+
+        [Fact]
+        public void The_settings_line_holds_the_prior_settings_and_not_the_stored_password()
+        {
+            var configuration = new InstallConfiguration { SiteName = "Lab" };
+            var options = new InstallWizardOptions(configuration);
+
+            options.ConfigureFromCommandLine(new[] { "-SiteName", "Ward", "-ServiceAccountPassword", "secret" });
+
+            Assert.Contains("-SiteName \"Lab\"", options.SettingsBeforeInstall);
+            Assert.DoesNotContain(configuration.AlroraServiceAccount.Password, options.GetCurrentCommandLine());
+        }
     }
 
     public class InstallStepTests
