@@ -1008,10 +1008,10 @@ namespace Alrora.Device {
 				string text = Clipboard.GetText();
 				// Each CRLF-separated line becomes one value, with the first tab column as Code
 				// and the second as Description. For example, "A\tAlpha\r\nB\tBeta" adds two
-				// values. Empty columns are dropped, so "\tAlpha" yields Code "Alpha".
+				// values. An empty column stays in its place, so "\tAlpha" yields an empty Code.
 				var recs = text.Split(new[] {"\r\n"}, StringSplitOptions.RemoveEmptyEntries);
 				foreach (var r in recs) {
-					var vals = r.Split(new[] { "\t" }, StringSplitOptions.RemoveEmptyEntries);
+					var vals = r.Split(new[] { "\t" }, StringSplitOptions.None);
 					if (vals.Length <= 0) continue;
 					var cv = new CodeValue { Code = vals[0] };
 					if (vals.Length > 1) cv.Description = vals[1];
