@@ -1404,9 +1404,8 @@ namespace Alrora.Device
         public void ResetRazorParseResults(string template)
         {
             _templateDoc = null;
-            // Newlines are removed from the template text, and the cached parse is dropped so the
-            // next ParseTemplate parses the text again.
-            _templateText = template.Replace("\n", "");
+            // The cached parse is dropped so the next ParseTemplate parses the text again.
+            _templateText = template;
         }
 
         public string ModelType { get; set; }
@@ -1430,7 +1429,7 @@ namespace Alrora.Device
                 try
                 {
                     ModelType = Device.Razor.RazorUtilities.GetTemplateModelType(_templateText);
-                    using (var content = new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(_templateText.Replace("\n", "")))))
+                    using (var content = new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(_templateText))))
                     {
                         _templateDoc = TemplateEngine.ParseTemplate(content);
                     }
