@@ -230,10 +230,9 @@ namespace Alrora.Device
                         for (int s = startRepeat; s <= endRepeat; s++)
                         {
                             int startFieldRepeat = transform.TargetPath.Repeat == -1 ? 1 : transform.TargetPath.Repeat;
-                            // The field repeat count is read through the target path as it stands,
-                            // so it is re-read for each segment repeat rather than cached outside
-                            // the loop.
-                            int endFieldRepeat = transform.TargetPath.Repeat == -1 ? message.Segments.GetFieldRepeatCount(transform.TargetPath) : transform.TargetPath.Repeat;
+                            // The field repeat count is read from segment repeat s, so each
+                            // segment repeat uses its own count.
+                            int endFieldRepeat = transform.TargetPath.Repeat == -1 ? message.Segments.GetFieldRepeatCount(new HL7Path(transform.TargetPath.Segment, s, transform.TargetPath.Field, transform.TargetPath.Repeat, transform.TargetPath.Component, transform.TargetPath.Subcomponent)) : transform.TargetPath.Repeat;
 
                             for (int f = startFieldRepeat; f <= endFieldRepeat; f++)
                             {
