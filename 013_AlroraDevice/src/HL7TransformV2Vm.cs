@@ -1575,7 +1575,7 @@ namespace Alrora.Device
 												                                   for (int segmentRepeatPosition = segmentRepeatStart; segmentRepeatPosition <= segmentRepeatEnd; segmentRepeatPosition++)
 												                                   {
 													                                   int fieldRepeatStart = transform.TargetPath.Repeat == -1 ? 1 : transform.TargetPath.Repeat;
-													                                   int fieldRepeatEnd = transform.TargetPath.Repeat == -1 ? message1.Segments.GetFieldRepeatCount(transform.TargetPath) : transform.TargetPath.Repeat;
+													                                   int fieldRepeatEnd = transform.TargetPath.Repeat == -1 ? message1.Segments.GetFieldRepeatCount(new HL7Path(transform.TargetPath.Segment, segmentRepeatPosition, transform.TargetPath.Field, transform.TargetPath.Repeat, transform.TargetPath.Component, transform.TargetPath.Subcomponent)) : transform.TargetPath.Repeat;
 
 													                                   for (int fieldRepeatPosition = fieldRepeatStart; fieldRepeatPosition <= fieldRepeatEnd; fieldRepeatPosition++)
 													                                   {
