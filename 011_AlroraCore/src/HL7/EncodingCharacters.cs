@@ -110,12 +110,12 @@ namespace Alrora.Core.HL7
                     throw new Exception("Invalid encoding characters");
                 // Skips past the field separator that closes the encoding field.
                 offsetToEndofMSH3 = ++i;
-                // The first control character after the encoding field is taken as the segment
-                // terminator, so a message using "\n" is handled as well as one using "\r".
+                // The first control character other than a tab after the encoding field is taken as
+                // the segment terminator, so a message using "\n" is handled as well as one using "\r".
                 while (i < data.Length)
                 {
                     c = data[i];
-                    if (char.IsControl(c))
+                    if (char.IsControl(c) && c != '\t')
                     {
                         endOfSegment = c;
                         offsetToEndOfSegment = i;
