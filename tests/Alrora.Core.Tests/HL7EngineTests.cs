@@ -61,6 +61,9 @@ namespace Alrora.Core.Tests
             Assert.Equal("Done|ok", message.EncodingCharacters.UnescapeValue(message["MSA-3"]));
             Assert.Equal(14, message["MSH-7"].Length);
 
+            ack = HL7Helper.BuildAckFromMessage(Adt.Replace("|SendApp|SendFac|", "|SendApp^Host|SendFac^Site|"), "ACK^A01", "ACK0003", "AA", "");
+            Assert.StartsWith("MSH|^~\\&|RecvApp|RecvFac|SendApp^Host|SendFac^Site|", ack);
+
             HL7Message built = HL7Helper.BuildAckFromMessage(HL7Message.Create(Adt), "ACK^A01", "ACK0002", "AE", "Stored|ok");
             message = HL7Message.Create(built.ToString());
             Assert.Equal("MSG0001", message["MSA-2"]);
