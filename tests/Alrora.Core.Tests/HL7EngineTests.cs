@@ -37,6 +37,7 @@ namespace Alrora.Core.Tests
             string value;
             Assert.Equal(SeekResult.Found, parser.SeekValue(new HL7Path("OBX[2]-5"), out value));
             Assert.Equal("second", value);
+            Assert.Equal("MSG0002", new HL7Parser { Message = Adt + Adt.Replace("MSG0001", "MSG0002") }[new HL7Path("MSH[2]-10")]);
 
             // HL7MessageQuery is internal to the engine, so it is reached through reflection.
             Type queryType = typeof(HL7Parser).Assembly.GetType("Alrora.Core.HL7.HL7MessageQuery");
