@@ -601,7 +601,7 @@ namespace Alrora.Core.HL7
             // Caps each chunk of characters so the encoded bytes plus start frame, end frame and a
             // possible trailing carriage return fit in the reserved space; the extra 1 leaves room
             // for that carriage return.
-            var maxDataBytes = Framing.Encoding.GetMaxCharCount(buffer.SpaceAvailable - Framing.StartFrameBytes.Length - Framing.EndFrameBytes.Length - 1);
+            var maxDataBytes = (buffer.SpaceAvailable - Framing.StartFrameBytes.Length - Framing.EndFrameBytes.Length - 1) / Framing.Encoding.GetMaxByteCount(1);
             buffer.Append(Framing.StartFrameBytes, 0, Framing.StartFrameBytes.Length);
 
             var dataBytes = 0;
