@@ -215,7 +215,7 @@ namespace Alrora.Core
                 catch
                 {
                 }
-                var newcell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(cindex);
+                var newcell = presenter == null ? null : (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(cindex);
                 // Wrapped lets focus continue from the last cell back to the first.
                 var WP = new System.Windows.Input.TraversalRequest(FocusNavigationDirection.Next) { Wrapped = true };
                 if (newcell != null)
