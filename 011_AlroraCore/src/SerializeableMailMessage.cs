@@ -164,8 +164,11 @@ namespace Alrora.Core
             item.ContentLink = x.ContentLink;
             if (x.ContentStream != null)
             {
+                x.ContentStream.Position = 0;
                 var buffer = new Byte[x.ContentStream.Length];
-                x.ContentStream.Read(buffer, 0, buffer.Length);
+                int read = 0, n;
+                while (read < buffer.Length && (n = x.ContentStream.Read(buffer, read, buffer.Length - read)) > 0)
+                    read += n;
                 item.ContentStream = new MemoryStream(buffer);
             }
             item.ContentType = SerializeableContentType.Create(x.ContentType);
