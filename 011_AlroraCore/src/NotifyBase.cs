@@ -80,10 +80,10 @@ namespace Alrora.Core {
 
             if (handler != null) {
                 var e = GetPropertyChangedEventArgs(propertyName);
-                // The cached instance is shared by every raise of this name, so the flag is set
-                // immediately before each invocation.
-                var eldetorEventArgs = (EldetorPropertyChangedEventArgs)e;
-                eldetorEventArgs.MakesChannelDirty = makesChannelDirty;
+                // The cached instance is shared by every raise of this name and is not changed; a
+                // raise with another flag gets its own instance.
+                if (e.MakesChannelDirty != makesChannelDirty)
+                    e = new EldetorPropertyChangedEventArgs(e.PropertyName, makesChannelDirty);
                 handler(this, e);
             }
 
