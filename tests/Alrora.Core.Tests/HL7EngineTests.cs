@@ -99,6 +99,16 @@ namespace Alrora.Core.Tests
             var reader = new HL7BatchMessageReader(new MemoryStream(batch), MessageFraming.Default);
             var ids = reader.GetEnumerator().Select(m => HL7Message.Create(m.Data)["MSH-10"]).ToList();
             Assert.Equal(new[] { "MSG0001", "MSG0002" }, ids);
+
+            // Start frames only, read through a small buffer while each message's text is read.
+            var startOnly = new MessageFraming { StartFrameBytes = new byte[] { 0x0b } };
+            var source = new StreamSource("", new MemoryStream(Encoding.ASCII.GetBytes("\x0b" + Adt + "\x0b" + second))) { Framing = startOnly };
+            Assert.Equal(new[] { Adt, second }, new FramedMessageReader(source, 64).GetEnumerator().Take(3).Select(m => m.Data).ToList());
+
+            // Two batches with LF line ends.
+            byte[] lfBatches = Encoding.ASCII.GetBytes(("BHS|^~\\&|B\r" + Adt + "BTS|1\rBHS|^~\\&|B\r" + second + "BTS|1\r").Replace('\r', '\n'));
+            ids = new HL7BatchMessageReader(new MemoryStream(lfBatches), MessageFraming.Default).GetEnumerator().Select(m => HL7Message.Create(m.Data)["MSH-10"]).ToList();
+            Assert.Equal(new[] { "MSG0001", "MSG0002" }, ids);
         }
 
         [Fact]
