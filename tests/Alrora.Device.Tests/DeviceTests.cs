@@ -322,6 +322,20 @@ namespace Alrora.Device.Tests
             {
                 device.Stop();
             }
+
+            // Every field repeat of every segment repeat is set, each segment counted on its own.
+            channel = TestEnvironment.LoadInShareChannel(() => new HL7TransformDeviceV2(), V2Config("OBX[x]-5[x]", "'Z'"), out device);
+            device.Start();
+            try
+            {
+                var context = channel.CreateMessageContext(new HL7Message(TestEnvironment.Adt + "OBX|1|TX|||a\rOBX|2|TX|||b~c\r"));
+                device.ProcessMessage(context);
+                Assert.Equal("Z", ((HL7Message)context.Message)["OBX[2]-5[2]"]);
+            }
+            finally
+            {
+                device.Stop();
+            }
         }
 
         [Fact]
