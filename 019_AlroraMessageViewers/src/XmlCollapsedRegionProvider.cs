@@ -41,7 +41,8 @@ namespace Alrora.MessageViewers
                 if (valTrimmed.Length == 0) return;
 
                 var mime = GetMimeTypeFromStringData(valTrimmed);
-                var replaceText = string.Format("{0}{1}:{2} {3}: {4}{5}", BlockStartChar, id, mime, valTrimmed.Length, valTrimmed.Truncate(20, true), BlockEndChar);
+                var preview = valTrimmed.Truncate(20, true).Replace('\n', ' ').Replace('&', ' ').Replace('<', ' ').Replace('>', ' ');
+                var replaceText = string.Format("{0}{1}:{2} {3}: {4}{5}", BlockStartChar, id, mime, valTrimmed.Length, preview, BlockEndChar);
                 // The base Inflate reinserts OriginalValue, which for a text node is its escaped
                 // text. TagOffset 0 is provisional until the document is written out.
                 var region = new CollapsedRegion { ReplacementText = replaceText, OriginalValue = node.OuterXml, Mime = mime, ID = id++, TagOffset = 0};
