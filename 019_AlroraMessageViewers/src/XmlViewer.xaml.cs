@@ -77,7 +77,16 @@ namespace Alrora.MessageViewers
                     // This runs only when no marker is under the cursor. SetLineInfo supplies the
                     // line numbers GetElements matches against, and PreserveWhitespace keeps the
                     // whitespace nodes of the editor text.
-                    var xDoc = System.Xml.Linq.XDocument.Parse(XMLEditor.Text, LoadOptions.PreserveWhitespace | LoadOptions.SetLineInfo);
+                    XDocument xDoc;
+                    try
+                    {
+                        xDoc = System.Xml.Linq.XDocument.Parse(XMLEditor.Text, LoadOptions.PreserveWhitespace | LoadOptions.SetLineInfo);
+                    }
+                    catch (XmlException)
+                    {
+                        CurrentXPath = "";
+                        return;
+                    }
 
                     string xpath = GetElements(xDoc.Root, hitResult);
 
@@ -218,8 +227,11 @@ namespace Alrora.MessageViewers
         {
             get
             {
-                // A string message is neither document type and yields "Unknown".
+                // A string message is returned as it is.
                 if (Message == null) return string.Empty;
+
+                var plainString = Message as string;
+                if (plainString != null) return plainString;
 
                 var messageString = Message as XmlDocument;
                 if (messageString != null) return messageString.OuterXml;
