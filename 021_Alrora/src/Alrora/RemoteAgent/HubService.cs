@@ -332,6 +332,7 @@ namespace Alrora.RemoteAgent
         // nvarchar constants described above.
         sql.Append("SELECT TOP(@MaxCount) * FROM Alert WHERE ");
         AppendAlertFilters(request, sql, parameters);
+        sql.Append(" ORDER BY AlertId");
         var alerts = await context.Database.SqlQuery<Alert>(sql.ToString(), parameters.ToArray()).ToListAsync();
         return new FindAlertsResponse(alerts);
       }
@@ -540,10 +541,10 @@ namespace Alrora.RemoteAgent
         c.IsProduction = channel.IsProduction;
         c.IsDeleted = channel.IsDeleted;
 
-        // When a field differs, CreatedDateTime, not ModifiedDateTime, is set to now.
+        // When a field differs, ModifiedDateTime is set to now.
         if (hasChanges)
         {
-          c.CreatedDateTime = dateTime;
+          c.ModifiedDateTime = dateTime;
         }
 
         try
@@ -709,10 +710,11 @@ namespace Alrora.RemoteAgent
         else
         {
           // Cached routes for both the old channel keys are flushed before they are overwritten.
-          // The new keys from the request are used, so for a changed key the previous key is not
-          // flushed.
+          // The new keys from the request are flushed as well.
           if (m_RemoteAgentRegistration != null)
           {
+            m_RemoteAgentRegistration.FlushRoute(route.AlroraChannelKey);
+            m_RemoteAgentRegistration.FlushRoute(route.RemoteAgentChannelKey);
             m_RemoteAgentRegistration.FlushRoute(request.Route.AlroraChannelKey);
             m_RemoteAgentRegistration.FlushRoute(request.Route.RemoteAgentChannelKey);
           }
