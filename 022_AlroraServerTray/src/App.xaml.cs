@@ -149,6 +149,7 @@ namespace Alrora.ServerTray
             {
                 // Startup errors are logged and not rethrown.
                 Logger.ErrorFormat(5354, "Tray application encountered an error at startup: {0}", ex);
+                Current.Shutdown();
             }
         }
 
