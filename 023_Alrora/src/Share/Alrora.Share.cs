@@ -426,6 +426,7 @@ public class SourceFactory
                             {
                                 yield break;
                             }
+                            stream.Position = 0;
                         }
                         catch (Exception exception)
                         {
