@@ -23,7 +23,7 @@ namespace Alrora.Share
         private static readonly List<byte[]> ExcludedAssemblyPublicKeyTokens;
         /// <summary>
         /// Keyed by the requesting assembly's full name, ignoring case. Each inner dictionary maps
-        /// a referenced assembly's full name to its AssemblyName.
+        /// a referenced assembly's simple name to its AssemblyName.
         /// </summary>
         private static readonly Dictionary<string, Dictionary<string, AssemblyName>> CacheByAssemblyName;
         private static readonly string AlroraAssemblyAttributeName;
@@ -69,13 +69,13 @@ namespace Alrora.Share
             // under the per-assembly lock, so different assemblies can be resolved in parallel.
             lock (CacheByAssemblyName)
             {
-                if (CacheByAssemblyName.TryGetValue(assemblyName.FullName, out assemblyReferenceDictionary))
-                    return assemblyReferenceDictionary;
-
-                assemblyReferenceDictionary = new Dictionary<string, AssemblyName>();
-                // The empty dictionary is published before it is filled. A concurrent caller gets
-                // the same instance and blocks on its lock until the fill is done.
-                CacheByAssemblyName.Add(assemblyName.FullName, assemblyReferenceDictionary);
+                if (!CacheByAssemblyName.TryGetValue(assemblyName.FullName, out assemblyReferenceDictionary))
+                {
+                    assemblyReferenceDictionary = new Dictionary<string, AssemblyName>();
+                    // The empty dictionary is published before it is filled. A concurrent caller gets
+                    // the same instance and blocks on its lock until the fill is done.
+                    CacheByAssemblyName.Add(assemblyName.FullName, assemblyReferenceDictionary);
+                }
             }
 
             lock (assemblyReferenceDictionary)
