@@ -174,6 +174,7 @@ namespace Alrora.Share
             lock (this.syncLock)
             {
                 this.queue.Clear();
+                Monitor.PulseAll(this.syncLock);
             }
         }
 
