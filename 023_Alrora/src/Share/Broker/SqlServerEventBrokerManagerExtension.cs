@@ -189,7 +189,7 @@ namespace Alrora.Share.Broker
         /// <param name="brokerChannelName">Name of the broker channel.</param>
         public SqlServerEventBrokerManagerExtension(string brokerChannelName)
         {
-            mMostRecentRevisionSqlCommand.CommandText = @"SELECT MAX(sk) FROM dbo.DistributedEvent";
+            mMostRecentRevisionSqlCommand.CommandText = @"SELECT sk, BrokerInstanceKey, EventTopicUri, EventType, EventPayload FROM dbo.DistributedEvent WHERE sk > @sk AND BrokerChannelName = @BrokerChannelName";
             mMostRecentRevisionSqlCommand.CommandType = CommandType.Text;
             // Parameters are created once here. PublishEvents and RegisterDistributedEvent only
             // overwrite their values, so both commands must stay on the single consumer thread.
@@ -198,7 +198,7 @@ namespace Alrora.Share.Broker
                 brokerChannelName;
 
             mRegisterDistributedEventSqlCommand.CommandText = "dbo.insDistributedEvent";
-            mRegisterDistributedEventSqlCommand.CommandType = CommandType.Text;
+            mRegisterDistributedEventSqlCommand.CommandType = CommandType.StoredProcedure;
             // Machine name, channel and instance id stay fixed for the life of this instance. The
             // machine name was already cut to 50 characters to match the VarChar(50).
             mRegisterDistributedEventSqlCommand.Parameters.Add("@SourceMachineName", SqlDbType.VarChar, 50).Value =
