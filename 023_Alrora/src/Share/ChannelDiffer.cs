@@ -64,8 +64,8 @@ namespace Alrora.Share
                         // returns null rather than a partial list, so callers must handle null.
                         if (newDevice.DeviceConfigurationFactory == null) return null;
 
-                        INotifyPropertyChanged newConfig = null;
-                        INotifyPropertyChanged oldConfig = null;
+                        INotifyPropertyChanged newConfig = newDevice.DeviceConfiguration as INotifyPropertyChanged;
+                        INotifyPropertyChanged oldConfig = oldDevice.DeviceConfiguration as INotifyPropertyChanged;
                         if (newDevice.DeviceConfiguration == null)
                             newConfig = newDevice.DeviceConfigurationFactory.LoadConfiguration(newDevice.Configuration);
                         if (oldDevice.DeviceConfigurationFactory == null)
@@ -74,7 +74,7 @@ namespace Alrora.Share
                             oldConfig = oldDevice.DeviceConfigurationFactory.LoadConfiguration(oldDevice.Configuration);
 
                         // A configuration is loaded only when none is already attached; otherwise
-                        // the value stays null and that side is compared as null.
+                        // the attached configuration is compared.
                         if (changes.Compare(oldConfig, newConfig)) continue;
                         // The same comparer is reused for every device, so its differences are
                         // tagged and copied before the next device's comparison.
