@@ -49,12 +49,12 @@ namespace Alrora.Share
 		{
 			get
 			{
-				// Only a "cx-" prefix at position 0 counts, yet four characters are removed, so
-				// "cx-Data" yields "ata".
+				// Only a "cx-" prefix at position 0 counts, and its three characters are removed, so
+				// "cx-Data" yields "Data".
 				var iindex = InitialCatalog.IndexOf("cx-", 0, StringComparison.InvariantCultureIgnoreCase);
 				if (iindex == 0)
 				{
-					return InitialCatalog.Substring(iindex + 4);
+					return InitialCatalog.Substring(iindex + 3);
 				}
 
 				return InitialCatalog;
