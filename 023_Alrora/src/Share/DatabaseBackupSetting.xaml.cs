@@ -299,6 +299,17 @@ namespace Alrora.Share
         public TimeSpan MaintenanceWindowLength { get; set; }
         public Boolean IgnoreLastRun { get; set; }
 
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext context)
+        {
+            // These values are not saved and the constructor is not run, so they get its defaults.
+            this.MaxTimeBetweenLogBackups = new TimeSpan(0, 15, 0);
+            this.MaxTimeBetweenDifferentialBackups = new TimeSpan(1, 0, 0, 0);
+            this.MaxTimeBetweenFullBackups = new TimeSpan(7, 0, 0, 0);
+            this.MaintenanceWindowLength = new TimeSpan(3, 0, 0);
+            this.CleanupOldBackupsInHours = 24;
+        }
+
         public ObservableCollection<ValidationError> ValidationErrors
         {
             get
