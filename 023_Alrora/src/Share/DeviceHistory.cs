@@ -80,10 +80,8 @@ namespace Alrora.Share
          var originalSerializedObject = SourceMessage.OriginalSerializedMessage;
          var originalClassName = SourceMessage.MessageData.PluginClassName;
 
-         // Steps of this grouping are replayed in the order of the formatted local time text. That
-         // order follows real time only within one 12-hour half, because the format uses "hh" and
-         // carries no AM/PM.
-         var messageHistory = SourceMessage.ProcessingHistory.Where(m => m.Grouping == Grouping).OrderBy(m => m.ExecutionDateTimeUTC);
+         // Steps of this grouping are replayed in the order of their recorded time.
+         var messageHistory = SourceMessage.ProcessingHistory.Where(m => m.Grouping == Grouping).OrderBy(m => m.DateTime);
 
          foreach (var item in messageHistory)
          {
@@ -103,11 +101,11 @@ namespace Alrora.Share
                {
                   originalSerializedObject = Differ.ReconstructFromDiff(originalSerializedObject, item.OutboundMessage.Object as DiffInfo);
                }
-
-               // Replay stops at this history entry, so the result is the message as this step
-               // produced it. If this entry is not in the grouping, every step gets applied.
-               if (ReferenceEquals(item, this)) break;
             }
+
+            // Replay stops at this history entry, so the result is the message as this step
+            // produced it. If this entry is not in the grouping, every step gets applied.
+            if (ReferenceEquals(item, this)) break;
          }
 
          return MessageFactory.GlobalInstance.Deserialize(originalClassName, originalSerializedObject);
@@ -124,7 +122,7 @@ namespace Alrora.Share
          // Get the original message
          var originalSerializedObject = SourceMessage.OriginalSerializedMessage;
 
-         var messageHistory = SourceMessage.ProcessingHistory.Where(m => m.Grouping == Grouping).OrderBy(m => m.ExecutionDateTimeUTC);
+         var messageHistory = SourceMessage.ProcessingHistory.Where(m => m.Grouping == Grouping).OrderBy(m => m.DateTime);
 
          foreach (var item in messageHistory)
          {
@@ -138,9 +136,9 @@ namespace Alrora.Share
                {
                   originalSerializedObject = Differ.ReconstructFromDiff(originalSerializedObject, item.OutboundMessage.Object as DiffInfo);
                }
-
-               if (ReferenceEquals(item, this)) break;
             }
+
+            if (ReferenceEquals(item, this)) break;
          }
 
          return originalSerializedObject;
