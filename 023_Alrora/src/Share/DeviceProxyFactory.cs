@@ -66,14 +66,9 @@ namespace Alrora.Share
           // Remote.Execute.
           var isAsync = typeof(Task).IsAssignableFrom(m.ReturnType);
           var parameters = m.GetParameters();
-          var signature = parameters.Select(GetMethodParameter).Stringify();
-          var returnType = m.ReturnType.IsGenericType ? m.ReturnType.ToGenericTypeString() : m.ReturnType.FullName;
-          // FullName of void is "System.Void", which is not valid as a C# return type, so the
-          // keyword is used.
-          if (returnType == "System.Void") returnType = "void";
-          code.AppendFormat("public {0} {1} ({2})  {{{3}", returnType, m.Name, signature, ConvertToExecutor(m, parameters, isAsync));
+          code.Append(ConvertToExecutor(m, parameters, isAsync));
         }
-        code.Append("i}}}");
+        code.Append("}}");
 
         //compiling
         var result = CompileCode(code.ToString(), t);
@@ -100,19 +95,20 @@ namespace Alrora.Share
     private static string ConvertToExecutor(MethodInfo methodInfo, IEnumerable<ParameterInfo> parameters, bool isAsync)
     {
       var pseudoCall = parameters.Select(p => p.Name).Stringify();
+      var signature = parameters.Select(GetMethodParameter).Stringify();
       var isVoid = methodInfo.ReturnType == typeof (void);
       if (isAsync)
       {
         if (isVoid || methodInfo.ReturnType == typeof (Task))
-          return string.Format("public async void {0}({1}){{await _service.{0}({1});}}", methodInfo.Name, pseudoCall);
+          return string.Format("public async System.Threading.Tasks.Task {0}({2}){{await _service.{0}({1});}}", methodInfo.Name, pseudoCall, signature);
         var resultType = methodInfo.ReturnType.IsGenericType ? methodInfo.ReturnType.GetGenericArguments()[0] : methodInfo.ReturnType;
         var resultTypeName = resultType.IsGenericType ? resultType.ToGenericTypeString() : resultType.FullName;
-        return string.Format("public async System.Threading.Tasks.Task<{0}> {1}({2}){{ return await _service.{1}({2}); }}", resultTypeName, methodInfo.Name, pseudoCall);
+        return string.Format("public async System.Threading.Tasks.Task<{0}> {1}({3}){{ return await _service.{1}({2}); }}", resultTypeName, methodInfo.Name, pseudoCall, signature);
       }
       if (isVoid)
-        return string.Format("public void {0}({1}){{Alrora.Share.Remote.Execute(() => _service.{0}({1}));}}", methodInfo.Name, pseudoCall);
+        return string.Format("public void {0}({2}){{Alrora.Share.Remote.Execute(() => _service.{0}({1}));}}", methodInfo.Name, pseudoCall, signature);
       var returnType = methodInfo.ReturnType.IsGenericType ? methodInfo.ReturnType.ToGenericTypeString() : methodInfo.ReturnType.FullName;
-      return string.Format("public {0} {1}({2}){{ return Alrora.Share.Remote.Execute(() => _service.{1}({2})); }}", returnType, methodInfo.Name, pseudoCall);
+      return string.Format("public {0} {1}({3}){{ return Alrora.Share.Remote.Execute(() => _service.{1}({2})); }}", returnType, methodInfo.Name, pseudoCall, signature);
     }
 
     private static CompilerResults CompileCode(string code, Type t)
