@@ -417,14 +417,18 @@ namespace Alrora.Share
             var sourceFiles = new List<string>();
 
             var baseTempFileName = Path.GetFileNameWithoutExtension(this.codeTempFiles.BasePath);
+            var fileIndex = 0;
 
             foreach (var sourceCodeFile in this.sourceFiles)
             {
                 var source = PrepareSourceCode(sourceCodeFile.SourceCode);
-                // An empty Path writes "<dir>\<base>.cs". Otherwise Path is a subfolder of the
+                var fileName = fileIndex == 0 ? baseTempFileName : string.Format(CultureInfo.InvariantCulture, "{0}_{1}", baseTempFileName, fileIndex);
+                fileIndex++;
+                // An empty Path writes "<dir>\<base>.cs", with "_<n>" after the base for every
+                // file after the first. Otherwise Path is a subfolder of the
                 // compile directory, which must already exist for WriteAllText. The .cs extension
                 // is used for both languages.
-                var sourcePath = Path.Combine(compileDirectory, string.IsNullOrEmpty(sourceCodeFile.Path) ? baseTempFileName + ".cs" : string.Format(CultureInfo.InvariantCulture, "{0}\\{1}.cs", sourceCodeFile.Path, baseTempFileName));
+                var sourcePath = Path.Combine(compileDirectory, string.IsNullOrEmpty(sourceCodeFile.Path) ? fileName + ".cs" : string.Format(CultureInfo.InvariantCulture, "{0}\\{1}.cs", sourceCodeFile.Path, fileName));
 
                 this.codeCompilerParameters.TempFiles.AddFile(sourcePath, true);
 
