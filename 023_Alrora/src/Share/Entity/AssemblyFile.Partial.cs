@@ -325,10 +325,10 @@ namespace Alrora.Share.Entity
         public AssemblyFile() {
             PropertyChanged += (s, e) => {
                 // Re-derives Name and AssemblyVersion whenever AssemblyNameString changes. The
-                // AssemblyName getter still returns its cached m_AssemblyName, so these values
-                // come from the old parse unless the cache was cleared first (Update clears it,
-                // but only after setting the string).
+                // cached m_AssemblyName is cleared first, so these values come from the new string.
                 if (e.PropertyName == "AssemblyNameString") { 
+                    m_AssemblyName = null;
+                    if (AssemblyName == null) return;
                     // The AssemblyName getter can set Name and AssemblyVersion and raise
                     // PropertyChanged for them. Those events carry other property names, so this
                     // handler does not run again.
@@ -491,9 +491,8 @@ namespace Alrora.Share.Entity
 			// Throws if the given name has no Version. Unlike the constructor handler, this
 			// assignment has no null check.
 			AssemblyVersion = assemblyName.Version.ToString();
-			// Resetting the cache here comes after AssemblyNameString was assigned. So the change
-			// handler above read the previous cached name, and the next read of AssemblyName
-			// reparses the new string.
+			// The change handler above already reparsed the new string. Resetting the cache here
+			// makes the next read of AssemblyName parse it again.
 			m_AssemblyName = null;
 			OnPropertyChanged("AssemblyName");
         }
@@ -511,7 +510,7 @@ namespace Alrora.Share.Entity
         /// Returns null when there is no name string, and also when the parsed name carries no
         /// version.
         /// </summary>
-        public Version Version { get { return AssemblyName.Version; } }
+        public Version Version { get { return AssemblyName != null ? AssemblyName.Version : null; } }
 
         public bool Include {
             get { return m_Include; }
@@ -533,13 +532,13 @@ namespace Alrora.Share.Entity
                 // The path lives in the parsed AssemblyName's CodeBase, not in a field of its own.
                 // It is lost whenever the cache is rebuilt, and it is read through AssemblyName,
                 // which is null when AssemblyNameString is null.
-                return AssemblyName.CodeBase;
+                return AssemblyName != null ? AssemblyName.CodeBase : null;
             }
             set {
                 // In an object initializer this setter runs after AssemblyNameString is assigned,
                 // because initializer assignments execute in source order. CreateFrom depends on
                 // that order.
-                if (AssemblyName.CodeBase != value) {
+                if (AssemblyName != null && AssemblyName.CodeBase != value) {
                     AssemblyName.CodeBase = value;
                     OnPropertyChanged("Path");
                     // FileName is kept in step with the path so that it survives serialization.
