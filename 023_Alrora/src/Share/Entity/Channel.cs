@@ -542,10 +542,9 @@ namespace Alrora.Share.Entity
             // while Devices is changed. That matters when both collections are the same instance.
             foreach (var device in channel.Devices.ToList())
             {
-                // Matching is by reference, not by DeviceKey. A source device that is a different
-                // object with the same key is therefore added alongside the kept local one rather
-                // than merged into it. Only the identical instance goes through Device.UpdateFrom.
-                var d = Devices.FirstOrDefault(d2 => ReferenceEquals(d2, device));
+                // Matching is by DeviceKey. A source device that is a different object with the
+                // same key is merged into the kept local one through Device.UpdateFrom.
+                var d = Devices.FirstOrDefault(d2 => d2.DeviceKey == device.DeviceKey);
                 if (d == null)
                 {
                     Devices.Add(device);
@@ -584,8 +583,9 @@ namespace Alrora.Share.Entity
         public void CancelEdit()
         {
             // Restores the fields UpdateFrom carries and restores the device set by reference.
-            // Device edits started in BeginEdit are not cancelled or ended here. Calling this
-            // without a prior BeginEdit passes null into UpdateFrom.
+            // Device edits started in BeginEdit are cancelled here. Calling this without a prior
+            // BeginEdit dereferences a null original.
+            m_OriginalObject.Devices.ForEach(d => d.CancelEdit());
             UpdateFrom(m_OriginalObject);
             m_OriginalObject = null;
         }
