@@ -136,6 +136,7 @@ namespace Alrora.Share.Entity
 				if(value != _executionGroupKey)
 		        { 
 					_executionGroupKey = value; 
+					m_IsolationType = null;
 					OnPropertyChanged("ExecutionGroupKey"); 
 				}
 			}
@@ -629,11 +630,12 @@ namespace Alrora.Share.Entity
         public void CancelEdit()
         {
             // If BeginEdit was never called, m_Original is null and UpdateFrom returns without
-            // changes, but tab restoring still runs with a null list.
+            // changes, and tab restoring is skipped.
             UpdateFrom(m_Original);
             if (Note != null)
                 Note.CancelEdit(); // also cancel any Note modifications
-            CancelEdit(m_OriginalTabs);
+            if (m_OriginalTabs != null)
+                CancelEdit(m_OriginalTabs);
             // Each remaining tab rolls back its own edits after the membership has been restored.
             Tabs.ForEach(a => a.CancelEdit());
             m_Original = null;
@@ -719,7 +721,7 @@ namespace Alrora.Share.Entity
             get
             {
                 // The value is worked out from ExecutionGroupKey once and then cached. A later
-                // change to ExecutionGroupKey, such as from UpdateFrom, does not reset this cache.
+                // change to ExecutionGroupKey, such as from UpdateFrom, resets this cache.
                 if (m_IsolationType == null)
                     m_IsolationType = GetIsolationTypeFromGuid(ExecutionGroupKey);
                 return m_IsolationType.Value;
