@@ -25,6 +25,14 @@ namespace Alrora.Share.Entity
 
                 return _connectionParameters;
             }
+            private set
+            {
+                _connectionParameters = value;
+                if (_connectionParameters != null)
+                {
+                    _connectionParameters.PropertyChanged += delegate { this.RaisePropertyChanged("ConnectionParameters"); };
+                }
+            }
         }
 
         private DatabaseConnectionParameters _connectionParameters;
