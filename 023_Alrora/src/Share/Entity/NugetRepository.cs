@@ -274,7 +274,8 @@ namespace Alrora.Share.Entity
 		public void CancelEdit()
 		{
 			// Update the entity to the original state
-			UpdateFrom(m_OriginalRepository);
+			if (m_OriginalRepository != null)
+				UpdateFrom(m_OriginalRepository);
 
 			// Dropping the snapshot means a second CancelEdit without a new BeginEdit has nothing
 			// to restore from.
