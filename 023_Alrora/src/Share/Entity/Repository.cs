@@ -1123,7 +1123,7 @@ namespace Alrora.Share.Entity
         #region IDataErrorInfo members
         public string Error
         {
-            get { return "No Error"; }
+            get { return null; }
         }
 
         public bool EmergencyFreeSpace { get; set; }
