@@ -652,7 +652,7 @@ namespace Alrora.Share.Expression.Domain
       // not evaluated. All empty gives "".
       foreach (var expr in function.Expressions)
       {
-       var val = EvaluateExpression(expr).ToString();
+       var val = Convert.ToString(EvaluateExpression(expr));
        if (!string.IsNullOrEmpty(val))
        {
         _result = val;
@@ -913,7 +913,15 @@ namespace Alrora.Share.Expression.Domain
      expression.Parameters = _parameters;
      expression.EvaluateFunction += _EvaluateFunction;
      expression.EvaluateParameter += _EvaluateParameter;
-     _result = ((ExpressionEvaluator)_parameters[parameter.Name]).Evaluate(this.HL7PathResolver);
+     try
+     {
+      _result = ((ExpressionEvaluator)_parameters[parameter.Name]).Evaluate(this.HL7PathResolver);
+     }
+     finally
+     {
+      expression.EvaluateFunction -= _EvaluateFunction;
+      expression.EvaluateParameter -= _EvaluateParameter;
+     }
     }
     else
      _result = _parameters[parameter.Name];
