@@ -53,6 +53,7 @@ namespace Alrora.Share.Expression
         /// </summary>
         /// <param name="ast">Antlr.Runtime.Tree.CommonTree node.</param>
         public ExpressionEvaluator(CommonTree ast)
+            : this()
         {
             this.logical = LogicalExpression.Create(ast);
         }
