@@ -218,6 +218,8 @@ namespace Alrora.Share.Expression
                 {
                     select = value;
                     where = null;
+                    Columns.Clear();
+                    IntoTableName = null;
 
                     // A changed value must not be null, because Length is read here. An empty
                     // string leaves where null, so the query matches every message.
