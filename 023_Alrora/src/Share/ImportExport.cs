@@ -825,17 +825,17 @@ namespace Alrora.Share
                 {
                     if (device.Plugin.PluginKey == Guid.Empty)
                     {
-                        // Reads the plugin assemblies with an empty password. importedPlugins
-                        // holds the result of the last device handled, and the loop below looks up
+                        // Reads the plugin assemblies with the archive password. importedPlugins
+                        // collects the results of every device handled, and the loop below looks up
                         // plugins in that set.
-                        List<AssemblyFile> deps = ImportExport.ImportDeviceAssemblies(impChannel, device, zipFilePath, string.Empty);
+                        List<AssemblyFile> deps = ImportExport.ImportDeviceAssemblies(impChannel, device, zipFilePath, password);
                         if (clientProxy != null)
                         {
-                            importedPlugins = await clientProxy.ImportPluginsAsync(deps);
+                            importedPlugins = (importedPlugins ?? new List<Plugin>()).Concat(await clientProxy.ImportPluginsAsync(deps)).ToList();
                         }
                         else
                         {
-                            importedPlugins = saveService.ImportPlugins(deps);
+                            importedPlugins = (importedPlugins ?? new List<Plugin>()).Concat(saveService.ImportPlugins(deps)).ToList();
                         }
                     }
                 }
