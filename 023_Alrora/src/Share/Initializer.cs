@@ -67,7 +67,7 @@ namespace Alrora.Share
 			if( e.ExceptionObject is OperationCanceledException )
 				return;
 
-			s_logger.ErrorFormat( 5148, "Unhandled exception for {0}, IsTerminting = {1}\n\n{2}", AppDomain.CurrentDomain.FriendlyName, e.ExceptionObject );
+			s_logger.ErrorFormat( 5148, "Unhandled exception for {0}, IsTerminting = {1}\n\n{2}", AppDomain.CurrentDomain.FriendlyName, e.IsTerminating, e.ExceptionObject );
 		}
 
 		/// <summary>
