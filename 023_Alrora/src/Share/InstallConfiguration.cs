@@ -227,6 +227,7 @@ namespace Alrora.Share
                 if (!currentAcl.AreAccessRulesCanonical)
                 {
                     CanonicalizeDacl(currentAcl);
+                    regKey.SetAccessControl(currentAcl);
                     currentAcl = regKey.GetAccessControl();
                 }
 
