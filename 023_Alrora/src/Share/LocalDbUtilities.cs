@@ -27,7 +27,7 @@ namespace Alrora.Share
 
         static LocalDbUtilities()
         {
-            _mSqlLocalDbPath = Path.Combine(Environment.GetEnvironmentVariable("PROGRAMFILES(X86)") ?? Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles).Replace(" (x86)", "").Trim(), "Microsoft SQL Server\\120\\Tools\\Binn\\SqlLocalDB.exe");
+            _mSqlLocalDbPath = Path.Combine((Environment.GetEnvironmentVariable("PROGRAMFILES(X86)") ?? Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles)).Replace(" (x86)", "").Trim(), "Microsoft SQL Server\\120\\Tools\\Binn\\SqlLocalDB.exe");
         }
 
         /// <summary>
@@ -169,7 +169,7 @@ namespace Alrora.Share
             {
                 var safeInstance = SanitizeForCommand(instanceName);
                 var safeAccount = SanitizeForCommand(accountToAdd)?.Replace("'", "''");
-                var psi = new ProcessStartInfo { FileName = "cmd.exe", Arguments = string.Format("/c \"SQLCMD -S (localdb)\\{0} -q \"USE [master] EXEC sp_addsrvrolemember '{1}', 'sysadmin'\"", safeInstance, safeAccount), WindowStyle = ProcessWindowStyle.Hidden, LoadUserProfile = true, UseShellExecute = false, Verb = "RunAs" };
+                var psi = new ProcessStartInfo { FileName = "cmd.exe", Arguments = string.Format("/c \"SQLCMD -S (localdb)\\{0} -Q \"USE [master] EXEC sp_addsrvrolemember '{1}', 'sysadmin'\"\"", safeInstance, safeAccount), WindowStyle = ProcessWindowStyle.Hidden, LoadUserProfile = true, UseShellExecute = false, Verb = "RunAs" };
                 if (user != null) psi.UserName = user;
                 if (password != null)
                 {
