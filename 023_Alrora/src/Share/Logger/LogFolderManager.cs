@@ -158,7 +158,7 @@ namespace Alrora.Share.Logger
                         // to the name.
                         if (File.Exists(fileName))
                         {
-                            fileName = string.Format("{0}-{1}.zip", archiveFileName, fi.CreationTime);
+                            fileName = string.Format("{0}-{1}.zip", archiveFileName, fi.CreationTime.ToString("yyyyMMdd-HHmmss"));
                         }
 
                         // An exclusive lock means a file still held open by a logger throws here.
