@@ -51,7 +51,7 @@ namespace Alrora.Share
                 reader.CopyTo(stream);
                 // When the data fills the buffer exactly, GetBuffer avoids a copy; otherwise
                 // ToArray trims the spare capacity.
-                return stream.Position == stream.Length ? stream.GetBuffer() : stream.ToArray();
+                return stream.Capacity == stream.Length ? stream.GetBuffer() : stream.ToArray();
             }
         }
 
