@@ -313,9 +313,9 @@ namespace Alrora.Share
         public T GetMessage<T>() where T : class
         {
             var type = typeof(T);
-            // Deserializes again from the stored data when the cached payload has a different
-            // type, replacing the cached payload and discarding unsaved changes to it.
-            if (_Message == null || type != _Message.GetType())
+            // Deserializes again from the stored data when the cached payload is not a T,
+            // replacing the cached payload and discarding unsaved changes to it.
+            if (_Message == null || !(_Message is T))
             {
                 _Message = MessageChannel.MessageFactory.Deserialize(type, MessageEntity.OriginalSerializedMessage);
             }
