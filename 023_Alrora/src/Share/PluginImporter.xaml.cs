@@ -109,9 +109,9 @@ namespace Alrora.Share
                 {
                     var sameEntityExists = false;
 
-                    // Compares by version only, so two classes sharing a version number can match
-                    // each other.
-                    var existingPlugin = existingPlugins.FirstOrDefault(e => e.AssemblyVersion == plugin.AssemblyVersion);
+                    // Compares by class name and version, so only the same class at the same
+                    // version matches.
+                    var existingPlugin = existingPlugins.FirstOrDefault(e => e.PluginClassName == plugin.PluginClassName && e.AssemblyVersion == plugin.AssemblyVersion);
                     if (existingPlugin != null)
                     {
                         // Any importing file without a match on the existing entity marks this as
@@ -357,7 +357,7 @@ namespace Alrora.Share
         private bool CanContinue(object sender)
         {
             // Disables Continue once every scanned plugin matched an installed version.
-            return this.PluginsToImport.Any();
+            return this.PluginsToImport != null && this.PluginsToImport.Any();
         }
     }
 }
