@@ -114,7 +114,7 @@ namespace Alrora.Share
             // was found. If either tag is missing, the content is returned unchanged and
             // untrimmed.
             if (i >= 0 && (start = content.IndexOf(@"</comment>", i, StringComparison.Ordinal) + 1) > 0)
-                content = content.Remove(i, start - i).Trim();
+                content = content.Remove(i, start - 1 + @"</comment>".Length - i).Trim();
             return content;
         }
 
