@@ -229,8 +229,10 @@ namespace Alrora.Share.ServiceInterface
             {
                 var smb = serviceHost.Description.Behaviors.Find<ServiceMetadataBehavior>() ?? new ServiceMetadataBehavior();
                 smb.MetadataExporter.PolicyVersion = PolicyVersion.Policy15;
-                serviceHost.Description.Behaviors.Add(smb);
-                serviceHost.AddServiceEndpoint("IMetadataExchange", MetadataExchangeBindings.CreateMexTcpBinding(), "mex");
+                if (serviceHost.Description.Behaviors.Find<ServiceMetadataBehavior>() == null)
+                    serviceHost.Description.Behaviors.Add(smb);
+                var mexBinding = uri.Scheme == "http" ? MetadataExchangeBindings.CreateMexHttpBinding() : uri.Scheme == "net.pipe" ? MetadataExchangeBindings.CreateMexNamedPipeBinding() : MetadataExchangeBindings.CreateMexTcpBinding();
+                serviceHost.AddServiceEndpoint("IMetadataExchange", mexBinding, "mex");
             }
 
             switch (uri.Scheme)
