@@ -219,11 +219,11 @@ namespace Alrora
         {
             lock ( m_SyncRoot )
             {
-                if ( !IsRunning )
-                    return;
-
                 try
                 {
+                    if ( m_Process == null || m_Process.HasExited )
+                        return;
+
                     Logger.DebugFormat( "Attempting to kill {0}.", this );
                     m_Process.Kill();
                 }
