@@ -22,6 +22,7 @@ namespace Alrora.WcfService
     private readonly Timer reconnectTimer;
     private EndpointAddress endpoint;
     private bool isConnected;
+    private volatile bool closed;
 
     #region ChannelService
 
@@ -48,6 +49,7 @@ namespace Alrora.WcfService
     public void EstablishConnection(EndpointAddress endpointAddress, IChannelService callback, Guid instanceKey)
     {
       endpoint = endpointAddress;
+      closed = false;
       this.callback = callback;
       this.instanceKey = instanceKey;
       machineName = Environment.MachineName;
@@ -103,14 +105,19 @@ namespace Alrora.WcfService
       }
       finally
       {
-        // One-shot timer re-armed after every attempt, success or failure: 10 s while connected,
-        // 2.5 s while retrying, so callbacks never overlap.
-        reconnectTimer.Change(isConnected ? 10000 : 2500, -1);
+        // One-shot timer re-armed after every attempt, success or failure, unless the connection
+        // was closed: 10 s while connected, 2.5 s while retrying, so callbacks never overlap.
+        if (!closed)
+        {
+          reconnectTimer.Change(isConnected ? 10000 : 2500, -1);
+        }
       }
     }
 
     public void CloseConnection()
     {
+      closed = true;
+      reconnectTimer.Change(Timeout.Infinite, Timeout.Infinite);
       try
       {
         channelFactory.Close(TimeSpan.FromSeconds(5));
