@@ -517,7 +517,7 @@ namespace Alrora.WcfService
                         domain.MessageChannel.Reconfigure(channel);
                     }
 
-                    if (domain.MessageChannel.ChannelEntity.RequestedState == ChannelState.Running &&
+                    if (domain.MessageChannel.ChannelEntity.RequestedState == ChannelState.Running && !channel.IsDisabled && !channel.IsDeleted &&
                         domain.MessageChannel.Status != ChannelState.Running)
                         UpdateStatusRunning(domain);
                 }
