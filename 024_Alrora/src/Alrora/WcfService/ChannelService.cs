@@ -213,6 +213,8 @@ namespace Alrora.WcfService
                 }
             }
 
+            Parallel.ForEach(groupsToUpdate, RefreshExecutionGroupCallback);
+
 			return new ChannelDeleteResponse();
 		}
 
