@@ -164,12 +164,15 @@ namespace Alrora.WcfService
                     }
                 }
 
-                if (clientDict.ContainsKey(sessionId))
+                lock (clientDict)
                 {
-                    return;
-                }
+                    if (clientDict.ContainsKey(sessionId))
+                    {
+                        return;
+                    }
 
-                clientDict.Add(sessionId, sourceUri);
+                    clientDict.Add(sessionId, sourceUri);
+                }
 
                 opContext.Channel.Faulted += delegate { RemoveClient(queueKey, sessionId); };
                 opContext.Channel.Closed += delegate { RemoveClient(queueKey, sessionId); };
@@ -177,9 +180,12 @@ namespace Alrora.WcfService
             catch
             {
                 Dictionary<string, string> clientDict;
-                if (_clients.TryGetValue(queueKey, out clientDict) && clientDict.ContainsKey(sessionId))
+                if (_clients.TryGetValue(queueKey, out clientDict))
                 {
-                    clientDict.Remove(sessionId);
+                    lock (clientDict)
+                    {
+                        clientDict.Remove(sessionId);
+                    }
                 }
             }
             finally
@@ -198,9 +204,12 @@ namespace Alrora.WcfService
                     return;
                 }
 
-                if (clientDict.ContainsKey(clientId))
+                lock (clientDict)
                 {
-                    clientDict.Remove(clientId);
+                    if (clientDict.ContainsKey(clientId))
+                    {
+                        clientDict.Remove(clientId);
+                    }
                 }
                 UpdateDeviceStatus(queueKey);
             }
@@ -219,7 +228,12 @@ namespace Alrora.WcfService
                 }
 
                 StringBuilder sb = new StringBuilder();
-                foreach (var el in clientDict.Values)
+                List<string> values;
+                lock (clientDict)
+                {
+                    values = new List<string>(clientDict.Values);
+                }
+                foreach (var el in values)
                 {
                     try
                     {
