@@ -196,7 +196,7 @@ namespace Alrora.WcfService
                     var binding = WcfHelpers.CreateNetTcpBinding(SecurityMode.Transport, MessageCredentialType.Certificate);
 
                     m_ChannelFactory = new ChannelFactory<IRoutingService>(binding, endpointAddress);
-                    m_ChannelFactory.Credentials.ServiceCertificate.Authentication.CertificateValidationMode = System.ServiceModel.Security.X509CertificateValidationMode.None;
+                    m_ChannelFactory.Credentials.ServiceCertificate.Authentication.CertificateValidationMode = System.ServiceModel.Security.X509CertificateValidationMode.PeerOrChainTrust;
                     m_ChannelFactory.Open();
 
                     m_Proxy = m_ChannelFactory.CreateChannel();
