@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.ServiceModel;
 using System.Threading;
 using Alrora.Core;
@@ -74,17 +75,22 @@ namespace Alrora.WcfService
         {
             var that = this;
             var resetEvent = new ManualResetEvent(false);
+            Exception failure = null;
             var thread = new Thread(
                 () => {
                     try
                     {
                         that.InitializeServices();
                     }
+                    catch (Exception ex)
+                    {
+                        failure = ex;
+                    }
                     finally
                     {
                         // Set runs in finally, so the waiting thread wakes as soon as
-                        // InitializeServices ends, even when it throws. The exception itself then
-                        // stays on the worker thread.
+                        // InitializeServices ends, even when it throws. The exception itself is
+                        // captured and rethrown to the caller of Start.
                         resetEvent.Set();
                     }
                 });
@@ -97,6 +103,10 @@ namespace Alrora.WcfService
             {
                 thread.Abort();
                 throw new TimeoutException();
+            }
+            if (failure != null)
+            {
+                ExceptionDispatchInfo.Capture(failure).Throw();
             }
         }
 
