@@ -174,7 +174,7 @@ namespace Alrora.WcfService
             return new GetChannelEventResponse(
                 events.Select(e => new ChannelEvent
                 {
-                    EventHistoryId = e.EventSeverityId,
+                    EventHistoryId = e.EventHistoryId,
                     DeviceKey = e.DeviceKey,
                     EventId = e.EventId,
                     EventSeverity = e.EventSeverity,
@@ -339,9 +339,15 @@ namespace Alrora.WcfService
                     assemblyFile = Share.Entity.AssemblyFile.CreateFrom(filePath, true);
                     assemblyFile.FileName = kvp.Key;
                     assemblyFiles.Add(assemblyFile);
-                    File.Delete(filePath);
                 }
-                catch { }
+                finally
+                {
+                    try
+                    {
+                        File.Delete(filePath);
+                    }
+                    catch { }
+                }
             }
             var importPluginResult = PluginMethods.Instance.ImportPlugins(assemblyFiles, true, request.UpdateAllChannelsToThisVersion);
 
