@@ -87,7 +87,7 @@ namespace Alrora.WcfService
 			{
 				using (var entry = new DirectoryEntry("LDAP://localhost"))
 				{
-					return (bool)entry.Invoke("GetObject", string.Format("WinNT://{0}", username).Replace(@"\", "/"));
+					return entry.Invoke("GetObject", string.Format("WinNT://{0}", username).Replace(@"\", "/")) != null;
 				}
 			}
 			catch (Exception ex)
@@ -108,7 +108,7 @@ namespace Alrora.WcfService
 			if (operationContext.ServiceSecurityContext.IsAnonymous)
 			{
 				_logger.Trace("Anonymous user rejected");
-				return true;
+				return false;
 			}
 
 			// Allow the retrieval of the WSDL if we've made it this far.
