@@ -42,9 +42,24 @@ namespace Alrora.InstallWizard
 						                           	if (e.PropertyName == "InstallStatus")
 						                           		m_InstallVm.InstallLogger.Info(dbCnTab.InstallStatus);
 						                           };
-						// The silent install runs after the LocalDB task ends even if that task
-						// faulted, because the continuation ignores its result.
-						dbCnTab.InstallLocalDbAsync().ContinueWith(r => SilentInstall(m_InstallVm));
+						// The silent install runs after the LocalDB task ends, unless that task
+						// faulted, in which case the install exits with -1.
+						dbCnTab.InstallLocalDbAsync().ContinueWith(r =>
+						{
+							if (r.IsFaulted)
+							{
+								m_InstallVm.InstallLogger.FatalFormat(
+									5609,
+									"Installation and provisioning of LocalDb failed: {0}", r.Exception.GetExceptionChain(false));
+								Dispatcher.BeginInvoke((Action)(() =>
+								                                {
+								                                	Close();
+								                                	Environment.Exit(-1);
+								                                }));
+							}
+							else
+								SilentInstall(m_InstallVm);
+						});
 					}
 					catch (Exception ex)
 					{
