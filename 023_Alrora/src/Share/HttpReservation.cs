@@ -144,7 +144,7 @@ namespace Alrora.Share
           };
 
         IntPtr pInputConfigInfo = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(HTTP_SERVICE_CONFIG_URLACL_QUERY)));
-        Marshal.StructureToPtr(inputConfigInfoQuery, pInputConfigInfo, true);
+        Marshal.StructureToPtr(inputConfigInfoQuery, pInputConfigInfo, false);
 
 
         inputLen = Marshal.SizeOf(inputConfigInfoQuery);
