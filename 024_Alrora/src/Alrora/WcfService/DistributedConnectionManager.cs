@@ -32,6 +32,7 @@ namespace Alrora.WcfService
 		private readonly ServiceHost _serviceHost;
 		private EndpointAddress _endpointAddress;
 		private bool _isConnected;
+		private volatile bool _closed;
 		private ChannelFactory<IRemoteAlrora> _channelFactory;
 		private IRemoteAlrora _remoteConxn;
 		private IChannelService _callback;
@@ -102,6 +103,7 @@ namespace Alrora.WcfService
 			InstanceGuid = instanceKey;
 			MachineName = Environment.MachineName;
 			Version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
+			_closed = false;
 
 			Task.Run(() => ConnectToRemoteServer(null));
 		}
@@ -154,7 +156,10 @@ namespace Alrora.WcfService
 			}
 			finally
 			{
-				_timer.Change(_isConnected ? 10000 : 2500, -1);
+				if (!_closed)
+				{
+					_timer.Change(_isConnected ? 10000 : 2500, -1);
+				}
 			}
 		}
 
@@ -163,6 +168,8 @@ namespace Alrora.WcfService
 		/// </summary>
 		public void CloseConnection()
 		{
+			_closed = true;
+			_timer.Change(Timeout.Infinite, Timeout.Infinite);
 			try
 			{
 				ChannelFactory?.Close(TimeSpan.FromSeconds(5));
