@@ -181,7 +181,8 @@ namespace Alrora.Share.ServiceInterface
                 metadataBehavior.MetadataExporter.PolicyVersion = PolicyVersion.Policy15;
                 if (host.Description.Behaviors.Find<ServiceMetadataBehavior>() == null)
                     host.Description.Behaviors.Add(metadataBehavior);
-                host.AddServiceEndpoint("IMetadataExchange", MetadataExchangeBindings.CreateMexTcpBinding(), "mex");
+                var mexBinding = uri.Scheme == "https" ? MetadataExchangeBindings.CreateMexHttpsBinding() : uri.Scheme == "net.pipe" ? MetadataExchangeBindings.CreateMexNamedPipeBinding() : MetadataExchangeBindings.CreateMexTcpBinding();
+                host.AddServiceEndpoint("IMetadataExchange", mexBinding, "mex");
             }           
 
             switch (uri.Scheme)
