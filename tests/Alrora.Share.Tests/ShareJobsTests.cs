@@ -135,6 +135,19 @@ namespace Alrora.Share.Tests
             var plain = new Alrora.Queue.Entity.Message();
             new MessageContext(channel, "hello").SaveMessageTo(plain);
             Assert.Equal("hello", new MessageContext(channel, plain).GetMessage<string>());
+
+            // Processing steps are replayed in time order, across noon too, up to the step asked for.
+            Func<int, string, DeviceHistory> step = (hour, text) =>
+            {
+                var history = new DeviceHistory { DateTime = new DateTime(2024, 1, 1, hour, 0, 0, DateTimeKind.Local).ToUniversalTime(), SourceMessage = plain };
+                if (text != null) history.SetOutboundMessage(typeof(StringMessageFactory), text);
+                return history;
+            };
+            var steps = new[] { step(10, "A"), step(11, null), step(12, "C"), step(13, null) };
+            plain.ProcessingHistory.AddRange(steps);
+            Assert.Equal("A", steps[1].OutboundObject);
+            Assert.Equal("A", steps[1].ReconstructMessageText());
+            Assert.Equal("C", steps[3].OutboundObject);
         }
 
         public class Subscriber
