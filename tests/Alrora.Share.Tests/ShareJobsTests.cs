@@ -235,6 +235,13 @@ namespace Alrora.Share.Tests
             Assert.Equal(channel.ChannelKey, copy.ChannelKey);
             Assert.Equal("{\"a\":1}", copy.Devices.Single().Configuration);
             Assert.Equal(typeof(NullDevice).FullName, copy.Devices.Single().Plugin.PluginClassName);
+
+            // A reload merges into the devices held; a cancelled edit reverts the device edits.
+            channel.UpdateFrom(copy);
+            channel.BeginEdit();
+            channel.Devices.Single().Name = "Renamed";
+            channel.CancelEdit();
+            Assert.Equal("Null", channel.Devices.Single().Name);
         }
     }
 }
