@@ -53,6 +53,18 @@ namespace Alrora.Share.Tests
         }
 
         [Fact]
+        public void QueryRunsOverAMessageCollection()
+        {
+            var query = new HL7Query("SELECT PID-5.1 WHERE PID-8 = 'M'");
+            query.Select = "SELECT PID-8 WHERE COALESCE(ZZZ-1, PID-8) = 'M'";
+            query.MessageCollection = new MessageCollection(new IMessage[] { new Alrora.Core.Internal.ReadonlyMessage(AdtMessage) }, "query");
+
+            var match = query.ExecuteQuery(false, null).Single();
+            Assert.Equal("", query.Errors.ToString());
+            Assert.Equal("M", match.Columns.Single().Value);
+        }
+
+        [Fact]
         public void FunctionNamesAndArgumentCountsAreCheckedAsTheEvaluatorReadsThem()
         {
             Assert.Null(new ExpressionEvaluator("NOW()").ValidationError);
