@@ -26,6 +26,20 @@ namespace Alrora.Share.Tests
         }
 
         [Fact]
+        public void ChannelGroupEditIsRevertedWithItsIsolation()
+        {
+            var group = new ChannelGroup { ChannelGroupKey = Guid.NewGuid(), Name = "a" };
+            group.CancelEdit();
+            group.BeginEdit();
+            group.Name = "b";
+            group.IsolationType = IsolationType.x86;
+            group.CancelEdit();
+            group.CancelEdit();
+            Assert.Equal("a", group.Name);
+            Assert.Equal(IsolationType.DefaultProcess, group.IsolationType);
+        }
+
+        [Fact]
         public void ApplicationServerUpdateFromKeepsEditsWhenAsked()
         {
             var server = new ApplicationServer { Description = "mine", AlroraVersion = "1" };
