@@ -145,19 +145,19 @@ namespace Alrora.Share.Expression.Domain
      _result = Convert.ToDecimal(left) / Convert.ToDecimal(right);
      break;
     case BinaryExpressionType.Equal:
-     _result = CompareString(left.ToString(), right) == 0;
+     _result = CompareString(Convert.ToString(left), right) == 0;
      break;
     case BinaryExpressionType.Greater:
-     _result = CompareString(left.ToString(), right) > 0;
+     _result = CompareString(Convert.ToString(left), right) > 0;
      break;
     case BinaryExpressionType.GreaterOrEqual:
-     _result = CompareString(left.ToString(), right) >= 0;
+     _result = CompareString(Convert.ToString(left), right) >= 0;
      break;
     case BinaryExpressionType.Lesser:
-     _result = CompareString(left.ToString(), right) < 0;
+     _result = CompareString(Convert.ToString(left), right) < 0;
      break;
     case BinaryExpressionType.LesserOrEqual:
-     _result = CompareString(left.ToString(), right) <= 0;
+     _result = CompareString(Convert.ToString(left), right) <= 0;
      break;
     case BinaryExpressionType.Minus:
      _result = Convert.ToDecimal(left) - Convert.ToDecimal(right);
@@ -166,7 +166,7 @@ namespace Alrora.Share.Expression.Domain
      _result = Convert.ToDecimal(left) % Convert.ToDecimal(right);
      break;
     case BinaryExpressionType.NotEqual:
-     _result = CompareString(left.ToString(), right) != 0;
+     _result = CompareString(Convert.ToString(left), right) != 0;
      break;
     // Plus concatenates when either side is a string. "A" + 1 gives "A1" and 1 + "A" gives "1A";
     // only when neither side is a string is it decimal addition, so 1 + 2 gives 3m.
