@@ -56,7 +56,7 @@ namespace Alrora.Share.Tests
         public void QueryRunsOverAMessageCollection()
         {
             var query = new HL7Query("SELECT PID-5.1 WHERE PID-8 = 'M'");
-            query.Select = "SELECT PID-8 WHERE COALESCE(ZZZ-1, PID-8) = 'M'";
+            query.Select = "SELECT PID-8 WHERE COALESCE(ZZZ-1, PID-8) = 'M' AND ZZZ-1 <> 'x'";
             query.MessageCollection = new MessageCollection(new IMessage[] { new Alrora.Core.Internal.ReadonlyMessage(AdtMessage) }, "query");
 
             var match = query.ExecuteQuery(false, null).Single();
