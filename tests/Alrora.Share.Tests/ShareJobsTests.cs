@@ -255,5 +255,26 @@ namespace Alrora.Share.Tests
             channel.CancelEdit();
             Assert.Equal("Null", channel.Devices.Single().Name);
         }
+
+        [Fact]
+        public void AgedLogIsCompressedBesideAnEarlierArchiveOfTheSameName()
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "share-logs-" + Guid.NewGuid().ToString("N"))).FullName;
+            using (var earlier = new Ionic.Zip.ZipFile())
+            {
+                earlier.AddEntry("service.log", "earlier day");
+                earlier.Save(Path.Combine(folder, "service.zip"));
+            }
+            var log = Path.Combine(folder, "service.log");
+            File.WriteAllText(log, "yesterday");
+            File.SetLastWriteTimeUtc(log, DateTime.UtcNow.AddDays(-2));
+
+            new Alrora.Share.Logger.LogFolderManager(folder).RunCleanup();
+
+            Assert.False(File.Exists(log));
+            var archive = Assert.Single(Directory.GetFiles(folder, "service-*.zip"));
+            using (var zip = Ionic.Zip.ZipFile.Read(archive))
+                Assert.Equal("service.log", Assert.Single(zip.EntryFileNames));
+        }
     }
 }
