@@ -160,6 +160,9 @@ namespace Alrora.Share.Tests
             Assert.Equal("A", steps[1].OutboundObject);
             Assert.Equal("A", steps[1].ReconstructMessageText());
             Assert.Equal("C", steps[3].OutboundObject);
+            // Asked for an interface of its payload, an unsaved context hands back that payload.
+            var unsaved = new HL7Message(AdtMessage);
+            Assert.Same(unsaved, new MessageContext(channel, unsaved).GetMessage<ICloneable>());
         }
 
         public class Subscriber
