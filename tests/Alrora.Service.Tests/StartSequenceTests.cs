@@ -92,6 +92,40 @@ namespace Alrora.Service.Tests
             Assert.Contains(memory.Logs, l => l.StartsWith("Error|Scan of the device assemblies failed"));
         }
 
+        [Fact]
+        public void AWorkerThatDoesNotExitIsKilledOnStopAndAtTheServersCleanup()
+        {
+            // A worker that ignores the released lock and its "<group> /gui" arguments.
+            var worker = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "hung-worker-" + System.Guid.NewGuid() + ".sh");
+            System.IO.File.WriteAllText(worker, "#!/bin/sh\nexec sleep 120\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + worker).WaitForExit();
+            var type = typeof(AlroraService).Assembly.GetType("Alrora.ProcessWrapper");
+            var wrapper = System.Activator.CreateInstance(type, System.Guid.NewGuid(), worker);
+            System.Func<string, object> call = name => type.GetMethod(name).Invoke(wrapper, null);
+            System.Func<System.Diagnostics.Process> process = () => System.Diagnostics.Process.GetProcessById((int)type.GetProperty("ProcessId").GetValue(wrapper));
+            try
+            {
+                Assert.True((bool)call("TryAcquireLock"));
+                Assert.True((bool)call("StartProcess"));
+                var first = process();
+
+                // Stop waits 20 s for the worker to exit, kills it and starts a new one.
+                call("Stop");
+                Assert.True(first.WaitForExit(5000));
+                var second = process();
+                Assert.NotEqual(first.Id, second.Id);
+
+                // As AppServerHost.CleanupProcessMap does at the server's stop.
+                call("ReleaseLock");
+                call("KillProcess");
+                Assert.True(second.WaitForExit(5000));
+            }
+            finally
+            {
+                System.IO.File.Delete(worker);
+            }
+        }
+
         // A copy without enumerating: the heartbeat and the channel refresh log from other threads meanwhile.
         internal static string[] Logs(MemoryTarget memory)
         {
