@@ -583,8 +583,10 @@ namespace Alrora.Share.Entity
         public void CancelEdit()
         {
             // Restores the fields UpdateFrom carries and restores the device set by reference.
-            // Device edits started in BeginEdit are cancelled here. Calling this without a prior
-            // BeginEdit dereferences a null original.
+            // Device edits started in BeginEdit are cancelled here. Without a prior BeginEdit
+            // there is nothing to restore.
+            if (m_OriginalObject == null)
+                return;
             m_OriginalObject.Devices.ForEach(d => d.CancelEdit());
             UpdateFrom(m_OriginalObject);
             m_OriginalObject = null;
