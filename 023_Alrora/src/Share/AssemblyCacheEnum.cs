@@ -17,7 +17,7 @@ namespace Alrora.Share
 		private const int DisplayNameFlags = 0x01 | 0x02 | 0x04 | 0x20 | 0x80;
 
 		private IAssemblyEnum m_assemblyEnum;
-		private bool m_firstTime;
+		private bool m_done;
 
 		/// <summary>
 		/// Enumerates the assemblies in the global assembly cache.
@@ -32,20 +32,20 @@ namespace Alrora.Share
 			// whole cache.
 			IAssemblyName assemblyNameObject = null;
 
-			int num = 0;
+			int hr = 0;
 			if (assemblyName != null)
 			{
-				num = FusionNative.CreateAssemblyNameObject(out assemblyNameObject, assemblyName, AssemblyNameFlags.PARSE_DISPLAY_NAME, IntPtr.Zero);
+				hr = FusionNative.CreateAssemblyNameObject(out assemblyNameObject, assemblyName, AssemblyNameFlags.PARSE_DISPLAY_NAME, IntPtr.Zero);
 			}
 
-			// If either step fails, num is left negative and is raised once below.
-			if (num >= 0)
+			// If either step fails, hr is left negative and is raised once below.
+			if (hr >= 0)
 			{
-				num = FusionNative.CreateAssemblyEnum(out this.m_assemblyEnum, IntPtr.Zero, assemblyNameObject, AssemblyEnumFlags.ASM_CACHE_GAC, IntPtr.Zero);
+				hr = FusionNative.CreateAssemblyEnum(out this.m_assemblyEnum, IntPtr.Zero, assemblyNameObject, AssemblyEnumFlags.ASM_CACHE_GAC, IntPtr.Zero);
 			}
-			if (num < 0)
+			if (hr < 0)
 			{
-				Marshal.ThrowExceptionForHR(num);
+				Marshal.ThrowExceptionForHR(hr);
 			}
 		}
 
@@ -58,22 +58,22 @@ namespace Alrora.Share
 		/// </returns>
 		public string GetNextAssembly()
 		{
-			int num = 0;
+			int hr = 0;
 			IAssemblyName assemblyName = null;
-			// Once the native enumerator yields no assembly, m_firstTime stays true. Every later
+			// Once the native enumerator yields no assembly, m_done stays true. Every later
 			// call then returns null without calling the enumerator again.
-			while (!this.m_firstTime)
+			while (!this.m_done)
 			{
-				num = this.m_assemblyEnum.GetNextAssembly(IntPtr.Zero, out assemblyName, 0);
-				if (num < 0)
+				hr = this.m_assemblyEnum.GetNextAssembly(IntPtr.Zero, out assemblyName, 0);
+				if (hr < 0)
 				{
-					Marshal.ThrowExceptionForHR(num);
+					Marshal.ThrowExceptionForHR(hr);
 				}
 				if (assemblyName != null)
 				{
 					return this.GetName(assemblyName);
 				}
-				this.m_firstTime = true;
+				this.m_done = true;
 			}
 			return null;
 		}
@@ -84,11 +84,11 @@ namespace Alrora.Share
 			// reference.
 			StringBuilder displayName = new StringBuilder(1024);
 			int capacity = 1024;
-            int num;
-            num = assemblyName.GetDisplayName(displayName, ref capacity, DisplayNameFlags);
-			if (num < 0)
+            int hr;
+            hr = assemblyName.GetDisplayName(displayName, ref capacity, DisplayNameFlags);
+			if (hr < 0)
 			{
-				Marshal.ThrowExceptionForHR(num);
+				Marshal.ThrowExceptionForHR(hr);
 			}
 			return displayName.ToString();
 		}

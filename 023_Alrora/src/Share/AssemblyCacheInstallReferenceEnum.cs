@@ -24,14 +24,14 @@ namespace Alrora.Share
 
 			// Unlike AssemblyCacheEnum, there is no null check here, so the argument always goes
 			// to the parser.
-			int num = FusionNative.CreateAssemblyNameObject(out assemblyNameObject, assemblyName, AssemblyNameFlags.PARSE_DISPLAY_NAME, IntPtr.Zero);
-            if (num >= 0)
+			int hr = FusionNative.CreateAssemblyNameObject(out assemblyNameObject, assemblyName, AssemblyNameFlags.PARSE_DISPLAY_NAME, IntPtr.Zero);
+            if (hr >= 0)
             {
-                num = FusionNative.CreateInstallReferenceEnum(out this.m_installRefEnum, assemblyNameObject, 0, IntPtr.Zero);
+                hr = FusionNative.CreateInstallReferenceEnum(out this.m_installRefEnum, assemblyNameObject, 0, IntPtr.Zero);
             }
-            if (num < 0)
+            if (hr < 0)
             {
-                Marshal.ThrowExceptionForHR(num);
+                Marshal.ThrowExceptionForHR(hr);
             }
 		}
 
@@ -48,27 +48,27 @@ namespace Alrora.Share
 			IInstallReferenceItem referenceItem = null;
             // The end of the list is signalled by a failed HRESULT, not a null item. Only that
             // code returns null; any other failure throws.
-            int num = m_installRefEnum.GetNextInstallReferenceItem(out referenceItem, 0, IntPtr.Zero);
-            if (num < 0)
+            int hr = m_installRefEnum.GetNextInstallReferenceItem(out referenceItem, 0, IntPtr.Zero);
+            if (hr < 0)
             {
                 // HRESULT of ERROR_NO_MORE_ITEMS
-                if (num == -2147024637)
+                if (hr == -2147024637)
                 {
                     return null;
                 }
-                Marshal.ThrowExceptionForHR(num);
+                Marshal.ThrowExceptionForHR(hr);
             }
-            IntPtr zero = IntPtr.Zero;
+            IntPtr referenceData = IntPtr.Zero;
             // The placeholder values are overwritten when PtrToStructure copies the native
             // reference into this instance. That call requires InstallReference to be a class with
             // a defined layout.
             InstallReference installReference = new InstallReference(Guid.Empty, string.Empty, string.Empty);
-            num = referenceItem.GetReference(out zero, 0, IntPtr.Zero);
-            if (num < 0)
+            hr = referenceItem.GetReference(out referenceData, 0, IntPtr.Zero);
+            if (hr < 0)
             {
-                Marshal.ThrowExceptionForHR(num);
+                Marshal.ThrowExceptionForHR(hr);
             }
-            Marshal.PtrToStructure(zero, installReference);
+            Marshal.PtrToStructure(referenceData, installReference);
             return installReference;
 		}
 	}
