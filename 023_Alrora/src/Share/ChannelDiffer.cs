@@ -64,8 +64,8 @@ namespace Alrora.Share
                         // returns null rather than a partial list, so callers must handle null.
                         if (newDevice.DeviceConfigurationFactory == null) return null;
 
-                        INotifyPropertyChanged newConfig = newDevice.DeviceConfiguration as INotifyPropertyChanged;
-                        INotifyPropertyChanged oldConfig = oldDevice.DeviceConfiguration as INotifyPropertyChanged;
+                        INotifyPropertyChanged newConfig = newDevice.DeviceConfiguration;
+                        INotifyPropertyChanged oldConfig = oldDevice.DeviceConfiguration;
                         if (newDevice.DeviceConfiguration == null)
                             newConfig = newDevice.DeviceConfigurationFactory.LoadConfiguration(newDevice.Configuration);
                         if (oldDevice.DeviceConfigurationFactory == null)
