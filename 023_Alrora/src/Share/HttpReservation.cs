@@ -160,7 +160,7 @@ namespace Alrora.Share
 
 
         // Allocate a bigger buffer if necessary. 
-        if (((int)0x7A) /* ERROR_INSUFFICIENT_BUFFER */ == result)
+        if ((int)HttpReservationError.ERROR_INSUFFICIENT_BUFFER == result)
         {
           Marshal.FreeCoTaskMem(pOutputConfigInfo);
           pOutputConfigInfo = Marshal.AllocCoTaskMem(Convert.ToInt32(outputInfoLen));
@@ -237,8 +237,7 @@ namespace Alrora.Share
 
     private static Exception GenerateException(string message, int result)
     {
-      var ex = new Exception(string.Format("{0}: {1}", message, GetErrorMessage(result)));
-      return ex;
+      return new Exception(string.Format("{0}: {1}", message, GetErrorMessage(result)));
     }
 
     private static string GetSid(string user)
