@@ -54,8 +54,7 @@ namespace Alrora.Share
                 // TimeDateStamp counts seconds from 1970-01-01, so a stamp of 86400 gives one day
                 // later. The result has an unspecified DateTimeKind, although the stamp counts
                 // from a UTC base.
-                var result = new DateTime(1970, 1, 1) + new TimeSpan(header.TimeDateStamp * TimeSpan.TicksPerSecond);
-                return result;
+                return new DateTime(1970, 1, 1) + new TimeSpan(header.TimeDateStamp * TimeSpan.TicksPerSecond);
             }
             finally
             {

@@ -72,9 +72,7 @@ namespace Alrora.Share
         {
             Type type = typeof (T);
             object obj;
-            var containsKey = m_Collections.TryGetValue(typeof (T), out obj);
-
-            if (!containsKey)
+            if (!m_Collections.TryGetValue(typeof (T), out obj))
             {
                 // Both Get and Add require RegisterType to have been called for T first.
                 throw new Exception(string.Format("No type registered with type {0}", type));
@@ -96,9 +94,7 @@ namespace Alrora.Share
 
             Type type = typeof(T);
             object obj;
-            var containsKey = m_Collections.TryGetValue(typeof(T), out obj);
-
-            if (!containsKey)
+            if (!m_Collections.TryGetValue(typeof(T), out obj))
             {
                 throw new Exception(string.Format("No type registered with type {0}", type));
             }

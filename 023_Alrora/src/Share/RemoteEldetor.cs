@@ -38,8 +38,7 @@ namespace Alrora.Share
                 // A client counts as connected only while its last heartbeat is under 20 seconds
                 // old; Heartbeat is compared with UtcNow, so it must be set in UTC or the window
                 // shifts by the local offset.
-                bool connected = span.TotalSeconds < 20;
-                return connected;
+                return span.TotalSeconds < 20;
 
             }
         }

@@ -330,8 +330,7 @@ namespace Alrora.Share.ServiceInterface
             var serviceProxy = channelFactory.CreateChannel();
 
 
-            var context = new OperationContext((IContextChannel)serviceProxy);
-            return context;
+            return new OperationContext((IContextChannel)serviceProxy);
         }
     }
 }
