@@ -155,23 +155,21 @@ public class SourceFactory
                 // The reader buffers ahead, so the stream position is left somewhere undefined.
                 // Callers reset it before Load.
                 var reader = new StreamReader(stream, detectEncodingFromByteOrderMarks: true);
-                var d = 0;
+                var charCount = 0;
                 int count = 0;
                 int read;
                 while ((read = reader.Read()) != -1)
                 {
-                    var c = (ushort)read;
-
-                    var c2 = (char)c;
+                    var c = (char)read;
                     // Text means more than 20 letters, digits, '|', '^' or spaces within the first
                     // 41 characters. A stream that ends first, or fails to decode, is not text.
-                    if (Char.IsLetterOrDigit(c2) || c2 == '|' || c2 == '^' || c2 == ' ')
+                    if (Char.IsLetterOrDigit(c) || c == '|' || c == '^' || c == ' ')
                     {
                         if ((count += 1) > 20)
                             return true;
                     }
 
-                    if ((d += 1) > 40)
+                    if ((charCount += 1) > 40)
                         return false;
                 }
             }
@@ -406,7 +404,7 @@ public class SourceFactory
                     });
 
                     var files = new List<string>();
-                    StreamSource source2 = null;
+                    StreamSource streamSource = null;
 
                     zip.ExtractProgress += extractProgress;
                     foreach (var entry in zip)
@@ -418,7 +416,7 @@ public class SourceFactory
                             // A fresh temp file per entry, deleted when the consumer closes the
                             // yielded stream.
                             var stream = new FileStream(Path.GetTempFileName(), FileMode.Open, FileAccess.ReadWrite, FileShare.Read | FileShare.Write | FileShare.Delete, 32768, FileOptions.DeleteOnClose);
-                            source2 = new StreamSource(name, stream, entry.LastModified)
+                            streamSource = new StreamSource(name, stream, entry.LastModified)
                             {
                                 Description = Path.GetFileName(name) + " " + entry.FileName
                             };
@@ -433,19 +431,19 @@ public class SourceFactory
                             files.Add(string.Format("{0}: {1}", entry.FileName, exception));
                         }
 
-                        // If an extraction throws, source2 still holds the previous entry. That
+                        // If an extraction throws, streamSource still holds the previous entry. That
                         // earlier source would then be yielded a second time here.
-                        if (source2 == null) continue;
+                        if (streamSource == null) continue;
 
-                        yield return source2;
+                        yield return streamSource;
                     }
                     // Per-entry exceptions are reported through one empty "Error.txt" source that
                     // carries the messages in LoadErrors.
                     if (files.Count > 0)
                     {
-                        source2 = new StreamSource("Error.txt", new MemoryStream());
-                        source2.LoadErrors.AddRange(files);
-                        yield return source2;
+                        streamSource = new StreamSource("Error.txt", new MemoryStream());
+                        streamSource.LoadErrors.AddRange(files);
+                        yield return streamSource;
                     }
                 }
             }
