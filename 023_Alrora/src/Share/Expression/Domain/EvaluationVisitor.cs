@@ -906,16 +906,15 @@ namespace Alrora.Share.Expression.Domain
    {
     // A nested evaluator shares this parameter table and these handlers, and runs against the same
     // path resolver.
-    var expr = _parameters[parameter.Name] as ExpressionEvaluator;
-    if (expr != null)
+    var expression = _parameters[parameter.Name] as ExpressionEvaluator;
+    if (expression != null)
     {
-     var expression = (ExpressionEvaluator)_parameters[parameter.Name];
      expression.Parameters = _parameters;
      expression.EvaluateFunction += _EvaluateFunction;
      expression.EvaluateParameter += _EvaluateParameter;
      try
      {
-      _result = ((ExpressionEvaluator)_parameters[parameter.Name]).Evaluate(this.HL7PathResolver);
+      _result = expression.Evaluate(this.HL7PathResolver);
      }
      finally
      {
