@@ -44,8 +44,8 @@ namespace Alrora.Share
                     // comparable, so only the change of plugin class is reported.
                     if (newDevice.PluginKey != oldDevice.PluginKey)
                     {
-                        var e = deviceDefinitions.FirstOrDefault(a => a.PluginKey == oldDevice.PluginKey);
-                        var oldCommand = String.Format("Configured for {0}", e == null ? "Unkown" : e.PluginClassName);
+                        var oldDefn = deviceDefinitions.FirstOrDefault(a => a.PluginKey == oldDevice.PluginKey);
+                        var oldCommand = String.Format("Configured for {0}", oldDefn == null ? "Unkown" : oldDefn.PluginClassName);
                         var newCommand = String.Format("Configured for {0}", defn == null ? "Unkown" : defn.PluginClassName);
                         differences.Add(new ChangeTrackingDetail()
                             {
