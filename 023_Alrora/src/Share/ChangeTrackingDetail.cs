@@ -155,8 +155,7 @@ namespace Alrora.Share
             set
             {
                 var old = this.isSelected;
-                var notify = value;
-                if (old != notify)
+                if (old != value)
                 {
                     this.isSelected = value;
                     this.RaisePropertyChanged("IsSelected");
