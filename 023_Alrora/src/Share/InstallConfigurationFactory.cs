@@ -286,10 +286,10 @@ namespace Alrora.Share
             var securityDescriptor = new System.Security.AccessControl.RawSecurityDescriptor(security.GetSecurityDescriptorSddlForm(System.Security.AccessControl.AccessControlSections.Access));
 
             var deniedAceList = new List<System.Security.AccessControl.CommonAce>();
-            var inheritedDeniedAceList = new List<System.Security.AccessControl.CommonAce>();
+            var deniedObjectAceList = new List<System.Security.AccessControl.CommonAce>();
             var inheritedAceList = new List<System.Security.AccessControl.CommonAce>();
             var allowedAceList = new List<System.Security.AccessControl.CommonAce>();
-            var aceList = new List<System.Security.AccessControl.CommonAce>();
+            var allowedObjectAceList = new List<System.Security.AccessControl.CommonAce>();
 
             // Entries are bucketed by kind. Inherited entries go into one list regardless of their
             // type.
@@ -310,10 +310,10 @@ namespace Alrora.Share
                             deniedAceList.Add(ace);
                             break;
                         case System.Security.AccessControl.AceType.AccessAllowedObject:
-                            aceList.Add(ace);
+                            allowedObjectAceList.Add(ace);
                             break;
                         case System.Security.AccessControl.AceType.AccessDeniedObject:
-                            inheritedDeniedAceList.Add(ace);
+                            deniedObjectAceList.Add(ace);
                             break;
                     } // switch
                 } // else
@@ -325,9 +325,9 @@ namespace Alrora.Share
             // Canonical order: explicit deny, object deny, explicit allow, object allow, then
             // inherited entries last. The original order is kept within each group.
             deniedAceList.ForEach(a => newAcl.InsertAce(aceIndex++, a));
-            inheritedDeniedAceList.ForEach(a => newAcl.InsertAce(aceIndex++, a));
+            deniedObjectAceList.ForEach(a => newAcl.InsertAce(aceIndex++, a));
             allowedAceList.ForEach(a => newAcl.InsertAce(aceIndex++, a));
-            aceList.ForEach(a => newAcl.InsertAce(aceIndex++, a));
+            allowedObjectAceList.ForEach(a => newAcl.InsertAce(aceIndex++, a));
             inheritedAceList.ForEach(a => newAcl.InsertAce(aceIndex++, a));
             
             // Entries of any other type go into no list and would be dropped, and this check flags
@@ -365,11 +365,11 @@ namespace Alrora.Share
             {
                 // Translating the well known all-users SID into a name lets this work on localized
                 // systems. Failure is only logged, and the save still proceeds.
-                System.Security.Principal.SecurityIdentifier networkService = new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.WorldSid, null);
-                var networkServiceName = networkService.Translate(typeof(System.Security.Principal.NTAccount)) as System.Security.Principal.NTAccount;
-                if (networkServiceName != null)
+                System.Security.Principal.SecurityIdentifier everyoneSid = new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.WorldSid, null);
+                var everyoneAccount = everyoneSid.Translate(typeof(System.Security.Principal.NTAccount)) as System.Security.Principal.NTAccount;
+                if (everyoneAccount != null)
                 {
-                    ApplyAcl(networkServiceName.ToString(), 
+                    ApplyAcl(everyoneAccount.ToString(), 
                         System.Security.AccessControl.RegistryRights.ExecuteKey);
                 } // if
             } // try
