@@ -626,14 +626,13 @@ namespace Alrora.Share
 
                 foreach (var directory in baseDir.GetDirectories())
                 {
-                    var yesterday = DateTime.UtcNow;
+                    var now = DateTime.UtcNow;
 
                     var files = directory.GetFiles("*.*").ToList();
 
                     // An empty directory passes this test, so it is always removed. Math.Abs also
-                    // counts files dated more than 360 minutes in the future as old. Despite its
-                    // name, yesterday holds the current time.
-                    if (files.All(fileInfo => Math.Abs((yesterday - fileInfo.LastWriteTimeUtc).TotalMinutes) > 360))
+                    // counts files dated more than 360 minutes in the future as old.
+                    if (files.All(fileInfo => Math.Abs((now - fileInfo.LastWriteTimeUtc).TotalMinutes) > 360))
                     {
                         // Remove the entire directory...
                         var inUse = false;
