@@ -253,11 +253,11 @@ namespace Alrora.Share
                 // Cleanup only ever runs inside the maintenance window.
                 if (!InMaintenanceWindow) return false;
 
-                // Despite the name, this value is in minutes; 720 minutes is 12 hours.
-                var timePassedSinceNowAndLastRunInHrs = (DateTime.Now - _cleanupScriptRun).TotalMinutes;
+                // 720 minutes is 12 hours.
+                var minutesSinceLastRun = (DateTime.Now - _cleanupScriptRun).TotalMinutes;
                 // Before CleanupScriptRun is first set, the last run is DateTime.MinValue, so
                 // cleanup is due on the first window.
-                return timePassedSinceNowAndLastRunInHrs > 720;
+                return minutesSinceLastRun > 720;
             }
         }
 
