@@ -95,7 +95,7 @@ namespace Alrora.Share
                                         });
                                         if (cts.IsCancellationRequested) { client.CancelAsync(); }
                                     };
-                                    await client.DownloadFileTaskAsync("http://downloads.example/sqllocaldb.msi", fileName);
+                                    await client.DownloadFileTaskAsync(_cLocalDbInstall, fileName);
                                 }
                                 if (cts.IsCancellationRequested) { return; }
                                 if (!HasExpectedChecksum(fileName))
