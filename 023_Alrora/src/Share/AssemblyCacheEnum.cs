@@ -14,7 +14,7 @@ namespace Alrora.Share
 	public class AssemblyCacheEnum
 	{
 		// VERSION | CULTURE | PUBLIC_KEY_TOKEN | PROCESSORARCHITECTURE | RETARGET
-		private const int DisplayNameFlags = 0x01 | 0x02 | 0x04 | 0x20 | 0x80;
+		private const int DisplayNameFlags = (int)AssemblyDisplayFlags.Default;
 
 		private IAssemblyEnum m_assemblyEnum;
 		private bool m_done;
