@@ -1,379 +1,383 @@
-using System;
-using System.Collections.Generic;
-using System.Data;
-using System.Linq;
-using System.Text;
-using System.Web.Razor;
-using System.Web.Razor.Generator;
-using System.Web.Razor.Parser.SyntaxTree;
 using ActiproSoftware.Text;
-using ActiproSoftware.Text.Implementation;
-using ActiproSoftware.Text.Languages.Markup.Implementation;
-using ActiproSoftware.Text.Languages.Xml.Parsing;
 using ActiproSoftware.Text.Parsing;
 using ActiproSoftware.Text.Parsing.Implementation;
 using ActiproSoftware.Text.Parsing.LLParser;
-using ActiproSoftware.Text.Utility;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Web.Razor;
+using System.Web.Razor.Parser.SyntaxTree;
 
-namespace Alrora.Device.Razor { 
+namespace Alrora.Device.Razor
+{
+  /// <summary>
+  /// Represents a parser that uses Razor and a child parser.
+  /// </summary>
+  class RazorParser : ParserBase
+  {
+    private readonly ISyntaxLanguage m_ChildLanguage;
+    private readonly ILLParser       m_ChildParser;
     /// <summary>
-    /// Parses a Razor template by building a hidden backing class in the child language, parsing it
-    /// with the child parser, and recording which template ranges map to which ranges of the
-    /// generated code.
+    /// Supplies the Razor parse results and the model type name; the callback may return null, or a
+    /// null tree, to skip child parsing.
     /// </summary>
-    class RazorParser  : ParserBase
+    private readonly Func<IParseRequest, Tuple<ParserResults,string>> m_GetRazorTree;
+
+    /// <summary>
+    /// Initializes a new instance of the <see cref="RazorParser"/> class.
+    /// </summary>
+    /// <param name="childLanguage">The child language.</param>
+    public RazorParser(ISyntaxLanguage childLanguage, Func<IParseRequest, Tuple<ParserResults,string>> getRazorTree)
+      : base("RazorParser")
     {
-        private readonly ISyntaxLanguage _childLanguage;
-        private readonly ILLParser _childParser;
-        private readonly Func<IParseRequest, Tuple<ParserResults, string>> _getRazorInfo;
+      m_ChildLanguage = childLanguage;
 
-        public RazorParser(ISyntaxLanguage childLanguage, Func<IParseRequest, Tuple<ParserResults, string>> getRazorInfo)
-            : base("RazorParser")
-        {
-            _childLanguage = childLanguage;
-            _childParser = childLanguage.GetParser() as ILLParser;
-            _getRazorInfo  = getRazorInfo;
-        }
 
-        public override IParseData Parse(IParseRequest request)
-        {
-            #region Parameter Checking
-            if (request == null)
-                throw new ArgumentNullException("request");
-            #endregion
+      // Stays null if the child language's parser is not an LL parser, and Parse then has no
+      // parser to hand the generated class to.
+      m_ChildParser = childLanguage.GetParser() as ILLParser;
+      m_GetRazorTree = getRazorTree;
+    }
 
-            var parseData = new RazorParseData();
+    /// <summary>
+    /// Parses the specified request.
+    /// </summary>
+    /// <param name="request">The request.</param>
+    /// <returns>The parse data.</returns>
+    public override IParseData Parse(IParseRequest request)
+    {
+      if (request == null)
+        throw new ArgumentNullException("request");
 
-            parseData.Snapshot = request.Snapshot;
+      var parseResult = new RazorParseData()
+      {
+        Snapshot = request.Snapshot,
+      };
+
+      var richTxtDocument = m_GetRazorTree(request);
+
+      // Without a Razor tree the result carries only the snapshot, with no generated document or
+      // mappings.
+      if (richTxtDocument == null || richTxtDocument.Item1==null) return parseResult;
+      var results = richTxtDocument.Item1;
+      var factoryGetName = richTxtDocument.Item2;
+
+      // Any child language other than the C# language is treated as VB.
+      string generatedCode = m_ChildLanguage is ActiproSoftware.Text.Languages.CSharp.Implementation.CSharpSyntaxLanguage
+          ? ParseCSharp(results, factoryGetName, parseResult)
+          : ParseVb(results, factoryGetName, parseResult, request);
+
+      // Positions in this generated class are tied back to the template through TextRangeMappings.
+      var doc = parseResult.GeneratedDocument = new ActiproSoftware.Text.Implementation.CodeDocument()
+      {
+        FileName = "__razorBackerClass",
+
+        Language = m_ChildLanguage,
+      };
+
+      doc.SetText(generatedCode);
+
+      var reader = doc.CurrentSnapshot.GetReader().BufferReader;
+      var childParseRequest = new ParseRequest(Guid.NewGuid().ToString(), reader,
+          m_ChildParser, doc)
+      {
+        Snapshot = doc.CurrentSnapshot,
+      };
+
+      doc.ParseData = m_ChildParser.Parse(childParseRequest);
+
+      parseResult.GeneratedParseData = doc.ParseData as ILLParseData;
+
+      return parseResult;
+    }
+
+    /// <summary>
+    /// Parses the specified C# markup.
+    /// </summary>
+    /// <param name="razorTree">The razorTree.</param>
+    /// <param name="modelType">Type of the model.</param>
+    /// <param name="parseData">The parse data.</param>
+    private string ParseCSharp(ParserResults razorTree, string modelType, RazorParseData parseData)
+    {
+      var result = new StringBuilder("using System;\rusing System.Linq;\rusing Alrora.Core;\rusing Alrora.Device;\rusing Alrora.Share;\rusing Alrora.Core.HL7;\r");
+
+      // Expression spans go before the class, each at its own offset, so the editor can map a
+      // caret in an expression to the same text in the generated code.
+      foreach (Span span in razorTree.Document.Flatten().Where(s => s.Parent.Type == BlockType.Expression))
+      {
+        Span span1 = span;
+        // A bare transition marker is not code and would break the child parse.
+        if (span1.Content == "@") continue;
+
+        int lineStart = result.Length;
+
+        result.Append(span1.Content);
+
+        // Template and generated ranges have equal length, so an offset maps by a plain shift: a
+        // span at template index 40 copied to generated index 200 maps template 45 to generated
+        // 205.
+        parseData.TextRangeMappings.Add(Tuple.Create(
+            new TextRange(span1.Start.AbsoluteIndex, span1.Start.AbsoluteIndex + span1.Length),
+            new TextRange(lineStart, lineStart + span1.Length), new List<int>()));
+      }
+      result.Append("class _RazorContext {\r");
+
+      result.AppendFormat("public {0} Model\r{{\rget {{ return null; }}\r}}\r\r", modelType);
+      // Declared under both names so the child parser resolves the model whether the template
+      // writes it with or without the transition sign.
+      result.AppendFormat("public {0} @Model\r{{\rget {{ return null; }}\r}}\r\r", modelType);
+      
+      result.Append("/// <summary>Writes content directly to the template. Content will be encoded. Use the @Raw method to write unencoded.\n/// </summary>\n"
+          +"public void Write(Object obj)\r{\r}\r\r");
+      result.Append("/// <summary>Writes content directly to the template. Content will not be encoded. Use the Write method to write encoded text.\n/// </summary>\n"
+          + "public void Raw(Object obj)\r{\r}\r\r");
+
+      var flatDocument = razorTree.Document.Flatten().ToList();
+      for (int i = 0; i < flatDocument.Count; i++)
+      {
+        Span span2 = flatDocument[i];
+        // Expression spans were already emitted above; only code spans get a method.
+        if (span2.Parent.Type == BlockType.Expression || span2.Kind != SpanKind.Code)
+          continue;
+
+        // The model directive's keyword span is left out of the generated methods.
+        if (span2.Content == "model")
+          continue;
+
+        // The span index gives each method a unique name.
+        result.AppendFormat("public void Method_{0}() {{\r", i);
+
+        int lineStart = result.Length;
+
+        string codeTrim = span2.Content.Trim();
+        int totalLength = 0;
+
+        var offsetList = new List<int>();
+          // A span of only braces and whitespace gets an empty method body.
+          if (codeTrim.Any(c => !(char.IsWhiteSpace(c) || c == '}' || c == '{')))
+          {
+            int openCurlyBraces = codeTrim.Count(c => c == '{');
+            int closeCurlyBraces = codeTrim.Count(c => c == '}');
+
+            result.Append(span2.Content);
+            totalLength += span2.Content.Length;
+
+            // Unbalanced braces mean the block goes on in later spans, so those spans are pulled
+            // into this same method and the outer loop skips them.
+            if (openCurlyBraces != closeCurlyBraces)
             {
-                // Get tbe razor result
-                Tuple<ParserResults, string> result = _getRazorInfo(request);
-                // With no Razor result the returned data holds only the snapshot, with no
-                // generated document and no mappings.
-                if (result == null || result.Item1 == null)
-                    return parseData;
-                var razorResult = result.Item1;
-                var type = result.Item2;
-               // Create document from generation
-                string generatedCode = _childLanguage is ActiproSoftware.Text.Languages.CSharp.Implementation.CSharpSyntaxLanguage? GetGeneratedCSharpFromLocations(razorResult, type, parseData) 
-                    : GetGeneratedVBasicFromLocations(razorResult, type, parseData, request);
-                // Create a parse request for the document
+              i++;
+
+              var newSpan = i < flatDocument.Count ? flatDocument[i] : null;
+
+              while (openCurlyBraces != closeCurlyBraces && newSpan != null)
+              {
+                if (newSpan.Kind != SpanKind.MetaCode && newSpan.Kind != SpanKind.Transition
+                    && newSpan.Kind != SpanKind.Comment)
                 {
-                    var generatedDocument = parseData.GeneratedDocument = new CodeDocument() { FileName = "__razorBackerClass", Language = _childLanguage };
-                    generatedDocument.SetText(generatedCode);
+                  result.Append(newSpan.Content);
 
-                    var reader = generatedDocument.CurrentSnapshot.GetReader(0).BufferReader;
-                    // The request id is a fresh GUID on every parse, so separate parses never
-                    // share the same request key.
-                    var generatedParseRequest = new ParseRequest(Guid.NewGuid().ToString(), reader, _childParser, generatedDocument) { Snapshot = generatedDocument.CurrentSnapshot };
-                    generatedDocument.ParseData = _childParser.Parse(generatedParseRequest);
-                }
+                  if (newSpan.Parent.Type == BlockType.Statement)
+                  {
+                    // The offset of each added semicolon is kept, since it is text that does not
+                    // exist in the template.
+                    result.Append(";");
+                    offsetList.Add(result.Length - 1);
+                  }
 
-                // Set generated tokens
-                parseData.GeneratedParseData = parseData.GeneratedDocument.ParseData as ILLParseData;
-            }
-            return parseData;
-        }
-
-        /// <summary>
-        /// Directive spans are copied to the top of the generated file and each code span is
-        /// wrapped in its own method of _RazorContext. Every copied span adds a mapping of template
-        /// range, generated range and the generated offsets of inserted semicolons.
-        /// </summary>
-        private string GetGeneratedCSharpFromLocations(ParserResults location, string modelTypeString, RazorParseData parseData)
-        {
-            StringBuilder generatedContents = new StringBuilder(
-             "using System;\r" +
-             "using System.Linq;\r" +
-             "using Alrora.Core;\r" +
-             "using Alrora.Device;\r" +
-             "using Alrora.Share;\r" +
-             "using Alrora.Core.HL7;\r");
-
-            foreach (var span in location.Document.Flatten().Where(c => c.Parent.Type == BlockType.Directive))
-            {
-                // A bare "@" transition is skipped; it has no C# counterpart and would break
-                // parsing.
-                if (span.Content == "@")
-                {
-                    continue;
-                }
-
-                int currentLocation = generatedContents.Length;
-                generatedContents.Append(span.Content);
-                
-                // A copied span keeps its length, so the template range and generated range are
-                // the same length. For example, a span at template offset 10 of length 5 appended
-                // at generated length 120 maps 10..15 onto 120..125.
-                parseData.TextRangeMappings.Add(
-                    Tuple.Create(
-                    new TextRange(span.Start.AbsoluteIndex, span.Start.AbsoluteIndex + span.Length),
-                    new TextRange(currentLocation, currentLocation + span.Length), new List<int>()));
-            }
-
-            generatedContents.Append("class _RazorContext {\r");
-            // Model is returned as null; it only exists so completion can resolve the model type.
-            // The same type also backs the "@Model" spelling used in templates.
-            generatedContents.AppendFormat("public {0} Model\r{{\rget {{ return null; }}\r}}\r\r", modelTypeString);
-            generatedContents.AppendFormat("public {0} @Model\r{{\rget {{ return null; }}\r}}\r\r", modelTypeString);
-            generatedContents.Append("/// <summary>Writes content directly to the template. Content will be encoded. Use the @Raw method to write unencoded.\n/// </summary>\npublic void Write(Object obj)\r{\r}\r\r");
-            generatedContents.Append("/// <summary>Writes content directly to the template. Content will not be encoded. Use the Write method to write encoded text.\n/// </summary>\npublic void Raw(Object obj)\r{\r}\r\r");
-            var nodeAsList = location.Document.Flatten().ToList();
-            for (int i = 0; i < nodeAsList.Count; i++)
-            {
-                var node = nodeAsList[i];
-                // The "model" keyword span is left out because it is directive syntax, not a C#
-                // statement.
-                if (node.Parent.Type != BlockType.Directive && node.Kind == SpanKind.Code && !(node.Content == "model"))
-                {
-                    // The method name uses the span's list index, which is unique, so no two
-                    // generated methods clash.
-                    generatedContents.AppendFormat("public void Method_{0}() {{\r", i);
-
-                    int currentLocation = generatedContents.Length;
-                    string trimmedContents = node.Content.Trim();
-                    int nodeLength = 0;
-                    List<int> semiLocations = new List<int>();
-                    // A span made only of braces and whitespace produces an empty method body and
-                    // a zero-length mapping.
-                    if (trimmedContents.Any(c => c != '{' && c != '}' && !char.IsWhiteSpace(c)))
-                    {
-                        int openBracketCount = trimmedContents.Count(c => c == '{');
-                        int closeBracketCount = trimmedContents.Count(c => c == '}');
-
-                        generatedContents.Append(node.Content);
-                        nodeLength += node.Content.Length;
-
-                        // An unbalanced span such as "if (x) {" keeps taking following spans until
-                        // the brace counts match, so the statement and its closing brace end up in
-                        // one method.
-                        if (openBracketCount != closeBracketCount)
-                        {
-                            // Keep reading next nodes until brackets close
-                            i++;
-                            if (i < nodeAsList.Count)
-                            {
-                                var subNode = nodeAsList[i];
-                                while (openBracketCount != closeBracketCount && subNode != null)
-                                {
-                                    if (subNode.Kind != SpanKind.Transition && subNode.Kind != SpanKind.Comment && subNode.Kind != SpanKind.Markup)
-                                    {
-                                        generatedContents.Append(subNode.Content);
-                                        if (subNode.Parent.Type == BlockType.Expression)
-                                        {
-                                            // An expression nested inside a code block gets a
-                                            // semicolon so it parses as a statement. The offset of
-                                            // that semicolon is recorded, because it has no
-                                            // counterpart in the template.
-                                            generatedContents.Append(";");
-                                            semiLocations.Add(generatedContents.Length - 1);
-                                        }
-                                        openBracketCount += subNode.Content.Count(c => c == '{');
-                                        closeBracketCount += subNode.Content.Count(c => c == '}');
-                                    }
-                                    else
-                                    {
-                                        // Markup, comments and transitions are replaced by spaces
-                                        // of the same length, which keeps later generated offsets
-                                        // in step with template offsets within the mapped range.
-                                        generatedContents.Append("".PadLeft(subNode.Length, ' '));
-                                    }
-
-                                    nodeLength += subNode.Length;
-
-                                    if (openBracketCount != closeBracketCount)
-                                    {
-                                        i++;
-                                        if (i >= nodeAsList.Count)
-                                            break;
-                                        subNode = nodeAsList[i];
-                                    }
-                                }
-                            }
-                        }
-
-
-                        if (node.Parent.Type == BlockType.Expression)
-                        {
-                            // Only the semicolon is counted in nodeLength, so the mapped template
-                            // range ends one character past the span.
-                            generatedContents.Append(";");
-                            nodeLength += 1;
-                        }
-                    }
-                    generatedContents.Append("\r}\r");
-                    parseData.TextRangeMappings.Add(Tuple.Create(
-                        new TextRange(node.Start.AbsoluteIndex, node.Start.AbsoluteIndex + nodeLength),
-                        new TextRange(currentLocation, currentLocation + nodeLength), semiLocations));
-                }
-            }
-            generatedContents.Append("}\r");
-            return generatedContents.ToString();
-        }
-
-        /// <summary>
-        /// VB counterpart of the C# generator, using keyword counts in place of brace counts to
-        /// decide where a block ends. Running out of spans while a block is still open makes the
-        /// method return null.
-        /// </summary>
-        private string GetGeneratedVBasicFromLocations(ParserResults location, string modelTypeString, RazorParseData parseData, IParseRequest request)
-        {
-            StringBuilder generatedContents = new StringBuilder(
-            "Imports System\r" +
-            "Imports System.Linq\r" +
-            "Imports Alrora.Core\r" +
-            "Imports Alrora.Device\r" +
-            "Imports Alrora.Share\r" +
-            "Imports Alrora.Core.HL7\r");
-
-            foreach (var span in location.Document.Flatten().Where(c => c.Parent.Type == BlockType.Directive))
-            {
-                if (span.Content == "@")
-                {
-                    continue;
-                }
-
-                int currentLocation = generatedContents.Length;
-                // A line break is added after each directive span because VB statements end at
-                // line ends. It is not counted in the mapped length.
-                generatedContents.Append(span.Content + "\r");
-                
-                parseData.TextRangeMappings.Add(Tuple.Create(
-                    new TextRange(span.Start.AbsoluteIndex, span.Start.AbsoluteIndex + span.Length),
-                    new TextRange(currentLocation, currentLocation + span.Length), new List<int>()));
-            }
-
-            generatedContents.Append("Public Class _RazorContext\r\r");
-            generatedContents.AppendFormat("Public ReadOnly Property Model As {0}\rGet\r Return Nothing\r End Get\rEnd Property\r", modelTypeString);
-            generatedContents.AppendFormat("Public ReadOnly Property @Model As {0}\rGet\r Return Nothing\r End Get\rEnd Property\r", modelTypeString);
-            generatedContents.Append("Public Sub Write(obj As Object)\rEnd Sub\r\r");
-            generatedContents.Append("Public Sub Raw(obj As Object)\rEnd Sub\r\r");
-            var nodeAsList = location.Document.Flatten().ToList();
-            for (int i = 0; i < nodeAsList.Count; i++)
-            {
-
-                var node = nodeAsList[i];
-                // Unlike the C# path, a "model" span is not excluded here.
-                if (node.Parent.Type != BlockType.Directive && node.Kind == SpanKind.Code)
-                {
-                    generatedContents.AppendFormat("Public Sub Method_{0}()\r", i);
-
-                    int currentLocation = generatedContents.Length;
-                    string trimmedContents = node.Content.Trim();
-                    int nodeLength = 0;
-                    
-                    if (trimmedContents.Any(c => !char.IsWhiteSpace(c) && c != ':'))
-                    {
-                      
-                        // "If", "While", "For" and "@Code" open a block; "End" and "Next" close
-                        // one. "End If" therefore counts one opener and one closer, which leaves
-                        // the balance unchanged.
-                        int trimmedStart = node.Start.AbsoluteIndex + (node.Content.Length - node.Content.TrimStart().Length);
-                        int startIfCount = (this.GetNumberOfLocations(trimmedContents, "If", trimmedStart, request.Snapshot.Text)
-                            + this.GetNumberOfLocations(trimmedContents, "While", trimmedStart, request.Snapshot.Text)
-                            + this.GetNumberOfLocations(trimmedContents, "For", trimmedStart, request.Snapshot.Text)
-                            + this.GetNumberOfLocations(trimmedContents, "@Code", trimmedStart, request.Snapshot.Text));
-                        int endIfCount = this.GetNumberOfLocations(trimmedContents, "End", trimmedStart, request.Snapshot.Text)
-                            + this.GetNumberOfLocations(trimmedContents, "Next", trimmedStart, request.Snapshot.Text);
-
-                        generatedContents.Append(node.Content);
-                        nodeLength += node.Content.Length;
-
-                        if (startIfCount != endIfCount)
-                        {// Keep reading next nodes until If Statements close
-                            i++;
-                            if (i >= nodeAsList.Count)
-                                return null;
-
-                            var subNode = nodeAsList[i];
-                            while (startIfCount != endIfCount && subNode != null)
-                            {
-                                if (subNode.Kind != SpanKind.Transition && subNode.Kind != SpanKind.Comment && subNode.Kind != SpanKind.Markup && subNode.Content != ":")
-                                {
-                                    generatedContents.Append(subNode.Content);
-                                    int currentEndCount = (this.GetNumberOfLocations(subNode.Content, "End", subNode.Start.AbsoluteIndex, request.Snapshot.Text)
-                                        + this.GetNumberOfLocations(subNode.Content, "Next", subNode.Start.AbsoluteIndex, request.Snapshot.Text));
-                                    // Opening keywords in a sub-span are only counted when it
-                                    // holds no closing keyword, so a line such as "End If" is
-                                    // counted once, as a closer.
-                                    if (currentEndCount == 0)
-                                    {
-                                        startIfCount += (this.GetNumberOfLocations(subNode.Content, "If", subNode.Start.AbsoluteIndex, request.Snapshot.Text)
-                                    + this.GetNumberOfLocations(subNode.Content, "While", subNode.Start.AbsoluteIndex, request.Snapshot.Text)
-                                    + this.GetNumberOfLocations(subNode.Content, "For", subNode.Start.AbsoluteIndex, request.Snapshot.Text)
-                                    + this.GetNumberOfLocations(subNode.Content, "@Code", subNode.Start.AbsoluteIndex, request.Snapshot.Text));
-                                    }
-                                    else
-                                        endIfCount += currentEndCount;
-                                }
-                                else
-                                {
-                                    generatedContents.Append("".PadLeft(subNode.Length > 0 ? subNode.Length - 1 : subNode.Length, ' ')+ '\r');
-                                }
-
-                                nodeLength += subNode.Length;
-
-                                if (startIfCount != endIfCount)
-                                {
-                                    i++;
-                                    if (i >= nodeAsList.Count)
-                                        return null;
-
-                                    subNode = nodeAsList[i];
-                                }
-                            }
-                        }
-                    }
-                    generatedContents.Append("\rEnd Sub\r");
-                    parseData.TextRangeMappings.Add(Tuple.Create(
-                        new TextRange(node.Start.AbsoluteIndex, node.Start.AbsoluteIndex + nodeLength),
-                        new TextRange(currentLocation, currentLocation + nodeLength), new List<int>()));
-                }
-            }
-            generatedContents.Append("End Class\r");
-            return generatedContents.ToString();
-        }
-
-        /// <summary>
-        /// Counts case-insensitive occurrences of value in text and accepts only whole words.
-        /// startIndex is the offset of text within fullText, and the characters on either side are
-        /// read from fullText.
-        /// </summary>
-        private int GetNumberOfLocations(string text, string value, int startIndex, string fullText)
-        {
-            if (string.IsNullOrEmpty(value))
-                throw new ArgumentException("the string to find may not be empty", "value");
-
-            int occurrenceCount = 0;
-            int index = 0;
-            while ((index = text.IndexOf(value, index, StringComparison.InvariantCultureIgnoreCase)) != -1)
-            {
-                // A match at the very start of the document, or one that reaches the end of it, is
-                // counted with no boundary check.
-                if (startIndex+index + value.Length < fullText.Length && startIndex>0)
-                {
-                    char before = char.Parse(fullText.Substring(startIndex + index - 1, 1));
-                    char after = char.Parse(fullText.Substring(startIndex + index + value.Length, 1));
-                    // A match counts only when whitespace or '@' is before it and whitespace is
-                    // after it. So "Endif" and "For(" are not counted.
-                    if (char.IsWhiteSpace(before) || before == '@')
-                    {
-                        if (char.IsWhiteSpace(after))
-                            occurrenceCount++;
-                    }
+                  openCurlyBraces += newSpan.Content.Count(c => c == '{');
+                  closeCurlyBraces += newSpan.Content.Count(c => c == '}');
                 }
                 else
+                  result.Append("".PadLeft(newSpan.Length, ' '));
+
+                totalLength += newSpan.Length;
+                
+                if (openCurlyBraces != closeCurlyBraces)
                 {
-                    occurrenceCount++;
+                  ++i;
+                  // Running off the end leaves the method with unbalanced braces.
+                  if (i >= flatDocument.Count)
+                    break;
+                  newSpan = flatDocument[i];
                 }
 
-                // The search moves on by the length of the keyword, so overlapping matches are
-                // never counted twice.
-                index += value.Length;
+              }
             }
 
 
-            return occurrenceCount;
-        }
+            if (span2.Parent.Type == BlockType.Statement)
+            {
+              result.Append(";");
+              totalLength += 1;
+            }
+          }
+
+        result.Append("\r}\r");
+
+        // totalLength counts template characters, including the blanked ones, so both ranges cover
+        // the same length.
+        parseData.TextRangeMappings.Add(Tuple.Create(
+            new TextRange(span2.Start.AbsoluteIndex, span2.Start.AbsoluteIndex + totalLength),
+            new TextRange(lineStart, lineStart + totalLength), offsetList));
+      }
+
+      result.Append("}\r");
+
+      var res = result.ToString();
+      
+      return res;
     }
+
+    /// <summary>
+    /// Parses the specified VB.NET markup.
+    /// </summary>
+    /// <param name="razorTree">The razorTree.</param>
+    /// <param name="modelType">Type of the model.</param>
+    /// <param name="parseData">The parse data.</param>
+    private string ParseVb(ParserResults razorTree, 
+      string modelType, RazorParseData parseData, IParseRequest request)
+    {
+      var result = new StringBuilder("Imports System\rImports System.Linq\rImports Alrora.Core\rImports Alrora.Device\rImports Alrora.Share\rImports Alrora.Core.HL7\r");
+      
+      foreach (Span span in razorTree.Document.Flatten().Where(s => s.Parent.Type == BlockType.Expression))
+      {
+        Span span1 = span;
+        if (span1.Content == "@") continue;
+
+        int lineStart = result.Length;
+
+        // Each expression goes on its own line, since VB statements end at a line break.
+        result.Append(span1.Content + "\r");
+
+        parseData.TextRangeMappings.Add(Tuple.Create(
+            new TextRange(span1.Start.AbsoluteIndex, span1.Start.AbsoluteIndex + span1.Length),
+            new TextRange(lineStart, lineStart + span1.Length), new List<int>()));
+      }
+      result.Append("Public Class _RazorContext\r\r");
+
+      result.AppendFormat("Public ReadOnly Property Model As {0}\rGet\r Return Nothing\r End Get\rEnd Property\r", modelType);
+      result.AppendFormat("Public ReadOnly Property @Model As {0}\rGet\r Return Nothing\r End Get\rEnd Property\r", modelType);
+      result.Append("Public Sub Write(obj As Object)\rEnd Sub\r\r");
+      result.Append("Public Sub Raw(obj As Object)\rEnd Sub\r\r");
+
+      var flatDocument = razorTree.Document.Flatten().ToList();
+      for (int i = 0; i < flatDocument.Count; i++)
+      {
+        Span span2 = flatDocument[i];
+        if (span2.Parent.Type == BlockType.Expression || span2.Kind != SpanKind.Code)
+          continue;
+
+        result.AppendFormat("Public Sub Method_{0}()\r", i);
+
+        int lineStart = result.Length;
+
+        string codeTrim = span2.Content.Trim();
+        int totalLength = 0;
+
+        // A span of only whitespace and colons gets an empty method body.
+        if (codeTrim.Any(c => !char.IsWhiteSpace(c) && c != ':'))
+        {
+          // VB blocks are balanced by counting opening keywords against End and Next; these words
+          // must stand alone as whole words to count.
+          int startBlock = CountOccurrences(span2.Content, "If", span2.Start.AbsoluteIndex, request.Snapshot.Text)+
+                          CountOccurrences(span2.Content, "While", span2.Start.AbsoluteIndex, request.Snapshot.Text)+
+                          CountOccurrences(span2.Content, "For", span2.Start.AbsoluteIndex, request.Snapshot.Text)+
+                          CountOccurrences(span2.Content, "@Code", span2.Start.AbsoluteIndex, request.Snapshot.Text);
+          int endBlock = CountOccurrences(span2.Content, "End", span2.Start.AbsoluteIndex, request.Snapshot.Text) +
+                        CountOccurrences(span2.Content, "Next", span2.Start.AbsoluteIndex, request.Snapshot.Text);
+          startBlock -= CountOccurrences(span2.Content, "End If", span2.Start.AbsoluteIndex, request.Snapshot.Text) +
+                        CountOccurrences(span2.Content, "End While", span2.Start.AbsoluteIndex, request.Snapshot.Text);
+        
+          result.Append(span2.Content);
+          totalLength += span2.Content.Length;
+
+          if (startBlock != endBlock)
+          {
+            i++;
+            // An unclosed block that reaches the end of the document leaves the last method with
+            // an unbalanced block.
+            var newSpan = i < flatDocument.Count ? flatDocument[i] : null;
+
+            while (startBlock != endBlock && newSpan != null)
+            {
+              if (newSpan.Kind != SpanKind.MetaCode && newSpan.Kind != SpanKind.Transition
+                  && newSpan.Kind != SpanKind.Comment && newSpan.Content != ":")
+              {
+                result.Append(newSpan.Content);
+                int newEndBlock = CountOccurrences(newSpan.Content, "End", newSpan.Start.AbsoluteIndex, request.Snapshot.Text) +
+                                 CountOccurrences(newSpan.Content, "Next", newSpan.Start.AbsoluteIndex, request.Snapshot.Text);
+                // A span with any closing keyword adds only to the close count, so a line holding
+                // both, such as an End If, does not count as an opening.
+                if (newEndBlock == 0)
+                  startBlock += CountOccurrences(newSpan.Content, "If", newSpan.Start.AbsoluteIndex, request.Snapshot.Text) +
+                                CountOccurrences(newSpan.Content, "While", newSpan.Start.AbsoluteIndex, request.Snapshot.Text) +
+                                CountOccurrences(newSpan.Content, "For", newSpan.Start.AbsoluteIndex, request.Snapshot.Text) +
+                                CountOccurrences(newSpan.Content, "@Code", newSpan.Start.AbsoluteIndex, request.Snapshot.Text);
+                else
+                  endBlock += newEndBlock;
+              }
+              else
+                result.Append("".PadLeft(newSpan.Length > 0 ? newSpan.Length - 1 : newSpan.Length, ' ')+'\r');
+
+              totalLength += newSpan.Length;
+
+              if (startBlock != endBlock)
+              {
+                ++i;
+                if (i >= flatDocument.Count)
+                  break;
+                newSpan = flatDocument[i];
+              }
+
+            }
+          }
+        }
+
+        result.Append("\rEnd Sub\r");
+
+        parseData.TextRangeMappings.Add(Tuple.Create(
+            new TextRange(span2.Start.AbsoluteIndex, span2.Start.AbsoluteIndex + totalLength),
+            new TextRange(lineStart, lineStart + totalLength), new List<int>()));
+      }
+
+      result.Append("End Class\r");
+
+      return result.ToString();
+    }
+
+
+    /// <summary>
+    /// Counts case-insensitive matches of value in str. A match counts only if the character before
+    /// it in the document is whitespace or the at sign and the one after is whitespace, except near
+    /// the document edges, where every match counts.
+    /// </summary>
+    private int CountOccurrences(string str, string value, int stringIndex, string document)
+    {
+      if (string.IsNullOrEmpty(value))
+        throw new ArgumentException("the string to find may not be empty", "value");
+      int count = 0;
+      int i = 0;
+      while ((i = str.IndexOf(value, i, StringComparison.InvariantCultureIgnoreCase)) != -1)
+      {
+        // At index zero or at the end of the document there is no neighbor to read, so the match
+        // counts without the check.
+        if (stringIndex + i + value.Length < document.Length && stringIndex > 0)
+        {
+          char c = char.Parse(document.Substring(stringIndex + i - 1, 1));
+          char c1 = char.Parse(document.Substring(stringIndex + i + value.Length, 1));
+          if ((char.IsWhiteSpace(c) || c=='@') && char.IsWhiteSpace(c1))
+            count++;
+        }
+        else
+          count++;
+
+        // Advancing past the match means overlapping matches are never counted twice.
+        i += value.Length;
+      }
+      return count;
+    }
+
+  }
 }
