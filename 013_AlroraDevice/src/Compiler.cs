@@ -32,7 +32,7 @@ namespace Alrora.Device
         private static readonly Logger Logger = LogManager.GetLogger("Compiler");
 
         protected WPFCustomCodeControlConfiguration m_Configuration;
-        private bool _ignoreCompileLock = true;
+        private bool _isNewCompileDirectory = true;
         private string _directoryForCompile;
         private bool _hasCodeChanged;
         private Tracker<CodeFile> _sourceCodeTracking;
@@ -73,7 +73,7 @@ namespace Alrora.Device
         /// <summary>
         /// The type whose assembly supplies the Entity Framework reference
         /// </summary>
-        private static readonly Type TypeToRepresentDevices;
+        private static readonly Type EntityFrameworkType;
 
         private CompilerResults _compilerResults = new CompilerResults(new TempFileCollection());
         private Assembly _compilerAssembly;
@@ -83,7 +83,7 @@ namespace Alrora.Device
         /// </summary>
         static Compiler()
         {
-            // A failure here is logged and leaves TypeToRepresentDevices null. The Entity
+            // A failure here is logged and leaves EntityFrameworkType null. The Entity
             // Framework step in PrepareCompilation would then throw, and CompileInternal reports
             // that as an unexpected failure.
             try
@@ -108,7 +108,7 @@ namespace Alrora.Device
                     }
                 }
 
-                TypeToRepresentDevices = typeof(IEntityWithKey);
+                EntityFrameworkType = typeof(IEntityWithKey);
             }
             catch (Exception ex)
             {
@@ -482,9 +482,9 @@ namespace Alrora.Device
             // On the first compile for a directory, including after CompileDirectory changes, only
             // leftover .old, .cmdline and tmp files are cleared. Later compiles clear the .xml,
             // .dll and .pdb outputs of earlier builds instead.
-            if (_ignoreCompileLock)
+            if (_isNewCompileDirectory)
             {
-                _ignoreCompileLock = false;
+                _isNewCompileDirectory = false;
 
                 if (!Directory.Exists(CompileDirectory))
                 {
@@ -502,12 +502,12 @@ namespace Alrora.Device
             }
             else
             {
-                var issuesDll = Directory
+                var buildOutputs = Directory
                     .EnumerateFiles(CompileDirectory, "*.*")
-                    .Where(IsIssueFile)
+                    .Where(IsBuildOutputFile)
                     .ToList();
 
-                issuesDll.ForEach(DeleteFile);
+                buildOutputs.ForEach(DeleteFile);
             }
 
             // The output name includes the directory key, build type and source version. A new
@@ -605,7 +605,7 @@ namespace Alrora.Device
             // References with embedded bytes that are not in the GAC are cached by the resolver
             // and referenced by their Path. Any name already in the set, including the common
             // references, wins and is skipped here.
-            foreach (AssemblyFile pluginAssembly in references.Where(FilterAssertFiles1))
+            foreach (AssemblyFile pluginAssembly in references.Where(HasBytesOutsideGac))
             {
                 if (assemblySet.ContainsKey(pluginAssembly.AssemblyNameString))
                     continue;
@@ -614,14 +614,14 @@ namespace Alrora.Device
                 assemblySet.Add(pluginAssembly.AssemblyNameString, pluginAssembly.Path);
             }
 
-            List<AssemblyFile> new2GACAssemblies = new List<AssemblyFile>();
+            List<AssemblyFile> unresolvedAssemblies = new List<AssemblyFile>();
             // References with no bytes, or ones that name a plugin class, are resolved by
             // CodeBase. An empty CodeBase defers the reference to the GAC lookup and plugin-scan
             // steps below.
-            foreach (AssemblyFile pluginAssembly in references.Where(FilterAssertFiles2))
+            foreach (AssemblyFile pluginAssembly in references.Where(IsResolvedByCodeBase))
             {
                 if (string.IsNullOrEmpty(pluginAssembly.AssemblyName.CodeBase))
-                    new2GACAssemblies.Add(pluginAssembly);
+                    unresolvedAssemblies.Add(pluginAssembly);
                 else
                 {
                     if (assemblySet.ContainsKey(pluginAssembly.AssemblyNameString))
@@ -632,28 +632,28 @@ namespace Alrora.Device
             }
 
             bool lookForMissingAsssemblies = false;
-            if (new2GACAssemblies.Any())
+            if (unresolvedAssemblies.Any())
             {
-                foreach (AssemblyFile new2GACAssembly in new2GACAssemblies.ToList())
+                foreach (AssemblyFile unresolvedAssembly in unresolvedAssemblies.ToList())
                 {
-                    string path = AssemblyResolver.Instance.GetAssemblyPath(new2GACAssembly.AssemblyName, true);
+                    string path = AssemblyResolver.Instance.GetAssemblyPath(unresolvedAssembly.AssemblyName, true);
                     if (!string.IsNullOrWhiteSpace(path))
                     {
-                        new2GACAssembly.AssemblyName.CodeBase = path;
-                        if (!assemblySet.ContainsKey(new2GACAssembly.AssemblyNameString))
+                        unresolvedAssembly.AssemblyName.CodeBase = path;
+                        if (!assemblySet.ContainsKey(unresolvedAssembly.AssemblyNameString))
                         {
-                            assemblySet.Add(new2GACAssembly.AssemblyNameString, new2GACAssembly.AssemblyName.CodeBase);
+                            assemblySet.Add(unresolvedAssembly.AssemblyNameString, unresolvedAssembly.AssemblyName.CodeBase);
                         }
                         // Removing the item while iterating is allowed only because the loop walks
-                        // a ToList() copy. What stays in new2GACAssemblies is the set the plugin
+                        // a ToList() copy. What stays in unresolvedAssemblies is the set the plugin
                         // scanner must still resolve.
-                        new2GACAssemblies.Remove(new2GACAssembly);
+                        unresolvedAssemblies.Remove(unresolvedAssembly);
                     }
                 }
 
-                if (new2GACAssemblies.Any())
+                if (unresolvedAssemblies.Any())
                 {
-                    List<AssemblyName> list = new2GACAssemblies.Select(Projection).ToList();
+                    List<AssemblyName> list = unresolvedAssemblies.Select(GetAssemblyName).ToList();
                     var assemblyPaths = PluginScanner.GetAssemblyPaths(list);
                     foreach (var assemblyName in assemblyPaths)
                     {
@@ -673,7 +673,7 @@ namespace Alrora.Device
 
                         // The resolved CodeBase is written back onto the AssemblyFile, so later
                         // compiles find it directly in the CodeBase branch above.
-                        AssemblyFile matchingFile = new2GACAssemblies.FirstOrDefault(e => e.AssemblyName.FullName == assemblyName.FullName);
+                        AssemblyFile matchingFile = unresolvedAssemblies.FirstOrDefault(e => e.AssemblyName.FullName == assemblyName.FullName);
                         if (matchingFile != null)
                         {
                             matchingFile.AssemblyName.CodeBase = assemblyName.CodeBase;
@@ -685,10 +685,10 @@ namespace Alrora.Device
             // Entity Framework is added only when no collected reference path already ends in
             // EntityFramework.dll. This keeps a reference supplied by the user from sitting beside
             // a second copy of the same library.
-            var entypeName = assemblySet.Values.All(AssemblyMatching1);
-            if (entypeName)
+            var isEntityFrameworkMissing = assemblySet.Values.All(IsNotEntityFrameworkDll);
+            if (isEntityFrameworkMissing)
             {
-                Assembly entityAssembly = TypeToRepresentDevices.Assembly;
+                Assembly entityAssembly = EntityFrameworkType.Assembly;
                 var entityTypeNameString = entityAssembly.GetName().ToString();
                 if (!assemblySet.ContainsKey(entityTypeNameString))
                 {
@@ -706,7 +706,7 @@ namespace Alrora.Device
                 // This runs after the compile, so IsWarning reflects the compiler's own result. A
                 // missing reference is reported as an error only when the build already failed,
                 // and as a warning otherwise.
-                foreach (AssemblyFile pluginAssembly in new2GACAssemblies.Where(AssemblyMatching2))
+                foreach (AssemblyFile pluginAssembly in unresolvedAssemblies.Where(HasNoCodeBase))
                 {
                     CompileResults.Errors.Add(new CompilerError(pluginAssembly.AssemblyName.Name, 0, 0, "0000", string.Format("Missing reference for {0}", pluginAssembly.AssemblyName.FullName))
                     {
@@ -897,7 +897,7 @@ Imports System.Runtime.InteropServices
                 if (_directoryForCompile != value)
                 {
                     _directoryForCompile = value;
-                    _ignoreCompileLock = true;
+                    _isNewCompileDirectory = true;
                     RaisePropertyChanged("CompileDirectory");
                 }
             }
@@ -1174,7 +1174,7 @@ Imports System.Runtime.InteropServices
                 s.EndsWith("tmp")
                 ;
         }
-        private static bool IsIssueFile(string s)
+        private static bool IsBuildOutputFile(string s)
         {
             return
                 s.EndsWith(".xml", StringComparison.InvariantCultureIgnoreCase) ||
@@ -1182,23 +1182,23 @@ Imports System.Runtime.InteropServices
                 s.EndsWith(".pdb", StringComparison.InvariantCultureIgnoreCase)
                 ;
         }
-        private static bool FilterAssertFiles1(AssemblyFile e)
+        private static bool HasBytesOutsideGac(AssemblyFile e)
         {
             return !e.IsGac && e.CompressedFileBytes != null;
         }
-        private static bool FilterAssertFiles2(AssemblyFile e)
+        private static bool IsResolvedByCodeBase(AssemblyFile e)
         {
             return e.CompressedFileBytes == null || !string.IsNullOrWhiteSpace(e.PluginClassName);
         }
-        private static AssemblyName Projection(AssemblyFile e)
+        private static AssemblyName GetAssemblyName(AssemblyFile e)
         {
             return e.AssemblyName;
         }
-        private static bool AssemblyMatching1(string assemblyPath)
+        private static bool IsNotEntityFrameworkDll(string assemblyPath)
         {
             return !string.Equals(Path.GetFileName(assemblyPath), "EntityFramework.dll", StringComparison.OrdinalIgnoreCase);
         }
-        private static bool AssemblyMatching2(AssemblyFile e)
+        private static bool HasNoCodeBase(AssemblyFile e)
         {
             return string.IsNullOrEmpty(e.AssemblyName.CodeBase);
         }
