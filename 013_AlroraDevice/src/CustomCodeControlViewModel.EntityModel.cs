@@ -209,20 +209,20 @@ namespace Alrora.Device
 				  // FullPath otherwise, so old csdl, ssdl and msl entries are found either way.
 				  // Removing them first keeps a single resource per name before the new ones are
 				  // added.
-				  var oldAsset1 = Config.Resources.FirstOrDefault(x => string.CompareOrdinal(x.Include ? x.AssemblyNameString : x.Path, efName + "Context.csdl") == 0);
-	        if(oldAsset1 != null)
+				  var oldCsdl = Config.Resources.FirstOrDefault(x => string.CompareOrdinal(x.Include ? x.AssemblyNameString : x.Path, efName + "Context.csdl") == 0);
+	        if(oldCsdl != null)
 	        {
-	          Config.Resources.Remove(oldAsset1);
+	          Config.Resources.Remove(oldCsdl);
 	        }
-				  var oldAsset2 = Config.Resources.FirstOrDefault(x => string.CompareOrdinal(x.Include ? x.AssemblyNameString : x.Path, efName + "Context.ssdl") == 0);
-	        if(oldAsset2 != null)
+				  var oldSsdl = Config.Resources.FirstOrDefault(x => string.CompareOrdinal(x.Include ? x.AssemblyNameString : x.Path, efName + "Context.ssdl") == 0);
+	        if(oldSsdl != null)
 	        {
-	          Config.Resources.Remove(oldAsset2);
+	          Config.Resources.Remove(oldSsdl);
 	        }
-				  var oldAsset3 = Config.Resources.FirstOrDefault(x => string.CompareOrdinal(x.Include ? x.AssemblyNameString : x.Path, efName + "Context.msl") == 0);
-	        if(oldAsset3 != null)
+				  var oldMsl = Config.Resources.FirstOrDefault(x => string.CompareOrdinal(x.Include ? x.AssemblyNameString : x.Path, efName + "Context.msl") == 0);
+	        if(oldMsl != null)
 	        {
-	          Config.Resources.Remove(oldAsset3);
+	          Config.Resources.Remove(oldMsl);
 	        }
 	        Config.Resources.Add(new AssemblyFile(efName + "Context.csdl", Encoding.UTF8.GetBytes(csdl.ToString())));
 	        Config.Resources.Add(new AssemblyFile(efName + "Context.ssdl", Encoding.UTF8.GetBytes(ssdl.ToString())));
@@ -230,25 +230,25 @@ namespace Alrora.Device
 
 	        string code = EdmGenerator.EdmGenerator.CodeGen(edmx, Config.Language == Language.CSharp);
 
-	        string successfulReplacedString = efName + "Context_";
-	        int modelNameIndex = code.IndexOf(successfulReplacedString, StringComparison.Ordinal);
+	        string contextClassPrefix = efName + "Context_";
+	        int modelNameIndex = code.IndexOf(contextClassPrefix, StringComparison.Ordinal);
 	        if(modelNameIndex >= 0)
 	        {
 	          // The generated context class carries a 32-character suffix after "<name>Context_".
 	          // It is cut out here and stripped so the class matches the "<name>Context" type the
 	          // factory constructs. Substring throws if fewer than 32 characters follow the
 	          // marker; the outer catch reports it.
-	          string modelGuid = code.Substring(modelNameIndex + successfulReplacedString.Length, 32);
+	          string modelGuid = code.Substring(modelNameIndex + contextClassPrefix.Length, 32);
 	          if(Config.Language == Language.CSharp)
 	          {
 	            // The constructor name is rewritten only for C#. A Visual Basic constructor is
 	            // named New, so only the class declaration needs renaming there.
-	            code = code.Replace("public partial class " + successfulReplacedString + modelGuid, "public partial class " + efName + "Context");
-	            code = code.Replace("public " + successfulReplacedString + modelGuid + "(", "public " + efName + "Context(");
+	            code = code.Replace("public partial class " + contextClassPrefix + modelGuid, "public partial class " + efName + "Context");
+	            code = code.Replace("public " + contextClassPrefix + modelGuid + "(", "public " + efName + "Context(");
 	          }
 	          else
 	          {
-	            code = code.Replace("Public Partial Class " + successfulReplacedString + modelGuid, "Public Partial Class " + efName + "Context");
+	            code = code.Replace("Public Partial Class " + contextClassPrefix + modelGuid, "Public Partial Class " + efName + "Context");
 	          }
 	        }
 
@@ -321,11 +321,11 @@ namespace Alrora.Device
 
 	        const int delay = 1000;
 
-				  var usingCode = Config.Language == Language.CSharp
+				  var modelUsingCode = Config.Language == Language.CSharp
 	          ? string.Format("using {0}Model;", efName)
 	          : string.Format( "Imports {0}Model", efName);
 
-	        string usingCode2 = (Config.Language == Language.CSharp
+	        string objectsUsingCode = (Config.Language == Language.CSharp
 	          ? "using System.Data.Entity.Core.Objects;"
 	          : "Imports System.Data.Entity.Core.Objects");
 
@@ -335,20 +335,20 @@ namespace Alrora.Device
 	        // if that line cannot be found.
 	        foreach(var doc in CodeFileDocuments.Where(x => StringComparer.OrdinalIgnoreCase.Compare(Path.GetFileNameWithoutExtension(x.CodeFile.CodeFileName), efName + "Repository") == 0))
 	        {
-	          if(doc.Document.Text.IndexOf(usingCode, StringComparison.Ordinal) < 0)
+	          if(doc.Document.Text.IndexOf(modelUsingCode, StringComparison.Ordinal) < 0)
 	          {
 	            int position = doc.Document.Text.IndexOf(Config.Language == Language.CSharp ? "using System;" : "Imports System", StringComparison.Ordinal);
 	            if(position >= 0)
 	            {
-	              doc.Document.Text = doc.Document.Text.Insert(position, usingCode + "\r\n");
+	              doc.Document.Text = doc.Document.Text.Insert(position, modelUsingCode + "\r\n");
 	            }
 	          }
-	          if(doc.Document.Text.IndexOf(usingCode2, StringComparison.Ordinal) < 0)
+	          if(doc.Document.Text.IndexOf(objectsUsingCode, StringComparison.Ordinal) < 0)
 	          {
 	            int position = doc.Document.Text.IndexOf(Config.Language == Language.CSharp ? "using System;" : "Imports System", StringComparison.Ordinal);
 	            if(position >= 0)
 	            {
-	              doc.Document.Text = doc.Document.Text.Insert(position, usingCode2 + "\r\n");
+	              doc.Document.Text = doc.Document.Text.Insert(position, objectsUsingCode + "\r\n");
 	            }
 	          }
 	        }

@@ -217,8 +217,8 @@ namespace Alrora.Device
 
         #region Debugging and templates (members the partial files use)
 
-        private RelayCommand ajp;
-        private bool ajq;
+        private RelayCommand _hideDebugBarCommand;
+        private bool _isDebugBarVisible;
         private bool _isDebuggerAttaching;
         private SafeObservable<SnippetMenuItem> _codeSnippets;
 

@@ -30,9 +30,7 @@ namespace Alrora.Device
         /// </summary>
         private void InitializeSnippetsMenu(CodeSnippetProvider snippetProvider)
         {
-            ISyntaxLanguage snippetLanguage = EditorLanguage;
-
-            ((IServiceLocator)snippetLanguage).UnregisterService<CodeSnippetProvider>();
+            ((IServiceLocator)EditorLanguage).UnregisterService<CodeSnippetProvider>();
             ((IServiceLocator)EditorLanguage).RegisterService(snippetProvider);
 
             // With no root folder the provider stays registered, but no menu entries are added.
@@ -73,9 +71,7 @@ namespace Alrora.Device
                                                            false,
                                                            MessageDialogStyle.OkCancel,
                                                            true);
-                // GetValueOrDefault already treats null as false, so this only passes when the
-                // user chose OK.
-                if ((restart.GetValueOrDefault()) && restart != null)
+                if (restart == true)
                 {
                     // The process is restarted elevated for the same device, which happens by
                     // closing the main window. Debugging does not continue in this instance.
@@ -86,9 +82,9 @@ namespace Alrora.Device
                 return;
             }
 
-            var appWin = (attachWindow = new AttachDebuggerInfo(this));
-            appWin.Owner = OwnerWindow;
-            if (appWin.ShowDialog() != true) return;
+            attachWindow = new AttachDebuggerInfo(this);
+            attachWindow.Owner = OwnerWindow;
+            if (attachWindow.ShowDialog() != true) return;
             RemoteDebuggingPort = attachWindow.RemoteDebuggerPort;
             IsTargetingClient = attachWindow.AttachToClient;
 
@@ -113,10 +109,10 @@ namespace Alrora.Device
                     // builds. The folder is named by the device key in "N" format, which is 32 hex
                     // digits with no hyphens, so newly compiled device assemblies can be matched
                     // by that prefix.
-                    string filtered = Path.Combine(AssemblyResolver.RootDirectory, Path.Combine("Temp", (IsTargetingClient ? "Alrora.Client" : "Alrora")), DeviceUiParams.DeviceKey.ToString("N"));
+                    string watchedDirectory = Path.Combine(AssemblyResolver.RootDirectory, Path.Combine("Temp", (IsTargetingClient ? "Alrora.Client" : "Alrora")), DeviceUiParams.DeviceKey.ToString("N"));
                     // The watcher is referenced only by its event subscription, and it is never
                     // disabled or disposed here.
-                    var monitoringWatcher = new FileSystemWatcher(filtered, DeviceUiParams.DeviceKey.ToString("N") + "*.dll") { EnableRaisingEvents = true };
+                    var monitoringWatcher = new FileSystemWatcher(watchedDirectory, DeviceUiParams.DeviceKey.ToString("N") + "*.dll") { EnableRaisingEvents = true };
                     monitoringWatcher.Created += DcWatcherOnCreated;
                 }
             }
@@ -179,7 +175,6 @@ namespace Alrora.Device
                                                 IsDebuggerAttaching = false;
                                             }
                                         });
-            return;
         }
 
 

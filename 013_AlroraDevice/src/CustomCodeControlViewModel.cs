@@ -40,17 +40,17 @@ namespace Alrora.Device
             // A file Uri of the project path is the base for MakeRelativeUri, which yields
             // forward-slash relative paths that are then turned into backslashes for the project
             // file.
-            var bp = new Uri(projectPath);
+            var projectUri = new Uri(projectPath);
 
             // Alrora assemblies get a HintPath relative to the project file so the project
             // resolves them from where the resolver finds them rather than from the GAC; device
             // assemblies are never listed.
             foreach (var x in Config.References.Where(x => AssemblyResolver.IsAlroraAssembly(x) && !(x.IsDevice)))
             {
-                var aap = new Uri(AssemblyResolver.Instance.GetAssemblyPath(x.AssemblyName, true));
+                var assemblyUri = new Uri(AssemblyResolver.Instance.GetAssemblyPath(x.AssemblyName, true));
                 references.AppendFormat(
                     "<Reference Include=\"{0}\">\r\n<HintPath>{1}</HintPath>\r\n</Reference>\r\n",
-                    x.AssemblyName.Name, bp.MakeRelativeUri(aap).ToString().Replace("/", @"\"));
+                    x.AssemblyName.Name, projectUri.MakeRelativeUri(assemblyUri).ToString().Replace("/", @"\"));
             }
 
             // Framework assemblies the generated code always needs are referenced by simple name
@@ -70,19 +70,19 @@ namespace Alrora.Device
 
             // These assemblies are always referenced with a relative HintPath, in the same way as
             // the Alrora references in Config.
-            var aup = new List<Assembly>
+            var hintPathAssemblies = new List<Assembly>
             {
                 typeof (Alrora.Core.HL7.HL7Message).Assembly,
                 typeof (Alrora.Share.Logger.Logger).Assembly,
                 typeof (System.Data.Entity.Core.Objects.DataClasses.IEntityWithKey).Assembly
             };
 
-            foreach (var x in aup)
+            foreach (var x in hintPathAssemblies)
             {
-                var y = new Uri(AssemblyResolver.Instance.GetAssemblyPath(x.GetName(), true));
+                var assemblyUri = new Uri(AssemblyResolver.Instance.GetAssemblyPath(x.GetName(), true));
                 references.AppendFormat(
                     "<Reference Include=\"{0}\">\r\n<HintPath>{1}</HintPath>\r\n</Reference>\r\n",
-                    x.GetName().Name, bp.MakeRelativeUri(y).ToString().Replace("/", @"\"));
+                    x.GetName().Name, projectUri.MakeRelativeUri(assemblyUri).ToString().Replace("/", @"\"));
             }
 
             var codeFilesTargets = new StringBuilder();
@@ -110,9 +110,9 @@ namespace Alrora.Device
         {
             get
             {
-                return ajp
+                return _hideDebugBarCommand
                     ??
-                    (ajp = new RelayCommand((o) => { IsDebugBarVisible = false; }, x => true));
+                    (_hideDebugBarCommand = new RelayCommand((o) => { IsDebugBarVisible = false; }, x => true));
             }
         }
 
@@ -120,13 +120,13 @@ namespace Alrora.Device
 
         public bool IsDebugBarVisible
         {
-            get { return ajq; }
+            get { return _isDebugBarVisible; }
             set
             {
-                if (ajq == value)
+                if (_isDebugBarVisible == value)
                     return;
 
-                ajq = value;
+                _isDebugBarVisible = value;
                 RaisePropertyChanged("IsDebugBarVisible");
             }
         }
@@ -188,10 +188,9 @@ namespace Alrora.Device
 
             foreach (var cf in CodeFileDocuments)
             {
-                var content = cf;
-                var snapshot = content.Document.CurrentSnapshot;
+                var snapshot = cf.Document.CurrentSnapshot;
 
-                foreach (var tagInstance in content.Document.IndicatorManager.Breakpoints.GetInstances())
+                foreach (var tagInstance in cf.Document.IndicatorManager.Breakpoints.GetInstances())
                 {
                     // Tag ranges are versioned, so they are translated to the current snapshot to
                     // report positions that match the text as it stands.
@@ -202,7 +201,7 @@ namespace Alrora.Device
                         {
                             Line = versionRange.StartPosition.DisplayLine,
                             Col = versionRange.StartPosition.DisplayCharacter,
-                            Filename = content.CodeFile.CodeFileName + extension
+                            Filename = cf.CodeFile.CodeFileName + extension
                         });
                 }
             }
