@@ -466,7 +466,7 @@ namespace Alrora.Device
             if (IsMessageChangingFromBinding)
                 return;
 
-            var text = InViewer is TextViewer;
+            var isTextViewer = InViewer is TextViewer;
             var val = InViewer.Message;
 
             var canChangeType = CanInViewerTypeChange;
@@ -475,7 +475,7 @@ namespace Alrora.Device
                 // A text viewer is replaced by an HL7 viewer when the typed content is recognised
                 // as HL7. The assignment goes back through the InViewer setter, which rewires the
                 // handler and the synchronization.
-                if (text && MessageViewerFactory.GetMessageViewerType(val) == typeof(Hl7Viewer))
+                if (isTextViewer && MessageViewerFactory.GetMessageViewerType(val) == typeof(Hl7Viewer))
                 {
                     var viewer = new Hl7Viewer
                     {

@@ -212,7 +212,7 @@ namespace Alrora.Device {
     public class MessageFilterFunction : NotifyBase, ITransformFunction {
 
         Transform transform;
-        object popupEdiotr; // object so the class loads without WPF
+        object popupEditor; // object so the class loads without WPF
         string source;
         Exception validationError;
         MessageFilterConfiguration filterConfig;
@@ -267,7 +267,7 @@ namespace Alrora.Device {
             get { 
                 // The popup comes from a fresh editor's resources and is cached, so later reads
                 // return the same element even though Editor builds a new editor on every call.
-                return popupEdiotr ?? (popupEdiotr = ((System.Windows.FrameworkElement)Editor).Resources["PopupEditor"] as System.Windows.FrameworkElement);
+                return popupEditor ?? (popupEditor = ((System.Windows.FrameworkElement)Editor).Resources["PopupEditor"] as System.Windows.FrameworkElement);
             }
         }
 
