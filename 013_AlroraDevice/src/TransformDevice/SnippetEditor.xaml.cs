@@ -212,8 +212,7 @@ namespace Alrora.Device.TransformDevice
         private void Document_TextChanged()
         {
             //Compile Errors - Wrap code into codeFiles for Compiler
-            bool compileError = snippetEditor.Document.Properties.ContainsKey("CompileErrors");
-            if (!compileError) snippetEditor.Document.Properties.Add("CompileErrors", null); //Initialize
+            if (!snippetEditor.Document.Properties.ContainsKey("CompileErrors")) snippetEditor.Document.Properties.Add("CompileErrors", null); //Initialize
 
             var compileErrors = new CompilerErrorCollection();
             foreach (var item in transformVm.CustomCodeControlViewModel.Compiler.CompileErrors)
@@ -249,8 +248,7 @@ namespace Alrora.Device.TransformDevice
             var info = GetCodeInfo();
             if (info != null)
             {
-                bool props = snippetEditor.Document.Properties.ContainsKey("CodeInfo");
-                if (!props)
+                if (!snippetEditor.Document.Properties.ContainsKey("CodeInfo"))
                     snippetEditor.Document.Properties.Add("CodeInfo", info);
                 else
                     snippetEditor.Document.Properties["CodeInfo"] = info;
@@ -389,8 +387,7 @@ namespace Alrora.Device.TransformDevice
 
         public void SetLang(bool isCondition)
         {
-            var properties = snippetEditor.Document.Properties.ContainsKey("IsCondition");
-            if (!properties)
+            if (!snippetEditor.Document.Properties.ContainsKey("IsCondition"))
                 snippetEditor.Document.Properties.Add("IsCondition", isCondition);
             else
                 snippetEditor.Document.Properties["IsCondition"] = isCondition;
