@@ -171,7 +171,7 @@ namespace Alrora.Device
             if(ParameterInfo == null) return;
             var shouldRaiseUpdate = false;
             // Iterates a copy because items are removed from Parameters inside the loop.
-            foreach (var existingParam in Enumerable.ToList<ParameterWrapper>(Parameters))
+            foreach (var existingParam in Parameters.ToList())
             {
                 var item = existingParam;
                 // Parameters are matched by name only, so a rename counts as one removal plus one

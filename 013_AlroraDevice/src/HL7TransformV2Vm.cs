@@ -533,7 +533,7 @@ namespace Alrora.Device
 				}
 
 				// The transform number in the prompt is 1-based, matching the other messages.
-				var result = MessageDialog.ShowFormat("Remove Transform", false, MessageDialogStyle.YesNo, "Remove transform {0} ({1})?", SelectedTransform.Index + 1, (object)SelectedTransform.TargetPath);
+				var result = MessageDialog.ShowFormat("Remove Transform", false, MessageDialogStyle.YesNo, "Remove transform {0} ({1})?", SelectedTransform.Index + 1, SelectedTransform.TargetPath);
 				if (result is false or null)
 				{
 					return;
