@@ -279,8 +279,7 @@ namespace Alrora.Device.MessageReader
                 }
                 else
                 {
-                    // Without a subscriber the matched files are processed as found (mend: the list
-                    // was only filled for a subscriber, so an unsubscribed reader read nothing).
+                    // Without a subscriber the matched files are processed as found.
                     directoryScannedEventArguments.Files = filesToProcess;
                 }
 
