@@ -55,18 +55,18 @@ namespace Alrora.Device.Razor
         Snapshot = request.Snapshot,
       };
 
-      var richTxtDocument = m_GetRazorTree(request);
+      var razorInfo = m_GetRazorTree(request);
 
       // Without a Razor tree the result carries only the snapshot, with no generated document or
       // mappings.
-      if (richTxtDocument == null || richTxtDocument.Item1==null) return parseResult;
-      var results = richTxtDocument.Item1;
-      var factoryGetName = richTxtDocument.Item2;
+      if (razorInfo == null || razorInfo.Item1==null) return parseResult;
+      var results = razorInfo.Item1;
+      var modelType = razorInfo.Item2;
 
       // Any child language other than the C# language is treated as VB.
       string generatedCode = m_ChildLanguage is ActiproSoftware.Text.Languages.CSharp.Implementation.CSharpSyntaxLanguage
-          ? ParseCSharp(results, factoryGetName, parseResult)
-          : ParseVb(results, factoryGetName, parseResult, request);
+          ? ParseCSharp(results, modelType, parseResult)
+          : ParseVb(results, modelType, parseResult, request);
 
       // Positions in this generated class are tied back to the template through TextRangeMappings.
       var doc = parseResult.GeneratedDocument = new ActiproSoftware.Text.Implementation.CodeDocument()
@@ -106,20 +106,19 @@ namespace Alrora.Device.Razor
       // caret in an expression to the same text in the generated code.
       foreach (Span span in razorTree.Document.Flatten().Where(s => s.Parent.Type == BlockType.Expression))
       {
-        Span span1 = span;
         // A bare transition marker is not code and would break the child parse.
-        if (span1.Content == "@") continue;
+        if (span.Content == "@") continue;
 
         int lineStart = result.Length;
 
-        result.Append(span1.Content);
+        result.Append(span.Content);
 
         // Template and generated ranges have equal length, so an offset maps by a plain shift: a
         // span at template index 40 copied to generated index 200 maps template 45 to generated
         // 205.
         parseData.TextRangeMappings.Add(Tuple.Create(
-            new TextRange(span1.Start.AbsoluteIndex, span1.Start.AbsoluteIndex + span1.Length),
-            new TextRange(lineStart, lineStart + span1.Length), new List<int>()));
+            new TextRange(span.Start.AbsoluteIndex, span.Start.AbsoluteIndex + span.Length),
+            new TextRange(lineStart, lineStart + span.Length), new List<int>()));
       }
       result.Append("class _RazorContext {\r");
 
@@ -136,13 +135,13 @@ namespace Alrora.Device.Razor
       var flatDocument = razorTree.Document.Flatten().ToList();
       for (int i = 0; i < flatDocument.Count; i++)
       {
-        Span span2 = flatDocument[i];
+        Span span = flatDocument[i];
         // Expression spans were already emitted above; only code spans get a method.
-        if (span2.Parent.Type == BlockType.Expression || span2.Kind != SpanKind.Code)
+        if (span.Parent.Type == BlockType.Expression || span.Kind != SpanKind.Code)
           continue;
 
         // The model directive's keyword span is left out of the generated methods.
-        if (span2.Content == "model")
+        if (span.Content == "model")
           continue;
 
         // The span index gives each method a unique name.
@@ -150,7 +149,7 @@ namespace Alrora.Device.Razor
 
         int lineStart = result.Length;
 
-        string codeTrim = span2.Content.Trim();
+        string codeTrim = span.Content.Trim();
         int totalLength = 0;
 
         var offsetList = new List<int>();
@@ -160,8 +159,8 @@ namespace Alrora.Device.Razor
             int openCurlyBraces = codeTrim.Count(c => c == '{');
             int closeCurlyBraces = codeTrim.Count(c => c == '}');
 
-            result.Append(span2.Content);
-            totalLength += span2.Content.Length;
+            result.Append(span.Content);
+            totalLength += span.Content.Length;
 
             // Unbalanced braces mean the block goes on in later spans, so those spans are pulled
             // into this same method and the outer loop skips them.
@@ -207,7 +206,7 @@ namespace Alrora.Device.Razor
             }
 
 
-            if (span2.Parent.Type == BlockType.Statement)
+            if (span.Parent.Type == BlockType.Statement)
             {
               result.Append(";");
               totalLength += 1;
@@ -219,15 +218,13 @@ namespace Alrora.Device.Razor
         // totalLength counts template characters, including the blanked ones, so both ranges cover
         // the same length.
         parseData.TextRangeMappings.Add(Tuple.Create(
-            new TextRange(span2.Start.AbsoluteIndex, span2.Start.AbsoluteIndex + totalLength),
+            new TextRange(span.Start.AbsoluteIndex, span.Start.AbsoluteIndex + totalLength),
             new TextRange(lineStart, lineStart + totalLength), offsetList));
       }
 
       result.Append("}\r");
 
-      var res = result.ToString();
-      
-      return res;
+      return result.ToString();
     }
 
     /// <summary>
@@ -243,17 +240,16 @@ namespace Alrora.Device.Razor
       
       foreach (Span span in razorTree.Document.Flatten().Where(s => s.Parent.Type == BlockType.Expression))
       {
-        Span span1 = span;
-        if (span1.Content == "@") continue;
+        if (span.Content == "@") continue;
 
         int lineStart = result.Length;
 
         // Each expression goes on its own line, since VB statements end at a line break.
-        result.Append(span1.Content + "\r");
+        result.Append(span.Content + "\r");
 
         parseData.TextRangeMappings.Add(Tuple.Create(
-            new TextRange(span1.Start.AbsoluteIndex, span1.Start.AbsoluteIndex + span1.Length),
-            new TextRange(lineStart, lineStart + span1.Length), new List<int>()));
+            new TextRange(span.Start.AbsoluteIndex, span.Start.AbsoluteIndex + span.Length),
+            new TextRange(lineStart, lineStart + span.Length), new List<int>()));
       }
       result.Append("Public Class _RazorContext\r\r");
 
@@ -265,15 +261,15 @@ namespace Alrora.Device.Razor
       var flatDocument = razorTree.Document.Flatten().ToList();
       for (int i = 0; i < flatDocument.Count; i++)
       {
-        Span span2 = flatDocument[i];
-        if (span2.Parent.Type == BlockType.Expression || span2.Kind != SpanKind.Code)
+        Span span = flatDocument[i];
+        if (span.Parent.Type == BlockType.Expression || span.Kind != SpanKind.Code)
           continue;
 
         result.AppendFormat("Public Sub Method_{0}()\r", i);
 
         int lineStart = result.Length;
 
-        string codeTrim = span2.Content.Trim();
+        string codeTrim = span.Content.Trim();
         int totalLength = 0;
 
         // A span of only whitespace and colons gets an empty method body.
@@ -281,17 +277,17 @@ namespace Alrora.Device.Razor
         {
           // VB blocks are balanced by counting opening keywords against End and Next; these words
           // must stand alone as whole words to count.
-          int startBlock = CountOccurrences(span2.Content, "If", span2.Start.AbsoluteIndex, request.Snapshot.Text)+
-                          CountOccurrences(span2.Content, "While", span2.Start.AbsoluteIndex, request.Snapshot.Text)+
-                          CountOccurrences(span2.Content, "For", span2.Start.AbsoluteIndex, request.Snapshot.Text)+
-                          CountOccurrences(span2.Content, "@Code", span2.Start.AbsoluteIndex, request.Snapshot.Text);
-          int endBlock = CountOccurrences(span2.Content, "End", span2.Start.AbsoluteIndex, request.Snapshot.Text) +
-                        CountOccurrences(span2.Content, "Next", span2.Start.AbsoluteIndex, request.Snapshot.Text);
-          startBlock -= CountOccurrences(span2.Content, "End If", span2.Start.AbsoluteIndex, request.Snapshot.Text) +
-                        CountOccurrences(span2.Content, "End While", span2.Start.AbsoluteIndex, request.Snapshot.Text);
+          int startBlock = CountOccurrences(span.Content, "If", span.Start.AbsoluteIndex, request.Snapshot.Text)+
+                          CountOccurrences(span.Content, "While", span.Start.AbsoluteIndex, request.Snapshot.Text)+
+                          CountOccurrences(span.Content, "For", span.Start.AbsoluteIndex, request.Snapshot.Text)+
+                          CountOccurrences(span.Content, "@Code", span.Start.AbsoluteIndex, request.Snapshot.Text);
+          int endBlock = CountOccurrences(span.Content, "End", span.Start.AbsoluteIndex, request.Snapshot.Text) +
+                        CountOccurrences(span.Content, "Next", span.Start.AbsoluteIndex, request.Snapshot.Text);
+          startBlock -= CountOccurrences(span.Content, "End If", span.Start.AbsoluteIndex, request.Snapshot.Text) +
+                        CountOccurrences(span.Content, "End While", span.Start.AbsoluteIndex, request.Snapshot.Text);
         
-          result.Append(span2.Content);
-          totalLength += span2.Content.Length;
+          result.Append(span.Content);
+          totalLength += span.Content.Length;
 
           if (startBlock != endBlock)
           {
@@ -338,7 +334,7 @@ namespace Alrora.Device.Razor
         result.Append("\rEnd Sub\r");
 
         parseData.TextRangeMappings.Add(Tuple.Create(
-            new TextRange(span2.Start.AbsoluteIndex, span2.Start.AbsoluteIndex + totalLength),
+            new TextRange(span.Start.AbsoluteIndex, span.Start.AbsoluteIndex + totalLength),
             new TextRange(lineStart, lineStart + totalLength), new List<int>()));
       }
 
@@ -365,9 +361,9 @@ namespace Alrora.Device.Razor
         // counts without the check.
         if (stringIndex + i + value.Length < document.Length && stringIndex > 0)
         {
-          char c = char.Parse(document.Substring(stringIndex + i - 1, 1));
-          char c1 = char.Parse(document.Substring(stringIndex + i + value.Length, 1));
-          if ((char.IsWhiteSpace(c) || c=='@') && char.IsWhiteSpace(c1))
+          char before = char.Parse(document.Substring(stringIndex + i - 1, 1));
+          char after = char.Parse(document.Substring(stringIndex + i + value.Length, 1));
+          if ((char.IsWhiteSpace(before) || before=='@') && char.IsWhiteSpace(after))
             count++;
         }
         else
