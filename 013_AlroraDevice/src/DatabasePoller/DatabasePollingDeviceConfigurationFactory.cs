@@ -17,17 +17,17 @@ namespace Alrora.Device.DatabasePoller {
         /// The image is decoded once and cached. It is read from an embedded resource by its full
         /// manifest name, so renaming the namespace or the file breaks the lookup.
         /// </summary>
-        private BitmapImage _di;
+        private BitmapImage _deviceImage;
         /// <summary>Gets an small device image appropriate for listing the device.</summary>
         public override BitmapImage DeviceImage {
             get {
-                if ( _di == null ) {
-                    _di = new BitmapImage ();
-                    _di.BeginInit ();
-                    _di.StreamSource = Assembly.GetExecutingAssembly ().GetManifestResourceStream ( "Alrora.Device.DatabasePoller.DatabasePollingDeviceIcon.png" );
-                    _di.EndInit ();
+                if ( _deviceImage == null ) {
+                    _deviceImage = new BitmapImage ();
+                    _deviceImage.BeginInit ();
+                    _deviceImage.StreamSource = Assembly.GetExecutingAssembly ().GetManifestResourceStream ( "Alrora.Device.DatabasePoller.DatabasePollingDeviceIcon.png" );
+                    _deviceImage.EndInit ();
                 }
-                return _di;
+                return _deviceImage;
             }
         }
 
