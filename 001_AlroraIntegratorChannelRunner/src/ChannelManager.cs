@@ -194,7 +194,7 @@ namespace Alrora.Integrator.ChannelRunner
 		/// <summary>
 		/// Statistics offset to use for the next status push.
 		/// </summary>
-		private int _lastStatsRecvDateTimeOffset;
+		private int _statsLookback;
 		#endregion
 
 		#region Constructors
@@ -355,8 +355,8 @@ namespace Alrora.Integrator.ChannelRunner
 				// Update the Remote Agent Status...
 				PushStatusRequest request = new PushStatusRequest();
 				request.RemoteDateTimeOffset = DateTimeOffset.Now;
-				int cbRawNext;
-				_crStatsManager.GetStatistics( request, _lastStatsRecvDateTimeOffset, out cbRawNext );
+				int nextStatsLookback;
+				_crStatsManager.GetStatistics( request, _statsLookback, out nextStatsLookback );
 				request.LastStatsReceiveRateInBytesPerSecond = _lastStatsRecvRate;
 
 				// Push the status to the Remote Agent...
@@ -368,7 +368,7 @@ namespace Alrora.Integrator.ChannelRunner
 					if(msec > 0)
 						_lastStatsRecvRate = (int)(request.RemoteAgentStatisticsCompressedProtobuf.Length * 1000.0 / msec);
 				}
-				_lastStatsRecvDateTimeOffset = cbRawNext;
+				_statsLookback = nextStatsLookback;
 			}
 			catch(Exception ex)
 			{
@@ -456,11 +456,11 @@ namespace Alrora.Integrator.ChannelRunner
 						StopChannel( channelHolderKp.Value );
 
 						// Remove the channel...
-						_holder.TryRemove( channelHolderKp.Key, out ChannelHolder discard );
+						_holder.TryRemove( channelHolderKp.Key, out ChannelHolder removedHolder );
 
 						// Mark the channel as deleted...
 						channelHolderKp.Value.ChannelEntity.IsDeleted = true;
-						_channelLoader.UpdateChannelFile( discard.ChannelEntity );
+						_channelLoader.UpdateChannelFile( removedHolder.ChannelEntity );
 					}
 					else
 					{
