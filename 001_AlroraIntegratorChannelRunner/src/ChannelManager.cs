@@ -558,8 +558,7 @@ namespace Alrora.Integrator.ChannelRunner
 			response.Channel.ChannelConfiguration = null;
 
 			// Create the channel, create the holder, and store in the holder...
-			var channelHolder = new ChannelHolder( response.Channel, _channelLoader.LoadChannel( channelKey ) );
-			return channelHolder;
+			return new ChannelHolder( response.Channel, _channelLoader.LoadChannel( channelKey ) );
 		}
 
 		/// <summary>

@@ -35,7 +35,7 @@ namespace Alrora.Integrator.ChannelRunner
     {
       // GetOrAdd can run the factory more than once under contention. Only one holder is kept, but
       // the counter may skip a value.
-      var holder = _channelStats.GetOrAdd(channelKey,
+      return _channelStats.GetOrAdd(channelKey,
           channel =>
           {
             var newStat = new RemoteAgentChannelStatistic { ChannelKey = channel };
@@ -45,7 +45,6 @@ namespace Alrora.Integrator.ChannelRunner
             statHolder.Touched = Interlocked.Increment(ref _counter);
             return statHolder;
           });
-      return holder;
     }
 
     /// <summary>
@@ -177,8 +176,7 @@ namespace Alrora.Integrator.ChannelRunner
 
       // This is an atomic read of the counter. Holders changed after it get larger stamps, e.g. if
       // it reads 7, the next change is stamped 8.
-      var statCount = Interlocked.CompareExchange(ref _counter, 0, 0);
-      packCount = statCount;
+      packCount = Interlocked.CompareExchange(ref _counter, 0, 0);
 
       statistics = new List<RemoteAgentChannelStatistic>(_channelStats.Count);
       // The same statistics object is reused across calls, with both of its lists replaced each

@@ -173,7 +173,7 @@ namespace Alrora.Integrator.ChannelRunner
                 var source = new CancellationTokenSource(timeoutInMilliseconds);
                 // Any reply counts as running. Timeouts, cancellation and connection errors all
                 // land in the catch and give false.
-                var pingBson = await database.RunCommandAsync<BsonDocument>(this.ping, null, source.Token);
+                await database.RunCommandAsync<BsonDocument>(this.ping, null, source.Token);
                 return true;
             }
             catch

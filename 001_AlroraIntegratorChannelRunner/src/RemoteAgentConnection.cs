@@ -51,8 +51,7 @@ namespace Alrora.Integrator.ChannelRunner
             try
             {
                 await AutoConnect();
-                var response = await channelRunnerRegistrator.GetRemoteAgentDefinitionAsync(request);
-                return response;
+                return await channelRunnerRegistrator.GetRemoteAgentDefinitionAsync(request);
             }
             catch (ProtocolException)
             {
@@ -66,8 +65,7 @@ namespace Alrora.Integrator.ChannelRunner
             try
             {
                 await AutoConnect();
-                var response = await channelRunnerRegistrator.GetChannelFromDataCenterAsync(request);
-                return response;
+                return await channelRunnerRegistrator.GetChannelFromDataCenterAsync(request);
             }
             catch (ProtocolException)
             {
