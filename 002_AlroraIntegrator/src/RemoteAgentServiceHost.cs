@@ -21,7 +21,7 @@ namespace Alrora.Integrator
 
         private readonly List<ServiceHost> _serviceHosts = new List<ServiceHost>();
 
-        private bool _untrustedCertificateWarningShown = false;
+        private bool _isStopping = false;
         private RemoteAgentConfiguration _remoteAgentConfiguration;
 
         public RemoteAgentServiceHost(RemoteAgentConfiguration configuration)
@@ -51,7 +51,7 @@ namespace Alrora.Integrator
         {
             // Reset before the listener starts so that host Closing or Faulted events during a run
             // are logged as errors.
-            _untrustedCertificateWarningShown = false;
+            _isStopping = false;
             StartControlListener();
 
             if (Configuration.HubSecurityType == HubSecurityType.UnTrusted)
@@ -66,7 +66,7 @@ namespace Alrora.Integrator
         {
             // Set before the hosts are aborted, so the Closing events raised by shutdown are
             // logged only as warnings.
-            _untrustedCertificateWarningShown = true;
+            _isStopping = true;
             _hubConnection.CloseConnection();
 
             foreach (var serviceHost in _serviceHosts)
@@ -108,7 +108,7 @@ namespace Alrora.Integrator
             }
         }
 
-        private void StartControlListener(String name, Uri controlUri, object instance, Type serviceType, SecurityMode securityMode, MessageCredentialType messageCredentialType, bool option)
+        private void StartControlListener(String name, Uri controlUri, object instance, Type serviceType, SecurityMode securityMode, MessageCredentialType messageCredentialType, bool useCompression)
         {
             // Makes at most two attempts with a one-second pause after each failure; if both fail
             // nothing is added and the caller logs the critical error.
@@ -124,7 +124,7 @@ namespace Alrora.Integrator
                         securityMode,
                         messageCredentialType,
                         null,
-                        option,
+                        useCompression,
                         false,
                         null);
 
@@ -154,7 +154,7 @@ namespace Alrora.Integrator
         /// </summary>
         private void NotifyIndividualServerStatus(string status)
         {
-            if (_untrustedCertificateWarningShown)
+            if (_isStopping)
             {
                 Log.Warn(status);
                 return;
