@@ -75,8 +75,7 @@ namespace Alrora.Integrator
                     // The lowest bit of the flags selects the channel runner. The other flags are
                     // tested independently, so one request can restart several processes, in this
                     // order.
-                    int processType = (int)request.RestartProcessType & 1;
-                    if (processType == 1)
+                    if ((request.RestartProcessType & RestartProcessType.ChannelRunner) == RestartProcessType.ChannelRunner)
                     {
                         RestartRemoteAgentProcess("Alrora.ChannelRunner.exe", "-stop", errors);
                         Thread.Sleep(2000);
@@ -96,8 +95,7 @@ namespace Alrora.Integrator
                     {
                         RestartRemoteAgentProcess("Alrora.Integrator.exe", "-restart", errors);
                     }
-                    var response = new RestartProcessResponse { Errors = errors.ToString() };
-                    return response;
+                    return new RestartProcessResponse { Errors = errors.ToString() };
                 });
         }
 
@@ -198,8 +196,7 @@ namespace Alrora.Integrator
             // the host.
             foreach (ChannelDispatcher dispatcher in serviceHostBase.ChannelDispatchers)
             {
-                ChannelDispatcher channelDispatcher = dispatcher;
-                channelDispatcher.ErrorHandlers.Add(this);
+                dispatcher.ErrorHandlers.Add(this);
             }
         }
 
