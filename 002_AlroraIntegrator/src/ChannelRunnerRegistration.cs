@@ -69,30 +69,22 @@ namespace Alrora.Integrator
         /// </summary>
         public async Task<QueueMessageResponse> QueueMessageAsync(ExternalMessage message)
         {
-            var queueMessageResponse = await _remoteAgentServiceHost.HubConnection.QueueMessageAsync(message);
-
-            return queueMessageResponse;
+            return await _remoteAgentServiceHost.HubConnection.QueueMessageAsync(message);
         }
 
         public async Task<PushStatusResponse> PushStatusAsync(PushStatusRequest request)
         {
-            var pushStatusResponse = await _remoteAgentServiceHost.HubConnection.PushStatusAsync(request);
-
-            return pushStatusResponse;
+            return await _remoteAgentServiceHost.HubConnection.PushStatusAsync(request);
         }
 
         public async Task<GetRemoteAgentDefinitionResponse> GetRemoteAgentDefinitionAsync(GetRemoteAgentDefinitionRequest request)
         {
-            var getRemoteAgentDefinitionResponse = await _remoteAgentServiceHost.HubConnection.GetRemoteAgentDefinitionAsync(request);
-
-            return getRemoteAgentDefinitionResponse;
+            return await _remoteAgentServiceHost.HubConnection.GetRemoteAgentDefinitionAsync(request);
         }
 
         public async Task<GetChannelFromDataCenterResponse> GetChannelFromDataCenterAsync(GetChannelFromDataCenterRequest request)
         {
-            var getChannelFromDataCenterResponse = await _remoteAgentServiceHost.HubConnection.GetChannelFromDataCenterAsync(request);
-
-            return getChannelFromDataCenterResponse;
+            return await _remoteAgentServiceHost.HubConnection.GetChannelFromDataCenterAsync(request);
         }
     }
 }

@@ -113,12 +113,8 @@ namespace Alrora.Integrator
             {
                 await this.VerifyConnection();
 
-                var response =
-                    await
-                        this.m_clientRegistration.QueueMessageToDataCenterAsync(
-                            new QueueMessageRequest(message, this.m_configuration.InstallationKey));
-
-                return response;
+                return await this.m_clientRegistration.QueueMessageToDataCenterAsync(
+                    new QueueMessageRequest(message, this.m_configuration.InstallationKey));
             }
             catch (ProtocolException)
             {
@@ -135,9 +131,7 @@ namespace Alrora.Integrator
             {
                 await this.VerifyConnection();
 
-                var response = await this.m_clientRegistration.GetRemoteAgentDefinitionAsync(request);
-
-                return response;
+                return await this.m_clientRegistration.GetRemoteAgentDefinitionAsync(request);
             }
             catch (ProtocolException)
             {
@@ -154,9 +148,7 @@ namespace Alrora.Integrator
             {
                 await this.VerifyConnection();
 
-                var response = await this.m_clientRegistration.GetChannelFromDataCenterAsync(request);
-
-                return response;
+                return await this.m_clientRegistration.GetChannelFromDataCenterAsync(request);
             }
             catch (ProtocolException)
             {

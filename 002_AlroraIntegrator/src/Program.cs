@@ -120,7 +120,6 @@ namespace Alrora.Integrator
 
                     Logger.Info("RemoteAgent: {0}, Hub: {1}", remoteAgentConfiguration.InstallationKey, remoteAgentConfiguration.HubUri);
 
-                    int exitCode = 0;
                     // Run from the system as a service.
                     var rc = HostFactory.New(x =>
                     {
@@ -155,9 +154,7 @@ namespace Alrora.Integrator
                     });
 
                     // This blocks until the service stops or the Topshelf command completes.
-                    exitCode = (int)rc.Run();
-
-                    return exitCode;
+                    return (int)rc.Run();
                 }
                 catch (Exception ex)
                 {
