@@ -249,7 +249,7 @@ namespace Alrora.RemoteAgent.Entity
 
 			set
 			{
-				if ((object)value == (object)this._channelConfiguration) return;
+				if (value == this._channelConfiguration) return;
 				this._channelConfiguration = value;
 				this.OnPropertyChanged("ChannelConfiguration");
 			}

@@ -453,7 +453,7 @@ namespace Alrora.RemoteAgent.Entity
 
 			set
 			{
-				if ((object)value == (object)this._hub) return;
+				if (value == this._hub) return;
 				this._hub = value;
 				this.OnPropertyChanged("Hub");
 			}
@@ -469,7 +469,7 @@ namespace Alrora.RemoteAgent.Entity
 
 			set
 			{
-				if ((object)value == (object)this._remoteAgentStatus) return;
+				if (value == this._remoteAgentStatus) return;
 				this._remoteAgentStatus = value;
 				this.OnPropertyChanged("RemoteAgentStatus");
 			}
@@ -485,7 +485,7 @@ namespace Alrora.RemoteAgent.Entity
 
 			set
 			{
-				if ((object)value == (object)this._contacts) return;
+				if (value == this._contacts) return;
 				this._contacts = value;
 				this.OnPropertyChanged("Contacts");
 			}
@@ -501,7 +501,7 @@ namespace Alrora.RemoteAgent.Entity
 
 			set
 			{
-				if ((object)value == (object)this._channels) return;
+				if (value == this._channels) return;
 				this._channels = value;
 				this.OnPropertyChanged("Channels");
 			}

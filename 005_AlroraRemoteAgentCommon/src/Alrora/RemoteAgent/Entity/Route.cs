@@ -194,7 +194,7 @@ namespace Alrora.RemoteAgent.Entity
 
 			set
 			{
-				if ((object)value == (object)this._channel) return;
+				if (value == this._channel) return;
 				this._channel = value;
 				this.OnPropertyChanged("Channel");
 			}
