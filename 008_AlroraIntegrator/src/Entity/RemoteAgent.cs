@@ -681,10 +681,10 @@ namespace Alrora.Integrator.Entity
         {
             get
             {
-                // The suffix goes after the site name even though the variable is named prefix. A
-                // null SiteName gives just the suffix, or an empty string when not deleted.
-                var prefix = IsDeleted ? " (Deleted)" : "";
-                return SiteName + prefix;
+                // The suffix goes after the site name. A null SiteName gives just the suffix, or an
+                // empty string when not deleted.
+                var suffix = IsDeleted ? " (Deleted)" : "";
+                return SiteName + suffix;
             }
         }
 
