@@ -432,7 +432,7 @@ public class Channel : INotifyPropertyChanged{
         // not copied from the source. ActualState and RequestedState turn parsed enum values back
         // into codes. The raw code assignments placed after them in the initializer win, so an
         // unparsable code survives the copy unchanged.
-        var c = new Channel()
+        return new Channel()
         {
             ChannelKey = this.ChannelKey,
             RemoteAgentKey = this.RemoteAgentKey,
@@ -449,7 +449,6 @@ public class Channel : INotifyPropertyChanged{
             RequestedStateTypeCode = this.RequestedStateTypeCode,
             Rowversion = this.Rowversion
         };
-        return c;
     }
 
     public ChannelState RequestedState
