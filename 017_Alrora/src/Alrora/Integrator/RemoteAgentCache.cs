@@ -120,8 +120,7 @@ namespace Alrora.Integrator
         {
             lock (m_SyncRoot)
             {
-                var localVersion = Interlocked.CompareExchange(ref m_OperationalStatsVersion, 0L, 0L);
-                version = localVersion;
+                version = Interlocked.CompareExchange(ref m_OperationalStatsVersion, 0L, 0L);
                 return m_OperationalStatsCache
                     .Values
                     .Where(s => s.Version >= requestedVersion)

@@ -440,11 +440,11 @@ namespace Alrora.Integrator
         #region IErrorHandler Implementation
         public void ProvideFault(Exception error, MessageVersion version, ref Message fault)
         {
-            var originalException = error.GetExceptionChain();
-            var faultException = new FaultException(originalException);
+            var exceptionChain = error.GetExceptionChain();
+            var faultException = new FaultException(exceptionChain);
             var messageFault = faultException.CreateMessageFault();
             fault = Message.CreateMessage(version, messageFault, faultException.Action);
-            Logger.DebugFormat("RemoteAgentRegistration exception. '{0}'", originalException);
+            Logger.DebugFormat("RemoteAgentRegistration exception. '{0}'", exceptionChain);
         }
 
         public bool HandleError(Exception error)
@@ -518,7 +518,7 @@ namespace Alrora.Integrator
         }
         private AdvancedServiceContext GetContext()
         {
-            var context = new AdvancedServiceContext
+            return new AdvancedServiceContext
             {
                 Configuration =
                 {
@@ -526,7 +526,6 @@ namespace Alrora.Integrator
                     ProxyCreationEnabled = false
                 }
             };
-            return context;
         }
         #endregion
     }
