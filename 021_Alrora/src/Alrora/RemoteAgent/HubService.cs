@@ -441,7 +441,7 @@ namespace Alrora.RemoteAgent
         if (await context.SoftwareVersions.AnyAsync(s => s.Version == request.SoftwareVersion.Version))
           throw new Exception("Version already exists");
 
-        var version = context.SoftwareVersions.Add(new SoftwareVersion
+        context.SoftwareVersions.Add(new SoftwareVersion
         {
           Version = request.SoftwareVersion.Version,
           SoftwareBytes = request.SoftwareVersion.SoftwareBytes,

@@ -32,14 +32,12 @@ namespace Alrora.RemoteAgent
 
         public async Task<Route> FindRemoteAgentToDataCenterRouteAsync(Guid sourceChannelKey)
         {
-            var returnVal = await FindRoutesAsync(m_RemoteAgentToDataCenterRoutes, sourceChannelKey);
-            return returnVal;
+            return await FindRoutesAsync(m_RemoteAgentToDataCenterRoutes, sourceChannelKey);
         }
 
         public async Task<Route> FindDataCenterToRemoteAgentRouteAsync(Guid sourceChannelKey)
         {
-            var returnVal = await FindRoutesAsync(m_DataCenterToRemoteAgentRoutes, sourceChannelKey);
-            return returnVal; 
+            return await FindRoutesAsync(m_DataCenterToRemoteAgentRoutes, sourceChannelKey);
         }
 
         private async Task<Route> FindRoutesAsync(ConcurrentDictionary<Guid, Route> dictionary, Guid sourceChannelKey) {
