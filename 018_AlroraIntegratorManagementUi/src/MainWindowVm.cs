@@ -173,8 +173,7 @@ namespace Alrora.Integrator.ManagementUi
 
 			// The status refresh runs after loading ends whether it succeeded, failed or returned
 			// early, which starts the polling loop.
-			var r = LoadAsync();
-			r.ContinueWith(r2 => RefreshStatus(null));
+			LoadAsync().ContinueWith(loadTask => RefreshStatus(null));
 		}
 
 		public Alrora.Core.ILogger Logger { get { return m_Logger; } }
@@ -1172,21 +1171,17 @@ namespace Alrora.Integrator.ManagementUi
 		{
 			try
 			{
-				GetRoutesResponse response = null;
-
-				response = await ConnectionManager.Hub.GetRoutesAsync(new GetRoutesRequest { AllRoutes = true });
+				GetRoutesResponse response = await ConnectionManager.Hub.GetRoutesAsync(new GetRoutesRequest { AllRoutes = true });
 				var routes = response.Routes;
 				foreach (var route in routes)
 				{
-					var r = route;
-					var existingRoute = Routes.FirstOrDefault(r2 => r2.RouteKey == r.RouteKey);
+					var existingRoute = Routes.FirstOrDefault(r => r.RouteKey == route.RouteKey);
 					if (existingRoute == null)
 						((SafeObservable<Route>)Routes).Add(route);
 				}
 				foreach (var route in Routes.ToList())
 				{
-					var r = route;
-					var updatedRoute = routes.FirstOrDefault(r2 => r2.RouteKey == r.RouteKey);
+					var updatedRoute = routes.FirstOrDefault(r => r.RouteKey == route.RouteKey);
 					if (updatedRoute == null)
 						((SafeObservable<Route>)Routes).Remove(route);
 				}
