@@ -148,12 +148,10 @@ namespace Alrora.Core
 		private static void PrintException(Exception ex, int ind, StringBuilder sb, bool includeStackTrace)
 		{
 			// Two dashes per level plus an arrow: level 1 gives "-->", level 2 gives "---->".
-			var indS = new string('-', 2 * ind) + ">";
+			var indent = new string('-', 2 * ind) + ">";
 
 			// Print exception Type and Message followed each subsequent chain indented by level
-			int n = ind;
-			string indent = indS;
-			if(n > 0)
+			if(ind > 0)
 			{
 				// Each nested level must start on its own line. An AggregateException header
 				// written with AppendLine already ends in one, so no blank line is added.
@@ -195,7 +193,7 @@ namespace Alrora.Core
 			// and text from a registered printer line up under the header. The range stops one
 			// character short of the end, so a line break that ends this level's text gets no
 			// dangling indent. Level 0 is never prefixed.
-			if(n > 0)
+			if(ind > 0)
 				sb.Replace("\n", "\n" + indent, newLinePos, sb.Length - newLinePos - 1);
 
 			// The chain may be quite long, don't want to line to get to long with indenting. MOST of the time, Unhandled Exceptions only have one level.
