@@ -890,7 +890,7 @@ namespace Alrora.Integrator.ManagementUi
 				};
 
 			// Make a copy of the exported channel for manipulation in the UI
-			var channel = new Channel
+			return new Channel
 				{
 					ChannelKey = config.ChannelKey,
 					ChannelName = eldetorChannel.Name,
@@ -900,8 +900,6 @@ namespace Alrora.Integrator.ManagementUi
 					RequestedState = ChannelState.Stopped,
 					ExportedChannel = eldetorChannel
 				};
-
-			return channel;
 		}
 
 		/// <summary>
