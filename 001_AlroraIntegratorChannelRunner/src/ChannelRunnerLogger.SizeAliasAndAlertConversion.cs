@@ -10,8 +10,8 @@ namespace Alrora.Integrator.ChannelRunner
     /// </summary>
     public int SwitchingBoardSize
     {
-      get { return AlertsPerChannel; }
-      set { AlertsPerChannel = value; }
+      get { return MaxQueuedAlerts; }
+      set { MaxQueuedAlerts = value; }
     }
 
     /// <summary>

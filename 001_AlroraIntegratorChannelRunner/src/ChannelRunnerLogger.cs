@@ -19,9 +19,9 @@ namespace Alrora.Integrator.ChannelRunner
     /// Runs once, from the static Instance, so the console rules are removed and this target is
     /// registered before any alert is queued.
     /// </summary>
-    private ChannelRunnerLogger(int alertsPerChannel)
+    private ChannelRunnerLogger(int maxQueuedAlerts)
     {
-      AlertsPerChannel = alertsPerChannel;
+      MaxQueuedAlerts = maxQueuedAlerts;
 
       RemoveConsoleTarget();
       RegisterTarget();
@@ -38,22 +38,22 @@ namespace Alrora.Integrator.ChannelRunner
     /// </summary>
     internal static readonly ChannelRunnerLogger Instance = new ChannelRunnerLogger(20);
     private readonly ConcurrentQueue<AlertDto> _alerts = new ConcurrentQueue<AlertDto>();
-    private int _alertsPerChannel;
+    private int _maxQueuedAlerts;
 
-    public int AlertsPerChannel
+    public int MaxQueuedAlerts
     {
-      get { return _alertsPerChannel; }
-      set { _alertsPerChannel = value; }
+      get { return _maxQueuedAlerts; }
+      set { _maxQueuedAlerts = value; }
     }
 
     /// <summary>
-    /// Moves at most AlertsPerChannel alerts into the list, oldest first, and stops early once the
+    /// Moves at most MaxQueuedAlerts alerts into the list, oldest first, and stops early once the
     /// queue is empty. Dequeued alerts are gone, so each is returned only once. The cap applies to
     /// the whole queue, not to each channel.
     /// </summary>
     public void GetAlerts(List<AlertDto> alerts)
     {
-      for (var channelAlert = 0; channelAlert < AlertsPerChannel; channelAlert++)
+      for (var channelAlert = 0; channelAlert < MaxQueuedAlerts; channelAlert++)
       {
         AlertDto logAlert;
         if (!_alerts.TryDequeue(out logAlert))
@@ -77,9 +77,9 @@ namespace Alrora.Integrator.ChannelRunner
       {
         _alerts.Enqueue(ToAlert(logEvent));
 
-        // Drops the oldest entries so the queue keeps only the newest AlertsPerChannel, e.g. a
+        // Drops the oldest entries so the queue keeps only the newest MaxQueuedAlerts, e.g. a
         // 21st error with a cap of 20 evicts the first.
-        while (_alerts.Count > AlertsPerChannel)
+        while (_alerts.Count > MaxQueuedAlerts)
         {
           AlertDto alert;
           if (!_alerts.TryDequeue(out alert))

@@ -187,8 +187,8 @@ namespace Alrora.Integrator.ChannelRunner
       statistics.AddRange(
           _channelStats.Where(kv => kv.Value.Touched >= batchLookback).Select(kv => kv.Value.Statistic));
 
-      // This is only a capacity hint. GetAlerts adds at most AlertsPerChannel alerts in total.
-      alerts = new List<Entity.AlertDto>(_remoteAgentStatistics.ChannelStatistics.Count * ChannelRunnerLogger.Instance.AlertsPerChannel);
+      // This is only a capacity hint. GetAlerts adds at most MaxQueuedAlerts alerts in total.
+      alerts = new List<Entity.AlertDto>(_remoteAgentStatistics.ChannelStatistics.Count * ChannelRunnerLogger.Instance.MaxQueuedAlerts);
       ChannelRunnerLogger.Instance.GetAlerts(alerts);
 
       _remoteAgentStatistics.Alerts = alerts;
