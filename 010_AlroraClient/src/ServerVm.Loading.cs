@@ -9,8 +9,8 @@ using Alrora.Share.Entity;
 namespace Alrora.Client
 {
 	/// <summary>
-	/// The members the other ServerVm files call and raise but no file declared: the channel load
-	/// after connecting, the credentials command of the credentials panel and the trial flags.
+	/// The channel load after connecting, the plug-in import, the credentials command of the
+	/// credentials panel and the trial flags.
 	/// </summary>
 	public partial class ServerVm : ViewModelBase
 	{
