@@ -23,14 +23,14 @@ namespace Alrora.Client {
     private void SyncChannels( Guid groupKey ) {
       GroupVm defaultGroup = null;
       GroupVm group = null;
-      foreach ( GroupVm current in Groups ) {
-        if ( current.IsDefaultGroup ) {
-          defaultGroup = current;
+      foreach ( GroupVm groupVm in Groups ) {
+        if ( groupVm.IsDefaultGroup ) {
+          defaultGroup = groupVm;
         }
 
-        if ( current.GroupEntity.ChannelGroupKey == groupKey ) {
+        if ( groupVm.GroupEntity.ChannelGroupKey == groupKey ) {
           
-          group = current;
+          group = groupVm;
         }
 
         // Stops as soon as both the requested group and the default group are found; if the
@@ -52,24 +52,22 @@ namespace Alrora.Client {
         this.DispatchAsync( delegate {
           group.Channels.SuspendEvents();
         } );
-        foreach ( Alrora.Share.Entity.Channel current2 in channels ) {
-          if ( current2.IsSystemEntity ) {
+        foreach ( Alrora.Share.Entity.Channel channel in channels ) {
+          if ( channel.IsSystemEntity ) {
             // A system channel goes to the hidden tab and replaces SystemChannel; with several,
             // the last one wins.
-            this.SystemChannel = this.WrapChannel( current2, group.HiddenTab );
+            this.SystemChannel = this.WrapChannel( channel, group.HiddenTab );
             group.HiddenTab.Channels.Add( this.SystemChannel );
           } else {
             // Only a regular tab qualifies; system and system-channel tabs never receive ordinary
             // channels even when their key matches.
-            TabVm tabVm = group.Tabs.FirstOrDefault( ( TabVm t ) => t.TabEntity.ChannelGroupKey == current2.ChannelGroupKey && !t.IsSystemChannelTab && !t.IsSystemTab );
+            TabVm tabVm = group.Tabs.FirstOrDefault( ( TabVm t ) => t.TabEntity.ChannelGroupKey == channel.ChannelGroupKey && !t.IsSystemChannelTab && !t.IsSystemTab );
             if ( tabVm != null ) {
-              ChannelVm value = this.WrapChannel( current2, tabVm );
-              tabVm.Channels.Add( value );
+              tabVm.Channels.Add( this.WrapChannel( channel, tabVm ) );
             } else if ( defaultGroup != null ) {
               tabVm = defaultGroup.FirstTab;
-              ChannelVm value = this.WrapChannel( current2, tabVm );
-              tabVm.Channels.Add( value );
-              movedChannels.Add( current2.ChannelKey );
+              tabVm.Channels.Add( this.WrapChannel( channel, tabVm ) );
+              movedChannels.Add( channel.ChannelKey );
             }
           }
         }
@@ -94,14 +92,14 @@ namespace Alrora.Client {
       try {
         GroupVm defaultGroup = null;
         GroupVm group = null;
-        foreach ( GroupVm current in Groups ) {
-          if ( current.IsDefaultGroup ) {
-            defaultGroup = current;
+        foreach ( GroupVm groupVm in Groups ) {
+          if ( groupVm.IsDefaultGroup ) {
+            defaultGroup = groupVm;
           }
 
-          if ( current.GroupEntity.ChannelGroupKey == groupKey ) {
+          if ( groupVm.GroupEntity.ChannelGroupKey == groupKey ) {
           
-            group = current;
+            group = groupVm;
           }
 
           if ( group != null && defaultGroup != null ) {
@@ -135,20 +133,18 @@ namespace Alrora.Client {
           } );
 
           GetChannelsResponse response = await this.Proxy.GetChannelsAsync( new GetChannelsRequest( groupKey ) );
-          foreach ( Alrora.Share.Entity.Channel current2 in response.Channels ) {
-            if ( current2.IsSystemEntity ) {
-              this.SystemChannel = this.WrapChannel( current2, group.HiddenTab );
+          foreach ( Alrora.Share.Entity.Channel channel in response.Channels ) {
+            if ( channel.IsSystemEntity ) {
+              this.SystemChannel = this.WrapChannel( channel, group.HiddenTab );
               group.HiddenTab.Channels.Add( this.SystemChannel );
             } else {
-              TabVm tabVm = group.Tabs.FirstOrDefault( ( TabVm t ) => t.TabEntity.ChannelGroupKey == current2.ChannelGroupKey && !t.IsSystemChannelTab && !t.IsSystemTab );
+              TabVm tabVm = group.Tabs.FirstOrDefault( ( TabVm t ) => t.TabEntity.ChannelGroupKey == channel.ChannelGroupKey && !t.IsSystemChannelTab && !t.IsSystemTab );
               if ( tabVm != null ) {
-                ChannelVm value = this.WrapChannel( current2, tabVm );
-                tabVm.Channels.Add( value );
+                tabVm.Channels.Add( this.WrapChannel( channel, tabVm ) );
               } else if ( defaultGroup != null ) {
                 tabVm = defaultGroup.FirstTab;
-                ChannelVm value = this.WrapChannel( current2, tabVm );
-                tabVm.Channels.Add( value );
-                channelsToSave.Add( current2.ChannelKey );
+                tabVm.Channels.Add( this.WrapChannel( channel, tabVm ) );
+                channelsToSave.Add( channel.ChannelKey );
               }
             }
           }
@@ -481,7 +477,7 @@ namespace Alrora.Client {
         if ( this.m_Groups == null ) {
           // AllGroup is seeded as the first member, so Groups.Count includes it.
           this.m_Groups = SafeTracker<GroupVm>.CreateSafeTracker( this.Dispatcher, new[] { this.AllGroup } );
-          this.m_Groups.CollectionChanged += new NotifyCollectionChangedEventHandler( delegate ( object o, NotifyCollectionChangedEventArgs e ) {
+          this.m_Groups.CollectionChanged += delegate ( object o, NotifyCollectionChangedEventArgs e ) {
             if ( e.Action == NotifyCollectionChangedAction.Add ) {
               foreach ( GroupVm group in e.NewItems.Cast<GroupVm>() ) {
                 // GroupsByKey keeps the first group added for a key; a later group with the same
@@ -518,7 +514,7 @@ namespace Alrora.Client {
             // All; Over25Groups likewise includes it.
             this.MultipleGroupsExist = this.Groups.Count > 3;
             this.Over25Groups = this.Groups.Count > 25;
-          } );
+          };
         }
 
         return this.m_Groups;

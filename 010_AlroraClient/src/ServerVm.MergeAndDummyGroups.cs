@@ -332,10 +332,9 @@ namespace Alrora.Client
 
                                 if (isDirty)
                                 {
-                                    var channel1 = channel;
                                     // A channel whose devices changed is saved again before it is
                                     // locked, so the lock follows the final save.
-                                    channel.SaveChannelAsync(true).ContinueWith(r2 => Proxy.UpdateChannelLockAsync(new ChannelLockRequest(LockState.Lock, channel1.ChannelKey, UserKey)));
+                                    channel.SaveChannelAsync(true).ContinueWith(r2 => Proxy.UpdateChannelLockAsync(new ChannelLockRequest(LockState.Lock, channel.ChannelKey, UserKey)));
                                 }
                                 else
                                 {

@@ -382,8 +382,8 @@ namespace Alrora.Client
 					{
 						if (cgs.IsDeleted)
 							continue;
-						var group1 = ChannelGroup.CreateFrom(cgs);
-						Groups.Add(new GroupVm(group1, this));
+						var groupEntity = ChannelGroup.CreateFrom(cgs);
+						Groups.Add(new GroupVm(groupEntity, this));
 					}
 					else
 					{
@@ -427,12 +427,11 @@ namespace Alrora.Client
 							GroupVm parentGroup;
 							if (GroupsByKey.TryGetValue(cgs.ParentKey.Value, out parentGroup))
 							{
-								var cgs1 = cgs;
 								Dispatch(() =>
 								{
-									var group1 = ChannelGroup.CreateFrom(cgs1);
-									parentGroup.GroupEntity.Children.Add(group1);
-									parentGroup.WrapAndAddTab(group1);
+									var tabEntity = ChannelGroup.CreateFrom(cgs);
+									parentGroup.GroupEntity.Children.Add(tabEntity);
+									parentGroup.WrapAndAddTab(tabEntity);
 								});
 							}
 						}
