@@ -29,11 +29,11 @@ namespace Alrora.Client
         public ChannelPopup()
         {
             this.InitializeComponent();
-            this.popBtn.PopupOpened += (RoutedEventHandler) ((o, e) =>
+            this.popBtn.PopupOpened += (o, e) =>
             {
                 this.filterBox.Clear();
                 this.filterBox.Focus();
-            });
+            };
         }
 
         public PopupButton PopupButton
@@ -52,7 +52,7 @@ namespace Alrora.Client
             }
             set
             {
-                this.SetValue(ChannelPopup.SelectedChannelProperty, (object) value);
+                this.SetValue(ChannelPopup.SelectedChannelProperty, value);
             }
         }
 
@@ -64,7 +64,7 @@ namespace Alrora.Client
             }
             set
             {
-                this.SetValue(ChannelsProperty, (object) value);
+                this.SetValue(ChannelsProperty, value);
             }
         }
 
@@ -76,7 +76,7 @@ namespace Alrora.Client
             }
             set
             {
-                this.SetValue(ChannelFilterProperty, (object) value);
+                this.SetValue(ChannelFilterProperty, value);
             }
         }
 
@@ -92,7 +92,7 @@ namespace Alrora.Client
             }
             set
             {
-                this.SetValue(ChannelPopup.MyPropertyProperty, (object) value);
+                this.SetValue(ChannelPopup.MyPropertyProperty, value);
             }
         }
 
@@ -104,7 +104,7 @@ namespace Alrora.Client
             }
             set
             {
-                this.SetValue(ChannelPopup.ContentMarginProperty, (object) value);
+                this.SetValue(ChannelPopup.ContentMarginProperty, value);
             }
         }
 
@@ -126,18 +126,17 @@ namespace Alrora.Client
         /// </summary>
         private void Parent_OnPreviewKeyDown(object sender, KeyEventArgs e)
         {
-            Key key = e.Key;
-            if (key != Key.Enter && key != Key.Return)
+            if (e.Key != Key.Enter && e.Key != Key.Return)
                 return;
             // Committing with no selected item sets SelectedChannel to null.
             this.SelectedChannel = (ChannelVm) this.ChannelsList.SelectedItem;
             this.popBtn.IsPopupOpen = false;
             // Clearing the filter refilters the view and can change the list's selection.
             // Deferring it to the dispatcher lets the selection and the popup close finish first.
-            this.Dispatcher.BeginInvoke((Delegate) new Action(() =>
+            this.Dispatcher.BeginInvoke(new Action(() =>
             {
                 this.ChannelFilter = string.Empty;
-            }), new object[0]);
+            }));
         }
 
         /// <summary>
@@ -148,7 +147,7 @@ namespace Alrora.Client
         {
             if (e.Key != Key.Up && e.Key != Key.Down)
                 return;
-            VirtualizingStackPanel virtualizingStackPanel = WPFHelpers.FindVisualChild<VirtualizingStackPanel>((DependencyObject) this.ChannelsList);
+            VirtualizingStackPanel virtualizingStackPanel = WPFHelpers.FindVisualChild<VirtualizingStackPanel>(this.ChannelsList);
             // VerticalOffset is used as an item index, which holds only while the panel scrolls by
             // item rather than by pixel.
             int verticalOffset = (int) virtualizingStackPanel.VerticalOffset;
@@ -157,10 +156,10 @@ namespace Alrora.Client
                 return;
             // Index of the last fully visible item. For example, an offset of 10, a list height of
             // 200 and an item height of 20 give 10 + 10 - 1 = 19.
-            int num = verticalOffset + (int) (this.ChannelsList.ActualHeight / listBoxItem.ActualHeight) - 1;
+            int lastVisibleIndex = verticalOffset + (int) (this.ChannelsList.ActualHeight / listBoxItem.ActualHeight) - 1;
             // If the selection is visible, the selection steps by one. With a single item it stays
             // where it is.
-            if (this.ChannelsList.SelectedIndex >= verticalOffset && this.ChannelsList.SelectedIndex <= num)
+            if (this.ChannelsList.SelectedIndex >= verticalOffset && this.ChannelsList.SelectedIndex <= lastVisibleIndex)
             {
                 verticalOffset = this.ChannelsList.SelectedIndex;
                 if (this.ChannelsList.Items.Count > 1)
@@ -176,7 +175,7 @@ namespace Alrora.Client
             }
             else if (e.Key == Key.Up)
             {
-                verticalOffset = num;
+                verticalOffset = lastVisibleIndex;
                 listBoxItem = (ListBoxItem) this.ChannelsList.ItemContainerGenerator.ContainerFromIndex(verticalOffset);
                 if (listBoxItem == null)
                     return;
@@ -218,7 +217,7 @@ namespace Alrora.Client
                         return;
                     // Letters go in lower case using the invariant culture, so the result does not
                     // depend on the user's locale.
-                    this.filterBox.Text += ch.ToString((IFormatProvider) CultureInfo.InvariantCulture).ToLower();
+                    this.filterBox.Text += ch.ToString(CultureInfo.InvariantCulture).ToLower();
                     e.Handled = true;
                 }
             }
@@ -232,10 +231,10 @@ namespace Alrora.Client
         {
             this.SelectedChannel = (ChannelVm) this.ChannelsList.SelectedItem;
             this.popBtn.IsPopupOpen = false;
-            this.Dispatcher.BeginInvoke((Delegate) new Action(() =>
+            this.Dispatcher.BeginInvoke(new Action(() =>
             {
                 this.ChannelFilter = string.Empty;
-            }), new object[0]);
+            }));
         }
 
         /// <summary>
@@ -257,9 +256,9 @@ namespace Alrora.Client
         {
             SelectedChannelProperty = DependencyProperty.Register("SelectedChannel", typeof(ChannelVm), typeof(ChannelPopup), new PropertyMetadata((PropertyChangedCallback) null));
             ChannelsProperty = DependencyProperty.Register("Channels", typeof(ICollectionView), typeof(ChannelPopup), new PropertyMetadata((PropertyChangedCallback) null));
-            ChannelFilterProperty = DependencyProperty.Register("ChannelFilter", typeof(string), typeof(ChannelPopup), new PropertyMetadata((object) ""));
-            MyPropertyProperty = DependencyProperty.Register("BorderBrush", typeof(Brush), typeof (ChannelPopup), new PropertyMetadata((object) Brushes.Transparent));
-            ContentMarginProperty = DependencyProperty.Register("ContentMargin", typeof(Thickness), typeof(ChannelPopup), new PropertyMetadata((object) new Thickness(0.0, 0.0, 0.0, 0.0)));
+            ChannelFilterProperty = DependencyProperty.Register("ChannelFilter", typeof(string), typeof(ChannelPopup), new PropertyMetadata(""));
+            MyPropertyProperty = DependencyProperty.Register("BorderBrush", typeof(Brush), typeof (ChannelPopup), new PropertyMetadata(Brushes.Transparent));
+            ContentMarginProperty = DependencyProperty.Register("ContentMargin", typeof(Thickness), typeof(ChannelPopup), new PropertyMetadata(new Thickness(0.0, 0.0, 0.0, 0.0)));
         }
     }
 }
