@@ -3081,8 +3081,7 @@ namespace Alrora.Client
         /// <param name="excludeCustomDeviceAssemblies">If true, excludes custom device assemblies and the items in their string functions.</param>
         public async Task<string> ExportToFile(bool excludeCustomDeviceAssemblies = false)
         {
-            string tmp = await CopyChannelInternal(excludeCustomDeviceAssemblies);
-            return tmp;
+            return await CopyChannelInternal(excludeCustomDeviceAssemblies);
         }
 
         /// <summary>

@@ -26,8 +26,7 @@ namespace Alrora.Client
             bool truncated;
             // The result of FormatJson is passed 100000 as a limit and reports truncation through
             // the out flag, which is ignored here.
-            var str = Alrora.Core.JsonFormatter.FormatJson(Alrora.Core.Compression.Decompress((byte[])value, -1), out truncated, 100000);
-            return str;
+            return Alrora.Core.JsonFormatter.FormatJson(Alrora.Core.Compression.Decompress((byte[])value, -1), out truncated, 100000);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

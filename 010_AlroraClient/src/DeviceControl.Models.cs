@@ -2418,8 +2418,7 @@ namespace Alrora.Client
 				var setting = Channel.Server.DeviceImportSettings.FirstOrDefault(i => i.PluginClassName == DeviceEntity.Plugin.PluginClassName);
 				if (setting == null) return null;
 
-				var af = AssemblyFile.CreateFrom(setting.DeviceDllPath, true);
-				return af;
+				return AssemblyFile.CreateFrom(setting.DeviceDllPath, true);
 
 			}
 			catch (Exception e)

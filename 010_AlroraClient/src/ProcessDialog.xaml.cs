@@ -180,9 +180,7 @@ namespace Alrora.Client
 
                 foreach (var proc in procGroups)
                 {
-                    // Copied into a local so the lambdas below capture this iteration's entry.
-                    var proc1 = proc;
-                    var alroraProcess = ProcessStatuses.AddWithReturn(new AlroraProcess { ProcessStatus = proc1.Value, ExecutionGroupKey = proc.Key });
+                    var alroraProcess = ProcessStatuses.AddWithReturn(new AlroraProcess { ProcessStatus = proc.Value, ExecutionGroupKey = proc.Key });
 
                     foreach (var group in m_ServerVm.Groups
                         .Where(g => g.RunningChannels > 0 || g.PausedChannels > 0)
@@ -193,7 +191,7 @@ namespace Alrora.Client
                         ProcessGroup pg = null;
 
                         foreach (var tabVm in group.Tabs
-                            .Where(t => !t.IsSystemTab && t.TabEntity.ExecutionGroupKey == proc1.Key)
+                            .Where(t => !t.IsSystemTab && t.TabEntity.ExecutionGroupKey == proc.Key)
                             .ToList())
                         {
                             var channelStats = m_ServerVm.StatsCache.GetTabStatistics(tabVm.TabEntity.ChannelGroupKey)

@@ -886,7 +886,7 @@ namespace Alrora.Client
 
         public string GetUniqueChannelName(string name)
         {
-            int num = 1;
+            int firstSuffix = 1;
             string newName = name;
             // A trailing "_number" is taken as the start of the counter. Example: "Feed_3" tries
             // "Feed_3", then "Feed_3" again, then "Feed_4"; "New Channel" tries "New Channel",
@@ -894,11 +894,11 @@ namespace Alrora.Client
             int nameStart = name.LastIndexOf('_');
             if (nameStart > 0 && nameStart < name.Length)
             {
-                if (Int32.TryParse(name.Substring(nameStart + 1), out num))
+                if (Int32.TryParse(name.Substring(nameStart + 1), out firstSuffix))
                     newName = name.Substring(0, nameStart);
             }
 
-            for (int i = num; i < num + 50; i++)
+            for (int i = firstSuffix; i < firstSuffix + 50; i++)
             {
                 // A name is free only if no channel uses it as its name or its temporary name,
                 // ignoring case.
