@@ -1939,15 +1939,15 @@ namespace Alrora.Client
 
         public DeviceState GetDeviceState(Guid deviceKey)
         {
-            var deviceState = Devices.FirstOrDefault(d => d.DeviceEntity.DeviceKey == deviceKey);
+            var device = Devices.FirstOrDefault(d => d.DeviceEntity.DeviceKey == deviceKey);
 
-            if (deviceState == null)
+            if (device == null)
             {
                 throw new Exception($"No device found with key {deviceKey}");
             }
 
-            // A paused device is reported as Stopped and any other device as Running.
-            return deviceState.DeviceEntity.IsPaused ? DeviceState.Paused : DeviceState.Running;
+            // A paused device is reported as Paused and any other device as Running.
+            return device.DeviceEntity.IsPaused ? DeviceState.Paused : DeviceState.Running;
         }
 
         [Obsolete("Use the async/await version")]
