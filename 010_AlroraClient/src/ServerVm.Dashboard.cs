@@ -197,7 +197,7 @@ namespace Alrora.Client
 						}
 
 						// Hiding test channels never hides system or summary channels. Only
-						// regular channels without the VisibleInDashboard flag are dropped, and
+						// regular channels without the Production_Channel flag are dropped, and
 						// only while DashboardHideTestChannels is set.
 						if (!v.IsSystemEntity && !v.IsSummaryChannel && !((ChannelFlags)v.ChannelStatistic.Flags).HasFlag(ChannelFlags.Production_Channel) && DashboardHideTestChannels)
 						{
@@ -654,60 +654,56 @@ namespace Alrora.Client
 			if (Plugins.FirstOrDefault(p => p.PluginKey == pluginKey) == null)
 				throw new Exception(string.Format("No plugin with the key '{0}' found loaded.", pluginKey));
 
-			var lstDeviceStatesAssoc = new HashSet<Guid>();
+			var channelKeys = new HashSet<Guid>();
 
 			// ToList takes a snapshot of the device states, since the cache may change while we
 			// iterate.
 			foreach (var state in StatsCache.DeviceStates.Values.Where(ds => ds.PluginKey == pluginKey).ToList())
 			{
-				if (!state.IsDeleted && !lstDeviceStatesAssoc.Contains(state.ChannelKey))
-					lstDeviceStatesAssoc.Add(state.ChannelKey);
+				if (!state.IsDeleted && !channelKeys.Contains(state.ChannelKey))
+					channelKeys.Add(state.ChannelKey);
 			}
 
-			var lst = new HashSet<ChannelVm>();
+			var result = new HashSet<ChannelVm>();
 
-			using (var en = lstDeviceStatesAssoc.GetEnumerator())
+			foreach (var channelKey in channelKeys)
 			{
-				while (en.MoveNext())
+				var c = Channels.FirstOrDefault(c1 => c1.ChannelEntity.ChannelKey == channelKey);
+				if (c == null)
 				{
-					var channelKey = en.Current;
-					var c = Channels.FirstOrDefault(c1 => c1.ChannelEntity.ChannelKey == channelKey);
-					if (c == null)
+					// When a channel VM is missing, its group is loaded lazily through the tab
+					// of its statistic. Channels with no statistic or no known tab are skipped
+					// silently.
+					ChannelStatistic channelStatistic;
+					TabVm tab;
+					if (!StatsCache.ChannelStatistics.TryGetValue(channelKey, out channelStatistic) ||
+						!TabsByKey.TryGetValue(channelStatistic.ChannelGroupKey, out tab))
 					{
-						// When a channel VM is missing, its group is loaded lazily through the tab
-						// of its statistic. Channels with no statistic or no known tab are skipped
-						// silently.
-						ChannelStatistic channelStatistic;
-						TabVm tab;
-						if (!StatsCache.ChannelStatistics.TryGetValue(channelKey, out channelStatistic) ||
-							!TabsByKey.TryGetValue(channelStatistic.ChannelGroupKey, out tab))
-						{
-							continue;
-						}
-
-						LoadGroupChannels(tab.Group);
-						c = Channels.FirstOrDefault(c1 => c1.ChannelEntity.ChannelKey == channelKey);
+						continue;
 					}
 
-					if (c != null && !lst.Contains(c))
-					{
-						lst.Add(c);
-					}
+					LoadGroupChannels(tab.Group);
+					c = Channels.FirstOrDefault(c1 => c1.ChannelEntity.ChannelKey == channelKey);
+				}
+
+				if (c != null && !result.Contains(c))
+				{
+					result.Add(c);
 				}
 			}
 
-			// This also adds channels whose own PluginKey matches, matched by key so they are not
+			// This also adds channels holding a device of the plugin, matched by key so they are not
 			// duplicated. That covers channels with no device state for the plugin.
 			var chans = Channels.Where(c => c.ChannelEntity.Devices.Any(d => d.PluginKey == pluginKey)).ToList();
 			foreach (var channel in chans)
 			{
-				if (!lst.Any(c => c.ChannelEntity.ChannelKey == channel.ChannelEntity.ChannelKey))
+				if (!result.Any(c => c.ChannelEntity.ChannelKey == channel.ChannelEntity.ChannelKey))
 				{
-					lst.Add(channel);
+					result.Add(channel);
 				}
 			}
 
-			return lst.ToList();
+			return result.ToList();
 		}
 
 
