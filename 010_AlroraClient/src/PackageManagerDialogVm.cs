@@ -21,7 +21,7 @@ namespace Alrora.Client
 	{
 		private NugetRepository m_LocalRepository;
 		private NugetRepository m_SelectedRepo;
-		private string m_PackageVersionButtonText = "Show All Package Versions";
+		private string m_PackageVersionButtonText = DefaultPackageButtonText;
 		private const string DefaultPackageButtonText = "Show All Package Versions";
 		private const string HideVersionsPackageText = "Show Only Current Packages";
 		private ICollectionView m_ReposView;
