@@ -310,8 +310,7 @@ namespace Alrora.Client
 				if ((svr == null && appServer.IsStalled) || (svr != null && !appServer.IsStalled))
 				{
 					var isStalled = svr != null;
-					var server = appServer;
-					foreach (var grp in Groups.Where(g => g.GroupEntity.ApplicationServerKey == server.ApplicationServerKey))
+					foreach (var grp in Groups.Where(g => g.GroupEntity.ApplicationServerKey == appServer.ApplicationServerKey))
 						grp.IsApplicationServerOffline = isStalled;
 					appServer.IsStalled = isStalled;
 				}
@@ -324,8 +323,7 @@ namespace Alrora.Client
 				if ((q == null && qDb.IsStalled) || (q != null && !qDb.IsStalled))
 				{
 					var isStalled = q != null;
-					var db = qDb;
-					foreach (var grp in Groups.Where(g => g.GroupEntity.RepositoryKey == db.RepositoryKey))
+					foreach (var grp in Groups.Where(g => g.GroupEntity.RepositoryKey == qDb.RepositoryKey))
 						grp.IsRepositoryOffline = isStalled;
 					qDb.IsStalled = isStalled;
 				}
@@ -470,12 +468,12 @@ namespace Alrora.Client
 			{
 				foreach (var channelStat in channelStatistics.Where(c => !c.IsDeleted))
 				{
-					TabVm group;
-					if (m_TabsByKey.TryGetValue(channelStat.ChannelGroupKey, out group))
+					TabVm tab;
+					if (m_TabsByKey.TryGetValue(channelStat.ChannelGroupKey, out tab))
 					{
 						// Sync only into groups whose channels are loaded. Unloaded groups will
 						// pick up new channels when they load.
-						if (group.Group.AreChannelsLoaded && MainWindowVm.Channels.FirstOrDefault(c => c.ChannelEntity.ChannelKey == channelStat.ChannelKey) == null)
+						if (tab.Group.AreChannelsLoaded && MainWindowVm.Channels.FirstOrDefault(c => c.ChannelEntity.ChannelKey == channelStat.ChannelKey) == null)
 							await SyncChannelAsync(channelStat.ChannelKey);
 					}
 				}
@@ -505,10 +503,10 @@ namespace Alrora.Client
 
 			Dispatch(() =>
 			{
-				var statChannelsByKey = channelGroupStates.ToDictionary(c => c.ChannelGroupKey, c => c);
-				foreach (var chanKeyCacheStatPair in StatsCache.GroupStatistics)
-					if (!statChannelsByKey.TryGetValue(chanKeyCacheStatPair.Key, out ChannelGroupState _))
-						chanKeyCacheStatPair.Value.IsDeleted = true;
+				var statGroupsByKey = channelGroupStates.ToDictionary(c => c.ChannelGroupKey, c => c);
+				foreach (var groupKeyCacheStatPair in StatsCache.GroupStatistics)
+					if (!statGroupsByKey.TryGetValue(groupKeyCacheStatPair.Key, out ChannelGroupState _))
+						groupKeyCacheStatPair.Value.IsDeleted = true;
 			});
 		}
 
@@ -536,8 +534,7 @@ namespace Alrora.Client
 					if (!groups.Any())
 						continue;
 
-					var server = applicationServer;
-					foreach (var group in groups.Where(g => g.GroupEntity.ApplicationServerKey == server.ApplicationServerKey))
+					foreach (var group in groups.Where(g => g.GroupEntity.ApplicationServerKey == applicationServer.ApplicationServerKey))
 					{
 						applicationServer.Statistic.Aggregate(group.SummaryChannel.ChannelStatistic.Statistic);
 					}
@@ -580,7 +577,7 @@ namespace Alrora.Client
 
 		private void ShowAboutDialog()
 		{
-			var aboutDialog = new AboutDialog(this) as Window;
+			var aboutDialog = new AboutDialog(this);
 			aboutDialog.Owner = Application.Current.MainWindow;
 			aboutDialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 			aboutDialog.ShowDialog();
