@@ -477,11 +477,10 @@ namespace Alrora.Client
 
                 foreach (var device in channel.Devices)
                 {
-                    var currentDevice = device;
                     // Deserialized devices carry only a PluginKey, so the plugin is resolved from
                     // the selected server's list. It is null when the plugin is absent.
-                    currentDevice.DeviceEntity.Plugin = MainWindowVm.SelectedServer.Plugins
-                        .FirstOrDefault(d => d.PluginKey == currentDevice.DeviceEntity.PluginKey);
+                    device.DeviceEntity.Plugin = MainWindowVm.SelectedServer.Plugins
+                        .FirstOrDefault(d => d.PluginKey == device.DeviceEntity.PluginKey);
                 }
             }
             catch (Exception ex)

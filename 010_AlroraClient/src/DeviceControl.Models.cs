@@ -2958,9 +2958,7 @@ namespace Alrora.Client
 			}
 
 			var request = new InvokeMethodRequest(DeviceKey, Channel.ChannelKey, Channel.ChannelGroupKey, methodName, parameters.Select(p => new Parameter(p.GetType(), p)).ToList());
-			var r = await Channel.Tab.Group.Server.Proxy.InvokeDeviceAsyncMethod(request);
-
-			var result = r;
+			var result = await Channel.Tab.Group.Server.Proxy.InvokeDeviceAsyncMethod(request);
 
 			if (!string.IsNullOrEmpty(result.Exception))
 			{

@@ -516,14 +516,13 @@ public class MainWindowVm : ViewModelBase, ILicenseInfoProvider
                             // and create it.
                             if (type.GetInterfaces().Any(i => string.Compare(i.FullName, "Alrora.Core.IMessageViewer", StringComparison.InvariantCultureIgnoreCase) == 0))
                             {
-                                var t = type;
                                 // Viewer instances are created on the dispatcher, not on this
                                 // background task. Construction failures are ignored per type.
                                 DispatchBackground(() =>
                                 {
                                     try
                                     {
-                                        var viewer = assembly.CreateInstance(t.FullName);
+                                        var viewer = assembly.CreateInstance(type.FullName);
                                         if (viewer != null) { MessageViewerFactory.ExternalViewers.Add(viewer as IMessageViewer); }
                                     }
                                     catch { /* intentionally quashed */ }
@@ -1223,9 +1222,8 @@ public class MainWindowVm : ViewModelBase, ILicenseInfoProvider
                 // captured once in myServer so a server switch mid-search does not mix sources.
                 if (myServer.StatsCache == null) { return; }
                 var plugins = new List<Plugin>();
-                foreach (var p in myServer.Plugins)
+                foreach (var plugin in myServer.Plugins)
                 {
-                    var plugin = p;
                     // A plugin is collected when any search word occurs in its display name, or
                     // failing that in its class name. Its name is then reported for every device
                     // of that plugin type.
