@@ -745,10 +745,10 @@ namespace Alrora.Client
             if (e.PropertyName != "Name") return;
             // Counts every group on the server, the edited one included, so the name is a
             // duplicate when the count is above 1. Comparison ignores case: "Lab" and "LAB" clash.
-            var flag = SelectedServer.Groups.Count(g => string.Compare(g.GroupEntity.Name, SelectedGroup.GroupEntity.Name, StringComparison.InvariantCultureIgnoreCase) == 0) > 1;
+            var isDuplicateName = SelectedServer.Groups.Count(g => string.Compare(g.GroupEntity.Name, SelectedGroup.GroupEntity.Name, StringComparison.InvariantCultureIgnoreCase) == 0) > 1;
             // Command states are requeried only when the flag actually changes.
-            if (SelectedGroup.IsDuplicateName == flag) return;
-            SelectedGroup.IsDuplicateName = flag;
+            if (SelectedGroup.IsDuplicateName == isDuplicateName) return;
+            SelectedGroup.IsDuplicateName = isDuplicateName;
             InvalidateRequerySuggested();
         }
     }
