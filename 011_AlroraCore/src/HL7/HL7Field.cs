@@ -29,17 +29,17 @@ namespace Alrora.Core.HL7
 
         public string this[int repeat, int component, int subcomponent]
         {
-            get { return xi(repeat, component, subcomponent); }
+            get { return ReadValue(repeat, component, subcomponent); }
         }
 
         public HL7Subcomponent GetOrCreate(int repeat, int component, int subcomponent, bool create)
         {
-            return xi(repeat, component, subcomponent, create, true);
+            return GetOrCreate(repeat, component, subcomponent, create, true);
         }
 
         public void SetValue(int repeat, int component, int subcomponent, string value)
         {
-            xi(repeat, component, subcomponent, value);
+            WriteValue(repeat, component, subcomponent, value);
         }
 
         public IEnumerable<HL7Subcomponent> AllSubComponents()
@@ -51,12 +51,12 @@ namespace Alrora.Core.HL7
         }
 
         /// <summary>Reads the value at the given position in the default encoding</summary>
-        internal string xi(int repeat, int component, int subcomponent)
+        internal string ReadValue(int repeat, int component, int subcomponent)
         {
             StringBuilder sb = new StringBuilder();
             if (repeat > 0)
             {
-                HL7Repeat r = repeats.ahl(repeat, false, false);
+                HL7Repeat r = repeats.GetOrCreate(repeat, false, false);
                 if (r != null)
                     r.WriteDefault(sb, component, subcomponent);
             }
@@ -77,7 +77,7 @@ namespace Alrora.Core.HL7
         /// Sets the value at the given position. A whole field, repeat or component (index 0) is
         /// split with the default delimiters; a single subcomponent takes the value as it is.
         /// </summary>
-        internal void xi(int repeat, int component, int subcomponent, string value)
+        internal void WriteValue(int repeat, int component, int subcomponent, string value)
         {
             HL7Segment segment = Segment;
             EncodingCharacters enc = segment != null && segment.Message != null ? segment.Message.EncodingCharacters : EncodingCharacters.Default;
@@ -86,7 +86,7 @@ namespace Alrora.Core.HL7
                 value = string.Empty;
             if (repeat > 0 && component > 0 && subcomponent > 0)
             {
-                xi(repeat, component, subcomponent, true, true).aic(value, enc.EscapeValue(value), true);
+                GetOrCreate(repeat, component, subcomponent, true, true).SetValue(value, enc.EscapeValue(value), true);
                 return;
             }
             string[] reps = repeat > 0 ? new[] { value } : value.Split(def.Repeat);
@@ -95,20 +95,20 @@ namespace Alrora.Core.HL7
             for (int r = 0; r < reps.Length; r++)
             {
                 int repIndex = repeat > 0 ? repeat : r + 1;
-                HL7Repeat rep = repeats.ahl(repIndex, true, true);
+                HL7Repeat rep = repeats.GetOrCreate(repIndex, true, true);
                 string[] comps = component > 0 ? new[] { reps[r] } : reps[r].Split(def.Component);
                 if (component <= 0)
                     rep.Components.Clear();
                 for (int c = 0; c < comps.Length; c++)
                 {
                     int compIndex = component > 0 ? component : c + 1;
-                    HL7Component comp = rep.Components.abl(compIndex, true, true);
+                    HL7Component comp = rep.Components.GetOrCreate(compIndex, true, true);
                     string[] subs = comps[c].Split(def.Subcomponent);
                     comp.Subcomponents.Clear();
                     for (int s = 0; s < subs.Length; s++)
                     {
                         string decoded = def.UnescapeValue(subs[s]);
-                        comp.Subcomponents.aii(s + 1, true, true).aic(decoded, enc.Equals(def) ? subs[s] : enc.EscapeValue(decoded), true);
+                        comp.Subcomponents.GetOrCreate(s + 1, true, true).SetValue(decoded, enc.Equals(def) ? subs[s] : enc.EscapeValue(decoded), true);
                     }
                 }
             }
@@ -117,20 +117,20 @@ namespace Alrora.Core.HL7
         }
 
         /// <summary>Gets or creates the subcomponent at the given position (an index of 0 means 1)</summary>
-        internal HL7Subcomponent xi(int repeat, int component, int subcomponent, bool create, bool change)
+        internal HL7Subcomponent GetOrCreate(int repeat, int component, int subcomponent, bool create, bool change)
         {
-            HL7Repeat r = repeats.ahl(repeat > 0 ? repeat : 1, create, change);
+            HL7Repeat r = repeats.GetOrCreate(repeat > 0 ? repeat : 1, create, change);
             if (r == null)
                 return null;
-            HL7Component c = r.Components.abl(component > 0 ? component : 1, create, change);
+            HL7Component c = r.Components.GetOrCreate(component > 0 ? component : 1, create, change);
             if (c == null)
                 return null;
-            return c.Subcomponents.aii(subcomponent > 0 ? subcomponent : 1, create, change);
+            return c.Subcomponents.GetOrCreate(subcomponent > 0 ? subcomponent : 1, create, change);
         }
 
         public override string ToString()
         {
-            return xi(0, 0, 0);
+            return ReadValue(0, 0, 0);
         }
     }
 }

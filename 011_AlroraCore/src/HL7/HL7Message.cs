@@ -143,16 +143,6 @@ namespace Alrora.Core.HL7
 		/// <value>The parser.</value>
 		internal HL7Parser Parser => this.parser;
 
-		/// <summary>
-		/// The parser that read the message text; segments parse their location with it.
-		/// </summary>
-		internal HL7Parser fyn => this.parser;
-
-		/// <summary>
-		/// The parser handed to segments of this message (it returns empty fields).
-		/// </summary>
-		internal HL7Parser fyo => this.ParserReturnEmptyFields;
-
         /// <summary>
         /// Gets the parser reconfigured to return segments with empty fields.
         /// </summary>

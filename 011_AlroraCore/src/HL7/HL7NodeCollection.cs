@@ -103,7 +103,7 @@ namespace Alrora.Core.HL7
             return GetOrCreateNode(index, create, true);
         }
 
-        internal HL7Field ahb(int index, bool create, bool change)
+        internal HL7Field GetOrCreate(int index, bool create, bool change)
         {
             return GetOrCreateNode(index, create, change);
         }
@@ -129,7 +129,7 @@ namespace Alrora.Core.HL7
 
         protected override HL7Repeat NewItem() => new HL7Repeat();
 
-        internal HL7Repeat ahl(int index, bool create, bool change)
+        internal HL7Repeat GetOrCreate(int index, bool create, bool change)
         {
             return GetOrCreateNode(index, create, change);
         }
@@ -155,7 +155,7 @@ namespace Alrora.Core.HL7
 
         protected override HL7Component NewItem() => new HL7Component();
 
-        internal HL7Component abl(int index, bool create, bool change)
+        internal HL7Component GetOrCreate(int index, bool create, bool change)
         {
             return GetOrCreateNode(index, create, change);
         }
@@ -186,7 +186,7 @@ namespace Alrora.Core.HL7
             return GetOrCreateNode(index, create, true);
         }
 
-        internal HL7Subcomponent aii(int index, bool create, bool change)
+        internal HL7Subcomponent GetOrCreate(int index, bool create, bool change)
         {
             return GetOrCreateNode(index, create, change);
         }

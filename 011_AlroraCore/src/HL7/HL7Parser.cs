@@ -308,14 +308,6 @@ namespace Alrora.Core.HL7
         }
 
         /// <summary>
-        /// Parses the given segment location; see GetInternalEnumerator.
-        /// </summary>
-        internal IEnumerable<ParserState> exi(SegmentLocation segmentLocation)
-        {
-            return GetInternalEnumerator(segmentLocation);
-        }
-
-        /// <summary>
         /// Every yielded item is the same _state object, updated in place, so callers must copy
         /// what they need before moving on.
         /// </summary>

@@ -36,7 +36,7 @@ namespace Alrora.Core.HL7
         {
             if (componentIndex > 0)
             {
-                HL7Component c = components.abl(componentIndex, false, false);
+                HL7Component c = components.GetOrCreate(componentIndex, false, false);
                 if (c != null)
                     c.WriteDefault(sb, subcomponentIndex);
                 return;

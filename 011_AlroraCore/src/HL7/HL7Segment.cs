@@ -121,7 +121,7 @@ namespace Alrora.Core.HL7
                         foreach (HL7Subcomponent subcomponent in component.Subcomponents)
                         {
                             sub = new HL7Subcomponent();
-                            sub.aic(subcomponent.Value, subcomponent.EscapedValue, false);
+                            sub.SetValue(subcomponent.Value, subcomponent.EscapedValue, false);
                             comp.Subcomponents.Add(sub);
                         }
                     }
@@ -159,7 +159,7 @@ namespace Alrora.Core.HL7
             };
             // Values are copied when this segment is already parsed, since its nodes may differ
             // from the source text. They are also copied when the message encoding differs from
-            // the requested one or from that of fyn. Otherwise the clone reparses the shared
+            // the requested one or from that of its Parser. Otherwise the clone reparses the shared
             // location lazily.
             if (isParsed
                 ||
@@ -167,7 +167,7 @@ namespace Alrora.Core.HL7
                 &&
                 (!Message.EncodingCharacters.Equals(encoding)
                 ||
-                !Message.EncodingCharacters.Equals(Message.fyn.EncodingCharacters))))
+                !Message.EncodingCharacters.Equals(Message.Parser.EncodingCharacters))))
             {
                 // isParsed must be set before CopyTo. Otherwise its Fields.Clear on the clone
                 // would first parse the shared location, only for that content to be thrown away.
@@ -192,7 +192,7 @@ namespace Alrora.Core.HL7
             get
             {
                 // The parser is created on first use. A standalone segment gets its own parser
-                // that returns empty fields. A segment in a message uses the message's fyo.
+                // that returns empty fields. A segment in a message uses the message's ParserReturnEmptyFields.
                 if (parser == null)
                 {
                     if (message == null)
@@ -202,7 +202,7 @@ namespace Alrora.Core.HL7
                         parser = newParser;
                     }
                     else
-                        parser = message.fyo;
+                        parser = message.ParserReturnEmptyFields;
                 }
                 return parser;
             }
@@ -300,7 +300,7 @@ namespace Alrora.Core.HL7
                 // it.
                 isMsh = segmentName == "MSH" || segmentName == "BHS" || segmentName == "FHS";
                 HL7Subcomponent subcomponent = this.GetNameNode();
-                subcomponent.aic(value, value, change);
+                subcomponent.SetValue(value, value, change);
             }
         }
 
@@ -308,7 +308,7 @@ namespace Alrora.Core.HL7
         {
             // The name is held at field 0, in the first repeat, component and subcomponent. The
             // indexers cannot reach it because they reject field 0.
-            return this.fields.ahb(0, true, false).Repeats.ahl(1, true, false).Components.abl(1, true, false).Subcomponents.aii(1, true, false);
+            return this.fields.GetOrCreate(0, true, false).Repeats.GetOrCreate(1, true, false).Components.GetOrCreate(1, true, false).Subcomponents.GetOrCreate(1, true, false);
         }
 
         public int Repeat
@@ -548,9 +548,9 @@ namespace Alrora.Core.HL7
                 // value is re-escaped with the message's characters. This keeps rendering with the
                 // message encoding consistent.
                 if (Message != null && !Message.EncodingCharacters.Equals(EncodingCharacters.Default) && Message.EncodingCharacters.RequiresEscaping(parserState.DecodedValue))
-                    innerValueNode.aic(parserState.DecodedValue, this.Message.EncodingCharacters.EscapeValue(parserState.DecodedValue), false);
+                    innerValueNode.SetValue(parserState.DecodedValue, this.Message.EncodingCharacters.EscapeValue(parserState.DecodedValue), false);
                 else
-                    innerValueNode.aic(parserState.DecodedValue, parserState.Value, false);
+                    innerValueNode.SetValue(parserState.DecodedValue, parserState.Value, false);
             }
             this.IsDirty = true;
         }
@@ -564,7 +564,7 @@ namespace Alrora.Core.HL7
             // string.
             HL7Field field1 = this.GetOrCreate(field, false);
             if (field1 != null)
-                return field1.xi(repeat, component, subcomponent);
+                return field1.ReadValue(repeat, component, subcomponent);
             return string.Empty;
         }
 
@@ -692,7 +692,7 @@ namespace Alrora.Core.HL7
             EnsureParsed();
             HL7Field hl7Field = this.GetOrCreate(field, true);
             if (hl7Field != null)
-                hl7Field.xi(repeat, component, subcomponent, value);
+                hl7Field.WriteValue(repeat, component, subcomponent, value);
         }
 
         /// <summary>Gets or creates a field</summary>
@@ -714,10 +714,10 @@ namespace Alrora.Core.HL7
             HL7Subcomponent node = hl7Field.GetOrCreate(1, 1, 1, true);
             // Value and escaped value are the same, so the delimiter is stored verbatim and never
             // escaped.
-            node.aic(encoding.MSH_01, encoding.MSH_01, false);
+            node.SetValue(encoding.MSH_01, encoding.MSH_01, false);
             hl7Field = GetOrCreate(2, true);
             node = hl7Field.GetOrCreate(1, 1, 1, true);
-            node.aic(encoding.MSH_02, encoding.MSH_02, false);
+            node.SetValue(encoding.MSH_02, encoding.MSH_02, false);
         }
 
         /// <summary>
@@ -730,8 +730,8 @@ namespace Alrora.Core.HL7
             HL7Field hl7Field = null;
             HL7Repeat hl7Repeat = null;
             HL7Component hl7Component = null;
-            HL7Parser parser = Message == null ? this.Parser : Message.fyn;
-            foreach (ParserState state in parser.exi(this.location))
+            HL7Parser parser = Message == null ? this.Parser : Message.Parser;
+            foreach (ParserState state in parser.GetInternalEnumerator(this.location))
             {
                 // Each new field or repeat starts with its first component already created.
                 if (hl7Field == null || state.Field != hl7Field.Index)
@@ -758,7 +758,7 @@ namespace Alrora.Core.HL7
                 }
                 HL7Subcomponent hl7Subcomponent = new HL7Subcomponent();
                 hl7Component.Subcomponents.Add(hl7Subcomponent);
-                hl7Subcomponent.aic(state.DecodedValue, state.Value, false);
+                hl7Subcomponent.SetValue(state.DecodedValue, state.Value, false);
                 hl7Subcomponent.Offset = state.Offset;
             }
         }
@@ -779,12 +779,12 @@ namespace Alrora.Core.HL7
                 // text never marks the segment or message as changed.
                 isParsing = true;
                 HL7Field field = null;
-                HL7Parser parser = Message != null ? Message.fyn : Parser;
-                foreach (ParserState state in parser.exi(location))
+                HL7Parser parser = Message != null ? Message.Parser : Parser;
+                foreach (ParserState state in parser.GetInternalEnumerator(location))
                 {
                     if (field == null || state.Field != field.Index)
                     {
-                        field = fields.ahb(state.Field, true, false);
+                        field = fields.GetOrCreate(state.Field, true, false);
                         field.Offset = state.Offset;
                     }
                     // An empty value is stored only when the parser returns empty fields or when
@@ -793,8 +793,8 @@ namespace Alrora.Core.HL7
                     // is kept.
                     if (parser.ReturnEmptyFields || !string.IsNullOrEmpty(state.Value) || state.Component > 1 || state.Subcomponent > 1 || state.Repeat > 1)
                     {
-                        HL7Subcomponent node = field.xi(state.Repeat, state.Component, state.Subcomponent, true, false);
-                        node.aic(state.DecodedValue, state.Value, false);
+                        HL7Subcomponent node = field.GetOrCreate(state.Repeat, state.Component, state.Subcomponent, true, false);
+                        node.SetValue(state.DecodedValue, state.Value, false);
                         node.Offset = state.Offset;
                     }
                 }

@@ -23,7 +23,7 @@ namespace Alrora.Core.HL7
             {
                 HL7Segment segment = GetSegment();
                 EncodingCharacters encoding = segment != null && segment.Message != null ? segment.Message.EncodingCharacters : EncodingCharacters.Default;
-                aic(value, encoding.EscapeValue(value ?? string.Empty), true);
+                SetValue(value, encoding.EscapeValue(value ?? string.Empty), true);
             }
         }
 
@@ -54,7 +54,7 @@ namespace Alrora.Core.HL7
         }
 
         /// <summary>Sets the decoded and escaped value; change marks the segment dirty</summary>
-        internal void aic(string value, string escapedValue, bool change)
+        internal void SetValue(string value, string escapedValue, bool change)
         {
             this.value = value ?? string.Empty;
             this.escapedValue = escapedValue ?? string.Empty;
@@ -68,7 +68,7 @@ namespace Alrora.Core.HL7
 
         public void InternalSetSubcomponent(string value, string escapedValue, bool change)
         {
-            aic(value, escapedValue, change);
+            SetValue(value, escapedValue, change);
         }
 
         public override string ToString()
