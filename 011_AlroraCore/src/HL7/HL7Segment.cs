@@ -261,7 +261,7 @@ namespace Alrora.Core.HL7
         public static void ValidateSegmentName(string name)
         {
             if (!IsSegmentValid(name))
-                throw new ArgumentException(string.Format("Illegal segment '{0}'", (object)name), nameof(name));
+                throw new ArgumentException(string.Format("Illegal segment '{0}'", name), nameof(name));
         }
 
         /// <summary>
@@ -428,13 +428,13 @@ namespace Alrora.Core.HL7
             {
                 HL7Message message = Message;
                 if (message == null)
-                    return (HL7Segment)null;
+                    return null;
                 // IndexOf makes Next and Previous linear in the message's segment count.
                 int index = Message.Segments.IndexOf(this);
                 if (index < 0)
                     throw new Exception("Segment does not belong to a message");
                 if (++index >= Message.Segments.Count)
-                    return (HL7Segment)null;
+                    return null;
                 return Message.Segments[index];
             }
         }
@@ -449,12 +449,12 @@ namespace Alrora.Core.HL7
             {
                 HL7Message message = Message;
                 if (message == null)
-                    return (HL7Segment)null;
+                    return null;
                 int index = Message.Segments.IndexOf(this);
                 if (index < 0)
                     throw new Exception("Segment does not belong to a message");
                 if (--index < 0)
-                    return (HL7Segment)null;
+                    return null;
                 return Message.Segments[index];
             }
         }
@@ -471,31 +471,31 @@ namespace Alrora.Core.HL7
             if (index == 0)
                 throw new ArgumentException("index must a non zero integer", "index");
             if (this.Message == null)
-                throw new Exception(string.Format("Segment '{0}' is not currently assigned to a message", (object)segment));
-            int num = this.Message.Segments.IndexOf(this);
-            if (num < 0)
-                throw new Exception(string.Format("Segment '{0}' is not part of message '{1}'", (object)segment, (object)Message));
+                throw new Exception(string.Format("Segment '{0}' is not currently assigned to a message", segment));
+            int position = this.Message.Segments.IndexOf(this);
+            if (position < 0)
+                throw new Exception(string.Format("Segment '{0}' is not part of message '{1}'", segment, Message));
             if (index < 0)
             {
-                while (--num >= 0)
+                while (--position >= 0)
                 {
-                    HL7Segment hl7Segment = Message.Segments[num];
+                    HL7Segment hl7Segment = Message.Segments[position];
                     if (hl7Segment.SegmentName == segment)
                         ++index;
                     if (index == 0)
                         return hl7Segment;
                 }
-                return (HL7Segment)null;
+                return null;
             }
-            while (++num < Message.Segments.Count)
+            while (++position < Message.Segments.Count)
             {
-                HL7Segment segment1 = Message.Segments[num];
-                if (segment1.SegmentName == segment)
+                HL7Segment laterSegment = Message.Segments[position];
+                if (laterSegment.SegmentName == segment)
                     --index;
                 if (index == 0)
-                    return segment1;
+                    return laterSegment;
             }
-            return (HL7Segment)null;
+            return null;
         }
 
         /// <summary>
@@ -562,9 +562,9 @@ namespace Alrora.Core.HL7
                 return this.Get();
             // create is false, so reading never adds fields. A missing field reads as an empty
             // string.
-            HL7Field field1 = this.GetOrCreate(field, false);
-            if (field1 != null)
-                return field1.ReadValue(repeat, component, subcomponent);
+            HL7Field hl7Field = this.GetOrCreate(field, false);
+            if (hl7Field != null)
+                return hl7Field.ReadValue(repeat, component, subcomponent);
             return string.Empty;
         }
 
@@ -585,7 +585,7 @@ namespace Alrora.Core.HL7
         public void Get(StringBuilder builder, EncodingCharacters encoding)
         {
             // A standalone segment always ends with a field separator before the terminator.
-            bool flag = this.Message != null ? this.Message.FieldTerminateSegments : true;
+            bool terminateWithField = this.Message != null ? this.Message.FieldTerminateSegments : true;
             // Values are re-escaped only when the target encoding differs from the message's. A
             // segment without a message always uses the stored escaped text.
             bool unescapeValues = Message != null && !Message.EncodingCharacters.Equals(encoding);
@@ -598,39 +598,39 @@ namespace Alrora.Core.HL7
             else
             {
                 builder.Append(SegmentName);
-                int index1;
+                int firstField;
                 // Header segments hold their delimiters in fields 1 and 2. MSH_01 and MSH_02 are
                 // written raw straight after the name, and output resumes at field 3, so the
                 // delimiters are never escaped.
                 if (IsMsh)
                 {
-                    index1 = 3;
+                    firstField = 3;
                     builder.Append(encoding.MSH_01);
                     builder.Append(encoding.MSH_02);
                 }
                 else
-                    index1 = 1;
+                    firstField = 1;
                 // This starts past field 0 because the name was already appended. The loop goes
                 // through Fields, which triggers parsing.
-                for (int index2 = index1; index2 < this.Fields.Count; ++index2)
+                for (int fieldIndex = firstField; fieldIndex < this.Fields.Count; ++fieldIndex)
                 {
                     builder.Append(encoding.Field);
-                    HL7Field field1 = this.Fields[index2];
-                    int num1 = 0;
-                    foreach (HL7Repeat repeat in field1.Repeats)
+                    HL7Field hl7Field = this.Fields[fieldIndex];
+                    int repeatCount = 0;
+                    foreach (HL7Repeat repeat in hl7Field.Repeats)
                     {
                         // Separators go only between siblings, never before the first one.
-                        if (++num1 > 1)
+                        if (++repeatCount > 1)
                             builder.Append(encoding.Repeat);
-                        int num2 = 0;
+                        int componentCount = 0;
                         foreach (HL7Component component in repeat.Components)
                         {
-                            if (++num2 > 1)
+                            if (++componentCount > 1)
                                 builder.Append(encoding.Component);
-                            int num3 = 0;
+                            int subcomponentCount = 0;
                             foreach (HL7Subcomponent subcomponent in component.Subcomponents)
                             {
-                                if (++num3 > 1)
+                                if (++subcomponentCount > 1)
                                     builder.Append(encoding.Subcomponent);
                                 builder.Append(unescapeValues ? encoding.EscapeValue(subcomponent.Value) : subcomponent.EscapedValue);
                             }
@@ -640,7 +640,7 @@ namespace Alrora.Core.HL7
             }
             // For example, "PID|1" becomes "PID|1|" followed by the terminator, but a segment
             // already ending in '|' gets no second one.
-            if (flag && builder[builder.Length - 1] != encoding.Field)
+            if (terminateWithField && builder[builder.Length - 1] != encoding.Field)
                 builder.Append(encoding.Field);
             builder.Append(encoding.EndOfSegment);
         }
@@ -665,13 +665,13 @@ namespace Alrora.Core.HL7
             // Every level is 1-based, and zero or negative throws before anything is read or
             // created.
             if (field <= 0)
-                throw new ArgumentException(string.Format("'{0}' is an invalid field value. It must be greater than 0", (object)field), nameof(field));
+                throw new ArgumentException(string.Format("'{0}' is an invalid field value. It must be greater than 0", field), nameof(field));
             if (repeat <= 0)
-                throw new ArgumentException(string.Format("'{0}' is an invalid repeat value. It must be greater than 0", (object)repeat), nameof(repeat));
+                throw new ArgumentException(string.Format("'{0}' is an invalid repeat value. It must be greater than 0", repeat), nameof(repeat));
             if (component <= 0)
-                throw new ArgumentException(string.Format("'{0}' is an invalid component value. It must be greater than 0", (object)component), nameof(component));
+                throw new ArgumentException(string.Format("'{0}' is an invalid component value. It must be greater than 0", component), nameof(component));
             if (subcomponent <= 0)
-                throw new ArgumentException(string.Format("'{0}' is an invalid subcomponent value. It must be greater than 0", (object)subcomponent), nameof(subcomponent));
+                throw new ArgumentException(string.Format("'{0}' is an invalid subcomponent value. It must be greater than 0", subcomponent), nameof(subcomponent));
         }
 
         /// <summary>Sets the value of a specified field, repeat, component and subcomponent index. This field won't be escaped
