@@ -24,9 +24,9 @@ namespace Alrora.Core.HL7
             get
             {
                 // The field object is built on the first read and cached, so later reads return
-                // the same instance. The 1 given to fyk must equal the Field Number in the
+                // the same instance. The 1 given to Position must equal the Field Number in the
                 // summary, or reads and writes go to another position.
-                return _setID_AIG_01 ?? (_setID_AIG_01 = new SI { fyk = 1, fym = Segment });
+                return _setID_AIG_01 ?? (_setID_AIG_01 = new SI { Position = 1, Segment = Segment });
             }
         }
 
@@ -44,7 +44,7 @@ namespace Alrora.Core.HL7
             {
                 // Built once and cached. It is bound to this segment's Segment at field 2, so
                 // setting a value through it acts on this segment.
-                return _segmentActionCode_02 ?? (_segmentActionCode_02 = new ID { fyk = 2, fym = Segment });
+                return _segmentActionCode_02 ?? (_segmentActionCode_02 = new ID { Position = 2, Segment = Segment });
             }
         }
 
@@ -62,7 +62,7 @@ namespace Alrora.Core.HL7
             {
                 // The 3 must match the summary's Field Number. If two properties shared a number,
                 // both would address the same field.
-                return _resourceID_03 ?? (_resourceID_03 = new CWE { fyk = 3, fym = Segment });
+                return _resourceID_03 ?? (_resourceID_03 = new CWE { Position = 3, Segment = Segment });
             }
         }
 
@@ -78,7 +78,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _resourceType_04 ?? (_resourceType_04 = new CWE { fyk = 4, fym = Segment });
+                return _resourceType_04 ?? (_resourceType_04 = new CWE { Position = 4, Segment = Segment });
             }
         }
 
@@ -114,7 +114,7 @@ namespace Alrora.Core.HL7
             {
                 // Reading this property creates the NM wrapper at field 6 if none exists yet.
                 // Nothing is created for fields that are never accessed.
-                return _resourceQuantity_06 ?? (_resourceQuantity_06 = new NM { fyk = 6, fym = Segment });
+                return _resourceQuantity_06 ?? (_resourceQuantity_06 = new NM { Position = 6, Segment = Segment });
             }
         }
 
@@ -130,7 +130,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _resourceQuantityUnits_07 ?? (_resourceQuantityUnits_07 = new CNE { fyk = 7, fym = Segment });
+                return _resourceQuantityUnits_07 ?? (_resourceQuantityUnits_07 = new CNE { Position = 7, Segment = Segment });
             }
         }
 
@@ -148,7 +148,7 @@ namespace Alrora.Core.HL7
             {
                 // The DTM wrapper is bound to position 8. The offset and its units follow at 9 and
                 // 10 as separate fields.
-                return _startDateTime_08 ?? (_startDateTime_08 = new DTM { fyk = 8, fym = Segment });
+                return _startDateTime_08 ?? (_startDateTime_08 = new DTM { Position = 8, Segment = Segment });
             }
         }
 
@@ -164,7 +164,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _startDateTimeOffset_09 ?? (_startDateTimeOffset_09 = new NM { fyk = 9, fym = Segment });
+                return _startDateTimeOffset_09 ?? (_startDateTimeOffset_09 = new NM { Position = 9, Segment = Segment });
             }
         }
 
@@ -181,7 +181,7 @@ namespace Alrora.Core.HL7
             get
             {
                 // The units are a separate CNE field at 10, paired with the NM offset at 9.
-                return _startDateTimeOffsetUnits_10 ?? (_startDateTimeOffsetUnits_10 = new CNE { fyk = 10, fym = Segment });
+                return _startDateTimeOffsetUnits_10 ?? (_startDateTimeOffsetUnits_10 = new CNE { Position = 10, Segment = Segment });
             }
         }
 
@@ -199,7 +199,7 @@ namespace Alrora.Core.HL7
             {
                 // Duration at 11 pairs with its units at 12, and the two are read and set
                 // independently.
-                return _duration_11 ?? (_duration_11 = new NM { fyk = 11, fym = Segment });
+                return _duration_11 ?? (_duration_11 = new NM { Position = 11, Segment = Segment });
             }
         }
 
@@ -215,7 +215,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _durationUnits_12 ?? (_durationUnits_12 = new CNE { fyk = 12, fym = Segment });
+                return _durationUnits_12 ?? (_durationUnits_12 = new CNE { Position = 12, Segment = Segment });
             }
         }
 
@@ -231,7 +231,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _allowSubstitutionCode_13 ?? (_allowSubstitutionCode_13 = new IS { fyk = 13, fym = Segment });
+                return _allowSubstitutionCode_13 ?? (_allowSubstitutionCode_13 = new IS { Position = 13, Segment = Segment });
             }
         }
 
@@ -249,7 +249,7 @@ namespace Alrora.Core.HL7
             {
                 // This is the last field this class exposes. Positions past 14 have no typed
                 // accessor here.
-                return _fillerStatusCode_14 ?? (_fillerStatusCode_14 = new CWE { fyk = 14, fym = Segment });
+                return _fillerStatusCode_14 ?? (_fillerStatusCode_14 = new CWE { Position = 14, Segment = Segment });
             }
         }
 

@@ -25,7 +25,7 @@ namespace Alrora.Core.HL7
             {
                 // The wrapper is created on first read and cached. The 1 must match the summary's
                 // Field Number.
-                return _setID_AIL_01 ?? (_setID_AIL_01 = new SI { fyk = 1, fym = Segment });
+                return _setID_AIL_01 ?? (_setID_AIL_01 = new SI { Position = 1, Segment = Segment });
             }
         }
 
@@ -41,7 +41,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _segmentActionCode_02 ?? (_segmentActionCode_02 = new ID { fyk = 2, fym = Segment });
+                return _segmentActionCode_02 ?? (_segmentActionCode_02 = new ID { Position = 2, Segment = Segment });
             }
         }
 
@@ -77,7 +77,7 @@ namespace Alrora.Core.HL7
             {
                 // The 4 must equal the summary's Field Number. Changing it redirects every read
                 // and write.
-                return _locationType_AIL_04 ?? (_locationType_AIL_04 = new CWE { fyk = 4, fym = Segment });
+                return _locationType_AIL_04 ?? (_locationType_AIL_04 = new CWE { Position = 4, Segment = Segment });
             }
         }
 
@@ -94,7 +94,7 @@ namespace Alrora.Core.HL7
             get
             {
                 // Location Group is a single CWE at 5 in this segment, not a list.
-                return _locationGroup_05 ?? (_locationGroup_05 = new CWE { fyk = 5, fym = Segment });
+                return _locationGroup_05 ?? (_locationGroup_05 = new CWE { Position = 5, Segment = Segment });
             }
         }
 
@@ -112,7 +112,7 @@ namespace Alrora.Core.HL7
             {
                 // The start time sits at 6 here, two places earlier than in AIG, because field 3
                 // carries the resource itself.
-                return _startDateTime_06 ?? (_startDateTime_06 = new DTM { fyk = 6, fym = Segment });
+                return _startDateTime_06 ?? (_startDateTime_06 = new DTM { Position = 6, Segment = Segment });
             }
         }
 
@@ -128,7 +128,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _startDateTimeOffset_07 ?? (_startDateTimeOffset_07 = new NM { fyk = 7, fym = Segment });
+                return _startDateTimeOffset_07 ?? (_startDateTimeOffset_07 = new NM { Position = 7, Segment = Segment });
             }
         }
 
@@ -145,7 +145,7 @@ namespace Alrora.Core.HL7
             get
             {
                 // The units at 8 go with the offset at 7, and the two are set separately.
-                return _startDateTimeOffsetUnits_08 ?? (_startDateTimeOffsetUnits_08 = new CNE { fyk = 8, fym = Segment });
+                return _startDateTimeOffsetUnits_08 ?? (_startDateTimeOffsetUnits_08 = new CNE { Position = 8, Segment = Segment });
             }
         }
 
@@ -161,7 +161,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _duration_09 ?? (_duration_09 = new NM { fyk = 9, fym = Segment });
+                return _duration_09 ?? (_duration_09 = new NM { Position = 9, Segment = Segment });
             }
         }
 
@@ -178,7 +178,7 @@ namespace Alrora.Core.HL7
             get
             {
                 // Duration units at 10 go with the duration at 9.
-                return _durationUnits_10 ?? (_durationUnits_10 = new CNE { fyk = 10, fym = Segment });
+                return _durationUnits_10 ?? (_durationUnits_10 = new CNE { Position = 10, Segment = Segment });
             }
         }
 
@@ -194,7 +194,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _allowSubstitutionCode_11 ?? (_allowSubstitutionCode_11 = new IS { fyk = 11, fym = Segment });
+                return _allowSubstitutionCode_11 ?? (_allowSubstitutionCode_11 = new IS { Position = 11, Segment = Segment });
             }
         }
 
@@ -211,7 +211,7 @@ namespace Alrora.Core.HL7
             get
             {
                 // Filler Status Code is at 12, the last typed field in this segment.
-                return _fillerStatusCode_12 ?? (_fillerStatusCode_12 = new CWE { fyk = 12, fym = Segment });
+                return _fillerStatusCode_12 ?? (_fillerStatusCode_12 = new CWE { Position = 12, Segment = Segment });
             }
         }
 

@@ -24,7 +24,7 @@ namespace Alrora.Core.HL7
             {
                 // Built once on first read and then cached. The number given must equal the
                 // summary's Field Number.
-                return _setID_AIP_01 ?? (_setID_AIP_01 = new SI { fyk = 1, fym = Segment });
+                return _setID_AIP_01 ?? (_setID_AIP_01 = new SI { Position = 1, Segment = Segment });
             }
         }
 
@@ -40,7 +40,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _segmentActionCode_02 ?? (_segmentActionCode_02 = new ID { fyk = 2, fym = Segment });
+                return _segmentActionCode_02 ?? (_segmentActionCode_02 = new ID { Position = 2, Segment = Segment });
             }
         }
 
@@ -75,7 +75,7 @@ namespace Alrora.Core.HL7
             get
             {
                 // Resource Type is a single CWE at 4.
-                return _resourceType_04 ?? (_resourceType_04 = new CWE { fyk = 4, fym = Segment });
+                return _resourceType_04 ?? (_resourceType_04 = new CWE { Position = 4, Segment = Segment });
             }
         }
 
@@ -92,7 +92,7 @@ namespace Alrora.Core.HL7
             get
             {
                 // Resource Group is a single CWE here, while in AIG it is a repeating list at 5.
-                return _resourceGroup_05 ?? (_resourceGroup_05 = new CWE { fyk = 5, fym = Segment });
+                return _resourceGroup_05 ?? (_resourceGroup_05 = new CWE { Position = 5, Segment = Segment });
             }
         }
 
@@ -109,7 +109,7 @@ namespace Alrora.Core.HL7
             get
             {
                 // Start time at 6, with its offset at 7 and the offset units at 8.
-                return _startDateTime_06 ?? (_startDateTime_06 = new DTM { fyk = 6, fym = Segment });
+                return _startDateTime_06 ?? (_startDateTime_06 = new DTM { Position = 6, Segment = Segment });
             }
         }
 
@@ -125,7 +125,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _startDateTimeOffset_07 ?? (_startDateTimeOffset_07 = new NM { fyk = 7, fym = Segment });
+                return _startDateTimeOffset_07 ?? (_startDateTimeOffset_07 = new NM { Position = 7, Segment = Segment });
             }
         }
 
@@ -142,7 +142,7 @@ namespace Alrora.Core.HL7
             get
             {
                 // The units at 8 qualify the offset at 7 and are stored as their own field.
-                return _startDateTimeOffsetUnits_08 ?? (_startDateTimeOffsetUnits_08 = new CNE { fyk = 8, fym = Segment });
+                return _startDateTimeOffsetUnits_08 ?? (_startDateTimeOffsetUnits_08 = new CNE { Position = 8, Segment = Segment });
             }
         }
 
@@ -158,7 +158,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _duration_09 ?? (_duration_09 = new NM { fyk = 9, fym = Segment });
+                return _duration_09 ?? (_duration_09 = new NM { Position = 9, Segment = Segment });
             }
         }
 
@@ -175,7 +175,7 @@ namespace Alrora.Core.HL7
             get
             {
                 // Duration units at 10 go with the duration at 9.
-                return _durationUnits_10 ?? (_durationUnits_10 = new CNE { fyk = 10, fym = Segment });
+                return _durationUnits_10 ?? (_durationUnits_10 = new CNE { Position = 10, Segment = Segment });
             }
         }
 
@@ -191,7 +191,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _allowSubstitutionCode_11 ?? (_allowSubstitutionCode_11 = new IS { fyk = 11, fym = Segment });
+                return _allowSubstitutionCode_11 ?? (_allowSubstitutionCode_11 = new IS { Position = 11, Segment = Segment });
             }
         }
 
@@ -208,7 +208,7 @@ namespace Alrora.Core.HL7
             get
             {
                 // This is the last typed field in AIP. Positions past 12 have no accessor.
-                return _fillerStatusCode_12 ?? (_fillerStatusCode_12 = new CWE { fyk = 12, fym = Segment });
+                return _fillerStatusCode_12 ?? (_fillerStatusCode_12 = new CWE { Position = 12, Segment = Segment });
             }
         }
 

@@ -24,7 +24,7 @@ namespace Alrora.Core.HL7
             {
                 // Created lazily and cached. The number must match the Field Number in the
                 // summary.
-                return _setID_AIS_01 ?? (_setID_AIS_01 = new SI { fyk = 1, fym = Segment });
+                return _setID_AIS_01 ?? (_setID_AIS_01 = new SI { Position = 1, Segment = Segment });
             }
         }
 
@@ -40,7 +40,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _segmentActionCode_02 ?? (_segmentActionCode_02 = new ID { fyk = 2, fym = Segment });
+                return _segmentActionCode_02 ?? (_segmentActionCode_02 = new ID { Position = 2, Segment = Segment });
             }
         }
 
@@ -57,7 +57,7 @@ namespace Alrora.Core.HL7
             get
             {
                 // The service identifier is a single CWE at 3.
-                return _universalServiceIdentifier_03 ?? (_universalServiceIdentifier_03 = new CWE { fyk = 3, fym = Segment });
+                return _universalServiceIdentifier_03 ?? (_universalServiceIdentifier_03 = new CWE { Position = 3, Segment = Segment });
             }
         }
 
@@ -75,7 +75,7 @@ namespace Alrora.Core.HL7
             {
                 // The start time sits at 4 here, earlier than in AIL and AIP because there is only
                 // one identifying field before it.
-                return _startDateTime_04 ?? (_startDateTime_04 = new DTM { fyk = 4, fym = Segment });
+                return _startDateTime_04 ?? (_startDateTime_04 = new DTM { Position = 4, Segment = Segment });
             }
         }
 
@@ -91,7 +91,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _startDateTimeOffset_05 ?? (_startDateTimeOffset_05 = new NM { fyk = 5, fym = Segment });
+                return _startDateTimeOffset_05 ?? (_startDateTimeOffset_05 = new NM { Position = 5, Segment = Segment });
             }
         }
 
@@ -108,7 +108,7 @@ namespace Alrora.Core.HL7
             get
             {
                 // The offset units at 6 go with the offset at 5.
-                return _startDateTimeOffsetUnits_06 ?? (_startDateTimeOffsetUnits_06 = new CNE { fyk = 6, fym = Segment });
+                return _startDateTimeOffsetUnits_06 ?? (_startDateTimeOffsetUnits_06 = new CNE { Position = 6, Segment = Segment });
             }
         }
 
@@ -124,7 +124,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _duration_07 ?? (_duration_07 = new NM { fyk = 7, fym = Segment });
+                return _duration_07 ?? (_duration_07 = new NM { Position = 7, Segment = Segment });
             }
         }
 
@@ -141,7 +141,7 @@ namespace Alrora.Core.HL7
             get
             {
                 // Duration units at 8 go with the duration at 7.
-                return _durationUnits_08 ?? (_durationUnits_08 = new CNE { fyk = 8, fym = Segment });
+                return _durationUnits_08 ?? (_durationUnits_08 = new CNE { Position = 8, Segment = Segment });
             }
         }
 
@@ -157,7 +157,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _allowSubstitutionCode_09 ?? (_allowSubstitutionCode_09 = new IS { fyk = 9, fym = Segment });
+                return _allowSubstitutionCode_09 ?? (_allowSubstitutionCode_09 = new IS { Position = 9, Segment = Segment });
             }
         }
 
@@ -173,7 +173,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _fillerStatusCode_10 ?? (_fillerStatusCode_10 = new CWE { fyk = 10, fym = Segment });
+                return _fillerStatusCode_10 ?? (_fillerStatusCode_10 = new CWE { Position = 10, Segment = Segment });
             }
         }
 

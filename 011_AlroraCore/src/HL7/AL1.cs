@@ -24,7 +24,7 @@ namespace Alrora.Core.HL7
             {
                 // The wrapper is created on first read and cached, with the field number equal to
                 // the summary.
-                return _setID_AL1_01 ?? (_setID_AL1_01 = new SI { fyk = 1, fym = Segment });
+                return _setID_AL1_01 ?? (_setID_AL1_01 = new SI { Position = 1, Segment = Segment });
             }
         }
 
@@ -41,7 +41,7 @@ namespace Alrora.Core.HL7
             get
             {
                 // The type code at 2 and the allergen itself at 3 are separate CWE fields.
-                return _allergenTypeCode_02 ?? (_allergenTypeCode_02 = new CWE { fyk = 2, fym = Segment });
+                return _allergenTypeCode_02 ?? (_allergenTypeCode_02 = new CWE { Position = 2, Segment = Segment });
             }
         }
 
@@ -57,7 +57,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _allergenCodeMnemonicDescription_03 ?? (_allergenCodeMnemonicDescription_03 = new CWE { fyk = 3, fym = Segment });
+                return _allergenCodeMnemonicDescription_03 ?? (_allergenCodeMnemonicDescription_03 = new CWE { Position = 3, Segment = Segment });
             }
         }
 
@@ -73,7 +73,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _allergySeverityCode_04 ?? (_allergySeverityCode_04 = new CWE { fyk = 4, fym = Segment });
+                return _allergySeverityCode_04 ?? (_allergySeverityCode_04 = new CWE { Position = 4, Segment = Segment });
             }
         }
 
@@ -109,7 +109,7 @@ namespace Alrora.Core.HL7
             {
                 // The date is a DT at 6, the only date-only type in these segments. The others use
                 // DTM.
-                return _identificationDate_06 ?? (_identificationDate_06 = new DT { fyk = 6, fym = Segment });
+                return _identificationDate_06 ?? (_identificationDate_06 = new DT { Position = 6, Segment = Segment });
             }
         }
 

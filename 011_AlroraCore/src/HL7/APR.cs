@@ -74,7 +74,7 @@ namespace Alrora.Core.HL7
             {
                 // Field 4 is the single numeric field among the lists, so it uses NM rather than
                 // FieldNodeList.
-                return _slotSpacingCriteria_04 ?? (_slotSpacingCriteria_04 = new NM { fyk = 4, fym = Segment });
+                return _slotSpacingCriteria_04 ?? (_slotSpacingCriteria_04 = new NM { Position = 4, Segment = Segment });
             }
         }
 

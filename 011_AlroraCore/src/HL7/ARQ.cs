@@ -24,7 +24,7 @@ namespace Alrora.Core.HL7
             {
                 // Created on first read and cached. The 1 must match the Field Number in the
                 // summary.
-                return _placerAppointmentID_01 ?? (_placerAppointmentID_01 = new EI { fyk = 1, fym = Segment });
+                return _placerAppointmentID_01 ?? (_placerAppointmentID_01 = new EI { Position = 1, Segment = Segment });
             }
         }
 
@@ -42,7 +42,7 @@ namespace Alrora.Core.HL7
             {
                 // The filler ID at 2 is distinct from the placer ID at 1, and each has its own
                 // cached EI.
-                return _fillerAppointmentID_02 ?? (_fillerAppointmentID_02 = new EI { fyk = 2, fym = Segment });
+                return _fillerAppointmentID_02 ?? (_fillerAppointmentID_02 = new EI { Position = 2, Segment = Segment });
             }
         }
 
@@ -59,7 +59,7 @@ namespace Alrora.Core.HL7
             get
             {
                 // Occurrence number is a numeric NM at 3.
-                return _occurrenceNumber_03 ?? (_occurrenceNumber_03 = new NM { fyk = 3, fym = Segment });
+                return _occurrenceNumber_03 ?? (_occurrenceNumber_03 = new NM { Position = 3, Segment = Segment });
             }
         }
 
@@ -75,7 +75,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _placerGroupNumber_04 ?? (_placerGroupNumber_04 = new EI { fyk = 4, fym = Segment });
+                return _placerGroupNumber_04 ?? (_placerGroupNumber_04 = new EI { Position = 4, Segment = Segment });
             }
         }
 
@@ -92,7 +92,7 @@ namespace Alrora.Core.HL7
             get
             {
                 // Schedule ID at 5 is a CWE, unlike the EI identifiers at 1, 2 and 4.
-                return _scheduleID_05 ?? (_scheduleID_05 = new CWE { fyk = 5, fym = Segment });
+                return _scheduleID_05 ?? (_scheduleID_05 = new CWE { Position = 5, Segment = Segment });
             }
         }
 
@@ -108,7 +108,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _requestEventReason_06 ?? (_requestEventReason_06 = new CWE { fyk = 6, fym = Segment });
+                return _requestEventReason_06 ?? (_requestEventReason_06 = new CWE { Position = 6, Segment = Segment });
             }
         }
 
@@ -124,7 +124,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _appointmentReason_07 ?? (_appointmentReason_07 = new CWE { fyk = 7, fym = Segment });
+                return _appointmentReason_07 ?? (_appointmentReason_07 = new CWE { Position = 7, Segment = Segment });
             }
         }
 
@@ -140,7 +140,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _appointmentType_08 ?? (_appointmentType_08 = new CWE { fyk = 8, fym = Segment });
+                return _appointmentType_08 ?? (_appointmentType_08 = new CWE { Position = 8, Segment = Segment });
             }
         }
 
@@ -157,7 +157,7 @@ namespace Alrora.Core.HL7
             get
             {
                 // The duration at 9 pairs with its units at 10, and each is set separately.
-                return _appointmentDuration_09 ?? (_appointmentDuration_09 = new NM { fyk = 9, fym = Segment });
+                return _appointmentDuration_09 ?? (_appointmentDuration_09 = new NM { Position = 9, Segment = Segment });
             }
         }
 
@@ -173,7 +173,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _appointmentDurationUnits_10 ?? (_appointmentDurationUnits_10 = new CNE { fyk = 10, fym = Segment });
+                return _appointmentDurationUnits_10 ?? (_appointmentDurationUnits_10 = new CNE { Position = 10, Segment = Segment });
             }
         }
 
@@ -208,7 +208,7 @@ namespace Alrora.Core.HL7
             get
             {
                 // Priority is a single ST at 12.
-                return _priority_ARQ_12 ?? (_priority_ARQ_12 = new ST { fyk = 12, fym = Segment });
+                return _priority_ARQ_12 ?? (_priority_ARQ_12 = new ST { Position = 12, Segment = Segment });
             }
         }
 
@@ -225,7 +225,7 @@ namespace Alrora.Core.HL7
             get
             {
                 // The interval at 13 is an RI, while its duration at 14 is plain ST text.
-                return _repeatingInterval_13 ?? (_repeatingInterval_13 = new RI { fyk = 13, fym = Segment });
+                return _repeatingInterval_13 ?? (_repeatingInterval_13 = new RI { Position = 13, Segment = Segment });
             }
         }
 
@@ -241,7 +241,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _repeatingIntervalDuration_14 ?? (_repeatingIntervalDuration_14 = new ST { fyk = 14, fym = Segment });
+                return _repeatingIntervalDuration_14 ?? (_repeatingIntervalDuration_14 = new ST { Position = 14, Segment = Segment });
             }
         }
 
@@ -308,7 +308,7 @@ namespace Alrora.Core.HL7
             get
             {
                 // Placer contact location is a single PL at 18, not a list.
-                return _placerContactLocation_18 ?? (_placerContactLocation_18 = new PL { fyk = 18, fym = Segment });
+                return _placerContactLocation_18 ?? (_placerContactLocation_18 = new PL { Position = 18, Segment = Segment });
             }
         }
 
@@ -358,7 +358,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _enteredByLocation_21 ?? (_enteredByLocation_21 = new PL { fyk = 21, fym = Segment });
+                return _enteredByLocation_21 ?? (_enteredByLocation_21 = new PL { Position = 21, Segment = Segment });
             }
         }
 
@@ -376,7 +376,7 @@ namespace Alrora.Core.HL7
             {
                 // The parent IDs at 22 and 23 mirror the placer and filler IDs at 1 and 2, each
                 // bound to its own position.
-                return _parentPlacerAppointmentID_22 ?? (_parentPlacerAppointmentID_22 = new EI { fyk = 22, fym = Segment });
+                return _parentPlacerAppointmentID_22 ?? (_parentPlacerAppointmentID_22 = new EI { Position = 22, Segment = Segment });
             }
         }
 
@@ -392,7 +392,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _parentFillerAppointmentID_23 ?? (_parentFillerAppointmentID_23 = new EI { fyk = 23, fym = Segment });
+                return _parentFillerAppointmentID_23 ?? (_parentFillerAppointmentID_23 = new EI { Position = 23, Segment = Segment });
             }
         }
 

@@ -24,7 +24,7 @@ namespace Alrora.Core.HL7
             get
             {
                 // Built once and cached, at field number 1 to match the summary.
-                return _setID_01 ?? (_setID_01 = new SI { fyk = 1, fym = Segment });
+                return _setID_01 ?? (_setID_01 = new SI { Position = 1, Segment = Segment });
             }
         }
 
@@ -41,7 +41,7 @@ namespace Alrora.Core.HL7
             get
             {
                 // The action code is a CNE at 2, while the restricted value at 3 is a CWE.
-                return _accessRestrictionActionCode_02 ?? (_accessRestrictionActionCode_02 = new CNE { fyk = 2, fym = Segment });
+                return _accessRestrictionActionCode_02 ?? (_accessRestrictionActionCode_02 = new CNE { Position = 2, Segment = Segment });
             }
         }
 
@@ -57,7 +57,7 @@ namespace Alrora.Core.HL7
         {
             get
             {
-                return _accessRestrictionValue_03 ?? (_accessRestrictionValue_03 = new CWE { fyk = 3, fym = Segment });
+                return _accessRestrictionValue_03 ?? (_accessRestrictionValue_03 = new CWE { Position = 3, Segment = Segment });
             }
         }
 
@@ -109,7 +109,7 @@ namespace Alrora.Core.HL7
             {
                 // Here a single DR wrapper holds the whole range at 6, whereas ARQ uses a
                 // repeating DR list.
-                return _accessRestrictionDateRange_06 ?? (_accessRestrictionDateRange_06 = new DR { fyk = 6, fym = Segment });
+                return _accessRestrictionDateRange_06 ?? (_accessRestrictionDateRange_06 = new DR { Position = 6, Segment = Segment });
             }
         }
 

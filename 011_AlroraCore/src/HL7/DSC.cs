@@ -11,9 +11,9 @@ namespace Alrora.Core.HL7
         /// same Segment.
         /// </summary>
         private ST continuationPointer;
-        public ST ContinuationPointer_01 => continuationPointer ?? (continuationPointer = new ST { fyk = 1, fym = Segment });
+        public ST ContinuationPointer_01 => continuationPointer ?? (continuationPointer = new ST { Position = 1, Segment = Segment });
         private ID continuationStyle;
-        public ID ContinuationStyle_02 => continuationStyle ?? (continuationStyle = new ID { fyk = 2, fym = Segment });
+        public ID ContinuationStyle_02 => continuationStyle ?? (continuationStyle = new ID { Position = 2, Segment = Segment });
 
 	    /// <summary>
 	    /// The "DSC" passed to the base constructor names this segment type.

@@ -10,13 +10,13 @@ namespace Alrora.Core.HL7
         /// Single-valued fields use an object initializer. Position 5 uses a list type instead.
         /// </summary>
         private NM referenceCommandNumber;
-        public NM ReferenceCommandNumber_01 => referenceCommandNumber ?? (referenceCommandNumber = new NM { fyk = 1, fym = Segment });
+        public NM ReferenceCommandNumber_01 => referenceCommandNumber ?? (referenceCommandNumber = new NM { Position = 1, Segment = Segment });
         private CWE remoteControlCommand;
-        public CWE RemoteControlCommand_02 => remoteControlCommand ?? (remoteControlCommand = new CWE { fyk = 2, fym = Segment });
+        public CWE RemoteControlCommand_02 => remoteControlCommand ?? (remoteControlCommand = new CWE { Position = 2, Segment = Segment });
         private ID responseRequired;
-        public ID ResponseRequired_03 => responseRequired ?? (responseRequired = new ID { fyk = 3, fym = Segment });
+        public ID ResponseRequired_03 => responseRequired ?? (responseRequired = new ID { Position = 3, Segment = Segment });
         private TQ requestedCompletionTime;
-        public TQ RequestedCompletionTime_04 => requestedCompletionTime ?? (requestedCompletionTime = new TQ { fyk = 4, fym = Segment });
+        public TQ RequestedCompletionTime_04 => requestedCompletionTime ?? (requestedCompletionTime = new TQ { Position = 4, Segment = Segment });
         /// <summary>
         /// Repeating fields are wrapped in FieldNodeList, which takes the segment and the position
         /// as constructor arguments. Here the position is 5.

@@ -11,9 +11,9 @@ namespace Alrora.Core.HL7
         /// of TX.
         /// </summary>
         private CWE commandResponse;
-        public CWE CommandResponse_01 => commandResponse ?? (commandResponse = new CWE { fyk = 1, fym = Segment });
+        public CWE CommandResponse_01 => commandResponse ?? (commandResponse = new CWE { Position = 1, Segment = Segment });
         private DTM dateTimeCompleted;
-        public DTM DateTimeCompleted_02 => dateTimeCompleted ?? (dateTimeCompleted = new DTM { fyk = 2, fym = Segment });
+        public DTM DateTimeCompleted_02 => dateTimeCompleted ?? (dateTimeCompleted = new DTM { Position = 2, Segment = Segment });
         /// <summary>
         /// This list is built from Segment and position 3, the same number as the _03 suffix.
         /// </summary>

@@ -118,17 +118,14 @@ namespace Alrora.Core.HL7
 
         internal HL7Segment ParentSegment { get { return Segment; } set { Segment = value; } }
         internal HL7Segment segment { get { return Segment; } set { Segment = value; } }
-        internal HL7Segment fym { get { return Segment; } set { Segment = value; } }
         internal HL7Segment MessageQuery { get { return Segment; } set { Segment = value; } }
 
-        internal HL7Node fyj { get { return Parent; } set { Parent = value; } }
         internal HL7Node SourceNode { get { return Parent; } set { Parent = value; } }
         internal HL7Node ParentNode { get { return Parent; } set { Parent = value; } }
         internal HL7Node parent { get { return Parent; } set { Parent = value; } }
 
         internal int Position { get { return _position; } set { _position = value; } }
         internal int StaticPosition { get { return _position; } set { _position = value; } }
-        internal int fyk { get { return _position; } set { _position = value; } }
         internal int SequenceNo { get { return _position; } set { _position = value; } }
         internal int Sequence { get { return _position; } set { _position = value; } }
         internal int FieldIndex { get { return _position; } set { _position = value; } }

@@ -26,7 +26,7 @@ namespace Alrora.Core.HL7
 		/// <summary>
 		/// Returns Sequence Number - Test / Observation Master File (Field #01 OM1)
 		/// </summary>
-		public NM SequenceNumber_TestObservationMasterFile_01 { get => sequenceNumber ?? (sequenceNumber = new NM() { fyk = 1, fym = Segment }); }
+		public NM SequenceNumber_TestObservationMasterFile_01 { get => sequenceNumber ?? (sequenceNumber = new NM() { Position = 1, Segment = Segment }); }
 
 		/// <summary>
 		/// This identifier is the test's main code. OM2 to OM6 describe the test through the shared
@@ -36,7 +36,7 @@ namespace Alrora.Core.HL7
 		/// <summary>
 		/// Returns Producer's Service / Test / Observation ID (Field #02 OM1)
 		/// </summary>
-		public CWE ProducerSServiceTestObservationID_02 { get => producerServiceTestObservationId ?? (producerServiceTestObservationId = new CWE() { fyk = 2, fym = Segment }); }
+		public CWE ProducerSServiceTestObservationID_02 { get => producerServiceTestObservationId ?? (producerServiceTestObservationId = new CWE() { Position = 2, Segment = Segment }); }
 
 		/// <summary>
 		/// Repeating fields use FieldNodeList, which takes the segment and field number as
@@ -54,19 +54,19 @@ namespace Alrora.Core.HL7
 		/// <summary>
 		/// Returns Specimen Required (Field #04 OM1)
 		/// </summary>
-		public ID SpecimenRequired_04 { get => specimenRequired ?? (specimenRequired = new ID() { fyk = 4, fym = Segment }); }
+		public ID SpecimenRequired_04 { get => specimenRequired ?? (specimenRequired = new ID() { Position = 4, Segment = Segment }); }
 
 		private CWE producerId;
 		/// <summary>
 		/// Returns Producer's ID (Field #05 OM1)
 		/// </summary>
-		public CWE ProducerID_05 { get => producerId ?? (producerId = new CWE() { fyk = 5, fym = Segment }); }
+		public CWE ProducerID_05 { get => producerId ?? (producerId = new CWE() { Position = 5, Segment = Segment }); }
 
 		private TX observationDescription;
 		/// <summary>
 		/// Returns Observation Description (Field #06 OM1)
 		/// </summary>
-		public TX ObservationDescription_06 { get => observationDescription ?? (observationDescription = new TX() { fyk = 6, fym = Segment }); }
+		public TX ObservationDescription_06 { get => observationDescription ?? (observationDescription = new TX() { Position = 6, Segment = Segment }); }
 
 		/// <summary>
 		/// Typed as a single CWE, so only one value is reachable here even when the message repeats
@@ -76,7 +76,7 @@ namespace Alrora.Core.HL7
 		/// <summary>
 		/// Returns Other Service / Test / Observation IDs for the Observation (Field #07 OM1)
 		/// </summary>
-		public CWE OtherServiceTestObservationIDsForTheObservation_07 { get => otherServiceTestObservationIds ?? (otherServiceTestObservationIds = new CWE() { fyk = 7, fym = Segment }); }
+		public CWE OtherServiceTestObservationIDsForTheObservation_07 { get => otherServiceTestObservationIds ?? (otherServiceTestObservationIds = new CWE() { Position = 7, Segment = Segment }); }
 
 		private FieldNodeList<ST> otherNames;
 		/// <summary>
@@ -88,25 +88,25 @@ namespace Alrora.Core.HL7
 		/// <summary>
 		/// Returns Preferred Report Name for the Observation (Field #09 OM1)
 		/// </summary>
-		public ST PreferredReportNameForTheObservation_09 { get => preferredReportName ?? (preferredReportName = new ST() { fyk = 9, fym = Segment }); }
+		public ST PreferredReportNameForTheObservation_09 { get => preferredReportName ?? (preferredReportName = new ST() { Position = 9, Segment = Segment }); }
 
 		private ST preferredShortName;
 		/// <summary>
 		/// Returns Preferred Short Name or Mnemonics for Observation (Field #10 OM1)
 		/// </summary>
-		public ST PreferredShortNameOrMnemonicForObservation_10 { get => preferredShortName ?? (preferredShortName = new ST() { fyk = 10, fym = Segment }); }
+		public ST PreferredShortNameOrMnemonicForObservation_10 { get => preferredShortName ?? (preferredShortName = new ST() { Position = 10, Segment = Segment }); }
 
 		private ST preferredLongName;
 		/// <summary>
 		/// Returns Preferred Long Name for the Observation (Field #11 OM1)
 		/// </summary>
-		public ST PreferredLongNameForTheObservation_11 { get => preferredLongName ?? (preferredLongName = new ST() { fyk = 11, fym = Segment }); }
+		public ST PreferredLongNameForTheObservation_11 { get => preferredLongName ?? (preferredLongName = new ST() { Position = 11, Segment = Segment }); }
 
 		private ID orderability;
 		/// <summary>
 		/// Returns Orderability (Field #12 OM1)
 		/// </summary>
-		public ID Orderability_12 { get => orderability ?? (orderability = new ID() { fyk = 12, fym = Segment }); }
+		public ID Orderability_12 { get => orderability ?? (orderability = new ID() { Position = 12, Segment = Segment }); }
 
 		/// <summary>
 		/// Instruments, methods and departments can each list several entries, so these are lists.
@@ -128,7 +128,7 @@ namespace Alrora.Core.HL7
 		/// <summary>
 		/// Returns Portable Device Indicator (Field #15 OM1)
 		/// </summary>
-		public ID PortableDeviceIndicator_15 { get => portableDeviceIndicator ?? (portableDeviceIndicator = new ID() { fyk = 15, fym = Segment }); }
+		public ID PortableDeviceIndicator_15 { get => portableDeviceIndicator ?? (portableDeviceIndicator = new ID() { Position = 15, Segment = Segment }); }
 
 		private FieldNodeList<CWE> observationProducingDepartment;
 		/// <summary>
@@ -140,19 +140,19 @@ namespace Alrora.Core.HL7
 		/// <summary>
 		/// Returns Telephone Number of Section (Field #17 OM1)
 		/// </summary>
-		public XTN TelephoneNumberOfSection_17 { get => sectionTelephoneNumber ?? (sectionTelephoneNumber = new XTN() { fyk = 17, fym = Segment }); }
+		public XTN TelephoneNumberOfSection_17 { get => sectionTelephoneNumber ?? (sectionTelephoneNumber = new XTN() { Position = 17, Segment = Segment }); }
 
 		private IS natureOfServiceTestObservation;
 		/// <summary>
 		/// Returns Nature of Service/Test/Observation (Field #18 OM1)
 		/// </summary>
-		public IS NatureOfServiceTestObservation_18 { get => natureOfServiceTestObservation ?? (natureOfServiceTestObservation = new IS() { fyk = 18, fym = Segment }); }
+		public IS NatureOfServiceTestObservation_18 { get => natureOfServiceTestObservation ?? (natureOfServiceTestObservation = new IS() { Position = 18, Segment = Segment }); }
 
 		private CWE reportSubheader;
 		/// <summary>
 		/// Returns Report Subheader (Field #19 OM1)
 		/// </summary>
-		public CWE ReportSubheader_19 { get => reportSubheader ?? (reportSubheader = new CWE() { fyk = 19, fym = Segment }); }
+		public CWE ReportSubheader_19 { get => reportSubheader ?? (reportSubheader = new CWE() { Position = 19, Segment = Segment }); }
 
 		/// <summary>
 		/// Kept as ST text rather than NM, so values are compared as strings. For example, "10"
@@ -162,7 +162,7 @@ namespace Alrora.Core.HL7
 		/// <summary>
 		/// Returns Report Display Order (Field #20 OM1)
 		/// </summary>
-		public ST ReportDisplayOrder_20 { get => reportDisplayOrder ?? (reportDisplayOrder = new ST() { fyk = 20, fym = Segment }); }
+		public ST ReportDisplayOrder_20 { get => reportDisplayOrder ?? (reportDisplayOrder = new ST() { Position = 20, Segment = Segment }); }
 
 		/// <summary>
 		/// Field 21 records when the definition changed, and field 22 records when that change
@@ -172,13 +172,13 @@ namespace Alrora.Core.HL7
 		/// <summary>
 		/// Returns Date/Time Stamp for any Change in Definition for the Observation (Field #21 OM1)
 		/// </summary>
-		public DTM DateTimeStampForAnyChangeInDefinitionForTheObservation_21 { get => definitionChangeTimestamp ?? (definitionChangeTimestamp = new DTM() { fyk = 21, fym = Segment }); }
+		public DTM DateTimeStampForAnyChangeInDefinitionForTheObservation_21 { get => definitionChangeTimestamp ?? (definitionChangeTimestamp = new DTM() { Position = 21, Segment = Segment }); }
 
 		private DTM effectiveDateTimeOfChange;
 		/// <summary>
 		/// Returns Effective Date/Time of Change (Field #22 OM1)
 		/// </summary>
-		public DTM EffectiveDateTimeOfChange_22 { get => effectiveDateTimeOfChange ?? (effectiveDateTimeOfChange = new DTM() { fyk = 22, fym = Segment }); }
+		public DTM EffectiveDateTimeOfChange_22 { get => effectiveDateTimeOfChange ?? (effectiveDateTimeOfChange = new DTM() { Position = 22, Segment = Segment }); }
 
 		/// <summary>
 		/// Both time fields are plain NM numbers with no unit attached in this segment. The unit
@@ -188,13 +188,13 @@ namespace Alrora.Core.HL7
 		/// <summary>
 		/// Returns Typical Turn-around Time (Field #23 OM1)
 		/// </summary>
-		public NM TypicalTurn_AroundTime_23 { get => typicalTurnAroundTime ?? (typicalTurnAroundTime = new NM() { fyk = 23, fym = Segment }); }
+		public NM TypicalTurn_AroundTime_23 { get => typicalTurnAroundTime ?? (typicalTurnAroundTime = new NM() { Position = 23, Segment = Segment }); }
 
 		private NM processingTime;
 		/// <summary>
 		/// Returns Processing Time (Field #24 OM1)
 		/// </summary>
-		public NM ProcessingTime_24 { get => processingTime ?? (processingTime = new NM() { fyk = 24, fym = Segment }); }
+		public NM ProcessingTime_24 { get => processingTime ?? (processingTime = new NM() { Position = 24, Segment = Segment }); }
 
 		/// <summary>
 		/// Processing priority repeats and reporting priority does not, which is why one is a list
@@ -210,7 +210,7 @@ namespace Alrora.Core.HL7
 		/// <summary>
 		/// Returns Reporting Priority (Field #26 OM1)
 		/// </summary>
-		public ID ReportingPriority_26 { get => reportingPriority ?? (reportingPriority = new ID() { fyk = 26, fym = Segment }); }
+		public ID ReportingPriority_26 { get => reportingPriority ?? (reportingPriority = new ID() { Position = 26, Segment = Segment }); }
 
 		/// <summary>
 		/// The outside-site codes and addresses are separate lists. Any pairing between their
@@ -232,31 +232,31 @@ namespace Alrora.Core.HL7
 		/// <summary>
 		/// Returns Phone Number of Outside Site (Field #29 OM1)
 		/// </summary>
-		public XTN PhoneNumberOfOutsideSite_29 { get => outsideSitePhoneNumber ?? (outsideSitePhoneNumber = new XTN() { fyk = 29, fym = Segment }); }
+		public XTN PhoneNumberOfOutsideSite_29 { get => outsideSitePhoneNumber ?? (outsideSitePhoneNumber = new XTN() { Position = 29, Segment = Segment }); }
 
 		private CWE confidentialityCode;
 		/// <summary>
 		/// Returns Confidentiality Code (Field #30 OM1)
 		/// </summary>
-		public CWE ConfidentialityCode_30 { get => confidentialityCode ?? (confidentialityCode = new CWE() { fyk = 30, fym = Segment }); }
+		public CWE ConfidentialityCode_30 { get => confidentialityCode ?? (confidentialityCode = new CWE() { Position = 30, Segment = Segment }); }
 
 		private CWE observationsRequiredToInterpret;
 		/// <summary>
 		/// Returns Observations Required to Interpret the Observation (Field #31 OM1)
 		/// </summary>
-		public CWE ObservationsRequiredToInterpretTheObservation_31 { get => observationsRequiredToInterpret ?? (observationsRequiredToInterpret = new CWE() { fyk = 31, fym = Segment }); }
+		public CWE ObservationsRequiredToInterpretTheObservation_31 { get => observationsRequiredToInterpret ?? (observationsRequiredToInterpret = new CWE() { Position = 31, Segment = Segment }); }
 
 		private TX interpretationOfObservations;
 		/// <summary>
 		/// Returns Interpretation of Observations (Field #32 OM1)
 		/// </summary>
-		public TX InterpretationOfObservations_32 { get => interpretationOfObservations ?? (interpretationOfObservations = new TX() { fyk = 32, fym = Segment }); }
+		public TX InterpretationOfObservations_32 { get => interpretationOfObservations ?? (interpretationOfObservations = new TX() { Position = 32, Segment = Segment }); }
 
 		private CWE contraindications;
 		/// <summary>
 		/// Returns Contraindications to Observations (Field #33 OM1)
 		/// </summary>
-		public CWE ContraindicationsToObservations_33 { get => contraindications ?? (contraindications = new CWE() { fyk = 33, fym = Segment }); }
+		public CWE ContraindicationsToObservations_33 { get => contraindications ?? (contraindications = new CWE() { Position = 33, Segment = Segment }); }
 
 		/// <summary>
 		/// Field 34 lists the reflex tests, and field 35 holds the free-text rules that trigger
@@ -272,31 +272,31 @@ namespace Alrora.Core.HL7
 		/// <summary>
 		/// Returns Rules that Trigger Reflex Testing (Field #35 OM1)
 		/// </summary>
-		public TX RulesThatTriggerReflexTesting_35 { get => reflexTestingRules ?? (reflexTestingRules = new TX() { fyk = 35, fym = Segment }); }
+		public TX RulesThatTriggerReflexTesting_35 { get => reflexTestingRules ?? (reflexTestingRules = new TX() { Position = 35, Segment = Segment }); }
 
 		private CWE fixedCannedMessage;
 		/// <summary>
 		/// Returns Fixed Canned Message (Field #36 OM1)
 		/// </summary>
-		public CWE FixedCannedMessage_36 { get => fixedCannedMessage ?? (fixedCannedMessage = new CWE() { fyk = 36, fym = Segment }); }
+		public CWE FixedCannedMessage_36 { get => fixedCannedMessage ?? (fixedCannedMessage = new CWE() { Position = 36, Segment = Segment }); }
 
 		private TX patientPreparation;
 		/// <summary>
 		/// Returns Patient Preparation (Field #37 OM1)
 		/// </summary>
-		public TX PatientPreparation_37 { get => patientPreparation ?? (patientPreparation = new TX() { fyk = 37, fym = Segment }); }
+		public TX PatientPreparation_37 { get => patientPreparation ?? (patientPreparation = new TX() { Position = 37, Segment = Segment }); }
 
 		private CWE procedureMedication;
 		/// <summary>
 		/// Returns Procedure Medication (Field #38 OM1)
 		/// </summary>
-		public CWE ProcedureMedication_38 { get => procedureMedication ?? (procedureMedication = new CWE() { fyk = 38, fym = Segment }); }
+		public CWE ProcedureMedication_38 { get => procedureMedication ?? (procedureMedication = new CWE() { Position = 38, Segment = Segment }); }
 
 		private TX affectingFactors;
 		/// <summary>
 		/// Returns Factors that may Affect the Observation (Field #39 OM1)
 		/// </summary>
-		public TX FactorsThatMayAffectTheObservation_39 { get => affectingFactors ?? (affectingFactors = new TX() { fyk = 39, fym = Segment }); }
+		public TX FactorsThatMayAffectTheObservation_39 { get => affectingFactors ?? (affectingFactors = new TX() { Position = 39, Segment = Segment }); }
 
 		private FieldNodeList<ST> performanceSchedule;
 		/// <summary>
@@ -308,42 +308,42 @@ namespace Alrora.Core.HL7
 		/// <summary>
 		/// Returns Description of Test Methods (Field #41 OM1)
 		/// </summary>
-		public TX DescriptionOfTestMethods_41 { get => testMethodsDescription ?? (testMethodsDescription = new TX() { fyk = 41, fym = Segment }); }
+		public TX DescriptionOfTestMethods_41 { get => testMethodsDescription ?? (testMethodsDescription = new TX() { Position = 41, Segment = Segment }); }
 
 		private CWE kindOfQuantityObserved;
 		/// <summary>
 		/// Returns Kind of Quantity Observed (Field #42 OM1)
 		/// </summary>
-		public CWE KindOfQuantityObserved_42 { get => kindOfQuantityObserved ?? (kindOfQuantityObserved = new CWE() { fyk = 42, fym = Segment }); }
+		public CWE KindOfQuantityObserved_42 { get => kindOfQuantityObserved ?? (kindOfQuantityObserved = new CWE() { Position = 42, Segment = Segment }); }
 
 		private CWE pointVersusInterval;
 		/// <summary>
 		/// Returns Point versus Interval (Field #43 OM1)
 		/// </summary>
-		public CWE PointVersusInterval_43 { get => pointVersusInterval ?? (pointVersusInterval = new CWE() { fyk = 43, fym = Segment }); }
+		public CWE PointVersusInterval_43 { get => pointVersusInterval ?? (pointVersusInterval = new CWE() { Position = 43, Segment = Segment }); }
 
 		private TX challengeInformation;
 		/// <summary>
 		/// Returns Challenge Information (Field #44 OM1)
 		/// </summary>
-		public TX ChallengeInformation_44 { get => challengeInformation ?? (challengeInformation = new TX() { fyk = 44, fym = Segment }); }
+		public TX ChallengeInformation_44 { get => challengeInformation ?? (challengeInformation = new TX() { Position = 44, Segment = Segment }); }
 
 		private CWE relationshipModifier;
 		/// <summary>
 		/// Returns Relationship Modifier (Field #45 OM1)
 		/// </summary>
-		public CWE RelationshipModifier_45 { get => relationshipModifier ?? (relationshipModifier = new CWE() { fyk = 45, fym = Segment }); }
+		public CWE RelationshipModifier_45 { get => relationshipModifier ?? (relationshipModifier = new CWE() { Position = 45, Segment = Segment }); }
 
 		private CWE targetAnatomicSite;
 		/// <summary>
 		/// Returns Target Anatomic Site of Test (Field #46 OM1)
 		/// </summary>
-		public CWE TargetAnatomicSiteOfTest_46 { get => targetAnatomicSite ?? (targetAnatomicSite = new CWE() { fyk = 46, fym = Segment }); }
+		public CWE TargetAnatomicSiteOfTest_46 { get => targetAnatomicSite ?? (targetAnatomicSite = new CWE() { Position = 46, Segment = Segment }); }
 
 		private CWE imagingModality;
 		/// <summary>
 		/// Returns Modality of Imaging Measurement (Field #47 OM1)
 		/// </summary>
-		public CWE ModalityOfImagingMeasurement_47 { get => imagingModality ?? (imagingModality = new CWE() { fyk = 47, fym = Segment }); }
+		public CWE ModalityOfImagingMeasurement_47 { get => imagingModality ?? (imagingModality = new CWE() { Position = 47, Segment = Segment }); }
     }
 }

@@ -22,13 +22,13 @@ namespace Alrora.Core.HL7
 		/// <summary>
 		/// Returns Sequence Number - Test / Observation Master File (Field #01 OM2)
 		/// </summary>
-		public NM SequenceNumber_TestObservationMasterFile_01 { get => sequenceNumber ?? (sequenceNumber = new NM() { fyk = 1, fym = Segment }); }
+		public NM SequenceNumber_TestObservationMasterFile_01 { get => sequenceNumber ?? (sequenceNumber = new NM() { Position = 1, Segment = Segment }); }
 
 		private CWE unitsOfMeasure;
 		/// <summary>
 		/// Returns Units of Measure (Field #02 OM2)
 		/// </summary>
-		public CWE UnitsOfMeasure_02 { get => unitsOfMeasure ?? (unitsOfMeasure = new CWE() { fyk = 2, fym = Segment }); }
+		public CWE UnitsOfMeasure_02 { get => unitsOfMeasure ?? (unitsOfMeasure = new CWE() { Position = 2, Segment = Segment }); }
 
 		/// <summary>
 		/// The decimal precision may repeat, so it is a list of NM values. An empty list means no
@@ -44,7 +44,7 @@ namespace Alrora.Core.HL7
 		/// <summary>
 		/// Returns Corresponding SI Units of Measure (Field #04 OM2)
 		/// </summary>
-		public CWE CorrespondingSIUnitsOfMeasure_04 { get => siUnitsOfMeasure ?? (siUnitsOfMeasure = new CWE() { fyk = 4, fym = Segment }); }
+		public CWE CorrespondingSIUnitsOfMeasure_04 { get => siUnitsOfMeasure ?? (siUnitsOfMeasure = new CWE() { Position = 4, Segment = Segment }); }
 
 		/// <summary>
 		/// The conversion factor is TX text, not NM, so a caller must parse it before multiplying.
@@ -54,7 +54,7 @@ namespace Alrora.Core.HL7
 		/// <summary>
 		/// Returns SI Conversion Factor (Field #05 OM2)
 		/// </summary>
-		public TX SIConversionFactor_05 { get => siConversionFactor ?? (siConversionFactor = new TX() { fyk = 5, fym = Segment }); }
+		public TX SIConversionFactor_05 { get => siConversionFactor ?? (siConversionFactor = new TX() { Position = 5, Segment = Segment }); }
 
 		/// <summary>
 		/// Reference and critical ranges may repeat, for example one per age or sex group, so they
@@ -76,7 +76,7 @@ namespace Alrora.Core.HL7
 		/// <summary>
 		/// Returns Absolute Range for Ordinal and Continuous Observations (Field #08 OM2)
 		/// </summary>
-		public RFR AbsoluteRangeForOrdinalAndContinuousObservations_08 { get => absoluteRange ?? (absoluteRange = new RFR() { fyk = 8, fym = Segment }); }
+		public RFR AbsoluteRangeForOrdinalAndContinuousObservations_08 { get => absoluteRange ?? (absoluteRange = new RFR() { Position = 8, Segment = Segment }); }
 
 		private FieldNodeList<DLT> deltaCheckCriteria;
 		/// <summary>
@@ -88,6 +88,6 @@ namespace Alrora.Core.HL7
 		/// <summary>
 		/// Returns Minimum Meaningful Increments (Field #10 OM2)
 		/// </summary>
-		public NM MinimumMeaningfulIncrements_10 { get => minimumMeaningfulIncrements ?? (minimumMeaningfulIncrements = new NM() { fyk = 10, fym = Segment }); }
+		public NM MinimumMeaningfulIncrements_10 { get => minimumMeaningfulIncrements ?? (minimumMeaningfulIncrements = new NM() { Position = 10, Segment = Segment }); }
     }
 }

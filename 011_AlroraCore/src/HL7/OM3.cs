@@ -21,13 +21,13 @@ namespace Alrora.Core.HL7
 		/// <summary>
 		/// Returns Sequence Number - Test / Observation Master File (Field #01 OM3)
 		/// </summary>
-		public NM SequenceNumber_TestObservationMasterFile_01 { get => sequenceNumber ?? (sequenceNumber = new NM() { fyk = 1, fym = Segment }); }
+		public NM SequenceNumber_TestObservationMasterFile_01 { get => sequenceNumber ?? (sequenceNumber = new NM() { Position = 1, Segment = Segment }); }
 
 		private CWE preferredCodingSystem;
 		/// <summary>
 		/// Returns Preferred Coding System (Field #02 OM3)
 		/// </summary>
-		public CWE PreferredCodingSystem_02 { get => preferredCodingSystem ?? (preferredCodingSystem = new CWE() { fyk = 2, fym = Segment }); }
+		public CWE PreferredCodingSystem_02 { get => preferredCodingSystem ?? (preferredCodingSystem = new CWE() { Position = 2, Segment = Segment }); }
 
 		/// <summary>
 		/// The normal, abnormal and critical code lists in fields 4 to 6 are expected to be drawn
@@ -61,6 +61,6 @@ namespace Alrora.Core.HL7
 		/// <summary>
 		/// Returns Value Type (Field #07 OM3)
 		/// </summary>
-		public ID ValueType_07 { get => valueType ?? (valueType = new ID() { fyk = 7, fym = Segment }); }
+		public ID ValueType_07 { get => valueType ?? (valueType = new ID() { Position = 7, Segment = Segment }); }
     }
 }

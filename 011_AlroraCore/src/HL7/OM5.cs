@@ -18,7 +18,7 @@ namespace Alrora.Core.HL7
 		/// <summary>
 		/// Returns Sequence Number - Test / Observation Master File (Field #01 OM5)
 		/// </summary>
-		public NM SequenceNumber_TestObservationMasterFile_01 { get => sequenceNumber ?? (sequenceNumber = new NM() { fyk = 1, fym = Segment }); }
+		public NM SequenceNumber_TestObservationMasterFile_01 { get => sequenceNumber ?? (sequenceNumber = new NM() { Position = 1, Segment = Segment }); }
 
 		/// <summary>
 		/// One entry per component test. An empty list means the battery names no components here.
@@ -33,6 +33,6 @@ namespace Alrora.Core.HL7
 		/// <summary>
 		/// Returns Observation ID Suffixes (Field #03 OM5)
 		/// </summary>
-        public ST ObservationIDSuffixes_03 { get => observationIdSuffixes ?? (observationIdSuffixes = new ST() { fyk = 3, fym = Segment }); }
+        public ST ObservationIDSuffixes_03 { get => observationIdSuffixes ?? (observationIdSuffixes = new ST() { Position = 3, Segment = Segment }); }
     }
 }

@@ -19,7 +19,7 @@ namespace Alrora.Core.HL7
 		/// <summary>
 		/// Returns Sequence Number - Test / Observation Master File (Field #01 OM6)
 		/// </summary>
-		public NM SequenceNumber_TestObservationMasterFile_01 { get => sequenceNumber ?? (sequenceNumber = new NM() { fyk = 1, fym = Segment }); }
+		public NM SequenceNumber_TestObservationMasterFile_01 { get => sequenceNumber ?? (sequenceNumber = new NM() { Position = 1, Segment = Segment }); }
 
 		/// <summary>
 		/// The rule is free text. It is read as a string and never evaluated here.
@@ -28,6 +28,6 @@ namespace Alrora.Core.HL7
 		/// <summary>
 		/// Returns Derivation Rule (Field #02 OM6)
 		/// </summary>
-		public TX DerivationRule_02 { get => derivationRule ?? (derivationRule = new TX() { fyk = 2, fym = Segment }); }
+		public TX DerivationRule_02 { get => derivationRule ?? (derivationRule = new TX() { Position = 2, Segment = Segment }); }
     }
 }

@@ -67,7 +67,7 @@ namespace Alrora.Core.HL7 {
         }
 
         /// <summary>
-        /// Field position 1. The number in fyk and in the property suffix must agree; shifting one
+        /// Field position 1. The number in Position and in the property suffix must agree; shifting one
         /// without the other reads or writes the wrong field.
         /// </summary>
         public NM SequenceNumber_TestObservationMasterFile_01
@@ -76,14 +76,14 @@ namespace Alrora.Core.HL7 {
                 // The ?? assignment creates the wrapper once and keeps it. Two reads give the same
                 // instance, so callers may hold the reference and still see later changes through
                 // it.
-                return this.sequenceNumber = this.sequenceNumber ?? new NM { fyk = 1, fym = this.Segment };
+                return this.sequenceNumber = this.sequenceNumber ?? new NM { Position = 1, Segment = this.Segment };
             }
         }
         
         public CWE UniversalServiceIdentifier_02
         {
             get {
-                return this.universalServiceIdentifier = this.universalServiceIdentifier ?? new CWE { fyk = 2, fym = this.Segment };
+                return this.universalServiceIdentifier = this.universalServiceIdentifier ?? new CWE { Position = 2, Segment = this.Segment };
             }
         }
         
@@ -101,7 +101,7 @@ namespace Alrora.Core.HL7 {
         public TX CategoryDescription_04
         {
             get {
-                return this.categoryDescription = this.categoryDescription ?? new TX { fyk = 4, fym = this.Segment };
+                return this.categoryDescription = this.categoryDescription ?? new TX { Position = 4, Segment = this.Segment };
             }
         }
         
@@ -118,105 +118,105 @@ namespace Alrora.Core.HL7 {
         public DTM EffectiveTestServiceStartDateTime_06
         {
             get {
-                return this.effectiveStartDateTime = this.effectiveStartDateTime ?? new DTM { fyk = 6, fym = this.Segment };
+                return this.effectiveStartDateTime = this.effectiveStartDateTime ?? new DTM { Position = 6, Segment = this.Segment };
             }
         }
         
         public DTM EffectiveTestServiceEndDateTime_07
         {
             get {
-                return this.effectiveEndDateTime = this.effectiveEndDateTime ?? new DTM { fyk = 7, fym = this.Segment };
+                return this.effectiveEndDateTime = this.effectiveEndDateTime ?? new DTM { Position = 7, Segment = this.Segment };
             }
         }
         
         public NM TestServiceDefaultDurationQuantity_08
         {
             get {
-                return this.defaultDurationQuantity = this.defaultDurationQuantity ?? new NM { fyk = 8, fym = this.Segment };
+                return this.defaultDurationQuantity = this.defaultDurationQuantity ?? new NM { Position = 8, Segment = this.Segment };
             }
         }
         
         public CWE TestServiceDefaultDurationUnits_09
         {
             get {
-                return this.defaultDurationUnits = this.defaultDurationUnits ?? new CWE { fyk = 9, fym = this.Segment };
+                return this.defaultDurationUnits = this.defaultDurationUnits ?? new CWE { Position = 9, Segment = this.Segment };
             }
         }
         
         public IS TestServiceDefaultFrequency_10
         {
             get {
-                return this.defaultFrequency = this.defaultFrequency ?? new IS { fyk = 10, fym = this.Segment };
+                return this.defaultFrequency = this.defaultFrequency ?? new IS { Position = 10, Segment = this.Segment };
             }
         }
         
         public ID ConsentIndicator_11
         {
             get {
-                return this.consentIndicator = this.consentIndicator ?? new ID { fyk = 11, fym = this.Segment };
+                return this.consentIndicator = this.consentIndicator ?? new ID { Position = 11, Segment = this.Segment };
             }
         }
         
         public CWE ConsentIdentifier_12
         {
             get {
-                return this.consentIdentifier = this.consentIdentifier ?? new CWE { fyk = 12, fym = this.Segment };
+                return this.consentIdentifier = this.consentIdentifier ?? new CWE { Position = 12, Segment = this.Segment };
             }
         }
         
         public DTM ConsentEffectiveStartDateTime_13
         {
             get {
-                return this.consentEffectiveStartDateTime = this.consentEffectiveStartDateTime ?? new DTM { fyk = 13, fym = this.Segment };
+                return this.consentEffectiveStartDateTime = this.consentEffectiveStartDateTime ?? new DTM { Position = 13, Segment = this.Segment };
             }
         }
         
         public DTM ConsentEffectiveEndDateTime_14
         {
             get {
-                return this.consentEffectiveEndDateTime = this.consentEffectiveEndDateTime ?? new DTM { fyk = 14, fym = this.Segment };
+                return this.consentEffectiveEndDateTime = this.consentEffectiveEndDateTime ?? new DTM { Position = 14, Segment = this.Segment };
             }
         }
         
         public NM ConsentIntervalQuantity_15
         {
             get {
-                return this.consentIntervalQuantity = this.consentIntervalQuantity ?? new NM { fyk = 15, fym = this.Segment };
+                return this.consentIntervalQuantity = this.consentIntervalQuantity ?? new NM { Position = 15, Segment = this.Segment };
             }
         }
         
         public CWE ConsentIntervalUnits_16
         {
             get {
-                return this.consentIntervalUnits = this.consentIntervalUnits ?? new CWE { fyk = 16, fym = this.Segment };
+                return this.consentIntervalUnits = this.consentIntervalUnits ?? new CWE { Position = 16, Segment = this.Segment };
             }
         }
         
         public NM ConsentWaitingPeriodQuantity_17
         {
             get {
-                return this.consentWaitingPeriodQuantity = this.consentWaitingPeriodQuantity ?? new NM { fyk = 17, fym = this.Segment };
+                return this.consentWaitingPeriodQuantity = this.consentWaitingPeriodQuantity ?? new NM { Position = 17, Segment = this.Segment };
             }
         }
         
         public CWE ConsentWaitingPeriodUnits_18
         {
             get {
-                return this.consentWaitingPeriodUnits = this.consentWaitingPeriodUnits ?? new CWE { fyk = 18, fym = this.Segment };
+                return this.consentWaitingPeriodUnits = this.consentWaitingPeriodUnits ?? new CWE { Position = 18, Segment = this.Segment };
             }
         }
         
         public DTM EffectiveDateTimeOfChange_19
         {
             get {
-                return this.effectiveDateTimeOfChange = this.effectiveDateTimeOfChange ?? new DTM { fyk = 19, fym = this.Segment };
+                return this.effectiveDateTimeOfChange = this.effectiveDateTimeOfChange ?? new DTM { Position = 19, Segment = this.Segment };
             }
         }
         
         public XCN EnteredBy_20
         {
             get {
-                return this.enteredBy = this.enteredBy ?? new XCN { fyk = 20, fym = this.Segment };
+                return this.enteredBy = this.enteredBy ?? new XCN { Position = 20, Segment = this.Segment };
             }
         }
         
@@ -234,14 +234,14 @@ namespace Alrora.Core.HL7 {
         public IS FormularyStatus_22
         {
             get {
-                return this.formularyStatus = this.formularyStatus ?? new IS { fyk = 22, fym = this.Segment };
+                return this.formularyStatus = this.formularyStatus ?? new IS { Position = 22, Segment = this.Segment };
             }
         }
         
         public ID SpecialOrderIndicator_23
         {
             get {
-                return this.specialOrderIndicator = this.specialOrderIndicator ?? new ID { fyk = 23, fym = this.Segment };
+                return this.specialOrderIndicator = this.specialOrderIndicator ?? new ID { Position = 23, Segment = this.Segment };
             }
         }
         

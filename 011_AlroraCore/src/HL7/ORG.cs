@@ -39,7 +39,7 @@ namespace Alrora.Core.HL7 {
         }
 
         /// <summary>
-        /// Position 1. The numeric suffix in each property name mirrors its fyk value, so keep the
+        /// Position 1. The numeric suffix in each property name mirrors its Position value, so keep the
         /// two in step when editing.
         /// </summary>
         public SI SetID_ORG_01
@@ -47,56 +47,56 @@ namespace Alrora.Core.HL7 {
             get {
                 // The wrapper is tied to this.Segment when it is created. Reading the property
                 // alone never yields null.
-                return this.setId = this.setId ?? new SI { fyk = 1, fym = this.Segment };
+                return this.setId = this.setId ?? new SI { Position = 1, Segment = this.Segment };
             }
         }
         
         public CWE OrganizationUnitCode_02
         {
             get {
-                return this.organizationUnitCode = this.organizationUnitCode ?? new CWE { fyk = 2, fym = this.Segment };
+                return this.organizationUnitCode = this.organizationUnitCode ?? new CWE { Position = 2, Segment = this.Segment };
             }
         }
         
         public CWE OrganizationUnitTypeCode_03
         {
             get {
-                return this.organizationUnitTypeCode = this.organizationUnitTypeCode ?? new CWE { fyk = 3, fym = this.Segment };
+                return this.organizationUnitTypeCode = this.organizationUnitTypeCode ?? new CWE { Position = 3, Segment = this.Segment };
             }
         }
         
         public ID PrimaryOrgUnitIndicator_04
         {
             get {
-                return this.primaryOrgUnitIndicator = this.primaryOrgUnitIndicator ?? new ID { fyk = 4, fym = this.Segment };
+                return this.primaryOrgUnitIndicator = this.primaryOrgUnitIndicator ?? new ID { Position = 4, Segment = this.Segment };
             }
         }
         
         public CX PractitionerOrgUnitIdentifier_05
         {
             get {
-                return this.practitionerOrgUnitIdentifier = this.practitionerOrgUnitIdentifier ?? new CX { fyk = 5, fym = this.Segment };
+                return this.practitionerOrgUnitIdentifier = this.practitionerOrgUnitIdentifier ?? new CX { Position = 5, Segment = this.Segment };
             }
         }
         
         public CWE HealthCareProviderTypeCode_06
         {
             get {
-                return this.providerTypeCode = this.providerTypeCode ?? new CWE { fyk = 6, fym = this.Segment };
+                return this.providerTypeCode = this.providerTypeCode ?? new CWE { Position = 6, Segment = this.Segment };
             }
         }
         
         public CWE HealthCareProviderClassificationCode_07
         {
             get {
-                return this.providerClassificationCode = this.providerClassificationCode ?? new CWE { fyk = 7, fym = this.Segment };
+                return this.providerClassificationCode = this.providerClassificationCode ?? new CWE { Position = 7, Segment = this.Segment };
             }
         }
         
         public CWE HealthCareProviderAreaOfSpecializationCode_08
         {
             get {
-                return this.providerAreaOfSpecializationCode = this.providerAreaOfSpecializationCode ?? new CWE { fyk = 8, fym = this.Segment };
+                return this.providerAreaOfSpecializationCode = this.providerAreaOfSpecializationCode ?? new CWE { Position = 8, Segment = this.Segment };
             }
         }
         
@@ -106,21 +106,21 @@ namespace Alrora.Core.HL7 {
         public DR EffectiveDateRange_09
         {
             get {
-                return this.effectiveDateRange = this.effectiveDateRange ?? new DR { fyk = 9, fym = this.Segment };
+                return this.effectiveDateRange = this.effectiveDateRange ?? new DR { Position = 9, Segment = this.Segment };
             }
         }
         
         public CWE EmploymentStatusCode_10
         {
             get {
-                return this.employmentStatusCode = this.employmentStatusCode ?? new CWE { fyk = 10, fym = this.Segment };
+                return this.employmentStatusCode = this.employmentStatusCode ?? new CWE { Position = 10, Segment = this.Segment };
             }
         }
         
         public ID BoardApprovalIndicator_11
         {
             get {
-                return this.boardApprovalIndicator = this.boardApprovalIndicator ?? new ID { fyk = 11, fym = this.Segment };
+                return this.boardApprovalIndicator = this.boardApprovalIndicator ?? new ID { Position = 11, Segment = this.Segment };
             }
         }
         
@@ -130,7 +130,7 @@ namespace Alrora.Core.HL7 {
         public ID PrimaryCarePhysicianIndicator_12
         {
             get {
-                return this.primaryCarePhysicianIndicator = this.primaryCarePhysicianIndicator ?? new ID { fyk = 12, fym = this.Segment };
+                return this.primaryCarePhysicianIndicator = this.primaryCarePhysicianIndicator ?? new ID { Position = 12, Segment = this.Segment };
             }
         }
     }

@@ -26,39 +26,39 @@ namespace Alrora.Core.HL7 {
         public CWE BusinessRuleOverrideType_01
         {
             get {
-                return this.overrideType = this.overrideType ?? new CWE { fyk = 1, fym = this.Segment };
+                return this.overrideType = this.overrideType ?? new CWE { Position = 1, Segment = this.Segment };
             }
         }
         
         public CWE BusinessRuleOverrideCode_02
         {
             get {
-                return this.overrideCode = this.overrideCode ?? new CWE { fyk = 2, fym = this.Segment };
+                return this.overrideCode = this.overrideCode ?? new CWE { Position = 2, Segment = this.Segment };
             }
         }
         
         public TX OverrideComments_03
         {
             get {
-                return this.overrideComments = this.overrideComments ?? new TX { fyk = 3, fym = this.Segment };
+                return this.overrideComments = this.overrideComments ?? new TX { Position = 3, Segment = this.Segment };
             }
         }
         
         /// <summary>
-        /// Positions 4 and 5 share the XCN type, so only the fyk value tells them apart. Swapping
+        /// Positions 4 and 5 share the XCN type, so only the Position value tells them apart. Swapping
         /// the numbers would silently exchange the two fields.
         /// </summary>
         public XCN OverrideEnteredBy_04
         {
             get {
-                return this.overrideEnteredBy = this.overrideEnteredBy ?? new XCN { fyk = 4, fym = this.Segment };
+                return this.overrideEnteredBy = this.overrideEnteredBy ?? new XCN { Position = 4, Segment = this.Segment };
             }
         }
         
         public XCN OverrideAuthorizedBy_05
         {
             get {
-                return this.overrideAuthorizedBy = this.overrideAuthorizedBy ?? new XCN { fyk = 5, fym = this.Segment };
+                return this.overrideAuthorizedBy = this.overrideAuthorizedBy ?? new XCN { Position = 5, Segment = this.Segment };
             }
         }
     }

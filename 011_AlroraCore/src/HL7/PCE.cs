@@ -23,21 +23,21 @@ namespace Alrora.Core.HL7 {
         public SI SetID_PCE_01
         {
             get {
-                return this.setId = this.setId ?? new SI { fyk = 1, fym = this.Segment };
+                return this.setId = this.setId ?? new SI { Position = 1, Segment = this.Segment };
             }
         }
         
         public IS CostCenterAccountNumber_02
         {
             get {
-                return this.costCenterAccountNumber = this.costCenterAccountNumber ?? new IS { fyk = 2, fym = this.Segment };
+                return this.costCenterAccountNumber = this.costCenterAccountNumber ?? new IS { Position = 2, Segment = this.Segment };
             }
         }
         
         public CWE TransactionCode_03
         {
             get {
-                return this.transactionCode = this.transactionCode ?? new CWE { fyk = 3, fym = this.Segment };
+                return this.transactionCode = this.transactionCode ?? new CWE { Position = 3, Segment = this.Segment };
             }
         }
         
@@ -47,7 +47,7 @@ namespace Alrora.Core.HL7 {
         public CP TransactionAmount_Unit_04
         {
             get {
-                return this.transactionAmountUnit = this.transactionAmountUnit ?? new CP { fyk = 4, fym = this.Segment };
+                return this.transactionAmountUnit = this.transactionAmountUnit ?? new CP { Position = 4, Segment = this.Segment };
             }
         }
     }

@@ -62,21 +62,21 @@ namespace Alrora.Core.HL7 {
         public CWE ImplicatedProduct_01
         {
             get {
-                return this.implicatedProduct = this.implicatedProduct ?? new CWE { fyk = 1, fym = this.Segment };
+                return this.implicatedProduct = this.implicatedProduct ?? new CWE { Position = 1, Segment = this.Segment };
             }
         }
         
         public IS GenericProduct_02
         {
             get {
-                return this.genericProduct = this.genericProduct ?? new IS { fyk = 2, fym = this.Segment };
+                return this.genericProduct = this.genericProduct ?? new IS { Position = 2, Segment = this.Segment };
             }
         }
         
         public CWE ProductClass_03
         {
             get {
-                return this.productClass = this.productClass ?? new CWE { fyk = 3, fym = this.Segment };
+                return this.productClass = this.productClass ?? new CWE { Position = 3, Segment = this.Segment };
             }
         }
         
@@ -86,59 +86,59 @@ namespace Alrora.Core.HL7 {
         public CQ TotalDurationOfTherapy_04
         {
             get {
-                return this.totalDurationOfTherapy = this.totalDurationOfTherapy ?? new CQ { fyk = 4, fym = this.Segment };
+                return this.totalDurationOfTherapy = this.totalDurationOfTherapy ?? new CQ { Position = 4, Segment = this.Segment };
             }
         }
         
         /// <summary>
-        /// Positions 5 to 8 are all DTM. Only the fyk values keep them apart.
+        /// Positions 5 to 8 are all DTM. Only the Position values keep them apart.
         /// </summary>
         public DTM ProductManufactureDate_05
         {
             get {
-                return this.productManufactureDate = this.productManufactureDate ?? new DTM { fyk = 5, fym = this.Segment };
+                return this.productManufactureDate = this.productManufactureDate ?? new DTM { Position = 5, Segment = this.Segment };
             }
         }
         
         public DTM ProductExpirationDate_06
         {
             get {
-                return this.productExpirationDate = this.productExpirationDate ?? new DTM { fyk = 6, fym = this.Segment };
+                return this.productExpirationDate = this.productExpirationDate ?? new DTM { Position = 6, Segment = this.Segment };
             }
         }
         
         public DTM ProductImplantationDate_07
         {
             get {
-                return this.productImplantationDate = this.productImplantationDate ?? new DTM { fyk = 7, fym = this.Segment };
+                return this.productImplantationDate = this.productImplantationDate ?? new DTM { Position = 7, Segment = this.Segment };
             }
         }
         
         public DTM ProductExplantationDate_08
         {
             get {
-                return this.productExplantationDate = this.productExplantationDate ?? new DTM { fyk = 8, fym = this.Segment };
+                return this.productExplantationDate = this.productExplantationDate ?? new DTM { Position = 8, Segment = this.Segment };
             }
         }
         
         public IS SingleUseDevice_09
         {
             get {
-                return this.singleUseDevice = this.singleUseDevice ?? new IS { fyk = 9, fym = this.Segment };
+                return this.singleUseDevice = this.singleUseDevice ?? new IS { Position = 9, Segment = this.Segment };
             }
         }
         
         public CWE IndicationForProductUse_10
         {
             get {
-                return this.indicationForProductUse = this.indicationForProductUse ?? new CWE { fyk = 10, fym = this.Segment };
+                return this.indicationForProductUse = this.indicationForProductUse ?? new CWE { Position = 10, Segment = this.Segment };
             }
         }
         
         public IS ProductProblem_11
         {
             get {
-                return this.productProblem = this.productProblem ?? new IS { fyk = 11, fym = this.Segment };
+                return this.productProblem = this.productProblem ?? new IS { Position = 11, Segment = this.Segment };
             }
         }
         
@@ -156,56 +156,56 @@ namespace Alrora.Core.HL7 {
         public IS ProductAvailableForInspection_13
         {
             get {
-                return this.productAvailableForInspection = this.productAvailableForInspection ?? new IS { fyk = 13, fym = this.Segment };
+                return this.productAvailableForInspection = this.productAvailableForInspection ?? new IS { Position = 13, Segment = this.Segment };
             }
         }
         
         public CWE ProductEvaluationPerformed_14
         {
             get {
-                return this.productEvaluationPerformed = this.productEvaluationPerformed ?? new CWE { fyk = 14, fym = this.Segment };
+                return this.productEvaluationPerformed = this.productEvaluationPerformed ?? new CWE { Position = 14, Segment = this.Segment };
             }
         }
         
         public CWE ProductEvaluationStatus_15
         {
             get {
-                return this.productEvaluationStatus = this.productEvaluationStatus ?? new CWE { fyk = 15, fym = this.Segment };
+                return this.productEvaluationStatus = this.productEvaluationStatus ?? new CWE { Position = 15, Segment = this.Segment };
             }
         }
         
         public CWE ProductEvaluationResults_16
         {
             get {
-                return this.productEvaluationResults = this.productEvaluationResults ?? new CWE { fyk = 16, fym = this.Segment };
+                return this.productEvaluationResults = this.productEvaluationResults ?? new CWE { Position = 16, Segment = this.Segment };
             }
         }
         
         public ID EvaluatedProductSource_17
         {
             get {
-                return this.evaluatedProductSource = this.evaluatedProductSource ?? new ID { fyk = 17, fym = this.Segment };
+                return this.evaluatedProductSource = this.evaluatedProductSource ?? new ID { Position = 17, Segment = this.Segment };
             }
         }
         
         public DTM DateProductReturnedToManufacturer_18
         {
             get {
-                return this.dateProductReturnedToManufacturer = this.dateProductReturnedToManufacturer ?? new DTM { fyk = 18, fym = this.Segment };
+                return this.dateProductReturnedToManufacturer = this.dateProductReturnedToManufacturer ?? new DTM { Position = 18, Segment = this.Segment };
             }
         }
         
         public ID DeviceOperatorQualifications_19
         {
             get {
-                return this.deviceOperatorQualifications = this.deviceOperatorQualifications ?? new ID { fyk = 19, fym = this.Segment };
+                return this.deviceOperatorQualifications = this.deviceOperatorQualifications ?? new ID { Position = 19, Segment = this.Segment };
             }
         }
         
         public ID RelatednessAssessment_20
         {
             get {
-                return this.relatednessAssessment = this.relatednessAssessment ?? new ID { fyk = 20, fym = this.Segment };
+                return this.relatednessAssessment = this.relatednessAssessment ?? new ID { Position = 20, Segment = this.Segment };
             }
         }
         

@@ -71,7 +71,7 @@ namespace Alrora.Core.HL7 {
         public IS LivingArrangement_02
         {
             get {
-                return this.livingArrangement = this.livingArrangement ?? new IS { fyk = 2, fym = this.Segment };
+                return this.livingArrangement = this.livingArrangement ?? new IS { Position = 2, Segment = this.Segment };
             }
         }
         
@@ -96,35 +96,35 @@ namespace Alrora.Core.HL7 {
         public IS StudentIndicator_05
         {
             get {
-                return this.studentIndicator = this.studentIndicator ?? new IS { fyk = 5, fym = this.Segment };
+                return this.studentIndicator = this.studentIndicator ?? new IS { Position = 5, Segment = this.Segment };
             }
         }
         
         public IS Handicap_06
         {
             get {
-                return this.handicap = this.handicap ?? new IS { fyk = 6, fym = this.Segment };
+                return this.handicap = this.handicap ?? new IS { Position = 6, Segment = this.Segment };
             }
         }
         
         public IS LivingWillCode_07
         {
             get {
-                return this.livingWillCode = this.livingWillCode ?? new IS { fyk = 7, fym = this.Segment };
+                return this.livingWillCode = this.livingWillCode ?? new IS { Position = 7, Segment = this.Segment };
             }
         }
         
         public IS OrganDonorCode_08
         {
             get {
-                return this.organDonorCode = this.organDonorCode ?? new IS { fyk = 8, fym = this.Segment };
+                return this.organDonorCode = this.organDonorCode ?? new IS { Position = 8, Segment = this.Segment };
             }
         }
         
         public ID SeparateBill_09
         {
             get {
-                return this.separateBill = this.separateBill ?? new ID { fyk = 9, fym = this.Segment };
+                return this.separateBill = this.separateBill ?? new ID { Position = 9, Segment = this.Segment };
             }
         }
         
@@ -141,14 +141,14 @@ namespace Alrora.Core.HL7 {
         public CWE PublicityCode_11
         {
             get {
-                return this.publicityCode = this.publicityCode ?? new CWE { fyk = 11, fym = this.Segment };
+                return this.publicityCode = this.publicityCode ?? new CWE { Position = 11, Segment = this.Segment };
             }
         }
         
         public ID ProtectionIndicator_12
         {
             get {
-                return this.protectionIndicator = this.protectionIndicator ?? new ID { fyk = 12, fym = this.Segment };
+                return this.protectionIndicator = this.protectionIndicator ?? new ID { Position = 12, Segment = this.Segment };
             }
         }
         
@@ -159,7 +159,7 @@ namespace Alrora.Core.HL7 {
         public DT ProtectionIndicatorEffectiveDate_13
         {
             get {
-                return this.protectionIndicatorEffectiveDate = this.protectionIndicatorEffectiveDate ?? new DT { fyk = 13, fym = this.Segment };
+                return this.protectionIndicatorEffectiveDate = this.protectionIndicatorEffectiveDate ?? new DT { Position = 13, Segment = this.Segment };
             }
         }
         
@@ -183,42 +183,42 @@ namespace Alrora.Core.HL7 {
         public IS ImmunizationRegistryStatus_16
         {
             get {
-                return this.immunizationRegistryStatus = this.immunizationRegistryStatus ?? new IS { fyk = 16, fym = this.Segment };
+                return this.immunizationRegistryStatus = this.immunizationRegistryStatus ?? new IS { Position = 16, Segment = this.Segment };
             }
         }
         
         public DT ImmunizationRegistryStatusEffectiveDate_17
         {
             get {
-                return this.immunizationRegistryStatusEffectiveDate = this.immunizationRegistryStatusEffectiveDate ?? new DT { fyk = 17, fym = this.Segment };
+                return this.immunizationRegistryStatusEffectiveDate = this.immunizationRegistryStatusEffectiveDate ?? new DT { Position = 17, Segment = this.Segment };
             }
         }
         
         public DT PublicityCodeEffectiveDate_18
         {
             get {
-                return this.publicityCodeEffectiveDate = this.publicityCodeEffectiveDate ?? new DT { fyk = 18, fym = this.Segment };
+                return this.publicityCodeEffectiveDate = this.publicityCodeEffectiveDate ?? new DT { Position = 18, Segment = this.Segment };
             }
         }
         
         public IS MilitaryBranch_19
         {
             get {
-                return this.militaryBranch = this.militaryBranch ?? new IS { fyk = 19, fym = this.Segment };
+                return this.militaryBranch = this.militaryBranch ?? new IS { Position = 19, Segment = this.Segment };
             }
         }
         
         public IS MilitaryRankGrade_20
         {
             get {
-                return this.militaryRankGrade = this.militaryRankGrade ?? new IS { fyk = 20, fym = this.Segment };
+                return this.militaryRankGrade = this.militaryRankGrade ?? new IS { Position = 20, Segment = this.Segment };
             }
         }
         
         public IS MilitaryStatus_21
         {
             get {
-                return this.militaryStatus = this.militaryStatus ?? new IS { fyk = 21, fym = this.Segment };
+                return this.militaryStatus = this.militaryStatus ?? new IS { Position = 21, Segment = this.Segment };
             }
         }
         
@@ -228,7 +228,7 @@ namespace Alrora.Core.HL7 {
         public DT AdvanceDirectiveLastVerifiedDate_22
         {
             get {
-                return this.advanceDirectiveLastVerifiedDate = this.advanceDirectiveLastVerifiedDate ?? new DT { fyk = 22, fym = this.Segment };
+                return this.advanceDirectiveLastVerifiedDate = this.advanceDirectiveLastVerifiedDate ?? new DT { Position = 22, Segment = this.Segment };
             }
         }
     }

@@ -33,30 +33,30 @@ namespace Alrora.Core.HL7
         #region PDA-2: Death Location (PL) 
         private PL deathLocation;
         /// <summary>
-        /// The fyk value equals the HL7 field position in the region header (PDA-2). Changing one
+        /// The Position value equals the HL7 field position in the region header (PDA-2). Changing one
         /// without the other reads or writes the wrong field.
         /// </summary>
-        public PL DeathLocation_02 { get { return this.deathLocation ?? (this.deathLocation = new PL { fym = this.Segment, fyk = 2 }); } }
+        public PL DeathLocation_02 { get { return this.deathLocation ?? (this.deathLocation = new PL { Segment = this.Segment, Position = 2 }); } }
         #endregion
 
         #region PDA-3: Death Certified Indicator (ID) 
         private ID deathCertifiedIndicator;
-        public ID DeathCertifiedIndicator_03 { get { return this.deathCertifiedIndicator ?? (this.deathCertifiedIndicator = new ID { fym = this.Segment, fyk = 3 }); } }
+        public ID DeathCertifiedIndicator_03 { get { return this.deathCertifiedIndicator ?? (this.deathCertifiedIndicator = new ID { Segment = this.Segment, Position = 3 }); } }
         #endregion
 
         #region PDA-4: Death Certificate Signed Date/Time (DTM) 
         private DTM deathCertificateSignedDateTime;
-        public DTM DeathCertificateSignedDateTime_04 { get { return this.deathCertificateSignedDateTime ?? (this.deathCertificateSignedDateTime = new DTM { fym = this.Segment, fyk = 4 }); } }
+        public DTM DeathCertificateSignedDateTime_04 { get { return this.deathCertificateSignedDateTime ?? (this.deathCertificateSignedDateTime = new DTM { Segment = this.Segment, Position = 4 }); } }
         #endregion
 
         #region PDA-5: Death Certified By (XCN) 
         private XCN deathCertifiedBy;
-        public XCN DeathCertifiedBy_05 { get { return this.deathCertifiedBy ?? (this.deathCertifiedBy = new XCN { fym = this.Segment, fyk = 5 }); } }
+        public XCN DeathCertifiedBy_05 { get { return this.deathCertifiedBy ?? (this.deathCertifiedBy = new XCN { Segment = this.Segment, Position = 5 }); } }
         #endregion
 
         #region PDA-6: Autopsy Indicator (ID) 
         private ID autopsyIndicator;
-        public ID AutopsyIndicator_06 { get { return this.autopsyIndicator ?? (this.autopsyIndicator = new ID { fym = this.Segment, fyk = 6 }); } }
+        public ID AutopsyIndicator_06 { get { return this.autopsyIndicator ?? (this.autopsyIndicator = new ID { Segment = this.Segment, Position = 6 }); } }
         #endregion
 
         #region PDA-7: Autopsy Start and End Date/Time (DR) 
@@ -65,17 +65,17 @@ namespace Alrora.Core.HL7
         /// DR holds a range, so both autopsy start and end times live in this one field at position
         /// 7.
         /// </summary>
-        public DR AutopsyStartAndEndDateTime_07 { get { return this.autopsyStartAndEndDateTime ?? (this.autopsyStartAndEndDateTime = new DR { fym = this.Segment, fyk = 7 }); } }
+        public DR AutopsyStartAndEndDateTime_07 { get { return this.autopsyStartAndEndDateTime ?? (this.autopsyStartAndEndDateTime = new DR { Segment = this.Segment, Position = 7 }); } }
         #endregion
 
         #region PDA-8: Autopsy Performed By (XCN) 
         private XCN autopsyPerformedBy;
-        public XCN AutopsyPerformedBy_08 { get { return this.autopsyPerformedBy ?? (this.autopsyPerformedBy = new XCN { fym = this.Segment, fyk = 8 }); } }
+        public XCN AutopsyPerformedBy_08 { get { return this.autopsyPerformedBy ?? (this.autopsyPerformedBy = new XCN { Segment = this.Segment, Position = 8 }); } }
         #endregion
 
         #region PDA-9: Coroner Indicator (ID) 
         private ID coronerIndicator;
-        public ID CoronerIndicator_09 { get { return this.coronerIndicator ?? (this.coronerIndicator = new ID { fym = this.Segment, fyk = 9 }); } }
+        public ID CoronerIndicator_09 { get { return this.coronerIndicator ?? (this.coronerIndicator = new ID { Segment = this.Segment, Position = 9 }); } }
         #endregion
     }
 }

@@ -27,22 +27,22 @@ namespace Alrora.Core.HL7
 
         #region PDC-2: Country (CWE) 
         private CWE country;
-        public CWE Country_02 { get { return this.country ?? (this.country = new CWE { fym = this.Segment, fyk = 2 }); } }
+        public CWE Country_02 { get { return this.country ?? (this.country = new CWE { Segment = this.Segment, Position = 2 }); } }
         #endregion
 
         #region PDC-3: Brand Name (ST) 
         private ST brandName;
-        public ST BrandName_03 { get { return this.brandName ?? (this.brandName = new ST { fym = this.Segment, fyk = 3 }); } }
+        public ST BrandName_03 { get { return this.brandName ?? (this.brandName = new ST { Segment = this.Segment, Position = 3 }); } }
         #endregion
 
         #region PDC-4: Device Family Name (ST) 
         private ST deviceFamilyName;
-        public ST DeviceFamilyName_04 { get { return this.deviceFamilyName ?? (this.deviceFamilyName = new ST { fym = this.Segment, fyk = 4 }); } }
+        public ST DeviceFamilyName_04 { get { return this.deviceFamilyName ?? (this.deviceFamilyName = new ST { Segment = this.Segment, Position = 4 }); } }
         #endregion
 
         #region PDC-5: Generic Name (CWE) 
         private CWE genericName;
-        public CWE GenericName_05 { get { return this.genericName ?? (this.genericName = new CWE { fym = this.Segment, fyk = 5 }); } }
+        public CWE GenericName_05 { get { return this.genericName ?? (this.genericName = new CWE { Segment = this.Segment, Position = 5 }); } }
         #endregion
 
         #region PDC-6: Model Identifier (ST) 
@@ -56,7 +56,7 @@ namespace Alrora.Core.HL7
 
         #region PDC-7: Catalogue Identifier (ST) 
         private ST catalogueIdentifier;
-        public ST CatalogueIdentifier_07 { get { return this.catalogueIdentifier ?? (this.catalogueIdentifier = new ST { fym = this.Segment, fyk = 7 }); } }
+        public ST CatalogueIdentifier_07 { get { return this.catalogueIdentifier ?? (this.catalogueIdentifier = new ST { Segment = this.Segment, Position = 7 }); } }
         #endregion
 
         #region PDC-8: Other Identifier (ST) 
@@ -69,17 +69,17 @@ namespace Alrora.Core.HL7
         /// <summary>
         /// Position 9 must match PDC-9. Positions are 1-based, so the first field is 1, not 0.
         /// </summary>
-        public CWE ProductCode_09 { get { return this.productCode ?? (this.productCode = new CWE { fym = this.Segment, fyk = 9 }); } }
+        public CWE ProductCode_09 { get { return this.productCode ?? (this.productCode = new CWE { Segment = this.Segment, Position = 9 }); } }
         #endregion
 
         #region PDC-10: Marketing Basis (ID) 
         private ID marketingBasis;
-        public ID MarketingBasis_10 { get { return this.marketingBasis ?? (this.marketingBasis = new ID { fym = this.Segment, fyk = 10 }); } }
+        public ID MarketingBasis_10 { get { return this.marketingBasis ?? (this.marketingBasis = new ID { Segment = this.Segment, Position = 10 }); } }
         #endregion
 
         #region PDC-11: Marketing Approval ID (ST) 
         private ST marketingApprovalId;
-        public ST MarketingApprovalID_11 { get { return this.marketingApprovalId ?? (this.marketingApprovalId = new ST { fym = this.Segment, fyk = 11 }); } }
+        public ST MarketingApprovalID_11 { get { return this.marketingApprovalId ?? (this.marketingApprovalId = new ST { Segment = this.Segment, Position = 11 }); } }
         #endregion
 
         #region PDC-12: Labeled Shelf Life (CQ) 
@@ -88,12 +88,12 @@ namespace Alrora.Core.HL7
         /// Both shelf-life fields use CQ, which pairs a quantity with its units. Labeled is
         /// position 12 and expected is position 13.
         /// </summary>
-        public CQ LabeledShelfLife_12 { get { return this.labeledShelfLife ?? (this.labeledShelfLife = new CQ { fym = this.Segment, fyk = 12 }); } }
+        public CQ LabeledShelfLife_12 { get { return this.labeledShelfLife ?? (this.labeledShelfLife = new CQ { Segment = this.Segment, Position = 12 }); } }
         #endregion
 
         #region PDC-13: Expected Shelf Life (CQ) 
         private CQ expectedShelfLife;
-        public CQ ExpectedShelfLife_13 { get { return this.expectedShelfLife ?? (this.expectedShelfLife = new CQ { fym = this.Segment, fyk = 13 }); } }
+        public CQ ExpectedShelfLife_13 { get { return this.expectedShelfLife ?? (this.expectedShelfLife = new CQ { Segment = this.Segment, Position = 13 }); } }
         #endregion
 
         #region PDC-14: Date First Marketed (DTM) 
@@ -102,12 +102,12 @@ namespace Alrora.Core.HL7
         /// First and last marketed dates are separate DTM fields (14 and 15), not a DR range as in
         /// PDA-7.
         /// </summary>
-        public DTM DateFirstMarketed_14 { get { return this.dateFirstMarketed ?? (this.dateFirstMarketed = new DTM { fym = this.Segment, fyk = 14 }); } }
+        public DTM DateFirstMarketed_14 { get { return this.dateFirstMarketed ?? (this.dateFirstMarketed = new DTM { Segment = this.Segment, Position = 14 }); } }
         #endregion
 
         #region PDC-15: Date Last Marketed (DTM) 
         private DTM dateLastMarketed;
-        public DTM DateLastMarketed_15 { get { return this.dateLastMarketed ?? (this.dateLastMarketed = new DTM { fym = this.Segment, fyk = 15 }); } }
+        public DTM DateLastMarketed_15 { get { return this.dateLastMarketed ?? (this.dateLastMarketed = new DTM { Segment = this.Segment, Position = 15 }); } }
         #endregion
     }
 }

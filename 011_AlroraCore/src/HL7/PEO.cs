@@ -36,17 +36,17 @@ namespace Alrora.Core.HL7
         /// Fields 3 to 6 are separate DTM values for onset, exacerbation, improvement and end. Each
         /// property must pass its own position (3, 4, 5, 6), not a shared one.
         /// </summary>
-        public DTM EventOnsetDateTime_03 { get { return this.eventOnsetDateTime ?? (this.eventOnsetDateTime = new DTM { fym = this.Segment, fyk = 3 }); } }
+        public DTM EventOnsetDateTime_03 { get { return this.eventOnsetDateTime ?? (this.eventOnsetDateTime = new DTM { Segment = this.Segment, Position = 3 }); } }
         #endregion
 
         #region PEO-4: Event Exacerbation Date/Time (DTM) 
         private DTM eventExacerbationDateTime;
-        public DTM EventExacerbationDateTime_04 { get { return this.eventExacerbationDateTime ?? (this.eventExacerbationDateTime = new DTM { fym = this.Segment, fyk = 4 }); } }
+        public DTM EventExacerbationDateTime_04 { get { return this.eventExacerbationDateTime ?? (this.eventExacerbationDateTime = new DTM { Segment = this.Segment, Position = 4 }); } }
         #endregion
 
         #region PEO-5: Event Improved Date/Time (DTM) 
         private DTM eventImprovedDateTime;
-        public DTM EventImprovedDateTime_05 { get { return this.eventImprovedDateTime ?? (this.eventImprovedDateTime = new DTM { fym = this.Segment, fyk = 5 }); } }
+        public DTM EventImprovedDateTime_05 { get { return this.eventImprovedDateTime ?? (this.eventImprovedDateTime = new DTM { Segment = this.Segment, Position = 5 }); } }
         #endregion
 
         #region PEO-6: Event Ended/Date Time (DTM) 
@@ -55,7 +55,7 @@ namespace Alrora.Core.HL7
         /// The property name differs in spelling from the region header and the backing field, but
         /// the position 6 is what selects the field. Renaming would break existing callers.
         /// </summary>
-        public DTM EventEndedDataTime_06 { get { return this.eventEndedDateTime ?? (this.eventEndedDateTime = new DTM { fym = this.Segment, fyk = 6 }); } }
+        public DTM EventEndedDataTime_06 { get { return this.eventEndedDateTime ?? (this.eventEndedDateTime = new DTM { Segment = this.Segment, Position = 6 }); } }
         #endregion
 
         #region PEO-7: Event Location Occurred Address (XAD) 
@@ -73,12 +73,12 @@ namespace Alrora.Core.HL7
 
         #region PEO-9: Event Serious (ID) 
         private ID eventSerious;
-        public ID EventSerious_09 { get { return this.eventSerious ?? (this.eventSerious = new ID { fym = this.Segment, fyk = 9 }); } }
+        public ID EventSerious_09 { get { return this.eventSerious ?? (this.eventSerious = new ID { Segment = this.Segment, Position = 9 }); } }
         #endregion
 
         #region PEO-10: Event Expected (ID) 
         private ID eventExpected;
-        public ID EventExpected_10 { get { return this.eventExpected ?? (this.eventExpected = new ID { fym = this.Segment, fyk = 10 }); } }
+        public ID EventExpected_10 { get { return this.eventExpected ?? (this.eventExpected = new ID { Segment = this.Segment, Position = 10 }); } }
         #endregion
 
         #region PEO-11: Event Outcome (ID) 
@@ -92,7 +92,7 @@ namespace Alrora.Core.HL7
 
         #region PEO-12: Patient Outcome (ID) 
         private ID patientOutcome;
-        public ID PatientOutcome_12 { get { return this.patientOutcome ?? (this.patientOutcome = new ID { fym = this.Segment, fyk = 12 }); } }
+        public ID PatientOutcome_12 { get { return this.patientOutcome ?? (this.patientOutcome = new ID { Segment = this.Segment, Position = 12 }); } }
         #endregion
 
         #region PEO-13: Event Description from Others (FT) 
@@ -158,17 +158,17 @@ namespace Alrora.Core.HL7
         /// The "S" in the property name stands in for the apostrophe of "Observer's" in the field
         /// title. The position is 22.
         /// </summary>
-        public ID PrimaryObserverSQualification_22 { get { return this.primaryObserverQualification ?? (this.primaryObserverQualification = new ID { fym = this.Segment, fyk = 22 }); } }
+        public ID PrimaryObserverSQualification_22 { get { return this.primaryObserverQualification ?? (this.primaryObserverQualification = new ID { Segment = this.Segment, Position = 22 }); } }
         #endregion
 
         #region PEO-23: Confirmation Provided By (ID) 
         private ID confirmationProvidedBy;
-        public ID ConfirmationProvidedBy_23 { get { return this.confirmationProvidedBy ?? (this.confirmationProvidedBy = new ID { fym = this.Segment, fyk = 23 }); } }
+        public ID ConfirmationProvidedBy_23 { get { return this.confirmationProvidedBy ?? (this.confirmationProvidedBy = new ID { Segment = this.Segment, Position = 23 }); } }
         #endregion
 
         #region PEO-24: Primary Observer Aware Date/Time (DTM) 
         private DTM primaryObserverAwareDateTime;
-        public DTM PrimaryObserverAwareDateTime_24 { get { return this.primaryObserverAwareDateTime ?? (this.primaryObserverAwareDateTime = new DTM { fym = this.Segment, fyk = 24 }); } }
+        public DTM PrimaryObserverAwareDateTime_24 { get { return this.primaryObserverAwareDateTime ?? (this.primaryObserverAwareDateTime = new DTM { Segment = this.Segment, Position = 24 }); } }
         #endregion
 
         #region PEO-25: Primary Observer’s Identity May be Divulged (ID) 
@@ -176,7 +176,7 @@ namespace Alrora.Core.HL7
         /// <summary>
         /// Position 25 is the last field handled for PEO. Any field past it has no accessor here.
         /// </summary>
-        public ID PrimaryObserverSIdentityMayBeDivulged_25 { get { return this.primaryObserverIdentityMayBeDivulged ?? (this.primaryObserverIdentityMayBeDivulged = new ID { fym = this.Segment, fyk = 25 }); } }
+        public ID PrimaryObserverSIdentityMayBeDivulged_25 { get { return this.primaryObserverIdentityMayBeDivulged ?? (this.primaryObserverIdentityMayBeDivulged = new ID { Segment = this.Segment, Position = 25 }); } }
         #endregion
     }
 }

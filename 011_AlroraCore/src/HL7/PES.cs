@@ -47,7 +47,7 @@ namespace Alrora.Core.HL7
         /// The sender event identifier is a single EI at position 5, unlike the repeating sender
         /// fields before it.
         /// </summary>
-        public EI SenderEventIdentifier_05 { get { return this.senderEventIdentifier ?? (this.senderEventIdentifier = new EI { fym = this.Segment, fyk = 5 }); } }
+        public EI SenderEventIdentifier_05 { get { return this.senderEventIdentifier ?? (this.senderEventIdentifier = new EI { Segment = this.Segment, Position = 5 }); } }
         #endregion
 
         #region PES-6: Sender Sequence Number (NM) 
@@ -55,7 +55,7 @@ namespace Alrora.Core.HL7
         /// <summary>
         /// Sequence number is NM, a numeric type, at position 6.
         /// </summary>
-        public NM SenderSequenceNumber_06 { get { return this.senderSequenceNumber ?? (this.senderSequenceNumber = new NM { fym = this.Segment, fyk = 6 }); } }
+        public NM SenderSequenceNumber_06 { get { return this.senderSequenceNumber ?? (this.senderSequenceNumber = new NM { Segment = this.Segment, Position = 6 }); } }
         #endregion
 
         #region PES-7: Sender Event Description (FT) 
@@ -69,7 +69,7 @@ namespace Alrora.Core.HL7
 
         #region PES-8: Sender Comment (FT) 
         private FT senderComment;
-        public FT SenderComment_08 { get { return this.senderComment ?? (this.senderComment = new FT { fym = this.Segment, fyk = 8 }); } }
+        public FT SenderComment_08 { get { return this.senderComment ?? (this.senderComment = new FT { Segment = this.Segment, Position = 8 }); } }
         #endregion
 
         #region PES-9: Sender Aware Date/Time (DTM) 
@@ -78,12 +78,12 @@ namespace Alrora.Core.HL7
         /// Sender-aware time (9) and report date (10) are separate DTM fields, each with its own
         /// position.
         /// </summary>
-        public DTM SenderAwareDateTime_09 { get { return this.senderAwareDateTime ?? (this.senderAwareDateTime = new DTM { fym = this.Segment, fyk = 9 }); } }
+        public DTM SenderAwareDateTime_09 { get { return this.senderAwareDateTime ?? (this.senderAwareDateTime = new DTM { Segment = this.Segment, Position = 9 }); } }
         #endregion
 
         #region PES-10: Event Report Date (DTM) 
         private DTM eventReportDate;
-        public DTM EventReportDate_10 { get { return this.eventReportDate ?? (this.eventReportDate = new DTM { fym = this.Segment, fyk = 10 }); } }
+        public DTM EventReportDate_10 { get { return this.eventReportDate ?? (this.eventReportDate = new DTM { Segment = this.Segment, Position = 10 }); } }
         #endregion
 
         #region PES-11: Event Report Timing/Type (ID) 
@@ -97,7 +97,7 @@ namespace Alrora.Core.HL7
 
         #region PES-12: Event Report Source (ID) 
         private ID eventReportSource;
-        public ID EventReportSource_12 { get { return this.eventReportSource ?? (this.eventReportSource = new ID { fym = this.Segment, fyk = 12 }); } }
+        public ID EventReportSource_12 { get { return this.eventReportSource ?? (this.eventReportSource = new ID { Segment = this.Segment, Position = 12 }); } }
         #endregion
 
         #region PES-13: Event Reported To (ID) 

@@ -74,10 +74,10 @@ namespace Alrora.Core.HL7
                     // The number assigned here is the field's one-based position in the segment;
                     // it must match the numeric suffix of the property name, and a wrong value
                     // would bind this object to another field's slot.
-                    created.fyk = 1;
+                    created.Position = 1;
                     // Binding to this.Segment ties the new field to its parent segment; a field
                     // created without it would not be attached to that segment.
-                    created.fym = this.Segment;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.TQ result;
@@ -104,8 +104,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.CWE();
-                    created.fyk = 2;
-                    created.fym = this.Segment;
+                    created.Position = 2;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.CWE result;
@@ -125,8 +125,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.NM();
-                    created.fyk = 3;
-                    created.fym = this.Segment;
+                    created.Position = 3;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.NM result;
@@ -146,8 +146,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.NM();
-                    created.fyk = 4;
-                    created.fym = this.Segment;
+                    created.Position = 4;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.NM result;
@@ -167,8 +167,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.CWE();
-                    created.fyk = 5;
-                    created.fym = this.Segment;
+                    created.Position = 5;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.CWE result;
@@ -188,8 +188,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.CWE();
-                    created.fyk = 6;
-                    created.fym = this.Segment;
+                    created.Position = 6;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.CWE result;
@@ -228,8 +228,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.LA1();
-                    created.fyk = 8;
-                    created.fym = this.Segment;
+                    created.Position = 8;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.LA1 result;
@@ -249,8 +249,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.ID();
-                    created.fyk = 9;
-                    created.fym = this.Segment;
+                    created.Position = 9;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.ID result;
@@ -270,8 +270,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.NM();
-                    created.fyk = 10;
-                    created.fym = this.Segment;
+                    created.Position = 10;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.NM result;
@@ -291,8 +291,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.CWE();
-                    created.fyk = 11;
-                    created.fym = this.Segment;
+                    created.Position = 11;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.CWE result;
@@ -312,8 +312,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.NM();
-                    created.fyk = 12;
-                    created.fym = this.Segment;
+                    created.Position = 12;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.NM result;
@@ -365,8 +365,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.ST();
-                    created.fyk = 15;
-                    created.fym = this.Segment;
+                    created.Position = 15;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.ST result;
@@ -386,8 +386,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.NM();
-                    created.fyk = 16;
-                    created.fym = this.Segment;
+                    created.Position = 16;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.NM result;
@@ -407,8 +407,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.NM();
-                    created.fyk = 17;
-                    created.fym = this.Segment;
+                    created.Position = 17;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.NM result;
@@ -428,8 +428,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.DTM();
-                    created.fyk = 18;
-                    created.fym = this.Segment;
+                    created.Position = 18;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.DTM result;
@@ -449,8 +449,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.CQ();
-                    created.fyk = 19;
-                    created.fym = this.Segment;
+                    created.Position = 19;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.CQ result;
@@ -470,8 +470,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.ID();
-                    created.fyk = 20;
-                    created.fym = this.Segment;
+                    created.Position = 20;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.ID result;
@@ -508,8 +508,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.ST();
-                    created.fyk = 22;
-                    created.fym = this.Segment;
+                    created.Position = 22;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.ST result;
@@ -529,8 +529,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.ST();
-                    created.fyk = 23;
-                    created.fym = this.Segment;
+                    created.Position = 23;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.ST result;
@@ -550,8 +550,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.CWE();
-                    created.fyk = 24;
-                    created.fym = this.Segment;
+                    created.Position = 24;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.CWE result;
@@ -571,8 +571,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.NM();
-                    created.fyk = 25;
-                    created.fym = this.Segment;
+                    created.Position = 25;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.NM result;
@@ -592,8 +592,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.CWE();
-                    created.fyk = 26;
-                    created.fym = this.Segment;
+                    created.Position = 26;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.CWE result;
@@ -627,8 +627,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.NM();
-                    created.fyk = 28;
-                    created.fym = this.Segment;
+                    created.Position = 28;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.NM result;
@@ -648,8 +648,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.CWE();
-                    created.fyk = 29;
-                    created.fym = this.Segment;
+                    created.Position = 29;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.CWE result;
@@ -669,8 +669,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.ID();
-                    created.fyk = 30;
-                    created.fym = this.Segment;
+                    created.Position = 30;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.ID result;
@@ -704,8 +704,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.DTM();
-                    created.fyk = 32;
-                    created.fym = this.Segment;
+                    created.Position = 32;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.DTM result;
@@ -725,8 +725,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.NM();
-                    created.fyk = 33;
-                    created.fym = this.Segment;
+                    created.Position = 33;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.NM result;
@@ -746,8 +746,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.CWE();
-                    created.fyk = 34;
-                    created.fym = this.Segment;
+                    created.Position = 34;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.CWE result;
@@ -767,8 +767,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.CWE();
-                    created.fyk = 35;
-                    created.fym = this.Segment;
+                    created.Position = 35;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.CWE result;
@@ -788,8 +788,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.ID();
-                    created.fyk = 36;
-                    created.fym = this.Segment;
+                    created.Position = 36;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.ID result;
@@ -823,8 +823,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.CWE();
-                    created.fyk = 38;
-                    created.fym = this.Segment;
+                    created.Position = 38;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.CWE result;
@@ -844,8 +844,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.NM();
-                    created.fyk = 39;
-                    created.fym = this.Segment;
+                    created.Position = 39;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.NM result;
@@ -865,8 +865,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.CWE();
-                    created.fyk = 40;
-                    created.fym = this.Segment;
+                    created.Position = 40;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.CWE result;
@@ -886,8 +886,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.XAD();
-                    created.fyk = 41;
-                    created.fym = this.Segment;
+                    created.Position = 41;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.XAD result;
@@ -907,8 +907,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.PL();
-                    created.fyk = 42;
-                    created.fym = this.Segment;
+                    created.Position = 42;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.PL result;
@@ -928,8 +928,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.XAD();
-                    created.fyk = 43;
-                    created.fym = this.Segment;
+                    created.Position = 43;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.XAD result;
@@ -951,8 +951,8 @@ namespace Alrora.Core.HL7
                     created = new global::Alrora.Core.HL7.ID();
                     // Position 44 matches the suffix of PharmacyOrderType_44; the same field sits
                     // at position 26 in the give segment.
-                    created.fyk = 44;
-                    created.fym = this.Segment;
+                    created.Position = 44;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.ID result;

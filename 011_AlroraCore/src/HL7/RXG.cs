@@ -66,10 +66,10 @@ namespace Alrora.Core.HL7
                     created = new global::Alrora.Core.HL7.NM();
                     // The first field here is position 1; the number assigned must match the
                     // property's suffix or the object is bound to the wrong slot.
-                    created.fyk = 1;
+                    created.Position = 1;
                     // Binding to this.Segment attaches the new field to this segment instance; it
                     // must be set before the object is handed out.
-                    created.fym = this.Segment;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.NM result;
@@ -91,8 +91,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.NM();
-                    created.fyk = 2;
-                    created.fym = this.Segment;
+                    created.Position = 2;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.NM result;
@@ -114,8 +114,8 @@ namespace Alrora.Core.HL7
                     created = new global::Alrora.Core.HL7.TQ();
                     // Position 3 here, unlike the encoded order segment where the same kind of
                     // field is position 1.
-                    created.fyk = 3;
-                    created.fym = this.Segment;
+                    created.Position = 3;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.TQ result;
@@ -135,8 +135,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.CWE();
-                    created.fyk = 4;
-                    created.fym = this.Segment;
+                    created.Position = 4;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.CWE result;
@@ -156,8 +156,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.NM();
-                    created.fyk = 5;
-                    created.fym = this.Segment;
+                    created.Position = 5;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.NM result;
@@ -177,8 +177,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.NM();
-                    created.fyk = 6;
-                    created.fym = this.Segment;
+                    created.Position = 6;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.NM result;
@@ -198,8 +198,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.CWE();
-                    created.fyk = 7;
-                    created.fym = this.Segment;
+                    created.Position = 7;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.CWE result;
@@ -219,8 +219,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.CWE();
-                    created.fyk = 8;
-                    created.fym = this.Segment;
+                    created.Position = 8;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.CWE result;
@@ -258,8 +258,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.ID();
-                    created.fyk = 10;
-                    created.fym = this.Segment;
+                    created.Position = 10;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.ID result;
@@ -279,8 +279,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.LA2();
-                    created.fyk = 11;
-                    created.fym = this.Segment;
+                    created.Position = 11;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.LA2 result;
@@ -300,8 +300,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.ID();
-                    created.fyk = 12;
-                    created.fym = this.Segment;
+                    created.Position = 12;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.ID result;
@@ -335,8 +335,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.ST();
-                    created.fyk = 14;
-                    created.fym = this.Segment;
+                    created.Position = 14;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.ST result;
@@ -356,8 +356,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.ST();
-                    created.fyk = 15;
-                    created.fym = this.Segment;
+                    created.Position = 15;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.ST result;
@@ -377,8 +377,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.CWE();
-                    created.fyk = 16;
-                    created.fym = this.Segment;
+                    created.Position = 16;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.CWE result;
@@ -398,8 +398,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.NM();
-                    created.fyk = 17;
-                    created.fym = this.Segment;
+                    created.Position = 17;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.NM result;
@@ -419,8 +419,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.CWE();
-                    created.fyk = 18;
-                    created.fym = this.Segment;
+                    created.Position = 18;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.CWE result;
@@ -501,8 +501,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.NM();
-                    created.fyk = 23;
-                    created.fym = this.Segment;
+                    created.Position = 23;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.NM result;
@@ -522,8 +522,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.CWE();
-                    created.fyk = 24;
-                    created.fym = this.Segment;
+                    created.Position = 24;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.CWE result;
@@ -543,8 +543,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.CWE();
-                    created.fyk = 25;
-                    created.fym = this.Segment;
+                    created.Position = 25;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.CWE result;
@@ -566,8 +566,8 @@ namespace Alrora.Core.HL7
                     created = new global::Alrora.Core.HL7.ID();
                     // Position 26 here corresponds to position 44 in the encoded order segment; do
                     // not copy position numbers between the two classes.
-                    created.fyk = 26;
-                    created.fym = this.Segment;
+                    created.Position = 26;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.ID result;
@@ -587,8 +587,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.CWE();
-                    created.fyk = 27;
-                    created.fym = this.Segment;
+                    created.Position = 27;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.CWE result;
@@ -608,8 +608,8 @@ namespace Alrora.Core.HL7
                 if ((existing == null))
                 {
                     created = new global::Alrora.Core.HL7.XAD();
-                    created.fyk = 28;
-                    created.fym = this.Segment;
+                    created.Position = 28;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.XAD result;
@@ -631,8 +631,8 @@ namespace Alrora.Core.HL7
                     created = new global::Alrora.Core.HL7.PL();
                     // Position 29 in this segment; the same field kind is position 42 in the
                     // encoded order segment.
-                    created.fyk = 29;
-                    created.fym = this.Segment;
+                    created.Position = 29;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.PL result;
@@ -654,8 +654,8 @@ namespace Alrora.Core.HL7
                     created = new global::Alrora.Core.HL7.XAD();
                     // Last field of this segment; a field added after it would take position 31
                     // and needs its own backing member and getter in the same pattern.
-                    created.fyk = 30;
-                    created.fym = this.Segment;
+                    created.Position = 30;
+                    created.Segment = this.Segment;
                     existing = created;
                 }
                 global::Alrora.Core.HL7.XAD result;

@@ -12,7 +12,7 @@ namespace Alrora.Core.HL7
         
         			/// <summary>
         			/// Every accessor in this class follows one pattern: build the field object on
-        			/// first read, set fyk to the field number shown in its summary, set fym to
+        			/// first read, set Position to the field number shown in its summary, set Segment to
         			/// this segment's Segment, then cache it. Later reads return the same instance,
         			/// so changes made through one reference are visible through all others.
         			/// </summary>
@@ -32,8 +32,8 @@ namespace Alrora.Core.HL7
 					// The number set here must equal the position in the summary (LCH-1). Copying
 					// this block for a new field without changing the number would give two
 					// accessors the same position.
-					c.fyk = 1;
-					c.fym = Segment;
+					c.Position = 1;
+					c.Segment = Segment;
 					// Assign the cache before returning so the next read skips the construction
 					// above.
 					primaryKeyValue = c;
@@ -54,8 +54,8 @@ namespace Alrora.Core.HL7
 					// Position 2 is used here and in LRL for the same field name. Each class
 					// numbers its own fields from 1, so equal numbers in different classes do not
 					// collide.
-					c.fyk = 2;
-					c.fym = Segment;
+					c.Position = 2;
+					c.Segment = Segment;
 					segmentActionCode = c;
 					return segmentActionCode;
 				}
@@ -71,8 +71,8 @@ namespace Alrora.Core.HL7
 				{
 					if(segmentUniqueKey != null) 	return segmentUniqueKey;
 					var c = new EI();
-					c.fyk = 3;
-					c.fym = Segment;
+					c.Position = 3;
+					c.Segment = Segment;
 					segmentUniqueKey = c;
 					return segmentUniqueKey;
 				}
@@ -88,8 +88,8 @@ namespace Alrora.Core.HL7
 				{
 					if(locationCharacteristicId != null) 	return locationCharacteristicId;
 					var c = new CWE();
-					c.fyk = 4;
-					c.fym = Segment;
+					c.Position = 4;
+					c.Segment = Segment;
 					locationCharacteristicId = c;
 					return locationCharacteristicId;
 				}
@@ -105,8 +105,8 @@ namespace Alrora.Core.HL7
 				{
 					if(locationCharacteristicValue != null) 	return locationCharacteristicValue;
 					var c = new CWE();
-					c.fyk = 5;
-					c.fym = Segment;
+					c.Position = 5;
+					c.Segment = Segment;
 					locationCharacteristicValue = c;
 					return locationCharacteristicValue;
 				}
@@ -138,8 +138,8 @@ namespace Alrora.Core.HL7
 				{
 					if(primaryKeyValue != null) 	return primaryKeyValue;
 					var c = new PL();
-					c.fyk = 1;
-					c.fym = Segment;
+					c.Position = 1;
+					c.Segment = Segment;
 					primaryKeyValue = c;
 					return primaryKeyValue;
 				}
@@ -155,8 +155,8 @@ namespace Alrora.Core.HL7
 				{
 					if(locationDepartment != null) 	return locationDepartment;
 					var c = new CWE();
-					c.fyk = 2;
-					c.fym = Segment;
+					c.Position = 2;
+					c.Segment = Segment;
 					locationDepartment = c;
 					return locationDepartment;
 				}
@@ -164,7 +164,7 @@ namespace Alrora.Core.HL7
 
 			/// <summary>
 			/// The repeating fields use a FieldNodeList built from Segment and the field number
-			/// (3), not an object with fyk and fym. The ?? assignment creates the list once and
+			/// (3), not an object with Position and Segment. The ?? assignment creates the list once and
 			/// reuses it afterwards.
 			/// </summary>
 			private FieldNodeList<IS>locationService;
@@ -199,8 +199,8 @@ namespace Alrora.Core.HL7
 				{
 					if(activeInactiveFlag != null) 	return activeInactiveFlag;
 					var c = new ID();
-					c.fyk = 6;
-					c.fym = Segment;
+					c.Position = 6;
+					c.Segment = Segment;
 					activeInactiveFlag = c;
 					return activeInactiveFlag;
 				}
@@ -216,8 +216,8 @@ namespace Alrora.Core.HL7
 				{
 					if(activationDate != null) 	return activationDate;
 					var c = new DTM();
-					c.fyk = 7;
-					c.fym = Segment;
+					c.Position = 7;
+					c.Segment = Segment;
 					activationDate = c;
 					return activationDate;
 				}
@@ -233,8 +233,8 @@ namespace Alrora.Core.HL7
 				{
 					if(inactivationDate != null) 	return inactivationDate;
 					var c = new DTM();
-					c.fyk = 8;
-					c.fym = Segment;
+					c.Position = 8;
+					c.Segment = Segment;
 					inactivationDate = c;
 					return inactivationDate;
 				}
@@ -250,8 +250,8 @@ namespace Alrora.Core.HL7
 				{
 					if(inactivatedReason != null) 	return inactivatedReason;
 					var c = new ST();
-					c.fyk = 9;
-					c.fym = Segment;
+					c.Position = 9;
+					c.Segment = Segment;
 					inactivatedReason = c;
 					return inactivatedReason;
 				}
@@ -277,8 +277,8 @@ namespace Alrora.Core.HL7
 				{
 					if(contactPhone != null) 	return contactPhone;
 					var c = new XTN();
-					c.fyk = 11;
-					c.fym = Segment;
+					c.Position = 11;
+					c.Segment = Segment;
 					contactPhone = c;
 					return contactPhone;
 				}
@@ -294,8 +294,8 @@ namespace Alrora.Core.HL7
 				{
 					if(locationCostCenter != null) 	return locationCostCenter;
 					var c = new CWE();
-					c.fyk = 12;
-					c.fym = Segment;
+					c.Position = 12;
+					c.Segment = Segment;
 					locationCostCenter = c;
 					return locationCostCenter;
 				}
@@ -327,8 +327,8 @@ namespace Alrora.Core.HL7
 				{
 					if(primaryKeyValue != null) 	return primaryKeyValue;
 					var c = new PL();
-					c.fyk = 1;
-					c.fym = Segment;
+					c.Position = 1;
+					c.Segment = Segment;
 					primaryKeyValue = c;
 					return primaryKeyValue;
 				}
@@ -344,8 +344,8 @@ namespace Alrora.Core.HL7
 				{
 					if(locationDescription != null) 	return locationDescription;
 					var c = new ST();
-					c.fyk = 2;
-					c.fym = Segment;
+					c.Position = 2;
+					c.Segment = Segment;
 					locationDescription = c;
 					return locationDescription;
 				}
@@ -397,8 +397,8 @@ namespace Alrora.Core.HL7
 				{
 					if(locationServiceCode != null) 	return locationServiceCode;
 					var c = new IS();
-					c.fyk = 9;
-					c.fym = Segment;
+					c.Position = 9;
+					c.Segment = Segment;
 					locationServiceCode = c;
 					return locationServiceCode;
 				}
@@ -430,8 +430,8 @@ namespace Alrora.Core.HL7
 				{
 					if(primaryKeyValue != null) 	return primaryKeyValue;
 					var c = new PL();
-					c.fyk = 1;
-					c.fym = Segment;
+					c.Position = 1;
+					c.Segment = Segment;
 					primaryKeyValue = c;
 					return primaryKeyValue;
 				}
@@ -447,8 +447,8 @@ namespace Alrora.Core.HL7
 				{
 					if(segmentActionCode != null) 	return segmentActionCode;
 					var c = new ID();
-					c.fyk = 2;
-					c.fym = Segment;
+					c.Position = 2;
+					c.Segment = Segment;
 					segmentActionCode = c;
 					return segmentActionCode;
 				}
@@ -464,8 +464,8 @@ namespace Alrora.Core.HL7
 				{
 					if(segmentUniqueKey != null) 	return segmentUniqueKey;
 					var c = new EI();
-					c.fyk = 3;
-					c.fym = Segment;
+					c.Position = 3;
+					c.Segment = Segment;
 					segmentUniqueKey = c;
 					return segmentUniqueKey;
 				}
@@ -481,8 +481,8 @@ namespace Alrora.Core.HL7
 				{
 					if(locationRelationshipId != null) 	return locationRelationshipId;
 					var c = new CWE();
-					c.fyk = 4;
-					c.fym = Segment;
+					c.Position = 4;
+					c.Segment = Segment;
 					locationRelationshipId = c;
 					return locationRelationshipId;
 				}
@@ -508,8 +508,8 @@ namespace Alrora.Core.HL7
 				{
 					if(patientLocationRelationshipValue != null) 	return patientLocationRelationshipValue;
 					var c = new PL();
-					c.fyk = 6;
-					c.fym = Segment;
+					c.Position = 6;
+					c.Segment = Segment;
 					patientLocationRelationshipValue = c;
 					return patientLocationRelationshipValue;
 				}
@@ -541,8 +541,8 @@ namespace Alrora.Core.HL7
 				{
 					if(recordLevelEventCode != null) 	return recordLevelEventCode;
 					var c = new ID();
-					c.fyk = 1;
-					c.fym = Segment;
+					c.Position = 1;
+					c.Segment = Segment;
 					recordLevelEventCode = c;
 					return recordLevelEventCode;
 				}
@@ -558,8 +558,8 @@ namespace Alrora.Core.HL7
 				{
 					if(mfnControlId != null) 	return mfnControlId;
 					var c = new ST();
-					c.fyk = 2;
-					c.fym = Segment;
+					c.Position = 2;
+					c.Segment = Segment;
 					mfnControlId = c;
 					return mfnControlId;
 				}
@@ -575,8 +575,8 @@ namespace Alrora.Core.HL7
 				{
 					if(eventCompletionDateTime != null) 	return eventCompletionDateTime;
 					var c = new DTM();
-					c.fyk = 3;
-					c.fym = Segment;
+					c.Position = 3;
+					c.Segment = Segment;
 					eventCompletionDateTime = c;
 					return eventCompletionDateTime;
 				}
@@ -592,8 +592,8 @@ namespace Alrora.Core.HL7
 				{
 					if(mfnRecordLevelErrorReturn != null) 	return mfnRecordLevelErrorReturn;
 					var c = new CWE();
-					c.fyk = 4;
-					c.fym = Segment;
+					c.Position = 4;
+					c.Segment = Segment;
 					mfnRecordLevelErrorReturn = c;
 					return mfnRecordLevelErrorReturn;
 				}
@@ -642,8 +642,8 @@ namespace Alrora.Core.HL7
 				{
 					if(recordLevelEventCode != null) 	return recordLevelEventCode;
 					var c = new ID();
-					c.fyk = 1;
-					c.fym = Segment;
+					c.Position = 1;
+					c.Segment = Segment;
 					recordLevelEventCode = c;
 					return recordLevelEventCode;
 				}
@@ -659,8 +659,8 @@ namespace Alrora.Core.HL7
 				{
 					if(mfnControlId != null) 	return mfnControlId;
 					var c = new ST();
-					c.fyk = 2;
-					c.fym = Segment;
+					c.Position = 2;
+					c.Segment = Segment;
 					mfnControlId = c;
 					return mfnControlId;
 				}
@@ -676,8 +676,8 @@ namespace Alrora.Core.HL7
 				{
 					if(effectiveDateTime != null) 	return effectiveDateTime;
 					var c = new DTM();
-					c.fyk = 3;
-					c.fym = Segment;
+					c.Position = 3;
+					c.Segment = Segment;
 					effectiveDateTime = c;
 					return effectiveDateTime;
 				}
@@ -712,8 +712,8 @@ namespace Alrora.Core.HL7
 				{
 					if(enteredDateTime != null) 	return enteredDateTime;
 					var c = new DTM();
-					c.fyk = 6;
-					c.fym = Segment;
+					c.Position = 6;
+					c.Segment = Segment;
 					enteredDateTime = c;
 					return enteredDateTime;
 				}
@@ -729,8 +729,8 @@ namespace Alrora.Core.HL7
 				{
 					if(enteredBy != null) 	return enteredBy;
 					var c = new XCN();
-					c.fyk = 7;
-					c.fym = Segment;
+					c.Position = 7;
+					c.Segment = Segment;
 					enteredBy = c;
 					return enteredBy;
 				}
@@ -761,8 +761,8 @@ namespace Alrora.Core.HL7
 				{
 					if(masterFileIdentifier != null) 	return masterFileIdentifier;
 					var c = new CWE();
-					c.fyk = 1;
-					c.fym = Segment;
+					c.Position = 1;
+					c.Segment = Segment;
 					masterFileIdentifier = c;
 					return masterFileIdentifier;
 				}
@@ -787,8 +787,8 @@ namespace Alrora.Core.HL7
 				{
 					if(fileLevelEventCode != null) 	return fileLevelEventCode;
 					var c = new ID();
-					c.fyk = 3;
-					c.fym = Segment;
+					c.Position = 3;
+					c.Segment = Segment;
 					fileLevelEventCode = c;
 					return fileLevelEventCode;
 				}
@@ -804,8 +804,8 @@ namespace Alrora.Core.HL7
 				{
 					if(enteredDateTime != null) 	return enteredDateTime;
 					var c = new DTM();
-					c.fyk = 4;
-					c.fym = Segment;
+					c.Position = 4;
+					c.Segment = Segment;
 					enteredDateTime = c;
 					return enteredDateTime;
 				}
@@ -821,8 +821,8 @@ namespace Alrora.Core.HL7
 				{
 					if(effectiveDateTime != null) 	return effectiveDateTime;
 					var c = new DTM();
-					c.fyk = 5;
-					c.fym = Segment;
+					c.Position = 5;
+					c.Segment = Segment;
 					effectiveDateTime = c;
 					return effectiveDateTime;
 				}
@@ -838,8 +838,8 @@ namespace Alrora.Core.HL7
 				{
 					if(responseLevelCode != null) 	return responseLevelCode;
 					var c = new ID();
-					c.fyk = 6;
-					c.fym = Segment;
+					c.Position = 6;
+					c.Segment = Segment;
 					responseLevelCode = c;
 					return responseLevelCode;
 				}
@@ -887,8 +887,8 @@ namespace Alrora.Core.HL7
 				{
 					if(priorPatientAccountNumber != null) 	return priorPatientAccountNumber;
 					var c = new CX();
-					c.fyk = 3;
-					c.fym = Segment;
+					c.Position = 3;
+					c.Segment = Segment;
 					priorPatientAccountNumber = c;
 					return priorPatientAccountNumber;
 				}
@@ -904,8 +904,8 @@ namespace Alrora.Core.HL7
 				{
 					if(priorPatientId != null) 	return priorPatientId;
 					var c = new CX();
-					c.fyk = 4;
-					c.fym = Segment;
+					c.Position = 4;
+					c.Segment = Segment;
 					priorPatientId = c;
 					return priorPatientId;
 				}
@@ -921,8 +921,8 @@ namespace Alrora.Core.HL7
 				{
 					if(priorVisitNumber != null) 	return priorVisitNumber;
 					var c = new CX();
-					c.fyk = 5;
-					c.fym = Segment;
+					c.Position = 5;
+					c.Segment = Segment;
 					priorVisitNumber = c;
 					return priorVisitNumber;
 				}
@@ -938,8 +938,8 @@ namespace Alrora.Core.HL7
 				{
 					if(priorAlternateVisitId != null) 	return priorAlternateVisitId;
 					var c = new CX();
-					c.fyk = 6;
-					c.fym = Segment;
+					c.Position = 6;
+					c.Segment = Segment;
 					priorAlternateVisitId = c;
 					return priorAlternateVisitId;
 				}
@@ -979,8 +979,8 @@ namespace Alrora.Core.HL7
 				{
 					if(acknowledgmentCode != null) 	return acknowledgmentCode;
 					var c = new ID();
-					c.fyk = 1;
-					c.fym = Segment;
+					c.Position = 1;
+					c.Segment = Segment;
 					acknowledgmentCode = c;
 					return acknowledgmentCode;
 				}
@@ -996,8 +996,8 @@ namespace Alrora.Core.HL7
 				{
 					if(messageControlId != null) 	return messageControlId;
 					var c = new ST();
-					c.fyk = 2;
-					c.fym = Segment;
+					c.Position = 2;
+					c.Segment = Segment;
 					messageControlId = c;
 					return messageControlId;
 				}
@@ -1013,8 +1013,8 @@ namespace Alrora.Core.HL7
 				{
 					if(textMessage != null) 	return textMessage;
 					var c = new ST();
-					c.fyk = 3;
-					c.fym = Segment;
+					c.Position = 3;
+					c.Segment = Segment;
 					textMessage = c;
 					return textMessage;
 				}
@@ -1033,8 +1033,8 @@ namespace Alrora.Core.HL7
 				{
 					if(expectedSequenceNumber != null) 	return expectedSequenceNumber;
 					var c = new NM();
-					c.fyk = 4;
-					c.fym = Segment;
+					c.Position = 4;
+					c.Segment = Segment;
 					expectedSequenceNumber = c;
 					return expectedSequenceNumber;
 				}
@@ -1050,8 +1050,8 @@ namespace Alrora.Core.HL7
 				{
 					if(delayedAcknowledgmentType != null) 	return delayedAcknowledgmentType;
 					var c = new ST();
-					c.fyk = 5;
-					c.fym = Segment;
+					c.Position = 5;
+					c.Segment = Segment;
 					delayedAcknowledgmentType = c;
 					return delayedAcknowledgmentType;
 				}
@@ -1067,8 +1067,8 @@ namespace Alrora.Core.HL7
 				{
 					if(errorCondition != null) 	return errorCondition;
 					var c = new CNE();
-					c.fyk = 6;
-					c.fym = Segment;
+					c.Position = 6;
+					c.Segment = Segment;
 					errorCondition = c;
 					return errorCondition;
 				}
@@ -1084,8 +1084,8 @@ namespace Alrora.Core.HL7
 				{
 					if(messageWaitingNumber != null) 	return messageWaitingNumber;
 					var c = new NM();
-					c.fyk = 7;
-					c.fym = Segment;
+					c.Position = 7;
+					c.Segment = Segment;
 					messageWaitingNumber = c;
 					return messageWaitingNumber;
 				}
@@ -1101,8 +1101,8 @@ namespace Alrora.Core.HL7
 				{
 					if(messageWaitingPriority != null) 	return messageWaitingPriority;
 					var c = new ID();
-					c.fyk = 8;
-					c.fym = Segment;
+					c.Position = 8;
+					c.Segment = Segment;
 					messageWaitingPriority = c;
 					return messageWaitingPriority;
 				}
@@ -1135,10 +1135,10 @@ namespace Alrora.Core.HL7
 				{
 					if(fieldSeparator != null) 	return fieldSeparator;
 					var c = new ST();
-					// Position 1 here is the field separator entry. How fym treats it is not
+					// Position 1 here is the field separator entry. How the segment treats it is not
 					// decided in this class.
-					c.fyk = 1;
-					c.fym = Segment;
+					c.Position = 1;
+					c.Segment = Segment;
 					fieldSeparator = c;
 					return fieldSeparator;
 				}
@@ -1154,8 +1154,8 @@ namespace Alrora.Core.HL7
 				{
 					if(encodingCharacters != null) 	return encodingCharacters;
 					var c = new ST();
-					c.fyk = 2;
-					c.fym = Segment;
+					c.Position = 2;
+					c.Segment = Segment;
 					encodingCharacters = c;
 					return encodingCharacters;
 				}
@@ -1171,8 +1171,8 @@ namespace Alrora.Core.HL7
 				{
 					if(sendingApplication != null) 	return sendingApplication;
 					var c = new HD();
-					c.fyk = 3;
-					c.fym = Segment;
+					c.Position = 3;
+					c.Segment = Segment;
 					sendingApplication = c;
 					return sendingApplication;
 				}
@@ -1188,8 +1188,8 @@ namespace Alrora.Core.HL7
 				{
 					if(sendingFacility != null) 	return sendingFacility;
 					var c = new HD();
-					c.fyk = 4;
-					c.fym = Segment;
+					c.Position = 4;
+					c.Segment = Segment;
 					sendingFacility = c;
 					return sendingFacility;
 				}
@@ -1205,8 +1205,8 @@ namespace Alrora.Core.HL7
 				{
 					if(receivingApplication != null) 	return receivingApplication;
 					var c = new HD();
-					c.fyk = 5;
-					c.fym = Segment;
+					c.Position = 5;
+					c.Segment = Segment;
 					receivingApplication = c;
 					return receivingApplication;
 				}
@@ -1222,8 +1222,8 @@ namespace Alrora.Core.HL7
 				{
 					if(receivingFacility != null) 	return receivingFacility;
 					var c = new HD();
-					c.fyk = 6;
-					c.fym = Segment;
+					c.Position = 6;
+					c.Segment = Segment;
 					receivingFacility = c;
 					return receivingFacility;
 				}
@@ -1239,8 +1239,8 @@ namespace Alrora.Core.HL7
 				{
 					if(dateTimeOfMessage != null) 	return dateTimeOfMessage;
 					var c = new DTM();
-					c.fyk = 7;
-					c.fym = Segment;
+					c.Position = 7;
+					c.Segment = Segment;
 					dateTimeOfMessage = c;
 					return dateTimeOfMessage;
 				}
@@ -1256,15 +1256,15 @@ namespace Alrora.Core.HL7
 				{
 					if(security != null) 	return security;
 					var c = new ST();
-					c.fyk = 8;
-					c.fym = Segment;
+					c.Position = 8;
+					c.Segment = Segment;
 					security = c;
 					return security;
 				}
 			}
 
 			/// <summary>
-			/// Field 9 uses MSG with the same fyk/fym setup as the simpler types.
+			/// Field 9 uses MSG with the same Position/Segment setup as the simpler types.
 			/// </summary>
 			private MSG messageType;
 			/// <summary>
@@ -1276,8 +1276,8 @@ namespace Alrora.Core.HL7
 				{
 					if(messageType != null) 	return messageType;
 					var c = new MSG();
-					c.fyk = 9;
-					c.fym = Segment;
+					c.Position = 9;
+					c.Segment = Segment;
 					messageType = c;
 					return messageType;
 				}
@@ -1297,8 +1297,8 @@ namespace Alrora.Core.HL7
 				{
 					if(messageControlId != null) 	return messageControlId;
 					var c = new ST();
-					c.fyk = 10;
-					c.fym = Segment;
+					c.Position = 10;
+					c.Segment = Segment;
 					messageControlId = c;
 					return messageControlId;
 				}
@@ -1314,8 +1314,8 @@ namespace Alrora.Core.HL7
 				{
 					if(processingId != null) 	return processingId;
 					var c = new PT();
-					c.fyk = 11;
-					c.fym = Segment;
+					c.Position = 11;
+					c.Segment = Segment;
 					processingId = c;
 					return processingId;
 				}
@@ -1335,8 +1335,8 @@ namespace Alrora.Core.HL7
 				{
 					if(versionId != null) 	return versionId;
 					var c = new VID();
-					c.fyk = 12;
-					c.fym = Segment;
+					c.Position = 12;
+					c.Segment = Segment;
 					versionId = c;
 					return versionId;
 				}
@@ -1352,8 +1352,8 @@ namespace Alrora.Core.HL7
 				{
 					if(sequenceNumber != null) 	return sequenceNumber;
 					var c = new NM();
-					c.fyk = 13;
-					c.fym = Segment;
+					c.Position = 13;
+					c.Segment = Segment;
 					sequenceNumber = c;
 					return sequenceNumber;
 				}
@@ -1369,8 +1369,8 @@ namespace Alrora.Core.HL7
 				{
 					if(continuationPointer != null) 	return continuationPointer;
 					var c = new ST();
-					c.fyk = 14;
-					c.fym = Segment;
+					c.Position = 14;
+					c.Segment = Segment;
 					continuationPointer = c;
 					return continuationPointer;
 				}
@@ -1386,8 +1386,8 @@ namespace Alrora.Core.HL7
 				{
 					if(acceptAcknowledgmentType != null) 	return acceptAcknowledgmentType;
 					var c = new ID();
-					c.fyk = 15;
-					c.fym = Segment;
+					c.Position = 15;
+					c.Segment = Segment;
 					acceptAcknowledgmentType = c;
 					return acceptAcknowledgmentType;
 				}
@@ -1403,8 +1403,8 @@ namespace Alrora.Core.HL7
 				{
 					if(applicationAcknowledgmentType != null) 	return applicationAcknowledgmentType;
 					var c = new ID();
-					c.fyk = 16;
-					c.fym = Segment;
+					c.Position = 16;
+					c.Segment = Segment;
 					applicationAcknowledgmentType = c;
 					return applicationAcknowledgmentType;
 				}
@@ -1420,8 +1420,8 @@ namespace Alrora.Core.HL7
 				{
 					if(countryCode != null) 	return countryCode;
 					var c = new ID();
-					c.fyk = 17;
-					c.fym = Segment;
+					c.Position = 17;
+					c.Segment = Segment;
 					countryCode = c;
 					return countryCode;
 				}
@@ -1447,8 +1447,8 @@ namespace Alrora.Core.HL7
 				{
 					if(principalLanguageOfMessage != null) 	return principalLanguageOfMessage;
 					var c = new CWE();
-					c.fyk = 19;
-					c.fym = Segment;
+					c.Position = 19;
+					c.Segment = Segment;
 					principalLanguageOfMessage = c;
 					return principalLanguageOfMessage;
 				}
@@ -1464,8 +1464,8 @@ namespace Alrora.Core.HL7
 				{
 					if(alternateCharacterSetHandlingScheme != null) 	return alternateCharacterSetHandlingScheme;
 					var c = new ID();
-					c.fyk = 20;
-					c.fym = Segment;
+					c.Position = 20;
+					c.Segment = Segment;
 					alternateCharacterSetHandlingScheme = c;
 					return alternateCharacterSetHandlingScheme;
 				}
@@ -1491,8 +1491,8 @@ namespace Alrora.Core.HL7
 				{
 					if(sendingResponsibleOrganization != null) 	return sendingResponsibleOrganization;
 					var c = new XON();
-					c.fyk = 22;
-					c.fym = Segment;
+					c.Position = 22;
+					c.Segment = Segment;
 					sendingResponsibleOrganization = c;
 					return sendingResponsibleOrganization;
 				}
@@ -1508,8 +1508,8 @@ namespace Alrora.Core.HL7
 				{
 					if(receivingResponsibleOrganization != null) 	return receivingResponsibleOrganization;
 					var c = new XON();
-					c.fyk = 23;
-					c.fym = Segment;
+					c.Position = 23;
+					c.Segment = Segment;
 					receivingResponsibleOrganization = c;
 					return receivingResponsibleOrganization;
 				}
@@ -1528,8 +1528,8 @@ namespace Alrora.Core.HL7
 				{
 					if(sendingNetworkAddress != null) 	return sendingNetworkAddress;
 					var c = new HD();
-					c.fyk = 24;
-					c.fym = Segment;
+					c.Position = 24;
+					c.Segment = Segment;
 					sendingNetworkAddress = c;
 					return sendingNetworkAddress;
 				}
@@ -1545,8 +1545,8 @@ namespace Alrora.Core.HL7
 				{
 					if(receivingNetworkAddress != null) 	return receivingNetworkAddress;
 					var c = new HD();
-					c.fyk = 25;
-					c.fym = Segment;
+					c.Position = 25;
+					c.Segment = Segment;
 					receivingNetworkAddress = c;
 					return receivingNetworkAddress;
 				}
@@ -1578,8 +1578,8 @@ namespace Alrora.Core.HL7
 				{
 					if(systemDateTime != null) 	return systemDateTime;
 					var c = new DTM();
-					c.fyk = 1;
-					c.fym = Segment;
+					c.Position = 1;
+					c.Segment = Segment;
 					systemDateTime = c;
 					return systemDateTime;
 				}

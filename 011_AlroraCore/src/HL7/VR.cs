@@ -11,7 +11,7 @@ namespace Alrora.Core.HL7
 
 		public Alrora.Core.HL7.ST FirstDataCodeValue_01
 		{
-			// Position 1. On the first read, a new ST is created with fyj set to this node and fyk
+			// Position 1. On the first read, a new ST is created with Parent set to this node and Position
 			// set to 1. Later reads return that cached ST.
 			get
 			{
@@ -21,8 +21,8 @@ namespace Alrora.Core.HL7
 				if (sTs == null)
 				{
 					sT = new Alrora.Core.HL7.ST();
-					sT.fyj = this;
-					sT.fyk = 1;
+					sT.Parent = this;
+					sT.Position = 1;
 					sTs = sT;
 				}
 				Alrora.Core.HL7.ST sT1 = sTs;
@@ -35,7 +35,7 @@ namespace Alrora.Core.HL7
 
 		public Alrora.Core.HL7.ST LastDataCodeValue_02
 		{
-			// Position 2. This works the same way as position 1, with fyk set to 2.
+			// Position 2. This works the same way as position 1, with Position set to 2.
 			get
 			{
 				VR vR = this;
@@ -44,8 +44,8 @@ namespace Alrora.Core.HL7
 				if (sTs == null)
 				{
 					sT = new Alrora.Core.HL7.ST();
-					sT.fyj = this;
-					sT.fyk = 2;
+					sT.Parent = this;
+					sT.Position = 2;
 					sTs = sT;
 				}
 				Alrora.Core.HL7.ST sT1 = sTs;

@@ -2,7 +2,7 @@ namespace Alrora.Core.HL7
 {
 	/// <summary>
 	/// Wave channel component with two parts. Each part is created lazily and linked to this node
-	/// through fyj and fyk.
+	/// through Parent and Position.
 	/// </summary>
 	public  class WVI : HL7Node
 	{
@@ -11,7 +11,7 @@ namespace Alrora.Core.HL7
 
 		public Alrora.Core.HL7.NM ChannelNumber_01
 		{
-			// Position 1. The NM is created once and cached, and fyk is 1. Values written into it
+			// Position 1. The NM is created once and cached, and Position is 1. Values written into it
 			// stay on this node because later reads return the same object.
 			get
 			{
@@ -21,8 +21,8 @@ namespace Alrora.Core.HL7
 				if (nMs == null)
 				{
 					nM = new Alrora.Core.HL7.NM();
-					nM.fyj = this;
-					nM.fyk = 1;
+					nM.Parent = this;
+					nM.Position = 1;
 					nMs = nM;
 				}
 				Alrora.Core.HL7.NM nM1 = nMs;
@@ -33,7 +33,7 @@ namespace Alrora.Core.HL7
 
 		public Alrora.Core.HL7.ST ChannelName_02
 		{
-			// Position 2. This works the same way, with fyk set to 2.
+			// Position 2. This works the same way, with Position set to 2.
 			get
 			{
 				WVI wVI = this;
@@ -42,8 +42,8 @@ namespace Alrora.Core.HL7
 				if (sTs == null)
 				{
 					sT = new Alrora.Core.HL7.ST();
-					sT.fyj = this;
-					sT.fyk = 2;
+					sT.Parent = this;
+					sT.Position = 2;
 					sTs = sT;
 				}
 				Alrora.Core.HL7.ST sT1 = sTs;

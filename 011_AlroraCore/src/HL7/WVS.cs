@@ -11,7 +11,7 @@ namespace Alrora.Core.HL7
 
 		public Alrora.Core.HL7.ST SourceOneName_01
 		{
-			// Position 1. The ST is created once, with fyj set to this node and fyk set to 1, and
+			// Position 1. The ST is created once, with Parent set to this node and Position set to 1, and
 			// is cached.
 			get
 			{
@@ -21,8 +21,8 @@ namespace Alrora.Core.HL7
 				if (sTs == null)
 				{
 					sT = new Alrora.Core.HL7.ST();
-					sT.fyj = this;
-					sT.fyk = 1;
+					sT.Parent = this;
+					sT.Position = 1;
 					sTs = sT;
 				}
 				Alrora.Core.HL7.ST sT1 = sTs;
@@ -33,7 +33,7 @@ namespace Alrora.Core.HL7
 
 		public Alrora.Core.HL7.ST SourceTwoName_02
 		{
-			// Position 2. This works the same way, with fyk set to 2.
+			// Position 2. This works the same way, with Position set to 2.
 			get
 			{
 				WVS wVS = this;
@@ -42,8 +42,8 @@ namespace Alrora.Core.HL7
 				if (sTs == null)
 				{
 					sT = new Alrora.Core.HL7.ST();
-					sT.fyj = this;
-					sT.fyk = 2;
+					sT.Parent = this;
+					sT.Position = 2;
 					sTs = sT;
 				}
 				Alrora.Core.HL7.ST sT1 = sTs;

@@ -2,7 +2,7 @@ namespace Alrora.Core.HL7
 {
 	/// <summary>
 	/// Extended address with 23 parts. The properties are not declared in position order. The
-	/// position of each part comes only from the fyk value its getter assigns, which matches the
+	/// position of each part comes only from the Position value its getter assigns, which matches the
 	/// number at the end of the property name.
 	/// </summary>
 	public  class XAD : HL7Node
@@ -32,7 +32,7 @@ namespace Alrora.Core.HL7
 		private Alrora.Core.HL7.EI addressIdentifier;
 
 		/// <summary>
-		/// Position 23. The EI is created on first read with fyj set to this node and fyk set to
+		/// Position 23. The EI is created on first read with Parent set to this node and Position set to
 		/// 23, then cached. Any change to the number here must also change the name suffix.
 		/// </summary>
 		public Alrora.Core.HL7.EI AddressIdentifier_23
@@ -45,8 +45,8 @@ namespace Alrora.Core.HL7
 				if (eIs == null)
 				{
 					eI = new Alrora.Core.HL7.EI();
-					eI.fyj = this;
-					eI.fyk = 23;
+					eI.Parent = this;
+					eI.Position = 23;
 					eIs = eI;
 				}
 				Alrora.Core.HL7.EI eI1 = eIs;
@@ -56,7 +56,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 11. The ID is created once and cached, with fyk set to 11.
+		/// Position 11. The ID is created once and cached, with Position set to 11.
 		/// </summary>
 		public Alrora.Core.HL7.ID AddressRepresentationCode_11
 		{
@@ -68,8 +68,8 @@ namespace Alrora.Core.HL7
 				if (iDs == null)
 				{
 					iD = new Alrora.Core.HL7.ID();
-					iD.fyj = this;
-					iD.fyk = 11;
+					iD.Parent = this;
+					iD.Position = 11;
 					iDs = iD;
 				}
 				Alrora.Core.HL7.ID iD1 = iDs;
@@ -79,7 +79,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 7. The ID is created lazily with fyk set to 7.
+		/// Position 7. The ID is created lazily with Position set to 7.
 		/// </summary>
 		public Alrora.Core.HL7.ID AddressType_07
 		{
@@ -91,8 +91,8 @@ namespace Alrora.Core.HL7
 				if (iDs == null)
 				{
 					iD = new Alrora.Core.HL7.ID();
-					iD.fyj = this;
-					iD.fyk = 7;
+					iD.Parent = this;
+					iD.Position = 7;
 					iDs = iD;
 				}
 				Alrora.Core.HL7.ID iD1 = iDs;
@@ -102,7 +102,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 18. The ID is created lazily with fyk set to 18.
+		/// Position 18. The ID is created lazily with Position set to 18.
 		/// </summary>
 		public Alrora.Core.HL7.ID AddressUsage_18
 		{
@@ -114,8 +114,8 @@ namespace Alrora.Core.HL7
 				if (iDs == null)
 				{
 					iD = new Alrora.Core.HL7.ID();
-					iD.fyj = this;
-					iD.fyk = 18;
+					iD.Parent = this;
+					iD.Position = 18;
 					iDs = iD;
 				}
 				Alrora.Core.HL7.ID iD1 = iDs;
@@ -126,7 +126,7 @@ namespace Alrora.Core.HL7
 
 		/// <summary>
 		/// Position 12. This DR part has its own parts, and the DR itself is linked to this node
-		/// with fyk set to 12.
+		/// with Position set to 12.
 		/// </summary>
 		public Alrora.Core.HL7.DR AddressValidityRange_12
 		{
@@ -138,8 +138,8 @@ namespace Alrora.Core.HL7
 				if (dRs == null)
 				{
 					dR = new Alrora.Core.HL7.DR();
-					dR.fyj = this;
-					dR.fyk = 12;
+					dR.Parent = this;
+					dR.Position = 12;
 					dRs = dR;
 				}
 				Alrora.Core.HL7.DR dR1 = dRs;
@@ -149,7 +149,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 19. The ST is created lazily with fyk set to 19.
+		/// Position 19. The ST is created lazily with Position set to 19.
 		/// </summary>
 		public Alrora.Core.HL7.ST Addressee_19
 		{
@@ -161,8 +161,8 @@ namespace Alrora.Core.HL7
 				if (sTs == null)
 				{
 					sT = new Alrora.Core.HL7.ST();
-					sT.fyj = this;
-					sT.fyk = 19;
+					sT.Parent = this;
+					sT.Position = 19;
 					sTs = sT;
 				}
 				Alrora.Core.HL7.ST sT1 = sTs;
@@ -172,7 +172,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 10. The IS is created lazily with fyk set to 10.
+		/// Position 10. The IS is created lazily with Position set to 10.
 		/// </summary>
 		public Alrora.Core.HL7.IS CensusTract_10
 		{
@@ -184,8 +184,8 @@ namespace Alrora.Core.HL7
 				if (iSs == null)
 				{
 					iS = new Alrora.Core.HL7.IS();
-					iS.fyj = this;
-					iS.fyk = 10;
+					iS.Parent = this;
+					iS.Position = 10;
 					iSs = iS;
 				}
 				Alrora.Core.HL7.IS iS1 = iSs;
@@ -195,7 +195,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 17. The ID is created lazily with fyk set to 17.
+		/// Position 17. The ID is created lazily with Position set to 17.
 		/// </summary>
 		public Alrora.Core.HL7.ID BadAddressIndicator_17
 		{
@@ -207,8 +207,8 @@ namespace Alrora.Core.HL7
 				if (iDs == null)
 				{
 					iD = new Alrora.Core.HL7.ID();
-					iD.fyj = this;
-					iD.fyk = 17;
+					iD.Parent = this;
+					iD.Position = 17;
 					iDs = iD;
 				}
 				Alrora.Core.HL7.ID iD1 = iDs;
@@ -218,7 +218,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 13. The DTM is created lazily with fyk set to 13.
+		/// Position 13. The DTM is created lazily with Position set to 13.
 		/// </summary>
 		public Alrora.Core.HL7.DTM EffectiveDate_13
 		{
@@ -230,8 +230,8 @@ namespace Alrora.Core.HL7
 				if (dTMs == null)
 				{
 					dTM = new Alrora.Core.HL7.DTM();
-					dTM.fyj = this;
-					dTM.fyk = 13;
+					dTM.Parent = this;
+					dTM.Position = 13;
 					dTMs = dTM;
 				}
 				Alrora.Core.HL7.DTM dTM1 = dTMs;
@@ -241,7 +241,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 14. The DTM is created lazily with fyk set to 14.
+		/// Position 14. The DTM is created lazily with Position set to 14.
 		/// </summary>
 		public Alrora.Core.HL7.DTM ExpirationDate_14
 		{
@@ -253,8 +253,8 @@ namespace Alrora.Core.HL7
 				if (dTMs == null)
 				{
 					dTM = new Alrora.Core.HL7.DTM();
-					dTM.fyj = this;
-					dTM.fyk = 14;
+					dTM.Parent = this;
+					dTM.Position = 14;
 					dTMs = dTM;
 				}
 				Alrora.Core.HL7.DTM dTM1 = dTMs;
@@ -264,7 +264,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 15. This CWE part has its own parts, and the CWE itself is linked here with fyk
+		/// Position 15. This CWE part has its own parts, and the CWE itself is linked here with Position
 		/// set to 15.
 		/// </summary>
 		public Alrora.Core.HL7.CWE ExpirationReason_15
@@ -277,8 +277,8 @@ namespace Alrora.Core.HL7
 				if (cWEs == null)
 				{
 					cWE = new Alrora.Core.HL7.CWE();
-					cWE.fyj = this;
-					cWE.fyk = 15;
+					cWE.Parent = this;
+					cWE.Position = 15;
 					cWEs = cWE;
 				}
 				Alrora.Core.HL7.CWE cWE1 = cWEs;
@@ -288,7 +288,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 6. The ID is created lazily with fyk set to 6.
+		/// Position 6. The ID is created lazily with Position set to 6.
 		/// </summary>
 		public Alrora.Core.HL7.ID Country_06
 		{
@@ -300,8 +300,8 @@ namespace Alrora.Core.HL7
 				if (iDs == null)
 				{
 					iD = new Alrora.Core.HL7.ID();
-					iD.fyj = this;
-					iD.fyk = 6;
+					iD.Parent = this;
+					iD.Position = 6;
 					iDs = iD;
 				}
 				Alrora.Core.HL7.ID iD1 = iDs;
@@ -311,7 +311,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 9. The IS is created lazily with fyk set to 9.
+		/// Position 9. The IS is created lazily with Position set to 9.
 		/// </summary>
 		public Alrora.Core.HL7.IS CountyParishCode_09
 		{
@@ -323,8 +323,8 @@ namespace Alrora.Core.HL7
 				if (iSs == null)
 				{
 					iS = new Alrora.Core.HL7.IS();
-					iS.fyj = this;
-					iS.fyk = 9;
+					iS.Parent = this;
+					iS.Position = 9;
 					iSs = iS;
 				}
 				Alrora.Core.HL7.IS iS1 = iSs;
@@ -334,7 +334,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 1. This SAD part has its own parts and is linked here with fyk set to 1. It is
+		/// Position 1. This SAD part has its own parts and is linked here with Position set to 1. It is
 		/// the only place in this class where a SAD is created.
 		/// </summary>
 		public Alrora.Core.HL7.SAD StreetAddress_01
@@ -347,8 +347,8 @@ namespace Alrora.Core.HL7
 				if (sADs == null)
 				{
 					sAD = new Alrora.Core.HL7.SAD();
-					sAD.fyj = this;
-					sAD.fyk = 1;
+					sAD.Parent = this;
+					sAD.Position = 1;
 					sADs = sAD;
 				}
 				Alrora.Core.HL7.SAD sAD1 = sADs;
@@ -358,7 +358,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 21. The NM is created lazily with fyk set to 21.
+		/// Position 21. The NM is created lazily with Position set to 21.
 		/// </summary>
 		public Alrora.Core.HL7.NM PreferenceOrder_21
 		{
@@ -370,8 +370,8 @@ namespace Alrora.Core.HL7
 				if (nMs == null)
 				{
 					nM = new Alrora.Core.HL7.NM();
-					nM.fyj = this;
-					nM.fyk = 21;
+					nM.Parent = this;
+					nM.Position = 21;
 					nMs = nM;
 				}
 				Alrora.Core.HL7.NM nM1 = nMs;
@@ -381,7 +381,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 22. The CWE is created lazily with fyk set to 22.
+		/// Position 22. The CWE is created lazily with Position set to 22.
 		/// </summary>
 		public Alrora.Core.HL7.CWE ProtectionCode_22
 		{
@@ -393,8 +393,8 @@ namespace Alrora.Core.HL7
 				if (cWEs == null)
 				{
 					cWE = new Alrora.Core.HL7.CWE();
-					cWE.fyj = this;
-					cWE.fyk = 22;
+					cWE.Parent = this;
+					cWE.Position = 22;
 					cWEs = cWE;
 				}
 				Alrora.Core.HL7.CWE cWE1 = cWEs;
@@ -404,7 +404,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 3. The ST is created lazily with fyk set to 3.
+		/// Position 3. The ST is created lazily with Position set to 3.
 		/// </summary>
 		public Alrora.Core.HL7.ST City_03
 		{
@@ -416,8 +416,8 @@ namespace Alrora.Core.HL7
 				if (sTs == null)
 				{
 					sT = new Alrora.Core.HL7.ST();
-					sT.fyj = this;
-					sT.fyk = 3;
+					sT.Parent = this;
+					sT.Position = 3;
 					sTs = sT;
 				}
 				Alrora.Core.HL7.ST sT1 = sTs;
@@ -427,7 +427,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 20. The ST is created lazily with fyk set to 20.
+		/// Position 20. The ST is created lazily with Position set to 20.
 		/// </summary>
 		public Alrora.Core.HL7.ST Comment_20
 		{
@@ -439,8 +439,8 @@ namespace Alrora.Core.HL7
 				if (sTs == null)
 				{
 					sT = new Alrora.Core.HL7.ST();
-					sT.fyj = this;
-					sT.fyk = 20;
+					sT.Parent = this;
+					sT.Position = 20;
 					sTs = sT;
 				}
 				Alrora.Core.HL7.ST sT1 = sTs;
@@ -450,7 +450,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 2. The ST is created lazily with fyk set to 2.
+		/// Position 2. The ST is created lazily with Position set to 2.
 		/// </summary>
 		public Alrora.Core.HL7.ST OtherDesignation_02
 		{
@@ -462,8 +462,8 @@ namespace Alrora.Core.HL7
 				if (sTs == null)
 				{
 					sT = new Alrora.Core.HL7.ST();
-					sT.fyj = this;
-					sT.fyk = 2;
+					sT.Parent = this;
+					sT.Position = 2;
 					sTs = sT;
 				}
 				Alrora.Core.HL7.ST sT1 = sTs;
@@ -473,7 +473,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 8. The ST is created lazily with fyk set to 8.
+		/// Position 8. The ST is created lazily with Position set to 8.
 		/// </summary>
 		public Alrora.Core.HL7.ST OtherGeographicDesignation_08
 		{
@@ -485,8 +485,8 @@ namespace Alrora.Core.HL7
 				if (sTs == null)
 				{
 					sT = new Alrora.Core.HL7.ST();
-					sT.fyj = this;
-					sT.fyk = 8;
+					sT.Parent = this;
+					sT.Position = 8;
 					sTs = sT;
 				}
 				Alrora.Core.HL7.ST sT1 = sTs;
@@ -496,7 +496,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 16. The ID is created lazily with fyk set to 16.
+		/// Position 16. The ID is created lazily with Position set to 16.
 		/// </summary>
 		public Alrora.Core.HL7.ID TemporaryIndicator_16
 		{
@@ -508,8 +508,8 @@ namespace Alrora.Core.HL7
 				if (iDs == null)
 				{
 					iD = new Alrora.Core.HL7.ID();
-					iD.fyj = this;
-					iD.fyk = 16;
+					iD.Parent = this;
+					iD.Position = 16;
 					iDs = iD;
 				}
 				Alrora.Core.HL7.ID iD1 = iDs;
@@ -519,7 +519,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 4. The ST is created lazily with fyk set to 4.
+		/// Position 4. The ST is created lazily with Position set to 4.
 		/// </summary>
 		public Alrora.Core.HL7.ST StateOrProvince_04
 		{
@@ -531,8 +531,8 @@ namespace Alrora.Core.HL7
 				if (sTs == null)
 				{
 					sT = new Alrora.Core.HL7.ST();
-					sT.fyj = this;
-					sT.fyk = 4;
+					sT.Parent = this;
+					sT.Position = 4;
 					sTs = sT;
 				}
 				Alrora.Core.HL7.ST sT1 = sTs;
@@ -542,7 +542,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 5. The ST is created lazily with fyk set to 5.
+		/// Position 5. The ST is created lazily with Position set to 5.
 		/// </summary>
 		public Alrora.Core.HL7.ST ZipOrPostalCode_05
 		{
@@ -554,8 +554,8 @@ namespace Alrora.Core.HL7
 				if (sTs == null)
 				{
 					sT = new Alrora.Core.HL7.ST();
-					sT.fyj = this;
-					sT.fyk = 5;
+					sT.Parent = this;
+					sT.Position = 5;
 					sTs = sT;
 				}
 				Alrora.Core.HL7.ST sT1 = sTs;

@@ -1,8 +1,8 @@
 namespace Alrora.Core.HL7
 {
 	/// <summary>
-	/// Extended clinician name with 23 parts. Each getter creates its part once, sets fyj to this
-	/// node and fyk to the part's position, and then caches it. The position always equals the
+	/// Extended clinician name with 23 parts. Each getter creates its part once, sets Parent to this
+	/// node and Position to the part's position, and then caches it. The position always equals the
 	/// suffix on the property name.
 	/// </summary>
 	public  partial class XCN : HL7Node
@@ -32,7 +32,7 @@ namespace Alrora.Core.HL7
 		private Alrora.Core.HL7.CWE assigningAgencyOrDepartment;
 
 		/// <summary>
-		/// Position 23. The CWE is created lazily with fyk set to 23.
+		/// Position 23. The CWE is created lazily with Position set to 23.
 		/// </summary>
 		public Alrora.Core.HL7.CWE AssigningAgencyOrDepartment_23
 		{
@@ -44,8 +44,8 @@ namespace Alrora.Core.HL7
 				if (cWEs == null)
 				{
 					cWE = new Alrora.Core.HL7.CWE();
-					cWE.fyj = this;
-					cWE.fyk = 23;
+					cWE.Parent = this;
+					cWE.Position = 23;
 					cWEs = cWE;
 				}
 				Alrora.Core.HL7.CWE cWE1 = cWEs;
@@ -55,7 +55,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 9. The HD is created lazily with fyk set to 9. The facility part at position 14
+		/// Position 9. The HD is created lazily with Position set to 9. The facility part at position 14
 		/// has the same type but is a separate instance.
 		/// </summary>
 		public Alrora.Core.HL7.HD AssigningAuthority_09
@@ -68,8 +68,8 @@ namespace Alrora.Core.HL7
 				if (hDs == null)
 				{
 					hD = new Alrora.Core.HL7.HD();
-					hD.fyj = this;
-					hD.fyk = 9;
+					hD.Parent = this;
+					hD.Position = 9;
 					hDs = hD;
 				}
 				Alrora.Core.HL7.HD hD1 = hDs;
@@ -79,7 +79,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 14. The HD is created lazily with fyk set to 14, and it is never shared with
+		/// Position 14. The HD is created lazily with Position set to 14, and it is never shared with
 		/// position 9.
 		/// </summary>
 		public Alrora.Core.HL7.HD AssigningFacility_14
@@ -92,8 +92,8 @@ namespace Alrora.Core.HL7
 				if (hDs == null)
 				{
 					hD = new Alrora.Core.HL7.HD();
-					hD.fyj = this;
-					hD.fyk = 14;
+					hD.Parent = this;
+					hD.Position = 14;
 					hDs = hD;
 				}
 				Alrora.Core.HL7.HD hD1 = hDs;
@@ -103,7 +103,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 22. The CWE is created lazily with fyk set to 22.
+		/// Position 22. The CWE is created lazily with Position set to 22.
 		/// </summary>
 		public Alrora.Core.HL7.CWE AssigningJurisdiction_22
 		{
@@ -115,8 +115,8 @@ namespace Alrora.Core.HL7
 				if (cWEs == null)
 				{
 					cWE = new Alrora.Core.HL7.CWE();
-					cWE.fyj = this;
-					cWE.fyk = 22;
+					cWE.Parent = this;
+					cWE.Position = 22;
 					cWEs = cWE;
 				}
 				Alrora.Core.HL7.CWE cWE1 = cWEs;
@@ -126,7 +126,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 12. The ID is created lazily with fyk set to 12.
+		/// Position 12. The ID is created lazily with Position set to 12.
 		/// </summary>
 		public Alrora.Core.HL7.ID CheckDigitScheme_12
 		{
@@ -138,8 +138,8 @@ namespace Alrora.Core.HL7
 				if (iDs == null)
 				{
 					iD = new Alrora.Core.HL7.ID();
-					iD.fyj = this;
-					iD.fyk = 12;
+					iD.Parent = this;
+					iD.Position = 12;
 					iDs = iD;
 				}
 				Alrora.Core.HL7.ID iD1 = iDs;
@@ -149,7 +149,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 19. The DTM is created lazily with fyk set to 19.
+		/// Position 19. The DTM is created lazily with Position set to 19.
 		/// </summary>
 		public Alrora.Core.HL7.DTM EffectiveDate_19
 		{
@@ -161,8 +161,8 @@ namespace Alrora.Core.HL7
 				if (dTMs == null)
 				{
 					dTM = new Alrora.Core.HL7.DTM();
-					dTM.fyj = this;
-					dTM.fyk = 19;
+					dTM.Parent = this;
+					dTM.Position = 19;
 					dTMs = dTM;
 				}
 				Alrora.Core.HL7.DTM dTM1 = dTMs;
@@ -172,7 +172,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 20. The DTM is created lazily with fyk set to 20.
+		/// Position 20. The DTM is created lazily with Position set to 20.
 		/// </summary>
 		public Alrora.Core.HL7.DTM ExpirationDate_20
 		{
@@ -184,8 +184,8 @@ namespace Alrora.Core.HL7
 				if (dTMs == null)
 				{
 					dTM = new Alrora.Core.HL7.DTM();
-					dTM.fyj = this;
-					dTM.fyk = 20;
+					dTM.Parent = this;
+					dTM.Position = 20;
 					dTMs = dTM;
 				}
 				Alrora.Core.HL7.DTM dTM1 = dTMs;
@@ -195,7 +195,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 3. The ST is created lazily with fyk set to 3. In XPN the given name sits at
+		/// Position 3. The ST is created lazily with Position set to 3. In XPN the given name sits at
 		/// position 2, because XCN adds the ID number at position 1.
 		/// </summary>
 		public Alrora.Core.HL7.ST GivenName_03
@@ -208,8 +208,8 @@ namespace Alrora.Core.HL7
 				if (sTs == null)
 				{
 					sT = new Alrora.Core.HL7.ST();
-					sT.fyj = this;
-					sT.fyk = 3;
+					sT.Parent = this;
+					sT.Position = 3;
 					sTs = sT;
 				}
 				Alrora.Core.HL7.ST sT1 = sTs;
@@ -219,7 +219,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 11. The ST is created lazily with fyk set to 11.
+		/// Position 11. The ST is created lazily with Position set to 11.
 		/// </summary>
 		public Alrora.Core.HL7.ST IdentifierCheckDigit_11
 		{
@@ -231,8 +231,8 @@ namespace Alrora.Core.HL7
 				if (sTs == null)
 				{
 					sT = new Alrora.Core.HL7.ST();
-					sT.fyj = this;
-					sT.fyk = 11;
+					sT.Parent = this;
+					sT.Position = 11;
 					sTs = sT;
 				}
 				Alrora.Core.HL7.ST sT1 = sTs;
@@ -242,7 +242,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 13. The ID is created lazily with fyk set to 13.
+		/// Position 13. The ID is created lazily with Position set to 13.
 		/// </summary>
 		public Alrora.Core.HL7.ID IdentifierTypeCode_13
 		{
@@ -254,8 +254,8 @@ namespace Alrora.Core.HL7
 				if (iDs == null)
 				{
 					iD = new Alrora.Core.HL7.ID();
-					iD.fyj = this;
-					iD.fyk = 13;
+					iD.Parent = this;
+					iD.Position = 13;
 					iDs = iD;
 				}
 				Alrora.Core.HL7.ID iD1 = iDs;
@@ -265,7 +265,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 1. The ST is created lazily with fyk set to 1, which shifts each name part one
+		/// Position 1. The ST is created lazily with Position set to 1, which shifts each name part one
 		/// position later than in XPN.
 		/// </summary>
 		public Alrora.Core.HL7.ST IDNumber_01
@@ -278,8 +278,8 @@ namespace Alrora.Core.HL7
 				if (sTs == null)
 				{
 					sT = new Alrora.Core.HL7.ST();
-					sT.fyj = this;
-					sT.fyk = 1;
+					sT.Parent = this;
+					sT.Position = 1;
 					sTs = sT;
 				}
 				Alrora.Core.HL7.ST sT1 = sTs;
@@ -289,7 +289,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 17. The DR is created lazily with fyk set to 17.
+		/// Position 17. The DR is created lazily with Position set to 17.
 		/// </summary>
 		public Alrora.Core.HL7.DR NameValidityRange_17
 		{
@@ -301,8 +301,8 @@ namespace Alrora.Core.HL7
 				if (dRs == null)
 				{
 					dR = new Alrora.Core.HL7.DR();
-					dR.fyj = this;
-					dR.fyk = 17;
+					dR.Parent = this;
+					dR.Position = 17;
 					dRs = dR;
 				}
 				Alrora.Core.HL7.DR dR1 = dRs;
@@ -312,7 +312,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 18. The ID is created lazily with fyk set to 18.
+		/// Position 18. The ID is created lazily with Position set to 18.
 		/// </summary>
 		public Alrora.Core.HL7.ID NameAssemblyOrder_18
 		{
@@ -324,8 +324,8 @@ namespace Alrora.Core.HL7
 				if (iDs == null)
 				{
 					iD = new Alrora.Core.HL7.ID();
-					iD.fyj = this;
-					iD.fyk = 18;
+					iD.Parent = this;
+					iD.Position = 18;
 					iDs = iD;
 				}
 				Alrora.Core.HL7.ID iD1 = iDs;
@@ -335,7 +335,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 16. The CWE is created lazily with fyk set to 16.
+		/// Position 16. The CWE is created lazily with Position set to 16.
 		/// </summary>
 		public Alrora.Core.HL7.CWE NameContext_16
 		{
@@ -347,8 +347,8 @@ namespace Alrora.Core.HL7
 				if (cWEs == null)
 				{
 					cWE = new Alrora.Core.HL7.CWE();
-					cWE.fyj = this;
-					cWE.fyk = 16;
+					cWE.Parent = this;
+					cWE.Position = 16;
 					cWEs = cWE;
 				}
 				Alrora.Core.HL7.CWE cWE1 = cWEs;
@@ -358,7 +358,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 15. The ID is created lazily with fyk set to 15.
+		/// Position 15. The ID is created lazily with Position set to 15.
 		/// </summary>
 		public Alrora.Core.HL7.ID NameRepresentationCode_15
 		{
@@ -370,8 +370,8 @@ namespace Alrora.Core.HL7
 				if (iDs == null)
 				{
 					iD = new Alrora.Core.HL7.ID();
-					iD.fyj = this;
-					iD.fyk = 15;
+					iD.Parent = this;
+					iD.Position = 15;
 					iDs = iD;
 				}
 				Alrora.Core.HL7.ID iD1 = iDs;
@@ -381,7 +381,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 10. The ID is created lazily with fyk set to 10.
+		/// Position 10. The ID is created lazily with Position set to 10.
 		/// </summary>
 		public Alrora.Core.HL7.ID NameTypeCode_10
 		{
@@ -393,8 +393,8 @@ namespace Alrora.Core.HL7
 				if (iDs == null)
 				{
 					iD = new Alrora.Core.HL7.ID();
-					iD.fyj = this;
-					iD.fyk = 10;
+					iD.Parent = this;
+					iD.Position = 10;
 					iDs = iD;
 				}
 				Alrora.Core.HL7.ID iD1 = iDs;
@@ -404,7 +404,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 2. This FN part has its own parts and is linked here with fyk set to 2.
+		/// Position 2. This FN part has its own parts and is linked here with Position set to 2.
 		/// </summary>
 		public Alrora.Core.HL7.FN FamilyName_02
 		{
@@ -416,8 +416,8 @@ namespace Alrora.Core.HL7
 				if (fNs == null)
 				{
 					fN = new Alrora.Core.HL7.FN();
-					fN.fyj = this;
-					fN.fyk = 2;
+					fN.Parent = this;
+					fN.Position = 2;
 					fNs = fN;
 				}
 				Alrora.Core.HL7.FN fN1 = fNs;
@@ -427,7 +427,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 21. The ST is created lazily with fyk set to 21.
+		/// Position 21. The ST is created lazily with Position set to 21.
 		/// </summary>
 		public Alrora.Core.HL7.ST ProfessionalSuffix_21
 		{
@@ -439,8 +439,8 @@ namespace Alrora.Core.HL7
 				if (sTs == null)
 				{
 					sT = new Alrora.Core.HL7.ST();
-					sT.fyj = this;
-					sT.fyk = 21;
+					sT.Parent = this;
+					sT.Position = 21;
 					sTs = sT;
 				}
 				Alrora.Core.HL7.ST sT1 = sTs;
@@ -450,7 +450,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 7. The IS is created lazily with fyk set to 7.
+		/// Position 7. The IS is created lazily with Position set to 7.
 		/// </summary>
 		public Alrora.Core.HL7.IS Degree_07
 		{
@@ -462,8 +462,8 @@ namespace Alrora.Core.HL7
 				if (iSs == null)
 				{
 					iS = new Alrora.Core.HL7.IS();
-					iS.fyj = this;
-					iS.fyk = 7;
+					iS.Parent = this;
+					iS.Position = 7;
 					iSs = iS;
 				}
 				Alrora.Core.HL7.IS iS1 = iSs;
@@ -473,7 +473,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 8. The IS is created lazily with fyk set to 8.
+		/// Position 8. The IS is created lazily with Position set to 8.
 		/// </summary>
 		public Alrora.Core.HL7.IS SourceTable_08
 		{
@@ -485,8 +485,8 @@ namespace Alrora.Core.HL7
 				if (iSs == null)
 				{
 					iS = new Alrora.Core.HL7.IS();
-					iS.fyj = this;
-					iS.fyk = 8;
+					iS.Parent = this;
+					iS.Position = 8;
 					iSs = iS;
 				}
 				Alrora.Core.HL7.IS iS1 = iSs;
@@ -496,7 +496,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 4. The ST is created lazily with fyk set to 4.
+		/// Position 4. The ST is created lazily with Position set to 4.
 		/// </summary>
 		public Alrora.Core.HL7.ST SecondAndFurtherGivenNamesOrInitialsThereof_04
 		{
@@ -508,8 +508,8 @@ namespace Alrora.Core.HL7
 				if (sTs == null)
 				{
 					sT = new Alrora.Core.HL7.ST();
-					sT.fyj = this;
-					sT.fyk = 4;
+					sT.Parent = this;
+					sT.Position = 4;
 					sTs = sT;
 				}
 				Alrora.Core.HL7.ST sT1 = sTs;
@@ -519,7 +519,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 5. The ST is created lazily with fyk set to 5.
+		/// Position 5. The ST is created lazily with Position set to 5.
 		/// </summary>
 		public Alrora.Core.HL7.ST Suffix_05
 		{
@@ -531,8 +531,8 @@ namespace Alrora.Core.HL7
 				if (sTs == null)
 				{
 					sT = new Alrora.Core.HL7.ST();
-					sT.fyj = this;
-					sT.fyk = 5;
+					sT.Parent = this;
+					sT.Position = 5;
 					sTs = sT;
 				}
 				Alrora.Core.HL7.ST sT1 = sTs;
@@ -542,7 +542,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 6. The ST is created lazily with fyk set to 6.
+		/// Position 6. The ST is created lazily with Position set to 6.
 		/// </summary>
 		public Alrora.Core.HL7.ST Prefix_06
 		{
@@ -554,8 +554,8 @@ namespace Alrora.Core.HL7
 				if (sTs == null)
 				{
 					sT = new Alrora.Core.HL7.ST();
-					sT.fyj = this;
-					sT.fyk = 6;
+					sT.Parent = this;
+					sT.Position = 6;
 					sTs = sT;
 				}
 				Alrora.Core.HL7.ST sT1 = sTs;

@@ -2,7 +2,7 @@ namespace Alrora.Core.HL7
 {
 	/// <summary>
 	/// Extended organization name with 10 parts. Each part is created on first read and linked to
-	/// this node with its position in fyk.
+	/// this node with its position in Position.
 	/// </summary>
 	public  partial class XON : HL7Node
 	{
@@ -18,7 +18,7 @@ namespace Alrora.Core.HL7
 		private Alrora.Core.HL7.ST organizationIdentifier;
 
 		/// <summary>
-		/// Position 3. The NM is created lazily with fyk set to 3. In XCN the ID number is an ST
+		/// Position 3. The NM is created lazily with Position set to 3. In XCN the ID number is an ST
 		/// instead, so values here go through the NM type.
 		/// </summary>
 		public Alrora.Core.HL7.NM IDNumber_03
@@ -31,8 +31,8 @@ namespace Alrora.Core.HL7
 				if (nMs == null)
 				{
 					nM = new Alrora.Core.HL7.NM();
-					nM.fyj = this;
-					nM.fyk = 3;
+					nM.Parent = this;
+					nM.Position = 3;
 					nMs = nM;
 				}
 				Alrora.Core.HL7.NM nM1 = nMs;
@@ -42,7 +42,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 6. The HD is created lazily with fyk set to 6, separate from the facility at
+		/// Position 6. The HD is created lazily with Position set to 6, separate from the facility at
 		/// position 8.
 		/// </summary>
 		public Alrora.Core.HL7.HD AssigningAuthority_06
@@ -55,8 +55,8 @@ namespace Alrora.Core.HL7
 				if (hDs == null)
 				{
 					hD = new Alrora.Core.HL7.HD();
-					hD.fyj = this;
-					hD.fyk = 6;
+					hD.Parent = this;
+					hD.Position = 6;
 					hDs = hD;
 				}
 				Alrora.Core.HL7.HD hD1 = hDs;
@@ -66,7 +66,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 8. The HD is created lazily with fyk set to 8.
+		/// Position 8. The HD is created lazily with Position set to 8.
 		/// </summary>
 		public Alrora.Core.HL7.HD AssigningFacility_08
 		{
@@ -78,8 +78,8 @@ namespace Alrora.Core.HL7
 				if (hDs == null)
 				{
 					hD = new Alrora.Core.HL7.HD();
-					hD.fyj = this;
-					hD.fyk = 8;
+					hD.Parent = this;
+					hD.Position = 8;
 					hDs = hD;
 				}
 				Alrora.Core.HL7.HD hD1 = hDs;
@@ -89,7 +89,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 5. The ID is created lazily with fyk set to 5.
+		/// Position 5. The ID is created lazily with Position set to 5.
 		/// </summary>
 		public Alrora.Core.HL7.ID CheckDigitScheme_05
 		{
@@ -101,8 +101,8 @@ namespace Alrora.Core.HL7
 				if (iDs == null)
 				{
 					iD = new Alrora.Core.HL7.ID();
-					iD.fyj = this;
-					iD.fyk = 5;
+					iD.Parent = this;
+					iD.Position = 5;
 					iDs = iD;
 				}
 				Alrora.Core.HL7.ID iD1 = iDs;
@@ -112,7 +112,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 4. The NM is created lazily with fyk set to 4. In XCN the check digit is an ST
+		/// Position 4. The NM is created lazily with Position set to 4. In XCN the check digit is an ST
 		/// instead.
 		/// </summary>
 		public Alrora.Core.HL7.NM IdentifierCheckDigit_04
@@ -125,8 +125,8 @@ namespace Alrora.Core.HL7
 				if (nMs == null)
 				{
 					nM = new Alrora.Core.HL7.NM();
-					nM.fyj = this;
-					nM.fyk = 4;
+					nM.Parent = this;
+					nM.Position = 4;
 					nMs = nM;
 				}
 				Alrora.Core.HL7.NM nM1 = nMs;
@@ -136,7 +136,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 7. The ID is created lazily with fyk set to 7.
+		/// Position 7. The ID is created lazily with Position set to 7.
 		/// </summary>
 		public Alrora.Core.HL7.ID IdentifierTypeCode_07
 		{
@@ -148,8 +148,8 @@ namespace Alrora.Core.HL7
 				if (iDs == null)
 				{
 					iD = new Alrora.Core.HL7.ID();
-					iD.fyj = this;
-					iD.fyk = 7;
+					iD.Parent = this;
+					iD.Position = 7;
 					iDs = iD;
 				}
 				Alrora.Core.HL7.ID iD1 = iDs;
@@ -159,7 +159,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 10. The ST is created lazily with fyk set to 10.
+		/// Position 10. The ST is created lazily with Position set to 10.
 		/// </summary>
 		public Alrora.Core.HL7.ST OrganizationIdentifier_10
 		{
@@ -171,8 +171,8 @@ namespace Alrora.Core.HL7
 				if (sTs == null)
 				{
 					sT = new Alrora.Core.HL7.ST();
-					sT.fyj = this;
-					sT.fyk = 10;
+					sT.Parent = this;
+					sT.Position = 10;
 					sTs = sT;
 				}
 				Alrora.Core.HL7.ST sT1 = sTs;
@@ -182,7 +182,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 9. The ID is created lazily with fyk set to 9.
+		/// Position 9. The ID is created lazily with Position set to 9.
 		/// </summary>
 		public Alrora.Core.HL7.ID NameRepresentationCode_09
 		{
@@ -194,8 +194,8 @@ namespace Alrora.Core.HL7
 				if (iDs == null)
 				{
 					iD = new Alrora.Core.HL7.ID();
-					iD.fyj = this;
-					iD.fyk = 9;
+					iD.Parent = this;
+					iD.Position = 9;
 					iDs = iD;
 				}
 				Alrora.Core.HL7.ID iD1 = iDs;
@@ -205,7 +205,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 1. The ST is created lazily with fyk set to 1.
+		/// Position 1. The ST is created lazily with Position set to 1.
 		/// </summary>
 		public Alrora.Core.HL7.ST OrganizationName_01
 		{
@@ -217,8 +217,8 @@ namespace Alrora.Core.HL7
 				if (sTs == null)
 				{
 					sT = new Alrora.Core.HL7.ST();
-					sT.fyj = this;
-					sT.fyk = 1;
+					sT.Parent = this;
+					sT.Position = 1;
 					sTs = sT;
 				}
 				Alrora.Core.HL7.ST sT1 = sTs;
@@ -228,7 +228,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 2. The IS is created lazily with fyk set to 2.
+		/// Position 2. The IS is created lazily with Position set to 2.
 		/// </summary>
 		public Alrora.Core.HL7.IS OrganizationNameTypeCode_02
 		{
@@ -240,8 +240,8 @@ namespace Alrora.Core.HL7
 				if (iSs == null)
 				{
 					iS = new Alrora.Core.HL7.IS();
-					iS.fyj = this;
-					iS.fyk = 2;
+					iS.Parent = this;
+					iS.Position = 2;
 					iSs = iS;
 				}
 				Alrora.Core.HL7.IS iS1 = iSs;

@@ -23,7 +23,7 @@ namespace Alrora.Core.HL7
 		private Alrora.Core.HL7.ST professionalSuffix;
 
 		/// <summary>
-		/// Position 12. The DTM is created lazily with fyk set to 12, compared with 19 in XCN.
+		/// Position 12. The DTM is created lazily with Position set to 12, compared with 19 in XCN.
 		/// </summary>
 		public Alrora.Core.HL7.DTM EffectiveDate_12
 		{
@@ -35,8 +35,8 @@ namespace Alrora.Core.HL7
 				if (dTMs == null)
 				{
 					dTM = new Alrora.Core.HL7.DTM();
-					dTM.fyj = this;
-					dTM.fyk = 12;
+					dTM.Parent = this;
+					dTM.Position = 12;
 					dTMs = dTM;
 				}
 				Alrora.Core.HL7.DTM dTM1 = dTMs;
@@ -46,7 +46,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 13. The DTM is created lazily with fyk set to 13.
+		/// Position 13. The DTM is created lazily with Position set to 13.
 		/// </summary>
 		public Alrora.Core.HL7.DTM ExpirationDate_13
 		{
@@ -58,8 +58,8 @@ namespace Alrora.Core.HL7
 				if (dTMs == null)
 				{
 					dTM = new Alrora.Core.HL7.DTM();
-					dTM.fyj = this;
-					dTM.fyk = 13;
+					dTM.Parent = this;
+					dTM.Position = 13;
 					dTMs = dTM;
 				}
 				Alrora.Core.HL7.DTM dTM1 = dTMs;
@@ -69,7 +69,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 2. The ST is created lazily with fyk set to 2.
+		/// Position 2. The ST is created lazily with Position set to 2.
 		/// </summary>
 		public Alrora.Core.HL7.ST GivenName_02
 		{
@@ -81,8 +81,8 @@ namespace Alrora.Core.HL7
 				if (sTs == null)
 				{
 					sT = new Alrora.Core.HL7.ST();
-					sT.fyj = this;
-					sT.fyk = 2;
+					sT.Parent = this;
+					sT.Position = 2;
 					sTs = sT;
 				}
 				Alrora.Core.HL7.ST sT1 = sTs;
@@ -92,7 +92,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 1. This FN part has its own parts and is linked here with fyk set to 1.
+		/// Position 1. This FN part has its own parts and is linked here with Position set to 1.
 		/// </summary>
 		public Alrora.Core.HL7.FN FamilyName_01
 		{
@@ -104,8 +104,8 @@ namespace Alrora.Core.HL7
 				if (fNs == null)
 				{
 					fN = new Alrora.Core.HL7.FN();
-					fN.fyj = this;
-					fN.fyk = 1;
+					fN.Parent = this;
+					fN.Position = 1;
 					fNs = fN;
 				}
 				Alrora.Core.HL7.FN fN1 = fNs;
@@ -115,7 +115,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 11. The ID is created lazily with fyk set to 11.
+		/// Position 11. The ID is created lazily with Position set to 11.
 		/// </summary>
 		public Alrora.Core.HL7.ID NameAssemblyOrder_11
 		{
@@ -127,8 +127,8 @@ namespace Alrora.Core.HL7
 				if (iDs == null)
 				{
 					iD = new Alrora.Core.HL7.ID();
-					iD.fyj = this;
-					iD.fyk = 11;
+					iD.Parent = this;
+					iD.Position = 11;
 					iDs = iD;
 				}
 				Alrora.Core.HL7.ID iD1 = iDs;
@@ -138,7 +138,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 9. The CWE is created lazily with fyk set to 9.
+		/// Position 9. The CWE is created lazily with Position set to 9.
 		/// </summary>
 		public Alrora.Core.HL7.CWE NameContext_09
 		{
@@ -150,8 +150,8 @@ namespace Alrora.Core.HL7
 				if (cWEs == null)
 				{
 					cWE = new Alrora.Core.HL7.CWE();
-					cWE.fyj = this;
-					cWE.fyk = 9;
+					cWE.Parent = this;
+					cWE.Position = 9;
 					cWEs = cWE;
 				}
 				Alrora.Core.HL7.CWE cWE1 = cWEs;
@@ -161,7 +161,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 8. The ID is created lazily with fyk set to 8.
+		/// Position 8. The ID is created lazily with Position set to 8.
 		/// </summary>
 		public Alrora.Core.HL7.ID NameRepresentationCode_08
 		{
@@ -173,8 +173,8 @@ namespace Alrora.Core.HL7
 				if (iDs == null)
 				{
 					iD = new Alrora.Core.HL7.ID();
-					iD.fyj = this;
-					iD.fyk = 8;
+					iD.Parent = this;
+					iD.Position = 8;
 					iDs = iD;
 				}
 				Alrora.Core.HL7.ID iD1 = iDs;
@@ -184,7 +184,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 10. The DR is created lazily with fyk set to 10.
+		/// Position 10. The DR is created lazily with Position set to 10.
 		/// </summary>
 		public Alrora.Core.HL7.DR NameValidityRange_10
 		{
@@ -196,8 +196,8 @@ namespace Alrora.Core.HL7
 				if (dRs == null)
 				{
 					dR = new Alrora.Core.HL7.DR();
-					dR.fyj = this;
-					dR.fyk = 10;
+					dR.Parent = this;
+					dR.Position = 10;
 					dRs = dR;
 				}
 				Alrora.Core.HL7.DR dR1 = dRs;
@@ -207,7 +207,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 7. The ID is created lazily with fyk set to 7.
+		/// Position 7. The ID is created lazily with Position set to 7.
 		/// </summary>
 		public Alrora.Core.HL7.ID NameTypeCode_07
 		{
@@ -219,8 +219,8 @@ namespace Alrora.Core.HL7
 				if (iDs == null)
 				{
 					iD = new Alrora.Core.HL7.ID();
-					iD.fyj = this;
-					iD.fyk = 7;
+					iD.Parent = this;
+					iD.Position = 7;
 					iDs = iD;
 				}
 				Alrora.Core.HL7.ID iD1 = iDs;
@@ -230,7 +230,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 14. The ST is created lazily with fyk set to 14.
+		/// Position 14. The ST is created lazily with Position set to 14.
 		/// </summary>
 		public Alrora.Core.HL7.ST ProfessionalSuffix_14
 		{
@@ -242,8 +242,8 @@ namespace Alrora.Core.HL7
 				if (sTs == null)
 				{
 					sT = new Alrora.Core.HL7.ST();
-					sT.fyj = this;
-					sT.fyk = 14;
+					sT.Parent = this;
+					sT.Position = 14;
 					sTs = sT;
 				}
 				Alrora.Core.HL7.ST sT1 = sTs;
@@ -253,7 +253,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 6. The IS is created lazily with fyk set to 6.
+		/// Position 6. The IS is created lazily with Position set to 6.
 		/// </summary>
 		public Alrora.Core.HL7.IS Degree_06
 		{
@@ -265,8 +265,8 @@ namespace Alrora.Core.HL7
 				if (iSs == null)
 				{
 					iS = new Alrora.Core.HL7.IS();
-					iS.fyj = this;
-					iS.fyk = 6;
+					iS.Parent = this;
+					iS.Position = 6;
 					iSs = iS;
 				}
 				Alrora.Core.HL7.IS iS1 = iSs;
@@ -276,7 +276,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 3. The ST is created lazily with fyk set to 3.
+		/// Position 3. The ST is created lazily with Position set to 3.
 		/// </summary>
 		public Alrora.Core.HL7.ST SecondAndFurtherGivenNamesOrInitialsThereof_03
 		{
@@ -288,8 +288,8 @@ namespace Alrora.Core.HL7
 				if (sTs == null)
 				{
 					sT = new Alrora.Core.HL7.ST();
-					sT.fyj = this;
-					sT.fyk = 3;
+					sT.Parent = this;
+					sT.Position = 3;
 					sTs = sT;
 				}
 				Alrora.Core.HL7.ST sT1 = sTs;
@@ -299,7 +299,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 4. The ST is created lazily with fyk set to 4.
+		/// Position 4. The ST is created lazily with Position set to 4.
 		/// </summary>
 		public Alrora.Core.HL7.ST Suffix_04
 		{
@@ -311,8 +311,8 @@ namespace Alrora.Core.HL7
 				if (sTs == null)
 				{
 					sT = new Alrora.Core.HL7.ST();
-					sT.fyj = this;
-					sT.fyk = 4;
+					sT.Parent = this;
+					sT.Position = 4;
 					sTs = sT;
 				}
 				Alrora.Core.HL7.ST sT1 = sTs;
@@ -322,7 +322,7 @@ namespace Alrora.Core.HL7
 		}
 
 		/// <summary>
-		/// Position 5. The ST is created lazily with fyk set to 5.
+		/// Position 5. The ST is created lazily with Position set to 5.
 		/// </summary>
 		public Alrora.Core.HL7.ST Prefix_05
 		{
@@ -334,8 +334,8 @@ namespace Alrora.Core.HL7
 				if (sTs == null)
 				{
 					sT = new Alrora.Core.HL7.ST();
-					sT.fyj = this;
-					sT.fyk = 5;
+					sT.Parent = this;
+					sT.Position = 5;
 					sTs = sT;
 				}
 				Alrora.Core.HL7.ST sT1 = sTs;
