@@ -75,8 +75,8 @@ namespace Alrora.Core.HL7
                 return false;
             }
 
-            bool q = false;
-            bool m = false;
+            bool matched = false;
+            bool markWholeValue = false;
             // Stops at the first sought value that satisfies the condition, so for repeating
             // fields the result means "any occurrence matches".
             foreach (SeekInfo si in _parser.SeekValues(path))
@@ -84,15 +84,15 @@ namespace Alrora.Core.HL7
                 switch (op)
                 {
                     case QueryOperation.NULL:
-                        m = _highlight;
+                        markWholeValue = _highlight;
                         // A segment path counts as null only when the segment is absent; a field
                         // counts as null when empty but its segment exists.
-                        q = si.Path.IsSegmentPath ? si.SeekResult == SeekResult.SegmentNotFound : String.IsNullOrEmpty(si.Value) && si.SeekResult != SeekResult.SegmentNotFound;
+                        matched = si.Path.IsSegmentPath ? si.SeekResult == SeekResult.SegmentNotFound : String.IsNullOrEmpty(si.Value) && si.SeekResult != SeekResult.SegmentNotFound;
                         break;
 
                     case QueryOperation.NOT_NULL:
-                        m = _highlight;
-                        q = si.Path.IsSegmentPath ? si.SeekResult == SeekResult.Found : !String.IsNullOrEmpty(si.Value);
+                        markWholeValue = _highlight;
+                        matched = si.Path.IsSegmentPath ? si.SeekResult == SeekResult.Found : !String.IsNullOrEmpty(si.Value);
                         break;
 
                     case QueryOperation.EQUAL:
@@ -100,59 +100,59 @@ namespace Alrora.Core.HL7
                         // a pattern search like LIKE.
                         if (rx == null)
                         {
-                            m = _highlight;
-                            q = String.Compare(si.Value, value, ignoreCase) == 0;
+                            markWholeValue = _highlight;
+                            matched = String.Compare(si.Value, value, ignoreCase) == 0;
                         }
                         else
                         {
-                            // This path adds its own markers inside the helper, so m stays false
+                            // This path adds its own markers inside the helper, so markWholeValue stays false
                             // to avoid adding a second span.
-                            q = Query(si.Value, si.StartOffset, value, rx, ignoreCase);
+                            matched = Query(si.Value, si.StartOffset, value, rx, ignoreCase);
                         }
                         break;
 
                     case QueryOperation.NOT_EQUAL:
                         if (rx == null)
                         {
-                            m = _highlight;
-                            q = String.Compare(si.Value, value, ignoreCase) != 0;
+                            markWholeValue = _highlight;
+                            matched = String.Compare(si.Value, value, ignoreCase) != 0;
                         }
                         else
                         {
-                            q = !Query(si.Value, si.StartOffset, value, rx, ignoreCase);
+                            matched = !Query(si.Value, si.StartOffset, value, rx, ignoreCase);
                         }
                         break;
 
                     case QueryOperation.LIKE:
-                        q = Query(si.Value, si.StartOffset, value, rx, ignoreCase);
+                        matched = Query(si.Value, si.StartOffset, value, rx, ignoreCase);
                         break;
 
                     case QueryOperation.NOT_LIKE:
-                        q = !Query(si.Value, si.StartOffset, value, rx, ignoreCase);
+                        matched = !Query(si.Value, si.StartOffset, value, rx, ignoreCase);
                         break;
 
                     case QueryOperation.LESS_THAN:
                         // Ordering is a plain string comparison, so "10" sorts before "9"; numeric
                         // values need padding to compare as numbers.
-                        q = String.Compare(si.Value, value, ignoreCase) < 0;
+                        matched = String.Compare(si.Value, value, ignoreCase) < 0;
                         break;
 
                     case QueryOperation.GREATER_THAN:
-                        q = String.Compare(si.Value, value, ignoreCase) > 0;
+                        matched = String.Compare(si.Value, value, ignoreCase) > 0;
                         break;
 
                     case QueryOperation.LENGTH_EQUAL:
                         // Only the length of value is used here, e.g. value "abc" matches any
                         // field three characters long.
-                        q = si.Value == null ? value.Length == 0 : si.Value.Length == value.Length;
+                        matched = si.Value == null ? value.Length == 0 : si.Value.Length == value.Length;
                         break;
 
                     case QueryOperation.LENGTH_GREATER_THAN:
-                        q = si.Value == null ? false : si.Value.Length > value.Length;
+                        matched = si.Value == null ? false : si.Value.Length > value.Length;
                         break;
 
                     case QueryOperation.LENGTH_LESS_THAN:
-                        q = si.Value == null ? true : si.Value.Length < value.Length;
+                        matched = si.Value == null ? true : si.Value.Length < value.Length;
                         break;
 
                     default:
@@ -160,9 +160,9 @@ namespace Alrora.Core.HL7
                         throw new Exception(String.Format("Unknown QueryOperation type {0}", op));
                 }
 
-                if (q)
+                if (matched)
                 {
-                    if (m)
+                    if (markWholeValue)
                     {
                         // A null value gives a zero-length marker at the field start.
                         _markers.Add(new MarkerInfo(si.StartOffset, si.Value == null ? 0 : si.Value.Length));
@@ -170,7 +170,7 @@ namespace Alrora.Core.HL7
                     break;
                 }
             }
-            return q;
+            return matched;
         }
 
         /// <summary>
@@ -196,7 +196,7 @@ namespace Alrora.Core.HL7
                 return false;
             }
 
-            bool q = false;
+            bool matched = false;
             if (rx == null)
             {
                 if (_highlight)
@@ -206,10 +206,10 @@ namespace Alrora.Core.HL7
                     // marker, e.g. "aa" in "aaa" marks 0 and 1.
                     while ((i = text.IndexOf(value, i + 1, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal)) >= 0)
                     {
-                        q = true;
+                        matched = true;
                         _markers.Add(new MarkerInfo(i + offset, value.Length));
                     }
-                    return q;
+                    return matched;
                 }
                 return text.IndexOf(value, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal) >= 0;
             }
@@ -218,10 +218,10 @@ namespace Alrora.Core.HL7
             {
                 foreach (Match m in rx.Matches(text))
                 {
-                    q = true;
+                    matched = true;
                     _markers.Add(new MarkerInfo(m.Index + offset, m.Length));
                 }
-                return q;
+                return matched;
             }
             return rx.IsMatch(text);
         }
