@@ -118,7 +118,6 @@ namespace Alrora.Core.HL7
 
         internal HL7Segment ParentSegment { get { return Segment; } set { Segment = value; } }
         internal HL7Segment segment { get { return Segment; } set { Segment = value; } }
-        internal HL7Segment MessageQuery { get { return Segment; } set { Segment = value; } }
 
         internal HL7Node SourceNode { get { return Parent; } set { Parent = value; } }
         internal HL7Node ParentNode { get { return Parent; } set { Parent = value; } }

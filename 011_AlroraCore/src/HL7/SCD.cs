@@ -189,7 +189,7 @@ namespace Alrora.Core.HL7
                     // The field number is set before the segment reference, and both are set
                     // before the object is handed out. A caller therefore never sees a field that
                     // is missing its position or its segment.
-                    this._CycleStartTime_01.MessageQuery = this.Segment;
+                    this._CycleStartTime_01.Segment = this.Segment;
                     // After creation, retVal must be reassigned. It was captured while the backing
                     // field was still null, so returning it unchanged would give the caller null
                     // on the first read.
@@ -216,7 +216,7 @@ namespace Alrora.Core.HL7
                     // FieldNumber is the position shown in the summary tag. Reordering or copying
                     // a property without updating this number breaks the mapping.
                     this._CycleCount_02.FieldNumber = 2;
-                    this._CycleCount_02.MessageQuery = this.Segment;
+                    this._CycleCount_02.Segment = this.Segment;
                     retVal = this._CycleCount_02;
                 }
                 return retVal;
@@ -237,7 +237,7 @@ namespace Alrora.Core.HL7
                 {
                     this._TempMax_03 = new CQ();
                     this._TempMax_03.FieldNumber = 3;
-                    this._TempMax_03.MessageQuery = this.Segment;
+                    this._TempMax_03.Segment = this.Segment;
                     retVal = this._TempMax_03;
                 }
                 return retVal;
@@ -258,7 +258,7 @@ namespace Alrora.Core.HL7
                 {
                     this._TempMin_04 = new CQ();
                     this._TempMin_04.FieldNumber = 4;
-                    this._TempMin_04.MessageQuery = this.Segment;
+                    this._TempMin_04.Segment = this.Segment;
                     retVal = this._TempMin_04;
                 }
                 return retVal;
@@ -279,7 +279,7 @@ namespace Alrora.Core.HL7
                 {
                     this._LoadNumber_05 = new NM();
                     this._LoadNumber_05.FieldNumber = 5;
-                    this._LoadNumber_05.MessageQuery = this.Segment;
+                    this._LoadNumber_05.Segment = this.Segment;
                     retVal = this._LoadNumber_05;
                 }
                 return retVal;
@@ -300,7 +300,7 @@ namespace Alrora.Core.HL7
                 {
                     this._ConditionTime_06 = new CQ();
                     this._ConditionTime_06.FieldNumber = 6;
-                    this._ConditionTime_06.MessageQuery = this.Segment;
+                    this._ConditionTime_06.Segment = this.Segment;
                     retVal = this._ConditionTime_06;
                 }
                 return retVal;
@@ -321,7 +321,7 @@ namespace Alrora.Core.HL7
                 {
                     this._SterilizeTime_07 = new CQ();
                     this._SterilizeTime_07.FieldNumber = 7;
-                    this._SterilizeTime_07.MessageQuery = this.Segment;
+                    this._SterilizeTime_07.Segment = this.Segment;
                     retVal = this._SterilizeTime_07;
                 }
                 return retVal;
@@ -342,7 +342,7 @@ namespace Alrora.Core.HL7
                 {
                     this._ExhaustTime_08 = new CQ();
                     this._ExhaustTime_08.FieldNumber = 8;
-                    this._ExhaustTime_08.MessageQuery = this.Segment;
+                    this._ExhaustTime_08.Segment = this.Segment;
                     retVal = this._ExhaustTime_08;
                 }
                 return retVal;
@@ -363,7 +363,7 @@ namespace Alrora.Core.HL7
                 {
                     this._TotalCycleTime_09 = new CQ();
                     this._TotalCycleTime_09.FieldNumber = 9;
-                    this._TotalCycleTime_09.MessageQuery = this.Segment;
+                    this._TotalCycleTime_09.Segment = this.Segment;
                     retVal = this._TotalCycleTime_09;
                 }
                 return retVal;
@@ -384,7 +384,7 @@ namespace Alrora.Core.HL7
                 {
                     this._DeviceStatus_10 = new CWE();
                     this._DeviceStatus_10.FieldNumber = 10;
-                    this._DeviceStatus_10.MessageQuery = this.Segment;
+                    this._DeviceStatus_10.Segment = this.Segment;
                     retVal = this._DeviceStatus_10;
                 }
                 return retVal;
@@ -407,7 +407,7 @@ namespace Alrora.Core.HL7
                     // DTM carries date and time together. Field 1 is TM, time only, so the cycle
                     // start is available in two shapes at positions 1 and 11.
                     this._CycleStartDateTime_11.FieldNumber = 11;
-                    this._CycleStartDateTime_11.MessageQuery = this.Segment;
+                    this._CycleStartDateTime_11.Segment = this.Segment;
                     retVal = this._CycleStartDateTime_11;
                 }
                 return retVal;
@@ -428,7 +428,7 @@ namespace Alrora.Core.HL7
                 {
                     this._DryTime_12 = new CQ();
                     this._DryTime_12.FieldNumber = 12;
-                    this._DryTime_12.MessageQuery = this.Segment;
+                    this._DryTime_12.Segment = this.Segment;
                     retVal = this._DryTime_12;
                 }
                 return retVal;
@@ -449,7 +449,7 @@ namespace Alrora.Core.HL7
                 {
                     this._LeakRate_13 = new CQ();
                     this._LeakRate_13.FieldNumber = 13;
-                    this._LeakRate_13.MessageQuery = this.Segment;
+                    this._LeakRate_13.Segment = this.Segment;
                     retVal = this._LeakRate_13;
                 }
                 return retVal;
@@ -470,7 +470,7 @@ namespace Alrora.Core.HL7
                 {
                     this._ControlTemperature_14 = new CQ();
                     this._ControlTemperature_14.FieldNumber = 14;
-                    this._ControlTemperature_14.MessageQuery = this.Segment;
+                    this._ControlTemperature_14.Segment = this.Segment;
                     retVal = this._ControlTemperature_14;
                 }
                 return retVal;
@@ -491,7 +491,7 @@ namespace Alrora.Core.HL7
                 {
                     this._SterilizerTemperature_15 = new CQ();
                     this._SterilizerTemperature_15.FieldNumber = 15;
-                    this._SterilizerTemperature_15.MessageQuery = this.Segment;
+                    this._SterilizerTemperature_15.Segment = this.Segment;
                     retVal = this._SterilizerTemperature_15;
                 }
                 return retVal;
@@ -512,7 +512,7 @@ namespace Alrora.Core.HL7
                 {
                     this._CycleCompleteTime_16 = new TM();
                     this._CycleCompleteTime_16.FieldNumber = 16;
-                    this._CycleCompleteTime_16.MessageQuery = this.Segment;
+                    this._CycleCompleteTime_16.Segment = this.Segment;
                     retVal = this._CycleCompleteTime_16;
                 }
                 return retVal;
@@ -533,7 +533,7 @@ namespace Alrora.Core.HL7
                 {
                     this._UnderTemperature_17 = new CQ();
                     this._UnderTemperature_17.FieldNumber = 17;
-                    this._UnderTemperature_17.MessageQuery = this.Segment;
+                    this._UnderTemperature_17.Segment = this.Segment;
                     retVal = this._UnderTemperature_17;
                 }
                 return retVal;
@@ -554,7 +554,7 @@ namespace Alrora.Core.HL7
                 {
                     this._OverTemperature_18 = new CQ();
                     this._OverTemperature_18.FieldNumber = 18;
-                    this._OverTemperature_18.MessageQuery = this.Segment;
+                    this._OverTemperature_18.Segment = this.Segment;
                     retVal = this._OverTemperature_18;
                 }
                 return retVal;
@@ -575,7 +575,7 @@ namespace Alrora.Core.HL7
                 {
                     this._AbortCycle_19 = new CNE();
                     this._AbortCycle_19.FieldNumber = 19;
-                    this._AbortCycle_19.MessageQuery = this.Segment;
+                    this._AbortCycle_19.Segment = this.Segment;
                     retVal = this._AbortCycle_19;
                 }
                 return retVal;
@@ -596,7 +596,7 @@ namespace Alrora.Core.HL7
                 {
                     this._Alarm_20 = new CNE();
                     this._Alarm_20.FieldNumber = 20;
-                    this._Alarm_20.MessageQuery = this.Segment;
+                    this._Alarm_20.Segment = this.Segment;
                     retVal = this._Alarm_20;
                 }
                 return retVal;
@@ -617,7 +617,7 @@ namespace Alrora.Core.HL7
                 {
                     this._LongInChargePhase_21 = new CNE();
                     this._LongInChargePhase_21.FieldNumber = 21;
-                    this._LongInChargePhase_21.MessageQuery = this.Segment;
+                    this._LongInChargePhase_21.Segment = this.Segment;
                     retVal = this._LongInChargePhase_21;
                 }
                 return retVal;
@@ -638,7 +638,7 @@ namespace Alrora.Core.HL7
                 {
                     this._LongInExhaustPhase_22 = new CNE();
                     this._LongInExhaustPhase_22.FieldNumber = 22;
-                    this._LongInExhaustPhase_22.MessageQuery = this.Segment;
+                    this._LongInExhaustPhase_22.Segment = this.Segment;
                     retVal = this._LongInExhaustPhase_22;
                 }
                 return retVal;
@@ -659,7 +659,7 @@ namespace Alrora.Core.HL7
                 {
                     this._LongInFastExhaustPhase_23 = new CNE();
                     this._LongInFastExhaustPhase_23.FieldNumber = 23;
-                    this._LongInFastExhaustPhase_23.MessageQuery = this.Segment;
+                    this._LongInFastExhaustPhase_23.Segment = this.Segment;
                     retVal = this._LongInFastExhaustPhase_23;
                 }
                 return retVal;
@@ -680,7 +680,7 @@ namespace Alrora.Core.HL7
                 {
                     this._Reset_24 = new CNE();
                     this._Reset_24.FieldNumber = 24;
-                    this._Reset_24.MessageQuery = this.Segment;
+                    this._Reset_24.Segment = this.Segment;
                     retVal = this._Reset_24;
                 }
                 return retVal;
@@ -703,7 +703,7 @@ namespace Alrora.Core.HL7
                     // XCN is a composite person value. Its components are reached through the
                     // returned object, not through separate accessors on this segment.
                     this._Operator_Unload_25.FieldNumber = 25;
-                    this._Operator_Unload_25.MessageQuery = this.Segment;
+                    this._Operator_Unload_25.Segment = this.Segment;
                     retVal = this._Operator_Unload_25;
                 }
                 return retVal;
@@ -724,7 +724,7 @@ namespace Alrora.Core.HL7
                 {
                     this._DoorOpen_26 = new CNE();
                     this._DoorOpen_26.FieldNumber = 26;
-                    this._DoorOpen_26.MessageQuery = this.Segment;
+                    this._DoorOpen_26.Segment = this.Segment;
                     retVal = this._DoorOpen_26;
                 }
                 return retVal;
@@ -745,7 +745,7 @@ namespace Alrora.Core.HL7
                 {
                     this._ReadingFailure_27 = new CNE();
                     this._ReadingFailure_27.FieldNumber = 27;
-                    this._ReadingFailure_27.MessageQuery = this.Segment;
+                    this._ReadingFailure_27.Segment = this.Segment;
                     retVal = this._ReadingFailure_27;
                 }
                 return retVal;
@@ -766,7 +766,7 @@ namespace Alrora.Core.HL7
                 {
                     this._CycleType_28 = new CWE();
                     this._CycleType_28.FieldNumber = 28;
-                    this._CycleType_28.MessageQuery = this.Segment;
+                    this._CycleType_28.Segment = this.Segment;
                     retVal = this._CycleType_28;
                 }
                 return retVal;
@@ -787,7 +787,7 @@ namespace Alrora.Core.HL7
                 {
                     this._ThermalRinseTime_29 = new CQ();
                     this._ThermalRinseTime_29.FieldNumber = 29;
-                    this._ThermalRinseTime_29.MessageQuery = this.Segment;
+                    this._ThermalRinseTime_29.Segment = this.Segment;
                     retVal = this._ThermalRinseTime_29;
                 }
                 return retVal;
@@ -808,7 +808,7 @@ namespace Alrora.Core.HL7
                 {
                     this._WashTime_30 = new CQ();
                     this._WashTime_30.FieldNumber = 30;
-                    this._WashTime_30.MessageQuery = this.Segment;
+                    this._WashTime_30.Segment = this.Segment;
                     retVal = this._WashTime_30;
                 }
                 return retVal;
@@ -829,7 +829,7 @@ namespace Alrora.Core.HL7
                 {
                     this._InjectionRate_31 = new CQ();
                     this._InjectionRate_31.FieldNumber = 31;
-                    this._InjectionRate_31.MessageQuery = this.Segment;
+                    this._InjectionRate_31.Segment = this.Segment;
                     retVal = this._InjectionRate_31;
                 }
                 return retVal;
@@ -850,7 +850,7 @@ namespace Alrora.Core.HL7
                 {
                     this._ProcedureCode_32 = new CNE();
                     this._ProcedureCode_32.FieldNumber = 32;
-                    this._ProcedureCode_32.MessageQuery = this.Segment;
+                    this._ProcedureCode_32.Segment = this.Segment;
                     retVal = this._ProcedureCode_32;
                 }
                 return retVal;
@@ -864,7 +864,7 @@ namespace Alrora.Core.HL7
         {
             // A repeating field is exposed as a list rather than a single value. It is bound by
             // passing the segment and the position 33 to the list constructor, with no FieldNumber
-            // or MessageQuery assignment.
+            // or Segment assignment.
             get
             {
 
@@ -896,7 +896,7 @@ namespace Alrora.Core.HL7
                     this._AttendingDoctor_34.FieldNumber = 34;
                     // The attending doctor is a single XCN at position 34, not a list like field
                     // 33. Code handling more than one doctor reads only this one slot.
-                    this._AttendingDoctor_34.MessageQuery = this.Segment;
+                    this._AttendingDoctor_34.Segment = this.Segment;
                     retVal = this._AttendingDoctor_34;
                 }
                 return retVal;
@@ -917,7 +917,7 @@ namespace Alrora.Core.HL7
                 {
                     this._DilutionFactor_35 = new SN();
                     this._DilutionFactor_35.FieldNumber = 35;
-                    this._DilutionFactor_35.MessageQuery = this.Segment;
+                    this._DilutionFactor_35.Segment = this.Segment;
                     retVal = this._DilutionFactor_35;
                 }
                 return retVal;
@@ -938,7 +938,7 @@ namespace Alrora.Core.HL7
                 {
                     this._FillTime_36 = new CQ();
                     this._FillTime_36.FieldNumber = 36;
-                    this._FillTime_36.MessageQuery = this.Segment;
+                    this._FillTime_36.Segment = this.Segment;
                     retVal = this._FillTime_36;
                 }
                 return retVal;
@@ -959,7 +959,7 @@ namespace Alrora.Core.HL7
                 {
                     this._InletTemperature_37 = new CQ();
                     this._InletTemperature_37.FieldNumber = 37;
-                    this._InletTemperature_37.MessageQuery = this.Segment;
+                    this._InletTemperature_37.Segment = this.Segment;
                     retVal = this._InletTemperature_37;
                 }
                 return retVal;

@@ -142,7 +142,7 @@ namespace Alrora.Core.HL7
                     // Position 1 is 1-based and does not count the segment id. Every accessor in
                     // this class keeps the number equal to the position in its summary tag.
                     this._PlacerAppointmentID_01.FieldNumber = 1;
-                    this._PlacerAppointmentID_01.MessageQuery = this.Segment;
+                    this._PlacerAppointmentID_01.Segment = this.Segment;
                     // retVal still holds the null read before creation, so it has to be reassigned
                     // here. Without this, the first call returns null.
                     retVal = this._PlacerAppointmentID_01;
@@ -165,7 +165,7 @@ namespace Alrora.Core.HL7
                 {
                     this._FillerAppointmentID_02 = new EI();
                     this._FillerAppointmentID_02.FieldNumber = 2;
-                    this._FillerAppointmentID_02.MessageQuery = this.Segment;
+                    this._FillerAppointmentID_02.Segment = this.Segment;
                     retVal = this._FillerAppointmentID_02;
                 }
                 return retVal;
@@ -186,7 +186,7 @@ namespace Alrora.Core.HL7
                 {
                     this._OccurrenceNumber_03 = new NM();
                     this._OccurrenceNumber_03.FieldNumber = 3;
-                    this._OccurrenceNumber_03.MessageQuery = this.Segment;
+                    this._OccurrenceNumber_03.Segment = this.Segment;
                     retVal = this._OccurrenceNumber_03;
                 }
                 return retVal;
@@ -207,7 +207,7 @@ namespace Alrora.Core.HL7
                 {
                     this._PlacerGroupNumber_04 = new EI();
                     this._PlacerGroupNumber_04.FieldNumber = 4;
-                    this._PlacerGroupNumber_04.MessageQuery = this.Segment;
+                    this._PlacerGroupNumber_04.Segment = this.Segment;
                     retVal = this._PlacerGroupNumber_04;
                 }
                 return retVal;
@@ -228,7 +228,7 @@ namespace Alrora.Core.HL7
                 {
                     this._ScheduleID_05 = new CWE();
                     this._ScheduleID_05.FieldNumber = 5;
-                    this._ScheduleID_05.MessageQuery = this.Segment;
+                    this._ScheduleID_05.Segment = this.Segment;
                     retVal = this._ScheduleID_05;
                 }
                 return retVal;
@@ -249,7 +249,7 @@ namespace Alrora.Core.HL7
                 {
                     this._EventReason_06 = new CWE();
                     this._EventReason_06.FieldNumber = 6;
-                    this._EventReason_06.MessageQuery = this.Segment;
+                    this._EventReason_06.Segment = this.Segment;
                     retVal = this._EventReason_06;
                 }
                 return retVal;
@@ -270,7 +270,7 @@ namespace Alrora.Core.HL7
                 {
                     this._AppointmentReason_07 = new CWE();
                     this._AppointmentReason_07.FieldNumber = 7;
-                    this._AppointmentReason_07.MessageQuery = this.Segment;
+                    this._AppointmentReason_07.Segment = this.Segment;
                     retVal = this._AppointmentReason_07;
                 }
                 return retVal;
@@ -291,7 +291,7 @@ namespace Alrora.Core.HL7
                 {
                     this._AppointmentType_08 = new CWE();
                     this._AppointmentType_08.FieldNumber = 8;
-                    this._AppointmentType_08.MessageQuery = this.Segment;
+                    this._AppointmentType_08.Segment = this.Segment;
                     retVal = this._AppointmentType_08;
                 }
                 return retVal;
@@ -314,7 +314,7 @@ namespace Alrora.Core.HL7
                     // field 9 is only meaningful together with the code in field 10.
                     this._AppointmentDuration_09 = new NM();
                     this._AppointmentDuration_09.FieldNumber = 9;
-                    this._AppointmentDuration_09.MessageQuery = this.Segment;
+                    this._AppointmentDuration_09.Segment = this.Segment;
                     retVal = this._AppointmentDuration_09;
                 }
                 return retVal;
@@ -335,7 +335,7 @@ namespace Alrora.Core.HL7
                 {
                     this._AppointmentDurationUnits_10 = new CNE();
                     this._AppointmentDurationUnits_10.FieldNumber = 10;
-                    this._AppointmentDurationUnits_10.MessageQuery = this.Segment;
+                    this._AppointmentDurationUnits_10.Segment = this.Segment;
                     retVal = this._AppointmentDurationUnits_10;
                 }
                 return retVal;
@@ -352,7 +352,7 @@ namespace Alrora.Core.HL7
 
                 Alrora.Core.HL7.FieldNodeList<TQ> retVal;
                 // The list constructor gets the segment and position 11 directly. The list takes
-                // on the binding that single fields receive through FieldNumber and MessageQuery.
+                // on the binding that single fields receive through FieldNumber and Segment.
                 retVal = (this._AppointmentTimingQuantity_11 ?? new Alrora.Core.HL7.FieldNodeList<TQ>(this.Segment, 11));
                 // Storing the result on every read keeps one shared list per field. Items appended
                 // through an earlier reference stay visible through later ones.
@@ -394,7 +394,7 @@ namespace Alrora.Core.HL7
                     // is a list.
                     this._PlacerContactPhoneNumber_13 = new XTN();
                     this._PlacerContactPhoneNumber_13.FieldNumber = 13;
-                    this._PlacerContactPhoneNumber_13.MessageQuery = this.Segment;
+                    this._PlacerContactPhoneNumber_13.Segment = this.Segment;
                     retVal = this._PlacerContactPhoneNumber_13;
                 }
                 return retVal;
@@ -430,7 +430,7 @@ namespace Alrora.Core.HL7
                 {
                     this._PlacerContactLocation_15 = new PL();
                     this._PlacerContactLocation_15.FieldNumber = 15;
-                    this._PlacerContactLocation_15.MessageQuery = this.Segment;
+                    this._PlacerContactLocation_15.Segment = this.Segment;
                     retVal = this._PlacerContactLocation_15;
                 }
                 return retVal;
@@ -468,7 +468,7 @@ namespace Alrora.Core.HL7
                 {
                     this._FillerContactPhoneNumber_17 = new XTN();
                     this._FillerContactPhoneNumber_17.FieldNumber = 17;
-                    this._FillerContactPhoneNumber_17.MessageQuery = this.Segment;
+                    this._FillerContactPhoneNumber_17.Segment = this.Segment;
                     retVal = this._FillerContactPhoneNumber_17;
                 }
                 return retVal;
@@ -504,7 +504,7 @@ namespace Alrora.Core.HL7
                 {
                     this._FillerContactLocation_19 = new PL();
                     this._FillerContactLocation_19.FieldNumber = 19;
-                    this._FillerContactLocation_19.MessageQuery = this.Segment;
+                    this._FillerContactLocation_19.Segment = this.Segment;
                     retVal = this._FillerContactLocation_19;
                 }
                 return retVal;
@@ -557,7 +557,7 @@ namespace Alrora.Core.HL7
                 {
                     this._EnteredByLocation_22 = new PL();
                     this._EnteredByLocation_22.FieldNumber = 22;
-                    this._EnteredByLocation_22.MessageQuery = this.Segment;
+                    this._EnteredByLocation_22.Segment = this.Segment;
                     retVal = this._EnteredByLocation_22;
                 }
                 return retVal;
@@ -578,7 +578,7 @@ namespace Alrora.Core.HL7
                 {
                     this._ParentPlacerAppointmentID_23 = new EI();
                     this._ParentPlacerAppointmentID_23.FieldNumber = 23;
-                    this._ParentPlacerAppointmentID_23.MessageQuery = this.Segment;
+                    this._ParentPlacerAppointmentID_23.Segment = this.Segment;
                     retVal = this._ParentPlacerAppointmentID_23;
                 }
                 return retVal;
@@ -599,7 +599,7 @@ namespace Alrora.Core.HL7
                 {
                     this._ParentFillerAppointmentID_24 = new EI();
                     this._ParentFillerAppointmentID_24.FieldNumber = 24;
-                    this._ParentFillerAppointmentID_24.MessageQuery = this.Segment;
+                    this._ParentFillerAppointmentID_24.Segment = this.Segment;
                     retVal = this._ParentFillerAppointmentID_24;
                 }
                 return retVal;
@@ -620,7 +620,7 @@ namespace Alrora.Core.HL7
                 {
                     this._FillerStatusCode_25 = new CWE();
                     this._FillerStatusCode_25.FieldNumber = 25;
-                    this._FillerStatusCode_25.MessageQuery = this.Segment;
+                    this._FillerStatusCode_25.Segment = this.Segment;
                     retVal = this._FillerStatusCode_25;
                 }
                 return retVal;

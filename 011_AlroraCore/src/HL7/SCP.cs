@@ -64,7 +64,7 @@ namespace Alrora.Core.HL7
                     // The position is 1-based and must match the summary tag. The same rule holds
                     // for positions 2 to 8 below.
                     this._NumberOfDecontaminationSterilizationDevices_01.FieldNumber = 1;
-                    this._NumberOfDecontaminationSterilizationDevices_01.MessageQuery = this.Segment;
+                    this._NumberOfDecontaminationSterilizationDevices_01.Segment = this.Segment;
                     // retVal has to be reassigned after creation. The value captured earlier was
                     // null.
                     retVal = this._NumberOfDecontaminationSterilizationDevices_01;
@@ -87,7 +87,7 @@ namespace Alrora.Core.HL7
                 {
                     this._LaborCalculationType_02 = new CWE();
                     this._LaborCalculationType_02.FieldNumber = 2;
-                    this._LaborCalculationType_02.MessageQuery = this.Segment;
+                    this._LaborCalculationType_02.Segment = this.Segment;
                     retVal = this._LaborCalculationType_02;
                 }
                 return retVal;
@@ -108,7 +108,7 @@ namespace Alrora.Core.HL7
                 {
                     this._DateFormat_03 = new CWE();
                     this._DateFormat_03.FieldNumber = 3;
-                    this._DateFormat_03.MessageQuery = this.Segment;
+                    this._DateFormat_03.Segment = this.Segment;
                     retVal = this._DateFormat_03;
                 }
                 return retVal;
@@ -129,7 +129,7 @@ namespace Alrora.Core.HL7
                 {
                     this._DeviceNumber_04 = new EI();
                     this._DeviceNumber_04.FieldNumber = 4;
-                    this._DeviceNumber_04.MessageQuery = this.Segment;
+                    this._DeviceNumber_04.Segment = this.Segment;
                     retVal = this._DeviceNumber_04;
                 }
                 return retVal;
@@ -152,7 +152,7 @@ namespace Alrora.Core.HL7
                     // The two are separate positions and are not interchangeable.
                     this._DeviceName_05 = new ST();
                     this._DeviceName_05.FieldNumber = 5;
-                    this._DeviceName_05.MessageQuery = this.Segment;
+                    this._DeviceName_05.Segment = this.Segment;
                     retVal = this._DeviceName_05;
                 }
                 return retVal;
@@ -173,7 +173,7 @@ namespace Alrora.Core.HL7
                 {
                     this._DeviceModelName_06 = new ST();
                     this._DeviceModelName_06.FieldNumber = 6;
-                    this._DeviceModelName_06.MessageQuery = this.Segment;
+                    this._DeviceModelName_06.Segment = this.Segment;
                     retVal = this._DeviceModelName_06;
                 }
                 return retVal;
@@ -194,7 +194,7 @@ namespace Alrora.Core.HL7
                 {
                     this._DeviceType_07 = new CWE();
                     this._DeviceType_07.FieldNumber = 7;
-                    this._DeviceType_07.MessageQuery = this.Segment;
+                    this._DeviceType_07.Segment = this.Segment;
                     retVal = this._DeviceType_07;
                 }
                 return retVal;
@@ -215,7 +215,7 @@ namespace Alrora.Core.HL7
                 {
                     this._LotControl_08 = new CWE();
                     this._LotControl_08.FieldNumber = 8;
-                    this._LotControl_08.MessageQuery = this.Segment;
+                    this._LotControl_08.Segment = this.Segment;
                     retVal = this._LotControl_08;
                 }
                 return retVal;

@@ -58,7 +58,7 @@ namespace Alrora.Core.HL7
                     // The lot number sits at position 1 here but at 3 in SLT. Code that copies
                     // between the two segments must map positions, not reuse numbers.
                     this._LotNumber_01.FieldNumber = 1;
-                    this._LotNumber_01.MessageQuery = this.Segment;
+                    this._LotNumber_01.Segment = this.Segment;
                     // retVal has to be reassigned here, because the earlier read returned null.
                     retVal = this._LotNumber_01;
                 }
@@ -81,7 +81,7 @@ namespace Alrora.Core.HL7
                     // The device number is at 2 in this segment, but at 4 in SCP and at 1 in SLT.
                     this._DeviceNumber_02 = new EI();
                     this._DeviceNumber_02.FieldNumber = 2;
-                    this._DeviceNumber_02.MessageQuery = this.Segment;
+                    this._DeviceNumber_02.Segment = this.Segment;
                     retVal = this._DeviceNumber_02;
                 }
                 return retVal;
@@ -102,7 +102,7 @@ namespace Alrora.Core.HL7
                 {
                     this._DeviceName_03 = new ST();
                     this._DeviceName_03.FieldNumber = 3;
-                    this._DeviceName_03.MessageQuery = this.Segment;
+                    this._DeviceName_03.Segment = this.Segment;
                     retVal = this._DeviceName_03;
                 }
                 return retVal;
@@ -125,7 +125,7 @@ namespace Alrora.Core.HL7
                     // codes are not validated by this accessor.
                     this._DeviceDataState_04 = new IS();
                     this._DeviceDataState_04.FieldNumber = 4;
-                    this._DeviceDataState_04.MessageQuery = this.Segment;
+                    this._DeviceDataState_04.Segment = this.Segment;
                     retVal = this._DeviceDataState_04;
                 }
                 return retVal;
@@ -146,7 +146,7 @@ namespace Alrora.Core.HL7
                 {
                     this._LoadStatus_05 = new IS();
                     this._LoadStatus_05.FieldNumber = 5;
-                    this._LoadStatus_05.MessageQuery = this.Segment;
+                    this._LoadStatus_05.Segment = this.Segment;
                     retVal = this._LoadStatus_05;
                 }
                 return retVal;
@@ -167,7 +167,7 @@ namespace Alrora.Core.HL7
                 {
                     this._ControlCode_06 = new NM();
                     this._ControlCode_06.FieldNumber = 6;
-                    this._ControlCode_06.MessageQuery = this.Segment;
+                    this._ControlCode_06.Segment = this.Segment;
                     retVal = this._ControlCode_06;
                 }
                 return retVal;
@@ -188,7 +188,7 @@ namespace Alrora.Core.HL7
                 {
                     this._OperatorName_07 = new ST();
                     this._OperatorName_07.FieldNumber = 7;
-                    this._OperatorName_07.MessageQuery = this.Segment;
+                    this._OperatorName_07.Segment = this.Segment;
                     retVal = this._OperatorName_07;
                 }
                 return retVal;

@@ -56,7 +56,7 @@ namespace Alrora.Core.HL7
                     // The position is 1-based and matches the summary tag, as in every accessor in
                     // this class.
                     this._SoftwareVendorOrganization_01.FieldNumber = 1;
-                    this._SoftwareVendorOrganization_01.MessageQuery = this.Segment;
+                    this._SoftwareVendorOrganization_01.Segment = this.Segment;
                     // retVal has to be reassigned after creation. Otherwise the first read returns
                     // null.
                     retVal = this._SoftwareVendorOrganization_01;
@@ -79,7 +79,7 @@ namespace Alrora.Core.HL7
                 {
                     this._SoftwareCertifiedVersionOrReleaseNumber_02 = new ST();
                     this._SoftwareCertifiedVersionOrReleaseNumber_02.FieldNumber = 2;
-                    this._SoftwareCertifiedVersionOrReleaseNumber_02.MessageQuery = this.Segment;
+                    this._SoftwareCertifiedVersionOrReleaseNumber_02.Segment = this.Segment;
                     retVal = this._SoftwareCertifiedVersionOrReleaseNumber_02;
                 }
                 return retVal;
@@ -100,7 +100,7 @@ namespace Alrora.Core.HL7
                 {
                     this._SoftwareProductName_03 = new ST();
                     this._SoftwareProductName_03.FieldNumber = 3;
-                    this._SoftwareProductName_03.MessageQuery = this.Segment;
+                    this._SoftwareProductName_03.Segment = this.Segment;
                     retVal = this._SoftwareProductName_03;
                 }
                 return retVal;
@@ -121,7 +121,7 @@ namespace Alrora.Core.HL7
                 {
                     this._SoftwareBinaryID_04 = new ST();
                     this._SoftwareBinaryID_04.FieldNumber = 4;
-                    this._SoftwareBinaryID_04.MessageQuery = this.Segment;
+                    this._SoftwareBinaryID_04.Segment = this.Segment;
                     retVal = this._SoftwareBinaryID_04;
                 }
                 return retVal;
@@ -144,7 +144,7 @@ namespace Alrora.Core.HL7
                     // ST.
                     this._SoftwareProductInformation_05 = new TX();
                     this._SoftwareProductInformation_05.FieldNumber = 5;
-                    this._SoftwareProductInformation_05.MessageQuery = this.Segment;
+                    this._SoftwareProductInformation_05.Segment = this.Segment;
                     retVal = this._SoftwareProductInformation_05;
                 }
                 return retVal;
@@ -166,7 +166,7 @@ namespace Alrora.Core.HL7
                     // The install date is a DTM, so it can carry a time as well as a date.
                     this._SoftwareInstallDate_06 = new DTM();
                     this._SoftwareInstallDate_06.FieldNumber = 6;
-                    this._SoftwareInstallDate_06.MessageQuery = this.Segment;
+                    this._SoftwareInstallDate_06.Segment = this.Segment;
                     retVal = this._SoftwareInstallDate_06;
                 }
                 return retVal;

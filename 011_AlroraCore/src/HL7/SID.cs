@@ -45,7 +45,7 @@ namespace Alrora.Core.HL7
                     this._ApplicationMethodIdentifier_01 = new CWE();
                     // Position 1 is 1-based and does not count the segment id.
                     this._ApplicationMethodIdentifier_01.FieldNumber = 1;
-                    this._ApplicationMethodIdentifier_01.MessageQuery = this.Segment;
+                    this._ApplicationMethodIdentifier_01.Segment = this.Segment;
                     // retVal has to be reassigned here, because the earlier read returned null.
                     retVal = this._ApplicationMethodIdentifier_01;
                 }
@@ -69,7 +69,7 @@ namespace Alrora.Core.HL7
                     // and SLT.
                     this._SubstanceLotNumber_02 = new ST();
                     this._SubstanceLotNumber_02.FieldNumber = 2;
-                    this._SubstanceLotNumber_02.MessageQuery = this.Segment;
+                    this._SubstanceLotNumber_02.Segment = this.Segment;
                     retVal = this._SubstanceLotNumber_02;
                 }
                 return retVal;
@@ -90,7 +90,7 @@ namespace Alrora.Core.HL7
                 {
                     this._SubstanceContainerIdentifier_03 = new ST();
                     this._SubstanceContainerIdentifier_03.FieldNumber = 3;
-                    this._SubstanceContainerIdentifier_03.MessageQuery = this.Segment;
+                    this._SubstanceContainerIdentifier_03.Segment = this.Segment;
                     retVal = this._SubstanceContainerIdentifier_03;
                 }
                 return retVal;
@@ -111,7 +111,7 @@ namespace Alrora.Core.HL7
                 {
                     this._SubstanceManufacturerIdentifier_04 = new CWE();
                     this._SubstanceManufacturerIdentifier_04.FieldNumber = 4;
-                    this._SubstanceManufacturerIdentifier_04.MessageQuery = this.Segment;
+                    this._SubstanceManufacturerIdentifier_04.Segment = this.Segment;
                     retVal = this._SubstanceManufacturerIdentifier_04;
                 }
                 return retVal;

@@ -50,7 +50,7 @@ namespace Alrora.Core.HL7
                     // The device number is at 1 here but at 2 in SDD. The positions follow each
                     // segment's own layout.
                     this._DeviceNumber_01.FieldNumber = 1;
-                    this._DeviceNumber_01.MessageQuery = this.Segment;
+                    this._DeviceNumber_01.Segment = this.Segment;
                     // retVal has to be reassigned after creation. Otherwise the first call returns
                     // null.
                     retVal = this._DeviceNumber_01;
@@ -73,7 +73,7 @@ namespace Alrora.Core.HL7
                 {
                     this._DeviceName_02 = new ST();
                     this._DeviceName_02.FieldNumber = 2;
-                    this._DeviceName_02.MessageQuery = this.Segment;
+                    this._DeviceName_02.Segment = this.Segment;
                     retVal = this._DeviceName_02;
                 }
                 return retVal;
@@ -94,7 +94,7 @@ namespace Alrora.Core.HL7
                 {
                     this._LotNumber_03 = new EI();
                     this._LotNumber_03.FieldNumber = 3;
-                    this._LotNumber_03.MessageQuery = this.Segment;
+                    this._LotNumber_03.Segment = this.Segment;
                     retVal = this._LotNumber_03;
                 }
                 return retVal;
@@ -115,7 +115,7 @@ namespace Alrora.Core.HL7
                 {
                     this._ItemIdentifier_04 = new EI();
                     this._ItemIdentifier_04.FieldNumber = 4;
-                    this._ItemIdentifier_04.MessageQuery = this.Segment;
+                    this._ItemIdentifier_04.Segment = this.Segment;
                     retVal = this._ItemIdentifier_04;
                 }
                 return retVal;
@@ -138,7 +138,7 @@ namespace Alrora.Core.HL7
                     // written through this accessor.
                     this._BarCode_05 = new ST();
                     this._BarCode_05.FieldNumber = 5;
-                    this._BarCode_05.MessageQuery = this.Segment;
+                    this._BarCode_05.Segment = this.Segment;
                     retVal = this._BarCode_05;
                 }
                 return retVal;
