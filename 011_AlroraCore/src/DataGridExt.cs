@@ -172,7 +172,7 @@ namespace Alrora.Core
                 return;
 
             // dig out the last row
-            var ultimateRow = (object)Items[Items.Count - 1];
+            var ultimateRow = Items[Items.Count - 1];
 
             if (ultimateRow == null)
                 return;
