@@ -345,8 +345,8 @@ namespace Alrora.Core
                 return null;
 
             SerializeableCollection item = new Alrora.Core.SerializeableCollection();
-            foreach (var item1 in specialized.Keys)
-                item.Collection.Add((String)item1, specialized[(String)item1]);
+            foreach (var key in specialized.Keys)
+                item.Collection.Add((String)key, specialized[(String)key]);
             return item;
         }
 
@@ -360,8 +360,8 @@ namespace Alrora.Core
                 return null;
 
             SerializeableCollection item = new Alrora.Core.SerializeableCollection();
-            foreach (var item1 in specialized.Keys)
-                item.Collection.Add((String)item1, specialized[(String)item1]);
+            foreach (var key in specialized.Keys)
+                item.Collection.Add((String)key, specialized[(String)key]);
             return item;
         }
 
