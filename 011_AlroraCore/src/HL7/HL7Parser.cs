@@ -141,13 +141,13 @@ namespace Alrora.Core.HL7
             var lastFoundSegmentStartPosition = _segmentStartPosition;
 
             // Look for the first control character other than a tab and use it as the segment terminator.
-            var i2 = _segmentStartPosition;
+            var position = _segmentStartPosition;
             // The first control character other than a tab after the header becomes the segment terminator; if
-            // there is none, EndOfSegment keeps its current value. i2 is not reset, so the next
+            // there is none, EndOfSegment keeps its current value. position is not reset, so the next
             // loop starts on that terminator and closes the first segment there.
-            for (; i2 < _realEnd; i2++)
+            for (; position < _realEnd; position++)
             {
-                var c = _message[i2];
+                var c = _message[position];
                 if (!Char.IsControl(c) || c == '\t') continue;
                 _encodingChars.EndOfSegment = c;
                 break;
@@ -157,27 +157,27 @@ namespace Alrora.Core.HL7
             // SegmentRepeat 2 and 3.
             var segNames = new Dictionary<string, int>(20, StringComparer.OrdinalIgnoreCase);
 
-            for (; i2 < _realEnd; i2++)
+            for (; position < _realEnd; position++)
             {
-                var current = _message[i2];
+                var current = _message[position];
                 // '\r' always splits segments as well as the detected terminator. With "\r\n"
                 // endings the terminator is '\r', and each '\n' is left at the start of the next
                 // segment for AddSegment to drop.
                 if (current != _encodingChars.EndOfSegment && current != '\r')
                     continue;
 
-                AddSegment(segNames, lastFoundSegmentStartPosition, i2);
+                AddSegment(segNames, lastFoundSegmentStartPosition, position);
                 // Zero or a negative count parses everything. A positive count returns before the
                 // trailing AddSegment call, so the rest of the message is not listed.
                 if (stopAfterParsingCountSegments > 0 && Segments.Count == stopAfterParsingCountSegments)
                     return;
 
-                lastFoundSegmentStartPosition = i2 + 1;
+                lastFoundSegmentStartPosition = position + 1;
             }
 
-            // Adds the last segment when the text does not end with a terminator; i2 equals
+            // Adds the last segment when the text does not end with a terminator; position equals
             // _realEnd here and AddSegment clamps it.
-            AddSegment(segNames, lastFoundSegmentStartPosition, i2);
+            AddSegment(segNames, lastFoundSegmentStartPosition, position);
         }
 
         #endregion
