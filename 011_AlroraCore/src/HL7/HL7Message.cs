@@ -1023,9 +1023,9 @@ namespace Alrora.Core.HL7
 			// the first segment.
 			HL7Segment lastSegment = this.segments.FirstOrDefault();
 
-			foreach (var seg1 in this.segments)
+			foreach (var segment in this.segments)
 			{
-				HL7Field firstField = seg1.Fields.FirstOrDefault();
+				HL7Field firstField = segment.Fields.FirstOrDefault();
 
 				if (firstField == null)
 				{
@@ -1037,7 +1037,7 @@ namespace Alrora.Core.HL7
 				// this to be meaningful.
 				if (firstField.Offset <= offset)
 				{
-					lastSegment = seg1;
+					lastSegment = segment;
 					continue;
 				}
 
@@ -1485,18 +1485,18 @@ namespace Alrora.Core.HL7
 
 			while (index < this.Segments.Count && index < hl7Message.Segments.Count)
 			{
-				HL7Segment segment1 = this.Segments[index];
-				HL7Segment segment2 = hl7Message.Segments[index];
+				HL7Segment leftSegment = this.Segments[index];
+				HL7Segment rightSegment = hl7Message.Segments[index];
 
-				if (segment1.SegmentName != segment2.SegmentName)
+				if (leftSegment.SegmentName != rightSegment.SegmentName)
 				{
 					changes.Add(
 						new ChangeEvent
 						{
 							ChangeType = ChangeType.SegmentIndex,
-							PreviousValue = segment1.SegmentName,
-							CurrentValue = segment2.SegmentName,
-							Path = segment1.Path,
+							PreviousValue = leftSegment.SegmentName,
+							CurrentValue = rightSegment.SegmentName,
+							Path = leftSegment.Path,
 							Note = $"Segments in message differ starting at segment index {index + 1}.",
 						});
 
