@@ -19,11 +19,9 @@ namespace Alrora.SystemDevice.QueueDevice
         {
             // Does nothing when the same message is selected again, so its detail is not reloaded
             // and the handler is not attached twice.
-            bool flag = !object.ReferenceEquals(this._currentMessage, message);
-            if (flag)
+            if (!object.ReferenceEquals(this._currentMessage, message))
             {
-                bool flag2 = this._currentMessage != null;
-                if (flag2)
+                if (this._currentMessage != null)
                 {
                     // Detaches from the previous message and clears its selected history entry
                     // before switching, so later changes to it no longer reach this view model.
@@ -31,8 +29,7 @@ namespace Alrora.SystemDevice.QueueDevice
                     this._currentMessage.SelectedProcessingHistory = null;
                 }
                 this._currentMessage = (message as Alrora.Queue.Entity.Message);
-                bool flag3 = this._currentMessage == null;
-                if (flag3)
+                if (this._currentMessage == null)
                 {
                     this.MessageIndex = -1;
                 }
@@ -49,8 +46,7 @@ namespace Alrora.SystemDevice.QueueDevice
         }
         public async Task DisplayMessageAsync(Alrora.Queue.Entity.Message e)
         {
-            bool flag = e == null;
-            if (!flag)
+            if (e != null)
             {
                 e.ProcessingHistorySortAsc = this.ProcessingHistorySortedAsc;
                 await this.LoadMessageDetailAsync(e);
@@ -75,7 +71,6 @@ namespace Alrora.SystemDevice.QueueDevice
                 // expected to be filled and the call returns without another round trip.
                 if (e.Object == null)
                 {
-                    string text;
                     Alrora.Queue.Entity.Message detailMessage;
                     try
                     {
@@ -87,9 +82,9 @@ namespace Alrora.SystemDevice.QueueDevice
                     }
                     catch (Exception ex)
                     {
-                        text = "Failed to load entire message:\n\n" + ex.GetExceptionChain(false);
-                        this.DeviceUIParams.Logger.Write(EventSeverity.Error, 5080, text, new object[0]);
-                        this.DisplayErrorDialog(text);
+                        string error = "Failed to load entire message:\n\n" + ex.GetExceptionChain(false);
+                        this.DeviceUIParams.Logger.Write(EventSeverity.Error, 5080, error);
+                        this.DisplayErrorDialog(error);
                         // On failure the message is left unchanged and the error is logged and
                         // shown. The caller still goes on to update the viewers with whatever the
                         // message already holds.
@@ -102,14 +97,14 @@ namespace Alrora.SystemDevice.QueueDevice
                     // GroupId numbers the entries 0, 1, 2… in the order the server returned them.
                     foreach (Alrora.Queue.Entity.ProcessingHistory current in detailMessage.ProcessingHistories)
                     {
-                        Alrora.Queue.Entity.ProcessingHistory processingHistory = new Alrora.Queue.Entity.ProcessingHistory();
-                        processingHistory.MessageSize = current.MessageSize;
-                        processingHistory.DataStorageFormat = current.DataStorageFormat;
-                        processingHistory.StorageFormat = current.StorageFormat;
-                        processingHistory.MessageDataBytes = current.MessageDataBytes;
-                        processingHistory.GroupId = groupId;
-                        Alrora.Queue.Entity.ProcessingHistory item = processingHistory;
-                        e.ProcessingHistories.Add(item);
+                        e.ProcessingHistories.Add(new Alrora.Queue.Entity.ProcessingHistory
+                        {
+                            MessageSize = current.MessageSize,
+                            DataStorageFormat = current.DataStorageFormat,
+                            StorageFormat = current.StorageFormat,
+                            MessageDataBytes = current.MessageDataBytes,
+                            GroupId = groupId
+                        });
                         groupId++;
                     }
                     e.HasProcessingHistory = (detailMessage.ProcessingHistories.Count > 0);
@@ -129,19 +124,18 @@ namespace Alrora.SystemDevice.QueueDevice
             {
                 inMessage = e.Object;
             }
-            catch (Exception ex0)
+            catch (Exception ex)
             {
-                inMessage = ex0;
+                inMessage = ex;
             }
             // With no processing history the outbound view shows the same object as the inbound
             // view, and the event list is emptied.
-            bool flag2 = System.Linq.Enumerable.Any<Alrora.Share.DeviceHistory>(e.ProcessingHistory);
             object outMessage;
-            if (flag2)
+            if (e.ProcessingHistory.Any())
             {
                 // The outbound view uses the last history entry that has an outbound message. If
                 // there is none, it falls back to the message itself.
-                Alrora.Share.DeviceHistory deviceHistory = System.Linq.Enumerable.LastOrDefault<Alrora.Share.DeviceHistory>(e.ProcessingHistory, (Alrora.Share.DeviceHistory h) => h.OutboundMessage != null);
+                Alrora.Share.DeviceHistory deviceHistory = e.ProcessingHistory.LastOrDefault(h => h.OutboundMessage != null);
                 try
                 {
                     // An error while reading the outbound object is passed to the viewer as the
@@ -153,29 +147,24 @@ namespace Alrora.SystemDevice.QueueDevice
                     outMessage = ex;
                 }
                 ProcessingEventCollection processingEventCollection = new ProcessingEventCollection();
-                int num = 1;
-                using (IEnumerator<Alrora.Share.DeviceHistory> enumerator = e.ProcessingHistory.GetEnumerator())
+                int grouping = 1;
+                foreach (Alrora.Share.DeviceHistory history in e.ProcessingHistory)
                 {
-                    while (enumerator.MoveNext())
+                    foreach (ProcessingEvent current in history.Events)
                     {
-                        Alrora.Share.DeviceHistory deviceHistory2 = enumerator.Current;
-                        foreach (ProcessingEvent current in deviceHistory2.Events)
-                        {
-                            Alrora.Share.Entity.Device device = System.Linq.Enumerable.FirstOrDefault<Alrora.Share.Entity.Device>(this.Devices, (Alrora.Share.Entity.Device d) => d.DeviceKey == deviceHistory2.DeviceKey);
-                            // Events whose device key is not found in Devices are labeled
-                            // "Unknown".
-                            current.DeviceName = ((device != null) ? device.DeviceDisplayName : "Unknown");
-                            // Grouping numbers only devices that have events, starting at 1. For
-                            // example, histories with 2, 0 and 3 events get groups 1 and 2; the
-                            // empty history does not use a number.
-                            current.Grouping = num;
-                        }
-                        bool flag3 = Enumerable.Any<Alrora.Core.ProcessingEvent>(deviceHistory2.Events);
-                        if (flag3)
-                        {
-                            processingEventCollection.AddRange(deviceHistory2.Events);
-                            num++;
-                        }
+                        Alrora.Share.Entity.Device device = this.Devices.FirstOrDefault(d => d.DeviceKey == history.DeviceKey);
+                        // Events whose device key is not found in Devices are labeled
+                        // "Unknown".
+                        current.DeviceName = ((device != null) ? device.DeviceDisplayName : "Unknown");
+                        // Grouping numbers only devices that have events, starting at 1. For
+                        // example, histories with 2, 0 and 3 events get groups 1 and 2; the
+                        // empty history does not use a number.
+                        current.Grouping = grouping;
+                    }
+                    if (history.Events.Any())
+                    {
+                        processingEventCollection.AddRange(history.Events);
+                        grouping++;
                     }
                 }
                 this.ProcessingHistoryEvents = processingEventCollection;
@@ -189,17 +178,17 @@ namespace Alrora.SystemDevice.QueueDevice
             {
                 this.InOutViewers.InMessage = inMessage;
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                this.InOutViewers.InMessage = ex2;
+                this.InOutViewers.InMessage = ex;
             }
             try
             {
                 this.InOutViewers.OutMessage = outMessage;
             }
-            catch (Exception ex3)
+            catch (Exception ex)
             {
-                this.InOutViewers.OutMessage = ex3;
+                this.InOutViewers.OutMessage = ex;
             }
             this.InOutViewers.ResumeServices();
         }
@@ -247,12 +236,10 @@ namespace Alrora.SystemDevice.QueueDevice
                             }
                             else
                             {
-                                queryInfoHolder = System.Linq.Enumerable.FirstOrDefault<QueryInfoHolder2>(this._queryHistory, this.MatchesQuery);
-                                bool flag = queryInfoHolder != null;
-                                if (flag)
+                                queryInfoHolder = this._queryHistory.FirstOrDefault(this.MatchesQuery);
+                                if (queryInfoHolder != null)
                                 {
-                                    bool flag2 = nextPage;
-                                    if (flag2)
+                                    if (nextPage)
                                     {
                                         // A stored page that came back full (for example, 50
                                         // messages for a request count of 50) means more rows may
@@ -260,11 +247,10 @@ namespace Alrora.SystemDevice.QueueDevice
                                         // treated as the end: the holder is cleared, and a fresh
                                         // query runs with the paging id of the matching stored
                                         // entry.
-                                        bool flag3 = queryInfoHolder.queryResponse.Messages.Count == queryInfoHolder.queryRequest.Count;
-                                        if (flag3)
+                                        if (queryInfoHolder.queryResponse.Messages.Count == queryInfoHolder.queryRequest.Count)
                                         {
                                             this._queryPage++;
-                                            queryInfoHolder = System.Linq.Enumerable.FirstOrDefault<QueryInfoHolder2>(this._queryHistory, this.MatchesNextPage);
+                                            queryInfoHolder = this._queryHistory.FirstOrDefault(this.MatchesNextPage);
                                         }
                                         else
                                         {
@@ -277,30 +263,27 @@ namespace Alrora.SystemDevice.QueueDevice
                                         // set to null, so page 0 is queried again rather than
                                         // served from history.
                                         this._queryPage--;
-                                        bool flag4 = this._queryPage < 0;
-                                        if (flag4)
+                                        if (this._queryPage < 0)
                                         {
                                             queryInfoHolder = null;
                                             this._queryPage = 0;
                                         }
                                         else
                                         {
-                                            queryInfoHolder = System.Linq.Enumerable.FirstOrDefault<QueryInfoHolder2>(this._queryHistory, this.MatchesPreviousPage);
+                                            queryInfoHolder = this._queryHistory.FirstOrDefault(this.MatchesPreviousPage);
                                         }
                                     }
                                 }
                             }
-                            bool flag5 = queryInfoHolder != null;
-                            if (flag5)
+                            if (queryInfoHolder != null)
                             {
-                                bool flag6 = !this.IsAggregating;
-                                if (flag6)
+                                if (!this.IsAggregating)
                                 {
-                                    this.Messages = Enumerable.Cast<ISerializableMessage>(queryInfoHolder.queryResponse.Messages).ToList<ISerializableMessage>();
+                                    this.Messages = queryInfoHolder.queryResponse.Messages.Cast<ISerializableMessage>().ToList();
                                 }
                                 else
                                 {
-                                    this.Messages.AddRange(Enumerable.Cast<ISerializableMessage>(queryInfoHolder.queryResponse.Messages));
+                                    this.Messages.AddRange(queryInfoHolder.queryResponse.Messages.Cast<ISerializableMessage>());
                                 }
                                 this.PagingText = queryInfoHolder.ToString();
                             }
@@ -308,22 +291,19 @@ namespace Alrora.SystemDevice.QueueDevice
                             {
                                 MessageQueryResponse queryResponse = null;
                                 MessageQueryRequest queryRequest = request;
-                                bool queryIncludeCount = this.QueryIncludeCount;
-                                if (queryIncludeCount)
+                                if (this.QueryIncludeCount)
                                 {
                                     // IncludeCount is added to the caller's request object, which
                                     // is also stored in the history.
                                     queryRequest.QueryOptions |= QueryOptions.IncludeTotalCount;
                                 }
-                                bool flag7 = !newQuery;
-                                if (flag7)
+                                if (!newQuery)
                                 {
-                                    QueryInfoHolder2 existingHolder = System.Linq.Enumerable.FirstOrDefault<QueryInfoHolder2>(this._queryHistory, this.MatchesPagingQuery);
-                                    bool flag8 = existingHolder != null;
-                                    if (flag8)
+                                    QueryInfoHolder2 existingHolder = this._queryHistory.FirstOrDefault(this.MatchesPagingQuery);
+                                    if (existingHolder != null)
                                     {
-                                        queryRequest.PagingId = new long?(existingHolder.queryResponse.PagingId);
-                                        queryRequest.PagingDateTime = new DateTime?(existingHolder.queryResponse.PagingDateTime);
+                                        queryRequest.PagingId = existingHolder.queryResponse.PagingId;
+                                        queryRequest.PagingDateTime = existingHolder.queryResponse.PagingDateTime;
                                     }
                                 }
                                 else
@@ -333,8 +313,7 @@ namespace Alrora.SystemDevice.QueueDevice
                                     queryRequest.PagingId = null;
                                 }
                                 queryResponse = await this._proxyHost.QueryMessagesAsync(this._deviceParams, queryRequest);
-                                bool flag9 = queryResponse == null;
-                                if (flag9)
+                                if (queryResponse == null)
                                 {
                                     // A null response ends the method here, so the message list,
                                     // paging text and the selected message all keep their previous
@@ -344,11 +323,9 @@ namespace Alrora.SystemDevice.QueueDevice
                                     return;
                                 }
                                 queryInfoHolder = null;
-                                bool flag10 = this._queryHistory != null;
-                                if (flag10)
+                                if (this._queryHistory != null)
                                 {
-                                    bool flag11 = queryResponse.TotalMatches > 0;
-                                    if (flag11)
+                                    if (queryResponse.TotalMatches > 0)
                                     {
                                         // A non-zero total from this response is copied into every
                                         // stored page, so paging text from any cached page shows
@@ -358,8 +335,7 @@ namespace Alrora.SystemDevice.QueueDevice
                                             e.queryResponse.TotalMatches = queryResponse.TotalMatches;
                                         });
                                     }
-                                    bool hasValue = queryRequest.PagingId.HasValue;
-                                    if (hasValue)
+                                    if (queryRequest.PagingId.HasValue)
                                     {
                                         // A positive paging id that comes back with no messages
                                         // means the requested page lies past the end of the
@@ -367,51 +343,46 @@ namespace Alrora.SystemDevice.QueueDevice
                                         // last page and the page counter is stepped back, so the
                                         // entry stored below is filed under the last page that
                                         // actually had data.
-                                        bool flag13 = queryRequest.PagingId.GetValueOrDefault() > 0L && queryResponse.Messages.Count == 0;
-                                        if (flag13)
+                                        if (queryRequest.PagingId > 0 && queryResponse.Messages.Count == 0)
                                         {
-                                            queryRequest.PagingId = new long?(System.Linq.Enumerable.First<QueryInfoHolder2>(this._queryHistory, this.MatchesLastPage).queryResponse.PagingId);
+                                            queryRequest.PagingId = this._queryHistory.First(this.MatchesLastPage).queryResponse.PagingId;
                                             this._queryPage--;
                                         }
                                     }
-                                    queryInfoHolder = System.Linq.Enumerable.FirstOrDefault<QueryInfoHolder2>(this._queryHistory, this.MatchesCurrentPage);
+                                    queryInfoHolder = this._queryHistory.FirstOrDefault(this.MatchesCurrentPage);
                                 }
-                                QueryInfoHolder2 queryInfoHolder3 = new QueryInfoHolder2();
-                                queryInfoHolder3.queryRequest = queryRequest;
-                                queryInfoHolder3.queryResponse = queryResponse;
-                                queryInfoHolder3.queryPage = this._queryPage;
-                                QueryInfoHolder2 queryInfoHolder2 = queryInfoHolder3;
-                                List<QueryInfoHolder2> list = this._queryHistory;
-                                bool flag14 = list == null;
-                                if (flag14)
+                                QueryInfoHolder2 newHolder = new QueryInfoHolder2
+                                {
+                                    queryRequest = queryRequest,
+                                    queryResponse = queryResponse,
+                                    queryPage = this._queryPage
+                                };
+                                List<QueryInfoHolder2> history = this._queryHistory;
+                                if (history == null)
                                 {
                                     // The history list is created on the first successful query if
                                     // it does not already exist.
-                                    list = (this._queryHistory = new List<QueryInfoHolder2>());
+                                    history = (this._queryHistory = new List<QueryInfoHolder2>());
                                 }
-                                List<QueryInfoHolder2> list2 = list;
                                 // Replaces an older entry for the same page rather than adding a
                                 // duplicate, so each page appears at most once in the history.
-                                bool flag15 = queryInfoHolder != null;
-                                if (flag15)
+                                if (queryInfoHolder != null)
                                 {
-                                    list2.Remove(queryInfoHolder);
+                                    history.Remove(queryInfoHolder);
                                 }
-                                list2.Add(queryInfoHolder2);
-                                List<ISerializableMessage> list3 = new List<ISerializableMessage>();
-                                bool isAggregating = this.IsAggregating;
+                                history.Add(newHolder);
+                                List<ISerializableMessage> shownMessages = new List<ISerializableMessage>();
                                 // In aggregating mode the new page is added after the messages
                                 // already shown, instead of replacing them.
-                                if (isAggregating)
+                                if (this.IsAggregating)
                                 {
-                                    list3.AddRange(this.Messages);
+                                    shownMessages.AddRange(this.Messages);
                                 }
-                                list3.AddRange(queryResponse.Messages);
-                                this.Messages = list3;
-                                this.PagingText = queryInfoHolder2.ToString();
+                                shownMessages.AddRange(queryResponse.Messages);
+                                this.Messages = shownMessages;
+                                this.PagingText = newHolder.ToString();
                             }
-                            bool flag16 = this.Messages != null && Enumerable.Any<ISerializableMessage>(this.Messages);
-                            if (flag16)
+                            if (this.Messages != null && this.Messages.Any())
                             {
                                 // Selecting the first message of the result triggers loading of
                                 // its detail through the selection path.

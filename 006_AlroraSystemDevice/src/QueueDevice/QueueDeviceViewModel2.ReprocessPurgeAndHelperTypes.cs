@@ -263,19 +263,19 @@ namespace Alrora.SystemDevice.QueueDevice
         {
             // Rows before this page: page 2 with Count 50 gives 100, so the first row shown is
             // 101. Page numbers start at zero.
-            int num1 = this.queryPage * this.queryRequest.Count;
+            int rowsBefore = this.queryPage * this.queryRequest.Count;
             // The last row shown is capped at the page size. With 50 per page and 30 returned on
             // page 2, this is 100 + 30 = 130, giving "101 to 130".
-            int num2 = num1 + Math.Min(this.queryResponse.Messages.Count, this.queryRequest.Count);
+            int lastRow = rowsBefore + Math.Min(this.queryResponse.Messages.Count, this.queryRequest.Count);
             // An empty first page is the only case worded as "No Messages". An empty later page
             // still produces a range such as "101 to 100".
             if (this.queryPage == 0 && this.queryResponse.Messages.Count == 0)
                 return "No Messages";
             // A zero total is shown without the "of N" part, so "1 to 50" is shown instead of "1
             // to 50 of 0".
-            if (this.queryResponse.TotalMatches != (long)0)
-                return string.Format("{0} to {1} of {2}", (object)(num1 + 1), (object)num2, (object)this.queryResponse.TotalMatches);
-            return string.Format("{0} to {1}", (object)(num1 + 1), (object)num2);
+            if (this.queryResponse.TotalMatches != 0)
+                return string.Format("{0} to {1} of {2}", rowsBefore + 1, lastRow, this.queryResponse.TotalMatches);
+            return string.Format("{0} to {1}", rowsBefore + 1, lastRow);
         }
     }
 
@@ -364,7 +364,7 @@ namespace Alrora.SystemDevice.QueueDevice
             {
                 if (this.m_childrenView == null)
                 {
-                    this.m_childrenView = (ICollectionView)new ListCollectionView((IList)this.Children);
+                    this.m_childrenView = new ListCollectionView(this.Children);
                     this.m_childrenView.SortDescriptions.Add(new SortDescription("Name", ListSortDirection.Ascending));
                 }
                 return this.m_childrenView;
@@ -419,7 +419,7 @@ namespace Alrora.SystemDevice.QueueDevice
             {
                 if (this.m_childrenView == null)
                 {
-                    this.m_childrenView = (ICollectionView)new ListCollectionView((IList)this.Children);
+                    this.m_childrenView = new ListCollectionView(this.Children);
                     this.m_childrenView.SortDescriptions.Add(new SortDescription("Name", ListSortDirection.Ascending));
                 }
                 return this.m_childrenView;
