@@ -199,10 +199,6 @@ namespace Alrora.SystemDevice.QueueDevice
     }
 
     /// <summary>
-    /// Keeps one query with its response and zero-based page number, and supplies the page label
-    /// text.
-    /// </summary>
-    /// <summary>
     /// Whether a cached page's total is the estimate (NO) or was counted exactly (YES).
     /// </summary>
     public enum EstimateFlag
@@ -211,6 +207,10 @@ namespace Alrora.SystemDevice.QueueDevice
         YES
     }
 
+    /// <summary>
+    /// Keeps one query with its response and zero-based page number, and supplies the page label
+    /// text.
+    /// </summary>
     public class QueryInfoHolder2
     {
         private MessageQueryRequest m_queryRequest;
