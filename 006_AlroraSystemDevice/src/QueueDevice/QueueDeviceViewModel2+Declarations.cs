@@ -60,32 +60,32 @@ namespace Alrora.SystemDevice.QueueDevice
         private static string DatabaseKeyText(string text) => text;
 
         /// <summary>
-        /// These page filters keep only the responses for the current page fp; older pages are
-        /// dropped as stale.
+        /// These page filters keep only the responses for the current page _queryPage; older pages
+        /// are dropped as stale.
         /// </summary>
-        private bool DateFilter(QueryInfoHolder2 queryInfo) => queryInfo.queryPage == fp;
+        private bool DateFilter(QueryInfoHolder2 queryInfo) => queryInfo.queryPage == _queryPage;
 
-        private bool LastDayFilter(QueryInfoHolder2 queryInfo) => queryInfo.queryPage == fp;
+        private bool LastDayFilter(QueryInfoHolder2 queryInfo) => queryInfo.queryPage == _queryPage;
 
-        private bool LastHourFilter(QueryInfoHolder2 queryInfo) => queryInfo.queryPage == fp;
+        private bool LastHourFilter(QueryInfoHolder2 queryInfo) => queryInfo.queryPage == _queryPage;
 
         /// <summary>
-        /// These two accept the responses that are one and two pages behind fp.
+        /// These two accept the responses that are one and two pages behind _queryPage.
         /// </summary>
-        private bool LastDayMinusOneFilter(QueryInfoHolder2 queryInfo) => queryInfo.queryPage == fp - 1;
+        private bool LastDayMinusOneFilter(QueryInfoHolder2 queryInfo) => queryInfo.queryPage == _queryPage - 1;
 
-        private bool LastDayMinusTwoFilter(QueryInfoHolder2 queryInfo) => queryInfo.queryPage == fp - 2;
+        private bool LastDayMinusTwoFilter(QueryInfoHolder2 queryInfo) => queryInfo.queryPage == _queryPage - 2;
 
-        private bool MessageIdFilter(QueryInfoHolder2 queryInfo) => queryInfo.queryPage == fp;
+        private bool MessageIdFilter(QueryInfoHolder2 queryInfo) => queryInfo.queryPage == _queryPage;
 
-        private bool CorrelationKeyFilter(QueryInfoHolder2 queryInfo) => queryInfo.queryPage == fp;
+        private bool CorrelationKeyFilter(QueryInfoHolder2 queryInfo) => queryInfo.queryPage == _queryPage;
 
         private static void ResetTotalMatches(QueryInfoHolder2 queryInfo)
         {
             queryInfo.queryResponse.TotalMatches = 0;
         }
 
-        private bool MessageDatabaseKeyFilter(QueryInfoHolder2 queryInfo) => queryInfo.queryPage == fp;
+        private bool MessageDatabaseKeyFilter(QueryInfoHolder2 queryInfo) => queryInfo.queryPage == _queryPage;
 
         /// <summary>
         /// Has the form of a task continuation; it only refreshes bindings that depend on the

@@ -24,15 +24,15 @@ namespace Alrora.SystemDevice.QueueDevice
 		{
 			get
 			{
-				return this.it;
+				return this._isAggregating;
 			}
 			set
 			{
-				bool oldValue = this.it;
+				bool oldValue = this._isAggregating;
 				bool newValue = value;
 				if (oldValue != newValue)
 				{
-					this.it = value;
+					this._isAggregating = value;
 					RaisePropertyChanged(nameof(this.IsAggregating));
 				}
 			}
@@ -249,7 +249,7 @@ namespace Alrora.SystemDevice.QueueDevice
         {
             get
             {
-                return this.ir ?? (ir = new RelayCommand(lf, kb ?? (kb = bam)));
+                return this._historicalMessageCountCommand ?? (_historicalMessageCountCommand = new RelayCommand(ShowHistoricalMessageCountExecute, _historicalMessageCountCanExecute ?? (_historicalMessageCountCanExecute = HistoricalMessageCountCanExecute)));
             }
         }
 
@@ -258,7 +258,7 @@ namespace Alrora.SystemDevice.QueueDevice
             var proxyHost = ServiceProvider.GetInstance<IProxyHost>();
             if (proxyHost != null)
             {
-                proxyHost.ShowHistoricalMessageCountDialog(fl.DeviceKey);
+                proxyHost.ShowHistoricalMessageCountDialog(_deviceUIParams.DeviceKey);
             }
         }
 
@@ -266,7 +266,7 @@ namespace Alrora.SystemDevice.QueueDevice
         {
             get
             {
-                return this.iu ?? (iu = new RelayCommand(lg, kc ?? (kc = bao)));
+                return this._toggleAggregateModeCommand ?? (_toggleAggregateModeCommand = new RelayCommand(ToggleAggregateModeExecute, _toggleAggregateModeCanExecute ?? (_toggleAggregateModeCanExecute = ToggleAggregateModeCanExecute)));
             }
         }
 
@@ -274,7 +274,7 @@ namespace Alrora.SystemDevice.QueueDevice
         {
             get
             {
-                return this.iv ?? (iv = new RelayCommand(lh, kd ?? (kd = baq)));
+                return this._generateSslCertificateCommand ?? (_generateSslCertificateCommand = new RelayCommand(GenerateSslCertificateExecute, _generateSslCertificateCanExecute ?? (_generateSslCertificateCanExecute = GenerateSslCertificateCanExecute)));
             }
         }
 
@@ -321,7 +321,7 @@ namespace Alrora.SystemDevice.QueueDevice
         {
             get
             {
-                return this.iw ?? (iw = new RelayCommand(li, bbu));
+                return this._showHexViewerCommand ?? (_showHexViewerCommand = new RelayCommand(ShowHexViewerExecute, ShowHexViewerCanExecute));
             }
         }
 
@@ -364,19 +364,19 @@ namespace Alrora.SystemDevice.QueueDevice
 
         private bool IsOwnerChannel(Channel channel)
 		{
-			// The owner channel of fl is read without a null check. HasOwnerChannel is the guard
-			// for this.
-			return channel.ChannelKey == fl.OwnerChannel.ChannelKey;
+			// The owner channel of _deviceUIParams is read without a null check. HasOwnerChannel is
+			// the guard for this.
+			return channel.ChannelKey == _deviceUIParams.OwnerChannel.ChannelKey;
 		}
 
 		private bool IsCurrentDevice(Alrora.Share.Entity.Device device)
 		{
-			return device.DeviceKey == fl.DeviceKey;
+			return device.DeviceKey == _deviceUIParams.DeviceKey;
 		}
 
 		private void ApplyProcessingHistorySortOrder(Message message)
 		{
-            message.ProcessingHistorySortAsc = fz;
+            message.ProcessingHistorySortAsc = ProcessingHistorySortedAsc;
 		}
 
 		private void SetPendingFlag(object parameter)
@@ -401,27 +401,27 @@ namespace Alrora.SystemDevice.QueueDevice
 
         private void OnFirstAction(object parameter)
 		{
-			ke();
+			ExportAllMessagesWithDefaults();
 		}
 
 		private bool CanRunFirstAction(object parameter)
 		{
-            return !IsQuerying && !IsPurging && baa();
+            return !IsQuerying && !IsPurging && HasSelectedMessages();
 		}
 
         private void OnSecondAction(object parameter)
 		{
-			kf();
+			ExportQueryMessagesWithDefaults();
 		}
 
 		private bool CanRunSecondAction(object parameter)
 		{
-			return !IsQuerying && !IsPurging && baa();
+			return !IsQuerying && !IsPurging && HasSelectedMessages();
 		}
 
         private void OnThirdAction(object parameter)
 		{
-			kg();
+			RefreshServerChannelList();
 		}
 
         private static bool AlwaysCanExecuteSecond(object parameter)
@@ -475,7 +475,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
 		private bool CanReprocessSelectedMessages(object parameter)
 		{
-            return bah(parameter) && !IsQuerying && !IsPurging;
+            return IsTextCellContextMenu(parameter) && !IsQuerying && !IsPurging;
 		}
 
 		private bool CanPurgeSelectedMessages(object parameter)
@@ -495,7 +495,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
         private void Purge(object parameter)
         {
-            bab();
+            BeginPurgeQueues();
         }
 
         private bool CanRunIdleAction(object parameter)
@@ -545,14 +545,14 @@ namespace Alrora.SystemDevice.QueueDevice
 
 		private void ExportMessageObjects(object parameter) 
 		{
-			ke(null, true, parameter != null && parameter.ToString() == "1");
+			ExportAllMessagesWithDefaults(null, true, parameter != null && parameter.ToString() == "1");
 		}
 
 		private bool CanOpenInHL7Spy(object parameter) 
 		{
-            // Checks hk and whether HL7Spy is installed. The progress flag for export or copy is
-            // not checked here.
-            return !hk && HL7SpyHelper.IsHL7SpyInstalled;
+            // Checks the export or copy progress flag (its field, not the property) and whether
+            // HL7Spy is installed.
+            return !_isExportOrCopyInProgress && HL7SpyHelper.IsHL7SpyInstalled;
 		}
 
 		private bool CanCopy(object parameter) 
@@ -572,7 +572,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
 		private void ExportStyledMessageObjects(object parameter) 
 		{
-			kf(null, true, parameter != null && parameter.ToString() == "1");
+			ExportQueryMessagesWithDefaults(null, true, parameter != null && parameter.ToString() == "1");
 		}
 
 		private bool CanSendToHL7Spy(object parameter) 

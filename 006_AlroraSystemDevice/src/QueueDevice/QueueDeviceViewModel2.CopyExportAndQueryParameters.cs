@@ -9,7 +9,7 @@ namespace Alrora.SystemDevice.QueueDevice
     {
         #region Private Methods =========================================================
 
-        private void km(object e)
+        private void RunNewFilteredQuery(object e)
         {
             System.Windows.Controls.DataGridCell cell = (e as System.Windows.Controls.ContextMenu)?.PlacementTarget as System.Windows.Controls.DataGridCell;
             if (cell == null) return;
@@ -38,11 +38,11 @@ namespace Alrora.SystemDevice.QueueDevice
             QueryForMessagesAsync(true, false, null);
         }
 
-        private bool baf(object e)
+        private bool CanRunNewFilteredQuery(object e)
         {
             // The menu is enabled only when the click is on a cell with non-empty text and a
             // header TextBox. Its caption is set to quote that text.
-            if (!bah(e)) return false;
+            if (!IsTextCellContextMenu(e)) return false;
             System.Windows.Controls.ContextMenu menu = e as System.Windows.Controls.ContextMenu;
             if (menu == null) return false;
             System.Windows.Controls.DataGridCell cell = menu.PlacementTarget as System.Windows.Controls.DataGridCell;
@@ -62,7 +62,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
         public System.Windows.Input.ICommand NewDefaultQueryCommand
         {
-            get => hi ?? (hi = new Alrora.Core.RelayCommand(
+            get => _newDefaultQueryCommand ?? (_newDefaultQueryCommand = new Alrora.Core.RelayCommand(
                 ExecuteNewDefaultQuery, (parameter) =>
                 {
                     if (parameter == null) return false;
@@ -105,18 +105,18 @@ namespace Alrora.SystemDevice.QueueDevice
         public string NewQueryHeader
         {
             // An empty or null header falls back to the caption without a quoted value.
-            get => !string.IsNullOrEmpty(hj) ? hj : "New Filtered Query Using";
+            get => !string.IsNullOrEmpty(_newQueryHeader) ? _newQueryHeader : "New Filtered Query Using";
             set
             {
-                if (hj != value)
+                if (_newQueryHeader != value)
                 {
-                    hj = value;
+                    _newQueryHeader = value;
                     base.RaisePropertyChanged(nameof(NewQueryHeader));
                 }
             }
         }
 
-        private bool bah(object e)
+        private bool IsTextCellContextMenu(object e)
         {
             // This returns true only for a ContextMenu opened on a DataGridCell whose content is a
             // TextBlock.
@@ -136,12 +136,12 @@ namespace Alrora.SystemDevice.QueueDevice
 
         public bool IsExportOrCopyInProgress
         {
-            get => hk;
+            get => _isExportOrCopyInProgress;
             set
             {
-                if (hk != value)
+                if (_isExportOrCopyInProgress != value)
                 {
-                    hk = value;
+                    _isExportOrCopyInProgress = value;
                     base.RaisePropertyChanged(nameof(IsExportOrCopyInProgress));
                 }
             }
@@ -161,7 +161,7 @@ namespace Alrora.SystemDevice.QueueDevice
             get
             {
                 System.Collections.Generic.List<GroupContainer> groups = new System.Collections.Generic.List<GroupContainer>();
-                System.Collections.Generic.List<Alrora.Core.IDeviceUIParams> queues = fl.OwnerChannel.GetGroupQueues();
+                System.Collections.Generic.List<Alrora.Core.IDeviceUIParams> queues = _deviceUIParams.OwnerChannel.GetGroupQueues();
 
                 if (queues == null) return groups;
                 if (!queues.Any()) return groups;
@@ -173,9 +173,9 @@ namespace Alrora.SystemDevice.QueueDevice
                 // channel. Ordering by group name is what lets the loop count
                 // consecutive queues of the same channel. The delegates are built once and reused
                 // on later reads.
-                if (jb == null) jb = (queue) => queue.DeviceKey != System.Guid.Empty && queue.OwnerChannel != null;
-                if (jc == null) jc = (queue) => queue.OwnerChannel.GroupName;
-                foreach (Alrora.Core.IDeviceUIParams queue in queues.Where(jb).OrderBy(jc))
+                if (_queueFilter == null) _queueFilter = (queue) => queue.DeviceKey != System.Guid.Empty && queue.OwnerChannel != null;
+                if (_groupNameSelector == null) _groupNameSelector = (queue) => queue.OwnerChannel.GroupName;
+                foreach (Alrora.Core.IDeviceUIParams queue in queues.Where(_queueFilter).OrderBy(_groupNameSelector))
                 {
                     if (queue.OwnerChannel == null) continue;
                     // duplicateCount counts how many queues in a row share the same owner channel
@@ -188,7 +188,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
                     // This view-model's own queue is left out of the list, but it still updates
                     // previousChannel below, so its siblings keep their numbering.
-                    if (queue.DeviceKey != fl.DeviceKey)
+                    if (queue.DeviceKey != _deviceUIParams.DeviceKey)
                     {
                         System.Func<GroupContainer, bool> groupMatch = null;
                         // Groups are found by name, or created and appended on first sight. Group
@@ -227,7 +227,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
         public System.Windows.Input.ICommand CopySelectedToQueueCommand
         {
-            get => hl ?? (hl = new Alrora.Core.RelayCommand(CopySelectedToQueue, parameter =>
+            get => _copySelectedToQueueCommand ?? (_copySelectedToQueueCommand = new Alrora.Core.RelayCommand(CopySelectedToQueue, parameter =>
                                                                    {
                                                                        if (parameter == null) return false;
                                                                        System.Collections.IList items = parameter as System.Collections.IList;
@@ -260,7 +260,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
 
             // The selected messages are copied into this same queue, where they are processed again.
-            await _host.CopyMessagesToQueueAsync(fl.DeviceKey, dbKeys, fl.DeviceKey);
+            await _host.CopyMessagesToQueueAsync(_deviceUIParams.DeviceKey, dbKeys, _deviceUIParams.DeviceKey);
             int copiedCount = dbKeys.Count;
             IsExportOrCopyInProgress = false;
 
@@ -273,7 +273,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
         public System.Windows.Input.ICommand CopyAllInQueryToQueueCommand
         {
-            get => hm ?? (hm = new Alrora.Core.RelayCommand(CopyAllInQueryToQueue, parameter =>
+            get => _copyAllInQueryToQueueCommand ?? (_copyAllInQueryToQueueCommand = new Alrora.Core.RelayCommand(CopyAllInQueryToQueue, parameter =>
                                                                    {
                                                                        if (parameter == null) return false;
                                                                        if (!(parameter is System.Collections.IList)) return false;
@@ -294,7 +294,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
             // Unlike the selected copy, the server re-runs the current query from
             // GetQueryParameters. The passed rows only give the count shown.
-            await _host.CopyMessagesToQueueAsync(GetQueryParameters(), fl.DeviceKey);
+            await _host.CopyMessagesToQueueAsync(GetQueryParameters(), _deviceUIParams.DeviceKey);
             int copiedCount = dbKeys.Count;
             IsExportOrCopyInProgress = false;
 
@@ -306,7 +306,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
         public System.Windows.Input.ICommand ExportSelectedToHl7SpyCommand
         {
-            get => hn ?? (hn = new Alrora.Core.RelayCommand(ld, CanOpenInHL7Spy));
+            get => _exportSelectedToHl7SpyCommand ?? (_exportSelectedToHl7SpyCommand = new Alrora.Core.RelayCommand(ExportSelectedToHl7Spy, CanOpenInHL7Spy));
         }
 
         private void ExportSelectedToFile(object e)
@@ -316,7 +316,7 @@ namespace Alrora.SystemDevice.QueueDevice
             // CleanFileName. Two exports of the same channel within one minute target the same
             // path, e.g. Chan_202401011230.txt.
             string filePath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.DesktopDirectory),
-                                                     Alrora.Core.FileUtility.CleanFileName(string.Format("{0}_{1}.txt", fl.OwnerChannel.ChannelName, System.DateTime.Now.ToString("yyyyMMddHHmm")), ""));
+                                                     Alrora.Core.FileUtility.CleanFileName(string.Format("{0}_{1}.txt", _deviceUIParams.OwnerChannel.ChannelName, System.DateTime.Now.ToString("yyyyMMddHHmm")), ""));
             // Passing the string "1" as the command parameter turns on the option flag. Any other
             // value, or null, turns it off.
             ExportSelectedMessages(filePath, false, e != null && e.ToString() == "1");
@@ -324,7 +324,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
         public System.Windows.Input.ICommand ExportSelectedToFileCommand
         {
-            get => ho ?? (ho = new Alrora.Core.RelayCommand(ExportSelectedToFile, CanExportSelectedMessages));
+            get => _exportSelectedToFileCommand ?? (_exportSelectedToFileCommand = new Alrora.Core.RelayCommand(ExportSelectedToFile, CanExportSelectedMessages));
         }
 
         private async void ExportSelectedMessages(string fileName, bool openInViewer, bool option)
@@ -352,20 +352,20 @@ namespace Alrora.SystemDevice.QueueDevice
 
         public System.Windows.Input.ICommand ExportQueryToFileCommand
         {
-            get => hp ?? (hp = new Alrora.Core.RelayCommand(ExportQueryToFile, CanExport));
+            get => _exportQueryToFileCommand ?? (_exportQueryToFileCommand = new Alrora.Core.RelayCommand(ExportQueryToFile, CanExport));
         }
 
         private void ExportQueryToFile(object e)
         {
 
             string filePath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.DesktopDirectory),
-                                                     Alrora.Core.FileUtility.CleanFileName(string.Format("{0}_{1}.txt", fl.OwnerChannel.ChannelName, System.DateTime.Now.ToString("yyyyMMddHHmm")), ""));
+                                                     Alrora.Core.FileUtility.CleanFileName(string.Format("{0}_{1}.txt", _deviceUIParams.OwnerChannel.ChannelName, System.DateTime.Now.ToString("yyyyMMddHHmm")), ""));
             ExportQueryMessages(filePath, false, e != null && e.ToString() == "1");
         }
 
         public System.Windows.Input.ICommand ExportQueryToHl7SpyCommand
         {
-            get => hq ?? (hq = new Alrora.Core.RelayCommand(le, CanSendToHL7Spy));
+            get => _exportQueryToHl7SpyCommand ?? (_exportQueryToHl7SpyCommand = new Alrora.Core.RelayCommand(ExportQueryToHl7Spy, CanSendToHL7Spy));
         }
 
         private void ExportQueryMessages(string fileName, bool openInViewer, bool option)
@@ -424,15 +424,15 @@ namespace Alrora.SystemDevice.QueueDevice
                 filePath = System.IO.Path.GetTempFileName();
             }
 
-            // The export runs on a thread-pool task, and bbj runs as its continuation whether the
-            // task succeeds or faults.
+            // The export runs on a thread-pool task, and OnExportQueryCompleted runs as its
+            // continuation whether the task succeeds or faults.
             Task.Run(async () =>
                      {
                          IsExportOrCopyInProgress = true;
                          SelectedMessages = await GetMessagesAsync(0, 0);
                          Dispatch(() => ExportAllMessages(filePath, openInViewer, option));
                          IsExportOrCopyInProgress = false;
-                     }).ContinueWith(bbj);
+                     }).ContinueWith(OnExportQueryCompleted);
         }
 
         #endregion Public Commands
@@ -445,7 +445,7 @@ namespace Alrora.SystemDevice.QueueDevice
             // always excluded.
             Alrora.Share.MessageQueryRequest request = new Alrora.Share.MessageQueryRequest
                                                           {
-                                                              DeviceKey = fl.DeviceKey,
+                                                              DeviceKey = _deviceUIParams.DeviceKey,
                                                               Count = Config.QueuePageSize <= 0 ? 100 : Config.QueuePageSize,
                                                               SortOrder = IsSortedDescending ? Alrora.Share.SortOrder.Descending : Alrora.Share.SortOrder.Ascending,
                                                               QueryOptions = Alrora.Share.QueryOptions.IncludeResults
@@ -522,12 +522,12 @@ namespace Alrora.SystemDevice.QueueDevice
 
         public System.Windows.Visibility CustomDatePickerVisibility
         {
-            get => hr;
+            get => _customDatePickerVisibility;
             set
             {
-                if (hr != value)
+                if (_customDatePickerVisibility != value)
                 {
-                    hr = value;
+                    _customDatePickerVisibility = value;
                     base.RaisePropertyChanged(nameof(CustomDatePickerVisibility));
                 }
             }
@@ -540,19 +540,19 @@ namespace Alrora.SystemDevice.QueueDevice
                 // MinValue marks "not set yet". On first read the start becomes now minus one day,
                 // cut to the whole minute, e.g. 14:37:52 gives 14:37:00 on the day before.
                 // Assigning MinValue later brings back the default on the next read.
-                if (hs == System.DateTime.MinValue)
+                if (_customStartDate == System.DateTime.MinValue)
                 {
                     System.DateTime start = DateTime.Now.AddDays(-1);
-                    hs = new System.DateTime(start.Year, start.Month, start.Day, start.Hour, start.Minute, 0, 0);
+                    _customStartDate = new System.DateTime(start.Year, start.Month, start.Day, start.Hour, start.Minute, 0, 0);
                 }
 
-                return hs;
+                return _customStartDate;
             }
             set
             {
-                if (hs != value)
+                if (_customStartDate != value)
                 {
-                    hs = value;
+                    _customStartDate = value;
                     base.RaisePropertyChanged(nameof(CustomStartDate));
                 }
             }
@@ -564,19 +564,19 @@ namespace Alrora.SystemDevice.QueueDevice
             {
                 // The end defaults to now, cut to the whole minute, so the default custom range
                 // covers the last 24 hours.
-                if (ht == System.DateTime.MinValue)
+                if (_customEndDate == System.DateTime.MinValue)
                 {
                     System.DateTime end = DateTime.Now;
-                    ht = new System.DateTime(end.Year, end.Month, end.Day, end.Hour, end.Minute, 0, 0);
+                    _customEndDate = new System.DateTime(end.Year, end.Month, end.Day, end.Hour, end.Minute, 0, 0);
                 }
 
-                return ht;
+                return _customEndDate;
             }
             set
             {
-                if (ht != value)
+                if (_customEndDate != value)
                 {
-                    ht = value;
+                    _customEndDate = value;
                     base.RaisePropertyChanged(nameof(CustomEndDate));
                 }
             }
@@ -584,15 +584,15 @@ namespace Alrora.SystemDevice.QueueDevice
 
         public Alrora.Share.DateRangesWithCustomAndAll QueryParameterDateRange
         {
-            get => hu;
+            get => _queryParameterDateRange;
             set
             {
-                if (hu != value)
+                if (_queryParameterDateRange != value)
                 {
-                    hu = value;
+                    _queryParameterDateRange = value;
                     base.RaisePropertyChanged(nameof(QueryParameterDateRange));
                     // The date pickers are visible only for a Custom range.
-                    CustomDatePickerVisibility = hu == Alrora.Share.DateRangesWithCustomAndAll.Custom
+                    CustomDatePickerVisibility = _queryParameterDateRange == Alrora.Share.DateRangesWithCustomAndAll.Custom
                                                      ? System.Windows.Visibility.Visible
                                                      : System.Windows.Visibility.Collapsed;
 
@@ -605,12 +605,12 @@ namespace Alrora.SystemDevice.QueueDevice
 
         public Alrora.Core.QueueType QueryParameterQueueType
         {
-            get => hv;
+            get => _queryParameterQueueType;
             set
             {
-                if (hv != value)
+                if (_queryParameterQueueType != value)
                 {
-                    hv = value;
+                    _queryParameterQueueType = value;
                     base.RaisePropertyChanged(nameof(QueryParameterQueueType));
                     // ReprocessAllHeader is raised too, since it follows the queue type.
                     base.RaisePropertyChanged(nameof(ReprocessAllHeader));
@@ -625,12 +625,12 @@ namespace Alrora.SystemDevice.QueueDevice
 
         public bool QueryParameterIsKeywordSearch
         {
-            get => hw;
+            get => _queryParameterIsKeywordSearch;
             set
             {
-                if (hw != value)
+                if (_queryParameterIsKeywordSearch != value)
                 {
-                    hw = value;
+                    _queryParameterIsKeywordSearch = value;
                     base.RaisePropertyChanged(nameof(QueryParameterIsKeywordSearch));
                 }
             }

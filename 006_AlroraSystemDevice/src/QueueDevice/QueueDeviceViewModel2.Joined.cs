@@ -18,18 +18,13 @@ namespace Alrora.SystemDevice.QueueDevice
     {
         #region The same values under the names the pieces use
 
-        private IDeviceUIParams fl => _deviceUIParams;
         private IDeviceUIParams deviceUIParams => _deviceUIParams;
         private IDeviceUIParams _deviceParams => _deviceUIParams;
         private IDeviceUIParams m_queueDeviceParams => _deviceUIParams;
         private IProxyHost _proxyHost => _host;
         private IProxyHost m_serviceAgent => _host;
-        private static ILogger fk => logger;
-        private List<QueryInfoHolder2> fo => _queryHistory;
         private List<QueryInfoHolder2> _queryEntries => _queryHistory ?? (_queryHistory = new List<QueryInfoHolder2>());
         private List<QueryInfoHolder2> m_queryInfoHolders => _queryEntries;
-        private int fp => _queryPage;
-        private bool fz => ProcessingHistorySortedAsc;
 
         #endregion
 
@@ -41,7 +36,7 @@ namespace Alrora.SystemDevice.QueueDevice
         private bool cancelOperation;
         private bool progressBarOn;
         private bool fq;
-        private bool it;
+        private bool _isAggregating;
 
         private string _queryParameterKeywords;
         private string _queryParameterExamId;
@@ -63,16 +58,16 @@ namespace Alrora.SystemDevice.QueueDevice
         private List<string> _queueData_CorrId;
 
         // command and property backing fields
-        private RelayCommand gq, gr, gs, gt, gu, gv, gw, gx, gy, gz, ha, hc, hd, he, hf, hh, hi, hl, hm, hn, ho, hp, hq, ir, iu, iv, iw;
-        private bool hb, hk, hw;
-        private string hg, hj;
-        private Visibility hr = Visibility.Collapsed;
-        private DateTime hs, ht;
-        private DateRangesWithCustomAndAll hu = DateRangesWithCustomAndAll.Today;
-        private QueueType hv = QueueType.All;
-        private Func<IDeviceUIParams, bool> jb;
-        private Func<IDeviceUIParams, string> jc;
-        private Predicate<object> kb, kc, kd;
+        private RelayCommand _copyProcessingHistoryCommand, _toggleQueryDirectionCommand, _toggleQueryCountCommand, _copyCellCommand, _copyRowCommand, _manuallyQueueMessageCommand, _editAndReprocessSelectedCommand, _editAndReprocessSelectedCommand2, _reprocessSelectedCommand, _reprocessAllCommand, _purgeSelectedCommand, _purgeAllCommand, _complexPurgeCommand, _queryKeywordCommand, _filterExistingCommand, _newFilteredQueryCommand, _newDefaultQueryCommand, _copySelectedToQueueCommand, _copyAllInQueryToQueueCommand, _exportSelectedToHl7SpyCommand, _exportSelectedToFileCommand, _exportQueryToFileCommand, _exportQueryToHl7SpyCommand, _historicalMessageCountCommand, _toggleAggregateModeCommand, _generateSslCertificateCommand, _showHexViewerCommand;
+        private bool _isPurging, _isExportOrCopyInProgress, _queryParameterIsKeywordSearch;
+        private string _filterExistingHeader, _newQueryHeader;
+        private Visibility _customDatePickerVisibility = Visibility.Collapsed;
+        private DateTime _customStartDate, _customEndDate;
+        private DateRangesWithCustomAndAll _queryParameterDateRange = DateRangesWithCustomAndAll.Today;
+        private QueueType _queryParameterQueueType = QueueType.All;
+        private Func<IDeviceUIParams, bool> _queueFilter;
+        private Func<IDeviceUIParams, string> _groupNameSelector;
+        private Predicate<object> _historicalMessageCountCanExecute, _toggleAggregateModeCanExecute, _generateSslCertificateCanExecute;
 
         #endregion
 
@@ -254,7 +249,7 @@ namespace Alrora.SystemDevice.QueueDevice
         private bool ToggleQueryDirectionCanExecute(object parameter) => CanToggleSortOrder(parameter);
         private void ToggleQueryCountExecute(object parameter) => ToggleIncludeCount(parameter);
         private bool ToggleQueryCountCanExecute(object parameter) => CanToggleIncludeCount(parameter);
-        private bool CopyCellCanExecute(object parameter) => bah(parameter);
+        private bool CopyCellCanExecute(object parameter) => IsTextCellContextMenu(parameter);
         private bool ManuallyQueueMessageCanExecute(object parameter) => DeviceEntity != null && !IsQuerying;
         private bool EditAndReprocessSelectedCanExecute(object parameter) => CanRunOnSingleSelection(parameter);
         private bool EditAndReprocessSelectedCanExecute2(object parameter) => CanRunOnSingleSelectionSecond(parameter);
@@ -263,25 +258,25 @@ namespace Alrora.SystemDevice.QueueDevice
         private bool ReprocessAllCanExecute(object parameter) => CanRunQueryAction(parameter);
         private bool ComplexPurgeCanExecute(object parameter) => CanPurge(parameter);
         private bool QueryKeywordCanExecute(object parameter) => SelectedMessage is Message m && !string.IsNullOrWhiteSpace(m.Keywords);
-        private void ExecuteNewFilteredQueryCommand(object parameter) => km(parameter);
-        private bool NewFilteredQueryCommandCanExecute(object parameter) => baf(parameter);
+        private void ExecuteNewFilteredQueryCommand(object parameter) => RunNewFilteredQuery(parameter);
+        private bool NewFilteredQueryCommandCanExecute(object parameter) => CanRunNewFilteredQuery(parameter);
 
-        private void ld(object parameter) => ExportSelectedMessages(null, true, parameter != null && parameter.ToString() == "1");
-        private void le(object parameter) => ExportQueryMessages(null, true, parameter != null && parameter.ToString() == "1");
-        private void lf(object parameter) => ShowHistoricalMessageCount();
-        private void lg(object parameter) => Aggregate_Click(parameter);
-        private void lh(object parameter) => GenerateSslCertificate();
-        private void li(object parameter) => ShowHexViewer(parameter);
-        private bool bam(object parameter) => CanRunIdleAction(parameter);
-        private bool bao(object parameter) => CanRunIdleActionSecond(parameter);
-        private bool baq(object parameter) => AlwaysCanExecuteThird(parameter);
-        private bool bbu(object parameter) => parameter is Message;
-        private bool baa() => SelectedMessages != null && SelectedMessages.Any();
-        private void bab() => PurgeQueues();
-        private void bbj(Task task) => OnExportOrCopyCompleted(task);
-        private void ke(string exportFile = null, bool viewInHl7Spy = false, bool processedXml = false) => ExportAllMessages(exportFile, viewInHl7Spy, processedXml);
-        private void kf(string exportFile = null, bool viewInHl7Spy = false, bool processedXml = false) => ExportQueryMessages(exportFile, viewInHl7Spy, processedXml);
-        private void kg() => RefreshServerChannels();
+        private void ExportSelectedToHl7Spy(object parameter) => ExportSelectedMessages(null, true, parameter != null && parameter.ToString() == "1");
+        private void ExportQueryToHl7Spy(object parameter) => ExportQueryMessages(null, true, parameter != null && parameter.ToString() == "1");
+        private void ShowHistoricalMessageCountExecute(object parameter) => ShowHistoricalMessageCount();
+        private void ToggleAggregateModeExecute(object parameter) => Aggregate_Click(parameter);
+        private void GenerateSslCertificateExecute(object parameter) => GenerateSslCertificate();
+        private void ShowHexViewerExecute(object parameter) => ShowHexViewer(parameter);
+        private bool HistoricalMessageCountCanExecute(object parameter) => CanRunIdleAction(parameter);
+        private bool ToggleAggregateModeCanExecute(object parameter) => CanRunIdleActionSecond(parameter);
+        private bool GenerateSslCertificateCanExecute(object parameter) => AlwaysCanExecuteThird(parameter);
+        private bool ShowHexViewerCanExecute(object parameter) => parameter is Message;
+        private bool HasSelectedMessages() => SelectedMessages != null && SelectedMessages.Any();
+        private void BeginPurgeQueues() => PurgeQueues();
+        private void OnExportQueryCompleted(Task task) => OnExportOrCopyCompleted(task);
+        private void ExportAllMessagesWithDefaults(string exportFile = null, bool viewInHl7Spy = false, bool processedXml = false) => ExportAllMessages(exportFile, viewInHl7Spy, processedXml);
+        private void ExportQueryMessagesWithDefaults(string exportFile = null, bool viewInHl7Spy = false, bool processedXml = false) => ExportQueryMessages(exportFile, viewInHl7Spy, processedXml);
+        private void RefreshServerChannelList() => RefreshServerChannels();
 
         #endregion
     }

@@ -21,9 +21,9 @@ namespace Alrora.SystemDevice.QueueDevice
         /// </summary>
         private bool IsPreviousQueryFound()
         {
-            if (fo == null)
+            if (_queryHistory == null)
                 return false;
-            var prev = fo.FirstOrDefault();
+            var prev = _queryHistory.FirstOrDefault();
             if (prev == null)
                 return false;
             var parms = GetQueryParameters();
@@ -53,7 +53,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
         #region CopyProcessingHistoryCommand
 
-        public ICommand CopyProcessingHistoryCommand => gq ?? (gq = new RelayCommand(CopyProcessingHistoryExecute, CopyProcessingHistoryCanExecute));
+        public ICommand CopyProcessingHistoryCommand => _copyProcessingHistoryCommand ?? (_copyProcessingHistoryCommand = new RelayCommand(CopyProcessingHistoryExecute, CopyProcessingHistoryCanExecute));
 
         private void CopyProcessingHistory()
         {
@@ -83,19 +83,19 @@ namespace Alrora.SystemDevice.QueueDevice
 
         #region ToggleQueryDirectionCommand
 
-        public ICommand ToggleQueryDirectionCommand => gr ?? (gr = new RelayCommand(ToggleQueryDirectionExecute, ToggleQueryDirectionCanExecute));
+        public ICommand ToggleQueryDirectionCommand => _toggleQueryDirectionCommand ?? (_toggleQueryDirectionCommand = new RelayCommand(ToggleQueryDirectionExecute, ToggleQueryDirectionCanExecute));
 
         #endregion
 
         #region ToggleQueryCountCommand
 
-        public ICommand ToggleQueryCountCommand => gs ?? (gs = new RelayCommand(ToggleQueryCountExecute, ToggleQueryCountCanExecute));
+        public ICommand ToggleQueryCountCommand => _toggleQueryCountCommand ?? (_toggleQueryCountCommand = new RelayCommand(ToggleQueryCountExecute, ToggleQueryCountCanExecute));
 
         #endregion
 
         #region CopyCellCommand
 
-        public ICommand CopyCellCommand => gt ?? (gt = new RelayCommand(CopyCellExecute, CopyCellCanExecute));
+        public ICommand CopyCellCommand => _copyCellCommand ?? (_copyCellCommand = new RelayCommand(CopyCellExecute, CopyCellCanExecute));
 
         private void CopyCellExecute(object sender)
         {
@@ -119,7 +119,7 @@ namespace Alrora.SystemDevice.QueueDevice
         /// <summary>
         /// Shares the copy-cell can-execute rule rather than having its own.
         /// </summary>
-        public ICommand CopyRowCommand => gu ?? (gu = new RelayCommand(CopyRowExecute, CopyCellCanExecute));
+        public ICommand CopyRowCommand => _copyRowCommand ?? (_copyRowCommand = new RelayCommand(CopyRowExecute, CopyCellCanExecute));
 
         private void CopyRowExecute(object sender)
         {
@@ -164,7 +164,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
         #region ManuallyQueueMessageCommand
 
-        public ICommand ManuallyQueueMessageCommand => gv ?? (gv = new RelayCommand(btnAdd_Click, ManuallyQueueMessageCanExecute));
+        public ICommand ManuallyQueueMessageCommand => _manuallyQueueMessageCommand ?? (_manuallyQueueMessageCommand = new RelayCommand(btnAdd_Click, ManuallyQueueMessageCanExecute));
 
         private async void btnAdd_Click(object sender)
         {
@@ -194,7 +194,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
             var mc = Share.MessageContext.CreateFrom(null, newMessageString, false);
 
-            await fl.OwnerChannel.QueueMessageAsync(DeviceEntity.DeviceKey, mc.MessageEntity);
+            await _deviceUIParams.OwnerChannel.QueueMessageAsync(DeviceEntity.DeviceKey, mc.MessageEntity);
             }
             catch (Exception ex)
             {
@@ -206,13 +206,13 @@ namespace Alrora.SystemDevice.QueueDevice
 
         #region EditAndReprocessSelectedCommand
 
-        public ICommand EditAndReprocessSelectedCommand => gw ?? (gw = new RelayCommand(ViewButton_ClickAsync, EditAndReprocessSelectedCanExecute));
+        public ICommand EditAndReprocessSelectedCommand => _editAndReprocessSelectedCommand ?? (_editAndReprocessSelectedCommand = new RelayCommand(ViewButton_ClickAsync, EditAndReprocessSelectedCanExecute));
 
         #endregion
 
         #region EditAndReprocessSelectedCommand2
 
-        public ICommand EditAndReprocessSelectedCommand2 => gx ?? (gx = new RelayCommand(ViewButton_ClickAsync, EditAndReprocessSelectedCanExecute2));
+        public ICommand EditAndReprocessSelectedCommand2 => _editAndReprocessSelectedCommand2 ?? (_editAndReprocessSelectedCommand2 = new RelayCommand(ViewButton_ClickAsync, EditAndReprocessSelectedCanExecute2));
 
         private async void ViewButton_ClickAsync(object sender)
         {
@@ -241,7 +241,7 @@ namespace Alrora.SystemDevice.QueueDevice
             // The returned task is awaited so a failure of the queue call is shown to the user.
             try
             {
-                await fl.OwnerChannel.QueueMessageAsync(DeviceEntity.DeviceKey, cm);
+                await _deviceUIParams.OwnerChannel.QueueMessageAsync(DeviceEntity.DeviceKey, cm);
             }
             catch (Exception ex)
             {
@@ -253,13 +253,13 @@ namespace Alrora.SystemDevice.QueueDevice
 
         #region ReprocessSelectedCommand
 
-        public ICommand ReprocessSelectedCommand => gy ?? (gy = new RelayCommand(ReprocessSelectedExecute, ReprocessSelectedCanExecute));
+        public ICommand ReprocessSelectedCommand => _reprocessSelectedCommand ?? (_reprocessSelectedCommand = new RelayCommand(ReprocessSelectedExecute, ReprocessSelectedCanExecute));
 
         #endregion
 
         #region ReprocessAllCommand
 
-        public ICommand ReprocessAllCommand => gz ?? (gz = new RelayCommand(btnReprocessAll_Click, ReprocessAllCanExecute));
+        public ICommand ReprocessAllCommand => _reprocessAllCommand ?? (_reprocessAllCommand = new RelayCommand(btnReprocessAll_Click, ReprocessAllCanExecute));
 
         private void btnReprocessAll_Click(object sender)
         {
@@ -297,18 +297,18 @@ namespace Alrora.SystemDevice.QueueDevice
 
         #region PurgeSelectedCommand
 
-        public ICommand PurgeSelectedCommand => ha ?? (ha = new RelayCommand(btnDelete_ClickAsync, btnDelete_CanExecute));
+        public ICommand PurgeSelectedCommand => _purgeSelectedCommand ?? (_purgeSelectedCommand = new RelayCommand(btnDelete_ClickAsync, btnDelete_CanExecute));
 
         public bool IsPurging
         {
-            get { return hb; }
+            get { return _isPurging; }
             set
             {
                 // Raising only on a real change; requery is forced because purge commands'
                 // can-execute depends on this flag.
-                if (hb != value)
+                if (_isPurging != value)
                 {
-                    hb = value;
+                    _isPurging = value;
                     RaisePropertyChanged("IsPurging");
                     InvalidateRequerySuggested();
                 }
@@ -318,13 +318,13 @@ namespace Alrora.SystemDevice.QueueDevice
 
         #region PurgeAllCommand
 
-        public ICommand PurgeAllCommand => hc ?? (hc = new RelayCommand(btnDeleteAll_ClickAsync, btnDeleteAll_CanExecute));
+        public ICommand PurgeAllCommand => _purgeAllCommand ?? (_purgeAllCommand = new RelayCommand(btnDeleteAll_ClickAsync, btnDeleteAll_CanExecute));
 
         #endregion
 
         #region ComplexPurgeCommand
 
-        public ICommand ComplexPurgeCommand => hd ?? (hd = new RelayCommand(btnPurgeMessages_Click, ComplexPurgeCanExecute));
+        public ICommand ComplexPurgeCommand => _complexPurgeCommand ?? (_complexPurgeCommand = new RelayCommand(btnPurgeMessages_Click, ComplexPurgeCanExecute));
 
         private void btnPurgeMessages_Click(object sender)
         {
@@ -335,7 +335,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
         #region QueryKeywordCommand
 
-        public ICommand QueryKeywordCommand => he ?? (he = new RelayCommand(QueryKeywordExecute, QueryKeywordCanExecute));
+        public ICommand QueryKeywordCommand => _queryKeywordCommand ?? (_queryKeywordCommand = new RelayCommand(QueryKeywordExecute, QueryKeywordCanExecute));
 
         private void QueryKeywordExecute(object sender)
         {
@@ -389,7 +389,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
         #region FilterExistingCommand
 
-        public ICommand FilterExistingCommand => hf ?? (hf = new RelayCommand(FilterExistingExecute, FilterExistingCanExecute));
+        public ICommand FilterExistingCommand => _filterExistingCommand ?? (_filterExistingCommand = new RelayCommand(FilterExistingExecute, FilterExistingCanExecute));
 
         private void FilterExistingExecute(object sender)
         {
@@ -455,13 +455,13 @@ namespace Alrora.SystemDevice.QueueDevice
             get
             {
                 // Falls back to the generic caption until a cell has been checked.
-                return string.IsNullOrEmpty(hg) ? "Filter Existing Query With" : hg;
+                return string.IsNullOrEmpty(_filterExistingHeader) ? "Filter Existing Query With" : _filterExistingHeader;
             }
             set
             {
-                if (hg != value)
+                if (_filterExistingHeader != value)
                 {
-                    hg = value;
+                    _filterExistingHeader = value;
                     RaisePropertyChanged("FilterExistingHeader");
                 }
             }
@@ -470,7 +470,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
         #region NewFilteredQueryCommand
 
-        public ICommand NewFilteredQueryCommand => hh ?? (hh = new RelayCommand(ExecuteNewFilteredQueryCommand, NewFilteredQueryCommandCanExecute));
+        public ICommand NewFilteredQueryCommand => _newFilteredQueryCommand ?? (_newFilteredQueryCommand = new RelayCommand(ExecuteNewFilteredQueryCommand, NewFilteredQueryCommandCanExecute));
         #endregion
     }
 }

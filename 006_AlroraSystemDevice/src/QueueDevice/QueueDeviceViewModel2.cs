@@ -159,7 +159,7 @@ namespace Alrora.SystemDevice.QueueDevice
             {
                 // Errors are logged and swallowed, so the constructor's follow-up query still runs
                 // with whatever channels were loaded.
-                fk.ErrorFormat(5365, "Error getting server channels. {0}", ex.Message);
+                logger.ErrorFormat(5365, "Error getting server channels. {0}", ex.Message);
             }
         }
 
@@ -183,7 +183,7 @@ namespace Alrora.SystemDevice.QueueDevice
             }
             catch (Exception ex)
             {
-                fk.ErrorFormat(5506, "Failed to load the queue message retention value: {0}", ex.GetExceptionChain(false));
+                logger.ErrorFormat(5506, "Failed to load the queue message retention value: {0}", ex.GetExceptionChain(false));
             }
             finally
             {
