@@ -28,9 +28,7 @@ namespace Alrora.SystemDevice.QueueDevice
 			}
 			set
 			{
-				bool oldValue = this._isAggregating;
-				bool newValue = value;
-				if (oldValue != newValue)
+				if (this._isAggregating != value)
 				{
 					this._isAggregating = value;
 					RaisePropertyChanged(nameof(this.IsAggregating));
@@ -249,7 +247,7 @@ namespace Alrora.SystemDevice.QueueDevice
         {
             get
             {
-                return this._historicalMessageCountCommand ?? (_historicalMessageCountCommand = new RelayCommand(ShowHistoricalMessageCountExecute, _historicalMessageCountCanExecute ?? (_historicalMessageCountCanExecute = HistoricalMessageCountCanExecute)));
+                return this._historicalMessageCountCommand ?? (_historicalMessageCountCommand = new RelayCommand(ShowHistoricalMessageCountExecute, HistoricalMessageCountCanExecute));
             }
         }
 
@@ -266,7 +264,7 @@ namespace Alrora.SystemDevice.QueueDevice
         {
             get
             {
-                return this._toggleAggregateModeCommand ?? (_toggleAggregateModeCommand = new RelayCommand(ToggleAggregateModeExecute, _toggleAggregateModeCanExecute ?? (_toggleAggregateModeCanExecute = ToggleAggregateModeCanExecute)));
+                return this._toggleAggregateModeCommand ?? (_toggleAggregateModeCommand = new RelayCommand(ToggleAggregateModeExecute, ToggleAggregateModeCanExecute));
             }
         }
 
@@ -274,7 +272,7 @@ namespace Alrora.SystemDevice.QueueDevice
         {
             get
             {
-                return this._generateSslCertificateCommand ?? (_generateSslCertificateCommand = new RelayCommand(GenerateSslCertificateExecute, _generateSslCertificateCanExecute ?? (_generateSslCertificateCanExecute = GenerateSslCertificateCanExecute)));
+                return this._generateSslCertificateCommand ?? (_generateSslCertificateCommand = new RelayCommand(GenerateSslCertificateExecute, GenerateSslCertificateCanExecute));
             }
         }
 

@@ -190,19 +190,17 @@ namespace Alrora.SystemDevice.QueueDevice
                     // previousChannel below, so its siblings keep their numbering.
                     if (queue.DeviceKey != _deviceUIParams.DeviceKey)
                     {
-                        System.Func<GroupContainer, bool> groupMatch = null;
                         // Groups are found by name, or created and appended on first sight. Group
                         // order therefore follows the sorted queue order.
-                        GroupContainer group = groups.FirstOrDefault(groupMatch ?? (groupMatch = (candidate) => candidate.Name == queue.OwnerChannel.GroupName))
+                        GroupContainer group = groups.FirstOrDefault(candidate => candidate.Name == queue.OwnerChannel.GroupName)
                                                ?? groups.AddWithReturn(new GroupContainer
                                                                        {
                                                                            Name = queue.OwnerChannel.GroupName
                                                                        });
 
-                        System.Func<TabContainer, bool> tabMatch = null;
                         // Tabs are matched by name inside the current group only, so the same tab
                         // name can appear under two groups.
-                        TabContainer tab = group.Children.FirstOrDefault(tabMatch ?? (tabMatch = (candidate) => candidate.Name == queue.OwnerChannel.TabName))
+                        TabContainer tab = group.Children.FirstOrDefault(candidate => candidate.Name == queue.OwnerChannel.TabName)
                                            ?? group.Children.AddWithReturn(new TabContainer
                                                                            {
                                                                                Name = queue.OwnerChannel.TabName
@@ -244,9 +242,8 @@ namespace Alrora.SystemDevice.QueueDevice
         /// The parameter must be an IList of queue messages. A row of any other type throws an
         /// invalid cast inside the foreach.
         /// </summary>
-        private async void CopySelectedToQueue(object e)
+        private async void CopySelectedToQueue(object parameter)
         {
-            object parameter = e;
 
             // IsExportOrCopyInProgress is raised before any work starts. It is cleared only after
             // the await returns, so a thrown exception leaves it set.
@@ -256,12 +253,11 @@ namespace Alrora.SystemDevice.QueueDevice
             System.Collections.IList items = (System.Collections.IList) parameter;
 
             foreach (Alrora.Queue.Entity.Message message in items) keys.Add(message.MessageId);
-            System.Collections.Generic.List<long> dbKeys = keys;
 
 
             // The selected messages are copied into this same queue, where they are processed again.
-            await _host.CopyMessagesToQueueAsync(_deviceUIParams.DeviceKey, dbKeys, _deviceUIParams.DeviceKey);
-            int copiedCount = dbKeys.Count;
+            await _host.CopyMessagesToQueueAsync(_deviceUIParams.DeviceKey, keys, _deviceUIParams.DeviceKey);
+            int copiedCount = keys.Count;
             IsExportOrCopyInProgress = false;
 
             // No confirmation is shown when nothing was copied.
@@ -281,21 +277,19 @@ namespace Alrora.SystemDevice.QueueDevice
                                                                    }));
         }
 
-        private async void CopyAllInQueryToQueue(object e)
+        private async void CopyAllInQueryToQueue(object parameter)
         {
-            object parameter = e;
             IsExportOrCopyInProgress = true;
 
             System.Collections.Generic.List<long> keys = new System.Collections.Generic.List<long>();
             System.Collections.IList items = (System.Collections.IList) parameter;
             foreach (Alrora.Queue.Entity.Message message in items) keys.Add(message.MessageId);
-            System.Collections.Generic.List<long> dbKeys = keys;
 
 
             // Unlike the selected copy, the server re-runs the current query from
             // GetQueryParameters. The passed rows only give the count shown.
             await _host.CopyMessagesToQueueAsync(GetQueryParameters(), _deviceUIParams.DeviceKey);
-            int copiedCount = dbKeys.Count;
+            int copiedCount = keys.Count;
             IsExportOrCopyInProgress = false;
 
             if (copiedCount > 0)
@@ -344,7 +338,6 @@ namespace Alrora.SystemDevice.QueueDevice
             // The rows come from the selected messages, not from the command parameter.
             System.Collections.IList items = (System.Collections.IList) this.SelectedMessages;
             foreach (Alrora.Queue.Entity.Message message in items) keys.Add(message.MessageId);
-            System.Collections.Generic.List<long> dbKeys = keys;
 
             ExportAllMessages(filePath, openInViewer, option);
             IsExportOrCopyInProgress = false;

@@ -67,7 +67,6 @@ namespace Alrora.SystemDevice.QueueDevice
         private QueueType _queryParameterQueueType = QueueType.All;
         private Func<IDeviceUIParams, bool> _queueFilter;
         private Func<IDeviceUIParams, string> _groupNameSelector;
-        private Predicate<object> _historicalMessageCountCanExecute, _toggleAggregateModeCanExecute, _generateSslCertificateCanExecute;
 
         #endregion
 

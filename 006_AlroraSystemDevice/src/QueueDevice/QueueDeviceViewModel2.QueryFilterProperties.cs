@@ -240,10 +240,7 @@ namespace Alrora.SystemDevice.QueueDevice
             get { return _queryIncludeCount; }
             set
             {
-                var oldQueryIncludeCount = _queryIncludeCount;
-                var queryIncludeCount = value;
-
-                if (oldQueryIncludeCount != queryIncludeCount)
+                if (_queryIncludeCount != value)
                 {
                     _queryIncludeCount = value;
                     RaisePropertyChanged(() => QueryIncludeCount);
