@@ -40,9 +40,9 @@ namespace Alrora.SystemDevice.QueueDevice
                 // The progress text is cleared only on failure. On success it stays until the
                 // query that follows replaces it.
                 this.NotifyText = string.Empty;
-                string str = "Failed to re-queue message with exception:\n\n" + ex.GetExceptionChain( false );
-                this.m_queueDeviceParams.Logger.Write( EventSeverity.Error, 5103, str );
-                this.DisplayErrorDialog( str );
+                string error = "Failed to re-queue message with exception:\n\n" + ex.GetExceptionChain( false );
+                this.m_queueDeviceParams.Logger.Write( EventSeverity.Error, 5103, error );
+                this.DisplayErrorDialog( error );
             }
         }
 
@@ -55,16 +55,16 @@ namespace Alrora.SystemDevice.QueueDevice
             try
             {
                 // An empty list is still sent to the server, and a refresh query follows.
-                List<long> list = messages.Select( ( i => i.MessageId ) ).ToList<long>();
+                List<long> messageIdList = messages.Select( ( i => i.MessageId ) ).ToList<long>();
                 this.IsPurging = true;
-                await this.m_serviceAgent.PurgeMessageListAsync( this.m_queueDeviceParams, list );
+                await this.m_serviceAgent.PurgeMessageListAsync( this.m_queueDeviceParams, messageIdList );
                 await this.QueryForMessagesAsync( true, false, null );
             }
             catch ( Exception ex )
             {
-                string str = "Failed to purge messages:\n\n" + ex.GetExceptionChain( false );
-                this.m_queueDeviceParams.Logger.Write( EventSeverity.Error, 5234, str );
-                this.DisplayErrorDialog( str );
+                string error = "Failed to purge messages:\n\n" + ex.GetExceptionChain( false );
+                this.m_queueDeviceParams.Logger.Write( EventSeverity.Error, 5234, error );
+                this.DisplayErrorDialog( error );
             }
             finally
             {
@@ -124,9 +124,9 @@ namespace Alrora.SystemDevice.QueueDevice
             }
             catch ( Exception ex )
             {
-                string str = string.Format( "Unexpected exception: {0}", ex.GetExceptionChain( false ) );
-                this.m_queueDeviceParams.Logger.Write( EventSeverity.Error, 5205, str );
-                this.DisplayErrorDialog( str );
+                string error = string.Format( "Unexpected exception: {0}", ex.GetExceptionChain( false ) );
+                this.m_queueDeviceParams.Logger.Write( EventSeverity.Error, 5205, error );
+                this.DisplayErrorDialog( error );
             }
         }
 
@@ -148,9 +148,9 @@ namespace Alrora.SystemDevice.QueueDevice
             catch ( Exception ex )
             {
                 this.NotifyText = string.Empty;
-                string str = "Failed to re-queue message with exception:\n\n" + ex.GetExceptionChain( false );
-                this.m_queueDeviceParams.Logger.Write( EventSeverity.Error, 5104, str );
-                this.DisplayErrorDialog( str );
+                string error = "Failed to re-queue message with exception:\n\n" + ex.GetExceptionChain( false );
+                this.m_queueDeviceParams.Logger.Write( EventSeverity.Error, 5104, error );
+                this.DisplayErrorDialog( error );
             }
             finally
             {
@@ -187,9 +187,9 @@ namespace Alrora.SystemDevice.QueueDevice
             }
             catch ( Exception ex )
             {
-                string str = "Purge failed with the following exception:\n\n" + ex.GetExceptionChain( false );
-                this.m_queueDeviceParams.Logger.Write( EventSeverity.Error, 5235, str );
-                this.DisplayErrorDialog( str );
+                string error = "Purge failed with the following exception:\n\n" + ex.GetExceptionChain( false );
+                this.m_queueDeviceParams.Logger.Write( EventSeverity.Error, 5235, error );
+                this.DisplayErrorDialog( error );
             }
             finally
             {
