@@ -201,14 +201,14 @@ namespace Alrora.SystemDevice.SystemSettings
             {
                 date = date.AddHours(this.Configuration.SnapshotSendIntervalInHours);
             }
-            long num1 = (long)date.Subtract(now).TotalMilliseconds;
-            this.Logger.DebugFormat("Sending next dashboard snapshot at {0}", DateTime.Now.AddMilliseconds((double)num1).ToString("dd/MM/yyyy HH:mm"));
+            long delay = (long)date.Subtract(now).TotalMilliseconds;
+            this.Logger.DebugFormat("Sending next dashboard snapshot at {0}", DateTime.Now.AddMilliseconds(delay).ToString("dd/MM/yyyy HH:mm"));
 
             if (this.MessageChannel.IsRunning)
             {
                 // The delay is at least zero because the loop only stops once the slot is not
                 // before now. A due time of -1 would disable the timer.
-                this.snapshotTimer.Change(num1, -1L);
+                this.snapshotTimer.Change(delay, Timeout.Infinite);
             }
         }
 
