@@ -508,10 +508,10 @@ namespace InstallWizardControl.ViewModels
             IsAppServerInstall = false;
             m_IsDbAccountReset = true;
 
-            var obj = p as System.Windows.Controls.Button;
-            if (obj != null)
+            var button = p as System.Windows.Controls.Button;
+            if (button != null)
             {
-                obj.Visibility = Visibility.Collapsed;
+                button.Visibility = Visibility.Collapsed;
             }
         }
 
@@ -543,10 +543,10 @@ namespace InstallWizardControl.ViewModels
             }
             ServiceAccount = string.Empty;
 
-            var obj = p as System.Windows.Controls.Button;
-            if (obj != null)
+            var button = p as System.Windows.Controls.Button;
+            if (button != null)
             {
-                obj.Visibility = Visibility.Collapsed;
+                button.Visibility = Visibility.Collapsed;
             }
         }
         #endregion
