@@ -99,7 +99,7 @@ namespace Alrora.MessageViewers
 
 		public object Message
 		{
-			get { return (object) GetValue(MessageProperty); }
+			get { return GetValue(MessageProperty); }
 			set { SetValue(MessageProperty, value); RaisePropertyChanged(string.Empty); }
 		}
 

@@ -2,6 +2,7 @@ using Microsoft.Win32;
 using System;
 using Alrora.Core;
 using System.IO;
+using System.Linq;
 
 namespace Alrora.MessageViewers
 {
@@ -51,7 +52,7 @@ namespace Alrora.MessageViewers
             var path = new System.Text.StringBuilder();
             for (var e = element; e != null; e = e.Parent)
             {
-                var siblings = e.Parent == null ? null : System.Linq.Enumerable.ToList(e.Parent.Elements(e.Name));
+                var siblings = e.Parent == null ? null : e.Parent.Elements(e.Name).ToList();
                 var index = siblings != null && siblings.Count > 1 ? "[" + (siblings.IndexOf(e) + 1) + "]" : string.Empty;
                 path.Insert(0, "/" + e.Name.LocalName + index);
             }
