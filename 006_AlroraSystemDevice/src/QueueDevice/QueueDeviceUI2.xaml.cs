@@ -228,9 +228,7 @@ namespace Alrora.SystemDevice.QueueDevice
 			{
 				// The menu is built once and cached, so later reads return the same MenuItem
 				// instances with their bindings already in place.
-				var deviceContextMenuItems = this._DeviceContextMenuItems;
-
-				if (deviceContextMenuItems != null)
+				if (this._DeviceContextMenuItems != null)
 					return this._DeviceContextMenuItems;
 				else
 				{
@@ -246,44 +244,38 @@ namespace Alrora.SystemDevice.QueueDevice
 					// Each item gets the view model as DataContext so the string bindings resolve
 					// against its command and header properties.
 					historicalMessageCountMenu.DataContext = this.DataContext;
-					MenuItem menuItem1 = historicalMessageCountMenu;
-					menuItem1.SetBinding(MenuItem.CommandProperty, "HistoricalMessageCountCommand");
+					historicalMessageCountMenu.SetBinding(MenuItem.CommandProperty, "HistoricalMessageCountCommand");
 					this._DeviceContextMenuItems.Add(historicalMessageCountMenu);
 
 					MenuItem manuallyQueueMessage = new MenuItem { Header = "Manually Queue Message...", Icon = new System.Windows.Controls.Image { Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Alrora.System.Device;component/Images/ManuallyQueueMessage.png", UriKind.RelativeOrAbsolute)), Stretch = System.Windows.Media.Stretch.None } };
 					manuallyQueueMessage.DataContext = this.DataContext;
-					MenuItem menuItem2 = manuallyQueueMessage;
-					menuItem2.SetBinding(MenuItem.CommandProperty, "ManuallyQueueMessageCommand");
-					this._DeviceContextMenuItems.Add(menuItem2);
+					manuallyQueueMessage.SetBinding(MenuItem.CommandProperty, "ManuallyQueueMessageCommand");
+					this._DeviceContextMenuItems.Add(manuallyQueueMessage);
 
 					MenuItem reprocessAll = new MenuItem { Icon = new System.Windows.Controls.Image { Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Alrora.System.Device;component/Images/BulkReprocessMessage.png", UriKind.RelativeOrAbsolute)), Stretch = System.Windows.Media.Stretch.None } };
 					reprocessAll.DataContext = this.DataContext;
-					MenuItem menuItem3 = reprocessAll;
-					menuItem3.SetBinding(MenuItem.CommandProperty, "ReprocessAllCommand");
+					reprocessAll.SetBinding(MenuItem.CommandProperty, "ReprocessAllCommand");
 					// The header comes from a binding instead of a fixed text so it can change
 					// while reprocessing runs.
-					menuItem3.SetBinding(MenuItem.HeaderProperty, "ReprocessAllHeader"); // Start out as Reprocess All Messages... but change to Stop Reprocessing all Messages if a reprocessing query is active.
-					this._DeviceContextMenuItems.Add(menuItem3);
+					reprocessAll.SetBinding(MenuItem.HeaderProperty, "ReprocessAllHeader"); // Start out as Reprocess All Messages... but change to Stop Reprocessing all Messages if a reprocessing query is active.
+					this._DeviceContextMenuItems.Add(reprocessAll);
 
 					MenuItem purgeAll = new MenuItem { Header = "Purge All & Reset Counters", Icon = new System.Windows.Controls.Image { Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Alrora.System.Device;component/Images/PurgeAll.png", UriKind.RelativeOrAbsolute)), Stretch = System.Windows.Media.Stretch.None } };
 					purgeAll.DataContext = this.DataContext;
-					MenuItem menuItem4 = purgeAll;
-					menuItem4.SetBinding(MenuItem.CommandProperty, "PurgeAllCommand");
-					this._DeviceContextMenuItems.Add(menuItem4);
+					purgeAll.SetBinding(MenuItem.CommandProperty, "PurgeAllCommand");
+					this._DeviceContextMenuItems.Add(purgeAll);
 
 					MenuItem purgeSelected = new MenuItem { Header = "Bulk Purge Messages...", Icon = new System.Windows.Controls.Image { Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Alrora.System.Device;component/Images/PurgeResetQueue.png", UriKind.RelativeOrAbsolute)), Stretch = System.Windows.Media.Stretch.None } };
 					purgeSelected.DataContext = this.DataContext;
-					MenuItem menuItem5 = purgeSelected;
-					menuItem5.SetBinding(MenuItem.CommandProperty, "ComplexPurgeCommand");
-					this._DeviceContextMenuItems.Add(menuItem5);
+					purgeSelected.SetBinding(MenuItem.CommandProperty, "ComplexPurgeCommand");
+					this._DeviceContextMenuItems.Add(purgeSelected);
 
 					// The submenu is filled from the Groups collection and shows each entry's
 					// Name; the container style supplies the per-queue command.
 					MenuItem bulkReprocessTo = new MenuItem { Header = "Bulk Copy Messages to Queue...", Icon = new System.Windows.Controls.Image { Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Alrora.System.Device;component/Images/QueueToQueue.png", UriKind.RelativeOrAbsolute)), Stretch = System.Windows.Media.Stretch.None }, DataContext = this.DataContext, DisplayMemberPath = "Name" };
-					MenuItem menuItem6 = bulkReprocessTo;
-					menuItem6.SetBinding(ItemsControl.ItemsSourceProperty, "Groups");
-					menuItem6.ItemContainerStyle = (System.Windows.Style)this.Resources["QueueContextMenuStyle"];
-					this._DeviceContextMenuItems.Add(menuItem6);
+					bulkReprocessTo.SetBinding(ItemsControl.ItemsSourceProperty, "Groups");
+					bulkReprocessTo.ItemContainerStyle = (System.Windows.Style)this.Resources["QueueContextMenuStyle"];
+					this._DeviceContextMenuItems.Add(bulkReprocessTo);
 
 					// This item carries no command itself; it only opens a submenu of two export
 					// choices.
@@ -293,27 +285,23 @@ namespace Alrora.SystemDevice.QueueDevice
 					// CommandParameter "0" selects pre-processed messages and "1" processed ones;
 					// the Hl7Spy export items below use the same two values.
 					MenuItem preprocessedMessages = new MenuItem { Header = "Pre-processed Messages", DataContext = this.DataContext, CommandParameter = "0", Icon = new System.Windows.Controls.Image { Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Alrora.System.Device;component/Images/QueueIn.png", UriKind.RelativeOrAbsolute)), Stretch = System.Windows.Media.Stretch.None } };
-					MenuItem menuItem7 = preprocessedMessages;
-					menuItem7.SetBinding(MenuItem.CommandProperty, "ExportQueryToFileCommand");
-					exportbulkMessages.Items.Add(menuItem7);
+					preprocessedMessages.SetBinding(MenuItem.CommandProperty, "ExportQueryToFileCommand");
+					exportbulkMessages.Items.Add(preprocessedMessages);
 
 					MenuItem processedMessages = new MenuItem { Header = "Processed Messages", DataContext = this.DataContext, CommandParameter = "1", Icon = new System.Windows.Controls.Image { Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Alrora.System.Device;component/Images/QueueOut.png", UriKind.RelativeOrAbsolute)), Stretch = System.Windows.Media.Stretch.None } };
-					MenuItem menuItem8 = processedMessages;
-					menuItem8.SetBinding(MenuItem.CommandProperty, "ExportQueryToFileCommand");
-					exportbulkMessages.Items.Add(menuItem8);
+					processedMessages.SetBinding(MenuItem.CommandProperty, "ExportQueryToFileCommand");
+					exportbulkMessages.Items.Add(processedMessages);
 
 					MenuItem exportToHL7Spy = new MenuItem { Header = "Bulk Export Messages to HL7Spy...", Icon = new System.Windows.Controls.Image { Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Alrora.System.Device;component/Images/QueueToHL7Spy.png", UriKind.RelativeOrAbsolute)), Stretch = System.Windows.Media.Stretch.None }, DataContext = this.DataContext };
 					this._DeviceContextMenuItems.Add(exportToHL7Spy);
 
 					MenuItem preprocessedMessagesHL7 = new MenuItem { Header = "Pre-processed Messages", DataContext = this.DataContext, CommandParameter = "0", Icon = new System.Windows.Controls.Image { Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Alrora.System.Device;component/Images/QueueIn.png", UriKind.RelativeOrAbsolute)), Stretch = System.Windows.Media.Stretch.None } };
-					MenuItem menuItem9 = preprocessedMessagesHL7;
-					menuItem9.SetBinding(MenuItem.CommandProperty, "ExportQueryToHl7SpyCommand");
-					exportToHL7Spy.Items.Add(menuItem9);
+					preprocessedMessagesHL7.SetBinding(MenuItem.CommandProperty, "ExportQueryToHl7SpyCommand");
+					exportToHL7Spy.Items.Add(preprocessedMessagesHL7);
 
 					MenuItem processedMessagesHL7 = new MenuItem { Header = "Processed Messages", DataContext = this.DataContext, CommandParameter = "1", Icon = new System.Windows.Controls.Image { Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Alrora.System.Device;component/Images/QueueOut.png", UriKind.RelativeOrAbsolute)), Stretch = System.Windows.Media.Stretch.None } };
-					MenuItem menuItem10 = processedMessagesHL7;
-					menuItem10.SetBinding(MenuItem.CommandProperty, "ExportQueryToHl7SpyCommand");
-					exportToHL7Spy.Items.Add(menuItem10);
+					processedMessagesHL7.SetBinding(MenuItem.CommandProperty, "ExportQueryToHl7SpyCommand");
+					exportToHL7Spy.Items.Add(processedMessagesHL7);
 
 					return this._DeviceContextMenuItems;
 				}
