@@ -131,8 +131,8 @@ namespace Alrora.MessageViewers
 					double lineNumberMarginWidths = 0;
 					foreach (IEditorViewMargin margin in view.Margins)
 					{
-						FrameworkElement margin2 = (FrameworkElement)margin;
-						lineNumberMarginWidths += margin2.ActualWidth;
+						FrameworkElement marginElement = (FrameworkElement)margin;
+						lineNumberMarginWidths += marginElement.ActualWidth;
 					}
 
 					Point point = e.GetPosition(view.SyntaxEditor);
@@ -224,8 +224,8 @@ namespace Alrora.MessageViewers
 						double lineNumberMarginWidths = 0;
 						foreach (IEditorViewMargin margin in view.Margins)
 						{
-							FrameworkElement margin2 = (FrameworkElement)margin;
-							lineNumberMarginWidths += margin2.ActualWidth;
+							FrameworkElement marginElement = (FrameworkElement)margin;
+							lineNumberMarginWidths += marginElement.ActualWidth;
 						}
 
 						TextBounds p = this.view.GetCharacterBounds(this.currentNode.Offset - tagLength);

@@ -822,11 +822,11 @@ namespace Alrora.SystemDevice.Statistics
                 var channelWrapper = ChannelWrappers.FirstOrDefault(e => e.Channel.Devices.Any(ath => ath.DeviceKey == stat.DeviceKey));
                 if(channelWrapper == null)
                 {
-                    var channelWrapper2 = ChannelWrappers.FirstOrDefault(e => e.Channel.IsSystemEntity);
-                    if (channelWrapper2 != null)
+                    var systemChannelWrapper = ChannelWrappers.FirstOrDefault(e => e.Channel.IsSystemEntity);
+                    if (systemChannelWrapper != null)
                     {
                         //Statistics of devices that belong to no listed channel go to the system channel
-                        channelWrapper = channelWrapper2;
+                        channelWrapper = systemChannelWrapper;
                     }
                 }
                 if (channelWrapper == null)
