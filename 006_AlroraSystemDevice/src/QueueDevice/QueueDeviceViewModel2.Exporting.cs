@@ -172,8 +172,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
 							if (viewerProcessedXml)
 							{
-								object message;
-								message = this.GetSourceXml(msg);
+								object message = this.GetSourceXml(msg);
 								Type type = message.GetType();
 								msgStr = MessageFactory.GlobalInstance.Serialize(message, ref type);
 							}

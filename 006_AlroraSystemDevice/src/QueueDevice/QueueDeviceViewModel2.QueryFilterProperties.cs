@@ -445,10 +445,7 @@ namespace Alrora.SystemDevice.QueueDevice
                     #endregion
                     // The continuation does nothing, so the setter returns without waiting for
                     // FetchQueueData. A fault in that task is not observed here.
-                    Action<Task> continueWith = t =>
-                    {
-                    };
-                    FetchQueueData(_selectedMessage).ContinueWith(continueWith);
+                    FetchQueueData(_selectedMessage).ContinueWith(t => { });
                     return;
                 }
 
