@@ -60,7 +60,7 @@ namespace Alrora.SystemDevice.QueueDevice
                 this._deviceParams.ClientChannelDeviceContext.OutMessageContext = new Alrora.Share.MessageContext(messageChannel, e);
                 // The inbound and outbound contexts refer to the same MessageContext instance.
                 this._deviceParams.ClientChannelDeviceContext.InMessageContext = this._deviceParams.ClientChannelDeviceContext.OutMessageContext;
-                this.InOutViewers.MessageAttachmentKeys = e.Attachments.Paths.ToList<string>();
+                this.InOutViewers.MessageAttachmentKeys = e.Attachments.Paths.ToList();
             }
         }
         public async Task LoadMessageDetailAsync(Alrora.Queue.Entity.Message e)

@@ -26,7 +26,7 @@ namespace Alrora.SystemDevice.QueueDevice
         /// </summary>
         public async void ReprocessAll( List<Alrora.Queue.Entity.Message> messages )
         {
-            List<long> messageIdList = messages.Select( ( i => i.MessageId ) ).ToList<long>();
+            List<long> messageIdList = messages.Select( i => i.MessageId ).ToList();
             try
             {
                 this.NotifyText = "Changing Message Status...";
@@ -55,7 +55,7 @@ namespace Alrora.SystemDevice.QueueDevice
             try
             {
                 // An empty list is still sent to the server, and a refresh query follows.
-                List<long> messageIdList = messages.Select( ( i => i.MessageId ) ).ToList<long>();
+                List<long> messageIdList = messages.Select( i => i.MessageId ).ToList();
                 this.IsPurging = true;
                 await this.m_serviceAgent.PurgeMessageListAsync( this.m_queueDeviceParams, messageIdList );
                 await this.QueryForMessagesAsync( true, false, null );
@@ -178,7 +178,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
                 // Repeats the most recent query so the visible page reflects the purge. With no
                 // earlier query, nothing is refreshed.
-                QueryInfoHolder2 queryInfoHolder = this.m_queryInfoHolders.LastOrDefault<QueryInfoHolder2>();
+                QueryInfoHolder2 queryInfoHolder = this.m_queryInfoHolders.LastOrDefault();
 
                 if ( queryInfoHolder != null )
                 {
