@@ -219,7 +219,7 @@ namespace Alrora.SystemDevice.QueueDevice
             outbound.MessageSource = "Manual Input";
             outbound.QueueTypeCode = "Q";
 
-            await deviceUIParams.OwnerChannel.QueueMessageAsync(DeviceEntity.DeviceKey, outbound);
+            await _deviceUIParams.OwnerChannel.QueueMessageAsync(DeviceEntity.DeviceKey, outbound);
         }
 
         private async Task PurgeQueues()
@@ -303,7 +303,7 @@ namespace Alrora.SystemDevice.QueueDevice
                     if (proxy != null)
                     {
                         NotifyText = "Copying Messages...";
-                        await proxy.CopyMessagesToQueueAsync(deviceUIParams.DeviceKey, selected, destContainer.Key);
+                        await proxy.CopyMessagesToQueueAsync(_deviceUIParams.DeviceKey, selected, destContainer.Key);
                     }
                 }
                 catch (Exception ex)
@@ -345,7 +345,7 @@ namespace Alrora.SystemDevice.QueueDevice
                     if (proxy != null)
                     {
                         NotifyText = "Changing Queue Names...";
-                        await proxy.ChangeMessageQueueNamesAsync(deviceUIParams.DeviceKey, selectedQueueMessages,
+                        await proxy.ChangeMessageQueueNamesAsync(_deviceUIParams.DeviceKey, selectedQueueMessages,
                             destContainer.Key);
                     }
                 }

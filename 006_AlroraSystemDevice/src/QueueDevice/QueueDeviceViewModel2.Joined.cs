@@ -16,15 +16,9 @@ namespace Alrora.SystemDevice.QueueDevice
     /// </summary>
     public partial class QueueDeviceViewModel2
     {
-        #region The same values under the names the pieces use
+        #region The query history, created on first use
 
-        private IDeviceUIParams deviceUIParams => _deviceUIParams;
-        private IDeviceUIParams _deviceParams => _deviceUIParams;
-        private IDeviceUIParams m_queueDeviceParams => _deviceUIParams;
-        private IProxyHost _proxyHost => _host;
-        private IProxyHost m_serviceAgent => _host;
         private List<QueryInfoHolder2> _queryEntries => _queryHistory ?? (_queryHistory = new List<QueryInfoHolder2>());
-        private List<QueryInfoHolder2> m_queryInfoHolders => _queryEntries;
 
         #endregion
 

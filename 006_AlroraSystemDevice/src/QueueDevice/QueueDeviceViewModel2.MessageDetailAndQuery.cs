@@ -53,13 +53,13 @@ namespace Alrora.SystemDevice.QueueDevice
                 this.UpdateMessageViewers(e);
                 // The message is placed on the channel device context only after its detail has
                 // loaded.
-                this._deviceParams.ClientChannelDeviceContext.SetCustomMessage(e);
-                dynamic ownerChannel = this._deviceParams.OwnerChannel;
+                this._deviceUIParams.ClientChannelDeviceContext.SetCustomMessage(e);
+                dynamic ownerChannel = this._deviceUIParams.OwnerChannel;
                 Alrora.Share.Entity.Channel channel = ownerChannel.ChannelEntity as Alrora.Share.Entity.Channel;
                 Alrora.Share.MessageChannel messageChannel = new Alrora.Share.MessageChannel(channel);
-                this._deviceParams.ClientChannelDeviceContext.OutMessageContext = new Alrora.Share.MessageContext(messageChannel, e);
+                this._deviceUIParams.ClientChannelDeviceContext.OutMessageContext = new Alrora.Share.MessageContext(messageChannel, e);
                 // The inbound and outbound contexts refer to the same MessageContext instance.
-                this._deviceParams.ClientChannelDeviceContext.InMessageContext = this._deviceParams.ClientChannelDeviceContext.OutMessageContext;
+                this._deviceUIParams.ClientChannelDeviceContext.InMessageContext = this._deviceUIParams.ClientChannelDeviceContext.OutMessageContext;
                 this.InOutViewers.MessageAttachmentKeys = e.Attachments.Paths.ToList();
             }
         }
@@ -74,7 +74,7 @@ namespace Alrora.SystemDevice.QueueDevice
                     Alrora.Queue.Entity.Message detailMessage;
                     try
                     {
-                        detailMessage = await this._proxyHost.GetMessageDetailAsync(this._deviceParams, e.MessageId);
+                        detailMessage = await this._host.GetMessageDetailAsync(this._deviceUIParams, e.MessageId);
                         if (detailMessage == null)
                         {
                             throw new Exception("No detailed message returned from message query.");
@@ -204,7 +204,7 @@ namespace Alrora.SystemDevice.QueueDevice
                         if (!this.IsQuerying)
                         {
                             this.IsQuerying = true;
-                            if (this._proxyHost == null)
+                            if (this._host == null)
                             {
                                 throw new Exception("Unable to locate the IProxyHost provider.");
                             }
@@ -216,7 +216,7 @@ namespace Alrora.SystemDevice.QueueDevice
                             int attempts = 0;
                             // Waits up to about five seconds (ten 500 ms delays) for the owning
                             // channel to finish saving. After that the query runs anyway.
-                            while (this._deviceParams.OwnerChannel.IsSaving)
+                            while (this._deviceUIParams.OwnerChannel.IsSaving)
                             {
                                 if (attempts++ >= 10)
                                 {
@@ -312,7 +312,7 @@ namespace Alrora.SystemDevice.QueueDevice
                                     // query, the paging date time is not cleared here.
                                     queryRequest.PagingId = null;
                                 }
-                                queryResponse = await this._proxyHost.QueryMessagesAsync(this._deviceParams, queryRequest);
+                                queryResponse = await this._host.QueryMessagesAsync(this._deviceUIParams, queryRequest);
                                 if (queryResponse == null)
                                 {
                                     // A null response ends the method here, so the message list,

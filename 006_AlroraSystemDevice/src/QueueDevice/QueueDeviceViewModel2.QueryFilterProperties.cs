@@ -278,7 +278,7 @@ namespace Alrora.SystemDevice.QueueDevice
                 queryInfoHolder.queryRequest.QueryOptions = QueryOptions.IncludeResults | QueryOptions.IncludeTotalCount;
                 // This is a synchronous remote call, so the setter of QueryIncludeCount blocks
                 // until the proxy answers.
-                MessageQueryResponse messageQueryResponse = _proxyHost.QueryMessages(_deviceUIParams, queryInfoHolder.queryRequest);
+                MessageQueryResponse messageQueryResponse = _host.QueryMessages(_deviceUIParams, queryInfoHolder.queryRequest);
                 // Every stored entry receives the same exact total, so paging text built from any
                 // entry agrees with the others.
                 foreach (var entry in _queryEntries)

@@ -32,7 +32,7 @@ namespace Alrora.SystemDevice.QueueDevice
                 this.NotifyText = "Changing Message Status...";
                 // The status is changed on the server first, and the query runs only if that
                 // succeeds. On failure the list keeps showing the old state.
-                await this.m_serviceAgent.ChangeMessageStatusAsync( this.m_queueDeviceParams, messageIdList, QueueType.Queued );
+                await this._host.ChangeMessageStatusAsync( this._deviceUIParams, messageIdList, QueueType.Queued );
                 await this.QueryForMessagesAsync( true, false, null );  // Run a new query to update what is visible
             }
             catch ( Exception ex )
@@ -41,7 +41,7 @@ namespace Alrora.SystemDevice.QueueDevice
                 // query that follows replaces it.
                 this.NotifyText = string.Empty;
                 string error = "Failed to re-queue message with exception:\n\n" + ex.GetExceptionChain( false );
-                this.m_queueDeviceParams.Logger.Write( EventSeverity.Error, 5103, error );
+                this._deviceUIParams.Logger.Write( EventSeverity.Error, 5103, error );
                 this.DisplayErrorDialog( error );
             }
         }
@@ -57,13 +57,13 @@ namespace Alrora.SystemDevice.QueueDevice
                 // An empty list is still sent to the server, and a refresh query follows.
                 List<long> messageIdList = messages.Select( i => i.MessageId ).ToList();
                 this.IsPurging = true;
-                await this.m_serviceAgent.PurgeMessageListAsync( this.m_queueDeviceParams, messageIdList );
+                await this._host.PurgeMessageListAsync( this._deviceUIParams, messageIdList );
                 await this.QueryForMessagesAsync( true, false, null );
             }
             catch ( Exception ex )
             {
                 string error = "Failed to purge messages:\n\n" + ex.GetExceptionChain( false );
-                this.m_queueDeviceParams.Logger.Write( EventSeverity.Error, 5234, error );
+                this._deviceUIParams.Logger.Write( EventSeverity.Error, 5234, error );
                 this.DisplayErrorDialog( error );
             }
             finally
@@ -125,7 +125,7 @@ namespace Alrora.SystemDevice.QueueDevice
             catch ( Exception ex )
             {
                 string error = string.Format( "Unexpected exception: {0}", ex.GetExceptionChain( false ) );
-                this.m_queueDeviceParams.Logger.Write( EventSeverity.Error, 5205, error );
+                this._deviceUIParams.Logger.Write( EventSeverity.Error, 5205, error );
                 this.DisplayErrorDialog( error );
             }
         }
@@ -142,14 +142,14 @@ namespace Alrora.SystemDevice.QueueDevice
 
                 // Re-queues everything in the range of the current query on the server, not just
                 // the selected rows.
-                await this.m_serviceAgent.BulkChangeMessageStatusAsync( this.m_queueDeviceParams, queueType, qparams.StartRange, qparams.EndRange, QueueType.Queued );
+                await this._host.BulkChangeMessageStatusAsync( this._deviceUIParams, queueType, qparams.StartRange, qparams.EndRange, QueueType.Queued );
                 await this.QueryForMessagesAsync( true, false, null );  // Run a new query to update the messages
             }
             catch ( Exception ex )
             {
                 this.NotifyText = string.Empty;
                 string error = "Failed to re-queue message with exception:\n\n" + ex.GetExceptionChain( false );
-                this.m_queueDeviceParams.Logger.Write( EventSeverity.Error, 5104, error );
+                this._deviceUIParams.Logger.Write( EventSeverity.Error, 5104, error );
                 this.DisplayErrorDialog( error );
             }
             finally
@@ -166,19 +166,19 @@ namespace Alrora.SystemDevice.QueueDevice
 
                 try
                 {
-                    await this.m_serviceAgent.PurgeMessagesAsync( this.m_queueDeviceParams, queueTypes, intervalDays );
+                    await this._host.PurgeMessagesAsync( this._deviceUIParams, queueTypes, intervalDays );
                 }
                 finally
                 {
                     // A device paused for the purge is set running again, whether or not the purge
                     // succeeds.
                     if ( undeployDevice )
-                        await this.m_queueDeviceParams.OwnerChannel.SetDeviceStateAsync( this.m_queueDeviceParams.DeviceKey, DeviceState.Running );
+                        await this._deviceUIParams.OwnerChannel.SetDeviceStateAsync( this._deviceUIParams.DeviceKey, DeviceState.Running );
                 }
 
                 // Repeats the most recent query so the visible page reflects the purge. With no
                 // earlier query, nothing is refreshed.
-                QueryInfoHolder2 queryInfoHolder = this.m_queryInfoHolders.LastOrDefault();
+                QueryInfoHolder2 queryInfoHolder = this._queryEntries.LastOrDefault();
 
                 if ( queryInfoHolder != null )
                 {
@@ -188,7 +188,7 @@ namespace Alrora.SystemDevice.QueueDevice
             catch ( Exception ex )
             {
                 string error = "Purge failed with the following exception:\n\n" + ex.GetExceptionChain( false );
-                this.m_queueDeviceParams.Logger.Write( EventSeverity.Error, 5235, error );
+                this._deviceUIParams.Logger.Write( EventSeverity.Error, 5235, error );
                 this.DisplayErrorDialog( error );
             }
             finally
