@@ -53,7 +53,7 @@ namespace Alrora.SystemDevice.QueueDevice
 				if (message.ProcessingHistory.Any())
 				{
 					// History entries are not assumed to be stored in time order; sorting by
-					// EventTime makes the last entry the most recent processing result.
+					// DateTime makes the last entry the most recent processing result.
 					var lastHistory = message.ProcessingHistory.OrderBy(history => history.DateTime).LastOrDefault();
 					if (lastHistory != null)
 					{
@@ -166,8 +166,8 @@ namespace Alrora.SystemDevice.QueueDevice
 			// when the cache is reset below.
 			ProcessingHistoryEvents = selectedHistory.Events;
 
-			// Host and message keys are compared without regard to case. Entries for the same host
-			// and message are grouped, and the earliest of them supplies the outbound view.
+			// Entries of the same run (the same Grouping as the selected entry) are matched, and the
+			// earliest of them supplies the outbound view.
 			var matchingHistory = from it in message.ProcessingHistory
 					  where it.Grouping == selectedHistory.Grouping
 					  select it;
