@@ -366,8 +366,8 @@ namespace Alrora.SystemDevice.QueueDevice
             string filePath = fileName;
 
             fq = false;
-            // Enum names use underscores for spaces, so Last_seven_days prints as "Last seven
-            // days". Custom ranges print both bounds to the minute instead.
+            // Enum names use underscores for spaces, so Last_7_Days prints as "Last 7 Days".
+            // Custom ranges print both bounds to the minute instead.
             string dateRange = QueryParameterDateRange.ToString().Replace("_", " ");
             if (QueryParameterDateRange == Alrora.Share.DateRangesWithCustomAndAll.Custom)
             {
@@ -434,8 +434,8 @@ namespace Alrora.SystemDevice.QueueDevice
 
         public Alrora.Share.MessageQueryRequest GetQueryParameters()
         {
-            // A page size of zero or less falls back to 100 rows. Nulls that are not coded are
-            // always excluded.
+            // A page size of zero or less falls back to 100 rows. The request always asks for the
+            // results themselves.
             Alrora.Share.MessageQueryRequest request = new Alrora.Share.MessageQueryRequest
                                                           {
                                                               DeviceKey = _deviceUIParams.DeviceKey,
