@@ -11,8 +11,8 @@ using Alrora.Share;
 namespace Alrora.SystemDevice.QueueDevice
 {
     /// <summary>
-    /// What the pieces of QueueDeviceViewModel2 (from two revisions) call of each other under other names,
-    /// and the members they call that no piece declared.
+    /// The query state, paging, selection, reprocess and purge of QueueDeviceViewModel2, and the command
+    /// handlers under the names the command properties use.
     /// </summary>
     public partial class QueueDeviceViewModel2
     {
@@ -22,7 +22,7 @@ namespace Alrora.SystemDevice.QueueDevice
 
         #endregion
 
-        #region Fields no piece declared
+        #region Query and selection state
 
         private Message _currentMessage;
         private List<QueryInfoHolder2> _queryHistory;
