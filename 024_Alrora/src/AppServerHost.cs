@@ -60,9 +60,9 @@ internal sealed class AppServerHost
 
     private bool clearPlugInDirectory;
 
-    private readonly SystemStatus hasbag = new SystemStatus();
+    private readonly SystemStatus systemStatus = new SystemStatus();
 
-    private readonly object stuLock = new object();
+    private readonly object executionLoopLock = new object();
 
     /// <summary>
     /// Initializes a new instance of the <see cref="AppServerHost"/> class.
@@ -154,7 +154,7 @@ internal sealed class AppServerHost
 
     public void Reconfigure()
     {
-        var iClusterInstanceList = new System.Collections.Generic.List<Guid>();
+        var managedExecutionGroups = new System.Collections.Generic.List<Guid>();
 
         var applicationServer = ChannelMethods.Instance.GetApplicationServer(AlroraApplication.ApplicationServerKey);
 
@@ -167,15 +167,15 @@ internal sealed class AppServerHost
             return;
         }
 
-        iClusterInstanceList = ChannelMethods.Instance.GetManagedExecutionGroups(applicationServer, false);
+        managedExecutionGroups = ChannelMethods.Instance.GetManagedExecutionGroups(applicationServer, false);
 
         // mark all pipeline processes that are to be deleted
-        foreach (var kv in this.processMap.Where(a => iClusterInstanceList.All(b => b != a.Key)))
+        foreach (var kv in this.processMap.Where(a => managedExecutionGroups.All(b => b != a.Key)))
         {
             kv.Value.Command = ProcessWrapper.ProcessCommand.MarkForRemoval;
         }
 
-        foreach (var key in iClusterInstanceList)
+        foreach (var key in managedExecutionGroups)
         {
             if (!this.processMap.ContainsKey(key))
                 this.processMap.TryAdd(key, this.CreateProcessWrapper(key));
@@ -238,7 +238,7 @@ internal sealed class AppServerHost
 
     private void ExecutionLoop(object callback)
     {
-        lock (this.stuLock)
+        lock (this.executionLoopLock)
         {
             LicenseInfo version = Initializer.GetInstance<ILicenseInfoProvider>().LicenseInfo;
             InstallConfiguration configuration = Initializer.GetInstance<InstallConfiguration>();
@@ -277,7 +277,7 @@ internal sealed class AppServerHost
                     // Both request fields are copied before being cleared, so a RequestRestart
                     // arriving during this pass is kept for the next pass rather than lost.
                     var wasForced = this.forceClear;
-                    var cleardeferred = this.clearPlugInDirectory;
+                    var purgePlugins = this.clearPlugInDirectory;
 
                     // A null value means no restart is pending; true asks for a delayed restart
                     // with a 20 second pause, false for an immediate one.
@@ -290,7 +290,7 @@ internal sealed class AppServerHost
 
                         this.CleanupProcessMap();
 
-                        if (cleardeferred)
+                        if (purgePlugins)
                         {
                             AssemblyResolver.Instance.PurgePluginFolder();
                             AssemblyResolver.Instance.CleanupTempDirectories();
@@ -350,14 +350,14 @@ internal sealed class AppServerHost
                     if (!this.hasStarted)
                     {
                         this.hasStarted = ChannelMethods.Instance.UpdateApplicationServerLastStartedDateTime(AlroraApplication.ApplicationServerKey, Environment.UserName);
-                        this.hasbag.TotalMemoryMB = SystemStatusProvider.TotalPhysicalMemoryInMB;
-                        this.hasbag.SystemStartDateTime = SystemStatusProvider.SystemStartDateTime;
+                        this.systemStatus.TotalMemoryMB = SystemStatusProvider.TotalPhysicalMemoryInMB;
+                        this.systemStatus.SystemStartDateTime = SystemStatusProvider.SystemStartDateTime;
                     }
                     else if ((heartBeatCount % 2) == 0)
                     {
-                        this.hasbag.AvailableMemoryMB = SystemStatusProvider.GetAvailableMemoryInMB();
-                        this.hasbag.ProcessorPercentageUsed = SystemStatusProvider.GetCpuUsePercentage();
-                        ChannelMethods.Instance.UpdateApplicationServerLastHeartBeatDateTime(AlroraApplication.ApplicationServerKey, System.Text.Encoding.UTF8.GetBytes(Serialization.Serialize(this.hasbag)));
+                        this.systemStatus.AvailableMemoryMB = SystemStatusProvider.GetAvailableMemoryInMB();
+                        this.systemStatus.ProcessorPercentageUsed = SystemStatusProvider.GetCpuUsePercentage();
+                        ChannelMethods.Instance.UpdateApplicationServerLastHeartBeatDateTime(AlroraApplication.ApplicationServerKey, System.Text.Encoding.UTF8.GetBytes(Serialization.Serialize(this.systemStatus)));
                     }
 
                     List<ProcessWrapper> restartProcessList;
@@ -522,7 +522,7 @@ internal sealed class AppServerHost
             // re-announce our presence every 10 seconds so that we don't time-out and purge processes while we're asleep
             if ((cnt % 10) == 0)
             {
-                ChannelMethods.Instance.UpdateApplicationServerLastHeartBeatDateTime(AlroraApplication.ApplicationServerKey, System.Text.Encoding.UTF8.GetBytes(Serialization.Serialize(this.hasbag)));
+                ChannelMethods.Instance.UpdateApplicationServerLastHeartBeatDateTime(AlroraApplication.ApplicationServerKey, System.Text.Encoding.UTF8.GetBytes(Serialization.Serialize(this.systemStatus)));
             }
 
             cnt++;
