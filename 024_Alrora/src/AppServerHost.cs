@@ -533,10 +533,7 @@ internal sealed class AppServerHost
     {
         try
         {
-            int attempts = this.processMap.Count;
-            int count = 0;
-
-            if (attempts > count)
+            if (this.processMap.Count > 0)
             {
                 Logger.Debug("ApplicationServerTimerCleanup");
                 // Locks are released first and then there is a wait of up to 4 seconds before the
@@ -592,7 +589,7 @@ internal sealed class AppServerHost
     {
         // The count goes down on every exit, and once shutdown starts the last exit wakes the loop
         // so it can finish.
-        int newCount = Interlocked.Decrement(ref this.runningProcessCount);
+        Interlocked.Decrement(ref this.runningProcessCount);
 
         // when shutting down, do not respond to child process exits -- assume we're shutting down
         if (this.shutdownTokenSource.IsCancellationRequested)
