@@ -183,7 +183,7 @@ namespace Alrora.WcfService
             if (keyValuePair.Value.Proxy == null)
             {
               if (this.ShouldReportError(keyValuePair.Key, 60))
-                logger.ErrorFormat(5500, ResourceStrings.vh(38884), (object) keyValuePair.Key, keyValuePair.Value.Failure);
+                logger.ErrorFormat(5500, ResourceStrings.vh(38884), keyValuePair.Key, keyValuePair.Value.Failure);
             }
             else
             {
@@ -193,7 +193,7 @@ namespace Alrora.WcfService
               // debounce allows it.
               if (keyValuePair.Value.Failure != null && this.ShouldReportError(keyValuePair.Key, 60))
               {
-                logger.ErrorFormat(5501, ResourceStrings.vh(38825), (object) keyValuePair.Value.Proxy.Repository.DataSource, (object) keyValuePair.Value.Proxy.Repository.Catalog, (object) keyValuePair.Value.Failure.GetExceptionChain(false));
+                logger.ErrorFormat(5501, ResourceStrings.vh(38825), keyValuePair.Value.Proxy.Repository.DataSource, keyValuePair.Value.Proxy.Repository.Catalog, keyValuePair.Value.Failure.GetExceptionChain(false));
                 RepositoryStatus repositoryStatus = new RepositoryStatus()
                 {
                   RepositoryKey = keyValuePair.Key,
@@ -207,7 +207,7 @@ namespace Alrora.WcfService
           }
           if (this.serviceHost.Configuration.IsRemoteInstance && this.serviceHost.Configuration.EnableDistributedServices)
             this.serviceHost.ConnectionManager.SendStats();
-          ClientCallbackManager.PushStatsToConnectedClients((object) null);
+          ClientCallbackManager.PushStatsToConnectedClients(null);
           // pollCount starts at 1, so the first sweep happens on the 29th poll and then every 30th
           // poll.
           if (++this.pollCount % 30L == 0L)
@@ -242,7 +242,7 @@ namespace Alrora.WcfService
           {
             int elapsed = Math.Abs((int) (DateTime.UtcNow - startTime).TotalMilliseconds);
             if (elapsed >= 2500)
-              logger.WarnFormat(5575, ResourceStrings.vh(38424), (object) elapsed);
+              logger.WarnFormat(5575, ResourceStrings.vh(38424), elapsed);
             // The next poll is due 5000 ms after this one started, but never sooner than 2500 ms.
             // For example, 1200 ms elapsed gives 3800; 4000 ms elapsed gives 2500.
             int dueTime = Math.Max(PollIntervalMs - elapsed, 2500);
@@ -311,19 +311,18 @@ namespace Alrora.WcfService
 
       public RepositoryEntry(Guid repositoryKey)
       {
-        this.Failure = (Exception) null;
-        this.proxy = (RepositoryProxy) null;
-        this.DeviceStatistics = (List<DeviceStatistic>) null;
+        this.Failure = null;
+        this.proxy = null;
+        this.DeviceStatistics = null;
         try
         {
-          RepositoryProxy repositoryByRepositoryKey = RepositoryProxyFactory.Instance.GetRepositoryByRepositoryKey(repositoryKey);
-          this.proxy = repositoryByRepositoryKey;
+          this.proxy = RepositoryProxyFactory.Instance.GetRepositoryByRepositoryKey(repositoryKey);
           if (this.proxy == null)
-            this.Failure = new Exception(string.Format(ResourceStrings.vh(37792), (object) repositoryKey));
+            this.Failure = new Exception(string.Format(ResourceStrings.vh(37792), repositoryKey));
         }
         catch (Exception ex)
         {
-          this.Failure = new Exception(string.Format(ResourceStrings.vh(38767), (object) repositoryKey, (object) ex.GetExceptionChain(false)));
+          this.Failure = new Exception(string.Format(ResourceStrings.vh(38767), repositoryKey, ex.GetExceptionChain(false)));
         }
       }
 
