@@ -73,30 +73,28 @@ internal sealed class AppDomainProvider : IAppDomainProvider
     }
     private static string ResolveMissingAssembly(ResolveEventArgs args)
     {
-        AssemblyName zaName;
+        AssemblyName assemblyName;
         try
         {
-            var zaFile = PluginMethods.Instance.GetAssembly(args.Name, out zaName);
+            var assemblyFile = PluginMethods.Instance.GetAssembly(args.Name, out assemblyName);
             // Used as an if: the loop body always returns on its first pass.
-            while (zaFile != null)
+            while (assemblyFile != null)
             {
-                var cachedFile = Alrora.Share.AssemblyResolver.Instance.CacheAssembly(zaFile);
-                return cachedFile;
+                return Alrora.Share.AssemblyResolver.Instance.CacheAssembly(assemblyFile);
             }
             // When the plugin store names a different assembly instead of a file, that name is
             // followed, first from the cache and then from the store, for as long as redirects
             // continue.
-            while (zaName != null) // happens especially when server assemblies are upgraded, but plugins with dll versions are not referencing new version
+            while (assemblyName != null) // happens especially when server assemblies are upgraded, but plugins with dll versions are not referencing new version
             {
-                Logger.ErrorFormat(5186, al.kw(33993), args.Name, zaName);
-                string filePath = Alrora.Share.AssemblyResolver.GetCachedFilePath(zaName);
+                Logger.ErrorFormat(5186, al.kw(33993), args.Name, assemblyName);
+                string filePath = Alrora.Share.AssemblyResolver.GetCachedFilePath(assemblyName);
                 if (File.Exists(filePath))
                     return filePath;
-                zaFile = PluginMethods.Instance.GetAssembly(zaName.FullName, out zaName);
-                if (zaFile == null)
+                assemblyFile = PluginMethods.Instance.GetAssembly(assemblyName.FullName, out assemblyName);
+                if (assemblyFile == null)
                     break;
-                var cachedFile = Alrora.Share.AssemblyResolver.Instance.CacheAssembly(zaFile);
-                return cachedFile;
+                return Alrora.Share.AssemblyResolver.Instance.CacheAssembly(assemblyFile);
             }
         } catch (System.Exception ex)
         {
@@ -120,14 +118,14 @@ internal sealed class AppDomainProvider : IAppDomainProvider
         if (e.Exception is OutOfMemoryException)
             try
             {
-                var totalM0 = GC.GetTotalMemory(true);
+                var totalBefore = GC.GetTotalMemory(true);
                 Logger.ErrorFormat(5466, al.kw(34801), 
-                    AppDomain.CurrentDomain.FriendlyName, e.Exception.GetExceptionChain(), totalM0 / 1024 / 1024);
+                    AppDomain.CurrentDomain.FriendlyName, e.Exception.GetExceptionChain(), totalBefore / 1024 / 1024);
                 GCHelper.RunGC(true);
                 var total = GC.GetTotalMemory(true);
                 // Shows in megabytes how much a forced collection freed, e.g. 1500 MB before and
                 // 1400 MB after gives 100.
-                var cleared = (totalM0 - total) / 1024 / 1024;
+                var cleared = (totalBefore - total) / 1024 / 1024;
                 Logger.ErrorFormat(5467, al.kw(34611),
                     AppDomain.CurrentDomain.FriendlyName, e.Exception.GetExceptionChain(), cleared);
                 // If over 1 GB is still in use and less than 200 MB was freed, recovery is judged
