@@ -9,8 +9,7 @@ internal class OptionNode : FieldEntry
         }
         set
         {
-            int num = (value ? 0 : 1);
-            if (num == 0)
+            if (value)
             {
                 this.flags |= (ReturnKind)1;
             }
@@ -31,8 +30,7 @@ internal class OptionNode : FieldEntry
         }
         set
         {
-            int num = (value ? 0 : 1);
-            if (num == 0)
+            if (value)
             {
                 this.flags |= (ReturnKind)2;
             }
