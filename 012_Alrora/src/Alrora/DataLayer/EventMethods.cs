@@ -13,16 +13,16 @@ namespace Alrora.DataLayer
     public static class EventMethods
     {
         #region Fields/Properties
-        static readonly Materializer<EventHistory> m_MessageAndMessageDataMaterializer2;
-        static readonly Materializer<EventHistory> m_MessageAndMessageDataMaterializer;
+        static readonly Materializer<EventHistory> m_EventSummaryMaterializer;
+        static readonly Materializer<EventHistory> m_EventHistoryMaterializer;
 
         /// <summary>
         /// Both shapers read the event columns by name; the summary one also reads eventCount.
         /// </summary>
         static EventMethods()
         {
-            m_MessageAndMessageDataMaterializer = Materializer.CreateMaterializer(ReadEventHistory);
-            m_MessageAndMessageDataMaterializer2 = Materializer.CreateMaterializer(r =>
+            m_EventHistoryMaterializer = Materializer.CreateMaterializer(ReadEventHistory);
+            m_EventSummaryMaterializer = Materializer.CreateMaterializer(r =>
             {
                 EventHistory e = ReadEventHistory(r);
                 e.EventCount = r.GetInt32(r.GetOrdinal("eventCount"));
@@ -58,7 +58,7 @@ namespace Alrora.DataLayer
             using (var db = new AlroraContext())
             {
                 db.ObjectContext.CommandTimeout = 120;
-                resp.Events = m_MessageAndMessageDataMaterializer.Materialize(BuildCommand(db, request, false)).ToList();
+                resp.Events = m_EventHistoryMaterializer.Materialize(BuildCommand(db, request, false)).ToList();
             }
             if (resp.Events.Count > 0)
                 resp.PagingId = resp.Events.Last().EventHistoryId;
@@ -242,7 +242,7 @@ namespace Alrora.DataLayer
                 AddParameter(comm, "eventHistoryEndId", eventHistoryEndId);
                 AddParameter(comm, "eventSeverity", (int)eventSeverity);
 
-                return m_MessageAndMessageDataMaterializer2.Materialize(comm).ToList();
+                return m_EventSummaryMaterializer.Materialize(comm).ToList();
             }
         }
 
@@ -262,7 +262,7 @@ namespace Alrora.DataLayer
                 AddParameter(comm, "eventHistoryEndId", eventHistoryEndId);
                 AddParameter(comm, "eventSeverity", (int)eventSeverity);
 
-                return m_MessageAndMessageDataMaterializer.Materialize(comm).ToList();
+                return m_EventHistoryMaterializer.Materialize(comm).ToList();
             }
         }
 
