@@ -221,7 +221,7 @@ namespace Alrora.DataLayer
             using (var db = new AlroraContext())
             {
                 DateTime fromDate = DateTime.UtcNow.AddHours(-Math.Abs(pastHours));
-                return db.EventHistories.Count(e => e.EventSeverityId >= 4 && e.CreatedDateTime >= fromDate);
+                return db.EventHistories.Count(e => e.EventSeverityId >= (int)EventSeverity.Error && e.CreatedDateTime >= fromDate);
             }
         }
 
