@@ -62,7 +62,7 @@ namespace Alrora.WcfService
           {
             // The last row's Rowversion becomes the watermark for the next query. This relies on
             // rows coming back in ascending rowversion order.
-            this.channelGroupVersion = channelGroupStates.Last<ChannelGroupState>().Rowversion;
+            this.channelGroupVersion = channelGroupStates.Last().Rowversion;
             this.statisticsManager.Update(channelGroupStates);
           }
           // The flag is set under the lock, so only one caller runs the first poll. The timer is
@@ -131,24 +131,24 @@ namespace Alrora.WcfService
           ChannelMethods.ChannelAndDeviceEvents events = await ChannelMethods.Instance.GetChannelAndDeviceStatistics(this.channelStatisticsVersion, this.deviceStateVersion, this.channelGroupVersion);
           if (events.ChannelStatistics.Count > 0)
           {
-            this.channelStatisticsVersion = events.ChannelStatistics.Last<ChannelStatistic>().Rowversion;
+            this.channelStatisticsVersion = events.ChannelStatistics.Last().Rowversion;
             this.statisticsManager.Update(events.ChannelStatistics);
           }
           if (events.DeviceOperationalStates.Count > 0)
           {
-            this.deviceStateVersion = events.DeviceOperationalStates.Last<DeviceStateInfo>().Rowversion;
+            this.deviceStateVersion = events.DeviceOperationalStates.Last().Rowversion;
             this.statisticsManager.Update(events.DeviceOperationalStates);
           }
           if (events.ChannelGroupStates.Count > 0)
           {
-            this.channelGroupVersion = events.ChannelGroupStates.Last<ChannelGroupState>().Rowversion;
+            this.channelGroupVersion = events.ChannelGroupStates.Last().Rowversion;
             this.statisticsManager.Update(events.ChannelGroupStates);
           }
           if (events.ErrorSummary != null)
             this.statisticsManager.Update(events.ErrorSummary);
           // Only enabled servers offline for 60 s or more are reported. The duration is logged in
           // minutes, e.g. 90 s gives 1.5.
-          foreach (ApplicationServerStatus asStatus in events.ApplicationServerStatuses.Where<ApplicationServerStatus>(status => !status.IsDisabled && !(status.OfflineDurationInSeconds < 60)))
+          foreach (ApplicationServerStatus asStatus in events.ApplicationServerStatuses.Where(status => !status.IsDisabled && !(status.OfflineDurationInSeconds < 60)))
           {
             ErrorDebounce errorDebounce;
             // ShouldReportError runs first, so the timestamp is refreshed even when the remote
@@ -170,7 +170,7 @@ namespace Alrora.WcfService
               // repositoryStates, because an entry is added only when its refresh completes. The
               // token is then cancelled to stop the rest, so slow repositories are left out of
               // this pass rather than holding up the poll.
-              await Task.WhenAny(Task.Delay(2500, cancellation.Token), Task.WhenAll(events.Repositories.Select<Guid, Task>(repositoryKey => this.RefreshRepositoryAsync(repositoryKey, repositoryStates, cancellation.Token))));
+              await Task.WhenAny(Task.Delay(2500, cancellation.Token), Task.WhenAll(events.Repositories.Select(repositoryKey => this.RefreshRepositoryAsync(repositoryKey, repositoryStates, cancellation.Token))));
               cancellation.Cancel();
             }
           }
@@ -187,7 +187,7 @@ namespace Alrora.WcfService
             }
             else
             {
-              if (keyValuePair.Value.DeviceStatistics != null && keyValuePair.Value.DeviceStatistics.Any<DeviceStatistic>())
+              if (keyValuePair.Value.DeviceStatistics != null && keyValuePair.Value.DeviceStatistics.Any())
                 this.statisticsManager.Update(keyValuePair.Key, keyValuePair.Value.DeviceStatistics);
               // A failed refresh is logged and pushed as a RepositoryStatus only when the 60 s
               // debounce allows it.
