@@ -148,8 +148,7 @@ namespace Alrora.WcfService
 
         private void HeartBeat()
         {
-            var cb = processManager;
-            if (cb != null)
+            if (processManager != null)
                 try
                 {
                     processManager.UnregisterProcess(new ProcessRegisterRequest(ExecutionGroupKey));
@@ -578,7 +577,7 @@ namespace Alrora.WcfService
             var loadChannels = new List<KeyValuePair<MessageChannelDomain, ChannelEventView>>();
             var noLongerRunningChannels = new List<MessageChannelDomain>();
 
-            Task all1; Task all2; Task all3;
+            Task stopRemoved; Task refreshLoaded; Task startNew;
 
             lock (channels)
             {
@@ -621,11 +620,11 @@ namespace Alrora.WcfService
             // The lists are built under the dictionary lock but the work is queued after it is
             // released. Each task then takes the per-channel AsyncLock, so stop, reload and start
             // of one channel never overlap.
-            all1 = Task.WhenAll(noLongerRunningChannels.Select(q => StopRemovedChannel(q)));
-            all2 = Task.WhenAll(loadChannels.Select(q => RefreshChannelConfiguration(q)));
-            all3 = Task.WhenAll(newRunningChannels.Select(q => ScheduleStartChannel(q)));
+            stopRemoved = Task.WhenAll(noLongerRunningChannels.Select(q => StopRemovedChannel(q)));
+            refreshLoaded = Task.WhenAll(loadChannels.Select(q => RefreshChannelConfiguration(q)));
+            startNew = Task.WhenAll(newRunningChannels.Select(q => ScheduleStartChannel(q)));
 
-            await Task.WhenAll(all1, all2, all3);
+            await Task.WhenAll(stopRemoved, refreshLoaded, startNew);
             loggr.Debug(String.Format("Channel Manger: Refreshed: Execution Group Key [{0}]", ExecutionGroupKey));
         }
 
