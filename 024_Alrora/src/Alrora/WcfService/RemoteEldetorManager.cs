@@ -74,8 +74,7 @@ namespace Alrora.WcfService
 		public static IChannelService GetCallBack(OperationContext context)
 		{
 			var remoteEldetor = GetRemoteEldetor(context);
-			var channel = remoteEldetor.OperationContext.GetCallbackChannel<IChannelService>();
-			return channel;
+			return remoteEldetor.OperationContext.GetCallbackChannel<IChannelService>();
 		}
 
 		public static RemoteEldetor GetRemoteEldetor(OperationContext context)

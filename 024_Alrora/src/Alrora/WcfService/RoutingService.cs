@@ -107,15 +107,13 @@ namespace Alrora.WcfService
                 Log.ErrorFormat( 5650, LogMessage.Error_registering_group_, e.GetExceptionChain() );
             }
 
-            var result = new ProcessRegisterResponse();
-            return result;
+            return new ProcessRegisterResponse();
         }
 
         public ProcessRegisterResponse UnregisterProcess( ProcessRegisterRequest request )
         {
             m_callbacks.TryRemove( request.ExecutionGroupKey, out var registeredProcess );
-            var result = new ProcessRegisterResponse();
-            return result;
+            return new ProcessRegisterResponse();
         }
 
         public void NoOp() { }
