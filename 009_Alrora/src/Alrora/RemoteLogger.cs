@@ -110,15 +110,15 @@ namespace Alrora
             var remoteLogger = new RemoteLogger();
 
             config.AddTarget("remoteLogger", remoteLogger);
-            var rule1 = new LoggingRule("*", LogLevel.Debug, remoteLogger);
-            config.LoggingRules.Add(rule1);
+            var remoteRule = new LoggingRule("*", LogLevel.Debug, remoteLogger);
+            config.LoggingRules.Add(remoteRule);
 
             var consoleTarget = new ColoredConsoleTarget {Layout = @"#${date:format=HH\:mm\:ss.fff}: ${message}"};
 
             config.AddTarget("console", consoleTarget);
 
-            var rule2 = new LoggingRule("*", LogLevel.Debug, consoleTarget);
-            config.LoggingRules.Add(rule2);
+            var consoleRule = new LoggingRule("*", LogLevel.Debug, consoleTarget);
+            config.LoggingRules.Add(consoleRule);
 
             // Try resetting the Logging Configuration and ignore any exceptions
             try
