@@ -143,7 +143,7 @@ namespace Alrora.DataLayer
         /// <summary>
         /// Appends modified entity fields to the StringBuilder, skipping creation/modification fields because they are always modified by the server.
         /// </summary>
-        static void AppendFields(StringBuilder builder, DbDataRecord record, DbDataRecord record2)
+        static void AppendFields(StringBuilder builder, DbDataRecord record, DbDataRecord newValues)
         {
             for (int i = 0; i < record.FieldCount; i++)
             {
@@ -153,14 +153,14 @@ namespace Alrora.DataLayer
                     String.Compare(name, "CreatedDateTime", StringComparison.OrdinalIgnoreCase) == 0)
                     continue;
 
-                if (record2 == null)
+                if (newValues == null)
                     builder.AppendFormat("  {0}  {1}\n", name, FormatValue(record[i]));
                 else
                 {
-                    object val = record[i];
-                    object val2 = record2[i];
-                    if(val2.Equals(val) == false)
-                        builder.AppendFormat("  {0}  {1} => {2}\n", name, FormatValue(val), FormatValue(val2));
+                    object oldValue = record[i];
+                    object newValue = newValues[i];
+                    if(newValue.Equals(oldValue) == false)
+                        builder.AppendFormat("  {0}  {1} => {2}\n", name, FormatValue(oldValue), FormatValue(newValue));
                 }
             }
         }
