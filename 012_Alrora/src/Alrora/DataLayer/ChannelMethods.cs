@@ -2080,12 +2080,12 @@ WHERE d.DeviceKey = {0}", deviceKey).ToList();
 					{
 						try
 						{
-							using (AlroraContext context2 = new AlroraContext())
+							using (AlroraContext cleanupContext = new AlroraContext())
 							{
 								// The cleanup runs on a separate context without a transaction; if
 								// it fails the error is logged and the repository row is still
 								// removed.
-								context2.Database.ExecuteSqlCommand(TransactionalBehavior.DoNotEnsureTransaction, "dbo.Cleanup_CNXN");
+								cleanupContext.Database.ExecuteSqlCommand(TransactionalBehavior.DoNotEnsureTransaction, "dbo.Cleanup_CNXN");
 							}
 						}
 						catch (Exception e)
@@ -2275,14 +2275,14 @@ WHERE d.DeviceKey = {0}", deviceKey).ToList();
 					{
 						// size and SpaceUsed are in 8 KB pages, so dividing by 128 gives MB; for
 						// example 1280 pages is 10 MB.
-						using (var cmd2 = new SqlCommand("SELECT name as LogicalName, physical_name as PhysicalName, size/128 SizeInMB, CAST(FILEPROPERTY(name, 'SpaceUsed') AS int)/128 AS UsedSizeInMB from sys.database_files")
+						using (var filesCommand = new SqlCommand("SELECT name as LogicalName, physical_name as PhysicalName, size/128 SizeInMB, CAST(FILEPROPERTY(name, 'SpaceUsed') AS int)/128 AS UsedSizeInMB from sys.database_files")
 						{
 							CommandType = CommandType.Text,
 							Connection = cn
 						})
-						using (var reader2 = await cmd2.ExecuteReaderAsync(cancellationToken))
+						using (var filesReader = await filesCommand.ExecuteReaderAsync(cancellationToken))
 						{
-							ret.DatabaseFiles.AddRange(m_DatabaseFileInfoMaterializer.Materialize(reader2));
+							ret.DatabaseFiles.AddRange(m_DatabaseFileInfoMaterializer.Materialize(filesReader));
 						}
 					}
 					catch (Exception x)
@@ -2292,7 +2292,7 @@ WHERE d.DeviceKey = {0}", deviceKey).ToList();
 					// Get backup history for full, incremental and log backups
 					try
 					{
-						using (var cmd2 = new SqlCommand(@"select type as BackupType, backup_start_date as BackupStartDate, backup_finish_date as BackupFinishDate, backup_size as BackupSize, physical_device_name as PhysicalDeviceName from 
+						using (var backupCommand = new SqlCommand(@"select type as BackupType, backup_start_date as BackupStartDate, backup_finish_date as BackupFinishDate, backup_size as BackupSize, physical_device_name as PhysicalDeviceName from 
 		        (select top 1 type, backup_start_date, backup_finish_date, backup_size, physical_device_name
 			        from msdb.dbo.backupset b
 			        join msdb.dbo.backupmediafamily m on m.media_set_id = b.media_set_id
@@ -2317,9 +2317,9 @@ WHERE d.DeviceKey = {0}", deviceKey).ToList();
 							Connection = cn,
 							Parameters = { new SqlParameter("@databaseName", cn.Database) }
 						})
-						using (var reader2 = await cmd2.ExecuteReaderAsync(cancellationToken))
+						using (var backupReader = await backupCommand.ExecuteReaderAsync(cancellationToken))
 						{
-							ret.BackupHistory.AddRange(m_DatabaseBackupHistoryMaterializer.Materialize(reader2));
+							ret.BackupHistory.AddRange(m_DatabaseBackupHistoryMaterializer.Materialize(backupReader));
 						}
 					}
 					catch (Exception x)
