@@ -73,17 +73,17 @@ namespace Alrora
                 return true;
 
             var everyoneSid = new SecurityIdentifier( WellKnownSidType.WorldSid, null );
-            var eventWaitHandleSecurity = new MutexSecurity();
+            var mutexSecurity = new MutexSecurity();
             // Same access rules as the application lock: everyone may use the mutex but may not
             // change its permissions or delete it.
-            eventWaitHandleSecurity.AddAccessRule( new MutexAccessRule( everyoneSid, MutexRights.FullControl, AccessControlType.Allow ) );
-            eventWaitHandleSecurity.AddAccessRule( new MutexAccessRule( everyoneSid, MutexRights.ChangePermissions, AccessControlType.Deny ) );
-            eventWaitHandleSecurity.AddAccessRule( new MutexAccessRule( everyoneSid, MutexRights.Delete, AccessControlType.Deny ) );
+            mutexSecurity.AddAccessRule( new MutexAccessRule( everyoneSid, MutexRights.FullControl, AccessControlType.Allow ) );
+            mutexSecurity.AddAccessRule( new MutexAccessRule( everyoneSid, MutexRights.ChangePermissions, AccessControlType.Deny ) );
+            mutexSecurity.AddAccessRule( new MutexAccessRule( everyoneSid, MutexRights.Delete, AccessControlType.Deny ) );
 
             bool createdNew;
             // initiallyOwned only takes effect when the mutex is newly created; an existing mutex
             // means another holder, so the handle is dropped.
-            m_Lock = new Mutex( true, m_LockName, out createdNew, eventWaitHandleSecurity );
+            m_Lock = new Mutex( true, m_LockName, out createdNew, mutexSecurity );
 
             if ( !createdNew )
             {
