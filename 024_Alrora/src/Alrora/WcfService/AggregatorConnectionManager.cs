@@ -192,13 +192,13 @@ namespace Alrora.WcfService
         }
 
         Task task = channelService.UpdateStatisticsAsync(instanceKey, Share.Serialization.ProtoSerialize(status));
-        task.ContinueWith(_ =>
+        task.ContinueWith(completedTask =>
         {
           sendStatisticInProcess = false;
 
-          if (_.Exception != null)
+          if (completedTask.Exception != null)
           {
-            log.WarnFormat(0, "Can't Update aggregator info {0}", _.Exception.Flatten());
+            log.WarnFormat(0, "Can't Update aggregator info {0}", completedTask.Exception.Flatten());
             return;
           }
 
