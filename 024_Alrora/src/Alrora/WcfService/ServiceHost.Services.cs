@@ -29,7 +29,7 @@ namespace Alrora.WcfService
             OpenWcfService("ProcessManager", new Uri(NetPipeEndPointAddress), _routingService,
                 typeof(IProcessManager), SecurityMode.None, MessageCredentialType.None, null, false);
 
-            OpenWcfService("LoggerService", new Uri(ProcessLoggerNetPipeEndPointAddress), _logger,
+            OpenWcfService("LoggerService", new Uri(ProcessLoggerNetPipeEndPointAddress), _loggerService,
                 typeof(ILoggerService), SecurityMode.None, MessageCredentialType.None, null, false);
 
             OpenWcfService("ExternalQueueService", new Uri(string.Format("net.tcp://localhost:{0}/AlroraV14/ExternalQueueService.svc", _installConfiguration.ExternalQueueServicePort)), _externalQueueService,
@@ -43,7 +43,7 @@ namespace Alrora.WcfService
             ConnectToMasterInstance();
 
             _routingServiceConnectionManager.Start();
-            _serviceAccount.Start();
+            _appServerHost.Start();
         }
 
         /// <summary>

@@ -17,10 +17,10 @@ namespace Alrora.WcfService
         {
             // This instance is registered as a singleton before the other services are built, and
             // it is stopped last in Stop.
-            _serviceAccount = new AppServerHost();
-            Initializer.RegisterSingle(_serviceAccount);
+            _appServerHost = new AppServerHost();
+            Initializer.RegisterSingle(_appServerHost);
 
-            _logger = new LoggerService();
+            _loggerService = new LoggerService();
             // The routing connection manager is created before ChannelService, which takes it as a
             // constructor argument.
             _routingServiceConnectionManager = new RoutingServiceConnectionManager(this);
@@ -43,7 +43,7 @@ namespace Alrora.WcfService
 
         internal AppServerHost ProcessManagerHandle
         {
-            get { return _serviceAccount; }
+            get { return _appServerHost; }
         }
 
         internal OperationStatisticsService Statistics
@@ -211,7 +211,7 @@ namespace Alrora.WcfService
             _serviceHosts.Clear();
             _operationStatisticsService.Stop();
 
-            _serviceAccount.Stop();
+            _appServerHost.Stop();
         }
 
         /// <summary>
@@ -245,9 +245,9 @@ namespace Alrora.WcfService
         private readonly OperationStatisticsService _operationStatisticsService;
         private readonly DistributedConnectionManager _connectionManager;
         private readonly RoutingService _routingService;
-        private readonly LoggerService _logger;
+        private readonly LoggerService _loggerService;
         private readonly RoutingServiceConnectionManager _routingServiceConnectionManager;
         private readonly UnitTestApi _unitTestApi;
-        private readonly AppServerHost _serviceAccount;
+        private readonly AppServerHost _appServerHost;
     }
 }
