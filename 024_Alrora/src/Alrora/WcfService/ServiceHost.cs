@@ -73,14 +73,13 @@ namespace Alrora.WcfService
 
         private void InitializeServicesAsync()
         {
-            var that = this;
             var resetEvent = new ManualResetEvent(false);
             Exception failure = null;
             var thread = new Thread(
                 () => {
                     try
                     {
-                        that.InitializeServices();
+                        InitializeServices();
                     }
                     catch (Exception ex)
                     {
