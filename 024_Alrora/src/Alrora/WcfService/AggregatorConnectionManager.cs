@@ -109,7 +109,7 @@ namespace Alrora.WcfService
         // was closed: 10 s while connected, 2.5 s while retrying, so callbacks never overlap.
         if (!closed)
         {
-          reconnectTimer.Change(isConnected ? 10000 : 2500, -1);
+          reconnectTimer.Change(isConnected ? 10000 : 2500, Timeout.Infinite);
         }
       }
     }

@@ -87,7 +87,7 @@ namespace Alrora.WcfService
             // before its first await.
             Task.Run(async () => await RefreshChannels());
             // The first beat registers this worker with the server's process manager at once.
-            _heartBeat.Change(0, -1);
+            _heartBeat.Change(0, Timeout.Infinite);
         }
 
         public void Stop()
@@ -98,7 +98,7 @@ namespace Alrora.WcfService
                 // UpdateStatusRunning refuses to start anything. The heartbeat is disarmed before
                 // channels stop so it cannot re-register while the process is winding down.
                 serviceShuttingDown = true;
-                _heartBeat.Change(-1, -1);
+                _heartBeat.Change(Timeout.Infinite, Timeout.Infinite);
                 List<MessageChannelDomain> activeChannels;
                 lock (channels)
                     activeChannels = channels.Values
@@ -140,9 +140,9 @@ namespace Alrora.WcfService
             }
             finally
             {
-                // The timer is one-shot (period -1), so each callback re-arms it exactly once,
+                // The timer is one-shot (period Timeout.Infinite), so each callback re-arms it exactly once,
                 // even after a fault.
-                _heartBeat.Change(nextWait, -1);
+                _heartBeat.Change(nextWait, Timeout.Infinite);
             }
         }
 

@@ -158,7 +158,7 @@ namespace Alrora.WcfService
 			{
 				if (!_closed)
 				{
-					_timer.Change(_isConnected ? 10000 : 2500, -1);
+					_timer.Change(_isConnected ? 10000 : 2500, Timeout.Infinite);
 				}
 			}
 		}

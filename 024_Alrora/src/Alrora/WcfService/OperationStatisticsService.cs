@@ -82,8 +82,8 @@ namespace Alrora.WcfService
       lock (this.statisticsManager)
       {
         this.isPolling = false;
-        // -1 (Timeout.Infinite) disables the timer until Change is called again.
-        this.timer.Change(-1, -1);
+        // Timeout.Infinite disables the timer until Change is called again.
+        this.timer.Change(Timeout.Infinite, Timeout.Infinite);
       }
     }
 
@@ -246,7 +246,7 @@ namespace Alrora.WcfService
             // The next poll is due 5000 ms after this one started, but never sooner than 2500 ms.
             // For example, 1200 ms elapsed gives 3800; 4000 ms elapsed gives 2500.
             int dueTime = Math.Max(PollIntervalMs - elapsed, 2500);
-            this.timer.Change(dueTime, -1);
+            this.timer.Change(dueTime, Timeout.Infinite);
           }
         }
       }
