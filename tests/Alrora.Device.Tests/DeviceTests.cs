@@ -29,7 +29,6 @@ namespace Alrora.Device.Tests
         {
             var output = TestEnvironment.NewFolder();
             var config = new FileWriterConfiguration { FileDestination = output, TempDestination = TestEnvironment.NewFolder(), IsSynchronous = true };
-            var framing = config.MessageFraming;
             config.FrameMessages = true;
             config.HighLimitConditions.Add(new MessageCountCondition { MaxMessageCount = 2 });
             config.SerializeHighLimitConditions();
