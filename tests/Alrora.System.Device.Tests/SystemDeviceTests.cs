@@ -30,9 +30,6 @@ namespace Alrora.SystemDevice.Tests
             public void QueueMessage(IMessageContext messageContext, Guid fromDeviceKey, IList<Guid> devicesToSendTo) => ForwardMessage(messageContext, fromDeviceKey, devicesToSendTo);
         }
 
-        private static T Invoke<T>(object target, string method, params object[] args) =>
-            (T)target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
-
         [Fact]
         public void Hl7_branch_device_routes_a_message_by_its_condition_table()
         {
