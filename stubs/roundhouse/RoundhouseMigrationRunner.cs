@@ -25,7 +25,6 @@ namespace roundhouse.runners
 
         private readonly string m_RepositoryPath;
         private readonly Container m_Container;
-        private readonly bool m_Silent;
         private readonly bool m_DropTheDatabase;
         private readonly bool m_DontCreateTheDatabase;
         private readonly bool m_RunInATransaction;
@@ -42,7 +41,6 @@ namespace roundhouse.runners
         {
             m_RepositoryPath = repositoryPath ?? string.Empty;
             m_Container = knownFolders ?? environment ?? fileSystem ?? databaseMigrator ?? versionResolver ?? Container.an_instance_of;
-            m_Silent = silent;
             m_DropTheDatabase = dropTheDatabase;
             m_DontCreateTheDatabase = dontCreateTheDatabase;
             m_RunInATransaction = runInATransaction;
