@@ -77,7 +77,7 @@ namespace Appccelerate.EventBroker
             {
                 eventTopic = GetTopic(topic);
                 publication = eventTopic.Publications.FirstOrDefault(p => ReferenceEquals(p.Publisher, publisher))
-                              ?? (IPublication)new Publication(this, publisher, null, handlerRestriction);
+                              ?? new Publication(this, publisher, null, handlerRestriction);
             }
             Fire(eventTopic, publication, handlerRestriction, sender, eventArgs);
         }
