@@ -73,7 +73,7 @@ namespace Alrora.Integrator.ManagementUi
 			ChannelFactory<IHub> channelFactory = new ChannelFactory<IHub>(netTcpBinding, endpointAddress);
 			if (channelFactory == null) throw new Exception("Failed to initialize WCF channel factory.");
 
-			channelFactory.Credentials.ServiceCertificate.Authentication.CertificateValidationMode = X509CertificateValidationMode.None;
+			channelFactory.Credentials.ServiceCertificate.Authentication.CertificateValidationMode = X509CertificateValidationMode.PeerOrChainTrust;
 			if (m_MainWindowVm.HubConnection.Password != null)
 			 {
 				 if (channelFactory.Credentials != null)
