@@ -104,8 +104,12 @@ namespace Alrora.Integrator.ManagementUi
             this.CreatedDateTime = device.CreatedDateTime;
             this.ModifiedDateTime = device.ModifiedDateTime;
 
-            // Reading DeviceEntity here builds the entity if it does not exist yet.
-            this.DeviceEntity.Name = device.DeviceDisplayName;
+            // Reading DeviceEntity here builds the entity if it does not exist yet. It stays null
+            // without a configuration factory (the 'All' device, or a plugin without one).
+            if (this.DeviceEntity != null)
+            {
+                this.DeviceEntity.Name = device.DeviceDisplayName;
+            }
         }
 
         /// <summary>
