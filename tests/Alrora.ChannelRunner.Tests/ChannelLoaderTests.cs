@@ -69,6 +69,16 @@ namespace Alrora.ChannelRunner.Tests
         }
 
         [Fact]
+        public void StateFileKeepsTheActualStateCode()
+        {
+            var entity = ExportedChannel("Not yet reported");
+            ChannelLoader.Instance.UpdateChannelFile(entity);
+
+            var file = Directory.GetFiles(ChannelLoader.ChannelDirectory, "*.eldetor.state").Single(f => f.Contains(entity.ChannelKey.ToString("N")));
+            Assert.Null(ChannelLoader.Instance.LoadStateFile(file).ActualStateTypeCode);
+        }
+
+        [Fact]
         public void DeletedChannelIsNoLongerAStateFile()
         {
             var entity = ExportedChannel("Deleted");
