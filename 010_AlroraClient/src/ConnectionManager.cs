@@ -78,7 +78,7 @@ namespace Alrora.Client
 
             factory.Endpoint.Behaviors.Add(new HeaderProviderBehavior(m_ServerVm));
 
-            factory.Credentials.ServiceCertificate.Authentication.CertificateValidationMode = X509CertificateValidationMode.None;
+            factory.Credentials.ServiceCertificate.Authentication.CertificateValidationMode = X509CertificateValidationMode.PeerOrChainTrust;
 
             if (m_ServerVm.ServerEntity.Password != null && factory.Credentials != null)
             {
