@@ -760,8 +760,8 @@ public class MainWindowVm : ViewModelBase, ILicenseInfoProvider
     private void ShowServersUi()
     {
         ServersUiVm.SelectedServer = SelectedServer;
-        SystemSelection = SystemSelection.Servers;
         PrimarySelection = PrimarySelection.LeftBar;
+        SystemSelection = SystemSelection.Servers;
     }
 
     public ICommand LaunchNewDeviceTemplate
