@@ -223,22 +223,22 @@ namespace Alrora.Client
 		public void OnOperationalStatusReceived(object sender, UpdateStatisticsRequest e)
 		{
 			var stopwatch = Stopwatch.StartNew();
+			lock (m_StatisticsLock)
+			{
+				if (!m_IsProcessingStats)
+					m_IsProcessingStats = true;
+				else
+				{
+					// parsing stats can be slow; this could happen if the client is slow
+					// to receive new stats events from the server. rather than processing
+					// these new stats concurrently, queue them so the stats don't get lost.
+					m_StatsQueue.Enqueue(e);
+					return;
+				}
+			}
+
 			try
 			{
-				lock (m_StatisticsLock)
-				{
-					if (!m_IsProcessingStats)
-						m_IsProcessingStats = true;
-					else
-					{
-						// parsing stats can be slow; this could happen if the client is slow
-						// to receive new stats events from the server. rather than processing
-						// these new stats concurrently, queue them so the stats don't get lost.
-						m_StatsQueue.Enqueue(e);
-						return;
-					}
-				}
-
 				// Stop the watchdog while parsing. Finally restarts it only when the queue is
 				// empty, so it fires 5.5 s after the last processed update.
 				m_NoStatsReceivedTimer.Change(Timeout.Infinite, Timeout.Infinite);
