@@ -956,7 +956,7 @@ namespace Alrora.Client
 
             repository.IsBackupRunning = true;
 
-            await MainWindowVm.SelectedServer.Proxy.RunDatabaseOperationAsync(
+            await SelectedServer.Proxy.RunDatabaseOperationAsync(
                new DatabaseOperationRequest(repository,
                   true, true, true, true, false // runBackup, runMessageReaper, allowGaps, sendNotifications, checksum
                ));
@@ -1045,11 +1045,10 @@ namespace Alrora.Client
 
          try
          {
-            // Detach works by saving IsDeleted through the normal repository save.
-            // SaveRepositoryAsync catches its own errors, so the catch below is reached only by
-            // exceptions raised outside that call.
+            // Detach works by saving IsDeleted through the normal repository save, which hands a
+            // failed save to the catch below.
             SelectedRepository.IsDeleted = true;
-            await SaveRepositoryAsync();
+            await SaveRepositoryAsync(throwOnError: true);
             SelectedServer.Repositories.Remove(SelectedRepository);
             SelectionType = ServerUiSelection.ServerEntity;
          }
@@ -1075,10 +1074,10 @@ namespace Alrora.Client
 
 
       /// <summary>
-      /// Either parameter defaults to the current selection when null. Nothing happens if either
-      /// still resolves to null.
+      /// The repository and server default to the current selection when null. Nothing happens if
+      /// either still resolves to null. A failure is shown, or with throwOnError thrown to the caller.
       /// </summary>
-      public async Task SaveRepositoryAsync(Repository repository = null, ServerVm server = null)
+      public async Task SaveRepositoryAsync(Repository repository = null, ServerVm server = null, bool throwOnError = false)
       {
          try
          {
@@ -1114,6 +1113,8 @@ namespace Alrora.Client
          }
          catch (Exception e)
          {
+            if (throwOnError)
+               throw;
             DisplayErrorDialog(e);
          }
       }
