@@ -32,7 +32,7 @@ namespace Alrora.Client
 		private readonly ServerVm m_ServerVm;
 		private bool m_SkipWarningDialogs;
 
-		public static readonly string AlroraDefaultRepoUrl = "http://nuget1.vendor.example/nuget/";
+		public static readonly string AlroraDefaultRepoUrl = "https://nuget1.vendor.example/nuget/";
 		private static readonly Alrora.Core.ILogger Logger = LogManager.GetLogger("PackageManagerDialogVm");
 
 		public PackageManagerDialogVm(ServerVm serverVm)
@@ -69,7 +69,8 @@ namespace Alrora.Client
 				r.Dispatcher = Dispatcher;
 
 				if (String.Compare(r.Uri, "http://alrora.vendor.example/Alrora/AlroraNuget/nuget/",
-					StringComparison.OrdinalIgnoreCase) == 0)
+					StringComparison.OrdinalIgnoreCase) == 0 ||
+					String.Compare(r.Uri, "http://nuget1.vendor.example/nuget/", StringComparison.OrdinalIgnoreCase) == 0)
 				{
 					r.Uri = AlroraDefaultRepoUrl;
 				}
