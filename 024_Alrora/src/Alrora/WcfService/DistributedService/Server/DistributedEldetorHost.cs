@@ -70,9 +70,7 @@ namespace Alrora.WcfService.DistributedService.Server
                     _serviceHost.Credentials.ClientCertificate.Authentication
                         .RevocationMode = X509RevocationMode.NoCheck;
                     _serviceHost.Credentials.ClientCertificate.Authentication
-                        .CertificateValidationMode = X509CertificateValidationMode.Custom;
-                    _serviceHost.Credentials.ClientCertificate.Authentication
-                        .CustomCertificateValidator = new AcceptAllCertificateValidator();
+                        .CertificateValidationMode = X509CertificateValidationMode.PeerOrChainTrust;
                 }
 
                 _serviceHost.Open();
