@@ -209,8 +209,7 @@ namespace Alrora.WcfService
 							"CN=AlroraCommon");
 
 			retChannelFactory.Credentials.ServiceCertificate.Authentication.RevocationMode = X509RevocationMode.NoCheck;
-			retChannelFactory.Credentials.ServiceCertificate.Authentication.CertificateValidationMode = X509CertificateValidationMode.Custom;
-			retChannelFactory.Credentials.ServiceCertificate.Authentication.CustomCertificateValidator = new AcceptAllCertificateValidator();
+			retChannelFactory.Credentials.ServiceCertificate.Authentication.CertificateValidationMode = X509CertificateValidationMode.PeerOrChainTrust;
 
 			RemoteAlrora = retChannelFactory.CreateChannel();
 
