@@ -71,8 +71,8 @@ namespace Alrora.Service.Tests
             Thread.Sleep(3000);
             Assert.DoesNotContain(StartSequenceTests.Logs(memory), l => l.Contains("Error during channel creation"));
 
-            // The manager connects in the background. Here the attempt stops before the network (Mono lacks the
-            // certificate validator's base type; elsewhere the machine certificate is missing) with its warning 5495.
+            // The manager connects in the background. Here the attempt stops before the network (the machine
+            // certificate is missing) with its warning 5495.
             configuration.EnableDistributedServices = true;
             StartServices(configuration, "ConnectToMasterInstance");
             Assert.True(SpinWait.SpinUntil(() => StartSequenceTests.Logs(memory).Any(l => l.StartsWith("Warn|Error during channel creation, endpoint configuration, or registration")), 20000));
