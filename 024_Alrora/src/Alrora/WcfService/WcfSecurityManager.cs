@@ -151,8 +151,8 @@ namespace Alrora.WcfService
 			// Check the cache: have we checked this user before?
 			if (_userCache.ContainsKey(windowsIdentity.Name))
 			{
-				_logger.Trace("Allowed cached user");
-				return true;
+				_logger.Trace("Rejected cached user");
+				return false;
 			}
 
 			// User doesn't exist and isn't validated: error
@@ -163,9 +163,9 @@ namespace Alrora.WcfService
 			}
 
 			// Add to the cache and then return
-			_logger.Trace("Allowed newly validated user");
+			_logger.Trace("Rejected newly checked user");
 			_userCache.TryAdd(windowsIdentity.Name, null);
-			return true;
+			return false;
 
 		}
 	}
