@@ -169,11 +169,11 @@ namespace Alrora.Share.ServiceInterface
             var debug = host.Description.Behaviors.Find<ServiceDebugBehavior>();
             if (debug == null)
             {
-                host.Description.Behaviors.Add(new ServiceDebugBehavior() { IncludeExceptionDetailInFaults = true });
+                host.Description.Behaviors.Add(new ServiceDebugBehavior() { IncludeExceptionDetailInFaults = false });
             }
             else
             {
-                debug.IncludeExceptionDetailInFaults = true;
+                debug.IncludeExceptionDetailInFaults = false;
             }
         }
 
@@ -321,7 +321,7 @@ namespace Alrora.Share.ServiceInterface
         {
             var nb = CreateNetTcpBinding(SecurityMode.None, MessageCredentialType.None);
             
-            var endPointAddress = new EndpointAddress(new Uri("http://www.fake.com"));
+            var endPointAddress = new EndpointAddress(new Uri("net.tcp://www.fake.com"));
             var channelFactory = new ChannelFactory<T>(nb, endPointAddress);
 
             if (channelFactory == null)
