@@ -122,9 +122,9 @@ namespace Alrora.Share.ServiceInterface
             var serviceDebugBehavior = host.Description.Behaviors.Find<ServiceDebugBehavior>();
 
             if (serviceDebugBehavior == null)
-                host.Description.Behaviors.Add(new ServiceDebugBehavior {IncludeExceptionDetailInFaults = true});
+                host.Description.Behaviors.Add(new ServiceDebugBehavior {IncludeExceptionDetailInFaults = false});
             else 
-                serviceDebugBehavior.IncludeExceptionDetailInFaults = true;
+                serviceDebugBehavior.IncludeExceptionDetailInFaults = false;
         }
 
         public static void TurnOnSecurityAuditing(ServiceHost host)
