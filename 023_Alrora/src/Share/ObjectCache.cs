@@ -16,7 +16,7 @@ namespace Alrora.Share
             public readonly Dictionary<ObjectCacheItem<T>, ObjectCacheItem<T>> m_CachedItems
                 = new Dictionary<ObjectCacheItem<T>, ObjectCacheItem<T>>();
 
-            public ObjectCollection(Func<T, int> hashCodeFunc, Func<T, bool> equalsFunc)
+            public ObjectCollection(Func<T, int> hashCodeFunc, Func<T, T, bool> equalsFunc)
             {
                 HashCodeFunc = hashCodeFunc;
                 EqualsFunc = equalsFunc;
@@ -28,7 +28,7 @@ namespace Alrora.Share
             }
 
             public Func<T, int> HashCodeFunc { get; private set; }
-            public Func<T, bool> EqualsFunc { get; private set; }
+            public Func<T, T, bool> EqualsFunc { get; private set; }
         }
 
         public class ObjectCacheItem<T>
@@ -51,13 +51,13 @@ namespace Alrora.Share
 
             public override bool Equals(object obj)
             {
-                // The argument is ignored; matching relies solely on EqualsFunc applied to this
-                // wrapper's item, so the function alone decides whether a lookup hits.
-                return Parent.EqualsFunc(Item);
+                // EqualsFunc decides whether this wrapper's item and the other wrapper's item match.
+                var other = obj as ObjectCacheItem<T>;
+                return other != null && Parent.EqualsFunc(Item, other.Item);
             }
         }
 
-        public void RegisterType<T>(Func<T, int> hashCodeFunc, Func<T, bool> equalsFunc)
+        public void RegisterType<T>(Func<T, int> hashCodeFunc, Func<T, T, bool> equalsFunc)
         {
             Type type = typeof (T);
 
