@@ -2,13 +2,17 @@ using System;
 using System.CodeDom.Compiler;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.ServiceModel;
 using System.Text;
 using Alrora.Core;
 using Alrora.Core.HL7;
 using Alrora.Share;
 using Alrora.Share.Expression;
 using Alrora.Share.Entity;
+using Alrora.Share.ServiceInterface;
 using Microsoft.CSharp;
 using Xunit;
 
@@ -278,6 +282,50 @@ namespace Alrora.Share.Tests
             var archive = Assert.Single(Directory.GetFiles(folder, "service-*.zip"));
             using (var zip = Ionic.Zip.ZipFile.Read(archive))
                 Assert.Equal("service.log", Assert.Single(zip.EntryFileNames));
+        }
+
+        [ServiceContract]
+        public interface IFailingService
+        {
+            [OperationContract]
+            void Fail();
+        }
+
+        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
+        public class FailingService : IFailingService
+        {
+            public void Fail()
+            {
+                throw new InvalidOperationException("internal detail");
+            }
+        }
+
+        [Fact]
+        public void AFailedCallToAHostedServiceSendsTheCallerNoExceptionDetail()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var uri = new Uri("net.tcp://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/Failing");
+            listener.Stop();
+
+            // As the server's channel service hosts are opened.
+            var host = new ServiceHost(new FailingService(), uri);
+            host.AddServiceEndpoint(typeof(IFailingService), WcfHelpers.CreateNetTcpBinding(SecurityMode.None, MessageCredentialType.None), uri);
+            WcfHelpers.TurnOnExceptionHandling(host);
+            host.Open();
+            try
+            {
+                var factory = new ChannelFactory<IFailingService>(WcfHelpers.CreateNetTcpBinding(SecurityMode.None, MessageCredentialType.None), new EndpointAddress(uri));
+                var fault = Assert.ThrowsAny<FaultException>(() => factory.CreateChannel().Fail());
+                factory.Abort();
+
+                Assert.IsNotType<FaultException<ExceptionDetail>>(fault);
+                Assert.DoesNotContain("internal detail", fault.Message);
+            }
+            finally
+            {
+                host.Abort();
+            }
         }
     }
 }
