@@ -70,8 +70,8 @@ namespace Alrora.SystemDevice.QueueDevice
 
                     var distinctKeyword =
                         from message in Messages.Cast<Message>()
-                        where message.Keywords != null
-                        select message.Keywords;
+                        where message.ExamId != null
+                        select message.ExamId;
                     var result = distinctKeyword.Distinct().OrderBy(x => x).ToList();
                     QueueData_ExamDoc = result.Count == 1 ? null : result;
                 }
