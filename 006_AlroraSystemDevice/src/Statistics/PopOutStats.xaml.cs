@@ -26,9 +26,9 @@ namespace Alrora.SystemDevice.Statistics
         public PopOutStats(IDeviceUIParams deviceUIParams)
         {
             InitializeComponent();
+            _iDeviceUiParams = deviceUIParams;
             // The window binds to itself so the XAML can reach StatsUI.
             DataContext = this;
-            _iDeviceUiParams = deviceUIParams;
             // Closes this window when the main window starts closing; skipped when no WPF
             // application is running.
             if (System.Windows.Application.Current != null) System.Windows.Application.Current.MainWindow.Closing += (e, s) => Close();
