@@ -80,6 +80,11 @@ namespace Alrora.Device
                                        Authors = Environment.UserName
                                    };
 
+                // The user fills in the title, description and keyword; a cancelled dialog writes
+                // no file.
+                if (new SnippetDialog(editItem).ShowDialog() != true)
+                    return;
+
                 var language = ((this.Document.Language is ActiproSoftware.Text.Languages.CSharp.Implementation.CSharpSyntaxLanguage) ? "csharp" : "vb");
                 // The file name comes from the package title, so two exports with the same title
                 // overwrite the same temporary file.
