@@ -124,7 +124,7 @@ namespace Alrora.SystemDevice.Statistics
         void zoomOut_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             var viewPort = plotter.Viewport;
-            double zoomInCoeff = 0.5;
+            double zoomInCoeff = 2.0;
             
             viewPort.Zoom(zoomInCoeff);
             m_viewModel.ScheduleReChart();
@@ -134,7 +134,7 @@ namespace Alrora.SystemDevice.Statistics
         void zoomIn_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             var viewPort = plotter.Viewport;
-            double zoomInCoeff = 2.0;
+            double zoomInCoeff = 0.5;
             viewPort.Zoom(zoomInCoeff);
             m_viewModel.ScheduleReChart();
             m_viewModel.CreateGraph(m_viewModel.AutoScaleY);
