@@ -71,12 +71,12 @@ namespace Microsoft.Research.DynamicDataDisplay
             set { _plotter.Visible = value; }
         }
 
-        /// <summary>Zooms around the centre: a factor above 1 shows a smaller area.</summary>
+        /// <summary>Zooms around the centre: a factor above 1 shows a larger area, one below 1 a smaller one.</summary>
         public void Zoom(double factor)
         {
             var v = Visible;
             double cx = (v.XMin + v.XMax) / 2, cy = (v.YMin + v.YMax) / 2;
-            double hw = (v.XMax - v.XMin) / 2 / factor, hh = (v.YMax - v.YMin) / 2 / factor;
+            double hw = (v.XMax - v.XMin) / 2 * factor, hh = (v.YMax - v.YMin) / 2 * factor;
             Visible = new DataRect(new Point(cx - hw, cy - hh), new Point(cx + hw, cy + hh));
         }
     }
