@@ -18,7 +18,7 @@ namespace Alrora.Core.HL7
         /// Shared instance with the standard delimiters; it is readonly, so every setter throws
         /// rather than altering the set other messages rely on.
         /// </summary>
-        public static readonly EncodingCharacters Default = new EncodingCharacters(false);
+        public static readonly EncodingCharacters Default = new EncodingCharacters(true);
 
         private char component = '^';
         private char escape = '\\';
@@ -270,7 +270,7 @@ namespace Alrora.Core.HL7
                 separators = null;
 
                 // Rather than invalidate the escape, let's just recompute it
-                escapedField = field == Default.Field ? Default.EscapedField : (string.Format("{0}{1}{0}", escape, "F"));
+                escapedField = escape == Default.Escape ? Default.EscapedField : (string.Format("{0}{1}{0}", escape, "F"));
             }
         }
         public char EndOfSegment
@@ -308,7 +308,7 @@ namespace Alrora.Core.HL7
                 separators = null;
 
                 // Rather than invalidate the escape, let's just recompute it
-                escapedComponent = component == Default.Component ? Default.EscapedComponent : (string.Format("{0}{1}{0}", escape, "S"));
+                escapedComponent = escape == Default.Escape ? Default.EscapedComponent : (string.Format("{0}{1}{0}", escape, "S"));
             }
         }
         public char Repeat
@@ -331,7 +331,7 @@ namespace Alrora.Core.HL7
                 encodingHierarchy = null;
                 separators = null;
 
-                escapedRepeat = repeat == Default.Repeat ? Default.EscapedRepeat : (string.Format("{0}{1}{0}", escape, "R"));
+                escapedRepeat = escape == Default.Escape ? Default.EscapedRepeat : (string.Format("{0}{1}{0}", escape, "R"));
             }
         }
         public char Subcomponent
@@ -354,7 +354,7 @@ namespace Alrora.Core.HL7
                 encodingHierarchy = null;
                 separators = null;
 
-                escapedSubcomponent = subcomponent == Default.Subcomponent ? Default.EscapedSubcomponent : (string.Format("{0}{1}{0}", escape, "T"));
+                escapedSubcomponent = escape == Default.Escape ? Default.EscapedSubcomponent : (string.Format("{0}{1}{0}", escape, "T"));
             }
         }
 
@@ -405,12 +405,13 @@ namespace Alrora.Core.HL7
                 // Rather than invalidate the escape, let's just recompute it
                 escapedEscape = escape == Default.Escape ? Default.EscapedEscape : (string.Format("{0}{1}{0}", escape, "E"));
 
-                // Reassigning the same value makes these setters return at once, so the other
-                // escape strings are not rebuilt here.
-                Field = Field;
-                Repeat = Repeat;
-                Component = Component;
-                Subcomponent = Subcomponent;
+                // The other escape strings are rebuilt here, since reassigning a delimiter its
+                // own value would return at once.
+                escapedField = string.Format("{0}{1}{0}", escape, "F");
+                escapedRepeat = string.Format("{0}{1}{0}", escape, "R");
+                escapedComponent = string.Format("{0}{1}{0}", escape, "S");
+                escapedSubcomponent = string.Format("{0}{1}{0}", escape, "T");
+                escapedTruncation = truncationCharacter == (char)0 ? null : (string.Format("{0}{1}{0}", escape, "L"));
             }
         }
         public string EscapedField
