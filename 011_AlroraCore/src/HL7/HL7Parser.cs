@@ -272,7 +272,7 @@ namespace Alrora.Core.HL7
             // The field value replaces the parser's message, but Segments still refer to the
             // previous message through their own Message references.
             this._message = val; _realEnd = _message.Length;
-            _encodingChars = encodingCharacters;
+            _encodingChars = encodingCharacters.Copy();
             // Because the state starts at a non-zero field, the value is never read as a segment
             // name, and yielded states report this field number.
             _state.SetState(field, 1, 1, 1);
@@ -300,7 +300,7 @@ namespace Alrora.Core.HL7
                 Reset();
                 this._message = segment; _realEnd = _message.Length;
             }
-            this._encodingChars = encodingCharacters;
+            this._encodingChars = encodingCharacters.Copy();
 
             // The segment text needs at least three characters for the name. The location covers
             // everything from offset to the end.
