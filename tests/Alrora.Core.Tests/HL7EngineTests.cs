@@ -86,6 +86,17 @@ namespace Alrora.Core.Tests
         }
 
         [Fact]
+        public void Ack_text_is_escaped_with_a_custom_escape_character()
+        {
+            string ack = HL7Helper.BuildAckFromMessage(Adt.Replace("MSH|^~\\&|", "MSH|^~#&|"), "ACK^A01", "ACK0001", "AA", "Done|ok");
+            var message = HL7Message.Create(ack);
+
+            Assert.Equal('#', message.EncodingCharacters.Escape);
+            Assert.Equal("Done#F#ok", message["MSA-3"]);
+            Assert.Equal("Done|ok", message.EncodingCharacters.UnescapeValue(message["MSA-3"]));
+        }
+
+        [Fact]
         public void Framed_and_batch_streams_give_each_message()
         {
             string second = Adt.Replace("MSG0001", "MSG0002");
