@@ -97,6 +97,19 @@ namespace Alrora.Core.Tests
         }
 
         [Fact]
+        public void Setting_a_header_with_other_delimiters_leaves_other_messages_alone()
+        {
+            var first = HL7Message.Create(Adt);
+            first.Segments[1].Set("PID|1||777");
+            first.Segments[0].Set("MSH#^~\\&#SendApp#SendFac");
+
+            var second = HL7Message.Create(Adt);
+            second.Segments[1].Set("PID|1||555");
+
+            Assert.Equal("555", second["PID-3"]);
+        }
+
+        [Fact]
         public void Framed_and_batch_streams_give_each_message()
         {
             string second = Adt.Replace("MSG0001", "MSG0002");
