@@ -12,12 +12,17 @@ namespace Alrora.Core.Internal
         /// <param name="certName">Name of the certificate</param>
         public static bool IsCertificateSelfSigned(string certName)
         {
-            // Returns true only when X509NTAuthChainTrustValidator accepts the certificate. Any
-            // exception gives false, including the one raised when no certificate matches.
+            // Returns true only when X509NTAuthChainTrustValidator rejects the certificate's chain.
+            // A certificate it accepts is chain-trusted and gives false; any other exception gives
+            // false too, including the one raised when no certificate matches.
             try
             {
                 var selfSignedValidator = new X509NTAuthChainTrustValidator();
                 selfSignedValidator.Validate(GetCertificate(certName));
+                return false;
+            }
+            catch (SecurityTokenValidationException)
+            {
                 return true;
             }
             catch
