@@ -136,9 +136,9 @@ namespace Alrora.Core
         /// <param name="warning">Warning or error messages</param>
         public string OnBeforeExport(string configuration, System.Text.StringBuilder warning)
         {
-            // The incoming configuration is not passed through: export always gets an empty
-            // string, and no warning is added.
-            return string.Empty;
+            // Nothing here needs cleaning, so the configuration is exported as it is, and no
+            // warning is added.
+            return configuration;
         }
 
         public ObservableCollection<FrameworkElement> DeviceOverlays
