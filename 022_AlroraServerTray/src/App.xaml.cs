@@ -90,7 +90,8 @@ namespace Alrora.ServerTray
                             case "shutdown":
                                 // Enum.GetValues returns the modes sorted by value, so each name
                                 // is first asked to close its main window, then sent WM_CLOSE on
-                                // every window, and finally killed.
+                                // every window, and finally killed if it has not exited within 10
+                                // seconds.
                                 foreach (TrayShutdownMode mode in Enum.GetValues(typeof(TrayShutdownMode)))
                                 {
                                     CloseAll("Alrora.Client", mode);
@@ -255,7 +256,8 @@ namespace Alrora.ServerTray
                                     break;
 
                                 case TrayShutdownMode.KillProcess:
-                                    process.Kill();
+                                    // Gives the close requests time to end the process gracefully.
+                                    if (!process.WaitForExit(10000)) process.Kill();
                                     break;
                             }
                         }
