@@ -67,22 +67,23 @@ namespace Alrora.MessageViewers
         {
           if (SelectedNode != null) m_PreviouslySelectedPath = SelectedNode.Path;
           var newHL7Message = value as HL7Message;
-          // Non-HL7 values are ignored and the current message is kept.
-          if (newHL7Message == null) return;
+          // Other non-HL7 values are ignored and the current message is kept; null or an empty
+          // string (the text was cleared) clears it.
+          if (newHL7Message == null && value != null && !Equals(value, string.Empty)) return;
 
-          m_Message = (HL7Message)value;
-          newHL7Message.UpdateOffsets();
+          m_Message = newHL7Message;
+          if (newHL7Message != null) newHL7Message.UpdateOffsets();
 
           RaisePropertyChanged("Message");
           // A change that came from typed text must not rebuild the string, or the caret and the
           // text would be replaced while the user edits.
-          if (!m_IsInternalChange) SetHl7String(newHL7Message);
+          if (!m_IsInternalChange) { if (newHL7Message != null) SetHl7String(newHL7Message); else Hl7String = string.Empty; }
 
           if (MessageChanged != null) MessageChanged.Invoke(this, new EventArgs());
           // The selection is restored by path on the new message, because node objects from the
           // old message do not carry over. The path is captured before the new message replaces
           // the old one.
-          if (!m_PreviouslySelectedPath.IsEmpty()) SelectedNode = newHL7Message.GetSubComponentFromPath(m_PreviouslySelectedPath, false);
+          if (!m_PreviouslySelectedPath.IsEmpty()) SelectedNode = newHL7Message == null ? null : newHL7Message.GetSubComponentFromPath(m_PreviouslySelectedPath, false);
 
           TooltipIsVisible = false;
         }
@@ -299,6 +300,9 @@ namespace Alrora.MessageViewers
         {
           Message = null;
           ParseError = string.Empty;
+          // No placeholder is left in the text, so the regions of the old message must not be
+          // injected into the next one typed or pasted.
+          CollapsedRegions.Clear();
           return;
         }
         //Make sure any \r\n are converted to \r as HL7 does not support \n.
