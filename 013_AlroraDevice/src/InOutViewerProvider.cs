@@ -493,7 +493,7 @@ namespace Alrora.Device
 
             _deviceUiParams.SetCustomMessage(customInbound);
 
-            InTitle = string.Format("In ({0})", InMessage.GetType().Name);
+            InTitle = string.Format("In ({0})", InMessage == null ? "Empty" : InMessage.GetType().Name);
             NotifyMessageChanged(new MessageChangedEventArgs(null, InViewer.Message, InViewer));
         }
 
