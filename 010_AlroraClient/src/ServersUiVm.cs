@@ -119,14 +119,11 @@ namespace Alrora.Client
 
       bool CanGeneralSave()
       {
-         // In the ApplicationServer branch SelectedServer is dereferenced without a null check, so
-         // this branch relies on a connection being selected whenever that selection type is
-         // active.
          return
             (SelectionType == ServerUiSelection.ServerEntity && SelectedServer != null && SelectedServer.ServerEntity.IsDirty) ||
             (SelectionType == ServerUiSelection.ApplicationServer && (
                                                                         (SelectedApplicationServer != null && SelectedApplicationServer.IsDirty) ||
-                                                                        (SelectedServer.ConfigRepository.IsDirty))) ||
+                                                                        (SelectedServer != null && SelectedServer.ConfigRepository.IsDirty))) ||
             (SelectionType == ServerUiSelection.Repository && SelectedRepository != null && SelectedRepository.IsDirty);
       }
 
@@ -366,10 +363,12 @@ namespace Alrora.Client
                // The rename is applied before removal, so anything still holding this entity sees
                // it marked as deleted.
                SelectedServer.ServerEntity.Name +=  " [DELETED]";      
+               // Taken before removal: the list's selection binding sets SelectedServer to null.
+               var key = SelectedServer.ServerEntity.Key;
                MainWindowVm.Servers.Remove(SelectedServer);
                // Removal is matched by Key rather than by reference.
-               m_EntitySnapshot.Remove(r => r.Key == SelectedServer.ServerEntity.Key);
-               ClientSettings.SetServerEntities(m_EntitySnapshot); // remove it
+               m_EntitySnapshot.Remove(r => r.Key == key);
+               ClientSettings.SetServerEntities(m_EntitySnapshot.Select(s => s.Original).ToList()); // remove it
                SelectedServer = null;
             }
          }
@@ -591,7 +590,7 @@ namespace Alrora.Client
          {
             return m_EnableApplicationServerCommand ?? (m_EnableApplicationServerCommand = new RelayCommand(
                p => SetAppServerStateAsync(true),
-               p => SelectedApplicationServer.IsDisabled));
+               p => SelectedApplicationServer != null && SelectedApplicationServer.IsDisabled));
          }
       }
 
@@ -601,7 +600,7 @@ namespace Alrora.Client
          {
             return m_DisableApplicationServerCommand ?? (m_DisableApplicationServerCommand = new RelayCommand(
                p => SetAppServerStateAsync(false),
-               p => !SelectedApplicationServer.IsDisabled));
+               p => SelectedApplicationServer != null && !SelectedApplicationServer.IsDisabled));
          }
       }
 
@@ -734,7 +733,7 @@ namespace Alrora.Client
       /// </summary>
       bool CanDecommissionAppServer()
       {
-         if (SelectedApplicationServer == null)
+         if (SelectedApplicationServer == null || SelectedServer == null)
             return false;
          return SelectedApplicationServer.ApplicationServerKey != Guid.Empty &&
                 !SelectedServer.Groups.Any(g => g.GroupEntity.ApplicationServerKey == SelectedApplicationServer.ApplicationServerKey);
@@ -802,7 +801,7 @@ namespace Alrora.Client
                {
                   // intermediate command to check CanExecute without invoking
                },
-               p => SelectedApplicationServer.GetRepositoriesViewSnapshot().Count == 0 && !SelectedApplicationServer.IsStalled));
+               p => SelectedApplicationServer != null && SelectedApplicationServer.GetRepositoriesViewSnapshot().Count == 0 && !SelectedApplicationServer.IsStalled));
          }
       }
 
@@ -813,7 +812,7 @@ namespace Alrora.Client
          {
             return m_PromoteAppServerCommand ?? (m_PromoteAppServerCommand = new RelayCommand(
                p => SetAppServerClusterKeyAsync(Guid.NewGuid()),
-               p => SelectedServer.ApplicationServers.Count(a => a.ClusterKey == SelectedApplicationServer.ClusterKey) >= 2 && !SelectedApplicationServer.IsStalled));
+               p => SelectedServer != null && SelectedApplicationServer != null && SelectedServer.ApplicationServers.Count(a => a.ClusterKey == SelectedApplicationServer.ClusterKey) >= 2 && !SelectedApplicationServer.IsStalled));
          }
       }
 
@@ -1171,7 +1170,7 @@ namespace Alrora.Client
 
             MainWindowVm.ProgressBars.Remove(pb);
 
-            MessageDialog.ShowFormat("Connection Result", false, MessageDialogStyle.Ok, "Connection from {0} to {1} successful", SelectedApplicationServer.MachineName, repo.Catalog);
+            MessageDialog.ShowFormat("Connection Result", false, MessageDialogStyle.Ok, "Connection from {0} to {1} successful", SelectedApplicationServer != null ? SelectedApplicationServer.MachineName : SelectedServer.ServerEntity.Host, repo.Catalog);
          }
          catch (Exception e)
          {
@@ -1213,10 +1212,13 @@ namespace Alrora.Client
 
       /// <summary>
       /// Returns null when the dialog is cancelled. The group joins the server's list only after
-      /// confirmation. Needs an application server and a repository to be selected.
+      /// confirmation. Returns null at once unless an application server and a repository are selected.
       /// </summary>
       public GroupVm AddNewGroup()
       {
+         if (SelectedApplicationServer == null || SelectedRepository == null)
+            return null;
+
          // Set up Channel group
          GroupVm grp = new GroupVm(new ChannelGroup()
          {
