@@ -175,6 +175,49 @@ namespace Alrora.Core.Tests
         }
 
         [Fact]
+        public async Task Client_reconnects_after_the_server_closes_an_idle_connection()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            Func<Task> serveOne = () => Task.Run(() =>
+            {
+                using (TcpClient peer = listener.AcceptTcpClient())
+                {
+                    NetworkStream stream = peer.GetStream();
+                    var received = new StringBuilder();
+                    int b;
+                    while ((b = stream.ReadByte()) != 0x1c)
+                        received.Append((char)b);
+                    stream.ReadByte();
+                    string ack = HL7Helper.BuildAckFromMessage(received.ToString().TrimStart('\x0b'), "ACK", "A1", "AA", "") + "\r";
+                    byte[] bytes = Encoding.ASCII.GetBytes("\x0b" + ack + "\x1c\r");
+                    stream.Write(bytes, 0, bytes.Length);
+                }
+            });
+
+            var client = new HL7Client(IPAddress.Loopback, port) { ReceiveTimeout = 3000 };
+            try
+            {
+                Task first = serveOne();
+                client.Send(Adt);
+                await first;
+                // The server has closed its side; the client notices once the close arrives.
+                Assert.True(System.Threading.SpinWait.SpinUntil(() => !client.Connected, 3000));
+
+                Task second = serveOne();
+                client.Send(Adt.Replace("MSG0001", "MSG0002"));
+                await second;
+                Assert.Equal("MSG0002", HL7Message.Create(client.LastAck)["MSA-2"]);
+            }
+            finally
+            {
+                client.Close();
+                listener.Stop();
+            }
+        }
+
+        [Fact]
         public void Table_rows_become_segments_with_escaped_values()
         {
             var table = new System.Data.DataTable("ZPT");

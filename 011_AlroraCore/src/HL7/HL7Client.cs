@@ -365,10 +365,13 @@ namespace Alrora.Core.HL7
         /// <param name="logEvent">HL7ClientProtocolEventArgs, or null when logging is off</param>
         private async Task Connect(HL7ClientProtocolEventArgs logEvent)
         {
-            // Connecting is skipped when the socket is already connected, which lets successive
-            // sends reuse one connection and suppresses OnConnected.
-            if (!tc.Connected)
+            // Connecting is skipped when the socket is still connected, which lets successive
+            // sends reuse one connection and suppresses OnConnected. A connection the server has
+            // closed is closed here too, so a fresh client connects again.
+            if (!Connected)
             {
+                if (tc.Connected)
+                    Close();
                 tc.SendTimeout = SendTimeout;
                 tc.ReceiveTimeout = ReceiveTimeout;
                 tc.SendBufferSize = SendBufferSize;
@@ -422,10 +425,9 @@ namespace Alrora.Core.HL7
                     }
                     try
                     {
-                        // The remote endpoint's string form is passed as the target host name, so
-                        // normal name validation fails for a typical certificate and acceptance
-                        // then depends on the hash comparison.
-                        await ssl.AuthenticateAsClientAsync(tc.Client.RemoteEndPoint.ToString())
+                        // The remote address alone is passed as the target host name, so normal
+                        // name validation can match a certificate issued for that address.
+                        await ssl.AuthenticateAsClientAsync(rep.Address.ToString())
                             .ConfigureAwait(false);
                     }
                     catch (Exception ex)
