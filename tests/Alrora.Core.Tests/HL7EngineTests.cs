@@ -218,6 +218,18 @@ namespace Alrora.Core.Tests
         }
 
         [Fact]
+        public void Unescaping_one_field_keeps_to_that_field()
+        {
+            var encoding = HL7Message.Create(Adt).EncodingCharacters;
+            string message = "PID|1|Doe\\S|Next\\E\\X\rOBX|1|A\\B|C\r";
+
+            int start = message.IndexOf("Doe");
+            Assert.Equal("Doe\\S", encoding.UnescapeValue(message, start, "Doe\\S".Length));
+            start = message.IndexOf("A\\B");
+            Assert.Equal("A\\B", encoding.UnescapeValue(message, start, "A\\B".Length));
+        }
+
+        [Fact]
         public void Table_rows_become_segments_with_escaped_values()
         {
             var table = new System.Data.DataTable("ZPT");

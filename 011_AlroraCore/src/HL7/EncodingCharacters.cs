@@ -696,14 +696,14 @@ namespace Alrora.Core.HL7
                     if ((j = i + 1) < end)
                     {
                         char p = message[j];
-                        // The closing escape is searched through the whole string, not just the
-                        // given range, so a sequence may end past offset+count.
-                        int k = message.IndexOf(escape, j);
+                        // The closing escape is searched only within the given range, so a
+                        // sequence never ends past offset+count.
+                        int k = message.IndexOf(escape, j, end - j);
                         if (k < 0)
                         {
-                            // No closing escape: the rest of the whole message is copied unchanged
-                            // and decoding stops.
-                            sb.Append(message, i, message.Length - i);
+                            // No closing escape: the rest of the range is copied unchanged and
+                            // decoding stops.
+                            sb.Append(message, i, end - i);
                             return sb.ToString();
                         }
 
