@@ -342,8 +342,9 @@ namespace Alrora.Device.TransformDevice
             // applying its own selection change.
             this.snippetEditor.Dispatcher.BeginInvoke(new Action(() =>
             {
-                // Callers here assume the text still parses; a null result would throw below.
+                // The text may no longer parse; then there are no snippet bounds to correct to.
                 var codeInfo = GetCodeInfo();
+                if (codeInfo == null) return;
                 // Select-all (offset 0 to end of text) is narrowed to just the snippet so the
                 // surrounding generated code cannot be selected or replaced.
                 if (this.snippetEditor.ActiveView.Selection.StartOffset == 0 &&
@@ -374,6 +375,7 @@ namespace Alrora.Device.TransformDevice
                 return;
 
             var info = GetCodeInfo();
+            if (info == null) return;
             // Backspace with an empty caret at the snippet start would delete generated code, so
             // the key is swallowed.
             if (this.snippetEditor.ActiveView.Selection.StartOffset == info.StartIndex &&
