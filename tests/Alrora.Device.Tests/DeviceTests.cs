@@ -53,6 +53,33 @@ namespace Alrora.Device.Tests
         }
 
         [Fact]
+        public void FileWriter_DestinationWithAUserContextCode_DeliversTheFile()
+        {
+            var output = TestEnvironment.NewFolder();
+            var config = new FileWriterConfiguration { FileDestination = Path.Combine(output, "{usercontext.Dept}"), TempDestination = TestEnvironment.NewFolder(), IsSynchronous = true };
+            config.HighLimitConditions.Add(new MessageCountCondition { MaxMessageCount = 1 });
+            config.SerializeHighLimitConditions();
+            var channel = new TestChannel();
+            var device = TestEnvironment.Load(() => new FileWriterDevice(), config, channel);
+            Exception error = null;
+            device.ProcessFileError += (s, e) => { error = e.Exception; e.SkipFile = true; };
+            device.Start();
+            try
+            {
+                var context = channel.CreateMessageContext(TestEnvironment.Adt);
+                context.UserContext["Dept"] = "ER";
+                device.ProcessMessage(context);
+            }
+            finally
+            {
+                device.Stop();
+            }
+
+            Assert.Null(error);
+            Assert.Single(Directory.GetFiles(output, "*", SearchOption.AllDirectories));
+        }
+
+        [Fact]
         public void FileWriter_WithoutConditions_RefusesToStart()
         {
             var config = new FileWriterConfiguration { FileDestination = TestEnvironment.NewFolder(), TempDestination = TestEnvironment.NewFolder() };

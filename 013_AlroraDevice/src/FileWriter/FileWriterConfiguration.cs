@@ -475,10 +475,10 @@ namespace Alrora.Device.FileWriter
                         Name = codeChunk.Replace("usercontext.", "", StringComparison.InvariantCultureIgnoreCase),
                         CodeFunction = (name, dateTime, context) =>
                         {
-                            // The context is dereferenced here, so a usercontext code can only be
-                            // expanded through GetFilename(IMessageContext). GetDestinationFolder
-                            // passes a null context.
-                            if (context.UserContext.Contains(name))
+                            // GetDestinationFolder passes a null context (a batch file has no
+                            // single message), so there the code expands to empty text, as a
+                            // missing key does.
+                            if (context != null && context.UserContext.Contains(name))
                             {
                                 string retVal = context.UserContext[name].ToString();
                                 // Slashes are stripped from the context value so that it cannot
