@@ -80,6 +80,29 @@ namespace Alrora.Device.Tests
         }
 
         [Fact]
+        public void FileWriter_PurgeTickWithTheDestinationFolderMissing_DoesNotThrowOutOfTheTimerCallback()
+        {
+            // The destination is created only by the first delivery, so the first purge tick finds no folder.
+            var config = new FileWriterConfiguration { FileDestination = Path.Combine(TestEnvironment.NewFolder(), "out"), TempDestination = TestEnvironment.NewFolder(),
+                FilePurgeAction = FilePurgeAction.RemoveWhenOlderThanDays, FilePurgingTimerIntervalInHours = 1, OverridePurgeIntervalToMinutes = true };
+            config.HighLimitConditions.Add(new MessageCountCondition { MaxMessageCount = 1 });
+            config.SerializeHighLimitConditions();
+            var device = TestEnvironment.Load(() => new FileWriterDevice(), config);
+            // The purge timer's callback, as the timer calls it (its earliest tick is a minute away);
+            // an exception out of a timer callback ends the process.
+            var onPurgeTimer = (TimerCallback)Delegate.CreateDelegate(typeof(TimerCallback), device, "OnPurgeTimer");
+            device.Start();
+            try
+            {
+                onPurgeTimer(null);
+            }
+            finally
+            {
+                device.Stop();
+            }
+        }
+
+        [Fact]
         public void FileWriter_WithoutConditions_RefusesToStart()
         {
             var config = new FileWriterConfiguration { FileDestination = TestEnvironment.NewFolder(), TempDestination = TestEnvironment.NewFolder() };

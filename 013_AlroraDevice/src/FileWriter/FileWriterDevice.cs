@@ -760,6 +760,10 @@ namespace Alrora.Device.FileWriter
           PurgeFiles();
         }
       }
+      catch (Exception ex)
+      {
+        Logger.ErrorFormat(5698, "Error in OnPurgeTimer. {0}", ex.GetExceptionChain());
+      }
       finally
       {
         if (IsActive)
