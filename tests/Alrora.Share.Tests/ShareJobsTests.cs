@@ -4,9 +4,11 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Collections.Generic;
 using System.Reflection;
 using System.ServiceModel;
 using System.Text;
+using System.Threading.Tasks;
 using Alrora.Core;
 using Alrora.Core.HL7;
 using Alrora.Share;
@@ -18,6 +20,15 @@ using Xunit;
 
 namespace Alrora.Share.Tests
 {
+    /// <summary>A device's server-side interface, as a device screen asks a proxy for it.</summary>
+    public interface IProxiedDevice
+    {
+        string Describe(string name, int count);
+        void Reset();
+        Task<string> GetLogLocationAsync();
+        Task SetValueAsync(string value);
+    }
+
     public class ShareJobsTests
     {
         static ShareJobsTests()
@@ -326,6 +337,54 @@ namespace Alrora.Share.Tests
             {
                 host.Abort();
             }
+        }
+
+        /// <summary>
+        /// The server side of a device screen's host (the IDeviceProxyFactory half of the client's
+        /// DeviceVm): records each call sent to the server copy of the device and answers it.
+        /// </summary>
+        private class DeviceScreenHost : IDeviceProxyFactory
+        {
+            public readonly List<string> Calls = new List<string>();
+
+            public object InvokeMethod(string methodName, object[] parameters)
+            {
+                Calls.Add(methodName + "(" + string.Join(",", parameters) + ")");
+                return methodName == "GetDiagnostics" ? "server-host" : methodName == "Describe" ? "described" : null;
+            }
+
+            public Task<object> InvokeAsyncMethod(string methodName, object[] parameters)
+            {
+                Calls.Add(methodName + "(" + string.Join(",", parameters) + ")");
+                return Task.FromResult(methodName == "GetLogLocationAsync" ? (object)"/var/log/hl7" : null);
+            }
+        }
+
+        private static T GetServerDeviceProxy<T>(IDeviceProxyFactory host) where T : class
+        {
+            // A DeviceVm (IDeviceUIParams, WPF) can't load under Mono: GetInstance gets none and the
+            // proxy is handed the host's IDeviceProxyFactory half as LoadInstance hands it.
+            var proxy = DeviceProxyFactory.GetInstance<T>(null);
+            Assert.NotNull(proxy);
+            proxy.GetType().GetProperty("FactoryParameter").SetValue(proxy, host);
+            return proxy;
+        }
+
+        [Fact]
+        public async Task ServerDeviceProxyForwardsEachCallThroughTheScreensHost()
+        {
+            var host = new DeviceScreenHost();
+
+            // As the proxy sample's screen asks for its device's interface (its assembly references only Alrora.Core).
+            Assert.Equal("server-host", GetServerDeviceProxy<ProxySample1.IDiagnostics>(host).GetDiagnostics());
+
+            var device = GetServerDeviceProxy<IProxiedDevice>(host);
+            Assert.Equal("described", device.Describe("adt", 2));
+            device.Reset();
+            Assert.Equal("/var/log/hl7", await device.GetLogLocationAsync());
+            await device.SetValueAsync("42");
+
+            Assert.Equal(new[] { "GetDiagnostics()", "Describe(adt,2)", "Reset()", "GetLogLocationAsync()", "SetValueAsync(42)" }, host.Calls);
         }
     }
 }

@@ -57,13 +57,13 @@ namespace Alrora.Share
       try
       {
         //creating assembly code
-        var code = new StringBuilder(string.Format("namespace Alrora.Generated{{public class DeviceUI: {0}{{",t.FullName));
+        var code = new StringBuilder(string.Format("namespace Alrora.Generated{{public class DeviceUI: {0}{{public Alrora.Share.IDeviceProxyFactory FactoryParameter{{get;set;}}",t.FullName));
 
         //constructing methodes
         foreach (var m in t.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod))
         {
-          // Task and Task<T> returns are treated as async and awaited; other returns go through
-          // Remote.Execute.
+          // Task and Task<T> returns are treated as async and awaited through InvokeAsyncMethod;
+          // other returns go through InvokeMethod.
           var isAsync = typeof(Task).IsAssignableFrom(m.ReturnType);
           var parameters = m.GetParameters();
           code.Append(ConvertToExecutor(m, parameters, isAsync));
@@ -100,15 +100,15 @@ namespace Alrora.Share
       if (isAsync)
       {
         if (isVoid || methodInfo.ReturnType == typeof (Task))
-          return string.Format("public async System.Threading.Tasks.Task {0}({2}){{await _service.{0}({1});}}", methodInfo.Name, pseudoCall, signature);
+          return string.Format("public async System.Threading.Tasks.Task {0}({2}){{await FactoryParameter.InvokeAsyncMethod(\"{0}\", new object[]{{{1}}});}}", methodInfo.Name, pseudoCall, signature);
         var resultType = methodInfo.ReturnType.IsGenericType ? methodInfo.ReturnType.GetGenericArguments()[0] : methodInfo.ReturnType;
         var resultTypeName = resultType.IsGenericType ? resultType.ToGenericTypeString() : resultType.FullName;
-        return string.Format("public async System.Threading.Tasks.Task<{0}> {1}({3}){{ return await _service.{1}({2}); }}", resultTypeName, methodInfo.Name, pseudoCall, signature);
+        return string.Format("public async System.Threading.Tasks.Task<{0}> {1}({3}){{ return ({0})await FactoryParameter.InvokeAsyncMethod(\"{1}\", new object[]{{{2}}}); }}", resultTypeName, methodInfo.Name, pseudoCall, signature);
       }
       if (isVoid)
-        return string.Format("public void {0}({2}){{Alrora.Share.Remote.Execute(() => _service.{0}({1}));}}", methodInfo.Name, pseudoCall, signature);
+        return string.Format("public void {0}({2}){{FactoryParameter.InvokeMethod(\"{0}\", new object[]{{{1}}});}}", methodInfo.Name, pseudoCall, signature);
       var returnType = methodInfo.ReturnType.IsGenericType ? methodInfo.ReturnType.ToGenericTypeString() : methodInfo.ReturnType.FullName;
-      return string.Format("public {0} {1}({3}){{ return Alrora.Share.Remote.Execute(() => _service.{1}({2})); }}", returnType, methodInfo.Name, pseudoCall, signature);
+      return string.Format("public {0} {1}({3}){{ return ({0})FactoryParameter.InvokeMethod(\"{1}\", new object[]{{{2}}}); }}", returnType, methodInfo.Name, pseudoCall, signature);
     }
 
     private static CompilerResults CompileCode(string code, Type t)
@@ -117,9 +117,10 @@ namespace Alrora.Share
       options.GenerateInMemory = true;
       options.CompilerOptions = "/target:library /optimize";
       var parameters = options;
-      // T's own assembly and every referenced assembly that can be resolved are passed to the
-      // compiler; names that fail to resolve are skipped.
+      // T's own assembly, this one (for IDeviceProxyFactory) and every referenced assembly that can
+      // be resolved are passed to the compiler; names that fail to resolve are skipped.
       parameters.ReferencedAssemblies.Add(t.Assembly.Location);
+      parameters.ReferencedAssemblies.Add(typeof(IDeviceProxyFactory).Assembly.Location);
       var referencedAssemblies = t.Assembly.GetReferencedAssemblies();
       for (var i = 0; i < referencedAssemblies.Length; i++)
       {
