@@ -126,6 +126,37 @@ namespace Alrora.Service.Tests
             }
         }
 
+        [Fact]
+        public void AHealthProbeOfAServerThatRunsNoChannelsIsAnsweredNotFound()
+        {
+            AlroraService.InitializeDomain(false);
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            // The health check port set in the installer, which reserves http://+:<port>/AlroraV14 for it.
+            Initializer.GetInstance<InstallConfiguration>().AlroraHealthCheckPort = port;
+            // As the server's ServiceHost registers its AppServerHost, here one that holds no lock (a standby server).
+            var serverType = typeof(AlroraService).Assembly.GetType("AppServerHost");
+            typeof(Initializer).GetMethod("RegisterSingle").MakeGenericMethod(serverType).Invoke(null, new[] { System.Runtime.Serialization.FormatterServices.GetUninitializedObject(serverType) });
+
+            // As the server's start opens it.
+            var host = new Alrora.WcfService.HealthCheckHost();
+            host.Start();
+            try
+            {
+                var probe = (System.Net.HttpWebRequest)System.Net.WebRequest.Create("http://localhost:" + port + "/AlroraV14/HealthCheck.svc/Check");
+                probe.Timeout = 10000;
+                var error = Assert.Throws<System.Net.WebException>(() => probe.GetResponse().Dispose());
+
+                Assert.Equal(System.Net.HttpStatusCode.NotFound, Assert.IsType<System.Net.HttpWebResponse>(error.Response).StatusCode);
+            }
+            finally
+            {
+                host.Stop();
+            }
+        }
+
         // A copy without enumerating: the heartbeat and the channel refresh log from other threads meanwhile.
         internal static string[] Logs(MemoryTarget memory)
         {

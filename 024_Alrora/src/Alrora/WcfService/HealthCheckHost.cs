@@ -1,6 +1,8 @@
 using System;
 using System.ServiceModel;
+using System.ServiceModel.Description;
 using System.ServiceModel.Web;
+using Alrora.Share;
 using Alrora.Share.Logger;
 using Alrora.Core;
 
@@ -18,19 +20,18 @@ namespace Alrora.WcfService
 
         private void InternalStart()
         {
-            NetTcpBinding healthCheckBinding = new NetTcpBinding();
-            healthCheckBinding.Security.Mode = SecurityMode.None;
+            // A web probe: IHealthCheck answers a plain HTTP GET with a status code, on the health
+            // check port the installer reserves for http://+:<port>/AlroraV14.
+            WebHttpBinding healthCheckBinding = new WebHttpBinding();
+            healthCheckBinding.Security.Mode = WebHttpSecurityMode.None;
             healthCheckBinding.OpenTimeout = TimeSpan.FromSeconds(5);
             healthCheckBinding.CloseTimeout = TimeSpan.FromSeconds(5);
-            // Lets this endpoint share its TCP port with other net.tcp services through the port
-            // sharing service.
-            healthCheckBinding.PortSharingEnabled = true;
             healthCheckBinding.SendTimeout = TimeSpan.FromSeconds(Constant.SERVICE_IO_TIMEOUT_RECEIVE_SEND);
             healthCheckBinding.ReceiveTimeout = TimeSpan.FromSeconds(Constant.SERVICE_IO_TIMEOUT_RECEIVE_SEND);
             healthCheckBinding.MaxReceivedMessageSize = Constant.SERVICE_IO_MAX_MESSAGE_SIZE;
 
             _serviceHost = new System.ServiceModel.ServiceHost(typeof(HealthCheck));
-            _serviceHost.AddServiceEndpoint(typeof(IHealthCheck), healthCheckBinding, Constant.HEALTH_CHECK_END_POINT);
+            _serviceHost.AddServiceEndpoint(typeof(IHealthCheck), healthCheckBinding, new UriBuilder(Constant.HEALTH_CHECK_END_POINT) { Scheme = Uri.UriSchemeHttp, Port = Initializer.GetInstance<InstallConfiguration>().AlroraHealthCheckPort }.Uri).Behaviors.Add(new WebHttpBehavior());
             _serviceHost.UnknownMessageReceived += (sender, args) =>
             {
                 _log.WarnFormat("Unknown message received for health check service from {0}", args.Message);
